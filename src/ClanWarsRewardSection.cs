@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ClanWarsRewardSection : MonoBehaviour
+{
+    public Text bronzeRewardText, silverRewardText, goldRewardText, xpRewardText, fameRewardText;
+
+    public void Initialize()
+    {
+        var cwData = ClanWarsManager.Instance.GetClanWarData();
+        ResourceTypes bronzeResource = ResourceTypes.TOKEN_MULTIPLAYER_WOOD;
+        ResourceTypes silverResource = ResourceTypes.TOKEN_MULTIPLAYER_SILVER;
+        ResourceTypes goldResource = ResourceTypes.TOKEN_MULTIPLAYER_GOLD;
+
+        // Each reward is shown as earned over the manager's maximum. XP and fame are optional
+        // fields, and their maximums are fixed numbers here.
+        bronzeRewardText.text = cwData.GetWinningResources(bronzeResource) + "/" + ClanWarsManager.Instance.GetMaxWinningResources(bronzeResource);
+        silverRewardText.text = cwData.GetWinningResources(silverResource) + "/" + ClanWarsManager.Instance.GetMaxWinningResources(silverResource);
+        goldRewardText.text = cwData.GetWinningResources(goldResource) + "/" + ClanWarsManager.Instance.GetMaxWinningResources(goldResource);
+        if (xpRewardText != null)
+        {
+            xpRewardText.text = cwData.GetWinningXP() + "/" + 10;
+        }
+        if (fameRewardText != null)
+        {
+            fameRewardText.text = cwData.GetWinningFame() + "/" + 1300;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using Sirenix.OdinInspector;
+
+public class GFFPhysicsSimulator : MonoBehaviour
+{
+    float timer;
+}

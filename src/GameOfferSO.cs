@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GameOfferSO : ScriptableObject
+{
+    public GameOfferContent offer;
+
+    public GameOfferSO()
+    {
+    }
+
+}

@@ -1,0 +1,40 @@
+using GameSparks.Core;
+using GameSparks.Api.Requests;
+using GameSparks.Api.Responses;
+
+
+namespace GameSparks.Api.Requests{
+	/// <summary>
+	/// Typed LogEventRequest for CLAN_WARS_GET_PARTICIPATION_DETAILS; it sends a team id and a
+	/// last-event-seen marker.
+	/// </summary>
+	public class LogEventRequest_CLAN_WARS_GET_PARTICIPATION_DETAILS : GSTypedRequest<LogEventRequest_CLAN_WARS_GET_PARTICIPATION_DETAILS, LogEventResponse>
+	{
+		public LogEventRequest_CLAN_WARS_GET_PARTICIPATION_DETAILS() : 
+				base("LogEventRequest")
+		{
+			request.AddString("eventKey", "CLAN_WARS_GET_PARTICIPATION_DETAILS");
+		}
+		
+		protected override GSTypedResponse BuildResponse(GSObject response)
+		{
+			return new LogEventResponse((GSData)response);
+		}
+		
+		public LogEventRequest_CLAN_WARS_GET_PARTICIPATION_DETAILS Set_teamId( string value )
+		{
+			request.AddString("teamId", value);
+			return this;
+		}
+			
+		/// <summary>
+		/// Number field, passed through without checks.
+		/// </summary>
+		public LogEventRequest_CLAN_WARS_GET_PARTICIPATION_DETAILS Set_lastEventSeen( long value )
+		{
+			request.AddNumber("lastEventSeen", value);
+			return this;
+		}
+			
+	}
+}

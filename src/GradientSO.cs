@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Asset that stores one colour gradient.
+/// </summary>
+public class GradientSO : ScriptableObject
+{
+	public Gradient gradient;
+	
+}

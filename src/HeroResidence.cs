@@ -1,0 +1,5 @@
+public class HeroResidence : TrainingBuilding {
+
+	public HeroResidence() {}	
+
+}

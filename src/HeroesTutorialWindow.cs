@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Window with no behaviour beyond GFFWindow.
+/// </summary>
+public class HeroesTutorialWindow : GFFWindow {
+}

@@ -1,0 +1,9 @@
+// this is an "empty" ScriptableObject that we can use to locate the
+// actual plugin
+using UnityEngine;
+
+
+public class IKeyChainPluginPath : ScriptableObject
+{
+
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class OnlineMessageEndClanSeason
+{
+    public int position;
+    public int positionInClan;
+}

@@ -1,0 +1,87 @@
+using System;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Newtonsoft.Json;
+
+[Serializable]
+public class OnlineOfferDefinition : CollectionEntry {
+    public string startDateString;
+    public string endDateString;
+
+    [JsonIgnoreAttribute]
+    public DateTime StartDateTime { get; private set; }
+    [JsonIgnoreAttribute]
+    public DateTime EndDateTime { get; private set; }
+    public long startDate;
+    public long endDate;
+
+    public TierCategory tier;
+    public Offer cheapOffer;
+    public Offer normalOffer;
+    public Offer premiumOffer;
+    public bool Validate() {
+        bool isValid = true;
+
+        bool datesValidate = ConfigureDates();
+        bool capsuleIsValid = cheapOffer.IsValid();
+        bool percentageIsValid = normalOffer.IsValid();
+        bool capsuleOfferIsValid = premiumOffer.IsValid();
+
+        isValid = datesValidate && capsuleIsValid && percentageIsValid && capsuleOfferIsValid;
+        return isValid;
+    }
+
+    public bool ConfigureDates() {
+        DateTime startTime = DateTime.MinValue;
+        DateTime endTime = DateTime.MinValue;
+
+        bool startDateSuccess = DateTime.TryParse(startDateString, out startTime);
+        bool endDateSuccess = DateTime.TryParse(endDateString, out endTime);
+
+        if (startDateSuccess) {
+            StartDateTime = startTime;
+            startDate = startTime.ToUnixTime();
+        }
+
+        if (endDateSuccess) {
+            EndDateTime = endTime;
+            endDate = endTime.ToUnixTime();
+        }
+
+        return startDateSuccess && endDateSuccess;
+    }
+
+    [Serializable]
+    public class Offer {
+        public string inAppId;
+        public ChestReward.ChestRewardInfo featuredRewards;
+        public ChestReward.ChestRewardInfo highlightRewards;
+        public ChestReward.ChestRewardInfo randomRewards;
+
+        public bool IsValid() {
+            bool isValid = true;
+            bool featuredRewardsValid = featuredRewards.AreValid();
+            bool highlightRewardsValid = highlightRewards.AreValid();
+            bool randomRewardsValid = randomRewards.AreValid();
+            bool validInAppID = CheckValidInAppID();
+            isValid = featuredRewardsValid && highlightRewardsValid && randomRewardsValid && validInAppID;
+            return isValid;
+        }
+
+        private bool CheckValidInAppID() {
+            bool isValid = true;
+            Product product = ShopManager.Instance.GetShopInfoProductById(inAppId);
+            if (product == null) {
+                isValid = false;
+            }
+            return isValid;
+        }
+    }
+
+    public enum TierCategory {
+        None = 0
+        ,Tier1 = 1
+        ,Tier2 = 2
+        ,Tier3 = 3
+    }
+}

@@ -1,0 +1,68 @@
+using UnityEngine;
+
+public class SpearFighter : AbstractFighter {
+  public DamageCondition.DamageConditionSerializable damageModifierOnCritic;
+
+  public override void CheckDefenseResultTable(ref AttackResult _attackResult) {
+    // Every defence result starts as a counter; only -1 becomes a block.
+    _attackResult.attackType = AttackTypes.COUNTER;
+
+    switch (_attackResult.successes) {
+      //negative successes
+      case -1://block
+        _attackResult.attackType = AttackTypes.BLOCK;
+        break;
+      case -2://no push
+        _attackResult.attackType = AttackTypes.COUNTER;
+        break;
+      case -3://push from one to zero
+        _attackResult.attackType = AttackTypes.COUNTER;
+        _attackResult.pushedCells = 1;
+        break;
+      case -4://push from two to zero
+        _attackResult.attackType = AttackTypes.COUNTER;
+        _attackResult.pushedCells = 2;
+        break;
+      case -5://push and plus one flee point
+        _attackResult.attackType = AttackTypes.COUNTER;
+        _attackResult.pushedCells = 2;
+        _attackResult.fleePoints = 1;
+        break;
+      default://failed punch
+        _attackResult.attackType = AttackTypes.COUNTER;
+        _attackResult.pushedCells = 2;
+        _attackResult.fleePoints = 1;
+        break;
+    }
+
+    base.CheckDefenseResultTable(ref _attackResult);
+  }
+
+  public override void CheckAttackResultTable (ref AttackResult _attackResult) {
+    // Flee points start from the fighter's consumable movement points, and the better results add
+    // to that: +1 at 4, +2 by default.
+    _attackResult.fleePoints = GetConsumableStatPoints(StatType.MOVEMENT_POINTS);
+    switch (_attackResult.successes) {
+      //positive successes
+      case 1://no effect
+        break;
+      case 2://push from zero to one
+        _attackResult.pushedCells = 1;
+        break;
+      case 3://push from zero to two
+        _attackResult.pushedCells = 2;
+        break;
+      case 4://push from zero to two and plus one flee point
+        _attackResult.pushedCells = 2;
+        _attackResult.fleePoints++;
+        break;
+      // Default covers 5 and above, 0 and negatives.
+      default://failed punch
+        _attackResult.pushedCells = 2;
+        _attackResult.fleePoints += 2;
+        RegisterDamageCondition(damageModifierOnCritic);
+        break;
+    }
+    base.CheckAttackResultTable(ref _attackResult);
+  }
+}

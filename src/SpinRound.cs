@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using System;
+
+[Serializable]
+public class SpinRound
+{
+    public bool isSpecialRound;
+    public List<SpinPrize> prizes;
+
+}
