@@ -1,0 +1,29 @@
+// Stand-in for the Unity engine's ScriptableObject and StateMachineBehaviour (UnityEngine): data objects that live
+// outside any GameObject. CreateInstance runs Awake and OnEnable as the engine does; FindObjectsOfType finds live ones.
+using System;
+
+namespace UnityEngine
+{
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			ScriptableObject so = (ScriptableObject)Cloner.New(type);
+			so.m_Name = "";
+			if (type.Assembly != typeof(Object).Assembly)
+				Cloner.InitSerializedFields(so);
+			EngineLoop.s_Assets.Add(so);
+			Messages.Send(so, Messages.Of(type).Awake);
+			Messages.Send(so, Messages.Of(type).OnEnable);
+			return so;
+		}
+	}
+
+	public abstract class StateMachineBehaviour : ScriptableObject
+	{
+		public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
+		public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
+	}
+}
