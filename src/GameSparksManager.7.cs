@@ -6,10 +6,7 @@ using GameSparks.Api.Messages;
 using GameSparks.Api.Responses;
 
 public partial class GameSparksManager : UnityEngine.MonoBehaviour {
-	public delegate void AvailableHandler (bool _available);
 	public delegate void LoggedIn ();
-	public delegate void LoggedOut ();
-	public delegate void Authenticated (string userId);
 
 	// Returns the list of messages queued with the provided message type
 	// Expected message parameters message type name and callback delegate
@@ -53,7 +50,7 @@ public partial class GameSparksManager : UnityEngine.MonoBehaviour {
 
 									if (messageTypeString == "OnlineMessage") {
 										// Handle message recovery, and if this isn't the latest recovery, set the returned message to null and move on
-										var onlineMessage = GFFSerializator<OnlineMessage>.Deserialize (attributeData, null);
+										var onlineMessage = GFFSerializator<OnlineMessage>.Deserialize (attributeData, (TypeNameHandling?)null);
 										onlineMessage.id = messageId;
 										onlineMessage.actionPerformed = consumed;
 										onlineMessage.seen = seen;
