@@ -1,0 +1,6 @@
+/// <summary>
+/// Why a player was banned, sent and read by name.
+/// </summary>
+public enum BanReason
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Look of a capture point model on the clan war map.
+/// </summary>
+public enum CapturePointVisualModelType
+{
+}

@@ -1,0 +1,9 @@
+
+namespace ElmeNex.Neuron
+{
+	/// <summary>Which analytics services the neuron reports to.</summary>
+	public enum AnalyticsPlatform
+	{
+		BOTH_ANALYTICS
+	}
+}

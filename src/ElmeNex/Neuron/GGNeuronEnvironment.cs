@@ -1,0 +1,11 @@
+
+namespace ElmeNex.Neuron
+{
+	/// <summary>Environment the analytics data is filed under.</summary>
+	public enum GGNeuronEnvironment
+	{
+		NOTAPPLICABLE,
+		DEVELOPMENT,
+		EXTERNAL
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Why a general bonus was granted.
+/// </summary>
+public enum GeneralBonusReason
+{
+	VIPPLAYER
+}
