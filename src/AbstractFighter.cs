@@ -1,3 +1,4 @@
+using GladiatorManager.Enums;
 using UnityEngine;
 using System.Collections;
 using System;
@@ -32,7 +33,8 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 		Pushed = 2,
 		Ground = 3,
 		MoveThrough = 4,
-		Pulled = 5
+		Pulled = 5,
+		Dash = 6
 	};
 #endregion
 #region Die Anmations
@@ -54,7 +56,10 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 		MoveThrough = 1,
 		DodgeLeft	= 2,
 		DodgeRight	= 3,
-		DodgeBack = 4
+		DodgeBack = 4,
+		SideStepF = 5,
+		SideStepB = 6,
+		MoveBack = 7
 	};
 #endregion
 #region Idle Animations
@@ -67,6 +72,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 		WaitingExecutionWinner = 4,
 		WaitingExecutionLooser = 5,
 		Win = 6,
+		FLYING = 7,
 	}
 #endregion
 #region Memorable deaths
@@ -1021,7 +1027,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 		MyAnimator.SetTrigger("taunt");
 	}
 	
-	public void ArenaEnterAnimation(Action _callback, bool _doTaunt)
+	public void ArenaEnterAnimation(Action _callback, bool _doTaunt = false)
 	{
 		MyAnimator.SetBool("enterarenaTaunt", _doTaunt);
 		MyAnimator.Play("EnterArena");

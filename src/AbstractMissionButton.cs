@@ -1,3 +1,4 @@
+using GladiatorManager.Enums;
 using UnityEngine;
 using UnityEngine.UI;
 

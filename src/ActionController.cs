@@ -227,7 +227,7 @@ public class ActionController : MonoBehaviour
         Executer.MyAnimator.SetInteger(Executer.animationSelectionIdleParamater, idleAnim);
     }
 
-    protected virtual void Refresh(bool _positiveChange)
+    protected virtual void Refresh(bool _positiveChange = false)
     {
         if(this.OnRefresh != null)
         {

@@ -1,3 +1,4 @@
+using GladiatorManager.Enums;
 using System;
 using System.Collections.Generic;
 using Zenlevel;
@@ -199,7 +200,7 @@ public abstract class BaseMatch : ScriptableObject
         if (Debug.isDebugBuild || DeveloperMenu.DeveloperMenuEnabled)
         {
             var filename = "DevelopmentLastCombatResult";
-            SaveGameManager.Instance.SaveFile(_result, filename: filename);
+            SaveGameManager.Instance.SaveFile(_result, _customName: filename);
         }
     }
 

@@ -73,7 +73,7 @@ public class BossIntro : MatchIntro
 		// forever until killed in IntroEnds.
 		touchToContinueTweener = touchToContinue.DOFade(0f, 1.5f).SetLoops(-1, LoopType.Yoyo).From();
 		CampaignMatch campaignMatch = CombatManager.Instance.BaseMatch as CampaignMatch;
-		if (campaignMatch.mode == CampaignMatch.GameMode.All)
+		if (campaignMatch.mode == MatchMode.DEFAULT)
 		{
 			DefaultCombatMode defaultCombatMode = campaignMatch.combatModeSO as DefaultCombatMode;
 			for (int i = 0; i < defaultCombatMode.enemiesPreset.fighterPositions.Count; i++)
@@ -89,7 +89,7 @@ public class BossIntro : MatchIntro
 			}
 		}
 		cameraAnchor = GameObject.FindGameObjectWithTag("IntroCameraAnchor").transform;
-		// Boss is set only in GameMode.All when a preset position has isBoss; otherwise it is null
+		// Boss is set only in MatchMode.DEFAULT when a preset position has isBoss; otherwise it is null
 		// here and these lines throw.
 		cameraAnchor.transform.position = boss.transform.position;
 		Vector3 vector = boss.transform.TransformPoint(initialOffset);

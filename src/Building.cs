@@ -1077,7 +1077,7 @@ public class Building : AbstractEntity
     /// Start upgrade this building
     /// </summary>
     /// <param name="_rightNow">True for instantly</param>
-    public virtual void UpgradeBuilding(int _level, bool _rightNow)
+    public virtual void UpgradeBuilding(int _level, bool _rightNow = false)
     {
 
         // Costs are indexed by the current level: going from level 2 to 3 uses levels[2].

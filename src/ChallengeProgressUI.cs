@@ -1,7 +1,7 @@
 using UnityEngine.UI;
 using UnityEngine;
 using System.Collections;
-using GameProgress;
+using static GameProgress;
 using DG.Tweening;
 using System.Collections.Generic;
 

@@ -113,7 +113,7 @@ public class ChargeActionController : ActionController
             if (grid.IsInsideGrid(firstValidCell))
             {
                 var c = grid.GetCell(firstValidCell);
-                if (c.celltype != GFFGridCell.CellType.NORMAL)
+                if (c.celltype != GFFGridCell.CellTypes.NORMAL)
                 {
                     result = 2;
                 }
@@ -122,7 +122,7 @@ public class ChargeActionController : ActionController
             if (result != 2 && grid.IsInsideGrid(secondValidCell))
             {
                 var c = grid.GetCell(secondValidCell);
-                if (c.celltype != GFFGridCell.CellType.NORMAL)
+                if (c.celltype != GFFGridCell.CellTypes.NORMAL)
                 {
                     result = 2;
                 }

@@ -13,7 +13,7 @@ public class ChestRewardGenerator : MonoBehaviour
 	const int MAX_LOOPS = 100;
 	const int MAX_BASE_METALEVEL = 60;
 
-	public RewardsRegistry GenerateReward(ChestReward.ChestRewardInfo _chestRewardInfo, int _lootMetalevel, string _chestPath, bool _storeReward, bool _reducesChances = true)
+	public RewardsRegistry GenerateReward(ChestReward.ChestRewardInfo _chestRewardInfo, int _lootMetalevel, string _chestPath, bool _storeReward = true, bool _reducesChances = true)
 	{
 		// True once any entry asks for a positive quantity, whether or not a reward was actually
 		// made.
@@ -208,7 +208,7 @@ public class ChestRewardGenerator : MonoBehaviour
 			RandomItemOptions options = new RandomItemOptions(_rarity);
 
 
-			RewardCollectionMonobehavior fallbackRewardCollection = itemToReward.GetReward(met, options, reducesChances:_reduceChances);
+			RewardCollectionMonobehavior fallbackRewardCollection = itemToReward.GetReward(met, options, _reduceChance:_reduceChances);
 
 			if (fallbackRewardCollection != null)
 			{

@@ -119,7 +119,7 @@ public class ChestRewardsWindow : MonoBehaviour
         scroll.normalizedPosition = Vector2.zero;
     }
 
-    public virtual void OpenAndShowAll(RewardsRegistry _rewardsRegistry, string _from, float _delay, bool _quick = true)
+    public virtual void OpenAndShowAll(RewardsRegistry _rewardsRegistry, string _from, float _delay = 0.4f, bool _quick = true)
     {
         CommonOpen(_rewardsRegistry, _from);
 

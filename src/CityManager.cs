@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using ElmeNex.Neuron;
+using DRAVOLIN;
 using ElmeNex.Utils;
 using Reborn.TaskManaging;
 using UnityEngine;
@@ -1358,7 +1359,7 @@ public class CityManager : MonoBehaviour
 							}
 						}
 
-						int totalPausedCost = GFFBuyHardWindow.Instance.hardButton.FinishOtherTasksCost;
+						int finishTasksCost = GFFBuyHardWindow.Instance.hardButton.FinishOtherTasksCost;
 
 
 						// The hard coins are logged against the task's source building but only
@@ -1368,7 +1369,7 @@ public class CityManager : MonoBehaviour
 						if(sourceBuilding != null)
 						{
 							EventTracker.Instance.RemoveResource(ResourceTypes.HARD_COIN,
-														 totalPausedCost, EventTracker.ResourcesEventsTypes.SpeedUp, sourceBuilding.GetOriginalPrefabName());
+														 finishTasksCost, EventTracker.ResourcesEventsTypes.SpeedUp, sourceBuilding.GetOriginalPrefabName());
 
 						}
 						
@@ -1517,7 +1518,7 @@ public class CityManager : MonoBehaviour
 	/// _avoidGridRegister only snaps the building without taking up cells, which is used while it
 	/// is still being dragged. Otherwise the cells are reserved.
 	/// </summary>
-	public Building InstantiateBuilding(Building _buildingPrefab, Vector3 _position, bool _avoidGridRegister)
+	public Building InstantiateBuilding(Building _buildingPrefab, Vector3 _position, bool _avoidGridRegister = false)
 	{
 		Building result = null;
 
@@ -1930,7 +1931,7 @@ public class CityManager : MonoBehaviour
 	/// thumbnail slot, then saves. The gold prize itself is not added here; only the gold bar is
 	/// refreshed.
 	/// </summary>
-	public void SellGladiator(CityFighter _fighter, bool _destroyCityFighter)
+	public void SellGladiator(CityFighter _fighter, bool _destroyCityFighter = true)
 	{
 		FighterData gladiatorData = _fighter.Data;
 		GFFResourcesCollection[] prize = FighterManager.Instance.GetFighterPrice(_fighter.Data, true);

@@ -15,12 +15,12 @@ public class ClanCityBanner3D : MonoBehaviour
 
 	private void OnEnable()
 	{
-		ClanWindow.OnClanLeaved = (Action)Delegate.Combine(ClanWindow.OnClanLeaved, new Action(ClanWindow_OnClanLeaved));
+		ClanWindow.OnClanLeaved += ClanWindow_OnClanLeaved;
 	}
 
 	private void OnDisable()
 	{
-		ClanWindow.OnClanLeaved = (Action)Delegate.Remove(ClanWindow.OnClanLeaved, new Action(ClanWindow_OnClanLeaved));
+		ClanWindow.OnClanLeaved -= ClanWindow_OnClanLeaved;
 	}
 
 	private void ClanWindow_OnClanLeaved()

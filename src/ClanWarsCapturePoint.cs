@@ -323,7 +323,7 @@ public class ClanWarsCapturePoint
     /// Only one counter is consumed per call, and the map wins if both flags are set. With neither
     /// flag, the map score is returned without consuming it or checking its age.
     /// </summary>
-    public int GetLatestScoreAndConsume(float _ignoreAfterThisTimeInSeconds, bool _consumeFromMap, bool _consumeFromWindow)
+    public int GetLatestScoreAndConsume(float _ignoreAfterThisTimeInSeconds, bool _consumeFromMap = true, bool _consumeFromWindow = false)
     {
         int _scoreToShow        = 0;
 

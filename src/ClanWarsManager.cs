@@ -3,8 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
-using ClanWarDetails = DTOClanWarsGetDetailsResponse.GetDetailsClanWar;
-using ClanWarHistory = DTOClanWarsGetMatchHistoryResponse.GetMatchHistoryClanWar;
 
 /// <summary>
 /// Drives the clan war lifecycle (None, Searching, InPreview, InWar, CalculateWarResults, Ended).

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using ClanMessageSubType = ClanMessage.MessageSubType;
 
 /// <summary>
 /// My-clan tab: shows the player's clan as master or member, or another clan as a visitor.

@@ -89,7 +89,7 @@ public class CombatDebugCamera : MonoBehaviour
     /// <summary>
     /// In the context of the Stage (multiple stages in Story Mode) this starts the match intro. 
     /// </summary>
-    public float StartIntro(MatchIntro _intro)
+    public float StartIntro(MatchIntro _intro = null)
     {
         // The "MatchIntro" key is always set, even to null, because IntroState.Enter indexes it
         // directly; a null intro plays the default drop-in tween.

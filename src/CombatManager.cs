@@ -1,9 +1,11 @@
+using GladiatorManager.Enums;
 using UnityEngine;
 using System;
 using Zalrinix.Hexagons;
 using System.Collections.Generic;
 using System.Collections;
-using NPG;
+using DRAVOLIN;
+using static FSM;
 using MovementEffects;
 using UnityEngine.AI;
 using UnityEngine.EventSystems;
@@ -1074,7 +1076,8 @@ public class CombatManager : MonoBehaviour
         EXIT,
         CHAINED_MATCH_GIVE_UP,
         CHAINED_MATCH_NEXT_COMBAT,
-        MATCH_ENDED_BACK_TO_MAP
+        MATCH_ENDED_BACK_TO_MAP,
+        WIN
     }
 
     [HideInInspector]

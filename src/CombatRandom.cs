@@ -62,7 +62,7 @@ public class CombatRandom {
     /// <param name="min">Starting point of the range.</param>
     /// <param name="max">End point of the range.</param>
     /// <returns>A random int between a given range.</returns>
-    public static int Range( string ID, int min, int max, string context )
+    public static int Range( string ID, int min, int max, string context = null )
     {
         if ( min == max )
         {

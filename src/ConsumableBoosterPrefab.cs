@@ -39,7 +39,7 @@ public class ConsumableBoosterPrefab : ConsumableItemPrefab
     /// The fighter argument is ignored. A training booster flags every fighter in the city and
     /// clears their training-loss date.
     /// </summary>
-    public override void UseConsumable (CityFighter _fighter)
+    public override void UseConsumable (CityFighter _fighter = null)
     {
         BoosterManager.Instance.ActivateBooster(this);
         EventTracker.Instance.UseBoosterObject(this);

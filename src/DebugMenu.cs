@@ -1,4 +1,4 @@
-using FSM;
+using static FSM;
 using GameSparks.Api.Requests;
 using UnityEngine;
 using UnityEngine.UI;

@@ -413,7 +413,7 @@ public class FighterData
       return skillExists;
     }
 
-    public int GetSkillLevel(string _id, bool _passive, bool _human = true)
+    public int GetSkillLevel(string _id, bool _passive = false, bool _human = true)
     {
       bool skillExist = SkillExist(_id, _passive);
       if(!skillExist) return 0;
@@ -452,7 +452,7 @@ public class FighterData
       skillList.Add(_id, _level);
     }
 
-    public void RemoveSkill(string _id, bool _passive)
+    public void RemoveSkill(string _id, bool _passive = false)
     {
       bool skillExists = SkillExist(_id, _passive);
       if(!skillExists) return;
@@ -505,7 +505,7 @@ public class FighterData
       return _passive ? passiveSkills : activeSkills;
     }
 
-    public string GetSkillAtIndex(int _index, bool _passive)
+    public string GetSkillAtIndex(int _index, bool _passive = false)
     {
       Dictionary<string,int> skillList = GetSkillList(_passive);
 

@@ -30,7 +30,7 @@ public class FighterDetailSlot : MonoBehaviour
 
 	private SmartCoroutine itemCoroutine;
 
-	public void Initialize(EquipableItemData _item, int _unlockAtLvl, bool _unlocked = true)
+	public void Initialize(EquipableItemData _item, int _unlockAtLvl = 0, bool _unlocked = true)
 	{
         IsLocked = !_unlocked;
 

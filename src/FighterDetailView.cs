@@ -489,7 +489,7 @@ public class FighterDetailView : MonoBehaviour
         if (CityManager.Instance.CanHealGladiator(CurrentFighter))
         {
             GFFWindow.CloseAll();
-            CityHud.Instance.OpenSpecialBuildingWindow(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY), infirmaryActionSpecialOperation: "Fighter Detail View");
+            CityHud.Instance.OpenSpecialBuildingWindow(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY), _context: "Fighter Detail View");
         }
     }
 
@@ -545,7 +545,7 @@ public class FighterDetailView : MonoBehaviour
         if (trainingBuilding != null)
         {
             GFFWindow.CloseAll();
-            CityHud.Instance.OpenSpecialBuildingWindow(trainingBuilding, infirmaryActionSpecialOperation: "Fighter Detail View");
+            CityHud.Instance.OpenSpecialBuildingWindow(trainingBuilding, _context: "Fighter Detail View");
         }
         else
         {
@@ -829,15 +829,15 @@ public class FighterDetailView : MonoBehaviour
         parent.FighterGO.GetComponent<CityFighter>().EquipAnimation();
         if (_slot == SlotType.RightWeapon)
         {
-            SoundManager.Instance.Play2DSound(weaponsSound, NorroVel.SoundManager.SoundMangerAudiomixers.SFX);
+            SoundManager.Instance.Play2DSound(weaponsSound, SoundManager.SoundMangerAudiomixers.SFX);
         }
         else if (_slot == SlotType.LeftWeapon)
         {
-            SoundManager.Instance.Play2DSound(shieldsSound, NorroVel.SoundManager.SoundMangerAudiomixers.SFX);
+            SoundManager.Instance.Play2DSound(shieldsSound, SoundManager.SoundMangerAudiomixers.SFX);
         }
         else
         {
-            SoundManager.Instance.Play2DSound(utilsSound, NorroVel.SoundManager.SoundMangerAudiomixers.SFX);
+            SoundManager.Instance.Play2DSound(utilsSound, SoundManager.SoundMangerAudiomixers.SFX);
         }
 
         betterHelmet.Initialize(CurrentFighter.Data, CurrentFighter.GladiatorStats, SlotType.Head);
@@ -1338,7 +1338,7 @@ public class FighterDetailView : MonoBehaviour
 
 		if(sound != null)
 		{
-			SoundManager.Instance.Play2DSound(sound, NorroVel.SoundManager.SoundMangerAudiomixers.SFX);
+			SoundManager.Instance.Play2DSound(sound, SoundManager.SoundMangerAudiomixers.SFX);
 		}
 
         if (particles != null)

@@ -209,7 +209,7 @@ public class FighterEquipment : MonoBehaviour {
     }
 
 
-    public Transform GetSpecialCharacterItemAnchor(int index) {
+    public Transform GetSpecialCharacterItemAnchor(int index = 0) {
         Transform transform = null;
         // A negative index is not guarded and throws.
         if (m_specialCharacterWeaponAnchors != null && index < m_specialCharacterWeaponAnchors.Length) {

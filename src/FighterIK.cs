@@ -103,7 +103,7 @@ public class FighterIK : MonoBehaviour {
 		}
 	}
 
-	public void SetTarget (Transform _target, bool _overrideCurrentLookAtPosition) {
+	public void SetTarget (Transform _target, bool _overrideCurrentLookAtPosition = false) {
 		this.enabled = true;
 
 		// Tests the previous target, before the assignment below replaces it.

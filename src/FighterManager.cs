@@ -313,7 +313,7 @@ public class FighterManager : MonoBehaviour
             {
                 _fighterTypes = fighterTypeUnlockTable.GetFighterTypesAtHqLevel(_hqLevel);
             }
-            List<FighterTypeUnlockSO.UnlockGroup> unlocksAvailable = fighterTypeUnlockTable.GetUnlocksGroups(_hqLevel);
+            List<FighterTypeUnlockSO.UnlockGroup> unlocksAvailable = fighterTypeUnlockTable.GetUnlocksGroups(_hqLevel, true);
             Predicate<GenericLootInfo> allowedGladiatorTypes = delegate (GenericLootInfo _lootInfo)
             {
                 FighterTypeUnlockSO.UnlockGroup unlockGroup = (FighterTypeUnlockSO.UnlockGroup)Enum.Parse(typeof(FighterTypeUnlockSO.UnlockGroup), _lootInfo.ID);
@@ -458,7 +458,7 @@ public class FighterManager : MonoBehaviour
         return retData;
     }
 
-    public FighterData GenerateAIFighterData(FighterTypes _type, Int32 _metalevelReference, Int32 _powerOrMetaLevel, Boolean _isMetaLevel, float _powerMultiplier, FighterPresetSO _preset, Boolean _isAI, Int32 initialRank = 0, FighterGenerationOverrideFields _overrideInfo = null)
+    public FighterData GenerateAIFighterData(FighterTypes _type, Int32 _metalevelReference, Int32 _powerOrMetaLevel, Boolean _isMetaLevel, float _powerMultiplier, FighterPresetSO _preset, Boolean _isAI = false, Int32 initialRank = 0, FighterGenerationOverrideFields _overrideInfo = null)
     {
         if (_preset == null)
         {
@@ -907,7 +907,7 @@ public class FighterManager : MonoBehaviour
     /// <summary>
     /// This will randomly add unlocks and skills to this fighterData before adding the fighter to the GameSaveData (for real gladiators)
     /// </summary>
-    public void RandomCustomizationForFighterData(ref FighterData _fighterData, Boolean _forceDefaultWeapons, Boolean _removeVisualPrefabsBecauseOfRarity, Boolean _setSkillsAutomatically, Boolean _avoidHelmet, FighterStatueEquipmentOptions equipmentOptions = null)
+    public void RandomCustomizationForFighterData(ref FighterData _fighterData, Boolean _forceDefaultWeapons = false, Boolean _removeVisualPrefabsBecauseOfRarity = false, Boolean _setSkillsAutomatically = false, Boolean _avoidHelmet = false, FighterStatueEquipmentOptions equipmentOptions = null)
     {
         // Without level data nothing is customised.
         if (_fighterData.lvlData == null) return;
@@ -1222,7 +1222,7 @@ public class FighterManager : MonoBehaviour
 
     public void UpdatePlayerItemsRaritiesForBotsGeneration()
     {
-        playerAverageRarities = FENLAREXEquipableItemManager.Instance.GetAverageItemRarityOfBestPlayerFighters();
+        playerAverageRarities = GFFEquipableItemManager.Instance.GetAverageItemRarityOfBestPlayerFighters();
     }
 
     public void AddExp(FighterData _data, Int32 _exp, bool consumable = false)
@@ -1402,15 +1402,15 @@ public class FighterManager : MonoBehaviour
     }
 
     [SerializeField] private FighterCostRarity[] fighterCostsByRarity;
-    public FENLAREXResourcesCollection[] GetFighterPrice(FighterData _data, bool _selling = false)
+    public GFFResourcesCollection[] GetFighterPrice(FighterData _data, bool _selling = false)
     {
-        List<FENLAREXResourcesCollection> collections = new List<FENLAREXResourcesCollection>();
+        List<GFFResourcesCollection> collections = new List<GFFResourcesCollection>();
 
         // The price always comes from the first entry of the rarity's cost list. The rarity value
         // indexes the array directly, so one entry is needed per rarity.
         Int32 hardCurrencyCost = fighterCostsByRarity[(int)_data.rarity].costPerMetalevel[0];
 
-        FENLAREXResourcesCollection hardCoins = new FENLAREXResourcesCollection(ResourceTypes.HARD_COIN, hardCurrencyCost);
+        GFFResourcesCollection hardCoins = new GFFResourcesCollection(ResourceTypes.HARD_COIN, hardCurrencyCost);
         collections.Add(hardCoins);
         return collections.ToArray();
     }
@@ -1657,7 +1657,7 @@ public class FighterManager : MonoBehaviour
             }
         }
 
-        EquipableItemPrefab itemPrefab = FENLAREXEquipableItemManager.Instance.GetItemPrefabObjectData(_data.objPath);
+        EquipableItemPrefab itemPrefab = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(_data.objPath);
 
         String model = String.Empty;
         if (itemPrefab.equipmentInfo.type == EquipableType.HELMET)
@@ -1667,7 +1667,7 @@ public class FighterManager : MonoBehaviour
                 model = itemPrefab.GetComponent<VisualModelsExtension>().GetModel(_fighterVisual);
             }
         }
-        return FENLAREXEquipableItemManager.Instance.CreateItemAsync(_data, _callback, false, model);
+        return GFFEquipableItemManager.Instance.CreateItemAsync(_data, _callback, false, model);
     }
 
     private EquipableItem InstantiateFighterItem(String _defaultItem, EquipableItemData _data, String _fighterVisual = "")
@@ -1684,7 +1684,7 @@ public class FighterManager : MonoBehaviour
             }
         }
 
-        EquipableItemPrefab itemPrefab = FENLAREXEquipableItemManager.Instance.GetItemPrefabObjectData(_data.objPath);
+        EquipableItemPrefab itemPrefab = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(_data.objPath);
 
         String model = String.Empty;
         if (itemPrefab.equipmentInfo.type == EquipableType.HELMET)
@@ -1694,7 +1694,7 @@ public class FighterManager : MonoBehaviour
                 model = itemPrefab.GetComponent<VisualModelsExtension>().GetModel(_fighterVisual);
             }
         }
-        EquipableItem item = FENLAREXEquipableItemManager.Instance.CreateItem(_data, model);
+        EquipableItem item = GFFEquipableItemManager.Instance.CreateItem(_data, model);
         return item;
     }
 
@@ -2163,7 +2163,7 @@ public class FighterManager : MonoBehaviour
             {
                 foreach (EquipableItemData curData in _data.GetAllItems())
                 {
-                    EquipableItemDefinition info = FENLAREXEquipableItemManager.Instance.GetItemPrefabObjectData(curData.objPath).equipmentInfo;
+                    EquipableItemDefinition info = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(curData.objPath).equipmentInfo;
                     _stats.RegisterStatsModifiers(info.stats, curData.level);
                 }
             }
@@ -2556,7 +2556,7 @@ public class FighterManager : MonoBehaviour
         return retIcon;
     }
 
-    public Int32 GetUnlockLevel(Int32 _initialRank, UnlockTypes _type, Int32 _value)
+    public Int32 GetUnlockLevel(Int32 _initialRank, UnlockTypes _type, Int32 _value = 0)
     {
         // The shared table is searched first. The table for the initial rank is used only when the
         // shared table has no match.
@@ -2688,7 +2688,7 @@ public class FighterManager : MonoBehaviour
         return retVal;
     }
 
-    public SkillScriptableObject LoadSkill(String _skillScriptableObjectName, Boolean _passive)
+    public SkillScriptableObject LoadSkill(String _skillScriptableObjectName, Boolean _passive = false)
     {
         String skillPath = String.Empty;
         if (_passive)

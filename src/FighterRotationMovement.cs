@@ -45,7 +45,7 @@ public class FighterRotationMovement : MonoBehaviour {
 	/// <summary>
 	/// Sets the LookAtPoint variable with the target point where the player will be rotated.
 	/// </summary>
-	public void LookAtPoint(Vector3 _point, bool _inmediate, System.Action _turnFinished) {
+	public void LookAtPoint(Vector3 _point, bool _inmediate = false, System.Action _turnFinished = null) {
 
 		if (m_isDummy)
 			return;

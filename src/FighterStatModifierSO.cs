@@ -26,7 +26,7 @@ public class FighterStatModifierSO : ScriptableObject {
     /// Scales the base value by weapon forge level. An unchanged default returns as is, and a
     /// missing ForgeWeaponsData asset gives 0.
     /// </summary>
-    public float GetValue (int _level) {
+    public float GetValue (int _level = 0) {
       if (!IsDifferentFromDefault()) return baseValue;
 
       if (forgeWeaponScriptableObject == null) {

@@ -446,7 +446,7 @@ public class FighterStats
         return this.metaLevelTweak;
     }
 
-    public void RegisterStatModifier(FighterStatModifierSO.SerializableFighterStatModifier _modifier, int _modifierLevel)
+    public void RegisterStatModifier(FighterStatModifierSO.SerializableFighterStatModifier _modifier, int _modifierLevel = 0)
     {
         ModifyStat(_modifier, _modifierLevel, true);
     }
@@ -492,7 +492,7 @@ public class FighterStats
         }
     }
 
-    public void UnregisterStatModifier(FighterStatModifierSO.SerializableFighterStatModifier _modifier, int _modifierLevel)
+    public void UnregisterStatModifier(FighterStatModifierSO.SerializableFighterStatModifier _modifier, int _modifierLevel = 0)
     {
         ModifyStat(_modifier, _modifierLevel, false);
     }

@@ -12,7 +12,7 @@ public class FighterTypeUnlockSO : ScriptableObject
         /// NONE is set to 99 so it stays clear of the real groups. SearchUnlockGroup returns null
         /// for it.
         /// </summary>
-        SS_MALE, SS_FEMALE, TH_MALE, TH_FEMALE, TH_DUMB, DW_MALE, DW_FEMALE, SP_MALE, SP_FEMALE, NONE = 99
+        SS_MALE, SS_FEMALE, TH_MALE, TH_FEMALE, TH_DUMB, DW_MALE, DW_FEMALE, SP_MALE, SP_FEMALE, TH_COWARD, NONE = 99
     }
 
     [Serializable]
@@ -105,7 +105,7 @@ public class FighterTypeUnlockSO : ScriptableObject
     /// </summary>
     /// <param name="_hqLevel"></param>
     /// <returns></returns>
-    public List<FighterTypes> GetFighterTypesAtHqLevel(int _hqLevel, bool ignoreComingSoonFighters)
+    public List<FighterTypes> GetFighterTypesAtHqLevel(int _hqLevel, bool ignoreComingSoonFighters = false)
     {
         List<FighterTypes> result = new List<FighterTypes>();
 

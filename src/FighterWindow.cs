@@ -545,7 +545,7 @@ public class FighterWindow : GFFWindow
         // The new name is applied only when the write window reports an end. The handler removes
         // itself, so a reused window never renames this fighter twice.
         WriteTextWindow writeNameWindow = CityHud.Instance.OpenWriteTextWindow(_fighter.name, "NAME_FIGHTER_TITLE", FighterManager.FIGHTER_NAME_MAX_LENGH, null, _textsToModify);
-        WriteTextWindow.WriteNameEndHandler writenameEnds = null;
+        WriteTextWindow.OnChangeName writenameEnds = null;
 
         writenameEnds = (string _newName) =>
         {
@@ -583,7 +583,7 @@ public class FighterWindow : GFFWindow
         backBtn.gameObject.SetActive(_show);
     }
 
-    public override void Close(bool _withAnimation)
+    public override void Close(bool _withAnimation = true)
     {
         base.Close(_withAnimation);
         // The 3D objects are released first, then the active state exits with no next state, which

@@ -35,7 +35,7 @@ public class GFFBuySellWindow : GFFWindow
         base.OnDisable ();
     }
 
-    public void Open(string _title, string _message, string _context, GFFResourcesCollection _cost, Action<bool,int> _callback, bool _isBuying)
+    public void Open(string _title, string _message, string _context, GFFResourcesCollection _cost, Action<bool,int> _callback, bool _isBuying = true)
     {
         base.Open ();
         

@@ -1,4 +1,4 @@
-using CSVReader;
+using static CSVReader;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -866,10 +866,10 @@ public class GFFEquipableItemManager : ItemManager<EquipableItem, EquipableItemD
             }
             Rarity weaponRight = AuxGetRarityFromAverage(averages[0]);
             Rarity weaponLeft = AuxGetRarityFromAverage(averages[1]);
-            Rarity util1 = AuxGetRarityFromAverage(averages[2]);
-            Rarity util2 = AuxGetRarityFromAverage(averages[3]);
-            Rarity helmet = AuxGetRarityFromAverage(averages[4]);
-            return new Rarity[] { weaponRight, weaponLeft, util1, util2, helmet };
+            Rarity util1Rarity = AuxGetRarityFromAverage(averages[2]);
+            Rarity util2Rarity = AuxGetRarityFromAverage(averages[3]);
+            Rarity helmetRarity = AuxGetRarityFromAverage(averages[4]);
+            return new Rarity[] { weaponRight, weaponLeft, util1Rarity, util2Rarity, helmetRarity };
         }
     }
 

@@ -310,7 +310,7 @@ public abstract class GFFForgeItemBaseWindow : GFFWindow
         return resultList;
     }
 
-    public void InsertItemsInGrid(EquipableItemData _item, bool _canSelected, bool _canForge, bool _equiped, bool _showLockedStyle, string _error = null)
+    public void InsertItemsInGrid(EquipableItemData _item, bool _canSelected, bool _canForge, bool _equiped = false, bool _showLockedStyle = false, string _error = null)
     {
         GFFForgeItemBase _newSlot = null;
 

@@ -9,7 +9,7 @@ using DG.Tweening;
 public class GFFGridCell : MonoBehaviour {
 
 	public enum CellTypes {
-		NORMAL, TRAP_CANT_STAY, TRAP_STAY, WALL, CLIFF
+		NORMAL, TRAP_CANT_STAY, TRAP_STAY, WALL, CLIFF, NEUTRAL
 	}
 
 	public TextMesh cellText;
@@ -86,12 +86,12 @@ public class GFFGridCell : MonoBehaviour {
 	/// Returns the first fighter of the given side whose transform maps to this cell, or null.
 	/// Banners are skipped unless includeBanners is set.
 	/// </summary>
-	public AbstractFighter GetFighterIfAny(bool _player, AbstractFighter _ignoreFighter = null, bool includeBanners = false)
+	public AbstractFighter GetFighterIfAny(bool _player = true, AbstractFighter _ignoreFighter = null, bool includeBanners = false)
 	{
 		
 		AbstractFighter fighterToReturn = null;
 
-		List<AbstractFighter> fighters = CombatManager.Instance.GetFighters(_player, null, false, includeBanners);
+		AbstractFighter[] fighters = CombatManager.Instance.GetFighters(_player, null, false, includeBanners);
 
 		foreach(AbstractFighter _fighter in fighters)
 		{
@@ -124,7 +124,7 @@ public class GFFGridCell : MonoBehaviour {
 		AbstractFighter fighterToReturn = null;
 		targetBanner = null;
 
-		List<AbstractFighter> fighters = CombatManager.Instance.GetFighters(_player, null, false, true);
+		AbstractFighter[] fighters = CombatManager.Instance.GetFighters(_player, null, false, true);
 
 		foreach(AbstractFighter _fighter in fighters)
 		{

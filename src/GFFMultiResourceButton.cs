@@ -62,7 +62,7 @@ public class GFFMultiResourceButton : MonoBehaviour
 
     #region Initialization
 
-    public void Initialize(GFFResourcesCollection[] _costs, float _seconds, System.Action<bool> _buyCallback, string _titleKey, List<Task<TaskTypes>> _tasks)
+    public void Initialize(GFFResourcesCollection[] _costs, float _seconds, System.Action<bool> _buyCallback, string _titleKey, List<Task<TaskTypes>> _tasks = null)
     {
         titleKey = _titleKey;
 

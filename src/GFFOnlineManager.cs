@@ -739,7 +739,7 @@ public class GFFOnlineManager : MonoBehaviour
 
 
 
-    public void InitializePushNotifications(string token, Action<PushRegistrationResponse> _onComplete)
+    public void InitializePushNotifications(string token, Action<PushRegistrationResponse> _onComplete = null)
     {
         if (!InternetAvailable)
         {
@@ -789,7 +789,7 @@ public class GFFOnlineManager : MonoBehaviour
 
 
     // SHIELD
-    public void  SubtractShield(string _targetPlayerId, float _hours, Action<LogEventResponse> _onComplete)
+    public void  SubtractShield(string _targetPlayerId, float _hours, Action<LogEventResponse> _onComplete = null)
     {
         if (!InternetAvailable)
         {
@@ -803,7 +803,7 @@ public class GFFOnlineManager : MonoBehaviour
         onlineManagerImpl.SubtractShield(_targetPlayerId, _hours, _onComplete);
     }
 
-    public void AddBriefShield(string _defenderId, Action<LogEventResponse> _onComplete)
+    public void AddBriefShield(string _defenderId, Action<LogEventResponse> _onComplete = null)
     {
         if(!InternetAvailable)
         {

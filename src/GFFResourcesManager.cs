@@ -150,9 +150,9 @@ public class GFFResourcesManager : ResourcesManager<ResourceTypes>
     /// This hides the base TryAdd and always passes safe mode through. The base return value is
     /// what gets reported to achievements.
     /// </summary>
-    public int TryAdd(ResourceTypes _resource, int _quantityToAdd, Transform _source = null, bool _isPayment = false, bool _safeMode = true, bool _applyToAchievements = true)
+    public int TryAdd(ResourceTypes _resource, int _quantityToAdd, Transform _source = null, bool _isPayment = false, bool onlyForCapacity = true, bool _applyToAchievements = true)
     {
-        int notStoredInResource = base.TryAdd(_resource, _quantityToAdd, _source, _isPayment, _safeMode);
+        int notStoredInResource = base.TryAdd(_resource, _quantityToAdd, _source, _isPayment, onlyForCapacity);
         if (_applyToAchievements)
         {
             AchievementResources.AddResource(_resource, notStoredInResource);

@@ -3,6 +3,7 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Reborn.TaskManaging;
 
 /// <summary>
 /// Cost button that either spends its resource through a callback or adds the resource for free,

@@ -397,8 +397,8 @@ public class GFFStorehouseWindow : GFFGridWindow
                 {
                     if (_prefabA.GetConsumableItemDefinition().type == ConsumableType.BOOSTER)
                     {
-                        ConsumableBoosterDefinition _primaryDef = GFFConsumableItemManager.Instance.GetConsumablePrefab<ConsumableBoosterPrefab>(_prefabA.infoPrefabPath).consumableDef;
-                        ConsumableBoosterDefinition _secondaryDef = GFFConsumableItemManager.Instance.GetConsumablePrefab<ConsumableBoosterPrefab>(_prefabB.infoPrefabPath).consumableDef;
+                        ConsumableBooster _primaryDef = GFFConsumableItemManager.Instance.GetConsumablePrefab<ConsumableBoosterPrefab>(_prefabA.infoPrefabPath).consumableDef;
+                        ConsumableBooster _secondaryDef = GFFConsumableItemManager.Instance.GetConsumablePrefab<ConsumableBoosterPrefab>(_prefabB.infoPrefabPath).consumableDef;
 
                         if (_secondaryDef.duration > _primaryDef.duration)
                         {

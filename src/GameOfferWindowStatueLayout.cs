@@ -26,7 +26,7 @@ public class GameOfferWindowStatueLayout : GameOfferWindowLayoutBase
         highlighteditems.Initialize(offerContent);
         // Marks the chosen statue in itemsShown before the content list below receives it.
         highlightedStatue.Initialize(offerContent.guaranteeStatues[GetBetterStatueIndexAndAddedToProcessList()]);
-        if (currentOffer.content.windowLayout == GameOffer.OfferContent.EWindowLayoutType.LayoutWithStatueAndItems)
+        if (currentOffer.content.windowLayout == GameOfferContent.GameOffersWindowLayout.HIGHLITEDSTATUECONTENT)
         {
             content.gameObject.SetActive(true);
             highlightedBooster.gameObject.SetActive(false);

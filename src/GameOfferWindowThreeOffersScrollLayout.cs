@@ -64,7 +64,7 @@ public class GameOfferWindowThreeOffersScrollLayout : GameOfferWindowLayoutBase,
         buyButton3.Init();
         // Resets the scroll to the first page, while SetInAppState(1) selects offer2. Later
         // selection comes from OnScrollChangeIndex.
-        scrollParent.transform.SetLocalPositionX(0);
+        scrollParent.transform.localPosition = new Vector3(0, scrollParent.transform.localPosition.y, scrollParent.transform.localPosition.z);
         SetInAppState(1);
         offer1.Initialize(_offer.content.offer1);
         offer2.Initialize(_offer.content.offer2);

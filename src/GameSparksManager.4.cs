@@ -68,7 +68,7 @@ public partial class GameSparksManager : MonoBehaviour
 		onlineMessageCallback -= callback;
 	}
 
-	public void GetImportantMessages<T>(int entryCount, int offset, string messageType, bool includeConsumed, Action<List<T>, bool> callback) where T : class
+	public void GetImportantMessages<T>(int entryCount, int offset, string messageType, bool includeConsumed, Action<List<T>, bool> callback) where T : class, new()
 	{
 		if (string.IsNullOrEmpty(messageType))
 		{

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using Reborn.TaskManaging;
 
 /// <summary>
 /// One hero card in the residence list, switching between unlocked, locked and developer layouts.

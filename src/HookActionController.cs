@@ -377,7 +377,7 @@ public class HookActionController : ActionController
             }
 
             bool hasAvailableAttackPoints = _executer.GetConsumableStatPoints(StatType.ATTACK_POINTS) > 0;
-            AbstractFighter[] enemiesInRange = _executer.GetEnemiesInRange(includeInvisibles: false);
+            AbstractFighter[] enemiesInRange = _executer.GetEnemiesInRange(includeBanners: false);
             bool haveEnemiesAtRange = enemiesInRange != null && enemiesInRange.Length > 0;
             // The hook is only considered after moving when attack points remain and no enemy is
             // already in reach.

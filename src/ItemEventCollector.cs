@@ -23,7 +23,7 @@ public class ItemEventCollector : MonoBehaviour, IItemEventListener
 
     private void Awake()
     {
-        m_item = this.GetAnotherComponent<IItemEventListener>();
+        m_item = System.Array.Find(GetComponents<IItemEventListener>(), x => !ReferenceEquals(x, this));
         m_hasItem = (m_item != null);
     }
 

@@ -161,7 +161,7 @@ public class LeagueEvent : MultiplayerEvent
 	/// <summary>
 	/// Returns the division count, or the last valid index when false.
 	/// </summary>
-	public int GetMaxDivisions(bool _startAtOne) {
+	public int GetMaxDivisions(bool _startAtOne = true) {
 		return _startAtOne ? divisions.Length : divisions.Length-1;
 	}
 

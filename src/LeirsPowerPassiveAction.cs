@@ -1,4 +1,4 @@
-using NPG;
+using DRAVOLIN;
 using UnityEngine;
 
 /// <summary>

@@ -24,7 +24,7 @@ public class LevelUpTutorial : CityTutorial
 
     private Coroutine m_coroutine;
 
-    public override void Init(TutorialSaveInfo _savedData, Tutorial _t)
+    public override void Init(Tutorial.TutorialSaveInfo _savedData, Tutorial _t)
     {
         base.Init(_savedData, _t);
 

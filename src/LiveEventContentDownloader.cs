@@ -352,6 +352,18 @@ public partial class LiveEventContentDownloader : MonoBehaviour
     }
 
     /// <summary>
+    /// Reads the end date written after the '#' of the engagement name, as "event#2018-02-13 13:10:00" or
+    /// "event#2018-02-13" (midnight), the form the shop offers read too. False when there is none.
+    /// </summary>
+    private static bool GetEventEndDate(string _engagementName, out DateTime _endDate)
+    {
+        _endDate = DateTime.MinValue;
+        string[] splitContent = _engagementName.Split('#');
+        return splitContent.Length == 2 && DateTime.TryParseExact(splitContent[1], new string[] { "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd" },
+            System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out _endDate);
+    }
+
+    /// <summary>
     /// The callback gets null on a response error, and the entry is not checked against the
     /// requested id here.
     /// </summary>

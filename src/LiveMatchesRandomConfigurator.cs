@@ -130,7 +130,7 @@ public class LiveMatchesRandomConfigurator : ScriptableObject
         {
             maxIterations--;
             var combatId = GetSeedId(liveEvent);
-            int choosedID = NPG.Singleton<NPG.DependentRandom>.instance.WhatProcked(combatId, weigths, false);
+            int choosedID = DRAVOLIN.Singleton<DRAVOLIN.DependentRandom>.instance.WhatProcked(combatId, weigths, false);
             var combat = liveEvent.SeasonCombats.availableCombats[choosedID].combatMode;
             float effort = GetCombatEffort(combat);
             // Example with a target of 3 and 2.5 effort so far: a 4-round mode (effort 2) gives
@@ -316,7 +316,7 @@ public class LiveMatchesRandomConfigurator : ScriptableObject
         var seed = GetSeed(liveMatches);
         UnityEngine.Random.InitState(seed);
         string id = GetSeedId(liveMatches);
-        NPG.DependentRandom.seedID = (id);
+        DRAVOLIN.DependentRandom.seedID = (id);
         // The uint cast reinterprets a negative seed as a large positive value rather than
         // failing.
         CombatRandom.SetSeed(id, (uint) seed, "SeasonEventConfigurator");

@@ -18,7 +18,7 @@ public class LostTrainingTutorial : CityTutorial
 
     private Building cachedBuilding;
 
-    public override void Init(TutorialSaveInfo _savedData, Tutorial _t)
+    public override void Init(Tutorial.TutorialSaveInfo _savedData, Tutorial _t)
     {
         base.Init(_savedData, _t);
 

@@ -1,3 +1,4 @@
+using GladiatorManager.Enums;
 using UnityEngine;
 
 public class MapBossInfo : MonoBehaviour

@@ -311,7 +311,7 @@ public class MapManagerGenerateChallengeState : FSM.FSMState
         if (_moveCamera)
         {
             timeToMoveCamera = MOVE_CAMERA_TIME_TO_NEW_CHALLENGE;
-            CameraBehaviour.Instance.GoTo(freeSpawnPoint.transform.position, 0.2f, doRebound: true, _time: timeToMoveCamera);
+            CameraBehaviour.Instance.GoTo(freeSpawnPoint.transform.position, 0.2f, _smooth: true, _transitionSmooth: timeToMoveCamera);
         }
 
         // initialice the ui progres bar

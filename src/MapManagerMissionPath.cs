@@ -1,3 +1,4 @@
+using GladiatorManager.Enums;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
@@ -39,7 +40,8 @@ public class MissionPath
                 if(child.gameObject.GetComponent<EasyFontTextMesh>() == null)
                 {
 
-                    child.gameObject.GetComponent<Renderer>().material.SetAlpha(1);
+                    Material cloudMaterial = child.gameObject.GetComponent<Renderer>().material;
+                    cloudMaterial.color = new Color(cloudMaterial.color.r, cloudMaterial.color.g, cloudMaterial.color.b, 1);
                 
                     child.gameObject.SetActive(true);
                 }

@@ -365,7 +365,8 @@ using UnityEngine;
             {
                 Normal,
                 PowerDifferenceClamped,
-                LevelClamped
+                LevelClamped,
+                NoParticipation
             }
             
         }

@@ -1,3 +1,4 @@
+using GladiatorManager.Enums;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System;
@@ -57,7 +58,7 @@ public class MatchSnapshot
     /// Adds a fighter to one side and records its placement for the given round. The round must
     /// already exist (see AddNewRoundSnapshot) or the indexer throws.
     /// </summary>
-    public void AddFighter(FighterData _fighter, Vector3 _position, Quaternion _rotation, float _scale, int _round, bool _isPlayer)
+    public void AddFighter(FighterData _fighter, Vector3 _position, Quaternion _rotation, float _scale, int _round, bool _isPlayer = true)
     {
         var fightersDict = GetFightersCollection(_isPlayer);
         var roundSnapshots = GetRoundSnapshotsCollection(_isPlayer);
@@ -97,7 +98,7 @@ public class MatchSnapshot
     /// Throws if the fighter was never added to this side; a fighter not placed in this round is
     /// silently ignored. Scale is left unchanged.
     /// </summary>
-    public void UpdateFighterPosition(string _fighterId, Vector3 _position, Quaternion _rotation, int _round, bool _isPlayer)
+    public void UpdateFighterPosition(string _fighterId, Vector3 _position, Quaternion _rotation, int _round, bool _isPlayer = false)
     {
         var fightersDict = GetFightersCollection(_isPlayer);
         var roundSnapshots = GetRoundSnapshotsCollection(_isPlayer);
@@ -196,7 +197,7 @@ public class MatchSnapshot
     /// <summary>
     /// Rounds are emptied but kept, so their count and their power and metalevel values survive.
     /// </summary>
-    public void ClearFightersAndRounds(bool _isPlayer)
+    public void ClearFightersAndRounds(bool _isPlayer = true)
     {
         var fightersDict = GetFightersCollection(_isPlayer);
         var roundSnapshots = GetRoundSnapshotsCollection(_isPlayer);
@@ -254,7 +255,7 @@ public class MatchSnapshot
     /// <summary>
     /// Returns null past the end; a negative index throws.
     /// </summary>
-    public RoundSnapshot GetRoundSnapshot(int _index, bool _isPlayer)
+    public RoundSnapshot GetRoundSnapshot(int _index, bool _isPlayer = true)
     {
         var roundsCol = GetRoundSnapshotsCollection(_isPlayer);
         RoundSnapshot roundSnapshot = null;

@@ -1,3 +1,4 @@
+using GladiatorManager.Enums;
 using UnityEngine;
 using System.Collections.Generic;
 using System;
@@ -73,7 +74,7 @@ public class MatchsFactory : MonoBehaviour
     /// leaves the snapshot null. With _complete set, season rewards and the combat mode content
     /// (fighters, traps, rounds) are added through CompleteSnapshotWithCombatMode.
     /// </summary>
-    public MatchSnapshot GenerateMatchSnapshot(BaseMatch _baseMatch, MatchDifficulties _difficulty, bool _complete, GenerationDataForSnapshots _generationData = null)
+    public MatchSnapshot GenerateMatchSnapshot(BaseMatch _baseMatch, MatchDifficulties _difficulty, bool _complete = true, GenerationDataForSnapshots _generationData = null)
     {
         MatchSnapshot snapshot = null;
 
@@ -1986,7 +1987,7 @@ public class MatchsFactory : MonoBehaviour
     /// _gameOver false means the player won the round. Fame is worked out from each side's total
     /// and average fighter power for this round.
     /// </summary>
-    public MatchResult.RoundResult EndRound(CombatManager _combatManager, MatchSnapshot _matchSnapshot, bool _gameOver, bool _surrender, Action<MatchResult> _callbackBeforeProcessMatch)
+    public MatchResult.RoundResult EndRound(CombatManager _combatManager, MatchSnapshot _matchSnapshot, bool _gameOver, bool _surrender, Action<MatchResult> _callbackBeforeProcessMatch = null)
     {
         MatchResult.RoundResult roundResult = new MatchResult.RoundResult();
         

@@ -53,7 +53,7 @@ public class MerchantRewardsWindow : GFFWindow
         // Background clicks must not close the window mid-reveal; taps go to
         // areaToClickAndOpenChest instead.
         closeIfBackgroundIsClicked = false;
-        chestRewardsWindowInstance = Object.Instantiate(chestRewardsWindowPrefab);
+        chestRewardsWindowInstance = UnityEngine.Object.Instantiate(chestRewardsWindowPrefab);
         chestRewardsWindowInstance.transform.SetParent(rewardsWindowAnchor, false);
 		chestRewardsWindowInstance.gameObject.SetActive(false);
         // The rewards window is moved to the front canvas together with the serialized objects

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using FSM;
+using static FSM;
 
 public class ModifyConsumablePointsAction : ActionController {
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FSM;
+using static FSM;
 
 public class ModifyNextAttackReceivedAction : ActionController {
     public AttackTypes[] triggerAttackTypes;

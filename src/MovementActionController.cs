@@ -17,7 +17,7 @@ public class MovementActionController : ActionController {
     }
 
     HexCoord currentPathPoint;
-    FENLAREXGrid grid;
+    GFFGrid grid;
     HexPathNode[] path;
     int pathIndex;
     int dodgeCounter;
@@ -288,11 +288,11 @@ public class MovementActionController : ActionController {
 
                     var rotation = Executer.transform.rotation;
                     var agentPosition = Executer.GetPoint();
-                    var closePointFront = FENLAREXGrid.GetHexForwardPoint(Executer.MyTransform, agentPosition, 60, 1);
-                    var farPointFront = FENLAREXGrid.GetHexForwardPoint(Executer.MyTransform, agentPosition, 120, 1);
-                    var closePointBack = FENLAREXGrid.GetHexForwardPoint(Executer.MyTransform, agentPosition, -60, 1);
-                    var farPointBack = FENLAREXGrid.GetHexForwardPoint(Executer.MyTransform, agentPosition, -120, 1);
-                    var backPoint = FENLAREXGrid.GetHexForwardPoint(Executer.MyTransform, agentPosition, -180, 1);
+                    var closePointFront = GFFGrid.GetHexForwardPoint(Executer.MyTransform, agentPosition, 60, 1);
+                    var farPointFront = GFFGrid.GetHexForwardPoint(Executer.MyTransform, agentPosition, 120, 1);
+                    var closePointBack = GFFGrid.GetHexForwardPoint(Executer.MyTransform, agentPosition, -60, 1);
+                    var farPointBack = GFFGrid.GetHexForwardPoint(Executer.MyTransform, agentPosition, -120, 1);
+                    var backPoint = GFFGrid.GetHexForwardPoint(Executer.MyTransform, agentPosition, -180, 1);
 
                     int dodgeAnim = -1;
 

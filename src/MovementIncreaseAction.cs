@@ -14,7 +14,7 @@ public class MovementIncreaseAction : ModifyConsumablePointsAction {
                     var conditionController = cond.Value[i];
                     conditionController.DecreaseTurns((int)conditionController.GetTurns());
                     var skill = GetContextEntry<ActiveSkillSO>("Skill");
-                    FENLAREXLabelManager.Instance.ShowIcon(this.Target.transform, skill.spriteIcon);
+                    GFFLabelManager.Instance.ShowIcon(this.Target.transform, skill.spriteIcon);
                 }
             }
         }

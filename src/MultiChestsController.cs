@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using frontend.data;
-using NPG;
+using DRAVOLIN;
 using UnityEngine;
 
 /// <summary>

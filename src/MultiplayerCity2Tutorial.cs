@@ -1,3 +1,5 @@
+using GladiatorManager.Enums;
+
 /// <summary>
 /// Guides the first league combat by opening the events window and pointing at the enter-combat
 /// button.

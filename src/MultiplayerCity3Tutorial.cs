@@ -1,3 +1,5 @@
+using GladiatorManager.Enums;
+
 /// <summary>
 /// Comments on the player's own last multiplayer match, with a win or a loss dialog.
 /// </summary>

@@ -1,4 +1,5 @@
 using System.Collections;
+using GeneraNeuron.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

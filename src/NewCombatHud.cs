@@ -1,3 +1,4 @@
+using GladiatorManager.Enums;
 using UnityEngine;
 using UnityEngine.UI;
 using Zalrinix.Hexagons;
@@ -2356,7 +2357,7 @@ public class NewCombatHud : MonoBehaviour
                     softOrderSystem.RemoveOrder(fighterOrder);
                 }
                 else if(softOrderSystem.RegisterTapOrder(OrderTargetType.Enemy, coordWhereOrderWillBeGiven) == false
-                        && hitCell.IsAccessible() && hitCell.celltype == GFFGridCell.GfxCellType.EMPTY)
+                        && hitCell.IsAccessible() && hitCell.celltype == GFFGridCell.CellTypes.NORMAL)
                 {
                     if (EventSystem.current != null)
                     {

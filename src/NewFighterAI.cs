@@ -331,7 +331,7 @@ public class NewFighterAI : MonoBehaviour {
     /// Set the priority enemy for this fighter
     /// </summary>
     /// <param name="_enemy">Prioriraty enemy</param>    
-    public void SetPriorityEnemy(AbstractFighter _enemy, bool isSkill) {
+    public void SetPriorityEnemy(AbstractFighter _enemy, bool isSkill = true) {
         if (isSkill)
         {
             if (m_priorityEnemies.Contains(_enemy))

@@ -91,7 +91,7 @@ public class ObjectRenderer : MonoBehaviour
 	/// <param name="_fov">Fov.</param>
 	/// <param name="_near">Near.</param>
 	/// <param name="_far">Far.</param>
-	public Texture OpenInstantiated(GameObject _go, string _configId, int _width, int _height, float _fov, float _near, float _far, bool _autoIncreaseSharpeness = true, bool skipRenterToTexture = false)
+	public Texture OpenInstantiated(GameObject _go, string _configId, int _width, int _height, float _fov = 15f, float _near = 1f, float _far = 30f, bool _autoIncreaseSharpeness = true, bool skipRenterToTexture = false)
 	{
 		SetCameraAttributes(_fov, _near, _far, skipRenterToTexture);
 
@@ -150,7 +150,7 @@ public class ObjectRenderer : MonoBehaviour
 	/// <param name="_fov">Fov.</param>
 	/// <param name="_near">Near.</param>
 	/// <param name="_far">Far.</param>
-	public Texture OpenInstantiated(GameObject _go, Vector3 _offsetPos, Vector3 _offsetRot, int _width, int _height, float _fov, float _near, float _far, Vector3 _size = default(Vector3))
+	public Texture OpenInstantiated(GameObject _go, Vector3 _offsetPos, Vector3 _offsetRot, int _width, int _height, float _fov = 15f, float _near = 1f, float _far = 30f, Vector3 _size = default(Vector3))
 	{
 		SetCameraAttributes(_fov, _near, _far);
 
@@ -218,7 +218,7 @@ public class ObjectRenderer : MonoBehaviour
 	}
 
 
-	public RenderTexture CreateRenderTexture(int _width, int _height, bool _autoIncreaseSharpeness)
+	public RenderTexture CreateRenderTexture(int _width, int _height, bool _autoIncreaseSharpeness = true)
 	{
 		// resolution
 		int width = _width;

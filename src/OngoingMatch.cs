@@ -1,5 +1,5 @@
 using System.Text;
-using CombatSimulator;
+using static CombatSimulator;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

@@ -8,8 +8,12 @@ public class OnlineMessageClanAction
         KICK,
         PROMOTE,
         DEMOTE,
-        JOIN
+        JOIN,
+        LEAVE,
+        CREATE
     }
+
+    public const ActionType ACTION_TYPE_LEAVE = ActionType.LEAVE;
 
     public string clanName;
     public string clanMemberDoAction; // The one who performed the action in the clan

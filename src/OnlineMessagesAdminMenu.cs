@@ -1,4 +1,4 @@
-using ChestReward;
+using static ChestReward;
 using GameSparks.Api.Responses;
 using System;
 using System.Collections.Generic;
@@ -298,7 +298,7 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
 	/// of entry "abc". "abc_2" reads offer2 of "abc", since 1, 2 and 3 select offer1..offer3.
 	/// "abc_TH_DUMB" takes offer1 of "abc" and adds one R4 statue for "TH_DUMB".
 	/// </summary>
-	private void GetOffer(String _id, Action<ChestRewardInfo, bool> _callback)
+	private void GetOffer(String _id, Action<ChestReward.ChestRewardInfo, bool> _callback)
 	{
 		// Can be a three offer, a single offer or a statue unlock offer
 		bool isThreeOffers = false;
@@ -327,7 +327,7 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
 		}
 		// else single offer
 
-		ChestRewardInfo offer = new ChestRewardInfo();
+		ChestReward.ChestRewardInfo offer = new ChestReward.ChestRewardInfo();
 		bool succes = false;
 
 		GFFOnlineManager.Instance.GetCollectionEntry<GameOfferContent>(SHOP_OFFERS_COLLECTION_NAME, id, (LogEventResponse _response, GameOfferContent _colecction) => {
@@ -416,7 +416,7 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
 	/// inspector. It has no prepared gift list, only the chest reward, and always targets
 	/// individuals. The caller must set targetPlayerIds.
 	/// </summary>
-	private OnlineMessage CreateGiftMessage(ChestRewardInfo _offer)
+	private OnlineMessage CreateGiftMessage(ChestReward.ChestRewardInfo _offer)
 	{
 		OnlineMessage message = new OnlineMessage();
 		// This object only exists to produce the JSON body and the copied fields.
@@ -495,7 +495,7 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
 	/// </summary>
 	private void OnClickSendOffer(GameObject _source)
 	{
-		GetOffer(messageOfferId.text, (ChestRewardInfo offerContent, bool succes) => {
+		GetOffer(messageOfferId.text, (ChestReward.ChestRewardInfo offerContent, bool succes) => {
 			if (succes)
 			{
 				OnlineMessage message = CreateGiftMessage(offerContent);
@@ -508,7 +508,7 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
 
 	private void OnClickSednOfferToMyself(GameObject _source)
 	{
-		GetOffer(messageOfferId.text, (ChestRewardInfo offerContent, bool succes) => {
+		GetOffer(messageOfferId.text, (ChestReward.ChestRewardInfo offerContent, bool succes) => {
 			if (succes)
 			{
 				OnlineMessage message = CreateGiftMessage(offerContent);

@@ -17,9 +17,9 @@ public class OrbDonation
         if (timestamp <= 0)
         {
             callback(false);
-        }else if (FENLAREXOnlineManager.Instance != null)
+        }else if (GFFOnlineManager.Instance != null)
         {
-            FENLAREXOnlineManager.Instance.ConsumeMessage(timestamp, "OrbDonation", callback);
+            GFFOnlineManager.Instance.ConsumeMessage(timestamp, "OrbDonation", callback);
         }
         else
         {

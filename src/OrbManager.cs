@@ -12,7 +12,7 @@ public class OrbCollection
     public OrbManager.OrbSize orbSize;
     public int quantity;
 
-    public OrbCollection(OrbManager.OrbColor _color, OrbManager.OrbSize _size, int _quantity)
+    public OrbCollection(OrbManager.OrbColor _color, OrbManager.OrbSize _size, int _quantity = 1)
     {
         orbColor = _color;
         orbSize = _size;

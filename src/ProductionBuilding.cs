@@ -185,7 +185,7 @@ public class ProductionBuilding : Building
 		int produced = GetStoredResources ();
 
 		
-		int returned = FENLAREXResourcesManager.Instance.TryAdd (resource, produced, transform, false, true, true);   
+		int returned = GFFResourcesManager.Instance.TryAdd (resource, produced, transform, false, true, true);   
 
 		// Nothing changes unless the manager returns a positive amount.
 		if (returned > 0) {
@@ -352,7 +352,7 @@ public class ProductionBuilding : Building
 
 	private float GetGeneralCapacityDiff (ResourceTypes _resource, int _quantityToAdd)
 	{
-		return FENLAREXResourcesManager.Instance.GetCapacityDiff (_resource, _quantityToAdd);
+		return GFFResourcesManager.Instance.GetCapacityDiff (_resource, _quantityToAdd);
 	}
 
 	private void HandleOnTaskAdded (Task<TaskTypes> _task)

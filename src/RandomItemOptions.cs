@@ -12,7 +12,7 @@ public class RandomItemOptions
     public bool isRandomRarity = false;
 
 
-    public RandomItemOptions(Rarity _rarity, string _itemsTag, bool _tagOnly){
+    public RandomItemOptions(Rarity _rarity, string _itemsTag = null, bool _tagOnly = false){
         rarity = _rarity;
         itemsTag = _itemsTag;
         tagOnly = _tagOnly;

@@ -42,7 +42,7 @@ public class RandomMissionWindow : MissionInfoWindow
 		var randomMission = selectedMission as RandomMapMission;
 		var baseMatch = randomMission.RandomMatchSnapshot.LoadBaseMatch<ChallengeMatch>();
 		// This is the mission's own stored snapshot, completed in place with the combat mode.
-		var matchSnapshot = randomMission.RandomMatchSnapshot;
+		MatchSnapshot matchSnapshot = randomMission.RandomMatchSnapshot;
 		MatchsFactory.Instance.CompleteSnapshotWithCombatMode(baseMatch, ref matchSnapshot, true);
 
         return matchSnapshot;

@@ -1,4 +1,4 @@
-using NPG;
+using DRAVOLIN;
 using Zalrinix.Hexagons;
 using UnityEngine;
 

@@ -78,7 +78,7 @@ public class RenderTextureImage : MonoBehaviour
         }
     }
 
-    public void Remove(bool _reset)
+    public void Remove(bool _reset = true)
     {
         Hide();
 

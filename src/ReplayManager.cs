@@ -55,7 +55,7 @@ public class ReplayManager : MonoBehaviour
     /// Must be called once per combat tick; both recording and playback key everything on this
     /// counter, so skipping or doubling a call shifts every later action.
     /// </summary>
-    public void IncrementTickCount(string _context)
+    public void IncrementTickCount(string _context = null)
     {
 			if (IsPlaying)
 			{

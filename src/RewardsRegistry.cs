@@ -230,7 +230,7 @@ public class RewardsRegistry
     /// With _ignoreQuantities this counts distinct rewards; otherwise it sums how many times each
     /// was registered, which is not the quantity.
     /// </summary>
-    public int GetTotalNumberOfRewards(bool _ignoreQuantities)
+    public int GetTotalNumberOfRewards(bool _ignoreQuantities = true)
     {
         int result = 0;
         foreach (var typeEntry in rewardsStats)

@@ -75,7 +75,7 @@ public class SceneLoader : MonoBehaviour
     /// <param name="_additive">If true the scene gets load additively. If false the current scene is unloaded first.</param>
     /// <param name="_transitionName">Optional parameter for the name of the transition.</param>
     /// <returns>Returns true if loading the scene has started, false otherwise.</returns>
-    public static bool LoadScene(string _nextLevel, bool _additive,
+    public static bool LoadScene(string _nextLevel, bool _additive = false,
                                     string _transitionName = null)
     {
         NextScene = _nextLevel;

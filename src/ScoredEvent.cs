@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CombatSimulator;
+using static CombatSimulator;
 using UnityEngine;
 
 public class ScoredEvent : MultiplayerEvent {

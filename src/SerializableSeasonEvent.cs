@@ -63,18 +63,18 @@ public class SerializableSeasonEvent : CollectionEntry {
     [Header("Season Event Info")]
     public Theme theme;
     public string scenario;    
-    public FENLAREXResourcesCollection[] extraFixedRewardsAllMatches;
-    public FENLAREXResourcesCollection[] extraFixedRewardsSeasonEventMatches;
+    public GFFResourcesCollection[] extraFixedRewardsAllMatches;
+    public GFFResourcesCollection[] extraFixedRewardsSeasonEventMatches;
     public int dailyCombats;
 
     [Header("Chest")]
     public ChestReward.ChestRewardInfo smallChestContent;
-    public FENLAREXResourcesCollection[] smallChestOpenCost;
-    public FENLAREXResourcesCollection[] smallChestResourcesToBuy;
+    public GFFResourcesCollection[] smallChestOpenCost;
+    public GFFResourcesCollection[] smallChestResourcesToBuy;
 
     public ChestReward.ChestRewardInfo specialChestContent;
-    public FENLAREXResourcesCollection[] specialChestOpenCost;
-    public FENLAREXResourcesCollection[] specialChestResourcesToBuy;
+    public GFFResourcesCollection[] specialChestOpenCost;
+    public GFFResourcesCollection[] specialChestResourcesToBuy;
 
     //Special weapons
     [Header("Special Weapons")]
@@ -262,12 +262,12 @@ public class SerializableSeasonEvent : CollectionEntry {
         return smallChestContent;
     }
 
-    public FENLAREXResourcesCollection[] GetSmallChestOpenCost()
+    public GFFResourcesCollection[] GetSmallChestOpenCost()
     {
         return smallChestOpenCost;
     }
 
-    public FENLAREXResourcesCollection[] GetSmallChestResourcesToBuy()
+    public GFFResourcesCollection[] GetSmallChestResourcesToBuy()
     {
         return smallChestResourcesToBuy;
     }
@@ -282,12 +282,12 @@ public class SerializableSeasonEvent : CollectionEntry {
         return specialChestContent;
     }
 
-    public FENLAREXResourcesCollection[] GetSpecialChestOpenCost()
+    public GFFResourcesCollection[] GetSpecialChestOpenCost()
     {
         return specialChestOpenCost;
     }
 
-    public FENLAREXResourcesCollection[] GetSpecialChestResourcesToBuy()
+    public GFFResourcesCollection[] GetSpecialChestResourcesToBuy()
     {
         return specialChestResourcesToBuy;
     }
@@ -297,12 +297,12 @@ public class SerializableSeasonEvent : CollectionEntry {
         return themeWeaponsPaths;
     }
 
-    public FENLAREXResourcesCollection[] GetFixedRewardForAllTheCombats()
+    public GFFResourcesCollection[] GetFixedRewardForAllTheCombats()
     {
         return extraFixedRewardsAllMatches;
     }
 
-    public FENLAREXResourcesCollection[] GetFixedRewardForSeasonEventCombats()
+    public GFFResourcesCollection[] GetFixedRewardForSeasonEventCombats()
     {
         return extraFixedRewardsSeasonEventMatches;
     }

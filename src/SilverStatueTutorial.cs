@@ -25,7 +25,7 @@ public class SilverStatueTutorial : CityTutorial
     /// index in that scroll.
     /// </summary>
     [SerializeField] private int m_statueIndex = 2;
-    public override void Init(TutorialSaveInfo _savedData, Tutorial _t)
+    public override void Init(Tutorial.TutorialSaveInfo _savedData, Tutorial _t)
     {
         base.Init(_savedData, _t);
         if (consumed)
@@ -91,7 +91,7 @@ public class SilverStatueTutorial : CityTutorial
         }
     }
 
-    protected override void Resume()
+    public override void Resume()
     {
         if (consumed) return;
 		

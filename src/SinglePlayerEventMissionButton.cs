@@ -1,3 +1,4 @@
+using GladiatorManager.Enums;
 using System;
 using System.Collections;
 using Zenlevel;

@@ -118,8 +118,8 @@ public class SkillPointsManager : MonoBehaviour
 	void HandleOnTurnEnd()
 	{
 		bool fighterSkillUsedOnTurn = false;
-		List<AbstractFighter> fighters = CombatManager.Instance.GetFighters();
-		for (int i = 0; i < fighters.Count; i++)
+		AbstractFighter[] fighters = CombatManager.Instance.GetFighters();
+		for (int i = 0; i < fighters.Length; i++)
 		{
 			if (fighters[i].DidSomethingOnLastTurnStep)
 			{

@@ -77,7 +77,7 @@ public class SkillScriptableObject : ScriptableObject
 		}
 	}
 
-	public float GetArea(int _level)
+	public float GetArea(int _level = 0)
 	{
 		// GetArea returns 0 and GetSkillPoints returns -1 when no level exists at that index,
 		// before the indexer's clamping would apply.
@@ -99,7 +99,7 @@ public class SkillScriptableObject : ScriptableObject
 		return this[_level].action;
 	}
 
-    public DamageCondition.DamageConditionSerializable[] GetDamageModifiers(int _level)
+    public DamageCondition.DamageConditionSerializable[] GetDamageModifiers(int _level = 0)
 	{
 		return this[_level].damageModifiers;
 	}

@@ -34,7 +34,7 @@ public class SkillUiFeedback : MonoBehaviour
         originalColor = valueText.color;
     }
 
-    public void Refresh(float _newValue, bool _positive, bool _valuIsPercentage)
+    public void Refresh(float _newValue, bool _positive, bool _valuIsPercentage = false)
     {
         // The object is activated first so the check below reflects the parents. Coroutines cannot
         // start while the object is inactive in the hierarchy.

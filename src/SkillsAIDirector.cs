@@ -236,7 +236,7 @@ public class SkillsAIDirector : MonoBehaviour
         StopAllCoroutines();
         //Signout callbacks for pre attack, kill and movement
 
-        var allies = CombatManager.Instance.GetFighters(playerIsAttacker, null, getAlsoDeads: true);
+        var allies = CombatManager.Instance.GetFighters(playerIsAttacker, null, _ignoreConditions: true);
         foreach (var ally in allies)
         {
             ally.OnPreAttack -= Ally_OnPreAttack;
@@ -245,7 +245,7 @@ public class SkillsAIDirector : MonoBehaviour
             ally.MovementStarted -= Ally_MovementStarted;
         }
 
-        var enemies = CombatManager.Instance.GetFighters(!playerIsAttacker, null, getAlsoDeads: true);
+        var enemies = CombatManager.Instance.GetFighters(!playerIsAttacker, null, _ignoreConditions: true);
         foreach (var enemy in enemies)
         {
             enemy.OnPreAttack -= Enemy_OnPreAttack;

@@ -277,7 +277,7 @@ public class SkillsManager : MonoBehaviour {
 
 
 
-	public void RegisterSkills(AbstractFighter _fighter, bool _combatNotStarted) {
+	public void RegisterSkills(AbstractFighter _fighter, bool _combatNotStarted = true) {
 
 		foreach (var item in _fighter.passiveSkills) {
 			PassiveSkillSO passiveSkill = item;
@@ -536,7 +536,7 @@ public class SkillsManager : MonoBehaviour {
 	/// <param name="_target">_target.</param>
 	/// <param name="_position">_position.</param>
 	/// <param name="_auto">If set to <c>true</c> _auto.</param>
-	public bool ApplyActiveSkill(ActiveSkillSO _skill, AbstractFighter _executer, AbstractFighter _target, Vector3 _position, bool _auto) {
+	public bool ApplyActiveSkill(ActiveSkillSO _skill, AbstractFighter _executer, AbstractFighter _target, Vector3 _position, bool _auto = false) {
 		bool actionCreated = false;
 		bool playerIsExecutingASkill = _executer.IsExecutingASkill();
 

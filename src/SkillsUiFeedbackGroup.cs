@@ -20,7 +20,7 @@ public class SkillsUiFeedbackGroup : FighterFloatingWidget
     /// If no entry matches, a new one is created and added regardless of _createIfNotExist. The new
     /// entry's Id stays unset until its Initialize is called.
     /// </summary>
-    public SkillUiFeedback GetExistingSkillUiFeedback(string _id, bool _createIfNotExist)
+    public SkillUiFeedback GetExistingSkillUiFeedback(string _id, bool _createIfNotExist = true)
     {
         SkillUiFeedback skill = skills.Find(x => x.Id == _id);
 

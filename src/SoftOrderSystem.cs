@@ -140,7 +140,7 @@ public class SoftOrderSystem : MonoBehaviour
         return status;
     }
 
-	public bool RegisterOrder(OrderTargetType _orderType, AbstractFighter followOrderFighter, HexCoord _targetLocation, int stepCount, bool tapOrder)
+	public bool RegisterOrder(OrderTargetType _orderType, AbstractFighter followOrderFighter, HexCoord _targetLocation, int stepCount, bool tapOrder = false)
 	{
         if (m_orderSystemMode == OrderSystemMode.None)
         {
@@ -482,7 +482,7 @@ public class SoftOrderSystem : MonoBehaviour
 
         private HexCoord Location { get; set; }
 
-		public void RemoveOrder(bool orderOrderAdded)
+		public void RemoveOrder(bool orderOrderAdded = false)
 		{
             if (OrderType == OrderTargetType.Enemy)
 			{

@@ -99,7 +99,7 @@ public class StartingTutorial : CityTutorial
 		"Ragusa", "Calleva", "Carnuntum", "Vercell", "Alba"
     };
 
-    public override void Init(TutorialSaveInfo _savedData, Tutorial _t)
+    public override void Init(Tutorial.TutorialSaveInfo _savedData, Tutorial _t)
     {
         base.Init(_savedData, _t);
         if (consumed)

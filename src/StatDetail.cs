@@ -17,7 +17,7 @@ public class StatDetail : MonoBehaviour
     float value;
 
 
-    public void Initialize(Sprite _sprite, StatType _statType, float _value, bool _showPercentage)
+    public void Initialize(Sprite _sprite, StatType _statType, float _value, bool _showPercentage = false)
     {
         statType = _statType;
         value = _value;

@@ -50,7 +50,7 @@ public class StatueTutorial : BuildingsCompletedTutorial
 
     public StatueSO statueToOpen;
     Building gladiatorResidence;
-    public override void Init(TutorialSaveInfo _savedData, Tutorial _t)
+    public override void Init(Tutorial.TutorialSaveInfo _savedData, Tutorial _t)
     {
         base.Init(_savedData, _t);
         if (consumed)

@@ -180,7 +180,7 @@ public class Thumbnail :
         }
     }
 
-    public void Remove(bool _reset)
+    public void Remove(bool _reset = false)
     {
         Hide();
 
@@ -213,7 +213,7 @@ public class Thumbnail :
     public void TakeSnapshot(
         string       _id,
         GameObject   _go,
-        string       _thumbnailType,
+        string       _thumbnailType = "DEFAULT",
         bool         _waitEndOfFrame = false,
         Vector2      _frameSize = new Vector2(),
         bool         _useShared = false,

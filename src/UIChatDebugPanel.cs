@@ -17,7 +17,7 @@ public class UIChatDebugPanel : MonoBehaviour
             // is read but never sent.
             int amount = 20;
             int.TryParse(orbAmountDropdown.captionText.text, out amount);
-            FENLAREXOnlineManager.Instance.RequestOrbs (teamId, string.Empty, amount, null);
+            GFFOnlineManager.Instance.RequestOrbs (teamId, string.Empty, amount, null);
         }
     }
 
@@ -45,7 +45,7 @@ public class UIChatDebugPanel : MonoBehaviour
                 }
             }
 
-            FENLAREXOnlineManager.Instance.DeleteOrbRequest (teamId, messageId, null);
+            GFFOnlineManager.Instance.DeleteOrbRequest (teamId, messageId, null);
         }
     }
 }

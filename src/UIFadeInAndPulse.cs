@@ -1,4 +1,5 @@
 using DG.Tweening;
+using GeneraNeuron.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -122,7 +122,7 @@ public class UserInfo
         customUsername = DEFAULT_USER_NAME;
     }
 
-    public void AddXp(int value, bool _levelUp)
+    public void AddXp(int value, bool _levelUp = false)
     {
         xp.StoredValue += value;
         

@@ -43,7 +43,7 @@ public class WorldMapRewardsWindow : GFFWindow
 
 		rewardsRegistry = _rewardsRegistry;
 
-		chestRewardsWindowInstance.OpenAndShowAll(rewardsRegistry, GetType().ToString(), animOrderDelay: 0.4f, showChest: false);
+		chestRewardsWindowInstance.OpenAndShowAll(rewardsRegistry, GetType().ToString(), _delay: 0.4f, _quick: false);
 		// Subscribed on every Open and removed in HandleOnClose; closing by another path leaves
 		// the handler attached, so the next Open adds a second one.
 		chestRewardsWindowInstance.OnClose += HandleOnClose;		

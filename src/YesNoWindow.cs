@@ -71,7 +71,7 @@ public class YesNoWindow : GFFWindow
         Time.timeScale = 0;
     }
 
-    public override void Close(bool _withAnimation)
+    public override void Close(bool _withAnimation = true)
     {
         base.Close(_withAnimation);
 
