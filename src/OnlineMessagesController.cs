@@ -115,10 +115,14 @@ public class OnlineMessagesController : MonoBehaviour
                     {
                         hasUnreadMessages = true;
                     }
-                    // Autogift messages come back from ProcessMessage as null, so list entries can
-                    // be null after this call. The automatic-show check below reads them without a
-                    // null check.
+                    // Autogift messages come back from ProcessMessage as null: they have no inbox
+                    // entry, so they are taken out of the list.
                     this.messages[i] = ProcessMessage(this.messages[i]);
+                    if (this.messages[i] == null)
+                    {
+                        this.messages.RemoveAt(i--);
+                        continue;
+                    }
                     // At most one message per fetch is shown automatically. It is shown only when
                     // someone subscribes to OnNewAutomaticallyShowedMessage; otherwise it stays
                     // unseen and may show on a later fetch.

@@ -10,6 +10,8 @@
 //     (user name and password; an unknown user gets the error DETAILS = UNRECOGNISED), FacebookConnectRequest
 //     (access token), DeviceAuthenticationRequest (device id). The same user name, token or device id
 //     gets the same player id for the whole run; newPlayer is true only when the player was just made;
+//   - the small file the game's connectivity check (InternetConnectionChecker) fetches from the game's
+//     CDN (ConnectivityUrl), so the game finds its servers reachable and goes online;
 //   - files: GetUploadUrlRequest hands out an upload URL; what is posted to it (HandleHttp) is kept and
 //     announced by an UploadCompleteMessage; GetUploadedRequest hands out a URL that gives the bytes back;
 //   - leaderboards (LeaderboardDataRequest, AroundMeLeaderboardRequest) from scores posted with PostScore
@@ -89,6 +91,8 @@ namespace GameSparks.Server
 		public static GameSparksServer Instance { get; set; } = new GameSparksServer();
 
 		private const string UrlPrefix = "gamesparks-standin://files/";
+		/// <summary>The file InternetConnectionChecker fetches to tell whether the game is online.</summary>
+		public const string ConnectivityUrl = "http://cdn.example/connectivity/smallTxt.txt";
 
 		public readonly Dictionary<string, Handler> Requests = new Dictionary<string, Handler>();
 		public readonly Dictionary<string, Handler> Events = new Dictionary<string, Handler>();
@@ -518,10 +522,15 @@ namespace GameSparks.Server
 		/// The file URLs this server hands out (for the engine stand-in's WWW / UnityWebRequest to pass on):
 		/// a POST to an upload URL keeps the bytes and sends the uploader an UploadCompleteMessage (and a
 		/// "userInfo" in the upload's script data updates the player's user info); a GET of a download URL
-		/// gives the bytes. Returns null for any URL that is not one of them, or that is unknown.
+		/// gives the bytes; ConnectivityUrl gives a small text. Returns null for any URL that is not one of them,
+		/// or that is unknown.
 		/// </summary>
 		public byte[] HandleHttp(string url, byte[] postBody)
 		{
+			if (url == ConnectivityUrl)
+			{
+				return System.Text.Encoding.UTF8.GetBytes("ok");
+			}
 			if (url == null || !url.StartsWith(UrlPrefix))
 			{
 				return null;

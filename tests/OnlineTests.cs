@@ -1,0 +1,272 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GameSparks.Api.Responses;
+using GameSparks.Server;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The online jobs through the game's own GFFOnlineManager / GameSparksManager / OnlineMessagesController / Clan,
+/// answered by the GameSparks server stand-in. Each test gets a new server; the online objects are made by the
+/// boot's own PrefabForInstantiate.InstantiatePrefabs, then the connection check, Init and the device login run as
+/// GameFSM's online initialisation runs them. Players are told apart by the device id kept in the save
+/// (GameData's unique device id); logging in again with another id on the same connection switches the player.
+/// </summary>
+public class OnlineTests : GameTest
+{
+	const string GiftFolder = "OnlineTestsGifts";
+
+	public OnlineTests()
+	{
+		// The reward asset an autogift names ("ResourceGift" / "Hard Reward"), which the game loads with Resources.Load.
+		Directory.CreateDirectory(GiftPath);
+		File.WriteAllText(Path.Combine(GiftPath, "Hard Reward.json"), "{ \"$type\": \"ResourceReward\", \"key\": \"HARD_COIN\", \"resourceType\": \"HARD_COIN\" }");
+
+		GameSparksServer.Instance = new GameSparksServer();
+		GameFSM.gameData = new GameData();
+		GameFSM.userSaveGame = new UserLocalData();
+		Clan.Current = null;
+
+		// GameFSM holds the prefabs and the password; its own boot (Start) is kept from running.
+		GameFSM game = new GameObject("GameFSM").AddComponent<GameFSM>();
+		game.enabled = false;
+		game.gamePWD = "-pwd";
+		GameObject online = EngineLoop.NewPrefab("OnlineManager");
+		online.AddComponent<InternetConnectionChecker>();
+		online.AddComponent<GameSparksManager>();
+		game.prefabs.onlineManager = online.AddComponent<GFFOnlineManager>();
+		game.prefabs.onlineMessagesController = EngineLoop.NewPrefab("OnlineMessagesController").AddComponent<OnlineMessagesController>();
+		game.prefabs.gameSparksUnity = EngineLoop.NewPrefab("GameSparksUnity").AddComponent<GameSparksUnity>();
+		TableExperienceModule clanExperience = EngineLoop.NewPrefab("ClanExperienceModule").AddComponent<TableExperienceModule>();
+		clanExperience.neededExperience = new float[] { 100, 200, 400 };
+		game.prefabs.clanExperienceModule = clanExperience;
+		GiftManager gifts = EngineLoop.NewPrefab("GiftManager").AddComponent<GiftManager>();
+		gifts.giftTypes = new[] { new GiftManager.GiftType { id = "ResourceGift", resourcesFolder = GiftFolder } };
+		game.prefabs.giftManager = gifts;
+		game.prefabs.InstantiatePrefabs(game);
+
+		GFFOnlineManager onlineManager = GFFOnlineManager.Instance;
+		RunUntil(() => onlineManager.internetConnectionChecker.Initialized);
+		bool? initialized = null;
+		onlineManager.Init(ok => initialized = ok);
+		RunUntil(() => initialized != null);
+		Assert.True(initialized);
+	}
+
+	public override void Dispose()
+	{
+		GFFOnlineManager.Instance.Disconnect();
+		base.Dispose();
+		Directory.Delete(GiftPath, true);
+	}
+
+	static string GiftPath => Path.Combine(AppContext.BaseDirectory, "Resources", GiftFolder);
+
+	static void RunUntil(Func<bool> done)
+	{
+		EngineLoop.RunUntil(done, 300);
+		Assert.True(done());
+	}
+
+	/// <summary>The boot's login: AuthenticateWithDevice with the device id kept in the save.</summary>
+	static (bool ok, bool switched, bool created, string id) Authenticate(string deviceId)
+	{
+		GameFSM.gameData.SetNewUniqueDeviceId(deviceId);
+		(bool, bool, bool, string)? answer = null;
+		GFFOnlineManager.Instance.AuthenticateWithDevice((ok, switched, created, id, check, maintenance, banned) => answer = (ok, switched, created, id));
+		RunUntil(() => answer != null);
+		return answer.Value;
+	}
+
+	/// <summary>Logs in and keeps the player id in the save, as the boot does.</summary>
+	static string LogIn(string deviceId)
+	{
+		var login = Authenticate(deviceId);
+		Assert.True(login.ok);
+		GameFSM.userSaveGame.user.SetUserId(login.id);
+		return login.id;
+	}
+
+	static string CreateClan(string name, bool isOpen)
+	{
+		(string id, bool ok)? created = null;
+		GFFOnlineManager.Instance.CreateClan(name, "For Sparta", "banner", isOpen, 0, "en", (id, ok) => created = (id, ok));
+		RunUntil(() => created != null);
+		Assert.True(created.Value.ok);
+		return created.Value.id;
+	}
+
+	static List<Clan> FindClans(string name)
+	{
+		List<Clan> found = null;
+		GFFOnlineManager.Instance.FindClan(name, 20, 0, false, (clans, ok) => found = ok ? clans : new List<Clan>());
+		RunUntil(() => found != null);
+		return found;
+	}
+
+	static (bool ok, string error) JoinClan(Clan clan)
+	{
+		(bool, string)? joined = null;
+		Clan.JoinClan(clan, (ok, error) => joined = (ok, error));
+		RunUntil(() => joined != null);
+		return joined.Value;
+	}
+
+	static void LoadMyClan()
+	{
+		bool? loaded = null;
+		Clan.GetMyClan(ok => loaded = ok);
+		RunUntil(() => loaded != null);
+		Assert.True(loaded);
+	}
+
+	static OnlineMessage Gift(string receiver, int hardCoins)
+	{
+		return new OnlineMessage
+		{
+			messageType = OnlineMessageType.TYPE_AUTOGIFT,
+			messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL,
+			targetPlayerIds = receiver,
+			titleKey = "GIFT_TITLE",
+			body = GFFSerializator<List<GiftManager.Gift>>.Serialize(new List<GiftManager.Gift> { new GiftManager.Gift("ResourceGift", "Hard Reward", hardCoins) })
+		};
+	}
+
+	static void Send(OnlineMessage message)
+	{
+		LogEventResponse sent = null;
+		GFFOnlineManager.Instance.SendOnlineMessage(message, response => sent = response);
+		RunUntil(() => sent != null);
+		Assert.False(sent.HasErrors);
+	}
+
+	[Fact]
+	public void DeviceLoginRegistersANewDeviceAndRecognisesItAfterwards()
+	{
+		var first = Authenticate("device-A");
+		Assert.True(first.ok);
+		Assert.True(first.created);
+		GameFSM.userSaveGame.user.SetUserId(first.id);
+
+		var again = Authenticate("device-A");
+		Assert.Equal((true, false, false, first.id), again);
+
+		var other = Authenticate("device-B");
+		Assert.True(other.ok && other.switched && other.created);
+		Assert.NotEqual(first.id, other.id);
+	}
+
+	[Fact]
+	public void ClanCreatedByOnePlayerIsFoundAndJoinedByAnother()
+	{
+		string founder = LogIn("device-A");
+		string teamId = CreateClan("Spartans", true);
+
+		string joiner = LogIn("device-B");
+		Clan clan = Assert.Single(FindClans("spart"));
+		Assert.Equal(teamId, clan.teamId);
+		Assert.Equal("For Sparta", clan.description);
+		Assert.Equal((true, string.Empty), JoinClan(clan));
+
+		LoadMyClan();
+		Assert.Equal(teamId, Clan.Current.teamId);
+		Assert.Equal(new[] { founder, joiner }, Clan.Current.members.ConvertAll(m => m.id));
+		Assert.Equal(ClanRole.ClanMaster, Clan.Current.members[0].role);
+		Assert.Equal(joiner, Clan.CurrentMember.id);
+	}
+
+	[Fact]
+	public void ClanChatMessageSentIsReadBack()
+	{
+		LogIn("device-A");
+		string teamId = CreateClan("Spartans", true);
+		string member = LogIn("device-B");
+		Assert.True(JoinClan(FindClans("Spartans")[0]).ok);
+
+		List<ClanMessage> live = new List<ClanMessage>();
+		GFFOnlineManager.Instance.AddClanChatCallback(live.Add);
+		bool? sent = null;
+		GFFOnlineManager.Instance.SendClanChat(teamId, "Ave!", ok => sent = ok);
+		RunUntil(() => sent != null);
+		Assert.True(sent);
+		Assert.Equal("Ave!", Assert.Single(live).Message);
+
+		LogIn("device-A");
+		List<ClanMessage> chat = null;
+		GFFOnlineManager.Instance.GetClanChat(teamId, 10, (messages, ok) => chat = ok ? messages : new List<ClanMessage>());
+		RunUntil(() => chat != null);
+		ClanMessage read = Assert.Single(chat);
+		Assert.Equal(("Ave!", member, live[0].MessageId), (read.Message, read.PlayerId, read.MessageId));
+		Assert.Equal(ClanMessage.MessageType.Default, read.Type);
+	}
+
+	[Fact]
+	public void OnlineGiftSentToAPlayerIsReceivedAndItsRewardStored()
+	{
+		string receiver = LogIn("device-B");
+		LogIn("device-A");
+		Send(Gift(receiver, 50));
+
+		LogIn("device-B");
+		OnlineMessagesController.Instance.ForceCheckForNewOnlineMessages();
+		RunUntil(() => GameFSM.gameData.pendingRewardsFromGifts.Count > 0);
+		RewardsRegistry.SaveableRegistry stored = Assert.Single(GameFSM.gameData.pendingRewardsFromGifts);
+		Assert.Equal("GIFT_TITLE", stored.msg);
+		Assert.Equal(50, Assert.Single(stored.saveableRewards[typeof(ResourceReward)]).Value.quantity);
+		Assert.True(Assert.Single(GameSparksServer.Instance.Inboxes[receiver]).Consumed);
+	}
+
+	[Fact]
+	public void AnAutogiftBesideAnInboxMessageLeavesOnlyTheMessageInTheInbox()
+	{
+		string receiver = LogIn("device-B");
+		LogIn("device-A");
+		Send(Gift(receiver, 50));
+		Send(new OnlineMessage { messageType = OnlineMessageType.TYPE_INFO, messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL, targetPlayerIds = receiver, titleKey = "NEWS" });
+
+		LogIn("device-B");
+		bool announced = false;
+		OnlineMessagesController.OnNewOnlineMessages += () => announced = true;
+		OnlineMessagesController.Instance.ForceCheckForNewOnlineMessages();
+		RunUntil(() => GameFSM.gameData.pendingRewardsFromGifts.Count > 0);
+		Assert.True(announced);
+		Assert.Equal("NEWS", Assert.Single(OnlineMessagesController.Instance.Messages).titleKey);
+	}
+
+	[Fact]
+	public void AClosedClanTakesAJoinRequestAndAClanMemberCannotJoinAnother()
+	{
+		LogIn("device-A");
+		CreateClan("Closed", false);
+		LogIn("device-C");
+		CreateClan("Open", true);
+
+		LogIn("device-B");
+		Assert.Equal((true, string.Empty), JoinClan(FindClans("Closed")[0]));
+		Assert.True(FindClans("Closed")[0].joinRequestPending);
+		LoadMyClan();
+		Assert.False(Clan.HasClan);
+
+		LogIn("device-C");
+		Assert.Equal((false, "_CLAN_MAX_MEMBERSHIP_ERROR"), JoinClan(FindClans("Closed")[0]));
+	}
+
+	[Fact]
+	public void ServerTimeFallsBackToTheDeviceClockWhenTheServerFailsAndIsNullOffline()
+	{
+		LogIn("device-A");
+		DateTime before = DateTime.UtcNow;
+		DateTime? time = null;
+		bool answered = false;
+		GFFOnlineManager.Instance.GetServerTime(t => { time = t; answered = true; });
+		RunUntil(() => answered);
+		Assert.InRange(time.Value, before, DateTime.UtcNow);
+
+		GFFOnlineManager.Instance.Disconnect();
+		answered = false;
+		GFFOnlineManager.Instance.GetServerTime(t => { time = t; answered = true; });
+		Assert.True(answered);
+		Assert.Null(time);
+	}
+}
