@@ -325,6 +325,7 @@ namespace UnityEngine
 				{
 					p.Readable = true;
 					p.Writable = true;
+					p.Ignored = false; // the engine's serialiser does not know Newtonsoft's [JsonIgnore]
 				}
 				return p;
 			}

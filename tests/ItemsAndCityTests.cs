@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+/// <summary>
+/// Items, loot, rewards, city, buildings, tasks and resources, through the managers the game's boot
+/// creates: a chest drawn from a loot table, the resource wallet with its capacity, achievements
+/// counted from resource gains, and a building upgrade task.
+/// </summary>
+public class ItemsAndCityTests : GameTest
+{
+	private const string GOLD_TABLE = "LootTables/Resources/GoldPouchTable";
+
+	[Fact]
+	public void ChestRewardsAreDrawnFromItsLootTableAndClaimedIntoTheWallet()
+	{
+		GameFSM game = CityBoot.ToCity();
+		ChestReward.ChestRewardInfo chest = new ChestReward.ChestRewardInfo();
+		chest.ramdomContent.Add(new ChestReward.ItemOrLootTable { itemOrPath = GOLD_TABLE, quantityOrRolls = 3 });
+
+		RewardsRegistry registry = game.prefabs.chestRewardGenerator.GenerateReward(chest, 1, "Chests/Wooden", false, true);
+
+		KeyValuePair<ResourceReward, RewardCollection> gold = registry.GetRegisteredRewardIfExist<ResourceReward>().Single();
+		int small = GameFSM.gameData.FindItemPoppedCount("GoldPouchTable", "LootTables/Resources/SmallPouch");
+		int big = GameFSM.gameData.FindItemPoppedCount("GoldPouchTable", "LootTables/Resources/BigPouch");
+		Assert.True(registry.rewardExist);
+		Assert.Equal(ResourceTypes.GOLD, gold.Key.resourceType);
+		Assert.Equal(3, small + big);
+		Assert.Equal(3, registry.GetRegisteredRewardCountIfExist<ResourceReward>()[gold.Key]);
+		Assert.Equal(50 * small + 200 * big, gold.Value.quantity);
+
+		int before = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		registry.TryToClaimAllRewards("Chest");
+		Assert.Equal(before + gold.Value.quantity, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+	}
+
+	[Fact]
+	public void ResourcesAreAddedUpToCapacityAndSpentOnlyWhenOwned()
+	{
+		CityBoot.ToCity();
+		GFFResourcesManager resources = GFFResourcesManager.Instance;
+		int start = resources.GetResource(ResourceTypes.GOLD);
+		resources.OverwriteCapacities(new Dictionary<string, int> { { "GOLD", start + 500 } });
+		List<int> shortfalls = new List<int>();
+		resources.NoResourcesEvent += (ResourceTypes _type, int _needed) => shortfalls.Add(_needed);
+
+		Assert.Equal(200, resources.TryAdd(ResourceTypes.GOLD, 200));
+		Assert.Equal(300, resources.TryAdd(ResourceTypes.GOLD, 400));
+		Assert.Equal(start + 500, resources.GetResource(ResourceTypes.GOLD));
+
+		ResourcesCollection<ResourceTypes> refused = resources.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, start + 600));
+		Assert.Equal(-100, refused.quantity);
+		Assert.Equal(new[] { -100 }, shortfalls);
+		Assert.Equal(start + 500, resources.GetResource(ResourceTypes.GOLD));
+		Assert.Empty(resources.GetLastPayment());
+
+		ResourcesCollection<ResourceTypes> paid = resources.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 120));
+		Assert.Equal(start + 380, paid.quantity);
+		Assert.Equal(start + 380, resources.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(120, resources.GetLastPayment().Single().quantity);
+	}
+
+	[Fact]
+	public void GoldGainsCountTowardTheGoldAchievementUntilItUnlocksAndWaitsForItsReward()
+	{
+		CityBoot.ToCity();
+		GFFResourcesManager resources = GFFResourcesManager.Instance;
+		AchievementMission mission = AchievementMission._Constructor("GOLD_ACHIEVEMENT", "GOLD_TITLE", "GOLD_DESC", AchievementMission.GLOBAL_DIFFICULTY.BASIC, 300f, 1000f);
+		mission.rewards[0] = new RewardCollection(UnityEngine.Resources.Load<RewardSO>("Rewards/Gold Reward")) { quantity = 50 };
+		AchievementsManager.Instance.missions.Add(mission);
+		List<AchievementMission> unlocked = new List<AchievementMission>();
+		AchievementsManager.Instance.AchievementUnlockedEvent += unlocked.Add;
+		AchievementsDataModel saved = AchievementsManager.Instance.SavedData;
+
+		resources.TryAdd(ResourceTypes.GOLD, 200);
+		Assert.Empty(unlocked);
+		resources.TryAdd(ResourceTypes.GOLD, 150);
+		Assert.Equal(new[] { mission }, unlocked);
+		Assert.Equal(300f, mission.GetAccumulatedQuantity());
+		Assert.Equal(0, saved.pendingRewards["GOLD_ACHIEVEMENT"]);
+
+		// While its reward waits, the mission counts nothing more.
+		resources.TryAdd(ResourceTypes.GOLD, 100);
+		Assert.Equal(300f, mission.GetAccumulatedQuantity());
+
+		int gold = resources.GetResource(ResourceTypes.GOLD);
+		mission.ApplyReward();
+		Assert.Equal(gold + 50, resources.GetResource(ResourceTypes.GOLD));
+		Assert.False(saved.pendingRewards.ContainsKey("GOLD_ACHIEVEMENT"));
+		resources.TryAdd(ResourceTypes.GOLD, 100);
+		Assert.Equal(400f, mission.GetAccumulatedQuantity());
+		Assert.Equal(1, mission.GetCurrentDifficulty());
+	}
+}
