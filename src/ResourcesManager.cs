@@ -287,7 +287,7 @@ public abstract class ResourcesManager<T> : MonoBehaviour where T : struct, ICon
 
         if (_safeMode) {
             int maxCapacity = GetMaxCapacity(_resource);
-            quantToAdd = (result <= maxCapacity) ? _quantityToAdd : _quantityToAdd - (result - maxCapacity);
+            quantToAdd = (result <= maxCapacity) ? _quantityToAdd : Mathf.Max(0, _quantityToAdd - (result - maxCapacity));
             if (quantToAdd > 0) {
                 this.AddSkippingCapacity(_resource, (quantToAdd + value), _source);
             }

@@ -22,7 +22,6 @@ public static class CityBoot
 		online.AddComponent<InternetConnectionChecker>();
 		online.AddComponent<GameSparksManager>();
 		game.prefabs.onlineManager = online.AddComponent<GFFOnlineManager>();
-		game.prefabs.taskManager = EngineLoop.NewPrefab("TaskManager").AddComponent<GFFTaskManager>();
 		game.prefabs.eventTracker = EngineLoop.NewPrefab("EventTracker").AddComponent<EventTracker>();
 		game.prefabs.chestRewardGenerator = EngineLoop.NewPrefab("ChestRewardGenerator").AddComponent<ChestRewardGenerator>();
 		game.prefabs.achievementsManager = EngineLoop.NewPrefab("AchievementsManager").AddComponent<AchievementsManager>();

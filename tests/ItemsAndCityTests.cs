@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using Reborn.TaskManaging;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -66,7 +68,7 @@ public class ItemsAndCityTests : GameTest
 		CityBoot.ToCity();
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
 		AchievementMission mission = AchievementMission._Constructor("GOLD_ACHIEVEMENT", "GOLD_TITLE", "GOLD_DESC", AchievementMission.GLOBAL_DIFFICULTY.BASIC, 300f, 1000f);
-		mission.rewards[0] = new RewardCollection(UnityEngine.Resources.Load<RewardSO>("Rewards/Gold Reward")) { quantity = 50 };
+		mission.rewards[0] = new RewardCollection(Resources.Load<RewardSO>("Rewards/Gold Reward")) { quantity = 50 };
 		AchievementsManager.Instance.missions.Add(mission);
 		List<AchievementMission> unlocked = new List<AchievementMission>();
 		AchievementsManager.Instance.AchievementUnlockedEvent += unlocked.Add;
@@ -90,5 +92,56 @@ public class ItemsAndCityTests : GameTest
 		resources.TryAdd(ResourceTypes.GOLD, 100);
 		Assert.Equal(400f, mission.GetAccumulatedQuantity());
 		Assert.Equal(1, mission.GetCurrentDifficulty());
+	}
+
+	[Fact]
+	public void AddingToAResourceAlreadyAboveItsCapacityKeepsWhatIsOwned()
+	{
+		CityBoot.ToCity();
+		GFFResourcesManager resources = GFFResourcesManager.Instance;
+		resources.TryAdd(ResourceTypes.GOLD, 500);
+		int owned = resources.GetResource(ResourceTypes.GOLD);
+		resources.OverwriteCapacities(new Dictionary<string, int> { { "GOLD", owned - 200 } });
+
+		Assert.Equal(0, resources.TryAdd(ResourceTypes.GOLD, 10));
+		Assert.Equal(owned, resources.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(owned, resources.GetAllResources()["GOLD"]);
+	}
+
+	[Fact]
+	public void ABuildingTaskWaitsUntilItsTimeHasPassedThenWaitsForThePlayerOrIsQuickCompleted()
+	{
+		CityBoot.ToCity();
+		TaskManager<TaskTypes> tasks = new GameObject("TaskManager").AddComponent<GFFTaskManager>();
+		Building infirmary = Object.Instantiate(Resources.Load<Building>("Buildings/Logic/Infirmary"));
+		List<Task<TaskTypes>> manual = new List<Task<TaskTypes>>();
+		List<Task<TaskTypes>> completed = new List<Task<TaskTypes>>();
+		tasks.OnManualTask += manual.Add;
+		tasks.OnTaskComplete += completed.Add;
+
+		Task<TaskTypes> upgrade = tasks.CreateTask(infirmary, 600, TaskTypes.UPGRADE, false);
+		Task<TaskTypes> quick = tasks.CreateTask(infirmary, 600, TaskTypes.UPGRADE, false);
+		tasks._EvaluateTasks();
+		Assert.Equal(Status.PROGRESS, upgrade.status);
+		Assert.Equal(2, tasks.GetActiveTasks(infirmary, TaskTypes.UPGRADE).Count);
+
+		quick.ChangeStatus(Status.QUICK_COMPLETED);
+		Assert.Equal(new[] { quick }, completed);
+		Assert.Equal(1f, quick.GetProgress());
+		Assert.Null(tasks.GetTask(quick.GetId()));
+
+		// The server's clock says eleven minutes have passed.
+		GameFSM.liveData.serverTimeSet = true;
+		GameFSM.liveData.authenticateUTC = TimeManager.Instance.GetServerTime().AddMinutes(11);
+		TimeManager.Instance.Initialize();
+		tasks._EvaluateTasks();
+		tasks._EvaluateTasks();
+		Assert.Equal(Status.WAITING_MANUAL_COMPLETE, upgrade.status);
+		Assert.Equal(new[] { upgrade }, manual);
+		Assert.Same(upgrade, tasks.GetTask(upgrade.GetId()));
+
+		upgrade.ChangeStatus(Status.COMPLETED);
+		Assert.Equal(new[] { quick, upgrade }, completed);
+		Assert.Empty(tasks.GetAllActiveTasks());
 	}
 }

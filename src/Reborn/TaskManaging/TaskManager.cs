@@ -212,7 +212,7 @@ namespace Reborn.TaskManaging
 				else
 				{
 					// The status check makes OnManualTask fire only once per task.
-					if (task.GetProgress() >= 1f && task.status != Status.WAITING_MANUAL_COMPLETE)
+					if (task.GetProgress() >= 1f && task.status == Status.PROGRESS)
 					{
 						task.ChangeStatus(Status.WAITING_MANUAL_COMPLETE, false);
 						if (OnManualTask != null)

@@ -138,7 +138,7 @@ namespace UnityEngine
 				if (f.GetValue(o) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType || t.IsAbstract)
 					continue;
 				object v;
-				if (IsEngineType(t))
+				if (IsEngineType(t) && !t.IsArray)
 					v = New(t);
 				else if (t == typeof(string))
 					v = "";
