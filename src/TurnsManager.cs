@@ -229,6 +229,13 @@ public class TurnsManager : MonoBehaviour
     {
         if (turnTargets.Contains(_who))
         {
+            // The targets after it move down a slot, so StepIndex follows when the removed target sat before the
+            // current slot or is the one whose step is ending (the step end moves StepIndex on): no one is skipped.
+            int index = turnTargets.IndexOf(_who);
+            if (index < StepIndex || (index == StepIndex && _who == StepTarget && !Interrupted))
+            {
+                StepIndex--;
+            }
             turnTargets.Remove(_who);
         }
         if (_who == StepTarget)
