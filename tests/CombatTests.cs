@@ -148,7 +148,8 @@ public class CombatTests : GameTest
 	/// The grid the fighters stand on: a grid built in code holds every hex within its radius; a fighter placed off
 	/// a cell's centre is snapped onto the hex under it (hex (2,-1) lies at x = 2 * 1.5 * 3.5 / sqrt 3, z = 0); the
 	/// A* path to the hex behind an enemy goes round the enemy in three steps, or through it in two when enemies may
-	/// be crossed.
+	/// be crossed; with 2 movement points, where a cell beside an enemy costs 2, the fighter reaches the 5 free
+	/// hexes around it and the 7 beyond its three cells away from the enemy (12), not the hexes past the enemy.
 	/// </summary>
 	[Fact]
 	public void FightersStandOnHexesAndPathsGoRoundEnemies()
@@ -175,6 +176,12 @@ public class CombatTests : GameTest
 
 		path = grid.GetAStarPath(walker, walker.GetPoint(), new HexCoord(2, 0), true, Color.clear, 1, false, true);
 		Assert.Equal(new[] { new HexCoord(0, 0), new HexCoord(1, 0), new HexCoord(2, 0) }, path.Select(n => n.Location));
+
+		HexPathNode[] reach = grid.StartSelectingCell(walker, 2, Color.clear, 2, false);
+		Assert.Equal(12, reach.Length);
+		Assert.Equal(2, reach.Single(n => n.Location == new HexCoord(0, 1)).PathCost);
+		Assert.Equal(2, reach.Single(n => n.Location == new HexCoord(-2, 2)).PathCost);
+		Assert.DoesNotContain(reach, n => n.Location == new HexCoord(1, 1) || n.Location == new HexCoord(1, 0) || n.Location == new HexCoord(0, 0));
 	}
 
 	/// <summary>
