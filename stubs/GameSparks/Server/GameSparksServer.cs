@@ -5,6 +5,8 @@
 // to the game in the next frame (see GameSparks.Core.GS).
 //
 // What it serves:
+//   - the game's connectivity probe (the small file InternetConnectionChecker fetches over HTTP), so the
+//     game sees its backend reachable;
 //   - the connection handshake (a nonce, answered with its HMAC-SHA256 under GameSparksSettings.ApiSecret);
 //   - authentication: RegistrationRequest (user name, password, display name), AuthenticationRequest
 //     (user name and password; an unknown user gets the error DETAILS = UNRECOGNISED), FacebookConnectRequest
@@ -89,6 +91,13 @@ namespace GameSparks.Server
 		public static GameSparksServer Instance { get; set; } = new GameSparksServer();
 
 		private const string UrlPrefix = "gamesparks-standin://files/";
+
+		/// <summary>
+		/// The small file the game fetches from its own content host to tell whether it is online
+		/// (InternetConnectionChecker). The game's backend is this in-process server, always reachable,
+		/// so the file is there; every other host stays unreachable.
+		/// </summary>
+		private const string ConnectivityProbeUrl = "http://cdn.example/connectivity/smallTxt.txt";
 
 		public readonly Dictionary<string, Handler> Requests = new Dictionary<string, Handler>();
 		public readonly Dictionary<string, Handler> Events = new Dictionary<string, Handler>();
@@ -518,10 +527,14 @@ namespace GameSparks.Server
 		/// The file URLs this server hands out (for the engine stand-in's WWW / UnityWebRequest to pass on):
 		/// a POST to an upload URL keeps the bytes and sends the uploader an UploadCompleteMessage (and a
 		/// "userInfo" in the upload's script data updates the player's user info); a GET of a download URL
-		/// gives the bytes. Returns null for any URL that is not one of them, or that is unknown.
+		/// gives the bytes; the connectivity probe gives a short text. Returns null for any URL that is not one of them, or that is unknown.
 		/// </summary>
 		public byte[] HandleHttp(string url, byte[] postBody)
 		{
+			if (url == ConnectivityProbeUrl)
+			{
+				return new byte[] { (byte)'o', (byte)'k' };
+			}
 			if (url == null || !url.StartsWith(UrlPrefix))
 			{
 				return null;

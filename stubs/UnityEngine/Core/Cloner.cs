@@ -138,12 +138,12 @@ namespace UnityEngine
 				if (f.GetValue(o) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType || t.IsAbstract)
 					continue;
 				object v;
-				if (IsEngineType(t))
+				if (t.IsArray)
+					v = Array.CreateInstance(t.GetElementType(), 0);
+				else if (IsEngineType(t))
 					v = New(t);
 				else if (t == typeof(string))
 					v = "";
-				else if (t.IsArray)
-					v = Array.CreateInstance(t.GetElementType(), 0);
 				else
 				{
 					v = New(t);
