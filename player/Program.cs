@@ -1,7 +1,8 @@
 // The start: does what the engine does when the game opens. It creates what the first scene ("Splash") holds, the
-// GameFSM object with the components and prefabs its boot reads, then runs the engine stand-in's frame loop until the
-// game has reached the city or a frame limit (the first argument, default 3000) is reached. What happens is GameFSM's
-// boot; the game's log goes to the console.
+// GameFSM object with the components and prefabs its boot reads, and, when a scene loads, what that scene holds (scene
+// files are engine data, so their contents are built here), then runs the engine stand-in's frame loop until the game
+// has reached the city or a frame limit (the first argument, default 3000) is reached. What happens is GameFSM's boot;
+// the game's log goes to the console.
 using System;
 using System.Reflection;
 using UnityEngine;

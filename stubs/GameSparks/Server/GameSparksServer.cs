@@ -527,7 +527,8 @@ namespace GameSparks.Server
 		/// The file URLs this server hands out (for the engine stand-in's WWW / UnityWebRequest to pass on):
 		/// a POST to an upload URL keeps the bytes and sends the uploader an UploadCompleteMessage (and a
 		/// "userInfo" in the upload's script data updates the player's user info); a GET of a download URL
-		/// gives the bytes; the connectivity probe gives a short text. Returns null for any URL that is not one of them, or that is unknown.
+		/// gives the bytes; the connectivity probe gives a short text. Returns null for any URL that is not one
+		/// of them, or that is unknown.
 		/// </summary>
 		public byte[] HandleHttp(string url, byte[] postBody)
 		{
