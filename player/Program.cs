@@ -63,6 +63,10 @@ public static class Program
 		game.prefabs.liveEventManager = EngineLoop.NewPrefab("LiveEventManager").AddComponent<LiveEventManager>();
 		game.prefabs.liveEventContentDownloader = EngineLoop.NewPrefab("LiveEventContentDownloader").AddComponent<LiveEventContentDownloader>();
 		game.prefabs.singlePlayerEventsManager = EngineLoop.NewPrefab("SinglePlayerEventsManager").AddComponent<SinglePlayerEventsManager>();
+		game.prefabs.eventTracker = EngineLoop.NewPrefab("EventTracker").AddComponent<EventTracker>();
+		game.prefabs.chestRewardGenerator = EngineLoop.NewPrefab("ChestRewardGenerator").AddComponent<ChestRewardGenerator>();
+		game.prefabs.achievementsManager = EngineLoop.NewPrefab("AchievementsManager").AddComponent<AchievementsManager>();
+		game.prefabs.hardCoinsSavingsController = EngineLoop.NewPrefab("HardCoinsSavingsController").AddComponent<HardCoinsSavingsController>();
 		root.SetActive(true);
 		return game;
 	}

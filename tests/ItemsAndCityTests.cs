@@ -6,17 +6,24 @@ using Xunit;
 
 /// <summary>
 /// Items, loot, rewards, city, buildings, tasks and resources, through the managers the game's boot
-/// creates: a chest drawn from a loot table, the resource wallet with its capacity, achievements
+/// (Program.Run) creates: a chest drawn from a loot table, the resource wallet with its capacity, achievements
 /// counted from resource gains, and a building upgrade task.
 /// </summary>
 public class ItemsAndCityTests : GameTest
 {
 	private const string GOLD_TABLE = "LootTables/Resources/GoldPouchTable";
 
+	private static GameFSM ToCity()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		return GameFSM.Instance;
+	}
+
 	[Fact]
 	public void ChestRewardsAreDrawnFromItsLootTableAndClaimedIntoTheWallet()
 	{
-		GameFSM game = CityBoot.ToCity();
+		GameFSM game = ToCity();
 		ChestReward.ChestRewardInfo chest = new ChestReward.ChestRewardInfo();
 		chest.ramdomContent.Add(new ChestReward.ItemOrLootTable { itemOrPath = GOLD_TABLE, quantityOrRolls = 3 });
 
@@ -39,7 +46,7 @@ public class ItemsAndCityTests : GameTest
 	[Fact]
 	public void ResourcesAreAddedUpToCapacityAndSpentOnlyWhenOwned()
 	{
-		CityBoot.ToCity();
+		ToCity();
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
 		int start = resources.GetResource(ResourceTypes.GOLD);
 		resources.OverwriteCapacities(new Dictionary<string, int> { { "GOLD", start + 500 } });
@@ -65,7 +72,7 @@ public class ItemsAndCityTests : GameTest
 	[Fact]
 	public void GoldGainsCountTowardTheGoldAchievementUntilItUnlocksAndWaitsForItsReward()
 	{
-		CityBoot.ToCity();
+		ToCity();
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
 		AchievementMission mission = AchievementMission._Constructor("GOLD_ACHIEVEMENT", "GOLD_TITLE", "GOLD_DESC", AchievementMission.GLOBAL_DIFFICULTY.BASIC, 300f, 1000f);
 		mission.rewards[0] = new RewardCollection(Resources.Load<RewardSO>("Rewards/Gold Reward")) { quantity = 50 };
@@ -97,7 +104,7 @@ public class ItemsAndCityTests : GameTest
 	[Fact]
 	public void AddingToAResourceAlreadyAboveItsCapacityKeepsWhatIsOwned()
 	{
-		CityBoot.ToCity();
+		ToCity();
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
 		resources.TryAdd(ResourceTypes.GOLD, 500);
 		int owned = resources.GetResource(ResourceTypes.GOLD);
@@ -111,8 +118,8 @@ public class ItemsAndCityTests : GameTest
 	[Fact]
 	public void ABuildingTaskWaitsUntilItsTimeHasPassedThenWaitsForThePlayerOrIsQuickCompleted()
 	{
-		CityBoot.ToCity();
-		TaskManager<TaskTypes> tasks = new GameObject("TaskManager").AddComponent<GFFTaskManager>();
+		ToCity();
+		TaskManager<TaskTypes> tasks = TaskManager<TaskTypes>.Instance;
 		Building infirmary = Object.Instantiate(Resources.Load<Building>("Buildings/Logic/Infirmary"));
 		List<Task<TaskTypes>> manual = new List<Task<TaskTypes>>();
 		List<Task<TaskTypes>> completed = new List<Task<TaskTypes>>();
