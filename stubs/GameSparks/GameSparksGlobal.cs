@@ -20,6 +20,13 @@ public class GameSparksUnity : UnityEngine.MonoBehaviour
 {
 	public bool alreadtInitialized;
 
+	/// <summary>Kept across scene loads: the connection outlives the scene that opened it (the game's
+	/// PrefabForInstantiate looks for a surviving copy before making one).</summary>
+	private void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
 	/// <summary>Connects GS once (until alreadtInitialized is cleared), on the game's DefaultPlatform.</summary>
 	public void Init()
 	{
