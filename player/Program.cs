@@ -63,6 +63,10 @@ public static class Program
 		game.prefabs.liveEventManager = EngineLoop.NewPrefab("LiveEventManager").AddComponent<LiveEventManager>();
 		game.prefabs.liveEventContentDownloader = EngineLoop.NewPrefab("LiveEventContentDownloader").AddComponent<LiveEventContentDownloader>();
 		game.prefabs.singlePlayerEventsManager = EngineLoop.NewPrefab("SinglePlayerEventsManager").AddComponent<SinglePlayerEventsManager>();
+		GFFEquipableItemManager itemManager = EngineLoop.NewPrefab("EquipableItemManager").AddComponent<GFFEquipableItemManager>();
+		itemManager.forgeWildCardItem = Resources.Load<EquipableItemPrefab>("EquipableItems/SCRAP/ForgeWildCard");
+		game.prefabs.itemManager = itemManager;
+		game.prefabs.gladiatorManager = EngineLoop.NewPrefab("FighterManager").AddComponent<FighterManager>();
 		game.prefabs.eventTracker = EngineLoop.NewPrefab("EventTracker").AddComponent<EventTracker>();
 		game.prefabs.chestRewardGenerator = EngineLoop.NewPrefab("ChestRewardGenerator").AddComponent<ChestRewardGenerator>();
 		game.prefabs.achievementsManager = EngineLoop.NewPrefab("AchievementsManager").AddComponent<AchievementsManager>();
@@ -116,6 +120,8 @@ public static class Program
 		city.movingBuildingGrid = EngineLoop.NewPrefab("MovingBuildingGrid").AddComponent<MovingBuildingGrid>();
 		city.movingStatueGrid = EngineLoop.NewPrefab("MovingStatueGrid").AddComponent<MovingBuildingGrid>();
 		city.gridProjector = new GameObject("GridProjector").AddComponent<Projector>();
+		city.updateSignboard = EngineLoop.NewPrefab("UpdateSignboard");
+		city.exampleFighterStats = EngineLoop.NewPrefab("ExampleFighterStats").AddComponent<FighterStatsMonobehaviourWrapper>();
 		GameObject capture = EngineLoop.NewPrefab("ClanBannerCapture");
 		ClanBannerCapture bannerCapture = capture.AddComponent<ClanBannerCapture>();
 		SetSerialized(bannerCapture, "cam", capture.AddComponent<Camera>());

@@ -9,10 +9,16 @@ public class ErrorMessageManager : Singleton<ErrorMessageManager>
 {
 	/// <summary>
 	/// _message is already localised. _important is what the caller passes; the message is shown
-	/// the same way either way.
+	/// the same way either way. An empty message shows nothing: the buildings' checks pass theirs
+	/// whether or not one failed.
 	/// </summary>
 	public void ShowError(string _message, bool _important = false)
 	{
+		if (string.IsNullOrEmpty(_message))
+		{
+			return;
+		}
+
 		if (CityHud.Instance != null && CityHud.Instance.errorInfoWindow != null)
 		{
 			CityHud.Instance.errorInfoWindow.Open(string.Empty, _message, null);

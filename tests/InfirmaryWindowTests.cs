@@ -1,0 +1,105 @@
+using System.Linq;
+using Reborn.TaskManaging;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The infirmary's window in the booted city: opened on a wounded gladiator, its row's action button starts the
+/// healing, which the game's task manager then holds for that gladiator.
+/// </summary>
+public class InfirmaryWindowTests : GameTest
+{
+	[Fact]
+	public void TheRowsActionButtonStartsHealingAWoundedGladiator()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		CityManager city = CityManager.Instance;
+		Building infirmary = city.InstantiateBuilding(Resources.Load<Building>("Buildings/Logic/Infirmary"), Vector3.zero);
+		infirmary.ManuallyInitializeBuilding("Infirmary");
+		city.AddBuilding(infirmary, false);
+		FighterManager.Instance.gladiatorTypesArray = new[] { SwordAndShieldClass() };
+		FighterData data = new FighterData { name = "Wounded", type = FighterTypes.SWORD_SHIELD, cityPrefab = "Gladiator", normalizedHealth = 0.25f };
+		CityFighter gladiator = city.AddGladiator(data);
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 1000);
+		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+
+		GFFInfirmaryWindow window = Object.Instantiate(InfirmaryWindowPrefab());
+		window.Open(infirmary);
+		GFFInfirmaryGladiatorInfo row = window.FindGladiator(gladiator);
+		row.actionButton.Button.onClick.Invoke();
+
+		// A quarter of its health left: three quarters of the 100 gold and of the 1200 seconds the first level asks.
+		Task<TaskTypes> healing = TaskManager<TaskTypes>.Instance.GetActiveTasks(gladiator, TaskTypes.HEALING).Single();
+		Assert.Contains(data, GameFSM.gameData.fighters);
+		Assert.Same(infirmary, healing.GetSource());
+		Assert.Equal(900f, healing.GetLength());
+		Assert.Equal(TaskTypes.HEALING, gladiator.GetCurrentAction());
+		Assert.Equal(gold - 75, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+		Assert.True(row.taskBar.gameObject.activeSelf);
+	}
+
+	/// <summary>The sword-and-shield class of the fighter manager's prefab, with its stats prefab.</summary>
+	static FighterManager.GladiatorClass SwordAndShieldClass()
+	{
+		FighterManager.GladiatorClass swordAndShield = new FighterManager.GladiatorClass { gladiatorType = FighterTypes.SWORD_SHIELD };
+		swordAndShield.statsWrapper = EngineLoop.NewPrefab("SwordShieldStats").AddComponent<FighterStatsMonobehaviourWrapper>();
+		StatType[] types = { StatType.ATTACK, StatType.DEFENSE, StatType.ARMOR, StatType.HEALTH, StatType.DAMAGE };
+		swordAndShield.statsWrapper.fighterStats.baseStats = types.Select(type =>
+		{
+			FighterStatSO stat = ScriptableObject.CreateInstance<FighterStatSO>();
+			stat.statType = type;
+			return new FighterStatSO.SerializableFighterStat { stat = stat, defaultValue = 10f };
+		}).ToArray();
+		return swordAndShield;
+	}
+
+	/// <summary>The window as its prefab holds it: the list's scroll view, and the row template under its content
+	/// with the gladiator's thumbnail, name, action and info buttons and the task bar.</summary>
+	static GFFInfirmaryWindow InfirmaryWindowPrefab()
+	{
+		GameObject root = Child(null, "InfirmaryWindow");
+		GFFInfirmaryWindow window = root.AddComponent<GFFInfirmaryWindow>();
+		GameObject scroll = Child(root, "Scroll");
+		window.scroll = scroll.AddComponent<ScrollRect>();
+		GameObject content = Child(scroll, "Content");
+		window.scroll.content = content.GetComponent<RectTransform>();
+
+		GameObject rowObject = Child(content, "GladiatorInfo");
+		GFFInfirmaryGladiatorInfo row = rowObject.AddComponent<GFFInfirmaryGladiatorInfo>();
+		GameObject icon = Child(rowObject, "Icon");
+		icon.AddComponent<RawImage>();
+		row.iconGladiator = icon.AddComponent<Thumbnail>();
+		icon.AddComponent<ScrollAutoHideElement>();
+		row.gladiatorNameTxt = Child(rowObject, "Name").AddComponent<Text>();
+		row.actionButton = Button(rowObject, "ActionButton");
+		row.infoButton = Button(rowObject, "InfoButton");
+		GameObject bar = Child(rowObject, "TaskBar");
+		row.taskBar = bar.AddComponent<Slider>();
+		GFFProgressBar progress = bar.AddComponent<GFFProgressBar>();
+		progress.textLabel = Child(bar, "Time").AddComponent<Text>();
+		progress.icon1 = Child(bar, "Icon").AddComponent<Image>();
+		window.defaultInfo = row;
+		return window;
+	}
+
+	static GameObject Child(GameObject _parent, string _name)
+	{
+		GameObject child = EngineLoop.NewPrefab(_name);
+		child.AddComponent<RectTransform>();
+		if (_parent != null)
+		{
+			child.transform.SetParent(_parent.transform, false);
+		}
+		return child;
+	}
+
+	static RebornButton Button(GameObject _parent, string _name)
+	{
+		GameObject button = Child(_parent, _name);
+		button.AddComponent<Image>();
+		button.AddComponent<Button>();
+		return button.AddComponent<RebornButton>();
+	}
+}
