@@ -187,6 +187,12 @@ public partial class GameFSM
 			{
 				CityManager.Instance.Initialize(cityData);
 
+				// The player's own storage capacities come from the city's warehouses; later upgrades add to them.
+				if (cityData == null)
+				{
+					GFFResourcesManager.Instance.OverwriteCapacities(CityManager.Instance.GetAllMaxCapacities());
+				}
+
 				if (TaskManager<TaskTypes>.Instance != null)
 				{
 					GameData tasksOwner = cityData != null ? cityData : gameData;
