@@ -152,14 +152,6 @@ public class GFFGrid : MonoBehaviour
 		return GetCell(HexCoord.AtPosition(_transform.position));
 	}
 
-	/// <summary>
-	/// The cell under a world position, or null outside the grid.
-	/// </summary>
-	public GFFGridCell GetCell(Vector3 _position)
-	{
-		return GetCell(HexCoord.AtPosition(_position));
-	}
-
 	public bool IsInsideGrid(HexCoord _point)
 	{
 		EnsureCells();
