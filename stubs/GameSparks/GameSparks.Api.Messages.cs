@@ -26,11 +26,6 @@ namespace GameSparks.Api.Messages
 			get { return response.GetGSData("data"); }
 		}
 
-		public string ExtCode
-		{
-			get { return response.GetString("extCode"); }
-		}
-
 		public override void NotifyListeners()
 		{
 			if (Listener != null)
@@ -86,11 +81,6 @@ namespace GameSparks.Api.Messages
 			{
 				get { return response.GetString("fileName"); }
 			}
-
-			public string PlayerId
-			{
-				get { return response.GetString("playerId"); }
-			}
 		}
 	}
 
@@ -120,11 +110,6 @@ namespace GameSparks.Api.Messages
 		public string Message
 		{
 			get { return response.GetString("message"); }
-		}
-
-		public string TeamId
-		{
-			get { return response.GetString("teamId"); }
 		}
 
 		public string TeamType

@@ -160,12 +160,6 @@ namespace GameSparks.Api.Requests
 			request.AddNumber(attributeName, value);
 			return this;
 		}
-
-		public LogEventRequest SetEventAttribute(string attributeName, GSData value)
-		{
-			request.AddObject(attributeName, value);
-			return this;
-		}
 	}
 
 	public class LeaderboardDataRequest : GSTypedRequest<LeaderboardDataRequest, LeaderboardDataResponse>

@@ -20,16 +20,6 @@ namespace GameSparks.Api.Responses
 		{
 			get { return response.GetBoolean("newPlayer"); }
 		}
-
-		public string DisplayName
-		{
-			get { return response.GetString("displayName"); }
-		}
-
-		public string AuthToken
-		{
-			get { return response.GetString("authToken"); }
-		}
 	}
 
 	public class RegistrationResponse : GSTypedResponse
@@ -41,16 +31,6 @@ namespace GameSparks.Api.Responses
 		public string UserId
 		{
 			get { return response.GetString("userId"); }
-		}
-
-		public bool? NewPlayer
-		{
-			get { return response.GetBoolean("newPlayer"); }
-		}
-
-		public string DisplayName
-		{
-			get { return response.GetString("displayName"); }
 		}
 	}
 
@@ -86,11 +66,6 @@ namespace GameSparks.Api.Responses
 	{
 		public LeaderboardDataResponse(GSData data) : base(data)
 		{
-		}
-
-		public string LeaderboardShortCode
-		{
-			get { return response.GetString("leaderboardShortCode"); }
 		}
 
 		public GSEnumerable<_LeaderboardData> Data
@@ -136,11 +111,6 @@ namespace GameSparks.Api.Responses
 	{
 		public AroundMeLeaderboardResponse(GSData data) : base(data)
 		{
-		}
-
-		public string LeaderboardShortCode
-		{
-			get { return response.GetString("leaderboardShortCode"); }
 		}
 
 		public GSEnumerable<LeaderboardDataResponse._LeaderboardData> Data

@@ -167,21 +167,6 @@ namespace GameSparks.Core
 			return null;
 		}
 
-		public List<string> GetStringList(string key)
-		{
-			List<object> list = GetObjectList(key);
-			if (list == null)
-			{
-				return null;
-			}
-			List<string> result = new List<string>();
-			foreach (object item in list)
-			{
-				result.Add(item == null ? null : Convert.ToString(item, CultureInfo.InvariantCulture));
-			}
-			return result;
-		}
-
 		public List<int> GetIntList(string key)
 		{
 			List<object> list = GetObjectList(key);
@@ -238,11 +223,6 @@ namespace GameSparks.Core
 		{
 		}
 
-		public GSObject(string type)
-		{
-			_data["@class"] = type;
-		}
-
 		public string Type
 		{
 			get { return GetString("@class"); }
@@ -282,12 +262,6 @@ namespace GameSparks.Core
 			return this;
 		}
 
-		public GSRequestData AddNumber(string key, double value)
-		{
-			_data[key] = value;
-			return this;
-		}
-
 		public GSRequestData AddBoolean(string key, bool value)
 		{
 			_data[key] = value;
@@ -303,12 +277,6 @@ namespace GameSparks.Core
 		public GSRequestData AddStringList(string key, List<string> value)
 		{
 			_data[key] = value;
-			return this;
-		}
-
-		public GSRequestData AddJSONStringAsObject(string key, string json)
-		{
-			_data[key] = GSJson.From(json);
 			return this;
 		}
 	}

@@ -314,16 +314,6 @@ namespace GameSparks.Core
 		{
 			get { return response.JSON; }
 		}
-
-		public IDictionary<string, object> JSONData
-		{
-			get { return response.BaseData; }
-		}
-
-		public string RequestId
-		{
-			get { return response.GetString("requestId"); }
-		}
 	}
 
 	/// <summary>

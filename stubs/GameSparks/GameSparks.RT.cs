@@ -1,15 +1,11 @@
 // Stand-in for the GameSparks SDK's real-time parts (namespaces GameSparks.RT and GameSparksRT) and
 // its cloud-code namespace (GameSparks.CloudScript). The game only imports these namespaces and uses
-// nothing from them, so the stand-in holds a real-time session that never connects.
+// nothing from them, so each holds a placeholder type.
 namespace GameSparks.RT
 {
-	/// <summary>A real-time session: never connected here.</summary>
+	/// <summary>A real-time session; nothing from it is used.</summary>
 	public class RTSession
 	{
-		public bool Connected
-		{
-			get { return false; }
-		}
 	}
 }
 
