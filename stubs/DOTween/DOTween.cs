@@ -38,11 +38,6 @@ namespace DG.Tweening
 			return Create<Vector3, Vector3, VectorOptions>(getter, setter, endValue, duration, new Vector3Plugin(Vector3Plugin.AllAxes, false), null);
 		}
 
-		public static TweenerCore<Color, Color, ColorOptions> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-		{
-			return Create<Color, Color, ColorOptions>(getter, setter, endValue, duration, new ColorPlugin(false), null);
-		}
-
 		/// <summary>Tweens only the alpha of a colour.</summary>
 		public static TweenerCore<Color, Color, ColorOptions> ToAlpha(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)
 		{

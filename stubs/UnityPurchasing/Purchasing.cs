@@ -118,11 +118,6 @@ namespace UnityEngine.Purchasing
 			this.products = products;
 		}
 
-		public Product[] all
-		{
-			get { return products.ToArray(); }
-		}
-
 		/// <summary>The product with this id or store id, or null.</summary>
 		public Product WithID(string id)
 		{

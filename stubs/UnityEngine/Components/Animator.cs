@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Animator (UnityEngine): parameters (floats, ints, bools, triggers) are
-// kept and read back; Play/CrossFade make the named state current, and its normalized time runs with
+// kept, floats read back; Play/CrossFade make the named state current, and its normalized time runs with
 // Time.time at the animator's speed over a one-second clip, so code waiting for a state to end sees it
 // end. Nothing is posed or moved.
 using System;
@@ -70,26 +70,9 @@ namespace UnityEngine
 			m_ints[StringToHash(name)] = value;
 		}
 
-		public void SetInteger(int id, int value)
-		{
-			m_ints[id] = value;
-		}
-
-		public int GetInteger(string name)
-		{
-			int value;
-			return m_ints.TryGetValue(StringToHash(name), out value) ? value : 0;
-		}
-
 		public void SetBool(string name, bool value)
 		{
 			m_bools[StringToHash(name)] = value;
-		}
-
-		public bool GetBool(string name)
-		{
-			bool value;
-			return m_bools.TryGetValue(StringToHash(name), out value) && value;
 		}
 
 		/// A trigger is a bool set until reset (no transition consumes it here).
@@ -98,19 +81,9 @@ namespace UnityEngine
 			m_bools[StringToHash(name)] = true;
 		}
 
-		public void SetTrigger(int id)
-		{
-			m_bools[id] = true;
-		}
-
 		public void ResetTrigger(string name)
 		{
 			m_bools[StringToHash(name)] = false;
-		}
-
-		public void ResetTrigger(int id)
-		{
-			m_bools[id] = false;
 		}
 
 		public void Play(string stateName)
@@ -224,7 +197,6 @@ namespace UnityEngine
 
 		public int shortNameHash => m_shortNameHash;
 		public float normalizedTime => m_normalizedTime;
-		public float length => m_length;
 		public bool loop => false;
 		public int tagHash => 0;
 

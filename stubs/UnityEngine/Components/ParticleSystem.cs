@@ -38,10 +38,6 @@ namespace UnityEngine
 		{
 		}
 
-		public void Clear()
-		{
-		}
-
 		public struct MainModule
 		{
 			private readonly ParticleSystem m_system;

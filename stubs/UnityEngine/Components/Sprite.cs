@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Sprite (UnityEngine): a region of a texture with a pivot and a
-// pixels-per-unit scale; its bounds follow from them.
+// pixels-per-unit scale.
 namespace UnityEngine
 {
 	public sealed class Sprite : Object
@@ -18,17 +18,6 @@ namespace UnityEngine
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public float pixelsPerUnit { get; private set; }
-
-		/// The sprite's box in its own units, around the pivot (pivot given as 0..1 of the rect).
-		public Bounds bounds
-		{
-			get
-			{
-				Vector3 size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f);
-				Vector3 center = new Vector3((0.5f - m_pivot.x) * size.x, (0.5f - m_pivot.y) * size.y, 0f);
-				return new Bounds(center, size);
-			}
-		}
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{

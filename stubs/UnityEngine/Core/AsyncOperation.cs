@@ -11,7 +11,6 @@ namespace UnityEngine
 
 		public bool isDone { get; private set; }
 		public float progress { get; internal set; }
-		public int priority { get; set; }
 		public bool allowSceneActivation { get; set; } = true;
 
 		public event Action<AsyncOperation> completed

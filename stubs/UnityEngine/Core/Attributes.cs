@@ -47,7 +47,6 @@ namespace UnityEngine
 		public readonly int minLines;
 		public readonly int maxLines;
 		public TextAreaAttribute() { minLines = 3; maxLines = 3; }
-		public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
 	}
 
 	[AttributeUsage(AttributeTargets.All)]
@@ -55,7 +54,6 @@ namespace UnityEngine
 	{
 		public readonly bool showAlpha;
 		public readonly bool hdr;
-		public ColorUsageAttribute(bool showAlpha) { this.showAlpha = showAlpha; }
 		public ColorUsageAttribute(bool showAlpha, bool hdr) { this.showAlpha = showAlpha; this.hdr = hdr; }
 	}
 
@@ -67,7 +65,6 @@ namespace UnityEngine
 		public Type m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
@@ -92,6 +89,5 @@ namespace UnityEngine.Serialization
 	{
 		readonly string m_oldName;
 		public FormerlySerializedAsAttribute(string oldName) { m_oldName = oldName; }
-		public string oldName { get { return m_oldName; } }
 	}
 }

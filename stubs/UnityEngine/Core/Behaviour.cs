@@ -134,12 +134,6 @@ namespace UnityEngine
 
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.s_Invokes.Add(new DelayedCall(this, methodName, time, repeatRate)); }
 
-		public void CancelInvoke()
-		{
-			foreach (DelayedCall d in EngineLoop.s_Invokes.Where(d => d.m_Owner == this))
-				d.m_Cancelled = true;
-		}
-
 		public void CancelInvoke(string methodName)
 		{
 			foreach (DelayedCall d in EngineLoop.s_Invokes.Where(d => d.m_Owner == this && d.m_Method == methodName))

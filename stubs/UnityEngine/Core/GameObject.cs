@@ -60,8 +60,6 @@ namespace UnityEngine
 
 		public bool CompareTag(string tag) { return m_Tag == tag; }
 
-		public Scene scene { get { return new Scene(m_Transform.root.gameObject.m_Scene); } }
-
 		#region Activation
 		public bool activeSelf { get { return m_ActiveSelf; } }
 
@@ -123,10 +121,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return Live().OfType<T>().FirstOrDefault(); }
 		public Component GetComponent(Type type) { return Live().FirstOrDefault(type.IsInstanceOfType); }
-		public Component GetComponent(string type) { return Live().FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type); }
 		public T[] GetComponents<T>() { return Live().OfType<T>().ToArray(); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Live().OfType<T>()); }
-		public Component[] GetComponents(Type type) { return Live().Where(type.IsInstanceOfType).ToArray(); }
 
 		/// <summary>This object and its descendants, depth first, skipping inactive ones unless asked.</summary>
 		IEnumerable<GameObject> Descendants(bool includeInactive)
@@ -148,21 +143,13 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return Descendants(includeInactive).SelectMany(g => g.Live()).OfType<T>().FirstOrDefault(); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive) { return Descendants(includeInactive).SelectMany(g => g.Live()).FirstOrDefault(type.IsInstanceOfType); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Descendants(includeInactive).SelectMany(g => g.Live()).OfType<T>().ToArray(); }
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Descendants(includeInactive).SelectMany(g => g.Live()).Where(type.IsInstanceOfType).ToArray(); }
 		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
 		public T GetComponentInParent<T>(bool includeInactive) { return Ancestors(includeInactive).SelectMany(g => g.Live()).OfType<T>().FirstOrDefault(); }
-		public Component GetComponentInParent(Type type) { return Ancestors(false).SelectMany(g => g.Live()).FirstOrDefault(type.IsInstanceOfType); }
 		#endregion
 
 		#region Messages
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		/// <summary>Calls the method on every script of this object; like the engine, nothing is sent to an inactive object.</summary>

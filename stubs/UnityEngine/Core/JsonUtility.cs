@@ -18,28 +18,6 @@ namespace UnityEngine
 			ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
 		};
 
-		public static string ToJson(object obj) { return ToJson(obj, false); }
-
-		public static string ToJson(object obj, bool prettyPrint)
-		{
-			return obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
-		}
-
-		public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-
-		public static object FromJson(string json, Type type)
-		{
-			if (string.IsNullOrEmpty(json))
-				return null;
-			return JsonConvert.DeserializeObject(json, type, Settings);
-		}
-
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			if (!string.IsNullOrEmpty(json))
-				JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
-		}
-
 		sealed class FieldResolver : DefaultContractResolver
 		{
 			protected override List<MemberInfo> GetSerializableMembers(Type objectType)

@@ -13,8 +13,6 @@ namespace UnityEngine
 		Vector2 m_SizeDelta = new Vector2(100f, 100f);
 		Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
-		public enum Axis { Horizontal = 0, Vertical = 1 }
-
 		Rect ParentRect
 		{
 			get
@@ -121,14 +119,6 @@ namespace UnityEngine
 				Vector2 size = Vector2.Scale(ParentRect.size, m_AnchorMax - m_AnchorMin) + m_SizeDelta;
 				return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
 			}
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			int i = (int)axis;
-			Vector2 d = m_SizeDelta;
-			d[i] = size - ParentRect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-			sizeDelta = d;
 		}
 
 		/// <summary>Fills corners with bottom-left, top-left, top-right, bottom-right in world space.</summary>

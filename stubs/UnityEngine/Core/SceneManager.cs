@@ -34,14 +34,7 @@ namespace UnityEngine.SceneManagement
 		public int handle { get { return m_Data != null ? m_Data.m_Handle : 0; } }
 		public string name { get { return m_Data != null ? m_Data.m_Name : null; } }
 		public int buildIndex { get { return m_Data != null ? m_Data.m_BuildIndex : -1; } }
-		public bool isLoaded { get { return m_Data != null && m_Data.m_Loaded; } }
 		public bool IsValid() { return m_Data != null; }
-
-		public GameObject[] GetRootGameObjects()
-		{
-			SceneData d = m_Data;
-			return EngineLoop.LiveObjects().Where(g => g.transform.parent == null && g.m_Scene == d).ToArray();
-		}
 
 		public static bool operator ==(Scene a, Scene b) { return a.m_Data == b.m_Data; }
 		public static bool operator !=(Scene a, Scene b) { return a.m_Data != b.m_Data; }
@@ -88,8 +81,6 @@ namespace UnityEngine.SceneManagement
 
 		public static Scene GetSceneByName(string name) { return new Scene(s_Loaded.FirstOrDefault(s => s.m_Name == name)); }
 
-		public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
 		public static void LoadScene(int sceneBuildIndex) { LoadSceneAsync(sceneBuildIndex); }
 
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
@@ -107,19 +98,6 @@ namespace UnityEngine.SceneManagement
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			SceneOperation op = new SceneOperation(sceneName, mode, null);
-			s_Queue.Add(op);
-			EngineLoop.s_Operations.Add(op);
-			return op;
-		}
-
-		public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-
-		public static AsyncOperation UnloadSceneAsync(Scene scene)
-		{
-			SceneData d = s_Loaded.FirstOrDefault(s => s.m_Handle == scene.handle);
-			if (d == null)
-				return null;
-			SceneOperation op = new SceneOperation(d.m_Name, LoadSceneMode.Additive, d);
 			s_Queue.Add(op);
 			EngineLoop.s_Operations.Add(op);
 			return op;

@@ -28,7 +28,6 @@ namespace UnityEngine.Networking
 	public class UploadHandler
 	{
 		internal byte[] m_Data;
-		public byte[] data { get { return m_Data; } }
 		public string contentType { get; set; }
 	}
 
@@ -78,7 +77,6 @@ namespace UnityEngine.Networking
 		public bool isHttpError { get { return responseCode >= 400; } }
 		public long responseCode { get; private set; }
 
-		public UnityWebRequest() : this(null, kHttpVerbGET) { }
 		public UnityWebRequest(string url) : this(url, kHttpVerbGET) { }
 		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
@@ -89,36 +87,8 @@ namespace UnityEngine.Networking
 		}
 
 		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null); }
-		public static UnityWebRequest Head(string uri) { return new UnityWebRequest(uri, kHttpVerbHEAD); }
-
-		public static UnityWebRequest Post(string uri, string postData)
-		{
-			UploadHandler up = new UploadHandlerRaw(Encoding.UTF8.GetBytes(WebUtility.UrlEncode(postData ?? "")));
-			up.contentType = "application/x-www-form-urlencoded";
-			return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), up);
-		}
-
-		public static UnityWebRequest Post(string uri, WWWForm formData)
-		{
-			UploadHandler up = new UploadHandlerRaw(formData.data);
-			up.contentType = formData.headers["Content-Type"];
-			return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), up);
-		}
-
-		public static UnityWebRequest Put(string uri, string bodyData) { return Put(uri, Encoding.UTF8.GetBytes(bodyData ?? "")); }
-		public static UnityWebRequest Put(string uri, byte[] bodyData) { return new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData)); }
 
 		public void SetRequestHeader(string name, string value) { m_Headers[name] = value; }
-
-		public string GetResponseHeader(string name)
-		{
-			string v = null;
-			if (m_ResponseHeaders != null)
-				m_ResponseHeaders.TryGetValue(name, out v);
-			return v;
-		}
-
-		public Dictionary<string, string> GetResponseHeaders() { return m_ResponseHeaders; }
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
@@ -143,7 +113,6 @@ namespace UnityEngine.Networking
 			isDone = true;
 		}
 
-		public void Abort() { }
 		public void Dispose() { }
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's WWW and WWWForm (UnityEngine): the old download class, handing on to UnityWebRequest
-// (a GET, or a POST of the form or bytes). A coroutine can yield it until it is done; error stays null on success.
+// (a GET, or a POST of the form). A coroutine can yield it until it is done; error stays null on success.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -14,7 +14,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null, null) { }
 
 		WWW(string url, byte[] postData, Dictionary<string, string> headers, object unused)
 		{
@@ -28,10 +27,8 @@ namespace UnityEngine
 
 		public override bool keepWaiting { get { return !isDone; } }
 		public bool isDone { get { return m_Request.isDone; } }
-		public string url { get { return m_Request.url; } }
 		public string error { get { return string.IsNullOrEmpty(m_Request.error) ? null : m_Request.error; } }
 		public byte[] bytes { get { return m_Request.downloadHandler.data ?? new byte[0]; } }
-		public string text { get { return m_Request.downloadHandler.text ?? ""; } }
 
 		public void LoadImageIntoTexture(Texture2D texture)
 		{
@@ -51,7 +48,6 @@ namespace UnityEngine
 		readonly List<Tuple<string, byte[], string, string>> m_Files = new List<Tuple<string, byte[], string, string>>();
 
 		public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
 		{

@@ -45,26 +45,8 @@ namespace UnityEngine
 			}
 		}
 
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
 		[JsonIgnore]
 		public int length { get { return m_Keys.Length; } }
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-		public int AddKey(Keyframe key)
-		{
-			for (int i = 0; i < m_Keys.Length; i++)
-			{
-				if (m_Keys[i].time == key.time) return -1;
-			}
-			List<Keyframe> list = new List<Keyframe>(m_Keys);
-			int index = 0;
-			while (index < list.Count && list[index].time < key.time) index++;
-			list.Insert(index, key);
-			m_Keys = list.ToArray();
-			return index;
-		}
 
 		public float Evaluate(float time)
 		{
@@ -92,17 +74,6 @@ namespace UnityEngine
 			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
 			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
-
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-		{
-			return Linear(timeStart, value, timeEnd, value);
 		}
 	}
 }

@@ -16,18 +16,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = default(RaycastHit);
-			return false;
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-		{
-			hitInfo = default(RaycastHit);
-			return false;
-		}
-
 		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = default(RaycastHit);

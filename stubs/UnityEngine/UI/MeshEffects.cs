@@ -6,18 +6,6 @@ namespace UnityEngine.UI
 {
 	public abstract class BaseMeshEffect : UIBehaviour
 	{
-		private Graphic m_Graphic;
-
-		protected Graphic graphic
-		{
-			get
-			{
-				if (m_Graphic == null)
-					m_Graphic = GetComponent<Graphic>();
-				return m_Graphic;
-			}
-		}
-
 		public abstract void ModifyMesh(VertexHelper vh);
 	}
 
