@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's coroutine types (UnityEngine): Coroutine, YieldInstruction, WaitForSeconds,
-// WaitForSecondsRealtime, WaitForEndOfFrame, CustomYieldInstruction, WaitUntil and WaitWhile. A coroutine runs to
+// WaitForEndOfFrame, CustomYieldInstruction and WaitWhile. A coroutine runs to
 // its first yield when started, then the frame loop resumes it: yield null next frame, WaitForSeconds after that much
 // scaled time, WaitForEndOfFrame at the end of the frame, a nested IEnumerator (a CustomYieldInstruction is one) runs
 // in place, a Coroutine or AsyncOperation when it is done.
@@ -25,18 +25,6 @@ namespace UnityEngine
 		public object Current { get { return null; } }
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
-	}
-
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float m_End;
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_End; } }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public override bool keepWaiting { get { return !m_Predicate(); } }
 	}
 
 	public sealed class WaitWhile : CustomYieldInstruction

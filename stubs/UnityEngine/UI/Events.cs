@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UnityEngine.Events (UnityAction, UnityEvent and their generic forms):
+// Stand-in for the Unity engine's UnityEngine.Events (UnityAction, UnityEvent and their one-argument forms):
 // events keep a real list of listeners added from code and call them in order on Invoke.
 using System;
 using System.Collections.Generic;
@@ -7,9 +7,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	/// <summary>Listener list shared by every UnityEvent form.</summary>
 	[Serializable]
@@ -63,20 +60,5 @@ namespace UnityEngine.Events
 			foreach (Delegate d in Listeners())
 				((UnityAction<T0>)d)(arg0);
 		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-	{
 	}
 }
