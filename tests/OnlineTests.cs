@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using GameSparks.Api.Responses;
 using GameSparks.Server;
 using UnityEngine;
@@ -15,14 +14,8 @@ using Xunit;
 /// </summary>
 public class OnlineTests : GameTest
 {
-	const string GiftFolder = "OnlineTestsGifts";
-
 	public OnlineTests()
 	{
-		// The reward asset an autogift names ("ResourceGift" / "Hard Reward"), which the game loads with Resources.Load.
-		Directory.CreateDirectory(GiftPath);
-		File.WriteAllText(Path.Combine(GiftPath, "Hard Reward.json"), "{ \"$type\": \"ResourceReward\", \"key\": \"HARD_COIN\", \"resourceType\": \"HARD_COIN\" }");
-
 		GameSparksServer.Instance = new GameSparksServer();
 		GameFSM.gameData = new GameData();
 		GameFSM.userSaveGame = new UserLocalData();
@@ -42,7 +35,7 @@ public class OnlineTests : GameTest
 		clanExperience.neededExperience = new float[] { 100, 200, 400 };
 		game.prefabs.clanExperienceModule = clanExperience;
 		GiftManager gifts = EngineLoop.NewPrefab("GiftManager").AddComponent<GiftManager>();
-		gifts.giftTypes = new[] { new GiftManager.GiftType { id = "ResourceGift", resourcesFolder = GiftFolder } };
+		gifts.giftTypes = new[] { new GiftManager.GiftType { id = "ResourceGift", resourcesFolder = "Rewards" } };
 		game.prefabs.giftManager = gifts;
 		game.prefabs.InstantiatePrefabs(game);
 
@@ -58,10 +51,7 @@ public class OnlineTests : GameTest
 	{
 		GFFOnlineManager.Instance.Disconnect();
 		base.Dispose();
-		Directory.Delete(GiftPath, true);
 	}
-
-	static string GiftPath => Path.Combine(AppContext.BaseDirectory, "Resources", GiftFolder);
 
 	static void RunUntil(Func<bool> done)
 	{
