@@ -26,6 +26,8 @@
 //     { "$ref": "Child/Grandchild" } the GameObject at that path under this prefab's root ("" is the root), or its
 //                                     component of the field's type;
 //     null                           nothing.
+//   A UnityEvent field (a Button's "onClick", ...) holds the calls the editor wires to it: { "m_PersistentCalls": [
+//   { "target": { "$ref": "Path" }, "method": "OnClickX", "argument": "3" } ] } (UnityEngine/UI/Events.cs says how).
 // ScriptableObject: <path>.json (or .asset) holding its fields as above ("$asset" allowed), plus an optional
 //   "$type": "TypeName" naming its class. With "$type" it loads through Load(path), Load<BaseClass>(path) and
 //   LoadAll; without it only through Load<ConcreteClass>(path). Awake and OnEnable run after its fields are set.
