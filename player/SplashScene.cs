@@ -3,8 +3,8 @@ using UnityEngine;
 
 public static partial class Program
 {
-	/// <summary>What the Splash scene holds: the GameFSM object, with the prefabs its boot instantiates, and the
-	/// transition that covers the first load.</summary>
+	/// <summary>What the Splash scene holds: the GameFSM object (src/Resources/Splash/GameFSM.prefab.json, with the
+	/// manager prefabs its boot instantiates, src/Resources/Managers/) and the transition that covers the first load.</summary>
 	public static GameFSM CreateSplashScene()
 	{
 		GameObject transition = new GameObject("SplashToGameTransition", typeof(RectTransform));
@@ -12,33 +12,8 @@ public static partial class Program
 		transition.AddComponent<CanvasGroup>();
 		transition.AddComponent<SplashToGameTransition>();
 
-		GameObject root = new GameObject("GameFSM");
-		root.SetActive(false);
-		GameFSM game = root.AddComponent<GameFSM>();
-		root.AddComponent<SaveGameManager>();
-		root.AddComponent<OrbManager>();
-		root.AddComponent<DoNewVersionOperations>();
-		game.gameVersion = "v.2.9.0_2";
-		game.prefabs.resourcesManager = EngineLoop.NewPrefab("ResourcesManager").AddComponent<GFFResourcesManager>();
-		game.prefabs.timeManager = EngineLoop.NewPrefab("TimeManager").AddComponent<TimeManager>();
-		GameObject online = EngineLoop.NewPrefab("OnlineManager");
-		online.AddComponent<InternetConnectionChecker>();
-		online.AddComponent<GameSparksManager>();
-		game.prefabs.onlineManager = online.AddComponent<GFFOnlineManager>();
-		game.prefabs.gameSparksUnity = EngineLoop.NewPrefab("GameSparksUnity").AddComponent<GameSparksUnity>();
-		game.prefabs.qualitySettingsConfigurator = EngineLoop.NewPrefab("QualitySettingsConfigurator").AddComponent<QualitySettingsConfigurator>();
-		game.prefabs.liveEventManager = EngineLoop.NewPrefab("LiveEventManager").AddComponent<LiveEventManager>();
-		game.prefabs.liveEventContentDownloader = EngineLoop.NewPrefab("LiveEventContentDownloader").AddComponent<LiveEventContentDownloader>();
-		game.prefabs.singlePlayerEventsManager = EngineLoop.NewPrefab("SinglePlayerEventsManager").AddComponent<SinglePlayerEventsManager>();
-		GFFEquipableItemManager itemManager = EngineLoop.NewPrefab("EquipableItemManager").AddComponent<GFFEquipableItemManager>();
-		itemManager.forgeWildCardItem = Resources.Load<EquipableItemPrefab>("EquipableItems/SCRAP/ForgeWildCard");
-		game.prefabs.itemManager = itemManager;
-		game.prefabs.gladiatorManager = EngineLoop.NewPrefab("FighterManager").AddComponent<FighterManager>();
-		game.prefabs.eventTracker = EngineLoop.NewPrefab("EventTracker").AddComponent<EventTracker>();
-		game.prefabs.chestRewardGenerator = EngineLoop.NewPrefab("ChestRewardGenerator").AddComponent<ChestRewardGenerator>();
-		game.prefabs.achievementsManager = EngineLoop.NewPrefab("AchievementsManager").AddComponent<AchievementsManager>();
-		game.prefabs.hardCoinsSavingsController = EngineLoop.NewPrefab("HardCoinsSavingsController").AddComponent<HardCoinsSavingsController>();
-		root.SetActive(true);
+		GameFSM game = Object.Instantiate(Resources.Load<GameFSM>("Splash/GameFSM"));
+		game.name = "GameFSM";
 		return game;
 	}
 }
