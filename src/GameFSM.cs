@@ -182,13 +182,14 @@ public partial class GameFSM : MonoBehaviour
 
 	/// <summary>
 	/// Only the machine is built here; the boot runs from Start, so the fields set on this
-	/// component after it was added are in place.
+	/// component after it was added are in place. The copy a reload of the first scene brings goes
+	/// at once, before its other components wake and take over their singletons or it starts a boot.
 	/// </summary>
 	void Awake()
 	{
 		if (Instance != null && Instance != this)
 		{
-			Destroy(gameObject);
+			DestroyImmediate(gameObject);
 			return;
 		}
 
@@ -331,6 +332,18 @@ public partial class GameFSM : MonoBehaviour
 		initSuccess = true;
 		SetInitializationProgress(1f);
 
+		// After a restart the transition that brought the first scene back may still be fading out;
+		// the city loads the frame after it ended, once it and its loader are gone.
+		if (!SceneLoader.CanLoad())
+		{
+			while (!SceneLoader.CanLoad())
+			{
+				yield return null;
+			}
+
+			yield return null;
+		}
+
 		GoToCityScene();
 	}
 
@@ -372,6 +385,11 @@ public partial class GameFSM : MonoBehaviour
 		if (QualitySettingsConfigurator.Instance != null)
 		{
 			QualitySettingsConfigurator.Instance.Initialize();
+		}
+
+		if (ShopManager.Instance != null)
+		{
+			ShopManager.Instance.Init();
 		}
 
 		if (SegmentsBoard.Instance != null)

@@ -94,6 +94,7 @@ public class QualitySettingsConfigurator : MonoBehaviour
         resolutionMultiplier = 1;
 
         instance = this;
+        DontDestroyOnLoad(gameObject);
 
         // Assigning through Instance returns the field just set, so this line leaves it unchanged.
         instance = Instance;
