@@ -3,8 +3,8 @@ using UnityEngine;
 
 public static partial class Program
 {
-	/// <summary>What the City scene holds for CityManager: the grid, the city's camera, the task manager and the
-	/// CityManager object with the prefabs it instantiates.</summary>
+	/// <summary>What the City scene holds for CityManager: the grid, the city's camera, the task manager, the HUD's
+	/// factory (it loads the CityHud prefab) and the CityManager object with the prefabs it instantiates.</summary>
 	public static CityManager CreateCityScene()
 	{
 		GameObject gridObject = new GameObject("Grid");
@@ -21,6 +21,7 @@ public static partial class Program
 		camera.AddComponent<CameraBehaviour>();
 
 		new GameObject("TaskManager").AddComponent<GFFTaskManager>();
+		new GameObject("CityHudFactory").AddComponent<CityHudFactory>();
 
 		GameObject root = new GameObject("CityManager");
 		root.SetActive(false);

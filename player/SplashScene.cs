@@ -38,6 +38,12 @@ public static partial class Program
 		game.prefabs.chestRewardGenerator = EngineLoop.NewPrefab("ChestRewardGenerator").AddComponent<ChestRewardGenerator>();
 		game.prefabs.achievementsManager = EngineLoop.NewPrefab("AchievementsManager").AddComponent<AchievementsManager>();
 		game.prefabs.hardCoinsSavingsController = EngineLoop.NewPrefab("HardCoinsSavingsController").AddComponent<HardCoinsSavingsController>();
+		game.prefabs.shop = EngineLoop.NewPrefab("Shop").AddComponent<GFFShopManager>();
+		game.prefabs.segmentsBoard = EngineLoop.NewPrefab("SegmentsBoard").AddComponent<SegmentsBoard>();
+		game.prefabs.shopOffers = EngineLoop.NewPrefab("ShopOffers").AddComponent<ShopOffersManager>();
+		game.prefabs.clanWarsManager = EngineLoop.NewPrefab("ClanWars").AddComponent<ClanWarsManager>();
+		game.prefabs.boosterManager = EngineLoop.NewPrefab("Booster").AddComponent<BoosterManager>();
+		game.prefabs.cityExperienceModule = EngineLoop.NewPrefab("CityXp").AddComponent<TableExperienceModule>();
 		root.SetActive(true);
 		return game;
 	}

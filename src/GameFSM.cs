@@ -378,6 +378,11 @@ public partial class GameFSM : MonoBehaviour
 		{
 			SegmentsBoard.Instance.Init();
 		}
+
+		if (ShopManager.Instance != null)
+		{
+			ShopManager.Instance.Init();
+		}
 	}
 
 	/// <summary>
