@@ -113,7 +113,16 @@ public partial class GameData
 			return false;
 		}
 
-		byte[] bytes = Convert.FromBase64String(_base64);
+		byte[] bytes;
+		try
+		{
+			bytes = Convert.FromBase64String(_base64);
+		}
+		catch (FormatException)
+		{
+			return false;
+		}
+
 		bool hasErrors;
 		GameData loaded = GFFSerializator<GameData>.TryToDeserialize(bytes, out hasErrors, ConversionMode.Compressed);
 
