@@ -387,14 +387,14 @@ public partial class GameFSM : MonoBehaviour
 			QualitySettingsConfigurator.Instance.Initialize();
 		}
 
-		if (ShopManager.Instance != null)
-		{
-			ShopManager.Instance.Init();
-		}
-
 		if (SegmentsBoard.Instance != null)
 		{
 			SegmentsBoard.Instance.Init();
+		}
+
+		if (ShopManager.Instance != null)
+		{
+			ShopManager.Instance.Init();
 		}
 	}
 
