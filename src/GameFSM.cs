@@ -348,7 +348,8 @@ public partial class GameFSM : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Saves are read from disk on every boot; with no file a new game and new user are made.
+	/// Saves are read from disk on every boot; with no file a new game and new user are made. The
+	/// texts of the saved language (the device's on a first run) are loaded.
 	/// </summary>
 	private void LoadSaves()
 	{
@@ -358,6 +359,7 @@ public partial class GameFSM : MonoBehaviour
 
 		FirstExecution = !userSaveGame.user.hasEverBeenSaved;
 		userSaveGame.user.OnLoad();
+		LocalizationManager.getInstance().LoadLanguageV2(userSaveGame.language);
 	}
 
 	/// <summary>
