@@ -74,9 +74,7 @@ public class ItemsAndCityTests : GameTest
 	{
 		ToCity();
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
-		AchievementMission mission = AchievementMission._Constructor("GOLD_ACHIEVEMENT", "GOLD_TITLE", "GOLD_DESC", AchievementMission.GLOBAL_DIFFICULTY.BASIC, 300f, 1000f);
-		mission.rewards[0] = new RewardCollection(Resources.Load<RewardSO>("Rewards/Gold Reward")) { quantity = 50 };
-		AchievementsManager.Instance.missions.Add(mission);
+		AchievementMission mission = AchievementsManager.Instance.missions.Single(m => m.achievementUniqueId == "GOLD_ACHIEVEMENT");
 		List<AchievementMission> unlocked = new List<AchievementMission>();
 		AchievementsManager.Instance.AchievementUnlockedEvent += unlocked.Add;
 		AchievementsDataModel saved = AchievementsManager.Instance.SavedData;

@@ -7,10 +7,10 @@ using Xunit;
 
 /// <summary>
 /// The online jobs through the game's own GFFOnlineManager / GameSparksManager / OnlineMessagesController / Clan,
-/// answered by the GameSparks server stand-in. Each test gets a new server; the online objects are made by the
-/// boot's own PrefabForInstantiate.InstantiatePrefabs, then the connection check, Init and the device login run as
-/// GameFSM's online initialisation runs them. Players are told apart by the device id kept in the save
-/// (GameData's unique device id); logging in again with another id on the same connection switches the player.
+/// answered by the GameSparks server stand-in. Each test gets a new server and boots to the city (Program.Run), which
+/// makes the online objects from the Splash scene's shipped prefabs and logs in. Players are told apart by the device
+/// id kept in the save (GameData's unique device id); logging in again with another id on the same connection
+/// switches the player.
 /// </summary>
 public class OnlineTests : GameTest
 {
@@ -18,33 +18,10 @@ public class OnlineTests : GameTest
 	{
 		GameSparksServer.Instance = new GameSparksServer();
 		GameFSM.gameData = new GameData();
-		GameFSM.userSaveGame = new UserLocalData();
 		Clan.Current = null;
-
-		// GameFSM holds the prefabs and the password; its own boot (Start) is kept from running.
-		GameFSM game = new GameObject("GameFSM").AddComponent<GameFSM>();
-		game.enabled = false;
-		game.gamePWD = "-pwd";
-		GameObject online = EngineLoop.NewPrefab("OnlineManager");
-		online.AddComponent<InternetConnectionChecker>();
-		online.AddComponent<GameSparksManager>();
-		game.prefabs.onlineManager = online.AddComponent<GFFOnlineManager>();
-		game.prefabs.onlineMessagesController = EngineLoop.NewPrefab("OnlineMessagesController").AddComponent<OnlineMessagesController>();
-		game.prefabs.gameSparksUnity = EngineLoop.NewPrefab("GameSparksUnity").AddComponent<GameSparksUnity>();
-		TableExperienceModule clanExperience = EngineLoop.NewPrefab("ClanExperienceModule").AddComponent<TableExperienceModule>();
-		clanExperience.neededExperience = new float[] { 100, 200, 400 };
-		game.prefabs.clanExperienceModule = clanExperience;
-		GiftManager gifts = EngineLoop.NewPrefab("GiftManager").AddComponent<GiftManager>();
-		gifts.giftTypes = new[] { new GiftManager.GiftType { id = "ResourceGift", resourcesFolder = "Rewards" } };
-		game.prefabs.giftManager = gifts;
-		game.prefabs.InstantiatePrefabs(game);
-
-		GFFOnlineManager onlineManager = GFFOnlineManager.Instance;
-		RunUntil(() => onlineManager.internetConnectionChecker.Initialized);
-		bool? initialized = null;
-		onlineManager.Init(ok => initialized = ok);
-		RunUntil(() => initialized != null);
-		Assert.True(initialized);
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		Assert.True(GFFOnlineManager.Instance.IsReady());
 	}
 
 	public override void Dispose()
@@ -81,7 +58,7 @@ public class OnlineTests : GameTest
 	static string CreateClan(string name, bool isOpen)
 	{
 		(string id, bool ok)? created = null;
-		GFFOnlineManager.Instance.CreateClan(name, "For Sparta", "banner", isOpen, 0, "en", (id, ok) => created = (id, ok));
+		GFFOnlineManager.Instance.CreateClan(name, "For Sparta", new ClanBanner().ToBase64(), isOpen, 0, "en", (id, ok) => created = (id, ok));
 		RunUntil(() => created != null);
 		Assert.True(created.Value.ok);
 		return created.Value.id;
