@@ -32,6 +32,7 @@ public class SplashTests : GameTest
 			{ "thumbnails", ThumbnailManager.Instance }, { "images", ImageDownloader.Instance }, { "crash", CrashControl.Instance },
 			{ "quality", QualitySettingsConfigurator.Instance }, { "notifications", LocalNotificationsManager.Instance },
 			{ "save", SaveGameManager.Instance }, { "orbs", OrbManager.Instance }, { "helpshift", GameFSM.Instance.HelpShiftProperty },
+			{ "firebase", FireBaseGeneralManager.Instance }, { "eventSystem", UnityEngine.EventSystems.EventSystem.current },
 		};
 		Assert.Empty(managers.Where(m => m.Value == null).Select(m => m.Key));
 		PrefabForInstantiate shipped = Resources.Load<GameFSM>("Splash/GameFSM").prefabs, prefabs = GameFSM.Instance.prefabs;
