@@ -76,12 +76,12 @@ public partial class GameSparksManager : MonoBehaviour {
                 team.xp = t.GetIntSafe ("xp") ?? 0;
                 var orders = t.GetGSData ("orders");
                 if (orders != null) {
-                  // Orders come as an object keyed by arbitrary strings rather than a list. Every
-                  // value is cast to GSData, so a non-object value would throw inside the response
-                  // handler. Order follows dictionary enumeration, not server order.
+                  // Orders come as an object keyed by arbitrary strings rather than a list; a value
+                  // that is not an object is skipped. Order follows dictionary enumeration, not
+                  // server order.
                   Dictionary<string, object> orderBasedata = (Dictionary<string,object>)orders.BaseData;
                   foreach (var orderKey in orderBasedata.Keys) {
-                    GSData order = (GSData)orderBasedata [orderKey];
+                    GSData order = orders.GetGSData (orderKey);
                     if (order != null) {
                       ClanWarDetails.WarOrder orderData = new ClanWarDetails.WarOrder ();
                       orderData.playerId = order.GetString ("playerId");
