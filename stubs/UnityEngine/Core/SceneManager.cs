@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's UnityEngine.SceneManagement (Scene, SceneManager, LoadSceneMode). Scenes are loaded by
 // name; their files are engine data and are not written here, so a loaded scene holds what code creates in it (for
 // example from a sceneLoaded handler). A load happens at the start of the next frame: a Single load destroys every
-// object not kept by DontDestroyOnLoad, then activeSceneChanged and sceneLoaded fire. The start is in scene "Splash".
+// object not kept by DontDestroyOnLoad, then activeSceneChanged and sceneLoaded fire, then the
+// OnLevelWasLoaded message reaches every active behaviour. The start is in scene "Splash".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -162,9 +163,22 @@ namespace UnityEngine.SceneManagement
 						SetActive(scene);
 					}
 					Raise(() => sceneLoaded?.Invoke(new Scene(scene), m_Mode));
+					if (m_Mode == LoadSceneMode.Single)
+						SendLevelWasLoaded(scene.m_BuildIndex);
 				}
 				Finish();
 				return true;
+			}
+
+			/// <summary>The engine's OnLevelWasLoaded(int) message, to every active behaviour once a scene is loaded.</summary>
+			static void SendLevelWasLoaded(int buildIndex)
+			{
+				foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>())
+				{
+					System.Reflection.MethodInfo m = Messages.Find(mb.GetType(), "OnLevelWasLoaded");
+					if (m != null && m.GetParameters().Length == 1)
+						Messages.Call(mb, m, new object[] { buildIndex });
+				}
 			}
 
 			static void SetActive(SceneData scene)
