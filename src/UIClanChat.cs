@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Clan chat panel: the clan's messages shown through a pooled scroller, fetched from the server
-/// the first time the chat opens, plus the orb donation panel opened from orb requests.
+/// the first time the chat opens and kept up by the messages pushed to the clan, the message field that sends one,
+/// plus the orb donation panel opened from orb requests.
 /// </summary>
 public class UIClanChat : MonoBehaviour
 {
@@ -13,6 +15,8 @@ public class UIClanChat : MonoBehaviour
 	public UIScrollRect scroller;
 	public UIDonateOrbs donatePanel;
 	public RebornButton closeButton;
+	public InputField messageInput;
+	public RebornButton sendButton;
 
 	private List<ClanMessage> scrollerMessages = new List<ClanMessage>();
 
@@ -33,11 +37,28 @@ public class UIClanChat : MonoBehaviour
 	/// </summary>
 	public bool HasHistory { get; private set; }
 
+	private void Awake()
+	{
+		GFFOnlineManager.Instance.AddClanChatCallback(OnClanMessage);
+	}
+
+	private void OnDestroy()
+	{
+		if (GFFOnlineManager.Instance != null)
+		{
+			GFFOnlineManager.Instance.RemoveClanChatCallback(OnClanMessage);
+		}
+	}
+
 	private void OnEnable()
 	{
 		if (closeButton != null)
 		{
 			closeButton.OnClickEvent += OnCloseClicked;
+		}
+		if (sendButton != null)
+		{
+			sendButton.OnClickEvent += OnSendClicked;
 		}
 	}
 
@@ -46,6 +67,10 @@ public class UIClanChat : MonoBehaviour
 		if (closeButton != null)
 		{
 			closeButton.OnClickEvent -= OnCloseClicked;
+		}
+		if (sendButton != null)
+		{
+			sendButton.OnClickEvent -= OnSendClicked;
 		}
 	}
 
@@ -126,8 +151,38 @@ public class UIClanChat : MonoBehaviour
 	{
 		if (scroller != null && IsOpen)
 		{
-			scroller.SetNumberOfItems(scrollerMessages.Count);
+			scroller.ItemCount = scrollerMessages.Count;
+			scroller.RefreshContent();
 		}
+	}
+
+	/// <summary>
+	/// A message pushed to the clan (one this player sent too) joins the history once it has been read.
+	/// </summary>
+	private void OnClanMessage(ClanMessage _message)
+	{
+		if (HasHistory && !scrollerMessages.Exists(x => x.MessageId == _message.MessageId))
+		{
+			scrollerMessages.Add(_message);
+			RefreshScroller();
+		}
+	}
+
+	/// <summary>
+	/// Sends the typed message to the clan's chat; an empty one is not sent.
+	/// </summary>
+	private void OnSendClicked(GameObject _source)
+	{
+		if (!Clan.HasClan || string.IsNullOrEmpty(messageInput.text))
+			return;
+
+		GFFOnlineManager.Instance.SendClanChat(Clan.Current.teamId, messageInput.text, (bool _success) =>
+		{
+			if (_success && this != null)
+			{
+				messageInput.text = string.Empty;
+			}
+		});
 	}
 
 	private void OnCloseClicked(GameObject _source)

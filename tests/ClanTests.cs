@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameSparks.Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Players on devices of their own, each booting the game (Program.Run) on its own data folder: its device id (the
+/// account the server stand-in knows it by) and PlayerPrefs. The game reads its save folder once a process
+/// (LocalSaveGame), so the saves of a device whose game is closed are put aside until it opens again, as the phone
+/// keeps them. The server stand-in is new for each test and keeps its data beside the devices.
+/// </summary>
+public abstract class OnlinePlayersTest : GameTest
+{
+	string playing;
+
+	protected OnlinePlayersTest()
+	{
+		// The save folder is the data folder for every kind of save, however the tests are ordered.
+		LocalSaveGame<GameData>.GetSaveFolderRoot();
+		LocalSaveGame<UserLocalData>.GetSaveFolderRoot();
+		LocalSaveGame<MatchResult>.GetSaveFolderRoot();
+		LocalSaveGame<OnlineTaskManagerData>.GetSaveFolderRoot();
+		LocalSaveGame<UserAnalyticsData>.GetSaveFolderRoot();
+		GameSparksServer.Instance = new GameSparksServer(Path.Combine(DataPath, "server"));
+	}
+
+	public override void Dispose()
+	{
+		if (GFFOnlineManager.Instance != null)
+		{
+			GFFOnlineManager.Instance.Disconnect();
+		}
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+		base.Dispose();
+	}
+
+	static string Device(string _name)
+	{
+		return Path.Combine(DataPath, "device-" + _name);
+	}
+
+	static void MoveFiles(string _from, string _to)
+	{
+		Directory.CreateDirectory(_to);
+		foreach (string file in Directory.GetFiles(_from))
+		{
+			File.Move(file, Path.Combine(_to, Path.GetFileName(file)), true);
+		}
+	}
+
+	/// <summary>Closes the game on the device that plays (its saves kept) and opens it on the named one, which boots
+	/// to the city online: a new device makes, registers and saves a new game. Gives the player's id.</summary>
+	protected string PlayOn(string _device)
+	{
+		if (playing != null)
+		{
+			RunUntil(() => !SaveGameManager.Instance.IsSaving);
+			SaveGameManager.Instance.ForceLocalSave();
+			RunUntil(() => !SaveGameManager.Instance.IsSaving);
+			GFFOnlineManager.Instance.Disconnect();
+			EngineLoop.Reset();
+			MoveFiles(DataPath, Path.Combine(Device(playing), "saves"));
+		}
+		if (Directory.Exists(Path.Combine(Device(_device), "saves")))
+		{
+			MoveFiles(Path.Combine(Device(_device), "saves"), DataPath);
+		}
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Device(_device));
+		playing = _device;
+		// A new process: no save is loaded, no clan known, no window open.
+		GameFSM.gameData = new GameData();
+		Clan.Current = null;
+		GameFSM.userSaveGame = null;
+		GameFSM.gameData = null;
+		SceneLoader.ForceCanLoad();
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		RunUntil(() => GFFOnlineManager.Instance.IsReady() && !string.IsNullOrEmpty(GameFSM.userSaveGame.GetUserInfo().GetUserId(false)));
+		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+	}
+
+	protected static void RunUntil(Func<bool> _done, int _frames = 600)
+	{
+		EngineLoop.RunUntil(_done, _frames);
+		Assert.True(_done());
+	}
+
+	protected static void Frames(int _count)
+	{
+		for (int i = 0; i < _count; i++)
+		{
+			EngineLoop.Step();
+		}
+	}
+
+	protected static void Click(Component _button)
+	{
+		_button.GetComponent<Button>().onClick.Invoke();
+	}
+
+	protected static T Find<T>(Component _root, string _path) where T : Component
+	{
+		return _root.transform.Find(_path).GetComponent<T>();
+	}
+}
+
+/// <summary>
+/// The clans (jobs 36-41) through the clan window, the clan chat and the clan ranking of the city HUD, as the players
+/// tap them, against the server stand-in.
+/// </summary>
+public class ClanTests : OnlinePlayersTest
+{
+	static ClanWindow OpenClanWindow()
+	{
+		ClanWindow window = CityHud.Instance.clanWindow;
+		// What the clan building's button opens (CityHud.OpenSpecialBuildingWindow); its refresh of the player's clan
+		// answers in the next frames.
+		window.Open((Building)null);
+		Frames(5);
+		return window;
+	}
+
+	static T Content<T>(ClanWindow _window) where T : ClanWindowBaseContent
+	{
+		RunUntil(() => _window.mainContent.GetComponentInChildren<T>() != null);
+		return _window.mainContent.GetComponentInChildren<T>();
+	}
+
+	static ClanWindowCreateContent CreateClan(string _name, string _description, bool _open)
+	{
+		ClanWindow window = OpenClanWindow();
+		Click(window.createButton);
+		ClanWindowCreateContent create = Content<ClanWindowCreateContent>(window);
+		Find<InputField>(create, "CreateClanWindow/Name").text = _name;
+		Find<InputField>(create, "CreateClanWindow/Description").text = _description;
+		if (!_open)
+		{
+			Click(Find<RebornButton>(create, "CreateClanWindow/Permission/Next"));
+		}
+		EngineLoop.Step();
+		Click(create.createClanButton);
+		RunUntil(() => Clan.HasClan);
+		return create;
+	}
+
+	[Fact]
+	public void AClanIsCreatedFromTheCreateContentThenEdited()
+	{
+		PlayOn("A");
+		ClanWindow window = OpenClanWindow();
+		Click(window.createButton);
+		ClanWindowCreateContent create = Content<ClanWindowCreateContent>(window);
+		EngineLoop.Step();
+		Assert.False(create.createClanButton.interactable);
+
+		// The banner: the flag editor's next pattern, saved back to the create content.
+		Click(create.editFlagButton);
+		ClanFlagEditorWindow editor = create.flagEditor;
+		Click(editor.patternModel.nextColor);
+		string banner = editor.bannerData.ToBase64();
+		Click(editor.saveChangesButton);
+		Find<InputField>(create, "CreateClanWindow/Name").text = "Spartans";
+		EngineLoop.Step();
+		Assert.False(create.createClanButton.interactable);
+		Find<InputField>(create, "CreateClanWindow/Description").text = "For Sparta";
+		EngineLoop.Step();
+		Assert.True(create.createClanButton.interactable);
+		Click(create.createClanButton);
+		RunUntil(() => Clan.HasClan && window.windowState == ClanWindow.WindowState.MYCLANSTATE);
+		Assert.Equal(("Spartans", "For Sparta", banner), (Clan.Current.teamName, Clan.Current.description, Clan.Current.bannerBase64));
+
+		ClanWindowMyClanContent mine = Content<ClanWindowMyClanContent>(window);
+		RunUntil(() => mine.content.activeSelf);
+		Assert.Equal("Spartans", mine.clanName.text);
+		Click(mine.editClanButton);
+		ClanWindowCreateContent edit = Content<ClanWindowCreateContent>(window);
+		Find<InputField>(edit, "CreateClanWindow/Name").text = "Spartans of Leonidas";
+		Click(edit.applyChangeButton);
+		RunUntil(() => Clan.Current.teamName == "Spartans of Leonidas");
+		Assert.Equal("For Sparta", Clan.Current.description);
+	}
+}
