@@ -320,6 +320,12 @@ namespace UnityEngine
 				return members;
 			}
 
+			/// <summary>A component's fields are set as an object's, also on a Transform (which lists its children).</summary>
+			protected override JsonContract CreateContract(Type objectType)
+			{
+				return typeof(Component).IsAssignableFrom(objectType) ? CreateObjectContract(objectType) : base.CreateContract(objectType);
+			}
+
 			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
 			{
 				JsonProperty p = base.CreateProperty(member, memberSerialization);
