@@ -441,6 +441,14 @@ public partial class GameFSM : MonoBehaviour
 				{
 					yield return StartCoroutine(Login(onlineManager));
 				}
+
+				if (onlineManager.IsReady())
+				{
+					// The player's clan is known from the login on; the clan war starts from it once it is read.
+					Clan.RequestRunning = true;
+					Clan.GetMyClan((bool _success) => Clan.RequestRunning = false);
+					ClanWarsManager.Instance.Initialize();
+				}
 			}
 		}
 
