@@ -9,6 +9,11 @@ public class UIScrollerItem : MonoBehaviour, IItemEventListener
 {
 	private RectTransform m_rectTransform;
 	private int m_index = -1;
+	/// <summary>
+	/// The size the scroller last heard of; a row's size is reported when it changes, as the engine reports a
+	/// rect's dimension change.
+	/// </summary>
+	private Vector2 m_reportedSize;
 	private bool m_isSelected;
 	private bool m_isExpanded;
 
@@ -46,6 +51,7 @@ public class UIScrollerItem : MonoBehaviour, IItemEventListener
 
 	protected virtual void Awake()
 	{
+		m_reportedSize = RectTransform.sizeDelta;
 		Setup();
 	}
 
@@ -111,15 +117,19 @@ public class UIScrollerItem : MonoBehaviour, IItemEventListener
 
 	/// <summary>
 	/// Subclasses fill the row for the new index (and may resize it) before calling the base,
-	/// which tells the scroller to lay out the rows after it.
+	/// which tells the scroller to lay out the rows after it when the row's size changed.
 	/// </summary>
 	protected virtual void OnIndexChanged(int index)
 	{
-		OnDimensionsChanged();
+		if (RectTransform.sizeDelta != m_reportedSize)
+		{
+			OnDimensionsChanged();
+		}
 	}
 
 	private void OnDimensionsChanged()
 	{
+		m_reportedSize = RectTransform.sizeDelta;
 		if (m_dimensionChangedCallback != null)
 		{
 			m_dimensionChangedCallback(this);
