@@ -183,4 +183,108 @@ public class ClanTests : OnlinePlayersTest
 		RunUntil(() => Clan.Current.teamName == "Spartans of Leonidas");
 		Assert.Equal("For Sparta", Clan.Current.description);
 	}
+
+	static UIClanChat OpenChat()
+	{
+		RunUntil(() => CityHud.Instance.chatButton.gameObject.activeInHierarchy);
+		Click(CityHud.Instance.chatButton.button);
+		UIClanChat chat = CityHud.Instance.uiClanChat;
+		RunUntil(() => chat.HasHistory);
+		Frames(2);
+		return chat;
+	}
+
+	/// <summary>The chat's rows the scroller shows.</summary>
+	static List<UIClanChatTemplate> ChatRows(UIClanChat _chat)
+	{
+		return _chat.scroller.Content.GetComponentsInChildren<UIClanChatTemplate>().Where(r => r.Index >= 0).ToList();
+	}
+
+	static ClanWindowJoinClanTemplate FindClanRow(string _name)
+	{
+		ClanWindow window = OpenClanWindow();
+		ClanWindowJoinContent join = Content<ClanWindowJoinContent>(window);
+		// The list of every clan comes first.
+		Frames(3);
+		Find<InputField>(join, "SearchField").text = _name;
+		Click(join.searchButton);
+		Frames(3);
+		return join.GetComponentsInChildren<ClanWindowJoinClanTemplate>().Single(r => r.clanName.text == _name);
+	}
+
+	[Fact]
+	public void ASecondPlayerFindsAClosedClanAsksToJoinAndTheMasterAcceptsTheRequest()
+	{
+		string joiner = PlayOn("B");
+		string master = PlayOn("A");
+		CreateClan("Closed", "Ask first", false);
+		Assert.False(Clan.Current.isOpen);
+
+		PlayOn("B");
+		ClanWindowJoinClanTemplate row = FindClanRow("Closed");
+		Assert.Equal("1 / 50", row.clanMembers.text);
+		Click(row.joinButton.joinButton);
+		RunUntil(() => row.joinButton.joinButtonText.GetComponent<Text>().text == RebornLocalization.Get("_CLAN_PENDING"));
+		Assert.False(Clan.HasClan);
+
+		// The master sees the request in the clan's chat, its row with the asker, and accepts it there.
+		PlayOn("A");
+		UIClanChat chat = OpenChat();
+		UIClanMember request = ChatRows(chat).Select(r => r.GetComponentInChildren<UIClanMember>()).Single(m => m != null);
+		Assert.Equal(joiner, request.PlayerId);
+		Click(Find<Button>(request, "Buttons/AcceptButton"));
+		RunUntil(() => !Find<Button>(request, "Buttons/AcceptButton").gameObject.activeSelf);
+
+		PlayOn("B");
+		Assert.True(Clan.HasClan);
+		Assert.Equal(new[] { master, joiner }, Clan.Current.members.ConvertAll(m => m.id));
+	}
+
+	[Fact]
+	public void AMessageSentInTheChatIsReadByTheOtherMember()
+	{
+		PlayOn("B");
+		PlayOn("A");
+		CreateClan("Spartans", "For Sparta", true);
+		PlayOn("B");
+		Click(FindClanRow("Spartans").joinButton.joinButton);
+		RunUntil(() => Clan.HasClan);
+
+		UIClanChat chat = OpenChat();
+		chat.messageInput.text = "Ave!";
+		Click(chat.sendButton);
+		RunUntil(() => chat.ScrollerMessages.Any(m => m.Message == "Ave!"));
+		Assert.Equal(string.Empty, chat.messageInput.text);
+
+		PlayOn("A");
+		chat = OpenChat();
+		ChatSimpleMessage read = ChatRows(chat).Select(r => r.GetComponentInChildren<ChatSimpleMessage>()).Single(m => m != null);
+		Assert.Equal(("Ave!", GameSparksServer.Instance.Players.Single(p => p.Id != GameFSM.userSaveGame.GetUserInfo().GetUserId(false)).DisplayName),
+			(read.message.text, read.playerName.text));
+	}
+
+	[Fact]
+	public void TheClanRankingListsTheClansByTheirMembersFame()
+	{
+		PlayOn("B");
+		CreateClan("Small", "Few", true);
+		PlayOn("A");
+		CreateClan("Great", "Many", true);
+		// The fame of the player's matches, kept in the save the game uploads.
+		GameFSM.userSaveGame.GetUserInfo().AddFame(300);
+		SaveGameManager.Instance.SaveGameAndUpload("test");
+		RunUntil(() => !SaveGameManager.Instance.IsSaving);
+		Frames(5);
+
+		ClanWindow window = OpenClanWindow();
+		ClanWindowMyClanContent mine = Content<ClanWindowMyClanContent>(window);
+		RunUntil(() => mine.content.activeSelf);
+		Click(mine.goToRankingButton);
+		GFFClanRankingWindows ranking = CityHud.Instance.clanRankingWindow;
+		Assert.True(ranking.IsOpened);
+		RunUntil(() => ranking.gridTransform.GetComponentsInChildren<UIClanOverview>().Length == 2);
+		List<string> rows = ranking.gridTransform.GetComponentsInChildren<UIClanOverview>()
+			.Select(r => Find<Text>(r, "Ranking").text + " " + Find<Text>(r, "Name").text + " " + Find<Text>(r, "Fame").text).ToList();
+		Assert.Equal(new[] { "1 Great 300", "2 Small 0" }, rows);
+	}
 }
