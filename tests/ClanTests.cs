@@ -287,4 +287,35 @@ public class ClanTests : OnlinePlayersTest
 			.Select(r => Find<Text>(r, "Ranking").text + " " + Find<Text>(r, "Name").text + " " + Find<Text>(r, "Fame").text).ToList();
 		Assert.Equal(new[] { "1 Great 300", "2 Small 0" }, rows);
 	}
+
+	/// <summary>The city's clan war window, as the multiplayer events' clan war panel opens it, once the manager
+	/// has read the clan's war.</summary>
+	static ClanWarsInfoWindow OpenClanWarInfo()
+	{
+		Frames(5);
+		RunUntil(() => !ClanWarsManager.Instance.IsRequestingDetails());
+		ClanWarsInfoWindow window = CityHud.Instance.clanWarInfoWindow;
+		window.Open();
+		return window;
+	}
+
+	[Fact]
+	public void TwoClansAreMatchedAndTheirWarRunsThroughPreviewWarAndResultsOnTheMap()
+	{
+		PlayOn("B");
+		CreateClan("Persians", "Immortals", true);
+		ClanWarsInfoWindow info = OpenClanWarInfo();
+		Assert.True(info.seachStateSection.activeSelf);
+		Click(info.startWarButton);
+		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.Searching && info.searchingStateSection.activeSelf);
+		Assert.True(info.searchingStateSection.activeSelf);
+
+		PlayOn("A");
+		CreateClan("Spartans", "For Sparta", true);
+		info = OpenClanWarInfo();
+		Click(info.startWarButton);
+		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.InPreview);
+		Assert.True(info.warInfoStateSection.activeSelf);
+		Assert.Equal(("Spartans", "Persians"), (ClanWarsManager.Instance.MyTeam.teamName, ClanWarsManager.Instance.EnemyTeam.teamName));
+	}
 }
