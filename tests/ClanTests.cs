@@ -317,5 +317,20 @@ public class ClanTests : OnlinePlayersTest
 		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.InPreview);
 		Assert.True(info.warInfoStateSection.activeSelf);
 		Assert.Equal(("Spartans", "Persians"), (ClanWarsManager.Instance.MyTeam.teamName, ClanWarsManager.Instance.EnemyTeam.teamName));
+
+		// The HUD's clan wars button (shown in the preview and the war) leads to the map.
+		Click(info.closeButton);
+		RunUntil(() => CityHud.Instance.clanWarsButton.gameObject.activeSelf);
+		Click(CityHud.Instance.clanWarsButton);
+		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GameFSM.CLAN_WARS_SCENE && ClanWarsHud.Instance != null
+			&& SceneLoader.CanLoad());
+		Frames(5);
+		ClanWarsMap map = UnityEngine.Object.FindObjectOfType<ClanWarsMap>();
+		ClanWarsCapturePointVisual center = (ClanWarsCapturePointVisual)map.visualCapturePoints[1];
+		Assert.Same(ClanWarsManager.Instance.ClanWarGraph.GetCapturePoint(1), center.capturePoint);
+		Assert.Equal("Spartans", ClanWarsHud.Instance.score.myTeamName.text);
+		Click(center);
+		ClanWarsCapturePointWindows window = ClanWarsHud.Instance.capturePointWindow;
+		RunUntil(() => window.IsOpened && Find<Transform>(window, "Content").gameObject.activeSelf);
 	}
 }
