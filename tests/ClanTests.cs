@@ -332,5 +332,31 @@ public class ClanTests : OnlinePlayersTest
 		Click(center);
 		ClanWarsCapturePointWindows window = ClanWarsHud.Instance.capturePointWindow;
 		RunUntil(() => window.IsOpened && Find<Transform>(window, "Content").gameObject.activeSelf);
+		// No attack counts in the preview.
+		Click(Find<RebornButton>(window, "Content/PlayButton"));
+		Assert.Equal(GameFSM.CLAN_WARS_SCENE, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+		// The developer's skip of the preview (ClanWarsDemo's): the war has started when the game opens again.
+		string teamId = Clan.Current.teamId;
+		bool? skipped = null;
+		GFFOnlineManager.Instance.ClanWarsSkipPreview(teamId, ok => skipped = ok);
+		RunUntil(() => skipped == true);
+		PlayOn("A");
+		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.InWar);
+
+		// And its end: the war's results are shown in the city.
+		skipped = null;
+		GFFOnlineManager.Instance.ClanWarsSkipWar(teamId, ok => skipped = ok);
+		RunUntil(() => skipped == true);
+		PlayOn("A");
+		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.Ended || ClanWarsManager.Instance.ClanWarState == ClanWarState.None);
+		Assert.True(ClanWarsManager.Instance.HasPreviousClanWars());
+		// The clan window's button for the last war's results.
+		ClanWindowMyClanContent mine = Content<ClanWindowMyClanContent>(OpenClanWindow());
+		RunUntil(() => mine.content.activeSelf);
+		Click(mine.clanWarsPreviousResult);
+		ClanWarsPreviousInfoWindows results = CityHud.Instance.pastClanWarInfoWindow;
+		Assert.True(results.IsOpened);
+		Assert.Equal(RebornLocalization.Get("_DRAW"), results.lastWarInfo.resultText.text);
 	}
 }
