@@ -288,14 +288,20 @@ public class ClanTests : OnlinePlayersTest
 		Assert.Equal(new[] { "1 Great 300", "2 Small 0" }, rows);
 	}
 
-	/// <summary>The city's clan war window, as the multiplayer events' clan war panel opens it, once the manager
-	/// has read the clan's war.</summary>
+	/// <summary>The city's clan war window through the multiplayer events' clan war panel (what the HUD's
+	/// multiplayer button opens), once the manager has read the clan's war.</summary>
 	static ClanWarsInfoWindow OpenClanWarInfo()
 	{
 		Frames(5);
 		RunUntil(() => !ClanWarsManager.Instance.IsRequestingDetails());
+		MultiplayerEventsWindow events = CityHud.Instance.multiplayerEventsWindow;
+		events.Open();
+		RunUntil(() => !events.syncronizingParent.activeSelf);
+		MultiplayerEventClanWarInfo panel = events.defaultEventInfoTemplate.transform.parent.GetComponentInChildren<MultiplayerEventClanWarInfo>();
+		Click(panel.goToClanWarSceneButton);
+		Click(events.closeButton);
 		ClanWarsInfoWindow window = CityHud.Instance.clanWarInfoWindow;
-		window.Open();
+		Assert.True(window.IsOpened);
 		return window;
 	}
 

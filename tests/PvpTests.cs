@@ -58,9 +58,9 @@ public class PvpTests : OnlinePlayersTest
 		PostBoardEvent("everywhere", new Dictionary<string, object>());
 
 		MultiplayerEventsWindow window = OpenEvents();
-		// The league that ships, the server's open event; not the one locked to Madrid, whose place the device cannot
+		// The clan war and the league that ship, the server's open event; not the one locked to Madrid, whose place the device cannot
 		// tell (its location service is off).
-		Assert.Equal(new[] { "LeagueEvent", "LeagueEvent_SERVER_everywhere" },
+		Assert.Equal(new[] { "ClanWarMultiplayerEvent", "LeagueEvent", "LeagueEvent_SERVER_everywhere" },
 			Panels(window).Select(p => GetEvent(p).GetName()).OrderBy(n => n).ToArray());
 		Assert.Null(GameFSM.gameData.SearchMultiplayerEvent("LeagueEvent_SERVER_madrid"));
 
@@ -73,5 +73,35 @@ public class PvpTests : OnlinePlayersTest
 	static MultiplayerEvent GetEvent(MultiplayerEventInfo _panel)
 	{
 		return (MultiplayerEvent)typeof(MultiplayerEventInfo).GetField("multiplayerEvent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(_panel);
+	}
+
+	static MultiplayerEventInfoWithDifficulty League(MultiplayerEventsWindow _window)
+	{
+		return Panels(_window).OfType<MultiplayerEventInfoWithDifficulty>().Single();
+	}
+
+	[Fact]
+	public void APlayerInAShardGetsTheFinalRankingsPrizeAtTheSeasonsEnd()
+	{
+		string other = PlayOn("B");
+		string me = PlayOn("A");
+		// The boot put the player into a shard of the week's season, beside the other player.
+		MultiplayerEventsWindow window = OpenEvents();
+		MultiplayerEventInfoWithDifficulty league = League(window);
+		Assert.Equal(new[] { me, other }.OrderBy(id => id), MultiplayerManager.Instance.Leaderboard.Select(r => r.m_playerId).OrderBy(id => id));
+		Assert.True(Find<Transform>(league, "Rows").gameObject.activeSelf);
+		Click(window.closeButton);
+
+		// A week later the season is over: the final ranking and its prize.
+		GameSparksServer.Instance.Clock = () => DateTime.UtcNow.AddDays(GameSparksServer.SeasonDays + 1);
+		PlayOn("A");
+		window = OpenEvents();
+		league = League(window);
+		RunUntil(() => MultiplayerManager.Instance.SeasonHasEnded && Find<Transform>(league, "End").gameObject.activeSelf);
+		int ranking = MultiplayerManager.Instance.SeasonRanking;
+		Assert.InRange(ranking, 1, 2);
+		MultiplayerPrize prize = MultiplayerManager.Instance.Rewards[ranking - 1];
+		Click(Find<Button>(league, "End/ClaimButton"));
+		RunUntil(() => CityHud.Instance.pendingGiftRewardsWindow.IsOpened);
 	}
 }
