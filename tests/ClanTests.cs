@@ -77,6 +77,8 @@ public abstract class OnlinePlayersTest : GameTest
 		GameFSM.userSaveGame = null;
 		GameFSM.gameData = null;
 		SceneLoader.ForceCanLoad();
+		GFFWindow.Reset();
+		GFFUIFloat.NextClick = 0f;
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		RunUntil(() => GFFOnlineManager.Instance.IsReady() && !string.IsNullOrEmpty(GameFSM.userSaveGame.GetUserInfo().GetUserId(false)));
@@ -364,5 +366,59 @@ public class ClanTests : OnlinePlayersTest
 		ClanWarsPreviousInfoWindows results = CityHud.Instance.pastClanWarInfoWindow;
 		Assert.True(results.IsOpened);
 		Assert.Equal(RebornLocalization.Get("_DRAW"), results.lastWarInfo.resultText.text);
+	}
+
+	/// <summary>The member's row in the clan window's member list, tapped: its tooltip with what the viewer may do.</summary>
+	static ClanMemberTooltip TapMember(string _id)
+	{
+		ClanWindowMyClanContent mine = Content<ClanWindowMyClanContent>(OpenClanWindow());
+		RunUntil(() => mine.content.activeSelf);
+		ClanWindowMyClanMemberTemplate row = mine.clanMemberTemplate.transform.parent.GetComponentsInChildren<ClanWindowMyClanMemberTemplate>()
+			.Single(r => Clan.Current.members.Find(m => m.id == _id).name == r.playerName.text.Substring(r.playerName.text.IndexOf(". ") + 2).TrimEnd());
+		Click(row);
+		Assert.True(row.clanMemberTooltip.gameObject.activeSelf);
+		return row.clanMemberTooltip;
+	}
+
+	/// <summary>Taps the tooltip's button and says yes to its question.</summary>
+	static void Confirm(RebornButton _button)
+	{
+		Click(_button);
+		Assert.True(CityHud.Instance.confirmationWindow.IsOpened);
+		Click(CityHud.Instance.confirmationWindow.yesButton);
+	}
+
+	[Fact]
+	public void TheMasterPromotesAndKicksThroughTheMemberTooltipAMemberLeavesAndTheLastOneDisbands()
+	{
+		string member = PlayOn("B");
+		string master = PlayOn("A");
+		CreateClan("Spartans", "For Sparta", true);
+		PlayOn("B");
+		Click(FindClanRow("Spartans").joinButton.joinButton);
+		RunUntil(() => Clan.HasClan);
+
+		PlayOn("A");
+		ClanMemberTooltip tooltip = TapMember(member);
+		Assert.False(tooltip.leaveButton.gameObject.activeSelf);
+		Click(tooltip.promoteButton);
+		RunUntil(() => Clan.Current.members.Find(m => m.id == member).role == ClanRole.General);
+
+		Confirm(TapMember(member).kickButton);
+		RunUntil(() => Clan.Current.members.Count == 1);
+
+		PlayOn("B");
+		Assert.False(Clan.HasClan);
+		Click(FindClanRow("Spartans").joinButton.joinButton);
+		RunUntil(() => Clan.HasClan);
+		Confirm(TapMember(member).leaveButton);
+		RunUntil(() => !Clan.HasClan);
+
+		// The master alone: leaving drops the clan.
+		PlayOn("A");
+		Assert.Equal(new[] { master }, Clan.Current.members.ConvertAll(m => m.id));
+		Confirm(TapMember(master).leaveButton);
+		RunUntil(() => !Clan.HasClan);
+		Assert.Empty(GameSparksServer.Instance.Teams);
 	}
 }
