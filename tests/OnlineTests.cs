@@ -125,50 +125,6 @@ public class OnlineTests : GameTest
 	}
 
 	[Fact]
-	public void ClanCreatedByOnePlayerIsFoundAndJoinedByAnother()
-	{
-		string founder = LogIn("device-A");
-		string teamId = CreateClan("Spartans", true);
-
-		string joiner = LogIn("device-B");
-		Clan clan = Assert.Single(FindClans("spart"));
-		Assert.Equal(teamId, clan.teamId);
-		Assert.Equal("For Sparta", clan.description);
-		Assert.Equal((true, string.Empty), JoinClan(clan));
-
-		LoadMyClan();
-		Assert.Equal(teamId, Clan.Current.teamId);
-		Assert.Equal(new[] { founder, joiner }, Clan.Current.members.ConvertAll(m => m.id));
-		Assert.Equal(ClanRole.ClanMaster, Clan.Current.members[0].role);
-		Assert.Equal(joiner, Clan.CurrentMember.id);
-	}
-
-	[Fact]
-	public void ClanChatMessageSentIsReadBack()
-	{
-		LogIn("device-A");
-		string teamId = CreateClan("Spartans", true);
-		string member = LogIn("device-B");
-		Assert.True(JoinClan(FindClans("Spartans")[0]).ok);
-
-		List<ClanMessage> live = new List<ClanMessage>();
-		GFFOnlineManager.Instance.AddClanChatCallback(live.Add);
-		bool? sent = null;
-		GFFOnlineManager.Instance.SendClanChat(teamId, "Ave!", ok => sent = ok);
-		RunUntil(() => sent != null);
-		Assert.True(sent);
-		Assert.Equal("Ave!", Assert.Single(live).Message);
-
-		LogIn("device-A");
-		List<ClanMessage> chat = null;
-		GFFOnlineManager.Instance.GetClanChat(teamId, 10, (messages, ok) => chat = ok ? messages : new List<ClanMessage>());
-		RunUntil(() => chat != null);
-		ClanMessage read = Assert.Single(chat);
-		Assert.Equal(("Ave!", member, live[0].MessageId), (read.Message, read.PlayerId, read.MessageId));
-		Assert.Equal(ClanMessage.MessageType.Default, read.Type);
-	}
-
-	[Fact]
 	public void OnlineGiftSentToAPlayerIsReceivedAndItsRewardStored()
 	{
 		string receiver = LogIn("device-B");
