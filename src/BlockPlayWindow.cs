@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Full-screen notice that blocks play (e.g. a required update); kept across scene loads.
+/// Full-screen notice that blocks play while the player is under maintenance; kept across scene
+/// loads.
 /// </summary>
 public class BlockPlayWindow : MonoBehaviour
 {

@@ -1515,6 +1515,10 @@ public class GFFOnlineManager : MonoBehaviour
                         }
                     });
                 }
+                else
+                {
+                    if (callback != null) callback(null, null, false);
+                }
             }
             else
             {

@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Facebook.Unity;
+using GameSparks.Api.Responses;
+using GameSparks.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -175,6 +177,17 @@ public partial class GameFSM : MonoBehaviour
 	}
 
 	private bool prefabsInstantiated;
+	/// <summary>
+	/// Set when the boot stops short of the city: a ban, a maintenance block, a forced update, or a
+	/// restart on the server's save.
+	/// </summary>
+	private bool playBlocked;
+	/// <summary>
+	/// Set by the login when the server's save is to be offered (forced check, switched user or
+	/// another device); social when the login was with Facebook.
+	/// </summary>
+	private bool onlineDataCheck;
+	private bool socialDataCheck;
 	private bool skipInitializationFromBackground;
 	private float skipInitializationUntil;
 
@@ -253,13 +266,13 @@ public partial class GameFSM : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Boots on the given player's data for maintenance.
+	/// Boots on the given player's data for maintenance: the operator logs in as admin and the
+	/// player's data is loaded from the server.
 	/// </summary>
 	public void DoMaintenance(string _userID)
 	{
 		GFFOnlineManager.PerformingMaintenance = true;
 		GFFOnlineManager.Instance.UserMaintenanceID = _userID;
-		adminId = _userID;
 		CompleteInitBoostrap();
 	}
 
@@ -275,6 +288,7 @@ public partial class GameFSM : MonoBehaviour
 		initFailed = false;
 		initFailedMessage = null;
 		InitCount++;
+		playBlocked = false;
 		SetInitializationProgress(0f);
 
 		LoadSaves();
@@ -296,6 +310,12 @@ public partial class GameFSM : MonoBehaviour
 
 		yield return StartCoroutine(OnlineInitialization());
 
+		if (playBlocked)
+		{
+			InitBoostrapRunning = false;
+			yield break;
+		}
+
 		// Maintenance works on the server's copy of a player, so it cannot go on offline.
 		if (GFFOnlineManager.PerformingMaintenance && !GFFOnlineManager.Instance.IsReady())
 		{
@@ -303,6 +323,33 @@ public partial class GameFSM : MonoBehaviour
 			initFailedMessage = "ERROR: login failed";
 			InitBoostrapRunning = false;
 			yield break;
+		}
+
+		if (GFFOnlineManager.PerformingMaintenance)
+		{
+			bool targetLoaded = false;
+			GFFOnlineManager.Instance.AdminGetGameData(GFFOnlineManager.Instance.UserMaintenanceID, (GameData _gameData, UserInfo _userInfo, bool _success) =>
+			{
+				if (_success)
+				{
+					DoOverwrite(_userInfo, _gameData);
+				}
+
+				initFailed = !_success;
+				targetLoaded = true;
+			});
+
+			while (!targetLoaded)
+			{
+				yield return null;
+			}
+
+			if (initFailed)
+			{
+				initFailedMessage = "ERROR: no data for " + GFFOnlineManager.Instance.UserMaintenanceID;
+				InitBoostrapRunning = false;
+				yield break;
+			}
 		}
 
 		if (TimeManager.Instance != null)
@@ -348,13 +395,14 @@ public partial class GameFSM : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Saves are read from disk on every boot; with no file a new game and new user are made. The
-	/// texts of the saved language (the device's on a first run) are loaded.
+	/// The first boot reads the saves from disk; with no file a new game and new user are made. A
+	/// restart goes on with the saves in memory, as the callers left them (OverwriteData, an
+	/// unlinked device id). The texts of the saved language (the device's on a first run) are loaded.
 	/// </summary>
 	private void LoadSaves()
 	{
-		userSaveGame = LocalSaveGame<UserLocalData>.Load(typeof(UserLocalData).ToString(), writeMode, true);
-		gameData = LocalSaveGame<GameData>.Load(typeof(GameData).ToString(), writeMode, true);
+		userSaveGame = LocalSaveGame<UserLocalData>.Load(typeof(UserLocalData).ToString(), writeMode, InitCount == 1);
+		gameData = LocalSaveGame<GameData>.Load(typeof(GameData).ToString(), writeMode, InitCount == 1);
 		TaskSaveGame = gameData.taskSaveGame;
 
 		FirstExecution = !userSaveGame.user.hasEverBeenSaved;
@@ -368,6 +416,9 @@ public partial class GameFSM : MonoBehaviour
 	private void InitializeManagers()
 	{
 		SaveGameManager.Instance.Initialize(writeMode);
+		// Saving comes back on after a session taken over by another device; a maintenance boot does
+		// not save the player's data on the operator's device.
+		EnableSaveGame = !GFFOnlineManager.PerformingMaintenance;
 
 		if (GFFResourcesManager.Instance != null)
 		{
@@ -401,13 +452,28 @@ public partial class GameFSM : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Waits for the connection check, starts the online manager, logs in (Facebook when enabled
-	/// and remembered, else with the device) and registers the device. Every failure ends it
-	/// offline; OnOnlineInitialized is raised in every case.
+	/// Initialises Facebook when its login is enabled, waits for the connection check, starts the
+	/// online manager, logs in (as admin for maintenance; else Facebook when enabled and
+	/// remembered, else with the device) and registers the device. Every failure ends it offline.
+	/// A banned player or one under maintenance, or a forced update, stops the boot; else the
+	/// server's save is offered when the login asks for it. OnOnlineInitialized is raised in every
+	/// case.
 	/// </summary>
 	private IEnumerator OnlineInitialization()
 	{
 		GFFOnlineManager onlineManager = GFFOnlineManager.Instance;
+		onlineDataCheck = false;
+
+		if (enableFacebookLogin && !FB.IsInitialized)
+		{
+			bool facebookInitialized = false;
+			FB.Init(() => facebookInitialized = true);
+
+			while (!facebookInitialized)
+			{
+				yield return null;
+			}
+		}
 
 		if (onlineManager != null && onlineManager.OnlineActivated)
 		{
@@ -444,6 +510,31 @@ public partial class GameFSM : MonoBehaviour
 			}
 		}
 
+		if (onlineManager != null && !playBlocked)
+		{
+			bool updateChecked = false;
+			onlineManager.GetForceUpdate((UpdateInfo _updateInfo, LogEventResponse _response) =>
+			{
+				playBlocked = _updateInfo.playForbidden;
+				updateChecked = true;
+			});
+
+			while (!updateChecked)
+			{
+				yield return null;
+			}
+
+			if (playBlocked)
+			{
+				prefabs.forceUpdateWindow.Open();
+			}
+		}
+
+		if (onlineDataCheck && !playBlocked)
+		{
+			yield return StartCoroutine(CheckOnlineData(onlineManager));
+		}
+
 		if (OnOnlineInitialized != null)
 		{
 			OnOnlineInitialized();
@@ -456,6 +547,9 @@ public partial class GameFSM : MonoBehaviour
 		bool loginSucceeded = false;
 		string userId = null;
 		bool userSwitched = false;
+		bool forceDataCheck = false;
+		bool maintenance = false;
+		bool banned = false;
 
 		GFFOnlineManager.OnAuthenticatedDelegated onAuthenticated = (bool _loginResult, bool _userSwitched, bool _newUser, string _userId, bool _forceDataCheck, bool _maintenance, bool _banned) =>
 		{
@@ -463,9 +557,27 @@ public partial class GameFSM : MonoBehaviour
 			loginSucceeded = _loginResult;
 			userId = _userId;
 			userSwitched = _userSwitched;
+			forceDataCheck = _forceDataCheck;
+			maintenance = _maintenance;
+			banned = _banned;
 		};
 
-		if (enableFacebookLogin && userSaveGame.autoLoginFacebook && FB.IsLoggedIn)
+		// The operator's own device account, signed in as admin, reads the player under maintenance.
+		if (GFFOnlineManager.PerformingMaintenance)
+		{
+			_onlineManager.AuthenticateAsAdmin(_onlineManager.UniqueIdentifier, _onlineManager.UniquePwd, (ServerTimedAuthenticationResponse _response) =>
+			{
+				GSData scriptData = _response.HasErrors ? new GSData() : _response.ScriptData;
+				adminId = _response.UserId;
+				onAuthenticated(!_response.HasErrors, false, false, _response.UserId, false, scriptData.GetBoolean("maintenance") ?? false, scriptData.GetBoolean("banned") ?? false);
+			});
+
+			while (!loginFinished)
+			{
+				yield return null;
+			}
+		}
+		else if (enableFacebookLogin && userSaveGame.autoLoginFacebook && FB.IsLoggedIn)
 		{
 			_onlineManager.AuthenticateWithFacebook(onAuthenticated);
 
@@ -491,6 +603,16 @@ public partial class GameFSM : MonoBehaviour
 			yield break;
 		}
 
+		userSaveGame.user.maintenance = maintenance;
+		userSaveGame.user.banned = banned;
+
+		if (banned || maintenance)
+		{
+			playBlocked = true;
+			(banned ? prefabs.banWindow.gameObject : prefabs.blockPlayWindow.gameObject).SetActive(true);
+			yield break;
+		}
+
 		userSaveGame.user.SetUserId(userId);
 		HasDeviceChanged = userSwitched;
 
@@ -512,6 +634,90 @@ public partial class GameFSM : MonoBehaviour
 		}
 
 		SaveGameManager.Instance.RefreshSaveThreshold();
+
+		onlineDataCheck = !GFFOnlineManager.PerformingMaintenance && (forceDataCheck || HasDeviceChanged);
+		socialDataCheck = _onlineManager.LoginType == LoginTypeEnum.Facebook;
+	}
+
+	/// <summary>
+	/// Offers the server's save when there is one: keeping the local game uploads it soon after the
+	/// boot; taking the server's replaces the local game and user, tells the server they were taken
+	/// (which ends a forced check) and restarts the game on them.
+	/// </summary>
+	private IEnumerator CheckOnlineData(GFFOnlineManager _onlineManager)
+	{
+		UserInfo onlineUser = null;
+		bool answered = false;
+		_onlineManager.DownloadUserInfo((UserInfo _userInfo, bool _success) =>
+		{
+			onlineUser = _userInfo;
+			answered = true;
+		});
+
+		while (!answered)
+		{
+			yield return null;
+		}
+
+		if (onlineUser == null || string.IsNullOrEmpty(onlineUser.gameDataUploadId))
+		{
+			yield break;
+		}
+
+		bool? takeOnline = null;
+		Action<bool> onChoice = (bool _takeOnline) => takeOnline = _takeOnline;
+
+		if (socialDataCheck)
+		{
+			_onlineManager.OpenSocialDataCheckWindow(onlineUser, onChoice);
+		}
+		else
+		{
+			_onlineManager.OpenCloudDataCheckWindow(onlineUser, onChoice);
+		}
+
+		while (takeOnline == null)
+		{
+			yield return null;
+		}
+
+		if (!takeOnline.Value)
+		{
+			SaveGameManager.Instance.SaveGameSoftWithUpload("DATA_CHECK");
+			yield break;
+		}
+
+		GameData onlineData = null;
+		answered = false;
+		SaveGameManager.Instance.DownloadByUploadId<GameData>(onlineUser.gameDataUploadId, (GameData _gameData, bool _success) =>
+		{
+			onlineData = _success ? _gameData : null;
+			answered = true;
+		});
+
+		while (!answered)
+		{
+			yield return null;
+		}
+
+		if (onlineData == null)
+		{
+			yield break;
+		}
+
+		onlineUser.forceMaintenanceUpdate = false;
+		DoOverwrite(onlineUser, onlineData);
+
+		answered = false;
+		_onlineManager.UploadUserInfo(onlineUser, (LogEventResponse _response) => answered = true);
+
+		while (!answered)
+		{
+			yield return null;
+		}
+
+		playBlocked = true;
+		RestartGame(FIRST_SCENE);
 	}
 
 	private void SetInitializationProgress(float _percentage)

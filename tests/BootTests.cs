@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Facebook.Unity;
+using GameSparks.Api.Responses;
+using GameSparks.Core;
+using GameSparks.Server;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// The boot's answers to what the server says at login (GameFSM): a ban, a maintenance block, a forced update, the
+/// server's save offered to another device, a session taken over, the Facebook login, the maintenance boot on a target
+/// player, unlinking and logging out. Each test gets a new server stand-in and boots to the city (Program.Run); the
+/// server's state is set through the game's own calls (the operator's admin calls on an admin session) or by another
+/// device's connection.
+/// </summary>
+public class BootTests : GameTest
+{
+	const string Operator = "operator";
+	const string OperatorPassword = "secret";
+
+	public BootTests()
+	{
+		GameSparksServer.Instance = new GameSparksServer();
+		// A new run: Facebook is initialised by the boot or not at all.
+		typeof(FB).GetProperty("IsInitialized").GetSetMethod(true).Invoke(null, new object[] { false });
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+	}
+
+	public override void Dispose()
+	{
+		GFFOnlineManager.PerformingMaintenance = false;
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
+		GFFOnlineManager.Instance.Disconnect();
+		base.Dispose();
+	}
+
+	static void RunUntil(Func<bool> done)
+	{
+		EngineLoop.RunUntil(done, Program.DefaultFrameLimit);
+		Assert.True(done());
+	}
+
+	static void RestartToTheCity()
+	{
+		GameFSM.Instance.RestartGame();
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+	}
+
+	/// <summary>Restarts and runs a while: the boot stops in the first scene, short of the city.</summary>
+	static void RestartShortOfTheCity()
+	{
+		GameFSM.Instance.RestartGame();
+		int frames;
+		Assert.False(Program.RunUntilInCity(600, out frames));
+		Assert.Equal(GameFSM.FIRST_SCENE, SceneManager.GetActiveScene().name);
+		Assert.False(GameFSM.Instance.InitBoostrapRunning);
+		Assert.False(GameFSM.Instance.IsInitializationDone);
+	}
+
+	/// <summary>The operator's tools sign in on the game's connection with an account the admin setting names.</summary>
+	static void SignInAsOperator()
+	{
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, Operator + ":" + OperatorPassword);
+		ServerTimedAuthenticationResponse answer = null;
+		GFFOnlineManager.Instance.AuthenticateAsAdmin(Operator, OperatorPassword, r => answer = r);
+		RunUntil(() => answer != null);
+		Assert.False(answer.HasErrors);
+	}
+
+	static void AsOperator(Action<Action<LogEventResponse>> _call)
+	{
+		SignInAsOperator();
+		LogEventResponse answer = null;
+		_call(r => answer = r);
+		RunUntil(() => answer != null);
+		Assert.False(answer.HasErrors);
+	}
+
+	static int HardCoins()
+	{
+		return GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+	}
+
+	static void SaveAndUpload()
+	{
+		bool? uploaded = null;
+		SaveGameManager.SaveGameHandler onUploaded = ok => uploaded = ok;
+		SaveGameManager.Instance.UploadCompleteHandler += onUploaded;
+		SaveGameManager.Instance.SaveGameAndUpload("test");
+		RunUntil(() => uploaded != null);
+		SaveGameManager.Instance.UploadCompleteHandler -= onUploaded;
+		Assert.True(uploaded);
+	}
+
+	static void SaveLocally()
+	{
+		SaveGameManager.Instance.ForceLocalSave();
+		RunUntil(() => !SaveGameManager.Instance.IsSaving);
+	}
+
+	[Fact]
+	public void ABannedPlayerBootsToTheBanWindowAndNotToTheCity()
+	{
+		string player = GameFSM.userSaveGame.user.GetUserId();
+		AsOperator(done => GFFOnlineManager.Instance.BanUser(player, "", "", 0, done));
+
+		RestartShortOfTheCity();
+		Assert.True(GameFSM.Instance.prefabs.banWindow.gameObject.activeSelf);
+		Assert.False(GameFSM.Instance.prefabs.blockPlayWindow.gameObject.activeSelf);
+		Assert.True(GameFSM.userSaveGame.user.IsBanned());
+	}
+
+	[Fact]
+	public void APlayerUnderMaintenanceIsBlockedUntilItEnds()
+	{
+		string player = GameFSM.userSaveGame.user.GetUserId();
+		AsOperator(done => GFFOnlineManager.Instance.SetMaintenanceMode(true, false, player, done));
+
+		RestartShortOfTheCity();
+		Assert.True(GameFSM.Instance.prefabs.blockPlayWindow.gameObject.activeSelf);
+		Assert.True(GameFSM.userSaveGame.user.IsUnderMaintenance());
+
+		AsOperator(done => GFFOnlineManager.Instance.SetMaintenanceMode(false, true, player, done));
+		RestartToTheCity();
+		Assert.False(GameFSM.userSaveGame.user.IsUnderMaintenance());
+	}
+
+	[Fact]
+	public void AForcedUpdateToANewerVersionStopsAtTheForceUpdateWindow()
+	{
+		// A required update the game already has lets it in.
+		AsOperator(done => GFFOnlineManager.Instance.SetForceUpdate(GameFSM.Instance.gameVersion, true, done));
+		RestartToTheCity();
+
+		AsOperator(done => GFFOnlineManager.Instance.SetForceUpdate("v.9.0.0", true, done));
+		RestartShortOfTheCity();
+		Assert.True(GameFSM.Instance.prefabs.forceUpdateWindow.IsOpened);
+		Assert.True(GameFSM.userSaveGame.updateInfo.playForbidden);
+	}
+
+	[Fact]
+	public void AnotherDeviceIsOfferedTheCloudSaveAndTheDownloadRestartsOnIt()
+	{
+		// Another device plays on this account and uploads its game, with 1000 hard coins more.
+		int local = HardCoins();
+		bool registered = false;
+		GFFOnlineManager.Instance.RegisterUserDevice("another-device", (multi, changed, ok) => registered = ok);
+		RunUntil(() => registered);
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.HARD_COIN, 1000);
+		SaveAndUpload();
+		// This device's own game has not got them.
+		GFFResourcesManager.Instance.TrySubstract(new ResourcesCollection<ResourceTypes>(ResourceTypes.HARD_COIN, 1000));
+		SaveLocally();
+
+		GameFSM.Instance.RestartGame();
+		SaveGameConflictWindow window = GFFOnlineManager.Instance.conflictWindow;
+		RunUntil(() => window.IsOpened);
+		Assert.False(GameFSM.Instance.IsInitializationDone);
+		Assert.Equal(local, HardCoins());
+
+		window.yesButton.Button.onClick.Invoke();
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		Assert.Equal(3, GameFSM.Instance.InitCount);
+		Assert.Equal(local + 1000, HardCoins());
+		Assert.False(window.IsOpened);
+	}
+
+	[Fact]
+	public void ASessionTakenOverByAnotherDeviceOffersARestart()
+	{
+		// Another device signs in on the same account.
+		GameSparksServer server = GameSparksServer.Instance;
+		List<string> received = new List<string>();
+		GameSparksServer.Session session = server.Connect(received.Add);
+		string nonce = new GSData(GSJson.From(received[0])).GetString("nonce");
+		server.Receive(session, GSJson.To(new Dictionary<string, object> { { "@class", ".AuthenticatedConnectRequest" }, { "hmac", GameSparksUtil.MakeHmac(nonce, GameSparksSettings.ApiSecret) } }));
+		server.Receive(session, GSJson.To(new Dictionary<string, object> { { "@class", ".AuthenticationRequest" }, { "userName", GFFOnlineManager.Instance.UniqueIdentifier }, { "password", GFFOnlineManager.Instance.UniquePwd } }));
+
+		ConcurrentLoginConflictWindow window = GFFOnlineManager.Instance.concurrentLoginConflictWindow;
+		RunUntil(() => window.IsOpened);
+		Assert.False(SaveGameManager.Instance.IsActive());
+
+		window.yesButton.Button.onClick.Invoke();
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		Assert.Equal(2, GameFSM.Instance.InitCount);
+		Assert.True(GFFOnlineManager.Instance.IsReady());
+		Assert.True(SaveGameManager.Instance.IsActive());
+	}
+
+	[Fact]
+	public void AFailedFacebookLoginReachesTheCallersCallback()
+	{
+		GameFSM.userSaveGame.autoLoginFacebook = true;
+		bool? logged = null;
+		GameFSM.Instance.LoginWithFacebook(ok => logged = ok);
+		RunUntil(() => logged != null);
+		Assert.False(logged.Value);
+		Assert.False(GameFSM.userSaveGame.autoLoginFacebook);
+	}
+
+	[Fact]
+	public void TheMaintenanceBootLoadsTheTargetPlayersData()
+	{
+		// The target player's game, with 1000 hard coins more, is on the server.
+		string target = GameFSM.userSaveGame.user.GetUserId();
+		int coins = HardCoins() + 1000;
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.HARD_COIN, 1000);
+		SaveAndUpload();
+		// The operator's device, with its own account and game, named by the admin setting.
+		GameFSM.gameData.SetNewUniqueDeviceId(Operator);
+		GFFResourcesManager.Instance.TrySubstract(new ResourcesCollection<ResourceTypes>(ResourceTypes.HARD_COIN, 1000));
+		SaveLocally();
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, Operator + ":" + GFFOnlineManager.Instance.UniquePwd);
+
+		GameFSM.Instance.DoMaintenance(target);
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		Assert.True(GameFSM.initSuccess);
+		Assert.Equal(target, GameFSM.userSaveGame.user.GetUserId());
+		Assert.Equal(coins, HardCoins());
+		Assert.NotEqual(target, GameFSM.adminId);
+		Assert.False(string.IsNullOrEmpty(GameFSM.adminId));
+		Assert.False(SaveGameManager.Instance.IsActive());
+	}
+
+	[Fact]
+	public void AnUnlinkedAndLoggedOutAccountLogsInAfreshWithTheDevice()
+	{
+		string own = GameFSM.userSaveGame.user.GetUserId();
+		// The game is linked to another account.
+		GameFSM.gameData.SetNewUniqueDeviceId("linked-device");
+		GameFSM.userSaveGame.autoLoginFacebook = true;
+		RestartToTheCity();
+		Assert.True(GFFOnlineManager.Instance.LinkedAccount);
+		Assert.NotEqual(own, GameFSM.userSaveGame.user.GetUserId());
+
+		// The admin menu's unlink and logout.
+		GFFOnlineManager.Instance.UnlinkAccount();
+		GFFOnlineManager.Instance.Logout();
+		RunUntil(() => !GameFSM.userSaveGame.autoLoginFacebook);
+		RestartToTheCity();
+		Assert.False(GFFOnlineManager.Instance.LinkedAccount);
+		Assert.Equal(own, GameFSM.userSaveGame.user.GetUserId());
+		Assert.Equal(LoginTypeEnum.UserPass, GFFOnlineManager.Instance.LoginType);
+	}
+}
