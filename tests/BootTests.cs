@@ -143,31 +143,56 @@ public class BootTests : GameTest
 		Assert.True(GameFSM.userSaveGame.updateInfo.playForbidden);
 	}
 
-	[Fact]
-	public void AnotherDeviceIsOfferedTheCloudSaveAndTheDownloadRestartsOnIt()
+	/// <summary>
+	/// Another device plays on this account and uploads its game, with 1000 hard coins more than this device's own;
+	/// then this device restarts and is offered the server's save. Returns this device's hard coins.
+	/// </summary>
+	static int RestartAfterAnotherDeviceUploaded(out SaveGameConflictWindow _window)
 	{
-		// Another device plays on this account and uploads its game, with 1000 hard coins more.
 		int local = HardCoins();
 		bool registered = false;
 		GFFOnlineManager.Instance.RegisterUserDevice("another-device", (multi, changed, ok) => registered = ok);
 		RunUntil(() => registered);
 		GFFResourcesManager.Instance.TryAdd(ResourceTypes.HARD_COIN, 1000);
 		SaveAndUpload();
-		// This device's own game has not got them.
 		GFFResourcesManager.Instance.TrySubstract(new ResourcesCollection<ResourceTypes>(ResourceTypes.HARD_COIN, 1000));
 		SaveLocally();
 
 		GameFSM.Instance.RestartGame();
-		SaveGameConflictWindow window = GFFOnlineManager.Instance.conflictWindow;
+		SaveGameConflictWindow window = _window = GFFOnlineManager.Instance.conflictWindow;
 		RunUntil(() => window.IsOpened);
 		Assert.False(GameFSM.Instance.IsInitializationDone);
-		Assert.Equal(local, HardCoins());
+		return local;
+	}
+
+	[Fact]
+	public void AnotherDeviceIsOfferedTheCloudSaveAndTheDownloadRestartsOnIt()
+	{
+		SaveGameConflictWindow window;
+		int local = RestartAfterAnotherDeviceUploaded(out window);
 
 		window.yesButton.Button.onClick.Invoke();
 		int frames;
 		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
 		Assert.Equal(3, GameFSM.Instance.InitCount);
 		Assert.Equal(local + 1000, HardCoins());
+		Assert.False(window.IsOpened);
+	}
+
+	[Fact]
+	public void KeepingTheLocalGameAfterItsConfirmationGoesOnWithIt()
+	{
+		SaveGameConflictWindow window;
+		int local = RestartAfterAnotherDeviceUploaded(out window);
+
+		// "No", then the confirmation that the server's game is overwritten.
+		window.noButton.Button.onClick.Invoke();
+		Assert.False(GameFSM.Instance.IsInitializationDone);
+		window.overwriteOnlineWithLocalConfirmation.yesButton.Button.onClick.Invoke();
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		Assert.Equal(2, GameFSM.Instance.InitCount);
+		Assert.Equal(local, HardCoins());
 		Assert.False(window.IsOpened);
 	}
 
