@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Facebook.Unity;
 using GameSparks.Api.Responses;
@@ -245,8 +246,7 @@ public class BootTests : GameTest
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, Operator + ":" + GFFOnlineManager.Instance.UniquePwd);
 
 		GameFSM.Instance.DoMaintenance(target);
-		int frames;
-		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		RunUntil(() => (GameFSM.initSuccess || GameFSM.initFailed) && SceneLoader.CanLoad());
 		Assert.True(GameFSM.initSuccess);
 		Assert.Equal(target, GameFSM.userSaveGame.user.GetUserId());
 		Assert.Equal(coins, HardCoins());
@@ -274,5 +274,38 @@ public class BootTests : GameTest
 		Assert.False(GFFOnlineManager.Instance.LinkedAccount);
 		Assert.Equal(own, GameFSM.userSaveGame.user.GetUserId());
 		Assert.Equal(LoginTypeEnum.UserPass, GFFOnlineManager.Instance.LoginType);
+	}
+
+	[Fact]
+	public void ARestoredSnapshotFromTheInboxRebootsToTheCityOnIt()
+	{
+		// Support sends the player a snapshot of the game with 1000 hard coins more.
+		string player = GameFSM.userSaveGame.user.GetUserId();
+		int coins = HardCoins() + 1000;
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.HARD_COIN, 1000);
+		SaveLocally();
+		string snapshot = GameFSM.gameData.Serialize();
+		GFFResourcesManager.Instance.TrySubstract(new ResourcesCollection<ResourceTypes>(ResourceTypes.HARD_COIN, 1000));
+		SaveLocally();
+		SignInAsOperator();
+		bool? sent = null;
+		GFFOnlineManager.Instance.SendRecoverySnapshot(player, snapshot, 1, 0, 0, 0, 0, 0, 0, ok => sent = ok);
+		RunUntil(() => sent != null);
+		Assert.True(sent);
+		RestartToTheCity();
+		Assert.Equal(coins - 1000, HardCoins());
+
+		// The inbox shows the message with its own view; its action button restores the snapshot.
+		OnlineMessagesController.Instance.ForceCheckForNewOnlineMessages();
+		Func<OnlineMessage> restore = () => OnlineMessagesController.Instance.Messages?.FirstOrDefault(m => m.extra is OnlineMessageRecoveryData);
+		RunUntil(() => restore() != null);
+		OnlineMessageRestore view = UnityEngine.Object.Instantiate(Resources.Load<OnlineMessageRestore>("Windows/OnlineMessages/OnlineMessageRestore"));
+		view.Initialize(restore());
+		view.transform.Find("ActionButton").GetComponent<RebornButton>().Button.onClick.Invoke();
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		Assert.Equal(3, GameFSM.Instance.InitCount);
+		Assert.Equal(coins, HardCoins());
+		Assert.Equal(player, GameFSM.userSaveGame.user.GetUserId());
 	}
 }
