@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Facebook.Unity;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
@@ -13,9 +12,9 @@ using Xunit;
 /// <summary>
 /// The boot's answers to what the server says at login (GameFSM): a ban, a maintenance block, a forced update, the
 /// server's save offered to another device, a session taken over, the Facebook login, the maintenance boot on a target
-/// player, unlinking and logging out. Each test gets a new server stand-in and boots to the city (Program.Run); the
-/// server's state is set through the game's own calls (the operator's admin calls on an admin session) or by another
-/// device's connection.
+/// player, unlinking and logging out, a snapshot restored from the inbox. Each test gets a new server stand-in and
+/// boots to the city (Program.Run); the server's state is set through the game's own calls (the operator's admin calls
+/// on an admin session) or by another device's connection.
 /// </summary>
 public class BootTests : GameTest
 {
