@@ -80,5 +80,23 @@ namespace UnityEngine
 	{
 		public string functionName { get; set; }
 		public float time { get; set; }
+		public float floatParameter { get; set; }
+		public int intParameter { get; set; }
+		public string stringParameter { get; set; }
+		public Object objectReferenceParameter { get; set; }
+
+		/// The argument a receiving method with a parameter of the given type gets.
+		internal object Argument(System.Type type)
+		{
+			if (type == typeof(float))
+				return floatParameter;
+			if (type == typeof(int))
+				return intParameter;
+			if (type == typeof(string))
+				return stringParameter;
+			if (type == typeof(AnimationEvent))
+				return this;
+			return objectReferenceParameter;
+		}
 	}
 }

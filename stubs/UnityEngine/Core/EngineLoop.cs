@@ -25,7 +25,7 @@ namespace UnityEngine
 		static float s_FixedAccumulator;
 
 		/// <summary>One frame: time advances, finished operations complete, Start on what is new, FixedUpdate,
-		/// Update, delayed calls and coroutines, LateUpdate, end-of-frame waits, then what was destroyed goes.</summary>
+		/// Update, delayed calls and coroutines, the animators' step, LateUpdate, end-of-frame waits, then what was destroyed goes.</summary>
 		public static void Step()
 		{
 			Time.Advance(FrameTime);
@@ -43,6 +43,7 @@ namespace UnityEngine
 			foreach (Coroutine c in s_Coroutines.ToArray())
 				if (c.Ready())
 					c.Resume();
+			Animator.UpdateAll(Time.deltaTime);
 			ForEachStarted(m => m.LateUpdate);
 			foreach (Coroutine c in s_Coroutines.Where(c => c.WaitsForEndOfFrame).ToArray())
 				if (!c.m_Done && !c.m_Owner.m_Destroyed)
