@@ -33,7 +33,8 @@ public static partial class Program
 		GFFEquipableItemManager itemManager = EngineLoop.NewPrefab("EquipableItemManager").AddComponent<GFFEquipableItemManager>();
 		itemManager.forgeWildCardItem = Resources.Load<EquipableItemPrefab>("EquipableItems/SCRAP/ForgeWildCard");
 		game.prefabs.itemManager = itemManager;
-		game.prefabs.gladiatorManager = EngineLoop.NewPrefab("FighterManager").AddComponent<FighterManager>();
+		game.prefabs.fighterExperienceModule = EngineLoop.NewPrefab("FighterExperienceModule").AddComponent<ExperienceModuleGeneric>();
+		game.prefabs.gladiatorManager = Resources.Load<FighterManager>("Managers/FighterManager");
 		game.prefabs.eventTracker = EngineLoop.NewPrefab("EventTracker").AddComponent<EventTracker>();
 		game.prefabs.chestRewardGenerator = EngineLoop.NewPrefab("ChestRewardGenerator").AddComponent<ChestRewardGenerator>();
 		game.prefabs.achievementsManager = EngineLoop.NewPrefab("AchievementsManager").AddComponent<AchievementsManager>();
