@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine's Material, MaterialPropertyBlock and Shader (UnityEngine): properties
-// kept by name (colours, floats, ints, vectors, textures, texture offsets and scales); nothing is drawn.
+// kept by name (colours, floats, ints, vectors, textures, texture offsets and scales); nothing is drawn. Materials are
+// art and do not ship: where data names one (a prefab's material field, a renderer's material slot) a blank material
+// stands in, whose textures read as blank 1x1 textures until set.
 using System.Collections.Generic;
 namespace UnityEngine
 {
@@ -13,6 +15,9 @@ namespace UnityEngine
 		private Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
 		private Dictionary<string, Vector2> m_scales = new Dictionary<string, Vector2>();
 
+		/// A blank material standing in for one that does not ship.
+		internal bool m_Blank;
+
 		public Material(Shader shader)
 		{
 			this.shader = shader;
@@ -24,6 +29,12 @@ namespace UnityEngine
 			name = source.name;
 			CopyPropertiesFromMaterial(source);
 			shader = source.shader;
+			m_Blank = source.m_Blank;
+		}
+
+		internal static Material Blank(string name)
+		{
+			return new Material((Shader)null) { name = name, m_Blank = true };
 		}
 
 		public Shader shader { get; set; }
@@ -89,7 +100,12 @@ namespace UnityEngine
 		public Texture GetTexture(string name)
 		{
 			Texture value;
-			return m_textures.TryGetValue(name, out value) ? value : null;
+			if (!m_textures.TryGetValue(name, out value) && m_Blank)
+			{
+				value = new Texture2D(1, 1) { name = name };
+				m_textures[name] = value;
+			}
+			return value;
 		}
 
 		public void SetTextureOffset(string name, Vector2 value)

@@ -33,7 +33,7 @@ namespace UnityEngine
 			set { sharedMaterials = new Material[] { value }; }
 		}
 
-		/// This renderer's own copies of its materials, made on first use (an empty one for an empty slot).
+		/// This renderer's own copies of its materials, made on first use (a blank one for an empty slot).
 		public Material[] materials
 		{
 			get
@@ -44,7 +44,7 @@ namespace UnityEngine
 					for (int i = 0; i < m_instances.Length; i++)
 					{
 						Material shared = m_sharedMaterials[i];
-						m_instances[i] = shared != null ? new Material(shared) { name = shared.name + " (Instance)" } : new Material((Shader)null);
+						m_instances[i] = shared != null ? new Material(shared) { name = shared.name + " (Instance)" } : Material.Blank(string.Empty);
 					}
 					m_sharedMaterials = (Material[])m_instances.Clone();
 				}

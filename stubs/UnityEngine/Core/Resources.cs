@@ -22,7 +22,8 @@
 //   classes the public and [SerializeField] fields, on the engine's also their public settable properties
 //   (e.g. CanvasGroup "alpha"). A field that holds an engine object (alone, in an array or list, or inside a nested
 //   class) names it as:
-//     { "$asset": "Folder/Name" }   another asset, loaded with Resources.Load(path, the field's type);
+//     { "$asset": "Folder/Name" }   another asset, loaded with Resources.Load(path, the field's type) (a material or
+//                                     a mesh, art that does not ship, is a blank one named so);
 //     { "$ref": "Child/Grandchild" } the GameObject at that path under this prefab's root ("" is the root), or its
 //                                     component of the field's type;
 //     null                           nothing.
@@ -333,6 +334,16 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>A blank material or mesh standing in for art the data names and that does not ship; null for other types.</summary>
+		static Object Blank(Type type, string name)
+		{
+			if (type == typeof(Material))
+				return Material.Blank(name);
+			if (type == typeof(Mesh))
+				return new Mesh { name = name };
+			return null;
+		}
+
 		/// <summary>Reads an engine object field: {"$asset": path}, {"$ref": path in the prefab} or null.</summary>
 		sealed class ReferenceConverter : JsonConverter
 		{
@@ -353,7 +364,7 @@ namespace UnityEngine
 					return null;
 				string asset = (string)o["$asset"];
 				if (asset != null)
-					return Load(asset, objectType);
+					return Load(asset, objectType) ?? Blank(objectType, Path.GetFileName(asset));
 				string path = (string)o["$ref"];
 				if (path == null || m_Prefab == null)
 					return null;
