@@ -5,7 +5,9 @@ using System.Collections.Generic;
 /// <summary>
 /// A coroutine that can be killed and that tells when it has ended. It runs on the
 /// CoroutineManager, so it does not depend on the object that started it. Sub-coroutines added
-/// to it run alongside it; it ends once its own routine and every sub-coroutine have ended.
+/// to it run alongside it, one after another in the order they were added (a fighter's model is
+/// loaded before the prefabs merged into it); it ends once its own routine and every
+/// sub-coroutine have ended.
 /// onEnded is raised once, with true when the coroutine was killed. Killing it kills its
 /// sub-coroutines.
 /// </summary>
@@ -69,16 +71,30 @@ public class SmartCoroutine
 		}
 	}
 
-	/// <summary>Makes _sub part of this coroutine, starting it if it has not started.</summary>
+	/// <summary>Makes _sub part of this coroutine; it starts once the sub-coroutines added before it have ended.</summary>
 	public void AddSubCoroutine(SmartCoroutine _sub)
 	{
 		m_subCoroutines.Add(_sub);
 		_sub.onEnded += delegate (bool _killed)
 		{
+			StartNextSubCoroutine();
 			CheckEnded();
 		};
-		_sub.Start();
+		StartNextSubCoroutine();
 		CheckEnded();
+	}
+
+	/// <summary>Starts the first sub-coroutine that has not ended (starting a running one does nothing).</summary>
+	private void StartNextSubCoroutine()
+	{
+		foreach (SmartCoroutine sub in m_subCoroutines)
+		{
+			if (!sub.m_ended)
+			{
+				sub.Start();
+				return;
+			}
+		}
 	}
 
 	/// <summary>Runs _routine as a new sub-coroutine of this one and returns it.</summary>
