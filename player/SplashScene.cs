@@ -35,6 +35,9 @@ public static partial class Program
 		game.prefabs.itemManager = itemManager;
 		game.prefabs.fighterExperienceModule = EngineLoop.NewPrefab("FighterExperienceModule").AddComponent<ExperienceModuleGeneric>();
 		game.prefabs.gladiatorManager = Resources.Load<FighterManager>("Managers/FighterManager");
+		game.prefabs.matchsFactory = Resources.Load<MatchsFactory>("Combat/MatchsFactory");
+		game.prefabs.combatSimulator = EngineLoop.NewPrefab("CombatSimulator").AddComponent<CombatSimulator>();
+		game.prefabs.segmentsBoard = EngineLoop.NewPrefab("SegmentsBoard").AddComponent<SegmentsBoard>();
 		game.prefabs.eventTracker = EngineLoop.NewPrefab("EventTracker").AddComponent<EventTracker>();
 		game.prefabs.chestRewardGenerator = EngineLoop.NewPrefab("ChestRewardGenerator").AddComponent<ChestRewardGenerator>();
 		game.prefabs.achievementsManager = EngineLoop.NewPrefab("AchievementsManager").AddComponent<AchievementsManager>();

@@ -1,0 +1,32 @@
+// The start's part for the battle scenes ("Battle_Arena_1" and the other arenas a match names): what such a scene holds.
+using UnityEngine;
+
+public static partial class Program
+{
+	/// <summary>Scenes whose name starts with this are battle arenas.</summary>
+	public const string BattleScenePrefix = "Battle_";
+
+	/// <summary>What a battle scene holds: the arena (src/Resources/Combat/Battle.prefab.json: camera, grid, turns,
+	/// skills, AI director, combat manager and the anchors it finds by tag) and the combat HUD
+	/// (Combat/CombatHud.prefab.json). The tags the code finds objects by are set here, as the scene file sets them.</summary>
+	static partial void CreateBattleScene(string _scene)
+	{
+		if (!_scene.StartsWith(BattleScenePrefix))
+		{
+			return;
+		}
+		GameObject battle = Object.Instantiate(Resources.Load<GameObject>("Combat/Battle"));
+		battle.name = "Battle";
+		Tag(battle, "Main Camera", "MainCamera");
+		Tag(battle, "DragFighterArea", "DragFighterArea");
+		Tag(battle, "ShowingChestPositionAnchor", "ShowingChestPositionAnchor");
+		Tag(battle, "ShowingResultsFighterPositionLeft", "ShowingResultsFighterPositionLeft");
+		Tag(battle, "ShowingResultsFighterPositionRight", "ShowingResultsFighterPositionRight");
+		battle.SetActive(true);
+	}
+
+	static void Tag(GameObject _root, string _child, string _tag)
+	{
+		_root.transform.Find(_child).gameObject.tag = _tag;
+	}
+}
