@@ -23,6 +23,12 @@ public static partial class Program
 		Tag(battle, "ShowingResultsFighterPositionLeft", "ShowingResultsFighterPositionLeft");
 		Tag(battle, "ShowingResultsFighterPositionRight", "ShowingResultsFighterPositionRight");
 		battle.SetActive(true);
+		GameObject hud = Resources.Load<GameObject>("Combat/CombatHud");
+		hud.SetActive(false);
+		hud = Object.Instantiate(hud);
+		hud.name = "CombatHud";
+		hud.tag = "HudCamera";
+		hud.SetActive(true);
 	}
 
 	static void Tag(GameObject _root, string _child, string _tag)
