@@ -38,6 +38,9 @@ public static partial class Program
 		game.prefabs.matchsFactory = Resources.Load<MatchsFactory>("Combat/MatchsFactory");
 		game.prefabs.combatSimulator = EngineLoop.NewPrefab("CombatSimulator").AddComponent<CombatSimulator>();
 		game.prefabs.segmentsBoard = EngineLoop.NewPrefab("SegmentsBoard").AddComponent<SegmentsBoard>();
+		GameObject thumbnails = EngineLoop.NewPrefab("ThumbnailManager");
+		thumbnails.AddComponent<Camera>();
+		game.prefabs.thumbnailManager = thumbnails.AddComponent<ThumbnailManager>();
 		game.prefabs.eventTracker = EngineLoop.NewPrefab("EventTracker").AddComponent<EventTracker>();
 		game.prefabs.chestRewardGenerator = EngineLoop.NewPrefab("ChestRewardGenerator").AddComponent<ChestRewardGenerator>();
 		game.prefabs.achievementsManager = EngineLoop.NewPrefab("AchievementsManager").AddComponent<AchievementsManager>();
