@@ -98,6 +98,7 @@ namespace UnityEngine
 			s_FixedAccumulator = 0f;
 			SceneManager.ResetScenes();
 			Time.ResetTime();
+			Input.ResetTap();
 			PlayerPrefs.Drop();
 			Resources.ClearCache();
 		}

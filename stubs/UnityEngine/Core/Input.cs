@@ -1,12 +1,28 @@
 // Stand-in for the Unity engine's Input (UnityEngine) with Touch, TouchPhase, KeyCode and the location service: a
-// headless player has no touches, no keys or buttons down, the mouse at the origin and location services off.
+// headless player has no touches, no keys down, location services off, and the mouse at the origin with its buttons up
+// unless a test taps the screen (Tap): the left button goes down at that point in the next frame and up in the one after.
 namespace UnityEngine
 {
 	public static class Input
 	{
 		static readonly LocationService s_Location = new LocationService();
 
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		static Vector3 s_TapPosition;
+		static int s_TapFrame = -1;
+
+		/// <summary>Stand-in only: a test's tap on the screen at this point, seen by the next frame.</summary>
+		public static void Tap(Vector3 screenPosition)
+		{
+			s_TapPosition = screenPosition;
+			s_TapFrame = Time.frameCount + 1;
+		}
+
+		internal static void ResetTap()
+		{
+			s_TapFrame = -1;
+		}
+
+		public static Vector3 mousePosition { get { return s_TapFrame >= 0 ? s_TapPosition : Vector3.zero; } }
 		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
@@ -15,9 +31,9 @@ namespace UnityEngine
 		public static LocationService location { get { return s_Location; } }
 
 		public static Touch GetTouch(int index) { return default(Touch); }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetMouseButton(int button) { return button == 0 && Time.frameCount == s_TapFrame; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_TapFrame; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_TapFrame + 1; }
 		public static bool GetKey(KeyCode key) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKeyDown(string name) { return false; }
