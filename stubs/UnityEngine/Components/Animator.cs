@@ -9,6 +9,7 @@
 // Controller data: a RuntimeAnimatorController asset, <path>.json under Resources (a prefab's Animator names it as
 // "runtimeAnimatorController": { "$asset": "<path>" }), the plainest form of an engine animator controller:
 //   { "defaultState": "Idle",                  (the state entered first and after Rebind; default: the first state)
+//     "triggers": [ "attack", ... ],             (the parameters that are triggers; the others are bools, ints, floats)
 //     "states": [ { "name": "Idle",              (Play/CrossFade/IsName use it)
 //                   "tag": "IdleTag",            (optional: IsTag / tagHash)
 //                   "clip": "Idle",              (optional, default the state's name: the clip an override may replace)
@@ -23,7 +24,7 @@
 //   transition: { "to": "Attack", "canTransitionToSelf": false,
 //                 "conditions": [ { "parameter": "attack", "mode": "If" | "IfNot" | "Greater" | "Less" | "Equals" |
 //                                   "NotEqual", "threshold": 0 } ] }
-//   A trigger is a bool parameter that a transition using it resets (consumes) when it is taken. A controller with no
+//   A trigger (named in "triggers") is set until a transition using it is taken, which resets (consumes) it. A controller with no
 //   states (one made in code) keeps the former plain behaviour: a played state ends after one second and an animator
 //   at rest counts as idle, whatever tag is asked for.
 // AnimatorOverrideController: a clip set for a state's clip name replaces that state's length and events.
@@ -418,9 +419,10 @@ namespace UnityEngine
 		/// Taking a transition consumes the triggers its conditions use.
 		private void Consume(AnimatorControllerTransition transition)
 		{
+			string[] triggers = m_controller.Base().triggers ?? new string[0];
 			foreach (AnimatorCondition c in transition.conditions ?? new AnimatorCondition[0])
 			{
-				if (c.mode == "If")
+				if (c.mode == "If" && Array.IndexOf(triggers, c.parameter) >= 0)
 				{
 					m_bools[StringToHash(c.parameter)] = false;
 				}
@@ -568,6 +570,7 @@ namespace UnityEngine
 	public class RuntimeAnimatorController : ScriptableObject
 	{
 		public string defaultState;
+		public string[] triggers;
 		public AnimatorControllerState[] states;
 		public AnimatorControllerTransition[] anyState;
 
