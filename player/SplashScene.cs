@@ -37,6 +37,7 @@ public static partial class Program
 		game.prefabs.gladiatorManager = Resources.Load<FighterManager>("Managers/FighterManager");
 		game.prefabs.matchsFactory = Resources.Load<MatchsFactory>("Combat/MatchsFactory");
 		game.prefabs.combatSimulator = EngineLoop.NewPrefab("CombatSimulator").AddComponent<CombatSimulator>();
+		game.prefabs.multiplayerEventsController = EngineLoop.NewPrefab("MultiplayerEventsController").AddComponent<MultiplayerEventsController>();
 		game.prefabs.segmentsBoard = EngineLoop.NewPrefab("SegmentsBoard").AddComponent<SegmentsBoard>();
 		GameObject thumbnails = EngineLoop.NewPrefab("ThumbnailManager");
 		thumbnails.AddComponent<Camera>();
