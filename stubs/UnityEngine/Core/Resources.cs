@@ -22,8 +22,8 @@
 //   classes the public and [SerializeField] fields, on the engine's also their public settable properties
 //   (e.g. CanvasGroup "alpha"). A field that holds an engine object (alone, in an array or list, or inside a nested
 //   class) names it as:
-//     { "$asset": "Folder/Name" }   another asset, loaded with Resources.Load(path, the field's type) (a material or
-//                                     a mesh, art that does not ship, is a blank one named so);
+//     { "$asset": "Folder/Name" }   another asset, loaded with Resources.Load(path, the field's type) (a material,
+//                                     a mesh or an audio clip, art that does not ship, is a blank one named so);
 //     { "$ref": "Child/Grandchild" } the GameObject at that path under this prefab's root ("" is the root), or its
 //                                     component of the field's type;
 //     null                           nothing.
@@ -334,13 +334,16 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>A blank material or mesh standing in for art the data names and that does not ship; null for other types.</summary>
+		/// <summary>A blank material, mesh or (silent) audio clip standing in for art the data names and that does not ship;
+		/// null for other types.</summary>
 		static Object Blank(Type type, string name)
 		{
 			if (type == typeof(Material))
 				return Material.Blank(name);
 			if (type == typeof(Mesh))
 				return new Mesh { name = name };
+			if (type == typeof(AudioClip))
+				return new AudioClip { name = name };
 			return null;
 		}
 
