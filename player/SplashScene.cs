@@ -38,6 +38,8 @@ public static partial class Program
 		game.prefabs.matchsFactory = Resources.Load<MatchsFactory>("Combat/MatchsFactory");
 		game.prefabs.combatSimulator = EngineLoop.NewPrefab("CombatSimulator").AddComponent<CombatSimulator>();
 		game.prefabs.multiplayerEventsController = EngineLoop.NewPrefab("MultiplayerEventsController").AddComponent<MultiplayerEventsController>();
+		game.prefabs.boosterManager = EngineLoop.NewPrefab("BoosterManager").AddComponent<BoosterManager>();
+		game.prefabs.perksManager = EngineLoop.NewPrefab("PerksManager").AddComponent<PerksManager>();
 		game.prefabs.segmentsBoard = EngineLoop.NewPrefab("SegmentsBoard").AddComponent<SegmentsBoard>();
 		GameObject thumbnails = EngineLoop.NewPrefab("ThumbnailManager");
 		thumbnails.AddComponent<Camera>();
