@@ -6,6 +6,15 @@ public static partial class Program
 	/// <summary>Scenes whose name starts with this are battle arenas.</summary>
 	public const string BattleScenePrefix = "Battle_";
 
+	/// <summary>The arena's objects the code finds by a tag of their own name: the drag area and the camera and
+	/// fighter anchors of the results and chest shots.</summary>
+	static readonly string[] BattleTaggedObjects =
+	{
+		"DragFighterArea", "ShowingChestPositionAnchor", "ShowingResultsFighterPositionLeft", "ShowingResultsFighterPositionRight",
+		"ShowingResultsPositionAnchor", "ShowingResultsLookAtAnchor", "ShowingChestCameraPositionAnchor", "ShowingChestCameraLookAtAnchor",
+		"ShowingMultiChestsCameraPositionAnchor", "ShowingMultiChestsCameraLookAtAnchor",
+	};
+
 	/// <summary>What a battle scene holds: the arena (src/Resources/Combat/Battle.prefab.json: camera, grid, turns,
 	/// skills, AI director, combat manager and the anchors it finds by tag) and the combat HUD
 	/// (Combat/CombatHud.prefab.json). The tags the code finds objects by are set here, as the scene file sets them.</summary>
@@ -18,10 +27,10 @@ public static partial class Program
 		GameObject battle = Object.Instantiate(Resources.Load<GameObject>("Combat/Battle"));
 		battle.name = "Battle";
 		Tag(battle, "Main Camera", "MainCamera");
-		Tag(battle, "DragFighterArea", "DragFighterArea");
-		Tag(battle, "ShowingChestPositionAnchor", "ShowingChestPositionAnchor");
-		Tag(battle, "ShowingResultsFighterPositionLeft", "ShowingResultsFighterPositionLeft");
-		Tag(battle, "ShowingResultsFighterPositionRight", "ShowingResultsFighterPositionRight");
+		foreach (string tagged in BattleTaggedObjects)
+		{
+			Tag(battle, tagged, tagged);
+		}
 		battle.SetActive(true);
 		GameObject hud = Resources.Load<GameObject>("Combat/CombatHud");
 		hud.SetActive(false);
