@@ -287,7 +287,7 @@ public class CombatFighterInfo : MonoBehaviour
         tooltipButton.fighterStatBonus = CombatManager.Instance.MatchSnapshot.playerInfo.fighterStatBonus;
        // Builds a temporary fighter only to read its computed stats, then destroys it straight
        // away.
-       var fighter = FighterManager.Instance.InstantiateFighter(fighterData,false, tooltipButton.fighterStatBonus, FIGHTER_PREFABS.STATS);
+       var fighter = FighterManager.Instance.InstantiateFighter(fighterData,false, tooltipButton.fighterStatBonus, new FIGHTER_PREFABS[1]);
         tooltipButton.fighterStats= fighter.GetComponent<FighterStatsMonobehaviourWrapper>().fighterStats;
         Destroy(fighter);
 
