@@ -1,0 +1,24 @@
+// The start's part for the "WorldMap" scene: what that scene holds.
+using UnityEngine;
+
+public static partial class Program
+{
+	/// <summary>What the world map scene holds: the map's camera, the map (src/Resources/WorldMap/MapManager.prefab.json:
+	/// MapManager with its path, missions, challenge and event spots, chests and states) and the map HUD
+	/// (WorldMap/MapHud.prefab.json with its windows). Both keep themselves across loads, so a later load's copies
+	/// remove themselves, as the scene's copies do.</summary>
+	static partial void CreateMapScene(string _scene)
+	{
+		if (_scene != GameFSM.MAP_SCENE)
+		{
+			return;
+		}
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.AddComponent<RTSCamera>();
+		camera.AddComponent<CameraBehaviour>();
+		Object.Instantiate(Resources.Load<GameObject>("WorldMap/MapHud")).name = "WorldMapHud";
+		Object.Instantiate(Resources.Load<GameObject>("WorldMap/MapManager")).name = "WorldMap";
+	}
+}
