@@ -2,7 +2,7 @@
 // name; their files are engine data and are not written here, so a loaded scene holds what code creates in it (for
 // example from a sceneLoaded handler). A load happens at the start of the next frame: a Single load destroys every
 // object not kept by DontDestroyOnLoad, then activeSceneChanged and sceneLoaded fire, then the
-// OnLevelWasLoaded message reaches every active behaviour. The start is in scene "Splash".
+// OnLevelWasLoaded message reaches every behaviour that has woken, active or hidden since. The start is in scene "Splash".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -170,10 +170,12 @@ namespace UnityEngine.SceneManagement
 				return true;
 			}
 
-			/// <summary>The engine's OnLevelWasLoaded(int) message, to every active behaviour once a scene is loaded.</summary>
+			/// <summary>The engine's OnLevelWasLoaded(int) message, once a scene is loaded, to every behaviour that has woken,
+			/// on an active object or on one hidden since (a kept HUD or map hides its root outside its scene and shows it
+			/// again on this message).</summary>
 			static void SendLevelWasLoaded(int buildIndex)
 			{
-				foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>())
+				foreach (MonoBehaviour mb in EngineLoop.LiveObjects().SelectMany(g => g.Live()).OfType<MonoBehaviour>().Where(b => b.m_Awoken).ToArray())
 				{
 					System.Reflection.MethodInfo m = Messages.Find(mb.GetType(), "OnLevelWasLoaded");
 					if (m != null && m.GetParameters().Length == 1)
