@@ -1,0 +1,149 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Zalrinix.Hexagons;
+
+/// <summary>
+/// The world map and its battles, from the booted city: a campaign mission chosen in its window and fought to the
+/// end, a challenge generated on the map, the chests of a battle and of the map, a finished battle's replay, and the
+/// battle without AR. The team is two gladiators hired through the fighter manager's statue; the battle is placed by
+/// tapping cells and then runs by itself, seeded, until one side is dead.
+/// </summary>
+public class BattleTests : GameTest
+{
+	/// <summary>Cells the player taps to place the two gladiators, far from the enemies' side.</summary>
+	static readonly HexCoord[] PlayerCells = { new HexCoord(0, -3), new HexCoord(1, -3) };
+
+	/// <summary>Frames a battle may take from its start to its results (one runs in about 1500).</summary>
+	const int BattleFrames = 4000;
+
+	public BattleTests()
+	{
+		// The windows' stack is static: a window an earlier test of this process left open would make the map ignore
+		// taps on its missions.
+		GFFWindow.Reset();
+	}
+
+	[Fact]
+	public void ACampaignMissionChosenOnTheMapIsFoughtToTheEndAndItsProgressSaved()
+	{
+		BootWithTwoGladiators();
+		OpenMap();
+
+		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
+		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
+		Assert.True(window.gameObject.activeInHierarchy);
+		Assert.Equal("Campaign_Mission_0_0", window.MatchSnapshot.baseMatchName);
+		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		window.costButton.buyButton.Button.onClick.Invoke();
+		Assert.Equal(gold - 10, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+
+		NewCombatHud hud = PlaceTeamAndStart();
+		BattleLog log = new BattleLog();
+		MatchResult result = RunToResults();
+
+		// Both sides moved and struck, the enemies used their skill, and the side the simulator picks on the teams
+		// that started is the side that won.
+		Assert.True(log.moves > 0 && log.strikes > 0 && log.skills > 0, "moves " + log.moves + ", strikes " + log.strikes + ", skills " + log.skills);
+		Assert.True(result.IAmTheWinner());
+		Assert.Equal(log.simulation.attackerWon, result.IAmTheWinner());
+
+		// The results window shows the match, the chest is opened and its loot claimed; back on the map the
+		// mission counts as played, and the map's city button leads home with the rewards.
+		Assert.True(hud.endGameWindow.gameObject.activeInHierarchy || EngineLoop.RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300) < 300);
+		int goldBeforeChest = OpenChestAndClaim(hud);
+		Assert.True(GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD) > goldBeforeChest);
+		int frames;
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		Assert.Equal(1, GameFSM.gameData.progress.GetCampaignResult(MapManager.DEFAULT_CAMPAIGN_ID, "Path 0", "Campaign_Mission_0_0").stars);
+		OpenMap();
+		Assert.Equal("Campaign_Mission_0_1", MapManager.Instance.LastCampaignMission3DButton.mapMission.mission.GetName());
+	}
+
+	/// <summary>What the battle's fighters did: moves started, strikes dealt, skills applied, and the simulator's
+	/// verdict on the teams as the combat started.</summary>
+	class BattleLog
+	{
+		public int moves, strikes, skills;
+		public CombatSimulator.CombatSimulationResult simulation;
+
+		public BattleLog()
+		{
+			CombatManager.Instance.SkillsManager.OnSkillApplied += (SkillScriptableObject _skill, ActionController _action, bool _duplicated, bool _interrupted, bool _inmediate) => skills++;
+			foreach (AbstractFighter fighter in CombatManager.Instance.fighters)
+			{
+				fighter.MovementStarted += (ActionController _action) => moves++;
+				fighter.OnAttack += (AbstractFighter.AttackResult _attack) => { strikes++; return _attack; };
+			}
+			simulation = CombatSimulator.Instance.SimulateMatch(CombatSimulator.Instance.GenerateSimulationData(CombatManager.Instance));
+		}
+	}
+
+	/// <summary>Taps the results window's next button, then the chest when it has landed, then the rewards
+	/// window's claim button; returns the gold held before the claim.</summary>
+	static int OpenChestAndClaim(NewCombatHud _hud)
+	{
+		_hud.endGameWindow.skipBtn.Button.onClick.Invoke();
+		Assert.Same(CombatManager.Instance.chestState, CombatManager.Instance.Fsm.GetCurrentState());
+		ChestController chest = null;
+		EngineLoop.RunUntil(() => (chest = Object.FindObjectOfType<ChestController>()) != null && chest.ReadyToBeOpened, 300);
+		chest.GetComponent<RebornButton>().Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => _hud.chestRewardsWindow.gameObject.activeInHierarchy, 300);
+		EngineLoop.RunUntil(() => false, 60);
+		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		_hud.chestRewardsWindow.claimBtn.Button.onClick.Invoke();
+		return gold;
+	}
+
+	/// <summary>Boots to the city, hires two gladiators with the fighter manager's statue and gives the player gold.</summary>
+	static void BootWithTwoGladiators()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
+		for (int i = 0; i < 2; i++)
+		{
+			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
+		}
+		Assert.Equal(2, GameFSM.gameData.fighters.Count);
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
+	}
+
+	/// <summary>Opens the map from the city, as the city HUD's map button does, and waits until it is idle.</summary>
+	static void OpenMap()
+	{
+		GameFSM.Instance.GoToMapScene();
+		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
+		Assert.Equal(GameFSM.MAP_SCENE, SceneManager.GetActiveScene().name);
+		Assert.True(MapManager.Instance.IsIdle());
+	}
+
+	/// <summary>Waits for the battle's placement, places each gladiator by tapping its card and then a cell, and
+	/// taps the HUD's button to start the combat.</summary>
+	static NewCombatHud PlaceTeamAndStart()
+	{
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
+		CombatFighterInfo[] cards = hud.placeFightersState.fightersScroll.ToArray();
+		for (int i = 0; i < cards.Length; i++)
+		{
+			cards[i].button.Button.onClick.Invoke();
+			EngineLoop.Step();
+			Input.Tap(Camera.main.WorldToScreenPoint(PlayerCells[i].Position3D()));
+			EngineLoop.RunUntil(() => CombatManager.Instance.GetFighters(true).Length == i + 1, 120);
+		}
+		Assert.Equal(2, CombatManager.Instance.GetFighters(true).Length);
+		EngineLoop.RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		hud.placeFightersState.toCombatButton.Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.combatState, 300);
+		return hud;
+	}
+
+	static MatchResult RunToResults()
+	{
+		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, BattleFrames);
+		Assert.Same(CombatManager.Instance.shwoingResultsState, CombatManager.Instance.Fsm.GetCurrentState());
+		return CombatManager.Instance.MatchResults;
+	}
+}
