@@ -61,6 +61,42 @@ public class BattleTests : GameTest
 		Assert.Equal("Campaign_Mission_0_1", MapManager.Instance.LastCampaignMission3DButton.mapMission.mission.GetName());
 	}
 
+	[Fact]
+	public void AChallengeGeneratedOnTheMapIsFoughtWithItsOwnRules()
+	{
+		BootWithTwoGladiators();
+		OpenMap();
+
+		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First();
+		challenge.btn.Button.onClick.Invoke();
+		RandomMissionWindow window = (RandomMissionWindow)MapHud.Instance.randomMissionWindow;
+		Assert.True(window.gameObject.activeInHierarchy);
+		Assert.Equal(GladiatorManager.Enums.MatchTypes.CHALLENGE, window.MatchSnapshot.type);
+		Assert.Equal(MatchMode.RANDOM, window.MatchSnapshot.mode);
+		window.costButton.buyButton.Button.onClick.Invoke();
+
+		NewCombatHud hud = PlaceTeamAndStart();
+		BattleLog log = new BattleLog();
+		MatchResult result = RunToResults();
+		Assert.Equal(log.simulation.attackerWon, result.IAmTheWinner());
+		Assert.True(result.IAmTheWinner());
+		Assert.Equal(1, GameFSM.gameData.progress.GetChallengesWon(MatchDifficulties.NORMAL));
+	}
+
+	[Fact]
+	public void AChestOnTheMapIsOpenedAndItsCoinsLandInTheWallet()
+	{
+		BootWithTwoGladiators();
+		OpenMap();
+
+		ChestController chest = MapManager.Instance.paths[0].chestSpawnPoints[0].GetComponentInChildren<ChestController>();
+		int coins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+		chest.GetComponent<RebornButton>().Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN) > coins, 120);
+		Assert.True(GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN) > coins);
+		Assert.Empty(GameFSM.gameData.progress.GetCampaignProgress(MapManager.DEFAULT_CAMPAIGN_ID).chestsPositions);
+	}
+
 	/// <summary>What the battle's fighters did: moves started, strikes dealt, skills applied, and the simulator's
 	/// verdict on the teams as the combat started.</summary>
 	class BattleLog
