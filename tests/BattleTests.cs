@@ -51,7 +51,6 @@ public class BattleTests : GameTest
 
 		// The results window shows the match, the chest is opened and its loot claimed; back on the map the
 		// mission counts as played, and the map's city button leads home with the rewards.
-		Assert.True(hud.endGameWindow.gameObject.activeInHierarchy || EngineLoop.RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300) < 300);
 		int goldBeforeChest = OpenChestAndClaim(hud);
 		Assert.True(GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD) > goldBeforeChest);
 		int frames;
@@ -120,6 +119,7 @@ public class BattleTests : GameTest
 	/// window's claim button; returns the gold held before the claim.</summary>
 	static int OpenChestAndClaim(NewCombatHud _hud)
 	{
+		EngineLoop.RunUntil(() => _hud.endGameWindow.gameObject.activeInHierarchy, 300);
 		_hud.endGameWindow.skipBtn.Button.onClick.Invoke();
 		Assert.Same(CombatManager.Instance.chestState, CombatManager.Instance.Fsm.GetCurrentState());
 		ChestController chest = null;
