@@ -96,6 +96,28 @@ public class BattleTests : GameTest
 		Assert.Empty(GameFSM.gameData.progress.GetCampaignProgress(MapManager.DEFAULT_CAMPAIGN_ID).chestsPositions);
 	}
 
+	/// <summary>
+	/// No AR session is supported here: in a challenge, the one kind of battle that offers AR, the placement HUD keeps
+	/// its AR button hidden and the combat starts from the HUD's combat button as a plain battle.
+	/// </summary>
+	[Fact]
+	public void WithoutARTheARButtonStaysHiddenAndTheBattleRunsPlain()
+	{
+		Assert.False(ElmeNex.ARController.IsSupported());
+		BootWithTwoGladiators();
+		OpenMap();
+		MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First().btn.Button.onClick.Invoke();
+		MapHud.Instance.randomMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
+		Assert.Same(hud.placeFightersState, hud.Fsm.GetCurrentState());
+		Assert.False(hud.placeFightersState.arButton.gameObject.activeSelf);
+
+		PlaceTeamAndStart();
+		Assert.Same(CombatManager.Instance.combatState, CombatManager.Instance.Fsm.GetCurrentState());
+		Assert.Null(ArFsm.Instance);
+	}
+
 	/// <summary>What the battle's fighters did: moves started, strikes dealt, skills applied, and the simulator's
 	/// verdict on the teams as the combat started.</summary>
 	class BattleLog
