@@ -21,6 +21,7 @@ public class FSM : MonoBehaviour
 	private FSMState currentState;
 	private FSMState previousState;
 	private float timeEnteredCurrentState;
+	private FSMState entering;
 
 	/// <summary>
 	/// Adds a new machine to the owner's GameObject.
@@ -58,11 +59,17 @@ public class FSM : MonoBehaviour
 
 	/// <summary>
 	/// The current state exits (told which state comes next), the new state enters with the
-	/// parameters, then OnStateChange is raised.
+	/// parameters, then OnStateChange is raised. A state asked to enter again while it is entering
+	/// is not entered again.
 	/// </summary>
 	public void ChangeState(FSMState _newState, Hashtable _parameters = null)
 	{
 		FSMState oldState = currentState;
+
+		if (_newState != null && _newState == oldState && _newState == entering)
+		{
+			return;
+		}
 
 		if (oldState != null)
 		{
@@ -75,7 +82,10 @@ public class FSM : MonoBehaviour
 
 		if (_newState != null)
 		{
+			FSMState outerEntering = entering;
+			entering = _newState;
 			_newState.Enter(_parameters);
+			entering = outerEntering;
 		}
 
 		if (OnStateChange != null)
