@@ -47,8 +47,8 @@ public partial class GameFSM
 	}
 
 	/// <summary>
-	/// Stores the defence team placed in the snapshot as the player's data for the event, then
-	/// saves and uploads; the callback gets whether the upload succeeded.
+	/// Stores the defence team placed in the snapshot as the player's data for the event (the player
+	/// takes part in it), then saves and uploads; the callback gets whether the upload succeeded.
 	/// </summary>
 	public void SaveAndUploadMultiplayerEventData(MatchSnapshot _matchSnapshot, Action<bool> _onCompleted)
 	{
@@ -62,6 +62,8 @@ public partial class GameFSM
 
 		eventData.RefreshDate(TimeManager.Instance.GetServerTime());
 		gameData.UpdateOrCreateMultiplayerEvent(eventData);
+		// The player takes part in the event from now on: its scores are posted on the event's triggers.
+		userSaveGame.GetUserInfo().CreateMultiplayerEventIfNeeded(eventData);
 
 		SaveGameManager.SaveGameHandler onUploaded = null;
 		onUploaded = (bool _success) =>
