@@ -50,6 +50,78 @@ public class PvpTests : OnlinePlayersTest
 		return _window.defaultEventInfoTemplate.transform.parent.GetComponentsInChildren<MultiplayerEventInfo>().ToList();
 	}
 
+	/// <summary>Cells the player taps to place its two gladiators (BattleTests'), far from the enemies' side.</summary>
+	static readonly Zalrinix.Hexagons.HexCoord[] PlayerCells = { new Zalrinix.Hexagons.HexCoord(0, -3), new Zalrinix.Hexagons.HexCoord(1, -3) };
+
+	/// <summary>Two gladiators hired with the fighter manager's statue, and gold for the league's fees.</summary>
+	static void HireTwoGladiators()
+	{
+		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
+		for (int i = 0; i < 2; i++)
+		{
+			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
+		}
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
+	}
+
+	/// <summary>Waits for the battle's placement and places each gladiator by tapping its card and then a cell.</summary>
+	static NewCombatHud PlaceTeam(NewCombatHud.BasePlaceFightersState _state)
+	{
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		CombatFighterInfo[] cards = _state.fightersScroll.ToArray();
+		for (int i = 0; i < cards.Length && i < PlayerCells.Length; i++)
+		{
+			Click(cards[i].button);
+			EngineLoop.Step();
+			Input.Tap(Camera.main.WorldToScreenPoint(PlayerCells[i].Position3D()));
+			int placed = i + 1;
+			RunUntil(() => CombatManager.Instance.GetFighters(true).Length == placed, 120);
+		}
+		return hud;
+	}
+
+	static void WaitForPlacement()
+	{
+		RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState
+			&& UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.StartsWith("Battle_"), 600);
+		Frames(2);
+	}
+
+	/// <summary>The league panel's defence set-up: the team placed in the arena and saved, back to the city.</summary>
+	static void ConfigureDefence()
+	{
+		MultiplayerEventsWindow window = OpenEvents();
+		MultiplayerEventInfoWithDifficulty league = League(window);
+		Assert.True(league.configureButton.gameObject.activeSelf);
+		Click(league.configureButton);
+		WaitForPlacement();
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		PlaceTeam(hud.multiplayerEventConfigState);
+		RunUntil(() => hud.multiplayerEventConfigState.saveConfigButton.interactable);
+		Click(hud.multiplayerEventConfigState.saveConfigButton);
+		int frames;
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+	}
+
+	[Fact]
+	public void TheDefenceTeamChosenForTheLeagueIsSavedAndUploaded()
+	{
+		PlayOn("B");
+		HireTwoGladiators();
+		ConfigureDefence();
+		MultiplayerEventData defence = GameFSM.gameData.SearchMultiplayerEvent("LeagueEvent");
+		Assert.Equal(GameFSM.gameData.fighters.Select(f => f.id).OrderBy(id => id), defence.fightersConfig.Select(f => f.fighterId).OrderBy(id => id));
+		Assert.True(GameFSM.userSaveGame.GetUserInfo().IsTakingPartInEvent("LeagueEvent"));
+		// What an attacker downloads: the player's info on the server, then the save it names.
+		UserInfo info = null;
+		GFFOnlineManager.Instance.DownloadUserInfo((user, ok) => info = user, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
+		RunUntil(() => info != null);
+		GameData uploaded = null;
+		SaveGameManager.Instance.DownloadByUploadId<GameData>(info.gameDataUploadId, (data, ok) => uploaded = data);
+		RunUntil(() => uploaded != null);
+		Assert.Equal(defence.fightersConfig.Count, uploaded.SearchMultiplayerEvent("LeagueEvent").fightersConfig.Count);
+	}
+
 	[Fact]
 	public void AnEventLockedToAPlaceIsNotOfferedWithoutTheDevicePosition()
 	{
@@ -95,9 +167,11 @@ public class PvpTests : OnlinePlayersTest
 		// A week later the season is over: the final ranking and its prize.
 		GameSparksServer.Instance.Clock = () => DateTime.UtcNow.AddDays(GameSparksServer.SeasonDays + 1);
 		PlayOn("A");
+		for (int i = 0; i < 30; i++) { UnityEngine.EngineLoop.Step(); Console.WriteLine("DBG " + MultiplayerManager.Instance.SeasonHasEnded + " " + MultiplayerManager.Instance.WaitingForServer + " " + (MultiplayerManager.Instance.Leaderboard == null ? -1 : MultiplayerManager.Instance.Leaderboard.Count) + " " + MultiplayerManager.Instance.SeasonRanking); }
+		RunUntil(() => MultiplayerManager.Instance.SeasonHasEnded && !MultiplayerManager.Instance.WaitingForServer);
 		window = OpenEvents();
 		league = League(window);
-		RunUntil(() => MultiplayerManager.Instance.SeasonHasEnded && Find<Transform>(league, "End").gameObject.activeSelf);
+		Assert.True(Find<Transform>(league, "End").gameObject.activeSelf);
 		int ranking = MultiplayerManager.Instance.SeasonRanking;
 		Assert.InRange(ranking, 1, 2);
 		MultiplayerPrize prize = MultiplayerManager.Instance.Rewards[ranking - 1];
