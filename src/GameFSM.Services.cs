@@ -60,7 +60,10 @@ public partial class GameFSM
 			eventData.CopyExtraDataAndStatsFrom(oldEventData);
 		}
 
-		eventData.RefreshDate(TimeManager.Instance.GetServerTime());
+		DateTime serverTime = TimeManager.Instance.GetServerTime();
+		eventData.RefreshDate(serverTime);
+		// The team is this season's: an event data of another season is outdated.
+		eventData.RefreshSeasonIndex(_matchSnapshot.LoadBaseMatch<MultiplayerEvent>().GetCurrentSeasonConfigIndex(userSaveGame.GetUserInfo(), serverTime));
 		gameData.UpdateOrCreateMultiplayerEvent(eventData);
 		// The player takes part in the event from now on: its scores are posted on the event's triggers.
 		userSaveGame.GetUserInfo().CreateMultiplayerEventIfNeeded(eventData);
