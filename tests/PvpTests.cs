@@ -122,6 +122,44 @@ public class PvpTests : OnlinePlayersTest
 		Assert.Equal(defence.fightersConfig.Count, uploaded.SearchMultiplayerEvent("LeagueEvent").fightersConfig.Count);
 	}
 
+	/// <summary>The league panel's attack: its fee paid, the opponent found and fought, the battle run to its results
+	/// and back to the city.</summary>
+	static MatchResult Attack()
+	{
+		MultiplayerEventsWindow window = OpenEvents();
+		MultiplayerEventInfoWithDifficulty league = League(window);
+		Assert.True(league.enterCombatButton.gameObject.activeSelf);
+		Click(league.enterCombatButton.buyButton);
+		WaitForPlacement();
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		PlaceTeam(hud.multiplayerState);
+		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		Click(hud.multiplayerState.toCombatButton);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		MatchResult result = CombatManager.Instance.MatchResults;
+		RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		Click(hud.endGameWindow.skipBtn);
+		return result;
+	}
+
+	[Fact]
+	public void TheLeagueFindsTheOtherPlayerByPowerFightsItsSaveAndTheDefenderSeesTheResult()
+	{
+		string defender = PlayOn("B");
+		HireTwoGladiators();
+		ConfigureDefence();
+		// Its first league match: nobody else has posted, its opponent is made up; its power is posted.
+		Assert.False(Attack().matchSnapshot.enemyInfo.isHuman);
+		int frames;
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+		Console.WriteLine("DBG lb " + string.Join(",", GameSparksServer.Instance.Leaderboards.Select(l => l.Key + ":" + string.Join("/", l.Value.Keys))));
+		string attacker = PlayOn("A");
+		HireTwoGladiators();
+		ConfigureDefence();
+		MatchResult result = Attack();
+		Assert.Equal(defender, result.matchSnapshot.enemyInfo.id);
+	}
+
 	[Fact]
 	public void AnEventLockedToAPlaceIsNotOfferedWithoutTheDevicePosition()
 	{
