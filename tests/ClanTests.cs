@@ -82,6 +82,15 @@ public abstract class OnlinePlayersTest : GameTest
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		RunUntil(() => GFFOnlineManager.Instance.IsReady() && !string.IsNullOrEmpty(GameFSM.userSaveGame.GetUserInfo().GetUserId(false)));
+		// A new game asks once whether to send notifications: the player says no.
+		if (!GameFSM.userSaveGame.hasBeenAskedAboutNotifications)
+		{
+			EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
+			if (CityHud.Instance.yesNoWindow.IsOpened)
+			{
+				Click(CityHud.Instance.yesNoWindow.noButton);
+			}
+		}
 		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
 	}
 

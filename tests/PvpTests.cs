@@ -64,19 +64,26 @@ public class PvpTests : OnlinePlayersTest
 		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
 	}
 
-	/// <summary>Waits for the battle's placement and places each gladiator by tapping its card and then a cell.</summary>
-	static NewCombatHud PlaceTeam(NewCombatHud.BasePlaceFightersState _state)
+	/// <summary>Places the gladiators by tapping a card and then a cell, card after card (one that cannot fight, a
+	/// dead one, stays where it is), until two stand in the arena.</summary>
+	static NewCombatHud PlaceTeam(NewCombatHud.BasePlaceFightersState _state, int _count = 2)
 	{
 		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
-		CombatFighterInfo[] cards = _state.fightersScroll.ToArray();
-		for (int i = 0; i < cards.Length && i < PlayerCells.Length; i++)
+		int placed = 0;
+		foreach (CombatFighterInfo card in _state.fightersScroll.ToArray())
 		{
-			Click(cards[i].button);
+			if (placed == _count)
+			{
+				break;
+			}
+			Click(card.button);
 			EngineLoop.Step();
-			Input.Tap(Camera.main.WorldToScreenPoint(PlayerCells[i].Position3D()));
-			int placed = i + 1;
-			RunUntil(() => CombatManager.Instance.GetFighters(true).Length == placed, 120);
+			Input.Tap(Camera.main.WorldToScreenPoint(PlayerCells[placed].Position3D()));
+			int before = placed;
+			EngineLoop.RunUntil(() => CombatManager.Instance.GetFighters(true).Length > before, 60);
+			placed = CombatManager.Instance.GetFighters(true).Length;
 		}
+		Assert.Equal(_count, placed);
 		return hud;
 	}
 
@@ -87,8 +94,9 @@ public class PvpTests : OnlinePlayersTest
 		Frames(2);
 	}
 
-	/// <summary>The league panel's defence set-up: the team placed in the arena and saved, back to the city.</summary>
-	static void ConfigureDefence()
+	/// <summary>The league panel's defence set-up: the team (of the given size) placed in the arena and saved, back to
+	/// the city.</summary>
+	static void ConfigureDefence(int _count = 2)
 	{
 		MultiplayerEventsWindow window = OpenEvents();
 		MultiplayerEventInfoWithDifficulty league = League(window);
@@ -96,7 +104,7 @@ public class PvpTests : OnlinePlayersTest
 		Click(league.configureButton);
 		WaitForPlacement();
 		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
-		PlaceTeam(hud.multiplayerEventConfigState);
+		PlaceTeam(hud.multiplayerEventConfigState, _count);
 		RunUntil(() => hud.multiplayerEventConfigState.saveConfigButton.interactable);
 		Click(hud.multiplayerEventConfigState.saveConfigButton);
 		int frames;
@@ -142,22 +150,88 @@ public class PvpTests : OnlinePlayersTest
 		return result;
 	}
 
-	[Fact]
-	public void TheLeagueFindsTheOtherPlayerByPowerFightsItsSaveAndTheDefenderSeesTheResult()
+	/// <summary>The defender ("B") set up its league team (one gladiator against the attacker's two)
+	/// and played its first match (against a made-up opponent, as
+	/// nobody had posted yet), which posted its power; the attacker ("A") set up its own team and attacks. Gives the
+	/// attacker's match, back in its city.</summary>
+	MatchResult DefenderSetUpThenAttacked(out string _defender, out string _attacker)
 	{
-		string defender = PlayOn("B");
+		_defender = PlayOn("B");
 		HireTwoGladiators();
-		ConfigureDefence();
-		// Its first league match: nobody else has posted, its opponent is made up; its power is posted.
+		ConfigureDefence(1);
 		Assert.False(Attack().matchSnapshot.enemyInfo.isHuman);
 		int frames;
 		Assert.True(Program.RunUntilInCity(1200, out frames));
-		Console.WriteLine("DBG lb " + string.Join(",", GameSparksServer.Instance.Leaderboards.Select(l => l.Key + ":" + string.Join("/", l.Value.Keys))));
-		string attacker = PlayOn("A");
+		_attacker = PlayOn("A");
 		HireTwoGladiators();
 		ConfigureDefence();
 		MatchResult result = Attack();
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+		return result;
+	}
+
+	/// <summary>The defender's game opens: its new results are read from the server and the results window lists
+	/// them (the city opens it by itself).</summary>
+	MultiplayerResultInfo DefenderReadsItsResult()
+	{
+		PlayOn("B");
+		MultiplayerResultsWindow results = CityHud.Instance.multiplayerResultsWindow;
+		RunUntil(() => results.IsOpened, 900);
+		return results.multiplayerResultInfoTemplate.transform.parent.GetComponentsInChildren<MultiplayerResultInfo>().Single();
+	}
+
+	[Fact]
+	public void TheLeagueFindsTheOtherPlayerByPowerFightsItsSaveAndTheDefenderSeesTheResult()
+	{
+		string defender, attacker;
+		MatchResult result = DefenderSetUpThenAttacked(out defender, out attacker);
 		Assert.Equal(defender, result.matchSnapshot.enemyInfo.id);
+		// The defender's team, as it was set up and uploaded.
+		Assert.Single(result.matchSnapshot.enemyInfo.fighters);
+		// The result and the attacker's new score are on the server.
+		Assert.Contains(attacker, GameSparksServer.Instance.Leaderboards["GENERAL_RANKING_LB"].Keys);
+
+		MultiplayerResultInfo row = DefenderReadsItsResult();
+		MatchResultSummary summary = Assert.Single(GameFSM.gameData.GetMatchResultsLog());
+		Assert.Equal((attacker, defender), (summary.attacker.playerId, summary.defender.playerId));
+		Assert.Equal(summary.attacker.name, row.userNameLabel.text);
+		Assert.Equal(RebornLocalization.Get(summary.IAmTheWinner() ? "BATTLE_WON_TITLE" : "BATTLE_LOST_TITLE"), row.wonOrLostTitle.text);
+	}
+
+	[Fact]
+	public void TheDefendersResultIsClaimedForTheRewardTheMatchFactoryComputes()
+	{
+		string defender, attacker;
+		DefenderSetUpThenAttacked(out defender, out attacker);
+		MultiplayerResultInfo row = DefenderReadsItsResult();
+		MatchResultSummary summary = GameFSM.gameData.GetMatchResultsLog().Single();
+		int reward = MatchsFactory.Instance.GetHardsCoindsForOnlineMatchs(summary);
+		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+		Click(row.claimRewardsButton);
+		Assert.True(summary.rewardClaimed);
+		Assert.Equal(hardCoins + reward, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
+	}
+
+	[Fact]
+	public void FromADefenceResultTheAttackerIsFoughtBack()
+	{
+		string defender, attacker;
+		DefenderSetUpThenAttacked(out defender, out attacker);
+		MultiplayerResultInfo row = DefenderReadsItsResult();
+		// Two more gladiators, should the first two have died in the first match.
+		HireTwoGladiators();
+		Assert.True(row.revengeButton.interactable);
+		Click(row.revengeButton);
+		WaitForPlacement();
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		PlaceTeam(hud.multiplayerState);
+		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		Click(hud.multiplayerState.toCombatButton);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		MatchResult revenge = CombatManager.Instance.MatchResults;
+		Assert.Equal(attacker, revenge.matchSnapshot.enemyInfo.id);
+		Assert.True(revenge.matchSnapshot.IsRevenge());
+		Assert.True(GameFSM.gameData.GetMatchResultsLog().Single().IsAvenged());
 	}
 
 	[Fact]
