@@ -1,12 +1,16 @@
 // Stand-in for the Unity engine's immediate-mode GUI (UnityEngine): GUI, GUILayout, GUILayoutOption,
-// GUISkin and GUIStyle. Nothing is drawn and nothing is clicked: buttons return false, text fields
-// return the text they were given, scroll views stay where they are; styles keep their settings.
+// GUISkin and GUIStyle. Nothing is drawn: text fields return the text they were given, scroll views stay where they
+// are; styles keep their settings. A button is clicked by a caller: GUI.Press(label) presses the button of that label
+// on the next OnGUI pass of the frame loop (once, and only while GUI.enabled), as a click would; other buttons return
+// false.
 using System.Collections.Generic;
 namespace UnityEngine
 {
 	public sealed class GUI
 	{
 		private static GUISkin s_skin;
+		private static readonly List<string> s_toPress = new List<string>();
+		private static readonly List<string> s_pressing = new List<string>();
 
 		public static Color color { get; set; } = Color.white;
 		public static bool enabled { get; set; } = true;
@@ -26,7 +30,32 @@ namespace UnityEngine
 
 		public static bool Button(Rect position, string text)
 		{
-			return false;
+			return Pressed(text);
+		}
+
+		/// <summary>Stand-in only: the button of that label is pressed on the next OnGUI pass.</summary>
+		public static void Press(string text)
+		{
+			s_toPress.Add(text);
+		}
+
+		/// <summary>True once for a label pressed before this pass, while the GUI is enabled.</summary>
+		internal static bool Pressed(string text)
+		{
+			return enabled && s_pressing.Remove(text);
+		}
+
+		/// <summary>The frame loop's OnGUI pass begins: the presses made so far are this pass's.</summary>
+		internal static void BeginPass()
+		{
+			s_pressing.AddRange(s_toPress);
+			s_toPress.Clear();
+		}
+
+		/// <summary>The pass ends: a press no button took is dropped, as a click on nothing.</summary>
+		internal static void EndPass()
+		{
+			s_pressing.Clear();
 		}
 
 		public static string TextField(Rect position, string text)
@@ -57,12 +86,12 @@ namespace UnityEngine
 
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{
-			return false;
+			return GUI.Pressed(text);
 		}
 
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return false;
+			return GUI.Pressed(text);
 		}
 
 		public static void Label(string text, params GUILayoutOption[] options)

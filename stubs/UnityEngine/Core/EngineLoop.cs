@@ -25,7 +25,7 @@ namespace UnityEngine
 		static float s_FixedAccumulator;
 
 		/// <summary>One frame: time advances, finished operations complete, Start on what is new, FixedUpdate,
-		/// Update, delayed calls and coroutines, LateUpdate, end-of-frame waits, then what was destroyed goes.</summary>
+		/// Update, delayed calls and coroutines, LateUpdate, OnGUI, end-of-frame waits, then what was destroyed goes.</summary>
 		public static void Step()
 		{
 			Time.Advance(FrameTime);
@@ -44,6 +44,9 @@ namespace UnityEngine
 				if (c.Ready())
 					c.Resume();
 			ForEachStarted(m => m.LateUpdate);
+			GUI.BeginPass();
+			ForEachStarted(m => m.OnGUI);
+			GUI.EndPass();
 			foreach (Coroutine c in s_Coroutines.Where(c => c.WaitsForEndOfFrame).ToArray())
 				if (!c.m_Done && !c.m_Owner.m_Destroyed)
 					c.Resume();
@@ -99,6 +102,8 @@ namespace UnityEngine
 			Time.ResetTime();
 			PlayerPrefs.Drop();
 			Resources.ClearCache();
+			GUI.BeginPass();
+			GUI.EndPass();
 		}
 
 		internal static IEnumerable<GameObject> LiveObjects() { return s_Objects.Where(o => !o.m_Destroyed).ToArray(); }

@@ -14,7 +14,7 @@ namespace UnityEngine
 		static readonly Dictionary<Type, Messages> s_Tables = new Dictionary<Type, Messages>();
 		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> s_Found = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 
-		internal MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationQuit;
+		internal MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnGUI, OnDisable, OnDestroy, OnApplicationQuit;
 
 		internal static Messages Of(Type t)
 		{
@@ -29,6 +29,7 @@ namespace UnityEngine
 					Update = Find(t, "Update", 0),
 					LateUpdate = Find(t, "LateUpdate", 0),
 					FixedUpdate = Find(t, "FixedUpdate", 0),
+					OnGUI = Find(t, "OnGUI", 0),
 					OnDisable = Find(t, "OnDisable", 0),
 					OnDestroy = Find(t, "OnDestroy", 0),
 					OnApplicationQuit = Find(t, "OnApplicationQuit", 0),
