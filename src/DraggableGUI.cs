@@ -160,7 +160,19 @@ public class DraggableGUI : MonoBehaviour {
 	#endregion
 
 	#region Update
+	private void Update() {
+		OnUpdate();
+	}
+
 	protected virtual void OnUpdate() { }
+
+	/// <summary>
+	/// Draws the window each GUI pass while it is enabled: its title, then its content.
+	/// </summary>
+	private void OnGUI() {
+		DrawTitle();
+		DrawContent();
+	}
 	#endregion
 
 	#region Control
