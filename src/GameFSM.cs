@@ -331,7 +331,12 @@ public partial class GameFSM : MonoBehaviour
 		initSuccess = true;
 		SetInitializationProgress(1f);
 
-		GoToCityScene();
+		// From the first scene the boot goes on to the city; a tool's scene that boots (maintenance, the events
+		// calendar, the admin menus) stays where it is.
+		if (SceneManager.GetActiveScene().name == FIRST_SCENE)
+		{
+			GoToCityScene();
+		}
 	}
 
 	/// <summary>
