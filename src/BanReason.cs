@@ -3,4 +3,6 @@
 /// </summary>
 public enum BanReason
 {
+	BAN_REASON_UNDEFINED,
+	BAN_REASON_CHEATING
 }

@@ -1,0 +1,119 @@
+// The start's part for the operator, admin and developer tools and the test harnesses: each opens as its own scene
+// (`dotnet run --project player [frameLimit] [scene]`). A tool's scene holds its layout, shipped as the prefab
+// Tools/<scene> (src/Resources/Tools/), and, when it is the first scene, the game itself (the Splash scene's GameFSM
+// with the prefabs its boot instantiates) where the tool's code reaches for it; the game's boot then runs in the tool's
+// scene and stays there. Where a harness is worked from the editor (an inspector button, a key), the start works it
+// once as its operator would; at the end it prints the tool's fields as the inspector shows them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+public static partial class Program
+{
+	/// <summary>The tools' scenes, each with its main class and whether it holds the game when opened first.</summary>
+	static readonly Dictionary<string, KeyValuePair<Type, bool>> ToolScenes = new Dictionary<string, KeyValuePair<Type, bool>>
+	{
+		{ "UsersMaintenanceScene", new KeyValuePair<Type, bool>(typeof(MaintenanceV2), true) },
+		{ "DeveloperScene", new KeyValuePair<Type, bool>(typeof(DeveloperMenu), true) },
+		{ "AdminDBMenu", new KeyValuePair<Type, bool>(typeof(AdminDBMenu), true) },
+		{ "OfferConfigurator", new KeyValuePair<Type, bool>(typeof(OfferConfigurator), true) },
+		{ "OnlineMessagesAdminMenu", new KeyValuePair<Type, bool>(typeof(OnlineMessagesAdminMenu), true) },
+		{ "EventsCalendar", new KeyValuePair<Type, bool>(typeof(EventsCalendar), true) },
+		{ "PlayerDebugTool", new KeyValuePair<Type, bool>(typeof(PlayerDebugTool), true) },
+		{ "ShardDebugTool", new KeyValuePair<Type, bool>(typeof(ShardDebugTool), true) },
+		{ "MiscDebugTool", new KeyValuePair<Type, bool>(typeof(MiscDebugTool), true) },
+		{ "ClanWarsDemo", new KeyValuePair<Type, bool>(typeof(ClanWarsDemo), true) },
+		{ "ClanWarsDebugPanel", new KeyValuePair<Type, bool>(typeof(ClanWarsDebugPanel), true) },
+		{ "UIChatDebugPanel", new KeyValuePair<Type, bool>(typeof(UIChatDebugPanel), true) },
+		{ "TestLootTable", new KeyValuePair<Type, bool>(typeof(TestLootTable), true) },
+		{ "CombatRandomTest", new KeyValuePair<Type, bool>(typeof(CombatRandomTest), false) },
+		{ "ScrambledIntTest", new KeyValuePair<Type, bool>(typeof(ScrambledIntTest), false) },
+		{ "RollbackTest", new KeyValuePair<Type, bool>(typeof(RollbackTest), false) },
+	};
+
+	/// <summary>What a tool's scene holds: the game when it is the first scene and the tool needs it, then the tool's
+	/// layout.</summary>
+	static partial void CreateToolScene(string _scene)
+	{
+		KeyValuePair<Type, bool> tool;
+		if (!ToolScenes.TryGetValue(_scene, out tool))
+		{
+			return;
+		}
+		if (tool.Value && GameFSM.Instance == null)
+		{
+			CreateSplashScene();
+		}
+		GameObject layout = Resources.Load<GameObject>("Tools/" + _scene);
+		Object.Instantiate(layout).name = layout.name;
+	}
+
+	static partial void RunToolScene(string _scene, int _frameLimit, ref int _exitCode)
+	{
+		if (!ToolScenes.ContainsKey(_scene))
+		{
+			return;
+		}
+		MonoBehaviour tool = OpenToolScene(_scene);
+		int frames = 1;
+		if (ToolScenes[_scene].Value)
+		{
+			frames += EngineLoop.RunUntil(() => GameFSM.Instance.IsInitializationDone || GameFSM.initFailed, _frameLimit - frames);
+		}
+		WorkHarness(tool);
+		frames += EngineLoop.RunUntil(() => tool == null, _frameLimit - frames);
+		Console.WriteLine(tool != null ? "Ran " + _scene + " for " + frames + " frames." : _scene + " closed after " + frames + " frames.");
+		if (tool != null)
+		{
+			PrintFields(tool);
+		}
+		_exitCode = tool != null ? 0 : 1;
+	}
+
+	/// <summary>Opens the tool's scene as the first scene: it loads in the next frame, which creates what it holds.
+	/// Gives the tool's main component.</summary>
+	public static MonoBehaviour OpenToolScene(string _scene)
+	{
+		HookSceneLoads();
+		SceneManager.LoadSceneAsync(_scene);
+		EngineLoop.Step();
+		return (MonoBehaviour)Object.FindObjectOfType(ToolScenes[_scene].Key);
+	}
+
+	/// <summary>The editor's part for a harness worked by hand (inspector buttons, keys): worked once.</summary>
+	static void WorkHarness(MonoBehaviour _tool)
+	{
+		if (_tool is ScrambledIntTest)
+		{
+			foreach (string button in new[] { "Serialize", "Deserialize", "Maths" })
+			{
+				GUI.Press(button);
+				EngineLoop.Step();
+			}
+		}
+		else if (_tool is TestLootTable)
+		{
+			((TestLootTable)_tool).DoRandom();
+			((TestLootTable)_tool).DoGetRandomItemFormTable();
+		}
+	}
+
+	/// <summary>The tool's plain fields (its own and static ones, serialised or public), as the inspector shows them.</summary>
+	static void PrintFields(MonoBehaviour _tool)
+	{
+		Type type = _tool.GetType();
+		foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+		{
+			bool shown = field.IsPublic || field.GetCustomAttributes(typeof(SerializeField), false).Length > 0;
+			Type fieldType = field.FieldType;
+			if (shown && !field.IsLiteral && (fieldType.IsPrimitive || fieldType.IsEnum || fieldType == typeof(string)))
+			{
+				Console.WriteLine(type.Name + "." + field.Name + " = " + field.GetValue(field.IsStatic ? null : _tool));
+			}
+		}
+	}
+}
