@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using GameSparks.Server;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The operator, admin and developer tools and the test harnesses, each opened as its own scene by the start
+/// (Program.OpenToolScene / Main with the scene's name) on its shipped layout (src/Resources/Tools/), and worked
+/// through the handlers its buttons call. A tool's scene opened first holds the game, whose boot runs there and
+/// stays; the server stand-in is new for each test.
+/// </summary>
+public class ToolTests : GameTest
+{
+	public ToolTests()
+	{
+		GameSparksServer.Instance = new GameSparksServer();
+	}
+
+	/// <summary>The operator's modes are the game's statics: each test starts out of maintenance.</summary>
+	public override void Dispose()
+	{
+		base.Dispose();
+		GFFOnlineManager.PerformingMaintenance = false;
+		GFFOnlineManager.MaintenanceWriteEnabled = false;
+		GameSparksSettings.PreviewBuild = false;
+	}
+
+	/// <summary>Opens the tool's scene and runs frames until the game's boot there has ended.</summary>
+	static T OpenBooted<T>(string _scene) where T : MonoBehaviour
+	{
+		T tool = (T)Program.OpenToolScene(_scene);
+		RunUntil(() => GameFSM.Instance.IsInitializationDone || GameFSM.initFailed);
+		Assert.True(GameFSM.Instance.IsInitializationDone);
+		Assert.Equal(_scene, SceneManager.GetActiveScene().name);
+		return tool;
+	}
+
+	static void RunUntil(Func<bool> _done, int _frames = 1500)
+	{
+		EngineLoop.RunUntil(_done, _frames);
+		Assert.True(_done());
+	}
+
+	static T Find<T>(Component _root, string _path) where T : Component
+	{
+		return _root.transform.Find(_path).GetComponent<T>();
+	}
+
+	/// <summary>Runs the start on a scene and gives its exit code and what it printed.</summary>
+	static (int code, string output) Start(string _scene, int _frames)
+	{
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try
+		{
+			return (Program.Main(new[] { _frames.ToString(), _scene }), output.ToString());
+		}
+		finally
+		{
+			Console.SetOut(console);
+			EngineLoop.Reset();
+		}
+	}
+
+	[Fact]
+	public void EachHarnessRunsInItsSceneAndPrintsWhatItComputes()
+	{
+		var scrambled = Start("ScrambledIntTest", 10);
+		Assert.Equal(0, scrambled.code);
+		// Its "Maths" button: 10 + 2 - 5 = 7, at least 2, so divided by 3.
+		Assert.Contains("ScrambledIntTest.m_mathResult = 2", scrambled.output);
+		Assert.Contains("\"SomeKey\"", scrambled.output);
+
+		var random = Start("CombatRandomTest", 10);
+		Assert.Equal(0, random.code);
+		Assert.Contains("CombatRandomTest.cont = 1000", random.output);
+
+		var rollback = Start("RollbackTest", 10);
+		Assert.Equal(0, rollback.code);
+		Assert.DoesNotContain("Exception", rollback.output);
+
+		var loot = Start("TestLootTable", 600);
+		Assert.Equal(0, loot.code);
+		Assert.DoesNotContain("Exception", loot.output);
+		Assert.Contains("TestLootTable.rolls = 100", loot.output);
+
+		Assert.Equal(2, Start("NoSuchTool", 10).code);
+	}
+
+	[Fact]
+	public void MaintenanceRefusesAnEmptyIdAndRebootsOnThePlayerItIsGiven()
+	{
+		MaintenanceV2 maintenance = OpenBooted<MaintenanceV2>("UsersMaintenanceScene");
+		int boots = GameFSM.Instance.InitCount;
+		Button start = Find<Button>(maintenance, "StartButton");
+		Text error = Find<Text>(maintenance, "Error");
+
+		start.onClick.Invoke();
+		Assert.Equal("ERROR: User ID was empty!", error.text);
+		Assert.True(error.enabled);
+		Assert.False(GFFOnlineManager.PerformingMaintenance);
+		Assert.Equal(boots, GameFSM.Instance.InitCount);
+
+		Find<InputField>(maintenance, "UserId").text = " player 42 ";
+		start.onClick.Invoke();
+		Assert.Equal("player42", Find<InputField>(maintenance, "UserId").text);
+		Assert.True(GFFOnlineManager.PerformingMaintenance);
+		Assert.Equal("player42", GFFOnlineManager.Instance.UserMaintenanceID);
+		Assert.Equal("player42", GameFSM.adminId);
+		Assert.Equal(boots + 1, GameFSM.Instance.InitCount);
+		Assert.False(start.gameObject.activeSelf);
+		Assert.True(Find<Text>(maintenance, "Initialising").enabled);
+	}
+}
