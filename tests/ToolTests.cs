@@ -26,6 +26,7 @@ public class ToolTests : GameTest
 		GFFOnlineManager.PerformingMaintenance = false;
 		GFFOnlineManager.MaintenanceWriteEnabled = false;
 		GameSparksSettings.PreviewBuild = false;
+		DeveloperMenu.TutorialEnabled = true;
 	}
 
 	/// <summary>Opens the tool's scene and runs frames until the game's boot there has ended.</summary>
@@ -114,5 +115,31 @@ public class ToolTests : GameTest
 		Assert.Equal(boots + 1, GameFSM.Instance.InitCount);
 		Assert.False(start.gameObject.activeSelf);
 		Assert.True(Find<Text>(maintenance, "Initialising").enabled);
+	}
+
+	[Fact]
+	public void TheDeveloperSceneOpensFromTheCityBuildsACityToALevelAndReturnsWithItsSettings()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		Assert.True(GameFSM.Instance.enableTutorial);
+
+		GameFSM.Instance.GoToDeveloperScene();
+		RunUntil(() => DeveloperMenu.instance != null && SceneLoader.CanLoad());
+		Assert.Equal(GameFSM.DEVELOPER_SCENE, SceneManager.GetActiveScene().name);
+		DeveloperMenu menu = DeveloperMenu.instance;
+
+		Find<Button>(menu, "CityLevel10Button").onClick.Invoke();
+		Assert.Equal(10, CityManager.GetCityLevel());
+		int xp = GameFSM.userSaveGame.GetUserInfo().GetXp();
+		Assert.Equal(Mathf.CeilToInt(GameFSM.Instance.prefabs.cityExperienceModule.GetLevelTotalExp(9)), xp);
+
+		// The menu's settings go with the game to the city.
+		DeveloperMenu.TutorialEnabled = false;
+		Find<Button>(menu, "ToCityButton").onClick.Invoke();
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		Assert.False(GameFSM.Instance.enableTutorial);
+		Assert.Equal(10, CityManager.GetCityLevel());
+		Assert.Null(DeveloperMenu.instance);
 	}
 }
