@@ -17,6 +17,9 @@ public class ToolTests : GameTest
 	public ToolTests()
 	{
 		GameSparksServer.Instance = new GameSparksServer();
+		// As in a new process: no save is loaded before the boot loads one.
+		GameFSM.userSaveGame = null;
+		GameFSM.gameData = null;
 	}
 
 	/// <summary>The operator's modes are the game's statics: each test starts out of maintenance.</summary>
@@ -141,5 +144,26 @@ public class ToolTests : GameTest
 		Assert.False(GameFSM.Instance.enableTutorial);
 		Assert.Equal(10, CityManager.GetCityLevel());
 		Assert.Null(DeveloperMenu.instance);
+	}
+
+	[Fact]
+	public void PlayerDebugToolSetsFameAndPostsItToTheLeaderboard()
+	{
+		OpenBooted<PlayerDebugTool>("PlayerDebugTool");
+		string playerId = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+
+		// The fame field, first to show the "0" its panel starts with, then its buttons.
+		GUI.Type("0", "1500");
+		EngineLoop.Step();
+		GUI.Press("Set Fame");
+		EngineLoop.Step();
+		Assert.Equal(1500, GameFSM.userSaveGame.GetUserInfo().GetFame());
+		// The panel is greyed out while the save it started uploads.
+		RunUntil(() => !SaveGameManager.Instance.IsSaving && !SaveGameManager.Instance.IsUploading, 300);
+		GUI.Press("Post to LB");
+		RunUntil(() => GameSparksServer.Instance.Leaderboards.ContainsKey("GENERAL_RANKING_LB"), 30);
+
+		var entry = GameSparksServer.Instance.Ranked("GENERAL_RANKING_LB").Find(e => (string)e["userId"] == playerId);
+		Assert.Equal(1500L, Convert.ToInt64(entry["SCORE1"]));
 	}
 }

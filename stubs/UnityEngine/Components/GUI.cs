@@ -2,7 +2,8 @@
 // GUISkin and GUIStyle. Nothing is drawn: text fields return the text they were given, scroll views stay where they
 // are; styles keep their settings. A button is clicked by a caller: GUI.Press(label) presses the button of that label
 // on the next OnGUI pass of the frame loop (once, and only while GUI.enabled), as a click would; other buttons return
-// false.
+// false. A caller types into a text field with GUI.Type(shown, typed): on the next pass the first text field showing
+// that text returns the typed text instead.
 using System.Collections.Generic;
 namespace UnityEngine
 {
@@ -11,6 +12,8 @@ namespace UnityEngine
 		private static GUISkin s_skin;
 		private static readonly List<string> s_toPress = new List<string>();
 		private static readonly List<string> s_pressing = new List<string>();
+		private static readonly List<KeyValuePair<string, string>> s_toType = new List<KeyValuePair<string, string>>();
+		private static readonly List<KeyValuePair<string, string>> s_typing = new List<KeyValuePair<string, string>>();
 
 		public static Color color { get; set; } = Color.white;
 		public static bool enabled { get; set; } = true;
@@ -45,22 +48,44 @@ namespace UnityEngine
 			return enabled && s_pressing.Remove(text);
 		}
 
-		/// <summary>The frame loop's OnGUI pass begins: the presses made so far are this pass's.</summary>
+		/// <summary>Stand-in only: the first text field showing that text gets the typed text on the next OnGUI pass.</summary>
+		public static void Type(string shown, string typed)
+		{
+			s_toType.Add(new KeyValuePair<string, string>(shown, typed));
+		}
+
+		/// <summary>What a text field showing that text returns in this pass.</summary>
+		internal static string Typed(string text)
+		{
+			int i = s_typing.FindIndex(t => t.Key == text);
+			if (!enabled || i < 0)
+			{
+				return text;
+			}
+			string typed = s_typing[i].Value;
+			s_typing.RemoveAt(i);
+			return typed;
+		}
+
+		/// <summary>The frame loop's OnGUI pass begins: the presses and typing made so far are this pass's.</summary>
 		internal static void BeginPass()
 		{
 			s_pressing.AddRange(s_toPress);
 			s_toPress.Clear();
+			s_typing.AddRange(s_toType);
+			s_toType.Clear();
 		}
 
-		/// <summary>The pass ends: a press no button took is dropped, as a click on nothing.</summary>
+		/// <summary>The pass ends: a press or typing no control took is dropped, as a click on nothing.</summary>
 		internal static void EndPass()
 		{
 			s_pressing.Clear();
+			s_typing.Clear();
 		}
 
 		public static string TextField(Rect position, string text)
 		{
-			return text;
+			return Typed(text);
 		}
 
 		public static void BeginGroup(Rect position)
@@ -104,7 +129,7 @@ namespace UnityEngine
 
 		public static string TextField(string text, params GUILayoutOption[] options)
 		{
-			return text;
+			return GUI.Typed(text);
 		}
 
 		public static void Space(float pixels)
