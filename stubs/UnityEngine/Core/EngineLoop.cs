@@ -128,7 +128,7 @@ namespace UnityEngine
 				foreach (MonoBehaviour mb in batch)
 				{
 					mb.m_StartQueued = false;
-					if (mb.m_Destroyed || mb.m_Started || !mb.m_OnEnableCalled)
+					if (mb.m_Destroyed || mb.m_Started || !mb.m_OnEnableCalled || DestroyDue(mb))
 						continue;
 					mb.m_Started = true;
 					Messages.Send(mb, Messages.Of(mb.GetType()).Start);
@@ -148,6 +148,18 @@ namespace UnityEngine
 			foreach (AsyncOperation op in s_Operations.ToArray())
 				if (op.Poll())
 					s_Operations.Remove(op);
+		}
+
+		/// <summary>True when the script, its object or a parent is to be destroyed at the end of this frame: as in the
+		/// engine, a script destroyed before its first frame (e.g. from its Awake) never gets Start.</summary>
+		static bool DestroyDue(MonoBehaviour mb)
+		{
+			foreach (KeyValuePair<Object, float> p in s_PendingDestroy)
+				if (p.Value <= Time.time)
+					for (Transform t = mb.transform; t != null; t = t.parent)
+						if (p.Key == (Object)mb || p.Key == (Object)t.gameObject)
+							return true;
+			return false;
 		}
 
 		static void RunDestroys()
