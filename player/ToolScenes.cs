@@ -20,20 +20,18 @@ public static partial class Program
 		{ "UsersMaintenanceScene", new KeyValuePair<Type, bool>(typeof(MaintenanceV2), true) },
 		{ "DeveloperScene", new KeyValuePair<Type, bool>(typeof(DeveloperMenu), true) },
 		{ "AdminDBMenu", new KeyValuePair<Type, bool>(typeof(AdminDBMenu), true) },
-		{ "OfferConfigurator", new KeyValuePair<Type, bool>(typeof(OfferConfigurator), true) },
-		{ "OnlineMessagesAdminMenu", new KeyValuePair<Type, bool>(typeof(OnlineMessagesAdminMenu), true) },
-		{ "EventsCalendar", new KeyValuePair<Type, bool>(typeof(EventsCalendar), true) },
 		{ "PlayerDebugTool", new KeyValuePair<Type, bool>(typeof(PlayerDebugTool), true) },
 		{ "ShardDebugTool", new KeyValuePair<Type, bool>(typeof(ShardDebugTool), true) },
 		{ "MiscDebugTool", new KeyValuePair<Type, bool>(typeof(MiscDebugTool), true) },
 		{ "ClanWarsDemo", new KeyValuePair<Type, bool>(typeof(ClanWarsDemo), true) },
-		{ "ClanWarsDebugPanel", new KeyValuePair<Type, bool>(typeof(ClanWarsDebugPanel), true) },
-		{ "UIChatDebugPanel", new KeyValuePair<Type, bool>(typeof(UIChatDebugPanel), true) },
 		{ "TestLootTable", new KeyValuePair<Type, bool>(typeof(TestLootTable), true) },
 		{ "CombatRandomTest", new KeyValuePair<Type, bool>(typeof(CombatRandomTest), false) },
 		{ "ScrambledIntTest", new KeyValuePair<Type, bool>(typeof(ScrambledIntTest), false) },
 		{ "RollbackTest", new KeyValuePair<Type, bool>(typeof(RollbackTest), false) },
 	};
+
+	/// <summary>The layout of the tool's scene last created.</summary>
+	static GameObject s_toolLayout;
 
 	/// <summary>What a tool's scene holds: the game when it is the first scene and the tool needs it, then the tool's
 	/// layout.</summary>
@@ -49,7 +47,8 @@ public static partial class Program
 			CreateSplashScene();
 		}
 		GameObject layout = Resources.Load<GameObject>("Tools/" + _scene);
-		Object.Instantiate(layout).name = layout.name;
+		s_toolLayout = Object.Instantiate(layout);
+		s_toolLayout.name = layout.name;
 	}
 
 	static partial void RunToolScene(string _scene, int _frameLimit, ref int _exitCode)
@@ -75,13 +74,13 @@ public static partial class Program
 	}
 
 	/// <summary>Opens the tool's scene as the first scene: it loads in the next frame, which creates what it holds.
-	/// Gives the tool's main component.</summary>
+	/// Gives the tool's main component (which may wait inactive to be opened).</summary>
 	public static MonoBehaviour OpenToolScene(string _scene)
 	{
 		HookSceneLoads();
 		SceneManager.LoadSceneAsync(_scene);
 		EngineLoop.Step();
-		return (MonoBehaviour)Object.FindObjectOfType(ToolScenes[_scene].Key);
+		return s_toolLayout.GetComponentsInChildren<MonoBehaviour>(true).FirstOrDefault(ToolScenes[_scene].Key.IsInstanceOfType);
 	}
 
 	/// <summary>The editor's part for a harness worked by hand (inspector buttons, keys): worked once.</summary>

@@ -166,4 +166,34 @@ public class ToolTests : GameTest
 		var entry = GameSparksServer.Instance.Ranked("GENERAL_RANKING_LB").Find(e => (string)e["userId"] == playerId);
 		Assert.Equal(1500L, Convert.ToInt64(entry["SCORE1"]));
 	}
+
+	[Fact]
+	public void AdminDBMenuShowsTheLeagueLogsOutOfFacebookAndUnlinksTheAccount()
+	{
+		AdminDBMenu admin = OpenBooted<AdminDBMenu>("AdminDBMenu");
+		UserInfo user = GameFSM.userSaveGame.GetUserInfo();
+		string deviceAccount = user.GetUserId(false);
+		// This save is of an account linked to the device's (the device's own id is the store account's).
+		GameFSM.gameData.SetNewUniqueDeviceId("linked-account");
+		Find<Button>(DeveloperMenu.instance, "OpenAdminDBMenuButton").onClick.Invoke();
+		Assert.True(admin.gameObject.activeSelf);
+		Assert.Equal(deviceAccount, admin.playerIdInputField.text);
+		Assert.Equal("LeagueEvent Leaderboard ID: LEAGUE_MATCHMAKING_LB Season Level: Arena", admin.selectedEventInfo.text);
+
+		// Its logout button does nothing; disconnecting from Facebook logs the social account out.
+		GameFSM.userSaveGame.autoLoginFacebook = true;
+		admin.logoutButton.onClick.Invoke();
+		admin.disconnectFromFacebook.onClick.Invoke();
+		RunUntil(() => !GameFSM.userSaveGame.autoLoginFacebook, 30);
+		Assert.Equal(LoginTypeEnum.None, GFFOnlineManager.Instance.LoginType);
+
+		// Unlinking goes back to the device's own account and restarts the game on it.
+		Assert.True(admin.unlinkAccount.interactable);
+		int boots = GameFSM.Instance.InitCount;
+		admin.unlinkAccount.onClick.Invoke();
+		Assert.Equal(SystemInfo.deviceUniqueIdentifier, GameFSM.gameData.GetUniqueDeviceId());
+		RunUntil(() => GameFSM.Instance.InitCount > boots && GameFSM.Instance.IsInitializationDone);
+		Assert.Equal(GameFSM.FIRST_SCENE, SceneManager.GetActiveScene().name);
+		Assert.Equal(deviceAccount, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
+	}
 }
