@@ -20,6 +20,7 @@ public static partial class Program
 		{ "UsersMaintenanceScene", new KeyValuePair<Type, bool>(typeof(MaintenanceV2), true) },
 		{ "DeveloperScene", new KeyValuePair<Type, bool>(typeof(DeveloperMenu), true) },
 		{ "AdminDBMenu", new KeyValuePair<Type, bool>(typeof(AdminDBMenu), true) },
+		{ "OfferConfigurator", new KeyValuePair<Type, bool>(typeof(OfferConfigurator), true) },
 		{ "PlayerDebugTool", new KeyValuePair<Type, bool>(typeof(PlayerDebugTool), true) },
 		{ "ShardDebugTool", new KeyValuePair<Type, bool>(typeof(ShardDebugTool), true) },
 		{ "MiscDebugTool", new KeyValuePair<Type, bool>(typeof(MiscDebugTool), true) },

@@ -196,4 +196,30 @@ public class ToolTests : GameTest
 		Assert.Equal(GameFSM.FIRST_SCENE, SceneManager.GetActiveScene().name);
 		Assert.Equal(deviceAccount, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
 	}
+
+	[Fact]
+	public void OfferConfiguratorLaysOutAnOfferAndRefusesABadDiscount()
+	{
+		OfferConfigurator configurator = OpenBooted<OfferConfigurator>("OfferConfigurator");
+		configurator.transform.parent.Find("OpenButton").GetComponent<Button>().onClick.Invoke();
+		Assert.True(configurator.gameObject.activeSelf);
+
+		// The class unlock layout: a discount and a single content, here hard coins.
+		configurator.layout.value = 7;
+		Assert.True(configurator.discountGameObject.activeSelf);
+		Assert.False(configurator.template2.gameObject.activeSelf);
+		configurator.template1.hardCoinsQuantity.text = "100";
+
+		configurator.discount.text = "a lot";
+		Assert.False(configurator.ValidateOffer());
+		Assert.Equal(configurator.invalidColor, configurator.discountBg.color);
+
+		configurator.discount.text = "30";
+		Assert.True(configurator.ValidateOffer());
+		Assert.Equal(configurator.validColor, configurator.discountBg.color);
+		GameOfferContent content = configurator.CreateReward();
+		Assert.Equal(GameOfferContent.GameOffersWindowLayout.UNLOCKCLASS, content.windowLayout);
+		Assert.Equal(30, content.percentageOfSavings);
+		Assert.Equal(100, content.offer1.hardCoinsContent);
+	}
 }
