@@ -22,10 +22,12 @@ public class ToolTests : GameTest
 		GameFSM.gameData = null;
 	}
 
-	/// <summary>The operator's modes are the game's statics: each test starts out of maintenance.</summary>
+	/// <summary>The operator's modes are the game's statics: each test starts out of maintenance, with no scene load
+	/// under way (a restart's load may still run when a test ends).</summary>
 	public override void Dispose()
 	{
 		base.Dispose();
+		SceneLoader.ForceCanLoad();
 		GFFOnlineManager.PerformingMaintenance = false;
 		GFFOnlineManager.MaintenanceWriteEnabled = false;
 		GameSparksSettings.PreviewBuild = false;
