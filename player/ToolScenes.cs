@@ -21,6 +21,7 @@ public static partial class Program
 		{ "DeveloperScene", new KeyValuePair<Type, bool>(typeof(DeveloperMenu), true) },
 		{ "AdminDBMenu", new KeyValuePair<Type, bool>(typeof(AdminDBMenu), true) },
 		{ "OfferConfigurator", new KeyValuePair<Type, bool>(typeof(OfferConfigurator), true) },
+		{ "OnlineMessagesAdminMenu", new KeyValuePair<Type, bool>(typeof(OnlineMessagesAdminMenu), true) },
 		{ "PlayerDebugTool", new KeyValuePair<Type, bool>(typeof(PlayerDebugTool), true) },
 		{ "ShardDebugTool", new KeyValuePair<Type, bool>(typeof(ShardDebugTool), true) },
 		{ "MiscDebugTool", new KeyValuePair<Type, bool>(typeof(MiscDebugTool), true) },

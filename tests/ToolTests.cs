@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.IO;
 using GameSparks.Server;
 using UnityEngine;
@@ -22,16 +25,58 @@ public class ToolTests : GameTest
 		GameFSM.gameData = null;
 	}
 
-	/// <summary>The operator's modes are the game's statics: each test starts out of maintenance, with no scene load
-	/// under way (a restart's load may still run when a test ends).</summary>
 	public override void Dispose()
 	{
 		base.Dispose();
+		ResetStatics();
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
+	}
+
+	/// <summary>The operator's modes are the game's statics: a new run starts out of maintenance, with no scene load
+	/// under way (a restart's load may still run when a test ends).</summary>
+	static void ResetStatics()
+	{
 		SceneLoader.ForceCanLoad();
 		GFFOnlineManager.PerformingMaintenance = false;
 		GFFOnlineManager.MaintenanceWriteEnabled = false;
 		GameSparksSettings.PreviewBuild = false;
 		DeveloperMenu.TutorialEnabled = true;
+	}
+
+	/// <summary>Ends this run of the game (as closing it would) and boots it again on the same data folder, after the
+	/// save is given the device id: the player of that device logs in.</summary>
+	static string BootOnDevice(string _deviceId)
+	{
+		int frames;
+		if (GameFSM.gameData == null)
+		{
+			Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		}
+		GameFSM.gameData.SetNewUniqueDeviceId(_deviceId);
+		RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
+		SaveGameManager.Instance.ForceLocalSave();
+		RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
+		EngineLoop.Reset();
+		ResetStatics();
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		Assert.Equal(_deviceId, GameFSM.gameData.GetUniqueDeviceId());
+		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+	}
+
+	/// <summary>The player's inbox as the game reads it from the server.</summary>
+	static List<OnlineMessage> Inbox()
+	{
+		List<OnlineMessage> inbox = null;
+		GFFOnlineManager.Instance.GetOnlineMessages((_messages, _success) => inbox = _success ? _messages : new List<OnlineMessage>());
+		RunUntil(() => inbox != null, 30);
+		return inbox;
+	}
+
+	/// <summary>The operator's account, set on an admin menu as in the editor's inspector.</summary>
+	static void SetAccount(OnlineMessagesAdminMenu _menu, string _user, string _password)
+	{
+		typeof(OnlineMessagesAdminMenu).GetField("user", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_menu, _user);
+		typeof(OnlineMessagesAdminMenu).GetField("pass", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_menu, _password);
 	}
 
 	/// <summary>Opens the tool's scene and runs frames until the game's boot there has ended.</summary>
@@ -223,5 +268,45 @@ public class ToolTests : GameTest
 		Assert.Equal(GameOfferContent.GameOffersWindowLayout.UNLOCKCLASS, content.windowLayout);
 		Assert.Equal(30, content.percentageOfSavings);
 		Assert.Equal(100, content.offer1.hardCoinsContent);
+	}
+
+	[Fact]
+	public void AnAdminSendsAMessageToTwoPlayersWhoFindItAtTheirNextBootAndAnUnnamedAccountIsRefused()
+	{
+		string first = BootOnDevice("first-device");
+		string second = BootOnDevice("second-device");
+		Assert.NotEqual(first, second);
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "operator:secret");
+
+		EngineLoop.Reset();
+		OnlineMessagesAdminMenu admin = OpenBooted<OnlineMessagesAdminMenu>("OnlineMessagesAdminMenu");
+		admin.messagesBtn.Button.onClick.Invoke();
+		Assert.True(admin.initialScreen.activeSelf);
+
+		// An account the server's admin setting does not name is refused.
+		SetAccount(admin, "intruder", "secret");
+		admin.loginPreview.Button.onClick.Invoke();
+		RunUntil(() => admin.error.activeSelf, 60);
+		Assert.False(admin.messagesScreen.activeSelf);
+
+		SetAccount(admin, "operator", "secret");
+		admin.loginPreview.Button.onClick.Invoke();
+		RunUntil(() => admin.messagesScreen.activeSelf, 60);
+		Assert.False(admin.error.activeSelf);
+
+		admin.allMessages.value = 1;
+		admin.playerIds.text = first + "," + second;
+		Assert.True(admin.sendMessage.gameObject.activeSelf);
+		admin.sendMessage.Button.onClick.Invoke();
+		RunUntil(() => admin.responseWindow.gameObject.activeSelf, 60);
+		Assert.True(admin.responseWindow.succes.activeSelf);
+
+		foreach (var player in new[] { ("first-device", first), ("second-device", second) })
+		{
+			Assert.Equal(player.Item2, BootOnDevice(player.Item1));
+			OnlineMessage message = Inbox().Single();
+			Assert.Equal("WELCOME_TITLE", message.titleKey);
+			Assert.Equal("WELCOME_MESSAGE", message.descriptionKey);
+		}
 	}
 }
