@@ -194,7 +194,7 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
-	public void PlayerDebugToolSetsFameAndPostsItToTheLeaderboard()
+	public void DebugPanelsSetFamePostItToTheLeaderboardAndFindAndPostToAShard()
 	{
 		OpenBooted<PlayerDebugTool>("PlayerDebugTool");
 		string playerId = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
@@ -212,6 +212,17 @@ public class ToolTests : GameTest
 
 		var entry = GameSparksServer.Instance.Ranked("GENERAL_RANKING_LB").Find(e => (string)e["userId"] == playerId);
 		Assert.Equal(1500L, Convert.ToInt64(entry["SCORE1"]));
+
+		// The shard panel, in its own scene: finds the player a shard, then posts a score to it.
+		EngineLoop.Reset();
+		OpenBooted<ShardDebugTool>("ShardDebugTool");
+		GUI.Press("Find Shard");
+		RunUntil(() => GameSparksServer.Instance.Shards.Any(_shard => _shard.Members.ContainsKey(playerId)), 30);
+		GUI.Type("0", "50");
+		EngineLoop.Step();
+		GUI.Press("Post");
+		var shard = GameSparksServer.Instance.Shards.Single(_shard => _shard.Members.ContainsKey(playerId));
+		RunUntil(() => shard.Members[playerId][0] == 50, 30);
 	}
 
 	[Fact]
