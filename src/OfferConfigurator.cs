@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -46,6 +47,8 @@ public class OfferConfigurator : MonoBehaviour
 
 	public GameOffer offer;
 
+	public OfferConfiguratorResponseWindow responseWindow;
+
 	private int discountValue;
 
 	private string bgPath;
@@ -91,6 +94,19 @@ public class OfferConfigurator : MonoBehaviour
 		offer.content.windowLayout = currentLayout;
 		offer.content.backgroundImagePath = bgPath;
 		return offer.content;
+	}
+
+	/// <summary>
+	/// Saves the offer's content, once it is valid, to the server's shop offers, the collection an offer's content is
+	/// read from (GameOffer.Initialize) by the id the server gives it; the response window shows the answer.
+	/// </summary>
+	public void SaveOffer()
+	{
+		if (ValidateOffer())
+		{
+			string json = GFFSerializator<GameOfferContent>.Serialize(CreateReward(), TypeNameHandling.None);
+			GFFOnlineManager.Instance.SetCollectionEntry<GameOfferContent>(OnlineMessagesAdminMenu.SHOP_OFFERS_COLLECTION_NAME, json, null, (_response) => responseWindow.Open(_response, true));
+		}
 	}
 
 	public bool ValidateOffer()
