@@ -256,9 +256,15 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
-	public void OfferConfiguratorLaysOutAnOfferAndRefusesABadDiscount()
+	public void OfferConfiguratorLaysOutAnOfferRefusesABadDiscountAndSavesItToTheServer()
 	{
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "operator:secret");
 		OfferConfigurator configurator = OpenBooted<OfferConfigurator>("OfferConfigurator");
+		OnlineMessagesAdminMenu admin = OnlineMessagesAdminMenu.Instance;
+		SetAccount(admin, "operator", "secret");
+		admin.messagesBtn.Button.onClick.Invoke();
+		admin.loginPreview.Button.onClick.Invoke();
+		RunUntil(() => admin.messagesScreen.activeSelf, 60);
 		configurator.transform.parent.Find("OpenButton").GetComponent<Button>().onClick.Invoke();
 		Assert.True(configurator.gameObject.activeSelf);
 
@@ -267,18 +273,22 @@ public class ToolTests : GameTest
 		Assert.True(configurator.discountGameObject.activeSelf);
 		Assert.False(configurator.template2.gameObject.activeSelf);
 		configurator.template1.hardCoinsQuantity.text = "100";
+		Button save = Find<Button>(configurator, "SaveButton");
 
 		configurator.discount.text = "a lot";
-		Assert.False(configurator.ValidateOffer());
+		save.onClick.Invoke();
 		Assert.Equal(configurator.invalidColor, configurator.discountBg.color);
+		EngineLoop.RunUntil(() => false, 5);
+		Assert.False(GameSparksServer.Instance.Collections.ContainsKey("shopOffers"));
 
 		configurator.discount.text = "30";
-		Assert.True(configurator.ValidateOffer());
+		save.onClick.Invoke();
 		Assert.Equal(configurator.validColor, configurator.discountBg.color);
-		GameOfferContent content = configurator.CreateReward();
-		Assert.Equal(GameOfferContent.GameOffersWindowLayout.UNLOCKCLASS, content.windowLayout);
-		Assert.Equal(30, content.percentageOfSavings);
-		Assert.Equal(100, content.offer1.hardCoinsContent);
+		RunUntil(() => admin.responseWindow.gameObject.activeSelf, 30);
+		Assert.True(admin.responseWindow.succes.activeSelf);
+		var saved = (Dictionary<string, object>)GameSparksServer.Instance.Collections["shopOffers"].Single()["body"];
+		Assert.Equal(30L, Convert.ToInt64(saved["percentageOfSavings"]));
+		Assert.Equal(100L, Convert.ToInt64(((Dictionary<string, object>)saved["offer1"])["hardCoinsContent"]));
 	}
 
 	[Fact]
