@@ -27,6 +27,7 @@ public static partial class Program
 		{ "ShardDebugTool", new KeyValuePair<Type, bool>(typeof(ShardDebugTool), true) },
 		{ "MiscDebugTool", new KeyValuePair<Type, bool>(typeof(MiscDebugTool), true) },
 		{ "ClanWarsDemo", new KeyValuePair<Type, bool>(typeof(ClanWarsDemo), true) },
+		{ "UIChatDebugPanel", new KeyValuePair<Type, bool>(typeof(UIChatDebugPanel), true) },
 		{ "TestLootTable", new KeyValuePair<Type, bool>(typeof(TestLootTable), true) },
 		{ "CombatRandomTest", new KeyValuePair<Type, bool>(typeof(CombatRandomTest), false) },
 		{ "ScrambledIntTest", new KeyValuePair<Type, bool>(typeof(ScrambledIntTest), false) },
