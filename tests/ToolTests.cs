@@ -330,4 +330,32 @@ public class ToolTests : GameTest
 			Assert.Equal("WELCOME_MESSAGE", message.descriptionKey);
 		}
 	}
+
+	[Fact]
+	public void AnAdminSendsAPlayersSnapshotToItsInboxFromTheRecoveryScreen()
+	{
+		string player = BootOnDevice("player-device");
+		SaveGameManager.Instance.SaveGameAndUpload("Test");
+		RunUntil(() => GameSparksServer.Instance.Snapshots.ContainsKey(player), 300);
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "operator:secret");
+
+		EngineLoop.Reset();
+		OnlineMessagesAdminMenu admin = OpenBooted<OnlineMessagesAdminMenu>("OnlineMessagesAdminMenu");
+		SetAccount(admin, "operator", "secret");
+		admin.recoverySystemBtn.Button.onClick.Invoke();
+		admin.loginPreview.Button.onClick.Invoke();
+		RunUntil(() => admin.recoveryScreen.activeSelf, 60);
+		UIRecoverySystemPopup recovery = admin.recoveryScreen.GetComponentInChildren<UIRecoverySystemPopup>();
+		Find<InputField>(recovery, "PlayerId").text = player;
+		Find<Button>(recovery, "FindButton").onClick.Invoke();
+		RunUntil(() => recovery.GetComponentsInChildren<UIRecoverySystemItem>().Length > 0, 30);
+
+		UIRecoverySystemItem snapshot = recovery.GetComponentsInChildren<UIRecoverySystemItem>().Single();
+		Find<Button>(snapshot, "SendButton").onClick.Invoke();
+		Find<Button>(snapshot, "ConfirmationPopup/ConfirmButton").onClick.Invoke();
+		RunUntil(() => snapshot.transform.Find("Sent").gameObject.activeSelf, 30);
+
+		BootOnDevice("player-device");
+		Assert.Contains(Inbox(), _message => _message.messageType == OnlineMessageType.TYPE_RECOVERY_DATA);
+	}
 }
