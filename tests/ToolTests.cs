@@ -223,6 +223,16 @@ public class ToolTests : GameTest
 		GUI.Press("Post");
 		var shard = GameSparksServer.Instance.Shards.Single(_shard => _shard.Members.ContainsKey(playerId));
 		RunUntil(() => shard.Members[playerId][0] == 50, 30);
+
+		// The clan chat's panel asks the player's clan for orbs.
+		EngineLoop.Reset();
+		UIChatDebugPanel chat = OpenBooted<UIChatDebugPanel>("UIChatDebugPanel");
+		GFFOnlineManager.Instance.CreateClan("Debuggers", (_teamId, _success) => GFFOnlineManager.Instance.GetMyClan((_clan, _found) => Clan.Current = _clan));
+		RunUntil(() => Clan.Current != null, 60);
+		Find<Button>(chat, "RequestOrbsButton").onClick.Invoke();
+		RunUntil(() => GameSparksServer.Instance.Collections.ContainsKey("orbRequests"), 30);
+		var request = GameSparksServer.Instance.Collections["orbRequests"].Single();
+		Assert.Equal(20L, Convert.ToInt64(request["totalRequested"]));
 	}
 
 	[Fact]
@@ -250,8 +260,9 @@ public class ToolTests : GameTest
 		int boots = GameFSM.Instance.InitCount;
 		admin.unlinkAccount.onClick.Invoke();
 		Assert.Equal(SystemInfo.deviceUniqueIdentifier, GameFSM.gameData.GetUniqueDeviceId());
-		RunUntil(() => GameFSM.Instance.InitCount > boots && GameFSM.Instance.IsInitializationDone);
-		Assert.Equal(GameFSM.FIRST_SCENE, SceneManager.GetActiveScene().name);
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		Assert.Equal(boots + 1, GameFSM.Instance.InitCount);
 		Assert.Equal(deviceAccount, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
 	}
 
