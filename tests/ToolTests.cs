@@ -369,4 +369,55 @@ public class ToolTests : GameTest
 		BootOnDevice("player-device");
 		Assert.Contains(Inbox(), _message => _message.messageType == OnlineMessageType.TYPE_RECOVERY_DATA);
 	}
+
+	[Fact]
+	public void TheBanMenuSendsNothingWithoutMinutesBansAPlayerForThemAndReadsTheBanBack()
+	{
+		string target = BootOnDevice("target-device");
+		BootOnDevice("operator-device");
+		string operatorAccount = GFFOnlineManager.Instance.UniqueIdentifier;
+		string operatorPassword = GFFOnlineManager.Instance.UniquePwd;
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, operatorAccount + ":" + operatorPassword);
+		EngineLoop.Reset();
+		ResetStatics();
+		UsersMaintenanceBanMenu ban = OpenBooted<MaintenanceV2>("UsersMaintenanceScene").transform.parent.GetComponentInChildren<UsersMaintenanceBanMenu>();
+		GameSparksServer.Player banned = GameSparksServer.Instance.FindPlayer(target);
+
+		// The operator's session is an admin's, as the maintenance boot signs in (issue 15 joins that to the boot).
+		bool? admin = null;
+		GFFOnlineManager.Instance.AuthenticateAsAdmin(operatorAccount, operatorPassword, _response => admin = !_response.HasErrors);
+		RunUntil(() => admin != null, 30);
+		Assert.True(admin);
+
+		ban.playerIDField.ActivateInputField();
+		ban.playerIDField.text = target;
+		ban.playerIDField.DeactivateInputField();
+		ban.banButton.onClick.Invoke();
+		EngineLoop.RunUntil(() => false, 5);
+		Assert.False(banned.Banned);
+
+		ban.banMinutes.text = "30";
+		ban.banType.value = (int)BanType.BAN_TYPE_TIMED;
+		ban.banReason.value = (int)BanReason.BAN_REASON_CHEATING;
+		ban.banButton.onClick.Invoke();
+		RunUntil(() => banned.Banned, 30);
+		Assert.Equal(30, banned.BanMinutes);
+		Assert.Equal("BAN_TYPE_TIMED", banned.BanTypeKey);
+		Assert.Equal("BAN_REASON_CHEATING", banned.BanReasonKey);
+
+		// Its ban info button reads the ban back (connecting as admin itself): 30 minutes and the one past its end left.
+		ban.banMinutes.text = string.Empty;
+		ban.banType.value = 0;
+		ban.getBanInfoButton.onClick.Invoke();
+		RunUntil(() => ban.banMinutes.text != string.Empty, 60);
+		Assert.InRange(double.Parse(ban.banMinutes.text), 30.0, 31.0);
+		Assert.Equal((int)BanType.BAN_TYPE_TIMED, ban.banType.value);
+
+		// The player's next login is told it is banned.
+		BootOnDevice("target-device");
+		bool? told = null;
+		GFFOnlineManager.Instance.AuthenticateWithDevice((ok, switched, created, id, check, maintenance, _banned) => told = _banned);
+		RunUntil(() => told != null, 30);
+		Assert.True(told);
+	}
 }
