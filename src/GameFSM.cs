@@ -425,8 +425,9 @@ public partial class GameFSM : MonoBehaviour
 
 			if (checker.InternetAvailable)
 			{
-				bool initFinished = onlineManager.Initialized;
-				bool initSucceeded = onlineManager.Initialized;
+				// A connection closed since (a reset, an admin login elsewhere) is opened again.
+				bool initFinished = onlineManager.Initialized && onlineManager.IsAvailable();
+				bool initSucceeded = initFinished;
 
 				if (!initFinished)
 				{
