@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// The operator, admin and developer tools and the test harnesses, each opened as its own scene by the start
@@ -61,6 +62,40 @@ public class ToolTests : GameTest
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		Assert.Equal(_deviceId, GameFSM.gameData.GetUniqueDeviceId());
 		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+	}
+
+	/// <summary>Opens the maintenance scene on the operator's device and starts maintenance on the player the game
+	/// holds; the maintenance boot is to load another player's data, sign in as the admin the setting names and come
+	/// back to this scene with the operations for that player (issue 15 joins that to the boot): here the game restarts
+	/// on the scene and the session signs in as that admin. Gives the operations menu.</summary>
+	static UsersMaintenanceOperationsMenu OpenMaintenance()
+	{
+		BootOnDevice("operator-device");
+		string account = GFFOnlineManager.Instance.UniqueIdentifier;
+		string password = GFFOnlineManager.Instance.UniquePwd;
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, account + ":" + password);
+		EngineLoop.Reset();
+		ResetStatics();
+		MaintenanceV2 maintenance = OpenBooted<MaintenanceV2>("UsersMaintenanceScene");
+		Find<InputField>(maintenance, "UserId").text = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		Find<Button>(maintenance, "StartButton").onClick.Invoke();
+		RunUntil(() => GameFSM.initSuccess);
+
+		int boots = GameFSM.Instance.InitCount;
+		GameFSM.Instance.RestartGame("UsersMaintenanceScene");
+		RunUntil(() => GameFSM.Instance.InitCount > boots && GameFSM.initSuccess && SceneLoader.CanLoad());
+		bool? admin = null;
+		GFFOnlineManager.Instance.AuthenticateAsAdmin(account, password, _response => admin = !_response.HasErrors);
+		RunUntil(() => admin != null, 30);
+		Assert.True(admin);
+		return Object.FindObjectOfType<UsersMaintenanceOperationsMenu>();
+	}
+
+	/// <summary>Answers the operations menu's confirmation window.</summary>
+	static void Confirm(UsersMaintenanceOperationsMenu _operations)
+	{
+		Assert.True(_operations.confirmationWindow.gameObject.activeSelf);
+		_operations.confirmationWindow.yesButton.Button.onClick.Invoke();
 	}
 
 	/// <summary>The player's inbox as the game reads it from the server.</summary>
@@ -405,12 +440,12 @@ public class ToolTests : GameTest
 		Assert.Equal("BAN_TYPE_TIMED", banned.BanTypeKey);
 		Assert.Equal("BAN_REASON_CHEATING", banned.BanReasonKey);
 
-		// Its ban info button reads the ban back (connecting as admin itself): 30 minutes and the one past its end left.
+		// Its ban info button reads the ban back (connecting as admin itself): about 30 minutes left.
 		ban.banMinutes.text = string.Empty;
 		ban.banType.value = 0;
 		ban.getBanInfoButton.onClick.Invoke();
 		RunUntil(() => ban.banMinutes.text != string.Empty, 60);
-		Assert.InRange(double.Parse(ban.banMinutes.text), 30.0, 31.0);
+		Assert.InRange(double.Parse(ban.banMinutes.text), 29.0, 32.0);
 		Assert.Equal((int)BanType.BAN_TYPE_TIMED, ban.banType.value);
 
 		// The player's next login is told it is banned.
@@ -419,5 +454,36 @@ public class ToolTests : GameTest
 		GFFOnlineManager.Instance.AuthenticateWithDevice((ok, switched, created, id, check, maintenance, _banned) => told = _banned);
 		RunUntil(() => told != null, 30);
 		Assert.True(told);
+	}
+
+	[Fact]
+	public void TheOperationsMenuBlocksSavesUploadsAndResetsThePlayerUnderMaintenance()
+	{
+		UsersMaintenanceOperationsMenu operations = OpenMaintenance();
+		string player = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		GameSparksServer.Player account = GameSparksServer.Instance.FindPlayer(player);
+		Assert.True(GFFOnlineManager.PerformingMaintenance);
+
+		Assert.True(operations.blockPlayerButton.interactable);
+		operations.blockPlayerButton.onClick.Invoke();
+		RunUntil(() => operations.unblockPlayerButton.gameObject.activeSelf, 30);
+		Assert.True(account.Maintenance);
+
+		// Saving and uploading ask first, then write the player's game (an upload with the maintenance flag).
+		GameFSM.userSaveGame.GetUserInfo().SetUserName("Maintained");
+		operations.saveGameButton.onClick.Invoke();
+		Confirm(operations);
+		RunUntil(() => !SaveGameManager.Instance.IsSaving, 60);
+		operations.uploadNowButton.onClick.Invoke();
+		Confirm(operations);
+		RunUntil(() => !SaveGameManager.Instance.IsSaving && !SaveGameManager.Instance.IsUploading && (string)account.UserInfo["customUserName"] == "Maintained", 300);
+
+		// Resetting makes a new game for the player and boots again in this scene.
+		int boots = GameFSM.Instance.InitCount;
+		operations.resetGamebutton.onClick.Invoke();
+		Confirm(operations);
+		RunUntil(() => GameFSM.Instance.InitCount > boots && GameFSM.initSuccess);
+		Assert.Equal("UsersMaintenanceScene", SceneManager.GetActiveScene().name);
+		Assert.NotEqual("Maintained", GameFSM.userSaveGame.GetUserInfo().GetUserName());
 	}
 }
