@@ -486,4 +486,32 @@ public class ToolTests : GameTest
 		Assert.Equal("UsersMaintenanceScene", SceneManager.GetActiveScene().name);
 		Assert.NotEqual("Maintained", GameFSM.userSaveGame.GetUserInfo().GetUserName());
 	}
+
+	[Fact]
+	public void TheOperationsMenuCopiesAPlayerUnderMaintenanceOntoThePlayerItHolds()
+	{
+		string source = BootOnDevice("source-device");
+		GameFSM.userSaveGame.GetUserInfo().SetUserName("Source");
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 1234);
+		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		SaveGameManager.Instance.SaveGameAndUpload("Test");
+		RunUntil(() => GameSparksServer.Instance.FindPlayer(source).UserInfo.ContainsKey("gameDataUploadId"), 300);
+
+		UsersMaintenanceOperationsMenu operations = OpenMaintenance();
+		string player = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		// The source is under maintenance too, as blocking it in an earlier session left it.
+		GFFOnlineManager.Instance.SetMaintenanceMode(true, false, source, null);
+		RunUntil(() => GameSparksServer.Instance.FindPlayer(source).Maintenance, 30);
+
+		operations.copyFromInput.text = source;
+		operations.copyFromButton.onClick.Invoke();
+		RunUntil(() => operations.confirmationWindow.gameObject.activeSelf, 30);
+		Confirm(operations);
+		RunUntil(() => GameFSM.userSaveGame.GetUserInfo().GetUserName() == "Source", 120);
+
+		// The player keeps its own id and now has the source's game.
+		Assert.Equal(player, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
+		Assert.Equal(gold, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+		RunUntil(() => !GameSparksServer.Instance.FindPlayer(player).Maintenance, 300);
+	}
 }
