@@ -271,17 +271,39 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
-	public void AdminDBMenuShowsTheLeagueLogsOutOfFacebookAndUnlinksTheAccount()
+	public void AdminDBMenuShowsTheLeagueAndAttacksAPlayersSavedTeam()
+	{
+		// A player whose game is on the server.
+		string target = BootOnDevice("target-device");
+		SaveGameManager.Instance.SaveGameAndUpload("Test");
+		RunUntil(() => GameSparksServer.Instance.FindPlayer(target).UserInfo.ContainsKey("gameDataUploadId"), 300);
+		BootOnDevice(SystemInfo.deviceUniqueIdentifier);
+		EngineLoop.Reset();
+		ResetStatics();
+
+		AdminDBMenu admin = OpenBooted<AdminDBMenu>("AdminDBMenu");
+		Find<Button>(DeveloperMenu.instance, "OpenAdminDBMenuButton").onClick.Invoke();
+		Assert.True(admin.gameObject.activeSelf);
+		Assert.Equal(GameFSM.userSaveGame.GetUserInfo().GetUserId(false), admin.playerIdInputField.text);
+		Assert.Equal("LeagueEvent Leaderboard ID: LEAGUE_MATCHMAKING_LB Season Level: Battle_Arena_1", admin.selectedEventInfo.text);
+
+		// A developer's match of the league against the player's saved game, in the season's arena.
+		admin.attackToPlayerId.text = target;
+		admin.attackToPlayerButton.onClick.Invoke();
+		RunUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.combatState, 120);
+		MatchSnapshot match = GameFSM.Instance.combatState.matchSnapshot;
+		Assert.Equal(target, match.enemyInfo.id);
+		RunUntil(() => SceneManager.GetActiveScene().name == "Battle_Arena_1", 120);
+	}
+
+	[Fact]
+	public void AdminDBMenuLogsOutOfFacebookAndUnlinksTheAccount()
 	{
 		AdminDBMenu admin = OpenBooted<AdminDBMenu>("AdminDBMenu");
-		UserInfo user = GameFSM.userSaveGame.GetUserInfo();
-		string deviceAccount = user.GetUserId(false);
+		string deviceAccount = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
 		// This save is of an account linked to the device's (the device's own id is the store account's).
 		GameFSM.gameData.SetNewUniqueDeviceId("linked-account");
 		Find<Button>(DeveloperMenu.instance, "OpenAdminDBMenuButton").onClick.Invoke();
-		Assert.True(admin.gameObject.activeSelf);
-		Assert.Equal(deviceAccount, admin.playerIdInputField.text);
-		Assert.Equal("LeagueEvent Leaderboard ID: LEAGUE_MATCHMAKING_LB Season Level: Arena", admin.selectedEventInfo.text);
 
 		// Its logout button does nothing; disconnecting from Facebook logs the social account out.
 		GameFSM.userSaveGame.autoLoginFacebook = true;
