@@ -21,7 +21,8 @@ public class ToolTests : GameTest
 	public ToolTests()
 	{
 		GameSparksServer.Instance = new GameSparksServer();
-		// As in a new process: no save is loaded before the boot loads one.
+		// As in a new process: no save is loaded and no clan known before the boot.
+		ResetStatics();
 		GameFSM.userSaveGame = null;
 		GameFSM.gameData = null;
 	}
@@ -42,6 +43,10 @@ public class ToolTests : GameTest
 		GFFOnlineManager.MaintenanceWriteEnabled = false;
 		GameSparksSettings.PreviewBuild = false;
 		DeveloperMenu.TutorialEnabled = true;
+		if (GameFSM.gameData != null)
+		{
+			Clan.Current = null;
+		}
 	}
 
 	/// <summary>Ends this run of the game (as closing it would) and boots it again on the same data folder, after the
@@ -229,7 +234,7 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
-	public void DebugPanelsSetFamePostItToTheLeaderboardAndFindAndPostToAShard()
+	public void DebugPanelsRunTheirHandlers()
 	{
 		OpenBooted<PlayerDebugTool>("PlayerDebugTool");
 		string playerId = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
@@ -268,6 +273,15 @@ public class ToolTests : GameTest
 		RunUntil(() => GameSparksServer.Instance.Collections.ContainsKey("orbRequests"), 30);
 		var request = GameSparksServer.Instance.Collections["orbRequests"].Single();
 		Assert.Equal(20L, Convert.ToInt64(request["totalRequested"]));
+
+		// The clan wars panel puts the player's clan into the search for a war.
+		EngineLoop.Reset();
+		ResetStatics();
+		OpenBooted<ClanWarsDemo>("ClanWarsDemo");
+		GFFOnlineManager.Instance.GetMyClan((_clan, _found) => Clan.Current = _clan);
+		RunUntil(() => Clan.Current != null, 60);
+		GUI.Press("Find a Match");
+		RunUntil(() => GameSparksServer.Instance.WarSearching.ContainsKey(Clan.Current.teamId), 30);
 	}
 
 	[Fact]
