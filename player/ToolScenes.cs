@@ -1,9 +1,9 @@
 // The start's part for the operator, admin and developer tools and the test harnesses: each opens as its own scene
 // (`dotnet run --project player [frameLimit] [scene]`). A tool's scene holds its layout, shipped as the prefab
 // Tools/<scene> (src/Resources/Tools/), and, when it is the first scene, the game itself (the Splash scene's GameFSM,
-// Splash/GameFSM, with the prefabs its boot instantiates) where the tool's code reaches for it; the game's boot then runs in the tool's
-// scene and stays there. Where a harness is worked from the editor (an inspector button, a key), the start works it
-// once as its operator would; at the end it prints the tool's fields as the inspector shows them.
+// Splash/GameFSM, with the prefabs its boot instantiates) where the tool's code reaches for it; the game's boot then
+// runs in the tool's scene and stays there. Where a harness is worked from the editor (an inspector button), the start
+// works it once as its operator would; at the end it prints the tool's fields as the inspector shows them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
