@@ -550,4 +550,18 @@ public class ToolTests : GameTest
 		Assert.Equal(gold, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
 		RunUntil(() => !GameSparksServer.Instance.FindPlayer(player).Maintenance, 300);
 	}
+
+	[Fact]
+	public void TheEventsCalendarLogsInToThePreviewServerAndStaysInItsScene()
+	{
+		EventsCalendar calendar = OpenBooted<EventsCalendar>("EventsCalendar");
+		Assert.False(calendar.ChangeDateButton.gameObject.activeSelf);
+		int boots = GameFSM.Instance.InitCount;
+
+		Find<Button>(calendar, "LoginPreviewButton").onClick.Invoke();
+		Assert.True(GameSparksSettings.PreviewBuild);
+		Assert.True(GFFOnlineManager.PerformingMaintenance);
+		RunUntil(() => GameFSM.Instance.InitCount > boots && GameFSM.initSuccess);
+		Assert.Equal("EventsCalendar", SceneManager.GetActiveScene().name);
+	}
 }
