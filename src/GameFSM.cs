@@ -325,13 +325,16 @@ public partial class GameFSM : MonoBehaviour
 			yield break;
 		}
 
-		if (GFFOnlineManager.PerformingMaintenance)
+		// The operator's tools that boot in maintenance without a player (the events calendar) read no player's data.
+		if (GFFOnlineManager.PerformingMaintenance && !string.IsNullOrEmpty(GFFOnlineManager.Instance.UserMaintenanceID))
 		{
 			bool targetLoaded = false;
 			GFFOnlineManager.Instance.AdminGetGameData(GFFOnlineManager.Instance.UserMaintenanceID, (GameData _gameData, UserInfo _userInfo, bool _success) =>
 			{
 				if (_success)
 				{
+					// The player's game keeps this device's id, so the operator's device signs in as itself again.
+					_gameData.uniqueDeviceId = gameData.GetUniqueDeviceId();
 					DoOverwrite(_userInfo, _gameData);
 				}
 
