@@ -58,41 +58,52 @@ public class ToolTests : GameTest
 		{
 			Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		}
-		GameFSM.gameData.SetNewUniqueDeviceId(_deviceId);
-		RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
-		SaveGameManager.Instance.ForceLocalSave();
-		RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
-		EngineLoop.Reset();
-		ResetStatics();
+		SaveDevice(_deviceId);
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		Assert.Equal(_deviceId, GameFSM.gameData.GetUniqueDeviceId());
 		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
 	}
 
-	/// <summary>Opens the maintenance scene on the operator's device and starts maintenance on the player the game
-	/// holds; the maintenance boot is to load another player's data, sign in as the admin the setting names and come
-	/// back to this scene with the operations for that player (issue 15 joins that to the boot): here the game restarts
-	/// on the scene and the session signs in as that admin. Gives the operations menu.</summary>
-	static UsersMaintenanceOperationsMenu OpenMaintenance()
+	/// <summary>A player who played on that device and uploaded its game; gives its id.</summary>
+	static string UploadedPlayer(string _deviceId)
 	{
-		BootOnDevice("operator-device");
-		string account = GFFOnlineManager.Instance.UniqueIdentifier;
-		string password = GFFOnlineManager.Instance.UniquePwd;
-		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, account + ":" + password);
+		string player = BootOnDevice(_deviceId);
+		SaveGameManager.Instance.SaveGameAndUpload("Test");
+		RunUntil(() => GameSparksServer.Instance.FindPlayer(player).UserInfo.ContainsKey("gameDataUploadId"), 300);
+		return player;
+	}
+
+	/// <summary>Opens a tool's scene on the operator's own device (the platform account's), whose account the
+	/// server's admin setting names.</summary>
+	static T OpenOperatorScene<T>(string _scene) where T : MonoBehaviour
+	{
+		BootOnDevice(SystemInfo.deviceUniqueIdentifier);
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, GFFOnlineManager.Instance.UniqueIdentifier + ":" + GFFOnlineManager.Instance.UniquePwd);
 		EngineLoop.Reset();
 		ResetStatics();
-		MaintenanceV2 maintenance = OpenBooted<MaintenanceV2>("UsersMaintenanceScene");
-		Find<InputField>(maintenance, "UserId").text = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
-		Find<Button>(maintenance, "StartButton").onClick.Invoke();
+		return OpenBooted<T>(_scene);
+	}
+
+	/// <summary>Starts maintenance on the player from MaintenanceV2: the boot signs the operator in as admin and
+	/// loads the player's data.</summary>
+	static void StartMaintenance(MaintenanceV2 _maintenance, string _player)
+	{
+		Find<InputField>(_maintenance, "UserId").text = _player;
+		Find<Button>(_maintenance, "StartButton").onClick.Invoke();
 		RunUntil(() => GameFSM.initSuccess);
+		Assert.Equal(_player, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
+	}
+
+	/// <summary>Starts maintenance on the player from the maintenance scene: the boot signs the operator in as admin
+	/// and loads the player's data. The scene then comes back with the operations for that player (a restart on it,
+	/// as after a reset). Gives the operations menu.</summary>
+	static UsersMaintenanceOperationsMenu OpenMaintenance(string _player)
+	{
+		StartMaintenance(OpenOperatorScene<MaintenanceV2>("UsersMaintenanceScene"), _player);
 
 		int boots = GameFSM.Instance.InitCount;
 		GameFSM.Instance.RestartGame("UsersMaintenanceScene");
 		RunUntil(() => GameFSM.Instance.InitCount > boots && GameFSM.initSuccess && SceneLoader.CanLoad());
-		bool? admin = null;
-		GFFOnlineManager.Instance.AuthenticateAsAdmin(account, password, _response => admin = !_response.HasErrors);
-		RunUntil(() => admin != null, 30);
-		Assert.True(admin);
 		return Object.FindObjectOfType<UsersMaintenanceOperationsMenu>();
 	}
 
@@ -101,6 +112,17 @@ public class ToolTests : GameTest
 	{
 		Assert.True(_operations.confirmationWindow.gameObject.activeSelf);
 		_operations.confirmationWindow.yesButton.Button.onClick.Invoke();
+	}
+
+	/// <summary>Gives the saved game the device id and ends this run of the game, as closing it would.</summary>
+	static void SaveDevice(string _deviceId)
+	{
+		GameFSM.gameData.SetNewUniqueDeviceId(_deviceId);
+		RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
+		SaveGameManager.Instance.ForceLocalSave();
+		RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
+		EngineLoop.Reset();
+		ResetStatics();
 	}
 
 	/// <summary>The player's inbox as the game reads it from the server.</summary>
@@ -183,9 +205,10 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
-	public void MaintenanceRefusesAnEmptyIdAndRebootsOnThePlayerItIsGiven()
+	public void MaintenanceRefusesAnEmptyIdAndLoadsThePlayerItIsGiven()
 	{
-		MaintenanceV2 maintenance = OpenBooted<MaintenanceV2>("UsersMaintenanceScene");
+		string target = UploadedPlayer("target-device");
+		MaintenanceV2 maintenance = OpenOperatorScene<MaintenanceV2>("UsersMaintenanceScene");
 		int boots = GameFSM.Instance.InitCount;
 		Button start = Find<Button>(maintenance, "StartButton");
 		Text error = Find<Text>(maintenance, "Error");
@@ -196,15 +219,27 @@ public class ToolTests : GameTest
 		Assert.False(GFFOnlineManager.PerformingMaintenance);
 		Assert.Equal(boots, GameFSM.Instance.InitCount);
 
-		Find<InputField>(maintenance, "UserId").text = " player 42 ";
+		Find<InputField>(maintenance, "UserId").text = " " + target + " ";
 		start.onClick.Invoke();
-		Assert.Equal("player42", Find<InputField>(maintenance, "UserId").text);
+		Assert.Equal(target, Find<InputField>(maintenance, "UserId").text);
 		Assert.True(GFFOnlineManager.PerformingMaintenance);
-		Assert.Equal("player42", GFFOnlineManager.Instance.UserMaintenanceID);
-		Assert.Equal("player42", GameFSM.adminId);
-		Assert.Equal(boots + 1, GameFSM.Instance.InitCount);
+		Assert.Equal(target, GFFOnlineManager.Instance.UserMaintenanceID);
 		Assert.False(start.gameObject.activeSelf);
 		Assert.True(Find<Text>(maintenance, "Initialising").enabled);
+		RunUntil(() => GameFSM.initSuccess);
+		EngineLoop.Step();
+		Assert.Equal(boots + 1, GameFSM.Instance.InitCount);
+		Assert.Equal(target, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
+		Assert.Equal(target, PlayerPrefs.GetString("MaintenanceLastUserID"));
+
+		// An id the server does not know: the boot fails and the menu shows why, ready for another id.
+		Find<InputField>(maintenance, "UserId").text = "nobody";
+		start.onClick.Invoke();
+		RunUntil(() => GameFSM.initFailed);
+		EngineLoop.Step();
+		Assert.True(error.enabled);
+		Assert.Equal("ERROR: no data for nobody", error.text);
+		Assert.True(start.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -442,23 +477,14 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
-	public void TheBanMenuSendsNothingWithoutMinutesBansAPlayerForThemAndReadsTheBanBack()
+	public void TheBanMenuSendsNothingWithoutMinutesBansAPlayerForThemAndThePlayersNextBootIsBanned()
 	{
-		string target = BootOnDevice("target-device");
-		BootOnDevice("operator-device");
-		string operatorAccount = GFFOnlineManager.Instance.UniqueIdentifier;
-		string operatorPassword = GFFOnlineManager.Instance.UniquePwd;
-		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, operatorAccount + ":" + operatorPassword);
-		EngineLoop.Reset();
-		ResetStatics();
-		UsersMaintenanceBanMenu ban = OpenBooted<MaintenanceV2>("UsersMaintenanceScene").transform.parent.GetComponentInChildren<UsersMaintenanceBanMenu>();
+		string target = UploadedPlayer("target-device");
+		MaintenanceV2 maintenance = OpenOperatorScene<MaintenanceV2>("UsersMaintenanceScene");
+		UsersMaintenanceBanMenu ban = maintenance.transform.parent.GetComponentInChildren<UsersMaintenanceBanMenu>();
 		GameSparksServer.Player banned = GameSparksServer.Instance.FindPlayer(target);
-
-		// The operator's session is an admin's, as the maintenance boot signs in (issue 15 joins that to the boot).
-		bool? admin = null;
-		GFFOnlineManager.Instance.AuthenticateAsAdmin(operatorAccount, operatorPassword, _response => admin = !_response.HasErrors);
-		RunUntil(() => admin != null, 30);
-		Assert.True(admin);
+		// Maintenance on the player signs the operator in as admin.
+		StartMaintenance(maintenance, target);
 
 		ban.playerIDField.ActivateInputField();
 		ban.playerIDField.text = target;
@@ -484,19 +510,21 @@ public class ToolTests : GameTest
 		Assert.InRange(double.Parse(ban.banMinutes.text), 29.0, 32.0);
 		Assert.Equal((int)BanType.BAN_TYPE_TIMED, ban.banType.value);
 
-		// The player's next login is told it is banned.
-		BootOnDevice("target-device");
-		bool? told = null;
-		GFFOnlineManager.Instance.AuthenticateWithDevice((ok, switched, created, id, check, maintenance, _banned) => told = _banned);
-		RunUntil(() => told != null, 30);
-		Assert.True(told);
+		// The player's next boot stops at the ban window.
+		BootOnDevice(SystemInfo.deviceUniqueIdentifier);
+		SaveDevice("target-device");
+		int frames;
+		Assert.False(Program.Run(600, out frames));
+		Assert.Equal("target-device", GameFSM.gameData.GetUniqueDeviceId());
+		Assert.True(GameFSM.userSaveGame.user.IsBanned());
+		Assert.True(Object.FindObjectOfType<BanWindow>() != null);
 	}
 
 	[Fact]
-	public void TheOperationsMenuBlocksSavesUploadsAndResetsThePlayerUnderMaintenance()
+	public void TheOperationsMenuBlocksSavesResetsAndUploadsThePlayerUnderMaintenance()
 	{
-		UsersMaintenanceOperationsMenu operations = OpenMaintenance();
-		string player = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		string player = UploadedPlayer("player-device");
+		UsersMaintenanceOperationsMenu operations = OpenMaintenance(player);
 		GameSparksServer.Player account = GameSparksServer.Instance.FindPlayer(player);
 		Assert.True(GFFOnlineManager.PerformingMaintenance);
 
@@ -505,27 +533,35 @@ public class ToolTests : GameTest
 		RunUntil(() => operations.unblockPlayerButton.gameObject.activeSelf, 30);
 		Assert.True(account.Maintenance);
 
-		// Saving and uploading ask first, then write the player's game (an upload with the maintenance flag).
-		GameFSM.userSaveGame.GetUserInfo().SetUserName("Maintained");
+		// Saving asks first, then writes the game here.
+		GameFSM.userSaveGame.GetUserInfo().SetUserName("Not uploaded");
 		operations.saveGameButton.onClick.Invoke();
 		Confirm(operations);
 		RunUntil(() => !SaveGameManager.Instance.IsSaving, 60);
-		operations.uploadNowButton.onClick.Invoke();
-		Confirm(operations);
-		RunUntil(() => !SaveGameManager.Instance.IsSaving && !SaveGameManager.Instance.IsUploading && (string)account.UserInfo["customUserName"] == "Maintained", 300);
+		Assert.True(GameFSM.userSaveGame.GetUserInfo().forceMaintenanceUpdate);
 
-		// Resetting makes a new game for the player and boots again in this scene.
+		// Resetting drops what was not uploaded and boots again in this scene on the player's data on the server.
 		int boots = GameFSM.Instance.InitCount;
 		operations.resetGamebutton.onClick.Invoke();
 		Confirm(operations);
 		RunUntil(() => GameFSM.Instance.InitCount > boots && GameFSM.initSuccess);
 		Assert.Equal("UsersMaintenanceScene", SceneManager.GetActiveScene().name);
-		Assert.NotEqual("Maintained", GameFSM.userSaveGame.GetUserInfo().GetUserName());
+		Assert.Equal(player, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
+		Assert.NotEqual("Not uploaded", GameFSM.userSaveGame.GetUserInfo().GetUserName());
+
+		// Applying the changes uploads the player's user info and game.
+		operations = Object.FindObjectOfType<UsersMaintenanceOperationsMenu>();
+		GameFSM.userSaveGame.GetUserInfo().SetUserName("Maintained");
+		Assert.True(operations.applyChangesButton.interactable);
+		operations.applyChangesButton.onClick.Invoke();
+		RunUntil(() => operations.applyChangesButton.interactable && (string)account.UserInfo["customUserName"] == "Maintained", 300);
+		Assert.Equal(string.Empty, operations.errorText.text);
 	}
 
 	[Fact]
 	public void TheOperationsMenuCopiesAPlayerUnderMaintenanceOntoThePlayerItHolds()
 	{
+		string player = UploadedPlayer("player-device");
 		string source = BootOnDevice("source-device");
 		GameFSM.userSaveGame.GetUserInfo().SetUserName("Source");
 		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 1234);
@@ -533,8 +569,7 @@ public class ToolTests : GameTest
 		SaveGameManager.Instance.SaveGameAndUpload("Test");
 		RunUntil(() => GameSparksServer.Instance.FindPlayer(source).UserInfo.ContainsKey("gameDataUploadId"), 300);
 
-		UsersMaintenanceOperationsMenu operations = OpenMaintenance();
-		string player = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		UsersMaintenanceOperationsMenu operations = OpenMaintenance(player);
 		// The source is under maintenance too, as blocking it in an earlier session left it.
 		GFFOnlineManager.Instance.SetMaintenanceMode(true, false, source, null);
 		RunUntil(() => GameSparksServer.Instance.FindPlayer(source).Maintenance, 30);
@@ -554,7 +589,7 @@ public class ToolTests : GameTest
 	[Fact]
 	public void TheEventsCalendarLogsInToThePreviewServerAndStaysInItsScene()
 	{
-		EventsCalendar calendar = OpenBooted<EventsCalendar>("EventsCalendar");
+		EventsCalendar calendar = OpenOperatorScene<EventsCalendar>("EventsCalendar");
 		Assert.False(calendar.ChangeDateButton.gameObject.activeSelf);
 		int boots = GameFSM.Instance.InitCount;
 
