@@ -25,7 +25,8 @@ namespace UnityEngine
 		static float s_FixedAccumulator;
 
 		/// <summary>One frame: time advances, finished operations complete, Start on what is new, FixedUpdate,
-		/// Update, delayed calls and coroutines, LateUpdate, OnGUI, end-of-frame waits, then what was destroyed goes.</summary>
+		/// Update, delayed calls and coroutines, the animators' step, LateUpdate, OnGUI, end-of-frame waits, then what was
+		/// destroyed goes.</summary>
 		public static void Step()
 		{
 			Time.Advance(FrameTime);
@@ -43,6 +44,7 @@ namespace UnityEngine
 			foreach (Coroutine c in s_Coroutines.ToArray())
 				if (c.Ready())
 					c.Resume();
+			Animator.UpdateAll(Time.deltaTime);
 			ForEachStarted(m => m.LateUpdate);
 			GUI.BeginPass();
 			ForEachStarted(m => m.OnGUI);
@@ -100,6 +102,7 @@ namespace UnityEngine
 			s_FixedAccumulator = 0f;
 			SceneManager.ResetScenes();
 			Time.ResetTime();
+			Input.ResetTap();
 			PlayerPrefs.Drop();
 			Resources.ClearCache();
 			GUI.BeginPass();
