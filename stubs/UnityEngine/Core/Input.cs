@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Input (UnityEngine) with Touch, TouchPhase, KeyCode and the location service: a
 // headless player has no touches, no keys down, location services off, and the mouse at the origin with its buttons up
-// unless a test taps the screen (Tap): the left button goes down at that point in the next frame and up in the one after.
+// unless a test taps the screen (Tap): the left button goes down at that point in the next frame and up in the one after;
+// a key pressed by a caller (PressKey) goes down in the next frame and up in the one after the same way.
 namespace UnityEngine
 {
 	public static class Input
@@ -17,9 +18,20 @@ namespace UnityEngine
 			s_TapFrame = Time.frameCount + 1;
 		}
 
+		static KeyCode s_Key;
+		static int s_KeyFrame = -1;
+
+		/// <summary>Stand-in only: a press of the key, down in the next frame and up in the one after.</summary>
+		public static void PressKey(KeyCode key)
+		{
+			s_Key = key;
+			s_KeyFrame = Time.frameCount + 1;
+		}
+
 		internal static void ResetTap()
 		{
 			s_TapFrame = -1;
+			s_KeyFrame = -1;
 		}
 
 		public static Vector3 mousePosition { get { return s_TapFrame >= 0 ? s_TapPosition : Vector3.zero; } }
@@ -34,10 +46,10 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return button == 0 && Time.frameCount == s_TapFrame; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_TapFrame; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_TapFrame + 1; }
-		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKey(KeyCode key) { return key == s_Key && Time.frameCount == s_KeyFrame; }
+		public static bool GetKeyDown(KeyCode key) { return key == s_Key && Time.frameCount == s_KeyFrame; }
 		public static bool GetKeyDown(string name) { return false; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return key == s_Key && Time.frameCount == s_KeyFrame + 1; }
 		public static float GetAxis(string axisName) { return 0f; }
 	}
 
