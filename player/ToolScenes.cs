@@ -2,7 +2,7 @@
 // (`dotnet run --project player [frameLimit] [scene]`). A tool's scene holds its layout, shipped as the prefab
 // Tools/<scene> (src/Resources/Tools/), and, when it is the first scene, the game itself (the Splash scene's GameFSM,
 // Splash/GameFSM, with the prefabs its boot instantiates) where the tool's code reaches for it; the game's boot then
-// runs in the tool's scene and stays there. Where a harness is worked from the editor (an inspector button), the start
+// runs in the tool's scene and stays there. Where a harness is worked from the editor (an inspector button, a key), the start
 // works it once as its operator would; at the end it prints the tool's fields as the inspector shows them.
 using System;
 using System.Collections.Generic;
@@ -29,6 +29,7 @@ public static partial class Program
 		{ "ClanWarsDemo", new KeyValuePair<Type, bool>(typeof(ClanWarsDemo), true) },
 		{ "UIChatDebugPanel", new KeyValuePair<Type, bool>(typeof(UIChatDebugPanel), true) },
 		{ "TestLootTable", new KeyValuePair<Type, bool>(typeof(TestLootTable), true) },
+		{ "FightersGeneratorTester", new KeyValuePair<Type, bool>(typeof(FightersGeneratorTester), true) },
 		{ "CombatRandomTest", new KeyValuePair<Type, bool>(typeof(CombatRandomTest), false) },
 		{ "ScrambledIntTest", new KeyValuePair<Type, bool>(typeof(ScrambledIntTest), false) },
 		{ "RollbackTest", new KeyValuePair<Type, bool>(typeof(RollbackTest), false) },
@@ -103,6 +104,10 @@ public static partial class Program
 		{
 			((TestLootTable)_tool).DoRandom();
 			((TestLootTable)_tool).DoGetRandomItemFormTable();
+		}
+		else if (_tool is FightersGeneratorTester)
+		{
+			Input.PressKey(KeyCode.Space);
 		}
 	}
 

@@ -202,6 +202,15 @@ public class ToolTests : GameTest
 		Assert.Contains("TestLootTable.rolls = 100", loot.output);
 
 		Assert.Equal(2, Start("NoSuchTool", 10).code);
+
+		// Space generates a fighter for each input, spread from the first position to the second.
+		Program.OpenToolScene("FightersGeneratorTester");
+		RunUntil(() => GameFSM.Instance.IsInitializationDone);
+		Input.PressKey(KeyCode.Space);
+		RunUntil(() => Object.FindObjectsOfType<CityFighter>().Length == 2, 300);
+		CityFighter[] fighters = Object.FindObjectsOfType<CityFighter>().OrderBy(_fighter => _fighter.transform.position.x).ToArray();
+		Assert.Equal(new[] { 0f, 5f }, fighters.Select(_fighter => _fighter.transform.position.x));
+		Assert.Equal(new[] { FighterTypes.SWORD_SHIELD, FighterTypes.TWO_HANDED }, fighters.Select(_fighter => _fighter.Data.type));
 	}
 
 	[Fact]
