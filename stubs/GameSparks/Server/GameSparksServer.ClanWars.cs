@@ -14,7 +14,8 @@
 //     passed on the server's clock. CLAN_WARS_HEARTBEAT notes the time.
 //   - CLAN_WARS_GET_DETAILS answers the caller's war (the error NO_CLAN_WAR when there is none): YourScore and
 //     EnemyScore (the banked war points), XP (the caller's clan's winning attacks), Fame (the fame of the arenas it
-//     holds), reward1..3 (the tokens the caller posted), TimeLeft, LastHeartbeat, IsParticipant, and, when something
+//     holds), reward1..3 (the tokens the caller posted), TimeLeft, LastHeartbeat, IsParticipant (the caller is a member
+//     of a clan at war: it may attack, not only watch), and, when something
 //     happened since lastEventSeen, IsDetailed with Details: ownerTeamID, warStartedAt, endDate, lastEvent, the
 //     setup, both teams (id, teamName, banner, warPoints, totalRank, memberCount, xp, and the caller's own clan's
 //     orders) and the arenas (score, multiplier, nextAttack for the caller, lastStateChange, the setup, heat1/2).
@@ -703,7 +704,7 @@ namespace GameSparks.Server
 				{ "TimeLeft", Math.Max(0, war.End - now) },
 				{ "LastHeartbeat", war.LastHeartbeat },
 				{ "IsDetailed", detailed },
-				{ "IsParticipant", mine != null }
+				{ "IsParticipant", true }
 			};
 			if (detailed)
 			{
