@@ -319,8 +319,13 @@ public class ClanTests : OnlinePlayersTest
 	[Fact]
 	public void TwoClansAreMatchedAndTheirWarRunsThroughPreviewWarAndResultsOnTheMap()
 	{
-		PlayOn("B");
+		string enemy = PlayOn("B");
 		CreateClan("Persians", "Immortals", true);
+		// Its member's team, saved and uploaded.
+		StatueSO persian = FighterManager.Instance.statueTypesAvailables[0];
+		CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(persian, GameFSM.gameData.GetHqLevel()));
+		SaveGameManager.Instance.SaveGameAndUpload("test");
+		RunUntil(() => GameSparksServer.Instance.FindPlayer(enemy).UserInfo.ContainsKey("gameDataUploadId"));
 		ClanWarsInfoWindow info = OpenClanWarInfo();
 		Assert.True(info.seachStateSection.activeSelf);
 		Click(info.startWarButton);
@@ -360,6 +365,28 @@ public class ClanTests : OnlinePlayersTest
 		RunUntil(() => skipped == true);
 		PlayOn("A");
 		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.InWar);
+
+		// An attack on the clan's own base, the capture point it may fight for: a member of the enemy clan is found.
+		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
+		for (int i = 0; i < 2; i++)
+		{
+			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
+		}
+		Click(CityHud.Instance.clanWarsButton);
+		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GameFSM.CLAN_WARS_SCENE && ClanWarsHud.Instance != null
+			&& SceneLoader.CanLoad());
+		Frames(5);
+		map = UnityEngine.Object.FindObjectOfType<ClanWarsMap>();
+		Click(map.visualCapturePoints[0]);
+		window = ClanWarsHud.Instance.capturePointWindow;
+		RunUntil(() => window.IsOpened && Find<Transform>(window, "Content").gameObject.activeSelf);
+		Click(Find<RebornButton>(window, "Content/PlayButton"));
+		RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState
+			&& UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.StartsWith("Battle_"), 600);
+		Frames(2);
+		// The war's battle against the enemy clan's member, in the clan war event.
+		Assert.Equal(enemy, CombatManager.Instance.MatchSnapshot.enemyInfo.id);
+		Assert.Equal(ClanWarsManager.Instance.LoadClanWarsMultiplayerEvent().GetName(), CombatManager.Instance.BaseMatch.GetName());
 
 		// And its end: the war's results are shown in the city.
 		skipped = null;

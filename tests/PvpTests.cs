@@ -270,23 +270,31 @@ public class PvpTests : OnlinePlayersTest
 		string other = PlayOn("B");
 		string me = PlayOn("A");
 		// The boot put the player into a shard of the week's season, beside the other player.
-		MultiplayerEventsWindow window = OpenEvents();
-		MultiplayerEventInfoWithDifficulty league = League(window);
 		Assert.Equal(new[] { me, other }.OrderBy(id => id), MultiplayerManager.Instance.Leaderboard.Select(r => r.m_playerId).OrderBy(id => id));
-		Assert.True(Find<Transform>(league, "Rows").gameObject.activeSelf);
-		Click(window.closeButton);
 
-		// A week later the season is over: the final ranking and its prize.
+		// A league match posts its score to the shard; the shard tool's post (ShardDebugTool) brings it to the
+		// prize's minimum.
+		HireTwoGladiators();
+		ConfigureDefence();
+		MatchResult match = Attack();
+		int frames;
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+		MultiplayerManager.Instance.RefreshServerData();
+		RunUntil(() => !MultiplayerManager.Instance.WaitingForServer && MultiplayerManager.Instance.Score == match.m_score);
+		bool? posted = null;
+		GFFOnlineManager.Instance.PostToShard(MultiplayerManager.Instance.MinScore - match.m_score, 0, ok => posted = ok);
+		RunUntil(() => posted == true);
+
+		// A week later the season is over: the final ranking and its prize, tokens and coins.
 		GameSparksServer.Instance.Clock = () => DateTime.UtcNow.AddDays(GameSparksServer.SeasonDays + 1);
 		PlayOn("A");
-		for (int i = 0; i < 30; i++) { UnityEngine.EngineLoop.Step(); Console.WriteLine("DBG " + MultiplayerManager.Instance.SeasonHasEnded + " " + MultiplayerManager.Instance.WaitingForServer + " " + (MultiplayerManager.Instance.Leaderboard == null ? -1 : MultiplayerManager.Instance.Leaderboard.Count) + " " + MultiplayerManager.Instance.SeasonRanking); }
 		RunUntil(() => MultiplayerManager.Instance.SeasonHasEnded && !MultiplayerManager.Instance.WaitingForServer);
-		window = OpenEvents();
-		league = League(window);
+		Assert.Equal(1, MultiplayerManager.Instance.SeasonRanking);
+		MultiplayerEventsWindow window = OpenEvents();
+		MultiplayerEventInfoWithDifficulty league = League(window);
 		Assert.True(Find<Transform>(league, "End").gameObject.activeSelf);
-		int ranking = MultiplayerManager.Instance.SeasonRanking;
-		Assert.InRange(ranking, 1, 2);
-		MultiplayerPrize prize = MultiplayerManager.Instance.Rewards[ranking - 1];
+		MultiplayerPrize prize = MultiplayerManager.Instance.Rewards[0];
+		Assert.Equal(prize.GetAmounts().Select(a => a.ToString()), new[] { "Reward0", "Reward1" }.Select(r => Find<Text>(league, "End/Rewards/" + r + "/Amount").text.TrimStart('+')));
 		Click(Find<Button>(league, "End/ClaimButton"));
 		RunUntil(() => CityHud.Instance.pendingGiftRewardsWindow.IsOpened);
 	}
