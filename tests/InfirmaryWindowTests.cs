@@ -1,7 +1,6 @@
 using System.Linq;
 using Reborn.TaskManaging;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -19,8 +18,7 @@ public class InfirmaryWindowTests : GameTest
 		EngineLoop.Step();
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
 
-		GFFInfirmaryWindow window = Object.Instantiate(InfirmaryWindowPrefab());
-		window.Open(infirmary);
+		GFFInfirmaryWindow window = OpenInfirmaryWindow(infirmary);
 		GFFInfirmaryGladiatorInfo row = window.FindGladiator(gladiator);
 		row.actionButton.Button.onClick.Invoke();
 
@@ -42,8 +40,7 @@ public class InfirmaryWindowTests : GameTest
 		CityFighter wounded = HireGladiator("Wounded", 0.1f);
 		EngineLoop.Step();
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
-		GFFInfirmaryWindow window = Object.Instantiate(InfirmaryWindowPrefab());
-		window.Open(infirmary);
+		GFFInfirmaryWindow window = OpenInfirmaryWindow(infirmary);
 		Assert.Equal(new[] { wounded, bruised }, window.gladiatorListInfo.Select(_row => _row.gladiator));
 
 		window.FindGladiator(bruised).actionButton.Button.onClick.Invoke();
@@ -97,51 +94,11 @@ public class InfirmaryWindowTests : GameTest
 		return swordAndShield;
 	}
 
-	/// <summary>The window as its prefab holds it: the list's scroll view, and the row template under its content
-	/// with the gladiator's thumbnail, name, action and info buttons and the task bar.</summary>
-	static GFFInfirmaryWindow InfirmaryWindowPrefab()
+	/// <summary>Opens the HUD's infirmary window as the building's special button does.</summary>
+	static GFFInfirmaryWindow OpenInfirmaryWindow(Building _infirmary)
 	{
-		GameObject root = Child(null, "InfirmaryWindow");
-		GFFInfirmaryWindow window = root.AddComponent<GFFInfirmaryWindow>();
-		GameObject scroll = Child(root, "Scroll");
-		window.scroll = scroll.AddComponent<ScrollRect>();
-		GameObject content = Child(scroll, "Content");
-		window.scroll.content = content.GetComponent<RectTransform>();
-
-		GameObject rowObject = Child(content, "GladiatorInfo");
-		GFFInfirmaryGladiatorInfo row = rowObject.AddComponent<GFFInfirmaryGladiatorInfo>();
-		GameObject icon = Child(rowObject, "Icon");
-		icon.AddComponent<RawImage>();
-		row.iconGladiator = icon.AddComponent<Thumbnail>();
-		icon.AddComponent<ScrollAutoHideElement>();
-		row.gladiatorNameTxt = Child(rowObject, "Name").AddComponent<Text>();
-		row.actionButton = Button(rowObject, "ActionButton");
-		row.infoButton = Button(rowObject, "InfoButton");
-		GameObject bar = Child(rowObject, "TaskBar");
-		row.taskBar = bar.AddComponent<Slider>();
-		GFFProgressBar progress = bar.AddComponent<GFFProgressBar>();
-		progress.textLabel = Child(bar, "Time").AddComponent<Text>();
-		progress.icon1 = Child(bar, "Icon").AddComponent<Image>();
-		window.defaultInfo = row;
-		return window;
-	}
-
-	static GameObject Child(GameObject _parent, string _name)
-	{
-		GameObject child = EngineLoop.NewPrefab(_name);
-		child.AddComponent<RectTransform>();
-		if (_parent != null)
-		{
-			child.transform.SetParent(_parent.transform, false);
-		}
-		return child;
-	}
-
-	static RebornButton Button(GameObject _parent, string _name)
-	{
-		GameObject button = Child(_parent, _name);
-		button.AddComponent<Image>();
-		button.AddComponent<Button>();
-		return button.AddComponent<RebornButton>();
+		CityHud.Instance.OpenSpecialBuildingWindow(_infirmary, null, "Building");
+		Assert.True(CityHud.Instance.infirmaryWindow.IsOpened);
+		return CityHud.Instance.infirmaryWindow;
 	}
 }
