@@ -188,7 +188,7 @@ public class FighterDetailItemsOverlay : MonoBehaviour
 				case FighterTypes.SWORD_SHIELD: 
 						// Sword-and-shield fighters hold the shield in the left slot and the sword
 						// in the right.
-						_slotType = (slot == SlotType.LeftWeapon) ? EquipableType.SHIELD : EquipableType.SWORD;
+						_slotType = (slot == SlotType.LeftWeapon) ? EquipableType.SHIELD : EquipableType.ONEHAND;
 						break;
 				case FighterTypes.TWO_HANDED: 
 						_slotType = EquipableType.TWOHANDS;
