@@ -325,13 +325,16 @@ public partial class GameFSM : MonoBehaviour
 			yield break;
 		}
 
-		if (GFFOnlineManager.PerformingMaintenance)
+		// The operator's tools that boot in maintenance without a player (the events calendar) read no player's data.
+		if (GFFOnlineManager.PerformingMaintenance && !string.IsNullOrEmpty(GFFOnlineManager.Instance.UserMaintenanceID))
 		{
 			bool targetLoaded = false;
 			GFFOnlineManager.Instance.AdminGetGameData(GFFOnlineManager.Instance.UserMaintenanceID, (GameData _gameData, UserInfo _userInfo, bool _success) =>
 			{
 				if (_success)
 				{
+					// The player's game keeps this device's id, so the operator's device signs in as itself again.
+					_gameData.uniqueDeviceId = gameData.GetUniqueDeviceId();
 					DoOverwrite(_userInfo, _gameData);
 				}
 
@@ -391,7 +394,12 @@ public partial class GameFSM : MonoBehaviour
 			yield return null;
 		}
 
-		GoToCityScene();
+		// From the first scene the boot goes on to the city; a tool's scene that boots (maintenance, the events
+		// calendar, the admin menus) stays where it is.
+		if (SceneManager.GetActiveScene().name == FIRST_SCENE)
+		{
+			GoToCityScene();
+		}
 	}
 
 	/// <summary>
@@ -486,8 +494,9 @@ public partial class GameFSM : MonoBehaviour
 
 			if (checker.InternetAvailable)
 			{
-				bool initFinished = onlineManager.Initialized;
-				bool initSucceeded = onlineManager.Initialized;
+				// A connection closed since (a reset, an admin login elsewhere) is opened again.
+				bool initFinished = onlineManager.Initialized && onlineManager.IsAvailable();
+				bool initSucceeded = initFinished;
 
 				if (!initFinished)
 				{

@@ -25,7 +25,8 @@ namespace UnityEngine
 		static float s_FixedAccumulator;
 
 		/// <summary>One frame: time advances, finished operations complete, Start on what is new, FixedUpdate,
-		/// Update, delayed calls and coroutines, the animators' step, LateUpdate, end-of-frame waits, then what was destroyed goes.</summary>
+		/// Update, delayed calls and coroutines, the animators' step, LateUpdate, OnGUI, end-of-frame waits, then what was
+		/// destroyed goes.</summary>
 		public static void Step()
 		{
 			Time.Advance(FrameTime);
@@ -45,6 +46,9 @@ namespace UnityEngine
 					c.Resume();
 			Animator.UpdateAll(Time.deltaTime);
 			ForEachStarted(m => m.LateUpdate);
+			GUI.BeginPass();
+			ForEachStarted(m => m.OnGUI);
+			GUI.EndPass();
 			foreach (Coroutine c in s_Coroutines.Where(c => c.WaitsForEndOfFrame).ToArray())
 				if (!c.m_Done && !c.m_Owner.m_Destroyed)
 					c.Resume();
@@ -101,6 +105,8 @@ namespace UnityEngine
 			Input.ResetTap();
 			PlayerPrefs.Drop();
 			Resources.ClearCache();
+			GUI.BeginPass();
+			GUI.EndPass();
 		}
 
 		internal static IEnumerable<GameObject> LiveObjects() { return s_Objects.Where(o => !o.m_Destroyed).ToArray(); }
@@ -125,7 +131,7 @@ namespace UnityEngine
 				foreach (MonoBehaviour mb in batch)
 				{
 					mb.m_StartQueued = false;
-					if (mb.m_Destroyed || mb.m_Started || !mb.m_OnEnableCalled)
+					if (mb.m_Destroyed || mb.m_Started || !mb.m_OnEnableCalled || DestroyDue(mb))
 						continue;
 					mb.m_Started = true;
 					Messages.Send(mb, Messages.Of(mb.GetType()).Start);
@@ -145,6 +151,18 @@ namespace UnityEngine
 			foreach (AsyncOperation op in s_Operations.ToArray())
 				if (op.Poll())
 					s_Operations.Remove(op);
+		}
+
+		/// <summary>True when the script, its object or a parent is to be destroyed at the end of this frame: as in the
+		/// engine, a script destroyed before its first frame (e.g. from its Awake) never gets Start.</summary>
+		static bool DestroyDue(MonoBehaviour mb)
+		{
+			foreach (KeyValuePair<Object, float> p in s_PendingDestroy)
+				if (p.Value <= Time.time)
+					for (Transform t = mb.transform; t != null; t = t.parent)
+						if (p.Key == (Object)mb || p.Key == (Object)t.gameObject)
+							return true;
+			return false;
 		}
 
 		static void RunDestroys()
