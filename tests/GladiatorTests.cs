@@ -1,0 +1,487 @@
+using System.Linq;
+using Reborn.TaskManaging;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The gladiators' jobs in the booted city, each from the HUD's window or button a player taps, with two gladiators
+/// hired: hire, retire, train, heal, promote, forge, equip, heroes, rename, class unlocks, statues, customisation.
+/// </summary>
+public class GladiatorTests : GameTest
+{
+	/// <summary>The jobs run on the city's buildings, its general windows and the fighter data named in the branch's
+	/// report; until those are merged the tests wait.</summary>
+	const string WAITS = "Waits for the city's buildings and windows (issue 17) and the data changes p18's report lists";
+
+	[Fact(Skip = WAITS)]
+	public void AnItemAndAConsumableEquippedFromTheDetailViewChangeTheGladiatorsStatsAndUnequippingReturnsTheItem()
+	{
+		Building infirmary = ToCityWith("Infirmary");
+		CityFighter crixus = Hire();
+		Hire();
+		FighterDetailView detail = OpenDetailView(infirmary, crixus);
+		Assert.Same(crixus, detail.CurrentFighter);
+
+		EquipableItemData gladius = new EquipableItemData("EquipableItems/ONEHAND/Gladius");
+		GameFSM.gameData.AddArmoryItem(gladius, true);
+		float damage = crixus.GladiatorStats.GetStat(StatType.DAMAGE).GetTotalValue();
+		Tap(detail.rightItem.btn);
+		Tap(detail.itemsOverlay.itemsList.Single(_row => _row.Item == gladius).btn);
+		EngineLoop.Step();
+		Assert.Same(gladius, crixus.Data.GetItem(SlotType.RightWeapon));
+		Assert.Equal(damage + 10, crixus.GladiatorStats.GetStat(StatType.DAMAGE).GetTotalValue());
+		Assert.DoesNotContain(gladius, GameFSM.gameData.armory.GetAllItems(true));
+
+		// Back from a fight with a quarter of its health, it drinks a healing potion from the storehouse.
+		crixus.Data.normalizedHealth = 0.25f;
+		ConsumableItemData potion = new ConsumableItemData("ConsumableItems/HEALING/HealingPotion");
+		GameFSM.gameData.AddConsumableItem(potion, true);
+		Tap(detail.consumablesBtn);
+		Tap(detail.consumableOverlay.itemsList.Single().btn);
+		Assert.Equal(0.75f, crixus.Data.normalizedHealth);
+		Assert.Empty(GameFSM.gameData.inventoryConsumable.GetAllItems(true));
+
+		// The sword taken off goes back to the armory.
+		Tap(detail.rightItem.btn);
+		Tap(detail.itemsOverlay.itemsList.Single(_row => _row.Item == gladius).btn);
+		Assert.Null(crixus.Data.GetItem(SlotType.RightWeapon));
+		Assert.Equal(damage, crixus.GladiatorStats.GetStat(StatType.DAMAGE).GetTotalValue());
+		Assert.Contains(gladius, GameFSM.gameData.armory.GetAllItems(true));
+	}
+
+	[Fact(Skip = WAITS)]
+	public void TheInfirmaryHealsByMissingHealthOneAtATimeAtLevelOneAndHardCoinsFinishItAtOnce()
+	{
+		Building infirmary = ToCityWith("Infirmary");
+		CityFighter crixus = Hire();
+		CityFighter spartacus = Hire();
+		crixus.Data.normalizedHealth = 0.25f;
+		spartacus.Data.normalizedHealth = 0.5f;
+		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		OpenSpecialWindow(infirmary);
+		GFFInfirmaryWindow window = CityHud.Instance.infirmaryWindow;
+
+		// Three quarters of its health missing: three quarters of the 100 gold and of the 1200 seconds level 1 asks.
+		Tap(window.FindGladiator(crixus).actionButton);
+		Task<TaskTypes> healing = TaskManager<TaskTypes>.Instance.GetActiveTasks(crixus, TaskTypes.HEALING).Single();
+		Assert.Equal(900f, healing.GetLength());
+		Assert.Equal(gold - 75, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+		Tap(window.FindGladiator(spartacus).actionButton);
+		Assert.Equal(TaskTypes.NONE, spartacus.GetCurrentAction());
+
+		// Back in the city, the infirmary's buttons offer to finish the healing now for hard coins.
+		window.Close();
+		CityManager.Instance.SelectBuildingManually(infirmary);
+		GFFBuyHardButton finishNow = CityHud.Instance.buildingSelectedButtons.hardCoinButton;
+		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+		Tap(finishNow.buyHardButton);
+		Assert.Equal(1f, crixus.Data.normalizedHealth);
+		Assert.Equal(TaskTypes.NONE, crixus.GetCurrentAction());
+		Assert.Equal(hardCoins - finishNow.TotalHardCost, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
+	}
+
+	[Fact(Skip = WAITS)]
+	public void AGladiatorAttachedInTheTrainingWindowGainsItsTrainingWhenTheTaskEndsAndABusyOneIsRefused()
+	{
+		Building training = ToCityWith("SwordShieldTraining", "Infirmary");
+		CityFighter crixus = Hire();
+		Hire();
+		crixus.Data.normalizedHealth = 0.5f;
+		OpenSpecialWindow(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
+		Tap(CityHud.Instance.infirmaryWindow.FindGladiator(crixus).actionButton);
+		CityHud.Instance.infirmaryWindow.Close();
+
+		// Healing, it is refused; healed, it trains.
+		OpenSpecialWindow(training);
+		Tap(CityHud.Instance.trainingWindow.FindGladiator(crixus).actionButton);
+		Assert.Equal(TaskTypes.HEALING, crixus.GetCurrentAction());
+		Assert.Equal(RebornLocalization.Get("GLADIATOR_BUSY"), CityHud.Instance.errorInfoWindow.msgLabel.text);
+		Tap(CityHud.Instance.errorInfoWindow.closeButton);
+		CityHud.Instance.trainingWindow.Close();
+		PassTime(System.TimeSpan.FromHours(1));
+		Assert.Equal(TaskTypes.NONE, crixus.GetCurrentAction());
+
+		OpenSpecialWindow(training);
+		Tap(CityHud.Instance.trainingWindow.FindGladiator(crixus).actionButton);
+		Task<TaskTypes> task = TaskManager<TaskTypes>.Instance.GetActiveTasks(crixus, TaskTypes.TRAINING).Single();
+		Assert.Same(training, task.GetSource());
+		Assert.Equal(0, crixus.Data.training);
+		PassTime(System.TimeSpan.FromSeconds(task.GetLength() + 1));
+		Assert.Equal(1, crixus.Data.training);
+		Assert.Equal(TaskTypes.NONE, crixus.GetCurrentAction());
+	}
+
+	[Fact(Skip = WAITS)]
+	public void ANewNameWrittenFromTheDetailViewIsShownAndSaved()
+	{
+		FighterDetailView detail = OpenDetailView(ToCityWith("Infirmary"), Hire());
+		Hire();
+		CityFighter crixus = detail.CurrentFighter;
+		Tap(detail.inputName);
+		WriteTextWindow write = CityHud.Instance.writeNameWindow;
+		Assert.Equal(crixus.Data.name, write.inputText.text);
+		write.inputText.text = "Verus";
+		write.inputText.onEndEdit.Invoke(write.inputText.text);
+		Tap(write.okButton);
+		Assert.Equal("Verus", detail.nameTxt.text);
+		Assert.Equal("Verus", crixus.Data.name);
+		Assert.Contains("Verus", GameFSM.gameData.fightersName);
+
+		// The rename itself writes nothing to disk; the game's next save carries it.
+		SaveGameManager.Instance.SaveGame();
+		EngineLoop.RunUntil(() => false, 30);
+		Reboot();
+		Assert.Equal("Verus", GameFSM.gameData.GetFighter(crixus.Data.id).name);
+	}
+
+	[Fact(Skip = WAITS)]
+	public void AStatueBoughtAndOpenedInTheHiringWindowGivesAGladiatorTheResidenceTakesUntilItIsFull()
+	{
+		ToCityWith();
+		Hire();
+		Building residence = CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
+		CityManager.Instance.SelectBuildingManually(residence);
+		Tap(CityHud.Instance.buildingSelectedButtons.hireGladiatorButton);
+		GladiatorsHiringWindow hiring = CityHud.Instance.gladiatorHiringWindow;
+		Assert.True(hiring.IsOpened);
+		StatueSO wood = Resources.Load<StatueSO>("Statues/Fighter_Statue_Wood");
+		Assert.Equal(RebornLocalization.Get(wood.key), hiring.stauteTypeText.text);
+		Assert.False(hiring.openButton.interactable);
+
+		// The statue is bought with hard coins, then opened.
+		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+		Tap(hiring.hardButton.buyHardButton);
+		Assert.Equal(hardCoins - wood.GetCurrentCost().quantity, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Equal(1u, GameFSM.gameData.GetOwnedStatues(wood));
+		Tap(hiring.openButton);
+		GladiatorPresentationWindow presentation = CityHud.Instance.gladiatorPresentationWindow;
+		Assert.True(presentation.IsOpened);
+		Assert.Equal(0u, GameFSM.gameData.GetOwnedStatues(wood));
+		EngineLoop.RunUntil(() => presentation.addOrRetireState.hireFighterButton.gameObject.activeInHierarchy, 600);
+		FighterData candidate = GameFSM.gameData.GetPendingFighterToHire();
+		Tap(presentation.addOrRetireState.hireFighterButton);
+		Assert.Contains(candidate, GameFSM.gameData.fighters);
+		Assert.NotNull(CityManager.Instance.GetEntity(candidate.id));
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		EngineLoop.RunUntil(() => presentation.showOffState.exitButton.gameObject.activeInHierarchy, 300);
+		Tap(presentation.showOffState.exitButton);
+		Assert.False(presentation.IsOpened);
+		Assert.Null(GameFSM.gameData.GetPendingFighterToHire());
+
+		// With the residence full, the window says so and the statue stays closed.
+		while (string.IsNullOrEmpty(CityManager.Instance.CanHireFighter()))
+		{
+			Hire();
+		}
+		GameFSM.gameData.AddStatue(wood, 1);
+		GFFWindow.CloseAll();
+		CityManager.Instance.SelectBuildingManually(residence);
+		Tap(CityHud.Instance.buildingSelectedButtons.hireGladiatorButton);
+		Assert.Equal(RebornLocalization.Get("NEED_TO_UPGRADE_GLADIATOR_RESIDENCE_ERROR"), hiring.maxGladiators.text);
+		Assert.False(hiring.openButton.interactable);
+	}
+
+	[Fact(Skip = WAITS)]
+	public void AGladiatorWithEnoughExperienceIsPromotedAndTheSkillItPicksStaysAfterAReload()
+	{
+		Building infirmary = ToCityWith("Infirmary", "SwordShieldTraining");
+		FighterDetailView detail = OpenDetailView(infirmary, Hire());
+		CityFighter crixus = detail.CurrentFighter;
+		GameFSM.gameData.AddConsumableItem(new ConsumableItemData("ConsumableItems/XP/XpTome"), true);
+		Tap(detail.consumablesBtn);
+		Tap(detail.consumableOverlay.itemsList.Single().btn);
+		Assert.True(crixus.Data.CanLevelUp());
+		int passives = crixus.Data.passiveSkills.Count;
+
+		Tap(detail.promoteBtn);
+		FighterPromoteView promote = CityHud.Instance.FighterWindow.promoteView.promoteView;
+		Assert.True(promote.isActiveAndEnabled);
+		Tap(promote.multiResourcesButtonInstance.buyButton);
+		Task<TaskTypes> levelUp = TaskManager<TaskTypes>.Instance.GetActiveTasks(crixus, TaskTypes.LEVELING_UP).Single();
+		PassTime(System.TimeSpan.FromSeconds(levelUp.GetLength() + 1));
+		Assert.Equal(1, crixus.Data.GetMetaLevel());
+
+		SkillSelectionWindow skills = CityHud.Instance.skillSelectionWindow;
+		EngineLoop.RunUntil(() => skills.IsOpened, 300);
+		SkillInfo pick = skills.contentParent.GetComponentsInChildren<SkillInfo>().First(_row => _row.gameObject.activeSelf);
+		Tap(pick.selectButton);
+		EngineLoop.RunUntil(() => !skills.IsOpened, 120);
+		Assert.Equal(passives + 1, crixus.Data.passiveSkills.Count);
+		Assert.True(crixus.Data.SkillExist(pick.Skill.ID(), true));
+
+		Reboot();
+		Assert.True(GameFSM.gameData.GetFighter(crixus.Data.id).SkillExist(pick.Skill.ID(), true));
+	}
+
+	[Fact(Skip = WAITS)]
+	public void TwoItemsMergedInTheForgeWindowGiveTheMainOneTheForgeDatasExperienceAndTheSpareOneIsGone()
+	{
+		Building forge = ToCityWith("Forge", "Armory");
+		Hire();
+		Hire();
+		EquipableItemData main = new EquipableItemData("EquipableItems/ONEHAND/Gladius");
+		EquipableItemData spare = new EquipableItemData("EquipableItems/ONEHAND/Gladius");
+		GameFSM.gameData.AddArmoryItem(main, true);
+		GameFSM.gameData.AddArmoryItem(spare, true);
+		OpenSpecialWindow(forge);
+		GFFForgeWindow window = CityHud.Instance.forgeWindow;
+		Assert.True(window.IsOpened);
+
+		Tap(window.mainItemButton);
+		Tap(CityHud.Instance.forgeMainItemWindow.slots.Single(_slot => _slot.Item.id == main.id).btn);
+		Assert.Same(main, window.mainItemData);
+		Tap(window.forgedItem1Button);
+		GFFForgeSecondaryItemsWindow spares = CityHud.Instance.forgeSecondaryItemWindow;
+		Tap(spares.slots.Single(_slot => _slot.Item.id == spare.id).btn);
+		Tap(spares.backButton);
+		Assert.Equal(new[] { spare }, window.secondaryItemsToForge);
+		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		Tap(window.forgeButton.buyButton);
+		EngineLoop.RunUntil(() => main.xp > 0, 600);
+
+		// The forge data: a level-0 spare of the first metalevel and rarity gives ceil(1 x 100 x 1.5 / 1.5) = 100
+		// experience; the main one's first level needs 1 x 100 x 1.5 = 150, so it stays at level 0 with 100.
+		Assert.Equal(0, main.GetForgeLevel());
+		Assert.Equal(100, main.GetXpCurrentLevel());
+		Assert.DoesNotContain(spare, GameFSM.gameData.armory.GetAllItems(true));
+		Assert.Contains(main, GameFSM.gameData.armory.GetAllItems(true));
+		Assert.Equal(gold - 150, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+	}
+
+	[Fact(Skip = WAITS)]
+	public void ARetiredGladiatorLeavesTheCityAndTheSaveAndItsPriceIsPaidOut()
+	{
+		Building infirmary = ToCityWith("Infirmary");
+		CityFighter crixus = Hire();
+		CityFighter spartacus = Hire();
+		FighterDetailView detail = OpenDetailView(infirmary, crixus);
+		GFFResourcesCollection price = FighterManager.Instance.GetFighterPrice(crixus.Data, true)[0];
+		int owned = GFFResourcesManager.Instance.GetResource(price.type);
+
+		Tap(detail.sellBtn);
+		GFFBuySellWindow sell = CityHud.Instance.buyWindow;
+		Assert.True(sell.IsOpened);
+		Assert.Equal("+" + price.quantity, sell.resourcesButton.costLabel.text);
+		Tap(sell.resourcesButton.GetComponent<RebornButton>());
+		Assert.Equal(owned + price.quantity, GFFResourcesManager.Instance.GetResource(price.type));
+		Assert.DoesNotContain(crixus.Data, GameFSM.gameData.fighters);
+		Assert.Null(CityManager.Instance.GetEntity(crixus.Data.id));
+		Assert.Equal(new[] { spartacus }, CityManager.Instance.GetAllGladiators());
+		Assert.False(CityHud.Instance.FighterWindow.IsOpened);
+
+		Reboot();
+		Assert.Null(GameFSM.gameData.GetFighter(crixus.Data.id));
+	}
+
+	[Fact(Skip = WAITS)]
+	public void TheCustomisationBuildingListsTheGladiatorsAndOpensTheCustomisationWindowOnTheOnePicked()
+	{
+		Building customization = ToCityWith("CustomizationBuilding");
+		Hire();
+		CityFighter spartacus = Hire();
+		OpenSpecialWindow(customization);
+		CustomizationSelectWindow select = CityHud.Instance.customizationSelectWindow;
+		Assert.True(select.IsOpened);
+		GFFGladiatorActionInfo row = select.gladiatorListInfo.OfType<GFFGladiatorActionInfo>().Single(_row => _row.gladiator == spartacus);
+		Tap(row.actionButton);
+
+		CustomizationWindow window = CityHud.Instance.customizationWindow;
+		Assert.True(window.IsOpened);
+		Assert.Same(spartacus.Data, window.Fighter);
+		EngineLoop.RunUntil(() => window.FighterGO != null, 30);
+		Assert.Equal(spartacus.Data.id, window.FighterGO.name);
+	}
+
+	[Fact(Skip = WAITS)]
+	public void AHeroUnlockedFromItsTokensJoinsTheHeroResidence()
+	{
+		Building residence = ToCityWith("HeroResidence");
+		Hire();
+		Hire();
+		HeroFigtherSO leonidas = Resources.Load<HeroFigtherSO>("HeroesScriptables/Leonidas");
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.LEONIDAS_HERO_TOKEN, 10);
+		OpenSpecialWindow(residence);
+		HeroesResidenceWindow window = CityHud.Instance.heroesResidenceWindow;
+		HeroesResidenceTemplate template = window.template.transform.parent.GetComponentsInChildren<HeroesResidenceTemplate>().Single(_hero => _hero.gameObject.activeSelf);
+		Assert.True(template.lockGameObject.activeSelf);
+
+		Tap(template.unlockButton.buyButton);
+		Assert.True(leonidas.isUnlocked());
+		CityFighter hero = leonidas.GetCityFighter();
+		Assert.Equal(FighterTypes.HERO, hero.Data.type);
+		Assert.Equal(0, GFFResourcesManager.Instance.GetResource(ResourceTypes.LEONIDAS_HERO_TOKEN));
+		Assert.True(CityHud.Instance.gladiatorPresentationWindow.IsOpened);
+		EngineLoop.RunUntil(() => CityHud.Instance.gladiatorPresentationWindow.showOffState.exitButton.gameObject.activeInHierarchy, 300);
+		Tap(CityHud.Instance.gladiatorPresentationWindow.showOffState.exitButton);
+
+		OpenSpecialWindow(residence);
+		EngineLoop.Step();
+		template = window.template.transform.parent.GetComponentsInChildren<HeroesResidenceTemplate>().Single(_hero => _hero.gameObject.activeSelf);
+		Assert.True(template.unlockGameObject.activeSelf);
+	}
+
+	[Fact(Skip = WAITS)]
+	public void AStatueOrderedInTheSculptorWindowIsMadeDeployedAndItsBonusAppliesUntilItIsClaimed()
+	{
+		Building sculptor = ToCityWith("Sculptor");
+		Hire();
+		Hire();
+		OrbCollection greenOrb = new OrbCollection(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.SMALL);
+		OrbManager.Instance.Add(greenOrb);
+		int orbs = OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.SMALL);
+		OpenSpecialWindow(sculptor);
+		GFFSculptorWindow window = CityHud.Instance.sculptorWindow;
+		Assert.True(window.IsOpened);
+		GFFSculptorStatueInfo green = window.rowTemplate.transform.parent.GetComponentsInChildren<GFFSculptorStatueInfo>().Single(_statue => _statue.gameObject.activeSelf && _statue.Statue != null && _statue.Statue.orbColor == OrbManager.OrbColor.GREEN && _statue.Statue.orbSize == OrbManager.OrbSize.SMALL);
+		Tap(green.GetComponent<RebornButton>());
+
+		GFFSculptorDeployWindow deploy = CityHud.Instance.sculptorDeployWindow;
+		Assert.True(deploy.IsOpened);
+		Task<TaskTypes> task = TaskManager<TaskTypes>.Instance.GetActiveTasks(TaskTypes.BUILDING_STATUE).Single();
+		Assert.Equal(orbs - 1, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.SMALL));
+		PassTime(System.TimeSpan.FromSeconds(task.GetLength() + 1));
+		EngineLoop.RunUntil(() => deploy.BonusData != null, 120);
+		Assert.NotNull(deploy.BonusData);
+
+		// Deployed and placed in the city, its bonus counts for the whole city.
+		Tap(deploy.transform.Find("M_buildButton").GetComponent<RebornButton>());
+		Input.Tap(Vector3.zero);
+		EngineLoop.Step();
+		EngineLoop.Step();
+		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
+		EngineLoop.Step();
+		SculptorStatue statue = CityManager.Instance.GetEntitiesOfType<SculptorStatue>().Single();
+		Assert.Equal(1, statue.GetLevel());
+		Assert.True(statue.GetBonusValue() > 0f);
+		Assert.Equal(statue.GetBonusValue(), GameFSM.gameData.GetGlobalAccumulatedBonus(BonusTypes.BUILD_TIME));
+
+		// Claimed back, it leaves the city with its bonus and gives an orb a size larger.
+		int orbsBefore = OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.MEDIUM);
+		CityManager.Instance.SelectBuildingManually(statue);
+		Tap(CityHud.Instance.buildingSelectedButtons.claimStatueButton);
+		Tap(CityHud.Instance.claimStatueWindow.yesButton);
+		EngineLoop.Step();
+		Assert.Empty(CityManager.Instance.GetEntitiesOfType<SculptorStatue>());
+		Assert.Equal(0f, GameFSM.gameData.GetGlobalAccumulatedBonus(BonusTypes.BUILD_TIME));
+		Assert.True(OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.MEDIUM) > orbsBefore);
+	}
+
+	[Fact(Skip = WAITS)]
+	public void AClassStatueUnlocksItsClassForHireBeforeTheHeadquartersReachItsLevel()
+	{
+		ToCityWith();
+		Hire();
+		Hire();
+		FighterTypeUnlockSO classes = FighterManager.Instance.fighterTypeUnlockTable;
+		int hq = GameFSM.gameData.GetHqLevel();
+		Assert.True(classes.RequiredHqLevel(FighterTypeUnlockSO.UnlockGroup.TH_MALE) > hq);
+		Assert.DoesNotContain(FighterTypeUnlockSO.UnlockGroup.TH_MALE, classes.GetUnlocksGroups(hq, true));
+
+		// The two-handed class statue, received as a reward, opens at once in the presentation window.
+		GroupUnlockStatueSO statue = Resources.Load<GroupUnlockStatueSO>("Statues/Fighter_Statue_TwoHanded");
+		statue.ApplyReward(new RewardCollection(statue) { quantity = 1 }, "Gift");
+		GladiatorPresentationWindow presentation = CityHud.Instance.gladiatorPresentationWindow;
+		Assert.True(presentation.IsOpened);
+		EngineLoop.RunUntil(() => presentation.addOrRetireState.hireFighterButton.gameObject.activeInHierarchy, 600);
+		FighterData brute = GameFSM.gameData.GetPendingFighterToHire();
+		Assert.Equal(FighterTypes.TWO_HANDED, brute.type);
+		Tap(presentation.addOrRetireState.hireFighterButton);
+		Assert.Contains(brute, GameFSM.gameData.fighters);
+		Assert.Contains(FighterTypeUnlockSO.UnlockGroup.TH_MALE, classes.GetUnlocksGroups(hq, true));
+	}
+
+	/// <summary>Boots to the city, plays a new game's first tutorial through (it raises the gladiators' residence),
+	/// and raises the named buildings.</summary>
+	static Building ToCityWith(params string[] _buildings)
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		NextDialog();
+		NextDialog();
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
+		Input.Tap(Vector3.zero);
+		EngineLoop.Step();
+		EngineLoop.Step();
+		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
+		PassTime(System.TimeSpan.FromMinutes(11));
+		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
+		// When the city opened with no window up, the game asked whether to send notifications; the player declines.
+		if (CityHud.Instance.yesNoWindow.IsOpened)
+		{
+			Tap(CityHud.Instance.yesNoWindow.noButton);
+		}
+		EngineLoop.Step();
+		Building first = null;
+		for (int i = 0; i < _buildings.Length; i++)
+		{
+			Building building = CityManager.Instance.InstantiateBuilding(Resources.Load<Building>("Buildings/Logic/" + _buildings[i]), new Vector3(-40f + 8f * i, 0f, 30f));
+			building.ManuallyInitializeBuilding(_buildings[i]);
+			CityManager.Instance.AddBuilding(building, false);
+			first = first ?? building;
+		}
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 1000);
+		EngineLoop.Step();
+		return first;
+	}
+
+	/// <summary>Closes the game and opens it again on the same data folder.</summary>
+	static void Reboot()
+	{
+		EngineLoop.Reset();
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+	}
+
+	/// <summary>The player selects a building in the city and taps its special button, which opens its window.</summary>
+	static void OpenSpecialWindow(Building _building)
+	{
+		CityManager.Instance.SelectBuildingManually(_building);
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+	}
+
+	/// <summary>Opens the fighter window on a gladiator from its row in the infirmary, as a player reaches it from
+	/// the infirmary's special button, and waits for its model.</summary>
+	static FighterDetailView OpenDetailView(Building _infirmary, CityFighter _fighter)
+	{
+		OpenSpecialWindow(_infirmary);
+		Tap(CityHud.Instance.infirmaryWindow.FindGladiator(_fighter).infoButton);
+		EngineLoop.RunUntil(() => CityHud.Instance.FighterWindow.FighterGO != null, 30);
+		return CityHud.Instance.FighterWindow.fighterView.fighterView;
+	}
+
+	/// <summary>A gladiator from the bronze statue, hired into the city.</summary>
+	static CityFighter Hire()
+	{
+		FighterData data = FighterManager.Instance.GetRandomStatueFighter(Resources.Load<StatueSO>("Statues/Fighter_Statue_Wood"), GameFSM.gameData.GetHqLevel());
+		return CityManager.Instance.AddGladiator(data);
+	}
+
+	/// <summary>The server's clock moves on, and the game runs frames until its task manager has looked at the tasks
+	/// again.</summary>
+	static void PassTime(System.TimeSpan _time)
+	{
+		GameFSM.liveData.serverTimeSet = true;
+		GameFSM.liveData.authenticateUTC = TimeManager.Instance.GetServerTime().Add(_time);
+		TimeManager.Instance.Initialize();
+		EngineLoop.RunUntil(() => false, 31);
+	}
+
+	/// <summary>Waits for the tutorial's dialog and taps its next button.</summary>
+	static void NextDialog()
+	{
+		EngineLoop.Step();
+		Tap(TutorialPanel.Instance.nextButton);
+	}
+
+	/// <summary>A player's tap on a button they can see and use.</summary>
+	static void Tap(RebornButton _button)
+	{
+		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
+		Assert.True(_button.interactable, _button.name + " is not usable");
+		_button.Button.onClick.Invoke();
+	}
+}
