@@ -10,6 +10,7 @@
 // Instantiate copies it into the active scene as a live object (Awake/OnEnable, then Start on the next frame).
 //   node: { "name": "Root",                 (the root's name defaults to the file's name, a child's to "GameObject")
 //           "active": true,                 (optional, default true)
+//           "tag": "CityObstacle",          (optional, default "Untagged")
 //           "position": [0, 0, 0], "rotation": [0, 0, 0], "scale": [1, 1, 1],   (optional, local; rotation in Euler degrees)
 //           "components": [ { "type": "SceneTransition" or "Namespace.TypeName",
 //                             "enabled": true,                      (optional, Behaviours)
@@ -224,6 +225,7 @@ namespace UnityEngine
 			go.m_IsAsset = true;
 			go.m_Name = (string)node["name"] ?? defaultName;
 			go.m_ActiveSelf = (bool?)node["active"] ?? true;
+			go.tag = (string)node["tag"];
 			go.SetTransform(new Transform());
 			if (parent != null)
 			{
