@@ -1,10 +1,13 @@
 // Stand-in for the Unity engine's Input (UnityEngine) with Touch, TouchPhase, KeyCode and the location service: a
-// headless player has no touches, no keys or buttons down, the mouse at the origin and location services off.
+// headless player has no touches, no keys or buttons down, the mouse at the origin and location services off. A tap a
+// test makes on a control ends with the finger lifted: EndTap makes GetMouseButtonUp(0) hold during the next frame, as
+// the engine reports it in the frame a tap ends.
 namespace UnityEngine
 {
 	public static class Input
 	{
 		static readonly LocationService s_Location = new LocationService();
+		static int s_ButtonUpFrame = -1;
 
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
@@ -17,12 +20,17 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { return default(Touch); }
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_ButtonUpFrame; }
 		public static bool GetKey(KeyCode key) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKeyDown(string name) { return false; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static float GetAxis(string axisName) { return 0f; }
+
+		/// <summary>Stand-in only: the finger that tapped lifts; the next frame sees the mouse button released.</summary>
+		public static void EndTap() { s_ButtonUpFrame = Time.frameCount + 1; }
+
+		internal static void Reset() { s_ButtonUpFrame = -1; }
 	}
 
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
