@@ -3,8 +3,10 @@ using UnityEngine;
 
 public static partial class Program
 {
-	/// <summary>What the City scene holds for CityManager: the grid, the city's camera, the task manager, the HUD's
-	/// factory (it loads the CityHud prefab) and the CityManager object with the prefabs it instantiates.</summary>
+	/// <summary>What the City scene holds: the grid, the city's camera, the task manager (its task properties load
+	/// from Buildings/Tasks), the HUD's factory (it loads the CityHud prefab), the obstacles (City/Obstacles), the
+	/// tutorial with its stages (City/Tutorial) and the CityManager object (City/CityManager, with the prefabs and
+	/// data it reads: the headquarters, the moving building grids, the level-up rewards, the league event).</summary>
 	public static CityManager CreateCityScene()
 	{
 		GameObject gridObject = new GameObject("Grid");
@@ -20,34 +22,16 @@ public static partial class Program
 		camera.AddComponent<RTSCamera>();
 		camera.AddComponent<CameraBehaviour>();
 
-		new GameObject("TaskManager").AddComponent<GFFTaskManager>();
+		GameObject taskManager = new GameObject("TaskManager");
+		taskManager.SetActive(false);
+		taskManager.AddComponent<GFFTaskManager>().pathTaskProperties = "Buildings/Tasks";
+		taskManager.SetActive(true);
 		new GameObject("CityHudFactory").AddComponent<CityHudFactory>();
 
-		GameObject root = new GameObject("CityManager");
-		root.SetActive(false);
-		CityManager city = root.AddComponent<CityManager>();
-		GameObject resolution = EngineLoop.NewPrefab("ScreenResolutionChanger");
-		resolution.AddComponent<Camera>();
-		city.screenResolutionChanger = resolution.AddComponent<ScreenResolutionChanger>();
-		GameObject arrows = EngineLoop.NewPrefab("MovingBuildingArrows");
-		city.movingBuildingArrows = arrows.AddComponent<MovingBuildingArrows>();
-		city.movingBuildingArrows.arrows = new Transform[4];
-		for (int i = 0; i < 4; i++)
-		{
-			city.movingBuildingArrows.arrows[i] = EngineLoop.NewPrefab("Arrow" + i).transform;
-			city.movingBuildingArrows.arrows[i].SetParent(arrows.transform, false);
-		}
-		city.movingBuildingGrid = EngineLoop.NewPrefab("MovingBuildingGrid").AddComponent<MovingBuildingGrid>();
-		city.movingStatueGrid = EngineLoop.NewPrefab("MovingStatueGrid").AddComponent<MovingBuildingGrid>();
-		city.gridProjector = new GameObject("GridProjector").AddComponent<Projector>();
-		city.updateSignboard = EngineLoop.NewPrefab("UpdateSignboard");
-		city.exampleFighterStats = EngineLoop.NewPrefab("ExampleFighterStats").AddComponent<FighterStatsMonobehaviourWrapper>();
-		GameObject capture = EngineLoop.NewPrefab("ClanBannerCapture");
-		ClanBannerCapture bannerCapture = capture.AddComponent<ClanBannerCapture>();
-		SetSerialized(bannerCapture, "cam", capture.AddComponent<Camera>());
-		SetSerialized(bannerCapture, "banner", capture.AddComponent<UIClanBanner>());
-		SetSerialized(city, "capturePrefab", capture);
-		root.SetActive(true);
+		Object.Instantiate(Resources.Load<GameObject>("City/Obstacles")).name = "Obstacles";
+		Object.Instantiate(Resources.Load<Tutorial>("City/Tutorial")).name = "Tutorial";
+		CityManager city = Object.Instantiate(Resources.Load<CityManager>("City/CityManager"));
+		city.name = "CityManager";
 		return city;
 	}
 }

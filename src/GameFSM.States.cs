@@ -198,6 +198,12 @@ public partial class GameFSM
 					GameData tasksOwner = cityData != null ? cityData : gameData;
 					TaskManager<TaskTypes>.Instance.Load(tasksOwner.taskSaveGame, CityManager.Instance.cityEntities);
 				}
+
+				// The player's own city runs its tutorials; the first one places a new game's starting buildings.
+				if (cityData == null)
+				{
+					Tutorial.Init();
+				}
 			}
 
 			RaiseSceneInitialized(UserInfo);

@@ -134,6 +134,9 @@ public class StartingTutorial : CityTutorial
             //We remove the exp gained
             GameFSM.userSaveGame.user.AddXp(-b.buildTaskProperty.levels[0].GetLevelExp());
             CityManager.Instance.AddBuilding(b, true);
+            // Its construction ends at once: a starting building waiting for it would hold the one
+            // construction slot the tutorial's first build needs.
+            b.GetActiveTask(TaskTypes.UPGRADE)[0].ChangeStatus(Status.QUICK_COMPLETED);
 
             if (b.isHeadQuarter)
             {

@@ -73,7 +73,11 @@ public class ItemsAndCityTests : GameTest
 	public void GoldGainsCountTowardTheGoldAchievementUntilItUnlocksAndWaitsForItsReward()
 	{
 		ToCity();
+		// A new game's first tutorial pauses the achievements while it runs, and its warehouse limits the gold; this
+		// is about gains the wallet has room for, after the tutorial.
+		AchievementsManager.Instance.ToggleAchievementsSystem(true);
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
+		resources.OverwriteCapacities(new Dictionary<string, int> { { "GOLD", 100000 } });
 		AchievementMission mission = AchievementMission._Constructor("GOLD_ACHIEVEMENT", "GOLD_TITLE", "GOLD_DESC", AchievementMission.GLOBAL_DIFFICULTY.BASIC, 300f, 1000f);
 		mission.rewards[0] = new RewardCollection(Resources.Load<RewardSO>("Rewards/Gold Reward")) { quantity = 50 };
 		AchievementsManager.Instance.missions.Add(mission);
@@ -149,6 +153,6 @@ public class ItemsAndCityTests : GameTest
 
 		upgrade.ChangeStatus(Status.COMPLETED);
 		Assert.Equal(new[] { quick, upgrade }, completed);
-		Assert.Empty(tasks.GetAllActiveTasks());
+		Assert.Empty(tasks.GetActiveTasks(infirmary));
 	}
 }

@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using Reborn.TaskManaging;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The city's jobs from the start (Program.Run), through the shipped HUD, its windows and the buildings' data: the
+/// first tutorial of a new game, building and upgrading, production, obstacles, the alchemist, armory and
+/// storehouse, the savings pot, boosters, the city's levels, and the save a second boot loads.
+/// </summary>
+public class CityTests : GameTest
+{
+	[Fact]
+	public void ANewGamesFirstTutorialPlacesTheStartingCityAndRunsThroughItsStepsToASavedEnd()
+	{
+		Boot();
+		CityManager city = CityManager.Instance;
+		Assert.NotNull(city.FindBuilding(UniqueBuildingTypes.HQ));
+		Assert.NotNull(city.FindBuilding("CityResidence"));
+		StartingTutorial tutorial = Tutorial.Instance.FindStage<StartingTutorial>();
+		Assert.Same(tutorial, Tutorial.Instance.ActiveStage);
+
+		NextDialog();
+		NextDialog();
+		Assert.True(CityHud.Instance.writeNameWindow.IsOpen);
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		Assert.Equal(CityHud.Instance.writeNameWindow.inputText.text, GameFSM.userSaveGame.GetUserInfo().GetUserName());
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
+		Place();
+		Building residence = city.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
+		Assert.True(residence.IsUpgradeActive());
+
+		PassTime(TimeSpan.FromMinutes(11));
+		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
+		city.SelectBuildingManually(residence);
+		Assert.Equal(1, residence.GetLevel());
+		Assert.False(GameFSM.tutorialHelper.blockingButtons);
+		Assert.Null(Tutorial.Instance.ActiveStage);
+
+		Reboot();
+		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
+		Assert.Null(Tutorial.Instance.ActiveStage);
+		Assert.Equal(1, CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE).GetLevel());
+	}
+
+	/// <summary>Boots to the city (a new game on an empty data folder).</summary>
+	static void Boot()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+	}
+
+	/// <summary>Closes the game and opens it again on the same data folder.</summary>
+	static void Reboot()
+	{
+		EngineLoop.Reset();
+		Boot();
+	}
+
+	/// <summary>A player's tap on a button they can see and use.</summary>
+	static void Tap(RebornButton _button)
+	{
+		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
+		Assert.True(_button.interactable, _button.name + " is not usable");
+		_button.Button.onClick.Invoke();
+	}
+
+	/// <summary>Waits for the tutorial's dialog and taps its next button.</summary>
+	static void NextDialog()
+	{
+		EngineLoop.Step();
+		Tap(TutorialPanel.Instance.nextButton);
+	}
+
+	/// <summary>The finger that picked a building in the construction window lifts, and the player confirms where it
+	/// stands.</summary>
+	static void Place()
+	{
+		Input.EndTap();
+		EngineLoop.Step();
+		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
+	}
+
+	/// <summary>The server's clock moves on, and the game runs frames until its task manager has looked at the tasks
+	/// again.</summary>
+	static void PassTime(TimeSpan _time)
+	{
+		GameFSM.liveData.serverTimeSet = true;
+		GameFSM.liveData.authenticateUTC = TimeManager.Instance.GetServerTime().Add(_time);
+		TimeManager.Instance.Initialize();
+		EngineLoop.RunUntil(() => false, 31);
+	}
+}
