@@ -47,6 +47,76 @@ public class CityTests : GameTest
 		Assert.Equal(1, CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE).GetLevel());
 	}
 
+	[Fact]
+	public void BuildingsFromTheConstructionWindowArePaidBuiltAndSavedOrOfferedForHardCoinsWhenGoldIsShort()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+
+		Building warehouse = Build(0, "Warehouse");
+		Assert.Equal(gold - 150, wallet.GetResource(ResourceTypes.GOLD));
+		Task<TaskTypes> construction = warehouse.GetActiveTask(TaskTypes.UPGRADE).Single();
+		Assert.Equal(Status.PROGRESS, construction.status);
+		Assert.Equal(0, warehouse.GetLevel());
+		PassTime(TimeSpan.FromMinutes(6));
+		Tap(ManualTaskIcon.GetManualTaskIcon(warehouse).button_Upgrade);
+		Assert.Equal(1, warehouse.GetLevel());
+		Assert.Equal(1, GameFSM.gameData.buildings[warehouse.GetId()].level);
+		Assert.Equal(2000, wallet.GetMaxCapacity(ResourceTypes.GOLD));
+
+		Building mine = Build(0, "GoldMine");
+		Assert.Equal(gold - 250, wallet.GetResource(ResourceTypes.GOLD));
+		PassTime(TimeSpan.FromMinutes(6));
+		Tap(ManualTaskIcon.GetManualTaskIcon(mine).button_Upgrade);
+		Assert.Equal(1, GameFSM.gameData.buildings[mine.GetId()].level);
+		Assert.Equal(2, CityManager.Instance.GetEntitiesOfType<ProductionBuilding>().Count);
+
+		// 150 gold left, the alchemist asks for 200: the offer of the missing 50 for hard coins opens, and is declined.
+		int buildings = GameFSM.gameData.buildings.Count;
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("Alchemist").buildButton);
+		Place();
+		GFFBuyHardWindow offer = CityHud.Instance.buyHardWindow;
+		Assert.True(offer.IsOpened);
+		Assert.Equal(RebornLocalization.GetAndReplace("BUY_RESOURCES_MESSAGE", "[VALUE]", RebornLocalization.Get("_ALCHEMIST")), offer.messageTxt.text);
+		Tap(offer.closeButton);
+		Assert.Equal(gold - 250, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(buildings, GameFSM.gameData.buildings.Count);
+		Assert.Null(CityManager.Instance.FindBuilding("Alchemist"));
+	}
+
+	/// <summary>A new game, its first tutorial played through: the headquarters, the residences, a gold mine and a
+	/// warehouse stand at level 1.</summary>
+	static void CityAfterTheFirstTutorial()
+	{
+		Boot();
+		NextDialog();
+		NextDialog();
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
+		Place();
+		PassTime(TimeSpan.FromMinutes(11));
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		CityManager.Instance.UnselectBuilding();
+	}
+
+	/// <summary>Builds a building from the construction window's tab: picked, placed and confirmed.</summary>
+	static Building Build(int _tab, string _name)
+	{
+		Tap(CityHud.Instance.buildButton);
+		if (_tab != 0)
+		{
+			Tap(CityHud.Instance.constructionWindow.buttons[_tab]);
+		}
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo(_name).buildButton);
+		Place();
+		return CityManager.Instance.buildingsInsideCity.Last();
+	}
+
 	/// <summary>Boots to the city (a new game on an empty data folder).</summary>
 	static void Boot()
 	{
