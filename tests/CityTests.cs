@@ -72,7 +72,8 @@ public class CityTests : GameTest
 		Assert.Equal(1, GameFSM.gameData.buildings[mine.GetId()].level);
 		Assert.Equal(2, CityManager.Instance.GetEntitiesOfType<ProductionBuilding>().Count);
 
-		// 150 gold left, the alchemist asks for 200: the offer of the missing 50 for hard coins opens, and is declined.
+		// The alchemist asks for 700, more than is left: the offer of the missing gold for hard coins opens, and is
+		// declined.
 		int buildings = GameFSM.gameData.buildings.Count;
 		Tap(CityHud.Instance.buildButton);
 		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("Alchemist").buildButton);
@@ -84,6 +85,60 @@ public class CityTests : GameTest
 		Assert.Equal(gold - 250, wallet.GetResource(ResourceTypes.GOLD));
 		Assert.Equal(buildings, GameFSM.gameData.buildings.Count);
 		Assert.Null(CityManager.Instance.FindBuilding("Alchemist"));
+	}
+
+	[Fact]
+	public void ABuildingIsUpgradedByItsWindowOrAtOnceForHardCoinsAndTheHeadquartersByItsOwnWindow()
+	{
+		CityAfterTheFirstTutorial();
+		CityManager city = CityManager.Instance;
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		Building headquarters = city.FindBuilding(UniqueBuildingTypes.HQ);
+
+		city.SelectBuildingManually(headquarters);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		Assert.True(CityHud.Instance.headquarterSelectedWindow.IsOpened);
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		Tap(UpgradeButton(CityHud.Instance.headquarterSelectedWindow));
+		Assert.Equal(gold - 500, wallet.GetResource(ResourceTypes.GOLD));
+		TapGround();
+		PassTime(TimeSpan.FromMinutes(31));
+		Tap(ManualTaskIcon.GetManualTaskIcon(headquarters).button_Upgrade);
+		Assert.Equal(2, CityManager.GetHqLevel());
+
+		Building mine = city.FindBuilding("GoldMine");
+		city.SelectBuildingManually(mine);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		gold = wallet.GetResource(ResourceTypes.GOLD);
+		Tap(UpgradeButton(CityHud.Instance.buildingSelectedWindow));
+		Assert.Equal(gold - 400, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.True(mine.IsUpgradeActive());
+		TapGround();
+		PassTime(TimeSpan.FromMinutes(21));
+		Tap(ManualTaskIcon.GetManualTaskIcon(mine).button_Upgrade);
+		Assert.Equal(2, GameFSM.gameData.buildings[mine.GetId()].level);
+
+		// The warehouse's upgrade paid in hard coins: its gold and its time in one price, and it stands at once.
+		Building warehouse = city.FindBuilding("Warehouse");
+		city.SelectBuildingManually(warehouse);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		gold = wallet.GetResource(ResourceTypes.GOLD);
+		int hardCoins = wallet.GetResource(ResourceTypes.HARD_COIN);
+		GFFBuyHardButton now = CityHud.Instance.buildingSelectedWindow.hardButtonAnchor.GetComponentInChildren<GFFBuyHardButton>();
+		int price = now.TotalHardCost;
+		Assert.True(price > 0);
+		Tap(now.buyHardButton);
+		Assert.Equal(2, warehouse.GetLevel());
+		Assert.False(warehouse.IsUpgradeActive());
+		Assert.Equal(hardCoins - price, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Equal(gold, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.False(CityHud.Instance.buildingSelectedWindow.IsOpened);
+	}
+
+	/// <summary>The upgrade button a building's window shows.</summary>
+	static RebornButton UpgradeButton(GFFBuildingSelectedWindow _window)
+	{
+		return _window.multiResourceButtonAnchor.GetComponentInChildren<GFFMultiResourceButton>().buyButton;
 	}
 
 	/// <summary>A new game, its first tutorial played through: the headquarters, the residences, a gold mine and a
@@ -153,6 +208,13 @@ public class CityTests : GameTest
 		Input.EndTap();
 		EngineLoop.Step();
 		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
+	}
+
+	/// <summary>A tap on the ground, away from any building: what was selected is no longer.</summary>
+	static void TapGround()
+	{
+		Input.EndTap();
+		EngineLoop.Step();
 	}
 
 	/// <summary>The server's clock moves on, and the game runs frames until its task manager has looked at the tasks
