@@ -198,15 +198,15 @@ public partial class GameFSM
 					GameData tasksOwner = cityData != null ? cityData : gameData;
 					TaskManager<TaskTypes>.Instance.Load(tasksOwner.taskSaveGame, CityManager.Instance.cityEntities);
 				}
-
-				// The player's own city runs its tutorials; the first one places a new game's starting buildings.
-				if (cityData == null)
-				{
-					Tutorial.Init();
-				}
 			}
 
 			RaiseSceneInitialized(UserInfo);
+
+			// The player's own city runs its tutorials; the first one places a new game's starting buildings.
+			if (CityManager.Instance != null && cityData == null)
+			{
+				Tutorial.Init();
+			}
 			myOwner.EndLoadingScreen();
 		}
 

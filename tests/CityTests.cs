@@ -135,6 +135,39 @@ public class CityTests : GameTest
 		Assert.False(CityHud.Instance.buildingSelectedWindow.IsOpened);
 	}
 
+	[Fact]
+	public void AHarvestAddsWhatTheMineProducedUpToTheWarehousesRoomAndKeepsTheRest()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		ProductionBuilding mine = CityManager.Instance.GetEntitiesOfType<ProductionBuilding>().Single();
+		RebornButton harvest = CityHud.Instance.GetComponentsInChildren<HarvestIcon>().First().GetComponent<RebornButton>();
+		Tap(harvest);
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		Assert.Equal(0, mine.GetStoredResources());
+
+		// A first-level mine holds 100 gold, made at 0.05 a second: in twenty minutes, 60.
+		PassTime(TimeSpan.FromMinutes(20));
+		Assert.Equal(60, mine.GetStoredResources());
+		Tap(harvest);
+		Assert.Equal(gold + 60, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(0, mine.GetStoredResources());
+
+		// Full again, with less room left in the warehouse: the room is taken, the rest stays in the mine.
+		PassTime(TimeSpan.FromMinutes(40));
+		Assert.Equal(100, mine.GetStoredResources());
+		int room = 1000 - wallet.GetResource(ResourceTypes.GOLD);
+		Assert.InRange(room, 1, 99);
+		Tap(harvest);
+		Assert.Equal(1000, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(100 - room, mine.GetStoredResources());
+
+		PassTime(TimeSpan.FromSeconds(1));
+		Tap(harvest);
+		Assert.Equal(1000, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.True(CityHud.Instance.errorInfoWindow.IsOpened);
+	}
+
 	/// <summary>The upgrade button a building's window shows.</summary>
 	static RebornButton UpgradeButton(GFFBuildingSelectedWindow _window)
 	{
@@ -186,9 +219,11 @@ public class CityTests : GameTest
 		Boot();
 	}
 
-	/// <summary>A player's tap on a button they can see and use.</summary>
+	/// <summary>A player's tap on a button they can see and use, a moment after the last one (floating buttons
+	/// ignore a tap that comes with the one that opened them).</summary>
 	static void Tap(RebornButton _button)
 	{
+		EngineLoop.RunUntil(() => Time.unscaledTime >= GFFUIFloat.NextClick, 30);
 		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
 		Assert.True(_button.interactable, _button.name + " is not usable");
 		_button.Button.onClick.Invoke();

@@ -24,6 +24,8 @@ public class ItemsAndCityTests : GameTest
 	public void ChestRewardsAreDrawnFromItsLootTableAndClaimedIntoTheWallet()
 	{
 		GameFSM game = ToCity();
+		// A new game's warehouse is full of the starting gold; this is about what the chest gives.
+		GFFResourcesManager.Instance.OverwriteCapacities(new Dictionary<string, int> { { "GOLD", 100000 } });
 		ChestReward.ChestRewardInfo chest = new ChestReward.ChestRewardInfo();
 		chest.ramdomContent.Add(new ChestReward.ItemOrLootTable { itemOrPath = GOLD_TABLE, quantityOrRolls = 3 });
 
