@@ -166,6 +166,7 @@ public class CityTests : GameTest
 		Tap(harvest);
 		Assert.Equal(1000, wallet.GetResource(ResourceTypes.GOLD));
 		Assert.True(CityHud.Instance.errorInfoWindow.IsOpened);
+		Tap(CityHud.Instance.errorInfoWindow.closeButton);
 	}
 
 	/// <summary>The upgrade button a building's window shows.</summary>
@@ -208,6 +209,9 @@ public class CityTests : GameTest
 	/// <summary>Boots to the city (a new game on an empty data folder).</summary>
 	static void Boot()
 	{
+		// A new process: the game's static state starts empty (the engine stand-in's clock starts again at zero).
+		GFFUIFloat.NextClick = 0f;
+		GFFWindow.Reset();
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
