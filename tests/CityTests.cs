@@ -169,6 +169,34 @@ public class CityTests : GameTest
 		Tap(CityHud.Instance.errorInfoWindow.closeButton);
 	}
 
+	[Fact]
+	public void AnObstacleIsRemovedForItsPriceThroughItsButtonGivesItsResourceAndStaysRemoved()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		CityObstacle tree = GameObject.FindGameObjectsWithTag("CityObstacle").Select(_o => _o.GetComponent<CityObstacle>()).Single(_o => _o.name == "Tree");
+		string id = tree.GetId();
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		int wood = wallet.GetResource(ResourceTypes.WOOD);
+
+		// A tap on the tree selects it (the engine's raycast picks it).
+		CityManager.Instance.Fsm.ChangeState(CityManager.Instance.selectObstacleState, new System.Collections.Hashtable { { "obstacle", tree } });
+		Tap(CityHud.Instance.obstacleSelectedButtons.GetComponent<RebornButton>());
+		Assert.True(CityHud.Instance.buyWindow.IsOpened);
+		Tap(CityHud.Instance.buyWindow.resourcesButton.GetComponent<RebornButton>());
+		EngineLoop.Step();
+		Assert.Equal(gold - 50, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(wood + 120, wallet.GetResource(ResourceTypes.WOOD));
+		Assert.True(tree == null);
+		Assert.True(GameFSM.gameData.IsObstacleRemoved(id));
+
+		// The game goes on a few seconds (it saves a moment after such a change), then is closed and opened again.
+		Wait(4f);
+		Reboot();
+		Assert.DoesNotContain(GameObject.FindGameObjectsWithTag("CityObstacle"), _o => _o.name == "Tree");
+		Assert.Contains(GameObject.FindGameObjectsWithTag("CityObstacle"), _o => _o.name == "Rock");
+	}
+
 	/// <summary>The upgrade button a building's window shows.</summary>
 	static RebornButton UpgradeButton(GFFBuildingSelectedWindow _window)
 	{
@@ -247,6 +275,12 @@ public class CityTests : GameTest
 		Input.EndTap();
 		EngineLoop.Step();
 		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
+	}
+
+	/// <summary>The game runs on for the given seconds of its frame loop.</summary>
+	static void Wait(float _seconds)
+	{
+		EngineLoop.RunUntil(() => false, (int)(_seconds * 30));
 	}
 
 	/// <summary>A tap on the ground, away from any building: what was selected is no longer.</summary>
