@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Reborn.TaskManaging;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -179,12 +180,7 @@ public class CityTests : GameTest
 		int gold = wallet.GetResource(ResourceTypes.GOLD);
 		int wood = wallet.GetResource(ResourceTypes.WOOD);
 
-		// A tap on the tree selects it (the engine's raycast picks it).
-		CityManager.Instance.Fsm.ChangeState(CityManager.Instance.selectObstacleState, new System.Collections.Hashtable { { "obstacle", tree } });
-		Tap(CityHud.Instance.obstacleSelectedButtons.GetComponent<RebornButton>());
-		Assert.True(CityHud.Instance.buyWindow.IsOpened);
-		Tap(CityHud.Instance.buyWindow.resourcesButton.GetComponent<RebornButton>());
-		EngineLoop.Step();
+		RemoveObstacle("Tree");
 		Assert.Equal(gold - 50, wallet.GetResource(ResourceTypes.GOLD));
 		Assert.Equal(wood + 120, wallet.GetResource(ResourceTypes.WOOD));
 		Assert.True(tree == null);
@@ -195,6 +191,43 @@ public class CityTests : GameTest
 		Reboot();
 		Assert.DoesNotContain(GameObject.FindGameObjectsWithTag("CityObstacle"), _o => _o.name == "Tree");
 		Assert.Contains(GameObject.FindGameObjectsWithTag("CityObstacle"), _o => _o.name == "Rock");
+	}
+
+	[Fact]
+	public void TheAlchemistTurnsTheWoodChosenOnItsBarIntoGoldAtItsLevelsRate()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		Alchemist alchemist = (Alchemist)Build(0, "Alchemist");
+		PassTime(TimeSpan.FromMinutes(31));
+		Tap(ManualTaskIcon.GetManualTaskIcon(alchemist).button_Upgrade);
+		RemoveObstacle("Tree");
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		Assert.Equal(120, wallet.GetResource(ResourceTypes.WOOD));
+
+		CityManager.Instance.SelectBuildingManually(alchemist);
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		AlchemistWindow window = CityHud.Instance.alchemisWindow;
+		Assert.True(window.IsOpened);
+		// A first-level alchemist gives half a gold a wood: the bar counts in twos, and all 120 give 60.
+		Slider bar = window.GetComponentInChildren<AlchemistResourceBar>().GetComponentInChildren<Slider>();
+		Assert.Equal(60f, bar.maxValue);
+		bar.value = bar.maxValue;
+		Tap(window.GetComponentsInChildren<RebornButton>().Single(_b => _b.name == "ConvertButton"));
+		Assert.Equal(60, alchemist.GetGoldFromResource(ResourceTypes.WOOD, 120));
+		Assert.Equal(gold + 60, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(0, wallet.GetResource(ResourceTypes.WOOD));
+	}
+
+	/// <summary>A tap on the obstacle of that name, then on its removal button and the buy window's button.</summary>
+	static void RemoveObstacle(string _name)
+	{
+		CityObstacle obstacle = GameObject.FindGameObjectsWithTag("CityObstacle").Select(_o => _o.GetComponent<CityObstacle>()).Single(_o => _o.name == _name);
+		// A tap on the obstacle selects it (the engine's raycast picks it).
+		CityManager.Instance.Fsm.ChangeState(CityManager.Instance.selectObstacleState, new System.Collections.Hashtable { { "obstacle", obstacle } });
+		Tap(CityHud.Instance.obstacleSelectedButtons.GetComponent<RebornButton>());
+		Tap(CityHud.Instance.buyWindow.resourcesButton.GetComponent<RebornButton>());
+		EngineLoop.Step();
 	}
 
 	/// <summary>The upgrade button a building's window shows.</summary>
