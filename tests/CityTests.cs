@@ -219,6 +219,35 @@ public class CityTests : GameTest
 		Assert.Equal(0, wallet.GetResource(ResourceTypes.WOOD));
 	}
 
+	[Fact]
+	public void TheCaravanIsBuiltAndUpgradedAndEachLevelTravelsFurther()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		Caravan caravan = (Caravan)Build(0, "Caravan");
+		Assert.Equal(gold - 250, wallet.GetResource(ResourceTypes.GOLD));
+		PassTime(TimeSpan.FromMinutes(10));
+		Tap(ManualTaskIcon.GetManualTaskIcon(caravan).button_Upgrade);
+		Assert.Equal(1, caravan.GetTravelDistance());
+
+		// Its window tells how much further the next level travels, and upgrades it.
+		CityManager.Instance.SelectBuildingManually(caravan);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		BuildingPropertyRow distance = CityHud.Instance.buildingSelectedWindow.GetComponentsInChildren<BuildingPropertyRow>()
+			.Single(_row => _row.message.text == RebornLocalization.Get("TRAVEL_DISTANCE"));
+		Assert.Equal("1", distance.value.text);
+		Assert.Equal("+1", distance.nextValue.text);
+		gold = wallet.GetResource(ResourceTypes.GOLD);
+		Tap(UpgradeButton(CityHud.Instance.buildingSelectedWindow));
+		Assert.Equal(gold - 600, wallet.GetResource(ResourceTypes.GOLD));
+		TapGround();
+		PassTime(TimeSpan.FromMinutes(40));
+		Tap(ManualTaskIcon.GetManualTaskIcon(caravan).button_Upgrade);
+		Assert.Equal(2, caravan.GetTravelDistance());
+		Assert.Equal(new[] { 2 }, GameFSM.gameData.GetBuildingLevels("Caravan"));
+	}
+
 	/// <summary>A tap on the obstacle of that name, then on its removal button and the buy window's button.</summary>
 	static void RemoveObstacle(string _name)
 	{
