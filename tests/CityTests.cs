@@ -41,6 +41,7 @@ public class CityTests : GameTest
 		Assert.Equal(1, residence.GetLevel());
 		Assert.False(GameFSM.tutorialHelper.blockingButtons);
 		Assert.Null(Tutorial.Instance.ActiveStage);
+		AnswerTheNotificationsQuestion();
 
 		Reboot();
 		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
@@ -281,6 +282,14 @@ public class CityTests : GameTest
 		PassTime(TimeSpan.FromMinutes(11));
 		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
 		CityManager.Instance.UnselectBuilding();
+		AnswerTheNotificationsQuestion();
+	}
+
+	/// <summary>Once the first tutorial is over the game asks whether to send notifications; the player says no.</summary>
+	static void AnswerTheNotificationsQuestion()
+	{
+		EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
+		Tap(CityHud.Instance.yesNoWindow.noButton);
 	}
 
 	/// <summary>Builds a building from the construction window's tab: picked, placed and confirmed.</summary>

@@ -81,18 +81,11 @@ public class ItemsAndCityTests : GameTest
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
 		resources.OverwriteCapacities(new Dictionary<string, int> { { "GOLD", 100000 } });
 		AchievementMission mission = AchievementsManager.Instance.missions.Single(m => m.achievementUniqueId == "GOLD_ACHIEVEMENT");
-		List<AchievementMission> unlocked = new List<AchievementMission>();
-		AchievementsManager.Instance.AchievementUnlockedEvent += unlocked.Add;
 		AchievementsDataModel saved = AchievementsManager.Instance.SavedData;
 
-		resources.TryAdd(ResourceTypes.GOLD, 200);
-		Assert.Empty(unlocked);
-		resources.TryAdd(ResourceTypes.GOLD, 150);
-		Assert.Equal(new[] { mission }, unlocked);
+		// The new game's starting gold has reached the first step: its reward waits, and the mission counts nothing more.
 		Assert.Equal(300f, mission.GetAccumulatedQuantity());
 		Assert.Equal(0, saved.pendingRewards["GOLD_ACHIEVEMENT"]);
-
-		// While its reward waits, the mission counts nothing more.
 		resources.TryAdd(ResourceTypes.GOLD, 100);
 		Assert.Equal(300f, mission.GetAccumulatedQuantity());
 
