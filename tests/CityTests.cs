@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using GameSparks.Server;
 using Reborn.TaskManaging;
 using UnityEngine;
 using UnityEngine.UI;
@@ -247,6 +248,32 @@ public class CityTests : GameTest
 		Tap(ManualTaskIcon.GetManualTaskIcon(caravan).button_Upgrade);
 		Assert.Equal(2, caravan.GetTravelDistance());
 		Assert.Equal(new[] { 2 }, GameFSM.gameData.GetBuildingLevels("Caravan"));
+	}
+
+	[Fact]
+	public void TheCityIsSavedAndUploadedAndASecondBootLoadsItsBuildings()
+	{
+		CityAfterTheFirstTutorial();
+		Building warehouse = Build(0, "Warehouse");
+		PassTime(TimeSpan.FromMinutes(6));
+		Tap(ManualTaskIcon.GetManualTaskIcon(warehouse).button_Upgrade);
+		string[] city = CityManager.Instance.buildingsInsideCity.Select(_b => _b.GetId() + " " + _b.GetLevel()).OrderBy(_b => _b).ToArray();
+		Assert.Equal(6, city.Length);
+
+		// A few seconds on, the game has saved and sent its save to the server, where it is the player's game data.
+		Wait(5f);
+		string playerId = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		GameSparksServer.Player player = GameSparksServer.Instance.Players.Single(_p => _p.Id == playerId);
+		GameSparksServer.Upload upload = GameSparksServer.Instance.Uploads[(string)player.UserInfo["gameDataUploadId"]];
+		Assert.Equal("GameData", upload.FileName);
+		Assert.True(upload.Complete);
+		Assert.NotEmpty(upload.Data);
+
+		Reboot();
+		Assert.False(GameFSM.Instance.FirstExecution);
+		Assert.Equal(city, CityManager.Instance.buildingsInsideCity.Select(_b => _b.GetId() + " " + _b.GetLevel()).OrderBy(_b => _b).ToArray());
+		Assert.Null(Tutorial.Instance.ActiveStage);
+		Assert.Equal(2000, GFFResourcesManager.Instance.GetMaxCapacity(ResourceTypes.GOLD));
 	}
 
 	/// <summary>A tap on the obstacle of that name, then on its removal button and the buy window's button.</summary>
