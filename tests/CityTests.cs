@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using GameSparks.Server;
 using Reborn.TaskManaging;
@@ -276,6 +277,36 @@ public class CityTests : GameTest
 		Assert.Equal(2000, GFFResourcesManager.Instance.GetMaxCapacity(ResourceTypes.GOLD));
 	}
 
+	[Fact]
+	public void TheSavingsPotShowsTheHardCoinsSavedAndItsPurchaseGoesToBillingWhichLeavesItUnpaid()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		// The analytics service answers that this player's savings pot is on.
+		HardCoinsSavingsController.DataReceivedFromDelta(true);
+		Building warehouse = CityManager.Instance.FindBuilding("Warehouse");
+		CityManager.Instance.SelectBuildingManually(warehouse);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		GFFBuyHardButton now = CityHud.Instance.buildingSelectedWindow.hardButtonAnchor.GetComponentInChildren<GFFBuyHardButton>();
+		int spent = now.TotalHardCost;
+		Tap(now.buyHardButton);
+		int saved = HardCoinsSavingsController.Instance.GetSavings();
+		Assert.Equal(Math.Max(1, (int)(spent * 0.1f)), saved);
+
+		Tap(CityHud.Instance.hardCoinsSavingsButton.button);
+		HardCoinsSavingsWindow window = CityHud.Instance.hardCoinsSavingsWindow;
+		Assert.True(window.IsOpened);
+		Assert.Contains(window.GetComponentsInChildren<Text>(), _t => _t.text == saved.ToString());
+		List<string> failed = new List<string>();
+		ShopManager.Instance.OnGHPurchaseFailed += (_product, _error) => failed.Add(_product.definition.id + " " + _error);
+		int hardCoins = wallet.GetResource(ResourceTypes.HARD_COIN);
+		Tap(window.GetComponentInChildren<GladiatorHeroesShopItemButton>().buyButton);
+		Assert.Equal(new[] { "com.gladiators.piggybank Purchasing Unavailable" }, failed);
+		Assert.Equal(hardCoins, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Equal(saved, HardCoinsSavingsController.Instance.GetSavings());
+		Assert.False(CityHud.Instance.pendingRewardsWindow.IsOpened);
+	}
+
 	/// <summary>A tap on the obstacle of that name, then on its removal button and the buy window's button.</summary>
 	static void RemoveObstacle(string _name)
 	{
@@ -338,6 +369,7 @@ public class CityTests : GameTest
 		// A new process: the game's static state starts empty (the engine stand-in's clock starts again at zero).
 		GFFUIFloat.NextClick = 0f;
 		GFFWindow.Reset();
+		HardCoinsSavingsController.DataReceivedFromDelta(false);
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
