@@ -307,6 +307,48 @@ public class CityTests : GameTest
 		Assert.False(CityHud.Instance.pendingRewardsWindow.IsOpened);
 	}
 
+	[Fact]
+	public void CityExperienceFromATaskRaisesTheLevelWhoseWindowOpensTheChestOfItsRewardsWhichAreGiven()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		Building residence = CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
+		CityManager.Instance.SelectBuildingManually(residence);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		Tap(UpgradeButton(CityHud.Instance.buildingSelectedWindow));
+		TapGround();
+		PassTime(TimeSpan.FromMinutes(31));
+		Assert.Equal(1, CityManager.GetCityLevel());
+
+		// The residence's second level brings 90 experience: with the 10 of the first, the city reaches level 2.
+		Tap(ManualTaskIcon.GetManualTaskIcon(residence).button_Upgrade);
+		Assert.Equal(2, CityManager.GetCityLevel());
+		CityLevelUpWindow levelUp = CityHud.Instance.levelUpWindow;
+		Assert.True(levelUp.IsOpened);
+		EngineLoop.RunUntil(() => levelUp.areaToClickAndOpenChest.gameObject.activeInHierarchy, 300);
+		Wait(1f);
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		int hardCoins = wallet.GetResource(ResourceTypes.HARD_COIN);
+		Tap(levelUp.areaToClickAndOpenChest);
+		ChestRewardsWindow rewards = levelUp.GetComponentInChildren<ChestRewardsWindow>(true);
+		EngineLoop.RunUntil(() => rewards.IsOpen(), 60);
+		Assert.Equal(2, rewards.GetComponentsInChildren<ResourceRewardInfo>().Length);
+		// Meanwhile the player's league matches have brought 150 fame (the rewards' claim saves the game).
+		GameFSM.userSaveGame.GetUserInfo().OverrideFame(150);
+		Tap(rewards.claimBtn);
+		Assert.Equal(gold + 300, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(hardCoins + 5, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.False(levelUp.IsOpened);
+
+		// Back in the city, the league's second division (from 100 fame) is announced.
+		Reboot();
+		DivisionChangeWindow division = CityHud.Instance.divisionChangeWindow;
+		EngineLoop.RunUntil(() => division.IsOpened, 120);
+		Assert.True(division.IsOpened);
+		Assert.Equal(1, GameFSM.userSaveGame.GetUserInfo().GetDivision());
+		Assert.Equal(RebornLocalization.Get("LEAGUE_LEVEL", RebornLocalization.Get("DIVISION_SILVER")), division.leagueLevelTitle.text);
+	}
+
 	/// <summary>A tap on the obstacle of that name, then on its removal button and the buy window's button.</summary>
 	static void RemoveObstacle(string _name)
 	{
