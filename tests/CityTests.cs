@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GameSparks.Server;
 using Reborn.TaskManaging;
 using UnityEngine;
@@ -408,10 +409,15 @@ public class CityTests : GameTest
 	/// <summary>Boots to the city (a new game on an empty data folder).</summary>
 	static void Boot()
 	{
-		// A new process: the game's static state starts empty (the engine stand-in's clock starts again at zero).
+		// A new process: the game's static state starts empty (the engine stand-in's clock starts again at zero, the
+		// shop connects to the store again).
 		GFFUIFloat.NextClick = 0f;
 		GFFWindow.Reset();
 		HardCoinsSavingsController.DataReceivedFromDelta(false);
+		foreach (string store in new[] { "unityStoreController", "unityStoreExtensionProvider" })
+		{
+			typeof(ShopManager).GetField(store, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
