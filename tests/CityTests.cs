@@ -1,0 +1,480 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GameSparks.Server;
+using Reborn.TaskManaging;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The city's jobs from the start (Program.Run), through the shipped HUD, its windows and the buildings' data: the
+/// first tutorial of a new game, building and upgrading, production, obstacles, the alchemist, armory and
+/// storehouse, the savings pot, boosters, the city's levels, and the save a second boot loads.
+/// </summary>
+public class CityTests : GameTest
+{
+	[Fact]
+	public void ANewGamesFirstTutorialPlacesTheStartingCityAndRunsThroughItsStepsToASavedEnd()
+	{
+		Boot();
+		CityManager city = CityManager.Instance;
+		Assert.NotNull(city.FindBuilding(UniqueBuildingTypes.HQ));
+		Assert.NotNull(city.FindBuilding("CityResidence"));
+		StartingTutorial tutorial = Tutorial.Instance.FindStage<StartingTutorial>();
+		Assert.Same(tutorial, Tutorial.Instance.ActiveStage);
+
+		NextDialog();
+		NextDialog();
+		Assert.True(CityHud.Instance.writeNameWindow.IsOpen);
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		Assert.Equal(CityHud.Instance.writeNameWindow.inputText.text, GameFSM.userSaveGame.GetUserInfo().GetUserName());
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
+		Place();
+		Building residence = city.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
+		Assert.True(residence.IsUpgradeActive());
+
+		PassTime(TimeSpan.FromMinutes(11));
+		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
+		city.SelectBuildingManually(residence);
+		Assert.Equal(1, residence.GetLevel());
+		Assert.False(GameFSM.tutorialHelper.blockingButtons);
+		Assert.Null(Tutorial.Instance.ActiveStage);
+		AnswerTheNotificationsQuestion();
+
+		Reboot();
+		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
+		Assert.Null(Tutorial.Instance.ActiveStage);
+		Assert.Equal(1, CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE).GetLevel());
+	}
+
+	[Fact]
+	public void BuildingsFromTheConstructionWindowArePaidBuiltAndSavedOrOfferedForHardCoinsWhenGoldIsShort()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+
+		Building warehouse = Build(0, "Warehouse");
+		Assert.Equal(gold - 150, wallet.GetResource(ResourceTypes.GOLD));
+		Task<TaskTypes> construction = warehouse.GetActiveTask(TaskTypes.UPGRADE).Single();
+		Assert.Equal(Status.PROGRESS, construction.status);
+		Assert.Equal(0, warehouse.GetLevel());
+		PassTime(TimeSpan.FromMinutes(6));
+		Tap(ManualTaskIcon.GetManualTaskIcon(warehouse).button_Upgrade);
+		Assert.Equal(1, warehouse.GetLevel());
+		Assert.Equal(1, GameFSM.gameData.buildings[warehouse.GetId()].level);
+		Assert.Equal(2000, wallet.GetMaxCapacity(ResourceTypes.GOLD));
+
+		Building mine = Build(0, "GoldMine");
+		Assert.Equal(gold - 250, wallet.GetResource(ResourceTypes.GOLD));
+		PassTime(TimeSpan.FromMinutes(6));
+		Tap(ManualTaskIcon.GetManualTaskIcon(mine).button_Upgrade);
+		Assert.Equal(1, GameFSM.gameData.buildings[mine.GetId()].level);
+		Assert.Equal(2, CityManager.Instance.GetEntitiesOfType<ProductionBuilding>().Count);
+
+		// The alchemist asks for 700, more than is left: the offer of the missing gold for hard coins opens, and is
+		// declined.
+		int buildings = GameFSM.gameData.buildings.Count;
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("Alchemist").buildButton);
+		Place();
+		GFFBuyHardWindow offer = CityHud.Instance.buyHardWindow;
+		Assert.True(offer.IsOpened);
+		Assert.Equal(RebornLocalization.GetAndReplace("BUY_RESOURCES_MESSAGE", "[VALUE]", RebornLocalization.Get("_ALCHEMIST")), offer.messageTxt.text);
+		Tap(offer.closeButton);
+		Assert.Equal(gold - 250, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(buildings, GameFSM.gameData.buildings.Count);
+		Assert.Null(CityManager.Instance.FindBuilding("Alchemist"));
+	}
+
+	[Fact]
+	public void ABuildingIsUpgradedByItsWindowOrAtOnceForHardCoinsAndTheHeadquartersByItsOwnWindow()
+	{
+		CityAfterTheFirstTutorial();
+		CityManager city = CityManager.Instance;
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		Building headquarters = city.FindBuilding(UniqueBuildingTypes.HQ);
+
+		city.SelectBuildingManually(headquarters);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		Assert.True(CityHud.Instance.headquarterSelectedWindow.IsOpened);
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		Tap(UpgradeButton(CityHud.Instance.headquarterSelectedWindow));
+		Assert.Equal(gold - 500, wallet.GetResource(ResourceTypes.GOLD));
+		TapGround();
+		PassTime(TimeSpan.FromMinutes(31));
+		Tap(ManualTaskIcon.GetManualTaskIcon(headquarters).button_Upgrade);
+		Assert.Equal(2, CityManager.GetHqLevel());
+
+		Building mine = city.FindBuilding("GoldMine");
+		city.SelectBuildingManually(mine);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		gold = wallet.GetResource(ResourceTypes.GOLD);
+		Tap(UpgradeButton(CityHud.Instance.buildingSelectedWindow));
+		Assert.Equal(gold - 400, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.True(mine.IsUpgradeActive());
+		TapGround();
+		PassTime(TimeSpan.FromMinutes(21));
+		Tap(ManualTaskIcon.GetManualTaskIcon(mine).button_Upgrade);
+		Assert.Equal(2, GameFSM.gameData.buildings[mine.GetId()].level);
+
+		// The warehouse's upgrade paid in hard coins: its gold and its time in one price, and it stands at once.
+		Building warehouse = city.FindBuilding("Warehouse");
+		city.SelectBuildingManually(warehouse);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		gold = wallet.GetResource(ResourceTypes.GOLD);
+		int hardCoins = wallet.GetResource(ResourceTypes.HARD_COIN);
+		GFFBuyHardButton now = CityHud.Instance.buildingSelectedWindow.hardButtonAnchor.GetComponentInChildren<GFFBuyHardButton>();
+		int price = now.TotalHardCost;
+		Assert.True(price > 0);
+		Tap(now.buyHardButton);
+		Assert.Equal(2, warehouse.GetLevel());
+		Assert.False(warehouse.IsUpgradeActive());
+		Assert.Equal(hardCoins - price, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Equal(gold, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.False(CityHud.Instance.buildingSelectedWindow.IsOpened);
+	}
+
+	[Fact]
+	public void AHarvestAddsWhatTheMineProducedUpToTheWarehousesRoomAndKeepsTheRest()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		ProductionBuilding mine = CityManager.Instance.GetEntitiesOfType<ProductionBuilding>().Single();
+		RebornButton harvest = CityHud.Instance.GetComponentsInChildren<HarvestIcon>().First().GetComponent<RebornButton>();
+		Tap(harvest);
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		Assert.Equal(0, mine.GetStoredResources());
+
+		// A first-level mine holds 100 gold, made at 0.05 a second: in twenty minutes, 60.
+		PassTime(TimeSpan.FromMinutes(20));
+		Assert.Equal(60, mine.GetStoredResources());
+		Tap(harvest);
+		Assert.Equal(gold + 60, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(0, mine.GetStoredResources());
+
+		// Full again, with less room left in the warehouse: the room is taken, the rest stays in the mine.
+		PassTime(TimeSpan.FromMinutes(40));
+		Assert.Equal(100, mine.GetStoredResources());
+		int room = 1000 - wallet.GetResource(ResourceTypes.GOLD);
+		Assert.InRange(room, 1, 99);
+		Tap(harvest);
+		Assert.Equal(1000, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(100 - room, mine.GetStoredResources());
+
+		PassTime(TimeSpan.FromSeconds(1));
+		Tap(harvest);
+		Assert.Equal(1000, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.True(CityHud.Instance.errorInfoWindow.IsOpened);
+		Tap(CityHud.Instance.errorInfoWindow.closeButton);
+	}
+
+	[Fact]
+	public void AnObstacleIsRemovedForItsPriceThroughItsButtonGivesItsResourceAndStaysRemoved()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		CityObstacle tree = GameObject.FindGameObjectsWithTag("CityObstacle").Select(_o => _o.GetComponent<CityObstacle>()).Single(_o => _o.name == "Tree");
+		string id = tree.GetId();
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		int wood = wallet.GetResource(ResourceTypes.WOOD);
+
+		RemoveObstacle("Tree");
+		Assert.Equal(gold - 50, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(wood + 120, wallet.GetResource(ResourceTypes.WOOD));
+		Assert.True(tree == null);
+		Assert.True(GameFSM.gameData.IsObstacleRemoved(id));
+
+		// The game goes on a few seconds (it saves a moment after such a change), then is closed and opened again.
+		Wait(4f);
+		Reboot();
+		Assert.DoesNotContain(GameObject.FindGameObjectsWithTag("CityObstacle"), _o => _o.name == "Tree");
+		Assert.Contains(GameObject.FindGameObjectsWithTag("CityObstacle"), _o => _o.name == "Rock");
+	}
+
+	[Fact]
+	public void TheAlchemistTurnsTheWoodChosenOnItsBarIntoGoldAtItsLevelsRate()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		Alchemist alchemist = (Alchemist)Build(0, "Alchemist");
+		PassTime(TimeSpan.FromMinutes(31));
+		Tap(ManualTaskIcon.GetManualTaskIcon(alchemist).button_Upgrade);
+		RemoveObstacle("Tree");
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		Assert.Equal(120, wallet.GetResource(ResourceTypes.WOOD));
+
+		CityManager.Instance.SelectBuildingManually(alchemist);
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		AlchemistWindow window = CityHud.Instance.alchemisWindow;
+		Assert.True(window.IsOpened);
+		// A first-level alchemist gives half a gold a wood: the bar counts in twos, and all 120 give 60.
+		Slider bar = window.GetComponentInChildren<AlchemistResourceBar>().GetComponentInChildren<Slider>();
+		Assert.Equal(60f, bar.maxValue);
+		bar.value = bar.maxValue;
+		Tap(window.GetComponentsInChildren<RebornButton>().Single(_b => _b.name == "ConvertButton"));
+		Assert.Equal(60, alchemist.GetGoldFromResource(ResourceTypes.WOOD, 120));
+		Assert.Equal(gold + 60, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(0, wallet.GetResource(ResourceTypes.WOOD));
+	}
+
+	[Fact]
+	public void TheCaravanIsBuiltAndUpgradedAndEachLevelTravelsFurther()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		Caravan caravan = (Caravan)Build(0, "Caravan");
+		Assert.Equal(gold - 250, wallet.GetResource(ResourceTypes.GOLD));
+		PassTime(TimeSpan.FromMinutes(10));
+		Tap(ManualTaskIcon.GetManualTaskIcon(caravan).button_Upgrade);
+		Assert.Equal(1, caravan.GetTravelDistance());
+
+		// Its window tells how much further the next level travels, and upgrades it.
+		CityManager.Instance.SelectBuildingManually(caravan);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		BuildingPropertyRow distance = CityHud.Instance.buildingSelectedWindow.GetComponentsInChildren<BuildingPropertyRow>()
+			.Single(_row => _row.message.text == RebornLocalization.Get("TRAVEL_DISTANCE"));
+		Assert.Equal("1", distance.value.text);
+		Assert.Equal("+1", distance.nextValue.text);
+		gold = wallet.GetResource(ResourceTypes.GOLD);
+		Tap(UpgradeButton(CityHud.Instance.buildingSelectedWindow));
+		Assert.Equal(gold - 600, wallet.GetResource(ResourceTypes.GOLD));
+		TapGround();
+		PassTime(TimeSpan.FromMinutes(40));
+		Tap(ManualTaskIcon.GetManualTaskIcon(caravan).button_Upgrade);
+		Assert.Equal(2, caravan.GetTravelDistance());
+		Assert.Equal(new[] { 2 }, GameFSM.gameData.GetBuildingLevels("Caravan"));
+	}
+
+	[Fact]
+	public void TheCityIsSavedAndUploadedAndASecondBootLoadsItsBuildings()
+	{
+		CityAfterTheFirstTutorial();
+		Building warehouse = Build(0, "Warehouse");
+		PassTime(TimeSpan.FromMinutes(6));
+		Tap(ManualTaskIcon.GetManualTaskIcon(warehouse).button_Upgrade);
+		string[] city = CityManager.Instance.buildingsInsideCity.Select(_b => _b.GetId() + " " + _b.GetLevel()).OrderBy(_b => _b).ToArray();
+		Assert.Equal(6, city.Length);
+
+		// A few seconds on, the game has saved and sent its save to the server, where it is the player's game data.
+		Wait(5f);
+		string playerId = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		GameSparksServer.Player player = GameSparksServer.Instance.Players.Single(_p => _p.Id == playerId);
+		GameSparksServer.Upload upload = GameSparksServer.Instance.Uploads[(string)player.UserInfo["gameDataUploadId"]];
+		Assert.Equal("GameData", upload.FileName);
+		Assert.True(upload.Complete);
+		Assert.NotEmpty(upload.Data);
+
+		Reboot();
+		Assert.False(GameFSM.Instance.FirstExecution);
+		Assert.Equal(city, CityManager.Instance.buildingsInsideCity.Select(_b => _b.GetId() + " " + _b.GetLevel()).OrderBy(_b => _b).ToArray());
+		Assert.Null(Tutorial.Instance.ActiveStage);
+		Assert.Equal(2000, GFFResourcesManager.Instance.GetMaxCapacity(ResourceTypes.GOLD));
+	}
+
+	[Fact]
+	public void TheSavingsPotShowsTheHardCoinsSavedAndItsPurchaseGoesToBillingWhichLeavesItUnpaid()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		// The analytics service answers that this player's savings pot is on.
+		HardCoinsSavingsController.DataReceivedFromDelta(true);
+		Building warehouse = CityManager.Instance.FindBuilding("Warehouse");
+		CityManager.Instance.SelectBuildingManually(warehouse);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		GFFBuyHardButton now = CityHud.Instance.buildingSelectedWindow.hardButtonAnchor.GetComponentInChildren<GFFBuyHardButton>();
+		int spent = now.TotalHardCost;
+		Tap(now.buyHardButton);
+		int saved = HardCoinsSavingsController.Instance.GetSavings();
+		Assert.Equal(Math.Max(1, (int)(spent * 0.1f)), saved);
+
+		Tap(CityHud.Instance.hardCoinsSavingsButton.button);
+		HardCoinsSavingsWindow window = CityHud.Instance.hardCoinsSavingsWindow;
+		Assert.True(window.IsOpened);
+		Assert.Contains(window.GetComponentsInChildren<Text>(), _t => _t.text == saved.ToString());
+		List<string> failed = new List<string>();
+		ShopManager.Instance.OnGHPurchaseFailed += (_product, _error) => failed.Add(_product.definition.id + " " + _error);
+		int hardCoins = wallet.GetResource(ResourceTypes.HARD_COIN);
+		Tap(window.GetComponentInChildren<GladiatorHeroesShopItemButton>().buyButton);
+		Assert.Equal(new[] { "com.gladiators.piggybank Purchasing Unavailable" }, failed);
+		Assert.Equal(hardCoins, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Equal(saved, HardCoinsSavingsController.Instance.GetSavings());
+		Assert.False(CityHud.Instance.pendingRewardsWindow.IsOpened);
+	}
+
+	[Fact]
+	public void CityExperienceFromATaskRaisesTheLevelWhoseWindowOpensTheChestOfItsRewardsWhichAreGiven()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		Building residence = CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
+		CityManager.Instance.SelectBuildingManually(residence);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		Tap(UpgradeButton(CityHud.Instance.buildingSelectedWindow));
+		TapGround();
+		PassTime(TimeSpan.FromMinutes(31));
+		Assert.Equal(1, CityManager.GetCityLevel());
+
+		// The residence's second level brings 90 experience: with the 10 of the first, the city reaches level 2.
+		Tap(ManualTaskIcon.GetManualTaskIcon(residence).button_Upgrade);
+		Assert.Equal(2, CityManager.GetCityLevel());
+		CityLevelUpWindow levelUp = CityHud.Instance.levelUpWindow;
+		Assert.True(levelUp.IsOpened);
+		EngineLoop.RunUntil(() => levelUp.areaToClickAndOpenChest.gameObject.activeInHierarchy, 300);
+		Wait(1f);
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		int hardCoins = wallet.GetResource(ResourceTypes.HARD_COIN);
+		Tap(levelUp.areaToClickAndOpenChest);
+		ChestRewardsWindow rewards = levelUp.GetComponentInChildren<ChestRewardsWindow>(true);
+		EngineLoop.RunUntil(() => rewards.IsOpen(), 60);
+		Assert.Equal(2, rewards.GetComponentsInChildren<ResourceRewardInfo>().Length);
+		// Meanwhile the player's league matches have brought 150 fame (the rewards' claim saves the game).
+		GameFSM.userSaveGame.GetUserInfo().OverrideFame(150);
+		Tap(rewards.claimBtn);
+		Assert.Equal(gold + 300, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(hardCoins + 5, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.False(levelUp.IsOpened);
+
+		// Back in the city, the league's second division (from 100 fame) is announced.
+		Reboot();
+		DivisionChangeWindow division = CityHud.Instance.divisionChangeWindow;
+		EngineLoop.RunUntil(() => division.IsOpened, 120);
+		Assert.True(division.IsOpened);
+		Assert.Equal(1, GameFSM.userSaveGame.GetUserInfo().GetDivision());
+		Assert.Equal(RebornLocalization.Get("LEAGUE_LEVEL", RebornLocalization.Get("DIVISION_SILVER")), division.leagueLevelTitle.text);
+	}
+
+	/// <summary>A tap on the obstacle of that name, then on its removal button and the buy window's button.</summary>
+	static void RemoveObstacle(string _name)
+	{
+		CityObstacle obstacle = GameObject.FindGameObjectsWithTag("CityObstacle").Select(_o => _o.GetComponent<CityObstacle>()).Single(_o => _o.name == _name);
+		// A tap on the obstacle selects it (the engine's raycast picks it).
+		CityManager.Instance.Fsm.ChangeState(CityManager.Instance.selectObstacleState, new System.Collections.Hashtable { { "obstacle", obstacle } });
+		Tap(CityHud.Instance.obstacleSelectedButtons.GetComponent<RebornButton>());
+		Tap(CityHud.Instance.buyWindow.resourcesButton.GetComponent<RebornButton>());
+		EngineLoop.Step();
+	}
+
+	/// <summary>The upgrade button a building's window shows.</summary>
+	static RebornButton UpgradeButton(GFFBuildingSelectedWindow _window)
+	{
+		return _window.multiResourceButtonAnchor.GetComponentInChildren<GFFMultiResourceButton>().buyButton;
+	}
+
+	/// <summary>A new game, its first tutorial played through: the headquarters, the residences, a gold mine and a
+	/// warehouse stand at level 1.</summary>
+	static void CityAfterTheFirstTutorial()
+	{
+		Boot();
+		NextDialog();
+		NextDialog();
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
+		Place();
+		PassTime(TimeSpan.FromMinutes(11));
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		CityManager.Instance.UnselectBuilding();
+		AnswerTheNotificationsQuestion();
+	}
+
+	/// <summary>Once the first tutorial is over the game asks whether to send notifications; the player says no.</summary>
+	static void AnswerTheNotificationsQuestion()
+	{
+		EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
+		Tap(CityHud.Instance.yesNoWindow.noButton);
+	}
+
+	/// <summary>Builds a building from the construction window's tab: picked, placed and confirmed.</summary>
+	static Building Build(int _tab, string _name)
+	{
+		Tap(CityHud.Instance.buildButton);
+		if (_tab != 0)
+		{
+			Tap(CityHud.Instance.constructionWindow.buttons[_tab]);
+		}
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo(_name).buildButton);
+		Place();
+		return CityManager.Instance.buildingsInsideCity.Last();
+	}
+
+	/// <summary>Boots to the city (a new game on an empty data folder).</summary>
+	static void Boot()
+	{
+		// A new process: the game's static state starts empty (the engine stand-in's clock starts again at zero, the
+		// shop connects to the store again).
+		GFFUIFloat.NextClick = 0f;
+		GFFWindow.Reset();
+		HardCoinsSavingsController.DataReceivedFromDelta(false);
+		foreach (string store in new[] { "unityStoreController", "unityStoreExtensionProvider" })
+		{
+			typeof(ShopManager).GetField(store, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+	}
+
+	/// <summary>Closes the game and opens it again on the same data folder.</summary>
+	static void Reboot()
+	{
+		EngineLoop.Reset();
+		Boot();
+	}
+
+	/// <summary>A player's tap on a button they can see and use, a moment after the last one (floating buttons
+	/// ignore a tap that comes with the one that opened them).</summary>
+	static void Tap(RebornButton _button)
+	{
+		EngineLoop.RunUntil(() => Time.unscaledTime >= GFFUIFloat.NextClick, 30);
+		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
+		Assert.True(_button.interactable, _button.name + " is not usable");
+		_button.Button.onClick.Invoke();
+	}
+
+	/// <summary>Waits for the tutorial's dialog and taps its next button.</summary>
+	static void NextDialog()
+	{
+		EngineLoop.Step();
+		Tap(TutorialPanel.Instance.nextButton);
+	}
+
+	/// <summary>The finger that picked a building in the construction window lifts, and the player confirms where it
+	/// stands.</summary>
+	static void Place()
+	{
+		Input.EndTap();
+		EngineLoop.Step();
+		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
+	}
+
+	/// <summary>The game runs on for the given seconds of its frame loop.</summary>
+	static void Wait(float _seconds)
+	{
+		EngineLoop.RunUntil(() => false, (int)(_seconds * 30));
+	}
+
+	/// <summary>A tap on the ground, away from any building: what was selected is no longer.</summary>
+	static void TapGround()
+	{
+		Input.EndTap();
+		EngineLoop.Step();
+	}
+
+	/// <summary>The server's clock moves on, and the game runs frames until its task manager has looked at the tasks
+	/// again.</summary>
+	static void PassTime(TimeSpan _time)
+	{
+		GameFSM.liveData.serverTimeSet = true;
+		GameFSM.liveData.authenticateUTC = TimeManager.Instance.GetServerTime().Add(_time);
+		TimeManager.Instance.Initialize();
+		EngineLoop.RunUntil(() => false, 31);
+	}
+}
