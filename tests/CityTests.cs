@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GameSparks.Server;
 using Reborn.TaskManaging;
 using UnityEngine;
@@ -372,25 +371,7 @@ public class CityTests : GameTest
 	static void CityAfterTheFirstTutorial()
 	{
 		Boot();
-		NextDialog();
-		NextDialog();
-		Tap(CityHud.Instance.writeNameWindow.okButton);
-		NextDialog();
-		Tap(CityHud.Instance.buildButton);
-		Tap(CityHud.Instance.constructionWindow.buttons[1]);
-		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
-		Place();
-		PassTime(TimeSpan.FromMinutes(11));
-		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
-		CityManager.Instance.UnselectBuilding();
-		AnswerTheNotificationsQuestion();
-	}
-
-	/// <summary>Once the first tutorial is over the game asks whether to send notifications; the player says no.</summary>
-	static void AnswerTheNotificationsQuestion()
-	{
-		EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
-		Tap(CityHud.Instance.yesNoWindow.noButton);
+		PlayTheFirstTutorial();
 	}
 
 	/// <summary>Builds a building from the construction window's tab: picked, placed and confirmed.</summary>
@@ -409,15 +390,6 @@ public class CityTests : GameTest
 	/// <summary>Boots to the city (a new game on an empty data folder).</summary>
 	static void Boot()
 	{
-		// A new process: the game's static state starts empty (the engine stand-in's clock starts again at zero, the
-		// shop connects to the store again).
-		GFFUIFloat.NextClick = 0f;
-		GFFWindow.Reset();
-		HardCoinsSavingsController.DataReceivedFromDelta(false);
-		foreach (string store in new[] { "unityStoreController", "unityStoreExtensionProvider" })
-		{
-			typeof(ShopManager).GetField(store, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		}
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
@@ -426,33 +398,8 @@ public class CityTests : GameTest
 	static void Reboot()
 	{
 		EngineLoop.Reset();
+		NewProcess();
 		Boot();
-	}
-
-	/// <summary>A player's tap on a button they can see and use, a moment after the last one (floating buttons
-	/// ignore a tap that comes with the one that opened them).</summary>
-	static void Tap(RebornButton _button)
-	{
-		EngineLoop.RunUntil(() => Time.unscaledTime >= GFFUIFloat.NextClick, 30);
-		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
-		Assert.True(_button.interactable, _button.name + " is not usable");
-		_button.Button.onClick.Invoke();
-	}
-
-	/// <summary>Waits for the tutorial's dialog and taps its next button.</summary>
-	static void NextDialog()
-	{
-		EngineLoop.Step();
-		Tap(TutorialPanel.Instance.nextButton);
-	}
-
-	/// <summary>The finger that picked a building in the construction window lifts, and the player confirms where it
-	/// stands.</summary>
-	static void Place()
-	{
-		Input.EndTap();
-		EngineLoop.Step();
-		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
 	}
 
 	/// <summary>The game runs on for the given seconds of its frame loop.</summary>
@@ -466,15 +413,5 @@ public class CityTests : GameTest
 	{
 		Input.EndTap();
 		EngineLoop.Step();
-	}
-
-	/// <summary>The server's clock moves on, and the game runs frames until its task manager has looked at the tasks
-	/// again.</summary>
-	static void PassTime(TimeSpan _time)
-	{
-		GameFSM.liveData.serverTimeSet = true;
-		GameFSM.liveData.authenticateUTC = TimeManager.Instance.GetServerTime().Add(_time);
-		TimeManager.Instance.Initialize();
-		EngineLoop.RunUntil(() => false, 31);
 	}
 }

@@ -1,5 +1,11 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
@@ -7,19 +13,31 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of the tests that run the game's code on the engine stand-in: each test starts from an empty world
-/// (EngineLoop.Reset) and an empty data folder (Application.persistentDataPath), so saves and PlayerPrefs
-/// of one test do not reach another. The folder is the same for every test of the run, emptied before and
-/// after each: the game reads the path once per process (LocalSaveGame.PERSISTENT_DATA_PATH), as a player does.
+/// Base of the tests that run the game's code on the engine stand-in: each test starts as a new process would, from
+/// an empty world (EngineLoop.Reset), the game's statics as a new process has them (NewProcess) and an empty data
+/// folder (Application.persistentDataPath), so saves, PlayerPrefs and statics of one test do not reach another. The
+/// folder is the same for every test of the run, emptied before and after each: the game reads the path once per
+/// process (LocalSaveGame.PERSISTENT_DATA_PATH), as a player does.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
 	protected static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
+	/// <summary>The game's static fields (the assembly's, its generic bases' too) with the values a new process
+	/// gives them, read when the tests' assembly loads, before any game code runs.</summary>
+	static readonly KeyValuePair<FieldInfo, object>[] FreshStatics = ReadStatics();
+
+	[ModuleInitializer]
+	internal static void ReadFreshStatics()
+	{
+		RuntimeHelpers.RunClassConstructor(typeof(GameTest).TypeHandle);
+	}
+
 	protected GameTest()
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
 		EngineLoop.Reset();
+		NewProcess();
 		DeleteData();
 	}
 
@@ -35,5 +53,114 @@ public abstract class GameTest : IDisposable
 		{
 			Directory.Delete(DataPath, true);
 		}
+	}
+
+	static KeyValuePair<FieldInfo, object>[] ReadStatics()
+	{
+		HashSet<Type> types = new HashSet<Type>();
+		foreach (Type type in typeof(GameFSM).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+		{
+			for (Type t = type; t != null && t.Assembly == typeof(GameFSM).Assembly; t = t.BaseType)
+			{
+				types.Add(t);
+			}
+		}
+		List<KeyValuePair<FieldInfo, object>> fields = new List<KeyValuePair<FieldInfo, object>>();
+		foreach (Type type in types)
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!field.IsLiteral && !field.IsInitOnly)
+				{
+					fields.Add(new KeyValuePair<FieldInfo, object>(field, field.GetValue(null)));
+				}
+			}
+		}
+		return fields.ToArray();
+	}
+
+	/// <summary>
+	/// The game's statics as a new process has them: no window stack, scene load, store connection, singleton,
+	/// handler or flag of an earlier run (the engine stand-in's world is EngineLoop.Reset's). A test that closes the
+	/// game and opens it again calls it after EngineLoop.Reset. A mutable object a field starts with (a list, the
+	/// tutorial helper) is made anew; Facebook's SDK is not initialised.
+	/// </summary>
+	protected static void NewProcess()
+	{
+		foreach (KeyValuePair<FieldInfo, object> field in FreshStatics)
+		{
+			object value = field.Value;
+			if (value != null && !(value is string) && !(value is Delegate) && !(value is Array) && !value.GetType().IsValueType
+				&& value.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				&& !(value is ICollection && ((ICollection)value).Count > 0))
+			{
+				value = Activator.CreateInstance(value.GetType(), true);
+			}
+			field.Key.SetValue(null, value);
+		}
+		typeof(FB).GetProperty("IsInitialized").GetSetMethod(true).Invoke(null, new object[] { false });
+	}
+
+	/// <summary>A player's tap on a button they can see and use, a moment after the last one (floating buttons
+	/// ignore a tap that comes with the one that opened them).</summary>
+	protected static void Tap(RebornButton _button)
+	{
+		EngineLoop.RunUntil(() => Time.unscaledTime >= GFFUIFloat.NextClick, 30);
+		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
+		Assert.True(_button.interactable, _button.name + " is not usable");
+		_button.Button.onClick.Invoke();
+	}
+
+	/// <summary>Waits for the tutorial's dialog and taps its next button.</summary>
+	protected static void NextDialog()
+	{
+		EngineLoop.Step();
+		Tap(TutorialPanel.Instance.nextButton);
+	}
+
+	/// <summary>The finger that picked a building in the construction window lifts, and the player confirms where it
+	/// stands.</summary>
+	protected static void Place()
+	{
+		Input.EndTap();
+		EngineLoop.Step();
+		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
+	}
+
+	/// <summary>The server's clock moves on, and the game runs frames until its task manager has looked at the tasks
+	/// again.</summary>
+	protected static void PassTime(TimeSpan _time)
+	{
+		GameFSM.liveData.serverTimeSet = true;
+		GameFSM.liveData.authenticateUTC = TimeManager.Instance.GetServerTime().Add(_time);
+		TimeManager.Instance.Initialize();
+		EngineLoop.RunUntil(() => false, 31);
+	}
+
+	/// <summary>A new game's first tutorial, played through in the booted city: the city is named, the gladiators'
+	/// residence built and, after its ten minutes, visited; then the game asks whether to send notifications and the
+	/// player says no. The headquarters, the residences, a gold mine and a warehouse stand at level 1.</summary>
+	protected static void PlayTheFirstTutorial()
+	{
+		NextDialog();
+		NextDialog();
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
+		Place();
+		PassTime(TimeSpan.FromMinutes(11));
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		CityManager.Instance.UnselectBuilding();
+		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
+		AnswerTheNotificationsQuestion();
+	}
+
+	/// <summary>Once the first tutorial is over the game asks whether to send notifications; the player says no.</summary>
+	protected static void AnswerTheNotificationsQuestion()
+	{
+		EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
+		Tap(CityHud.Instance.yesNoWindow.noButton);
 	}
 }
