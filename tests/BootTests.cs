@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Facebook.Unity;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
 using GameSparks.Server;
@@ -24,15 +23,14 @@ public class BootTests : GameTest
 	public BootTests()
 	{
 		GameSparksServer.Instance = new GameSparksServer();
-		// A new run: Facebook is initialised by the boot or not at all.
-		typeof(FB).GetProperty("IsInitialized").GetSetMethod(true).Invoke(null, new object[] { false });
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		// A new game: the player plays its first tutorial, which holds the saves until its end.
+		PlayTheFirstTutorial();
 	}
 
 	public override void Dispose()
 	{
-		GFFOnlineManager.PerformingMaintenance = false;
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
 		GFFOnlineManager.Instance.Disconnect();
 		base.Dispose();
@@ -269,7 +267,14 @@ public class BootTests : GameTest
 		GFFOnlineManager.Instance.UnlinkAccount();
 		GFFOnlineManager.Instance.Logout();
 		RunUntil(() => !GameFSM.userSaveGame.autoLoginFacebook);
-		RestartToTheCity();
+		// Back on its own account, the game is offered that account's save (uploaded at the first tutorial's end);
+		// the player takes it.
+		GameFSM.Instance.RestartGame();
+		SaveGameConflictWindow window = GFFOnlineManager.Instance.conflictWindow;
+		RunUntil(() => window.IsOpened);
+		window.yesButton.Button.onClick.Invoke();
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
 		Assert.False(GFFOnlineManager.Instance.LinkedAccount);
 		Assert.Equal(own, GameFSM.userSaveGame.user.GetUserId());
 		Assert.Equal(LoginTypeEnum.UserPass, GFFOnlineManager.Instance.LoginType);

@@ -5,7 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using Facebook.Unity;
+using GameSparks.Core;
+using GameSparks.Server;
 using UnityEngine;
 using Xunit;
 
@@ -23,8 +24,10 @@ public abstract class GameTest : IDisposable
 {
 	protected static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
-	/// <summary>The game's static fields (the assembly's, its generic bases' too) with the values a new process
-	/// gives them, read when the tests' assembly loads, before any game code runs.</summary>
+	/// <summary>The statics of the game's process with the values a new process gives them, read when the tests'
+	/// assembly loads, before any game code runs: the game's (its generic bases' too) and the SDK stand-ins' (what the
+	/// game sets on them, their connection, tweens and handlers); not the engine stand-in's, which EngineLoop.Reset
+	/// starts again, nor the server stand-in's, which stands outside the process.</summary>
 	static readonly KeyValuePair<FieldInfo, object>[] FreshStatics = ReadStatics();
 
 	[ModuleInitializer]
@@ -57,7 +60,8 @@ public abstract class GameTest : IDisposable
 
 	static KeyValuePair<FieldInfo, object>[] ReadStatics()
 	{
-		HashSet<Type> types = new HashSet<Type>();
+		HashSet<Type> types = new HashSet<Type>(typeof(GS).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition
+			&& !(t.Namespace ?? "").StartsWith("UnityEngine") && t.Namespace != typeof(GameSparksServer).Namespace));
 		foreach (Type type in typeof(GameFSM).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
 		{
 			for (Type t = type; t != null && t.Assembly == typeof(GameFSM).Assembly; t = t.BaseType)
@@ -65,14 +69,21 @@ public abstract class GameTest : IDisposable
 				types.Add(t);
 			}
 		}
+		// Every static constructor first: some fill another type's registry (the SDK's message classes).
+		foreach (Type type in types)
+		{
+			RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+		}
 		List<KeyValuePair<FieldInfo, object>> fields = new List<KeyValuePair<FieldInfo, object>>();
 		foreach (Type type in types)
 		{
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if (!field.IsLiteral && !field.IsInitOnly)
+				object value = field.IsLiteral ? null : field.GetValue(null);
+				// A read-only field counts when it holds an empty collection, which a run fills.
+				if (!field.IsLiteral && (!field.IsInitOnly || (value is ICollection && ((ICollection)value).Count == 0)))
 				{
-					fields.Add(new KeyValuePair<FieldInfo, object>(field, field.GetValue(null)));
+					fields.Add(new KeyValuePair<FieldInfo, object>(field, value));
 				}
 			}
 		}
@@ -80,25 +91,37 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
-	/// The game's statics as a new process has them: no window stack, scene load, store connection, singleton,
-	/// handler or flag of an earlier run (the engine stand-in's world is EngineLoop.Reset's). A test that closes the
-	/// game and opens it again calls it after EngineLoop.Reset. A mutable object a field starts with (a list, the
-	/// tutorial helper) is made anew; Facebook's SDK is not initialised.
+	/// The game's process as a new one starts: no window stack, scene load, store connection, singleton, handler,
+	/// flag, server connection or tween of an earlier run (the engine stand-in's world is EngineLoop.Reset's). A test
+	/// that closes the game and opens it again calls it after EngineLoop.Reset. A mutable object a field starts with
+	/// (a list, the tutorial helper) is made anew or emptied.
 	/// </summary>
 	protected static void NewProcess()
 	{
+		// The earlier run's handlers went with it; then its connection to the server ends.
+		foreach (KeyValuePair<FieldInfo, object> field in FreshStatics.Where(f => typeof(Delegate).IsAssignableFrom(f.Key.FieldType)))
+		{
+			field.Key.SetValue(null, field.Value);
+		}
+		GS.Disconnect();
 		foreach (KeyValuePair<FieldInfo, object> field in FreshStatics)
 		{
 			object value = field.Value;
-			if (value != null && !(value is string) && !(value is Delegate) && !(value is Array) && !value.GetType().IsValueType
-				&& value.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-				&& !(value is ICollection && ((ICollection)value).Count > 0))
+			if (field.Key.IsInitOnly)
 			{
-				value = Activator.CreateInstance(value.GetType(), true);
+				value.GetType().GetMethod("Clear", Type.EmptyTypes).Invoke(value, null);
 			}
-			field.Key.SetValue(null, value);
+			else
+			{
+				if (value != null && !(value is string) && !(value is Delegate) && !(value is Array) && !value.GetType().IsValueType
+					&& value.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					&& !(value is ICollection && ((ICollection)value).Count > 0))
+				{
+					value = Activator.CreateInstance(value.GetType(), true);
+				}
+				field.Key.SetValue(null, value);
+			}
 		}
-		typeof(FB).GetProperty("IsInitialized").GetSetMethod(true).Invoke(null, new object[] { false });
 	}
 
 	/// <summary>A player's tap on a button they can see and use, a moment after the last one (floating buttons

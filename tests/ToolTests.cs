@@ -21,36 +21,17 @@ public class ToolTests : GameTest
 	public ToolTests()
 	{
 		GameSparksServer.Instance = new GameSparksServer();
-		// As in a new process: no save is loaded and no clan known before the boot.
-		ResetStatics();
-		GameFSM.userSaveGame = null;
-		GameFSM.gameData = null;
 	}
 
 	public override void Dispose()
 	{
 		base.Dispose();
-		ResetStatics();
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
 	}
 
-	/// <summary>The operator's modes are the game's statics: a new run starts out of maintenance, with no scene load
-	/// under way (a restart's load may still run when a test ends).</summary>
-	static void ResetStatics()
-	{
-		SceneLoader.ForceCanLoad();
-		GFFOnlineManager.PerformingMaintenance = false;
-		GFFOnlineManager.MaintenanceWriteEnabled = false;
-		GameSparksSettings.PreviewBuild = false;
-		DeveloperMenu.TutorialEnabled = true;
-		if (GameFSM.gameData != null)
-		{
-			Clan.Current = null;
-		}
-	}
-
 	/// <summary>Ends this run of the game (as closing it would) and boots it again on the same data folder, after the
-	/// save is given the device id: the player of that device logs in.</summary>
+	/// save is given the device id: the player of that device logs in. A new game's player plays its first tutorial,
+	/// which holds the saves until its end, on that device.</summary>
 	static string BootOnDevice(string _deviceId)
 	{
 		int frames;
@@ -59,16 +40,43 @@ public class ToolTests : GameTest
 			Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		}
 		SaveDevice(_deviceId);
-		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		if (!Program.Run(Program.DefaultFrameLimit, out frames))
+		{
+			// The server holds the game this device's player saved: the game offers it and the player takes it.
+			SaveGameConflictWindow conflict = GFFOnlineManager.Instance.conflictWindow;
+			Assert.True(conflict.IsOpened);
+			conflict.yesButton.Button.onClick.Invoke();
+			Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		}
 		Assert.Equal(_deviceId, GameFSM.gameData.GetUniqueDeviceId());
+		if (!Tutorial.Instance.isTutorialDone<StartingTutorial>())
+		{
+			PlayTheFirstTutorial();
+		}
 		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+	}
+
+	/// <summary>The player's game saved and uploaded, once the save the boot started has ended (which may upload an
+	/// earlier state of the game).</summary>
+	static void Upload()
+	{
+		RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
+		bool? uploaded = null;
+		SaveGameManager.SaveGameHandler onUploaded = _ok => uploaded = _ok;
+		SaveGameManager.Instance.UploadCompleteHandler += onUploaded;
+		SaveGameManager.Instance.SaveGameAndUpload("Test");
+		EngineLoop.RunUntil(() => uploaded != null, 300);
+		if (uploaded == null) Console.WriteLine("DBG saving=" + SaveGameManager.Instance.IsSaving + " can=" + SaveGameManager.Instance.CanSave() + " active=" + SaveGameManager.Instance.IsActive() + " maint=" + GFFOnlineManager.PerformingMaintenance + " tut=" + Tutorial.Instance.isTutorialDone<StartingTutorial>() + " avail=" + GameSparks.Core.GS.Available + " auth=" + GameSparks.Core.GS.Authenticated + " ready=" + GFFOnlineManager.Instance.IsReady() + " user=" + GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
+		RunUntil(() => uploaded != null, 300);
+		SaveGameManager.Instance.UploadCompleteHandler -= onUploaded;
+		Assert.True(uploaded);
 	}
 
 	/// <summary>A player who played on that device and uploaded its game; gives its id.</summary>
 	static string UploadedPlayer(string _deviceId)
 	{
 		string player = BootOnDevice(_deviceId);
-		SaveGameManager.Instance.SaveGameAndUpload("Test");
+		Upload();
 		RunUntil(() => GameSparksServer.Instance.FindPlayer(player).UserInfo.ContainsKey("gameDataUploadId"), 300);
 		return player;
 	}
@@ -80,7 +88,7 @@ public class ToolTests : GameTest
 		BootOnDevice(SystemInfo.deviceUniqueIdentifier);
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, GFFOnlineManager.Instance.UniqueIdentifier + ":" + GFFOnlineManager.Instance.UniquePwd);
 		EngineLoop.Reset();
-		ResetStatics();
+		NewProcess();
 		return OpenBooted<T>(_scene);
 	}
 
@@ -122,7 +130,7 @@ public class ToolTests : GameTest
 		SaveGameManager.Instance.ForceLocalSave();
 		RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
 		EngineLoop.Reset();
-		ResetStatics();
+		NewProcess();
 	}
 
 	/// <summary>The player's inbox as the game reads it from the server.</summary>
@@ -320,7 +328,7 @@ public class ToolTests : GameTest
 
 		// The clan wars panel puts the player's clan into the search for a war.
 		EngineLoop.Reset();
-		ResetStatics();
+		NewProcess();
 		OpenBooted<ClanWarsDemo>("ClanWarsDemo");
 		GFFOnlineManager.Instance.GetMyClan((_clan, _found) => Clan.Current = _clan);
 		RunUntil(() => Clan.Current != null, 60);
@@ -333,11 +341,11 @@ public class ToolTests : GameTest
 	{
 		// A player whose game is on the server.
 		string target = BootOnDevice("target-device");
-		SaveGameManager.Instance.SaveGameAndUpload("Test");
+		Upload();
 		RunUntil(() => GameSparksServer.Instance.FindPlayer(target).UserInfo.ContainsKey("gameDataUploadId"), 300);
 		BootOnDevice(SystemInfo.deviceUniqueIdentifier);
 		EngineLoop.Reset();
-		ResetStatics();
+		NewProcess();
 
 		AdminDBMenu admin = OpenBooted<AdminDBMenu>("AdminDBMenu");
 		Find<Button>(DeveloperMenu.instance, "OpenAdminDBMenuButton").onClick.Invoke();
@@ -461,7 +469,7 @@ public class ToolTests : GameTest
 	public void AnAdminSendsAPlayersSnapshotToItsInboxFromTheRecoveryScreen()
 	{
 		string player = BootOnDevice("player-device");
-		SaveGameManager.Instance.SaveGameAndUpload("Test");
+		Upload();
 		RunUntil(() => GameSparksServer.Instance.Snapshots.ContainsKey(player), 300);
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "operator:secret");
 
@@ -575,7 +583,7 @@ public class ToolTests : GameTest
 		GameFSM.userSaveGame.GetUserInfo().SetUserName("Source");
 		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 1234);
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
-		SaveGameManager.Instance.SaveGameAndUpload("Test");
+		Upload();
 		RunUntil(() => GameSparksServer.Instance.FindPlayer(source).UserInfo.ContainsKey("gameDataUploadId"), 300);
 
 		UsersMaintenanceOperationsMenu operations = OpenMaintenance(player);
