@@ -1,0 +1,100 @@
+using System;
+using System.Linq;
+using GameSparks.Server;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The social and meta jobs from the booted city (Program.Run), through the HUD's windows as a player taps them:
+/// the achievement window's claim.
+/// </summary>
+public class SocialTests : GameTest
+{
+	public SocialTests()
+	{
+		GameSparksServer.Instance = new GameSparksServer();
+	}
+
+	[Fact]
+	public void GoldCollectedCompletesTheGoldAchievementWhoseRewardTheWindowGivesOnce()
+	{
+		Boot();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		wallet.TryAdd(ResourceTypes.GOLD, 300);
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+
+		GFFAchievementWindow window = CityHud.Instance.achievementWindow;
+		window.Open();
+		GFFAchievementInfo row = window.GetComponentsInChildren<GFFAchievementInfo>().Single(_row => _row.myMission.achievementUniqueId == "GOLD_ACHIEVEMENT");
+		Assert.Equal(GFFAchievementInfo.States.complete, row.states);
+		Assert.Equal("50", row.revenue.text);
+		RebornButton claim = row.btnReclaim;
+		Tap(claim);
+		Assert.Equal(gold + 50, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(GFFAchievementInfo.States.incomplete, row.states);
+		Assert.False(claim.gameObject.activeInHierarchy);
+		claim.Button.onClick.Invoke();
+		Assert.Equal(gold + 50, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(1, row.myMission.GetCurrentDifficulty());
+	}
+
+	[Fact]
+	public void SoundMusicQualityAndLanguageSetInTheOptionWindowAreAppliedAndKeptAfterAReload()
+	{
+		Boot();
+		GFFOptionWindow window = CityHud.Instance.optionWindow;
+		window.Open();
+		Tap(window.musicToggle.btn);
+		Tap(window.fxToggle.btn);
+		Assert.Equal(0f, SoundManager.Instance.GetMusicVolume());
+		Tap(window.graphicsButton);
+		window.shadowQuality.value = 2;
+		window.resolutionMultiplier.value = 2;
+		window.multipleFighters.isOn = true;
+		Assert.Equal(RebornLocalization.Get("SHADOW_QUALITY_HIGH"), window.shadowQualityLabel.text);
+		Tap(window.languageButton);
+		Assert.Equal("FR", LocalizationManager.getInstance().getLanguageLoaded());
+		Assert.Equal("Français", window.languageLabel.text);
+		Tap(window.closeButton);
+		Assert.Equal(4, QualitySettings.GetQualityLevel());
+		Assert.Equal(10, QualitySettingsConfigurator.Instance.MaxNumberOfFightersInCity);
+
+		Reboot();
+		Assert.False(GameFSM.userSaveGame.music);
+		Assert.False(GameFSM.userSaveGame.fx);
+		Assert.Equal(0f, SoundManager.Instance.GetMusicVolume());
+		Assert.Equal("FR", LocalizationManager.getInstance().getLanguageLoaded());
+		Assert.Equal(10, QualitySettingsConfigurator.Instance.MaxNumberOfFightersInCity);
+		window = CityHud.Instance.optionWindow;
+		window.Open();
+		Assert.False(window.musicToggle.isOn);
+		Assert.Equal(2f, window.shadowQuality.value);
+		Assert.Equal("Hautes", window.shadowQualityLabel.text);
+	}
+
+	/// <summary>Boots to the city, as a new process does (the game's static click delay and window stack start
+	/// afresh).</summary>
+	static void Boot()
+	{
+		GFFUIFloat.NextClick = 0f;
+		GFFWindow.Reset();
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+	}
+
+	/// <summary>The game is closed and opened again on the same data.</summary>
+	static void Reboot()
+	{
+		EngineLoop.Reset();
+		Boot();
+	}
+
+	/// <summary>A player's tap on a shown, usable button.</summary>
+	static void Tap(RebornButton _button)
+	{
+		EngineLoop.RunUntil(() => Time.unscaledTime >= GFFUIFloat.NextClick, 30);
+		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
+		Assert.True(_button.interactable, _button.name + " is not usable");
+		_button.Button.onClick.Invoke();
+	}
+}
