@@ -349,7 +349,8 @@ public partial class GameFSM : MonoBehaviour
 
 	/// <summary>
 	/// Saves are read from disk on every boot; with no file a new game and new user are made. The
-	/// texts of the saved language (the device's on a first run) are loaded.
+	/// texts of the saved language (the device's on a first run) are loaded, and the saved music and sound settings
+	/// applied.
 	/// </summary>
 	private void LoadSaves()
 	{
@@ -360,6 +361,8 @@ public partial class GameFSM : MonoBehaviour
 		FirstExecution = !userSaveGame.user.hasEverBeenSaved;
 		userSaveGame.user.OnLoad();
 		LocalizationManager.getInstance().LoadLanguageV2(userSaveGame.language);
+		SoundManager.Instance.SetMusicVolume(userSaveGame.music ? SoundManager.Instance.defaultMusicVolume : 0f);
+		SoundManager.Instance.SetFXVolume(userSaveGame.fx ? SoundManager.Instance.defaultFXVolume : 0f);
 	}
 
 	/// <summary>
