@@ -66,6 +66,20 @@ namespace UnityEngine
 		}
 
 		/// <summary>
+		/// Stand-in only: the player leaves the game for another app (paused) or comes back to it: the engine's
+		/// OnApplicationPause(bool) message reaches every active behaviour.
+		/// </summary>
+		public static void Pause(bool paused)
+		{
+			foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>())
+			{
+				System.Reflection.MethodInfo m = Messages.Find(mb.GetType(), "OnApplicationPause");
+				if (m != null && m.GetParameters().Length == 1)
+					Messages.Call(mb, m, new object[] { paused });
+			}
+		}
+
+		/// <summary>
 		/// Stand-in only: an empty prefab, as an asset made in the editor would be: in no scene, and its scripts get no
 		/// messages until Instantiate copies it. The start program builds the first scene's prefabs with it.
 		/// </summary>
