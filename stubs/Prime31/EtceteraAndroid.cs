@@ -1,5 +1,7 @@
-// Stand-in for Prime31's Etcetera plug-in for Android (Prime31): local notifications are accepted and numbered, but no
-// notification is ever shown (there is no device here).
+// Stand-in for Prime31's Etcetera plug-in for Android (Prime31): local notifications are numbered and kept as scheduled
+// until they are cancelled (Scheduled), but none is ever shown (there is no device here).
+using System.Collections.Generic;
+
 namespace Prime31
 {
 	public class AndroidNotificationConfiguration
@@ -25,14 +27,19 @@ namespace Prime31
 	{
 		static int lastNotificationId;
 
+		/// <summary>Stand-in only: the notifications scheduled and not cancelled, by id.</summary>
+		public static readonly Dictionary<int, AndroidNotificationConfiguration> Scheduled = new Dictionary<int, AndroidNotificationConfiguration>();
+
 		/// <summary>Returns the id the notification can be cancelled with.</summary>
 		public static int scheduleNotification(AndroidNotificationConfiguration config)
 		{
-			return ++lastNotificationId;
+			Scheduled[++lastNotificationId] = config;
+			return lastNotificationId;
 		}
 
 		public static void cancelNotification(int notificationId)
 		{
+			Scheduled.Remove(notificationId);
 		}
 	}
 }
