@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using GameSparks.Server;
+using Prime31;
+using Reborn.TaskManaging;
 using UnityEngine;
 using Xunit;
 
@@ -70,6 +72,32 @@ public class SocialTests : GameTest
 		Assert.False(window.musicToggle.isOn);
 		Assert.Equal(2f, window.shadowQuality.value);
 		Assert.Equal("Hautes", window.shadowQualityLabel.text);
+	}
+
+	[Fact]
+	public void NotificationsSwitchedOnInTheOptionsAreScheduledWhenTheGameGoesToTheBackgroundAndClearedOnReturn()
+	{
+		Boot();
+		Building infirmary = CityManager.Instance.InstantiateBuilding(Resources.Load<Building>("Buildings/Logic/Infirmary"), Vector3.zero);
+		infirmary.ManuallyInitializeBuilding("Infirmary");
+		CityManager.Instance.AddBuilding(infirmary, false);
+		TaskManager<TaskTypes>.Instance.CreateTask(infirmary, 600, TaskTypes.UPGRADE, false);
+		GFFOptionWindow window = CityHud.Instance.optionWindow;
+		window.Open();
+		Tap(window.notificationsButton);
+		Assert.False(window.notificationsToggle.isOn);
+		window.notificationsToggle.isOn = true;
+		Assert.True(GameFSM.userSaveGame.localNotifications);
+
+		EngineLoop.Pause(true);
+		string[] scheduled = GameFSM.userSaveGame.androidNotificationsId.Select(_id => EtceteraAndroid.Scheduled[_id].title).ToArray();
+		Assert.Contains(RebornLocalization.Get("BUILDING_UPGRADE_NOTIFICATION", RebornLocalization.Get(infirmary.nameKey)), scheduled);
+		Assert.Contains(RebornLocalization.Get("TOURNAMENT_ENDED_BODY"), scheduled);
+		int[] ids = GameFSM.userSaveGame.androidNotificationsId.ToArray();
+
+		EngineLoop.Pause(false);
+		Assert.Empty(GameFSM.userSaveGame.androidNotificationsId);
+		Assert.DoesNotContain(EtceteraAndroid.Scheduled.Keys, ids.Contains);
 	}
 
 	/// <summary>Boots to the city, as a new process does (the game's static click delay and window stack start
