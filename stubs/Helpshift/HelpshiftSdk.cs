@@ -1,5 +1,6 @@
-// Stand-in for the Helpshift SDK (Helpshift): the support desk calls are accepted and do nothing (no support screens
-// exist here); no unread-message count ever comes back.
+// Stand-in for the Helpshift SDK (Helpshift): the support desk calls are accepted; the screen last asked for is kept
+// (Shown: "conversation", "faqs", "faq:<id>" or "section:<id>"), though none is drawn (no support screens exist here); no
+// unread-message count ever comes back.
 using System.Collections.Generic;
 
 namespace Helpshift
@@ -11,6 +12,9 @@ namespace Helpshift
 		HelpshiftSdk()
 		{
 		}
+
+		/// <summary>Stand-in only: the support screen last asked for.</summary>
+		public string Shown { get; private set; }
 
 		public static HelpshiftSdk getInstance()
 		{
@@ -39,18 +43,22 @@ namespace Helpshift
 
 		public void showConversation()
 		{
+			Shown = "conversation";
 		}
 
 		public void showFAQs()
 		{
+			Shown = "faqs";
 		}
 
 		public void showSingleFAQ(string questionPublishId)
 		{
+			Shown = "faq:" + questionPublishId;
 		}
 
 		public void showFAQSection(string sectionPublishId)
 		{
+			Shown = "section:" + sectionPublishId;
 		}
 
 		public void requestUnreadMessagesCount(bool isAsync)
