@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Application (UnityEngine) and its enums: a headless Linux player. persistentDataPath is
 // the folder named by UNITY_PERSISTENT_DATA_PATH (read on each access, so tests can point it elsewhere), else one under
-// the user's local application data; it is created if missing. Quit sends OnApplicationQuit to the scripts.
+// the user's local application data; it is created if missing. Quit sends OnApplicationQuit to the scripts. OpenURL
+// keeps the URL (openedURL): no browser, store or mail client is here to open it.
 using System;
 using System.IO;
 
@@ -47,7 +48,10 @@ namespace UnityEngine
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
-		public static void OpenURL(string url) { }
+		/// <summary>Stand-in only: the URL last opened.</summary>
+		public static string openedURL { get; private set; }
+
+		public static void OpenURL(string url) { openedURL = url; }
 
 		public static void Quit()
 		{
