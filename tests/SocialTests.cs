@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using GameSparks.Server;
+using Helpshift;
 using Prime31;
 using Reborn.TaskManaging;
 using UnityEngine;
@@ -98,6 +99,32 @@ public class SocialTests : GameTest
 		EngineLoop.Pause(false);
 		Assert.Empty(GameFSM.userSaveGame.androidNotificationsId);
 		Assert.DoesNotContain(EtceteraAndroid.Scheduled.Keys, ids.Contains);
+	}
+
+	[Fact]
+	public void TheHelpButtonsOpenTheSupportDeskAndTheRateWindowSendsThePlayerToTheStoreOnce()
+	{
+		Boot();
+		HelpshiftSdk support = HelpshiftSdk.getInstance();
+		GFFOptionWindow options = CityHud.Instance.optionWindow;
+		options.Open();
+		Tap(options.helpButton);
+		Assert.Equal("faqs", support.Shown);
+		Tap(options.termsAndConditions);
+		Assert.Equal("section:55", support.Shown);
+		Tap(options.closeButton);
+		// The HUD's feedback button.
+		CityHud.Instance.WriteYourOpinionClick(null);
+		Assert.Equal("conversation", support.Shown);
+
+		RateWindow rate = CityHud.Instance.rateWindow;
+		CityHud.Instance.OpenRateWindow();
+		Assert.Equal(1, GameFSM.userSaveGame.timesRateWindowHasBeenShowed);
+		Tap(rate.rateBtn);
+		Assert.StartsWith("https://play.google.com/store/apps/details?id=", Application.openedURL);
+		Assert.True(GameFSM.userSaveGame.rateThisApp);
+		Assert.False(rate.IsOpened);
+		Assert.False(rate.CanShow());
 	}
 
 	/// <summary>Boots to the city, as a new process does (the game's static click delay and window stack start
