@@ -13,6 +13,16 @@ public class GenericMesageWindows : MonoBehaviour
 	public Text messageLabel;
 	public RebornButton okButton;
 
+	/// <summary>
+	/// Made once by the shop manager at boot and shown from any scene later, so it is kept across
+	/// scene loads; hidden until a message shows.
+	/// </summary>
+	private void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+		gameObject.SetActive(false);
+	}
+
 	private void OnEnable()
 	{
 		if (okButton != null)
