@@ -96,9 +96,12 @@ public class SocialTests : GameTest
 		Assert.Contains(RebornLocalization.Get("TOURNAMENT_ENDED_BODY"), scheduled);
 		int[] ids = GameFSM.userSaveGame.androidNotificationsId.ToArray();
 
+		// Back in the game: they are cleared, and the game starts again to the city.
 		EngineLoop.Pause(false);
 		Assert.Empty(GameFSM.userSaveGame.androidNotificationsId);
 		Assert.DoesNotContain(EtceteraAndroid.Scheduled.Keys, ids.Contains);
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
 	}
 
 	[Fact]
