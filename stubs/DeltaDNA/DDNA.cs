@@ -1,6 +1,8 @@
 // Stand-in for the DeltaDNA analytics SDK (DeltaDNA): the SDK object lives on its own GameObject kept across scene loads.
 // No analytics server is reached: recorded events are dropped, and an engagement request answers on the next frame
-// with an empty response (no "parameters"), so the game falls back to its defaults.
+// with an empty response (no "parameters"), so the game falls back to its defaults; only a test's own call
+// (DDNA.TestAnswerNextEngagement, a campaign the operators would set up) makes the next request for a decision point
+// answer something else.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -44,19 +46,38 @@ namespace DeltaDNA
 
 	public class DDNA : Singleton<DDNA>
 	{
-		readonly List<Action<Dictionary<string, object>>> pending = new List<Action<Dictionary<string, object>>>();
+		static readonly Dictionary<string, Dictionary<string, object>> campaigns = new Dictionary<string, Dictionary<string, object>>();
+		readonly List<KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>>> pending = new List<KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>>>();
+
+		/// <summary>
+		/// For tests only (the game never calls it): the next engagement request for the decision point answers this
+		/// response ("parameters", "eventParams"...) instead of an empty one.
+		/// </summary>
+		public static void TestAnswerNextEngagement(string decisionPoint, Dictionary<string, object> response)
+		{
+			campaigns[decisionPoint] = response;
+		}
 
 		/// <summary>Accepted and dropped: no analytics server is reached.</summary>
 		public void RecordEvent(string eventName, Dictionary<string, object> eventParams)
 		{
 		}
 
-		/// <summary>Answers on the next frame with an empty response.</summary>
+		/// <summary>Answers on the next frame with an empty response (or the one a test set for the decision point).</summary>
 		public void RequestEngagement(Engagement engagement, Action<Dictionary<string, object>> callback)
 		{
+			Dictionary<string, object> response;
+			if (campaigns.TryGetValue(engagement.DecisionPoint, out response))
+			{
+				campaigns.Remove(engagement.DecisionPoint);
+			}
+			else
+			{
+				response = new Dictionary<string, object>();
+			}
 			if (callback != null)
 			{
-				pending.Add(callback);
+				pending.Add(new KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>>(callback, response));
 			}
 		}
 
@@ -66,11 +87,11 @@ namespace DeltaDNA
 			{
 				return;
 			}
-			List<Action<Dictionary<string, object>>> due = new List<Action<Dictionary<string, object>>>(pending);
+			List<KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>>> due = new List<KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>>>(pending);
 			pending.Clear();
-			foreach (Action<Dictionary<string, object>> callback in due)
+			foreach (KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>> answer in due)
 			{
-				callback(new Dictionary<string, object>());
+				answer.Key(answer.Value);
 			}
 		}
 	}
