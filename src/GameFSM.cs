@@ -310,6 +310,16 @@ public partial class GameFSM : MonoBehaviour
 			TimeManager.Instance.Initialize();
 		}
 
+		// The shop's offers of the analytics campaigns (starter pack, special offer, attribution gift) and the
+		// weekend offer; each is built once its content is read from the server.
+		if (ShopOffersManager.Instance != null)
+		{
+			ShopOffersManager.Instance.DownloadStarterPack(null);
+			ShopOffersManager.Instance.DownloadSpecialOffer(null);
+			ShopOffersManager.Instance.DownloadAtributtionGift(null);
+			ShopOffersManager.Instance.CheckForSecutityOffers(_found => { });
+		}
+
 		SetInitializationProgress(0.6f);
 
 		fsm.ChangeState(downloadContentState);
