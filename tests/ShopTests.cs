@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using DeltaDNA;
+using GameSparks.Api.Responses;
 using System.Reflection;
 using GameSparks.Server;
 using UnityEngine;
@@ -14,7 +18,63 @@ public class ShopTests : GameTest
 	public ShopTests()
 	{
 		GameSparksServer.Instance = new GameSparksServer();
-		// A new process: the store connection the shop manager keeps statically is not made yet.
+		Boot();
+	}
+
+	[Fact]
+	public void TheSpecialOfferOfACampaignIsShownByItsButtonAndWindowAndItsPurchaseIsRefusedByBilling()
+	{
+		// The operators lay out the offer on the server, and the analytics campaign offers it to the player.
+		const string offerId = "5c1a00000000000000000001";
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "ops:secret");
+		try
+		{
+			bool? admin = null;
+			GFFOnlineManager.Instance.AuthenticateAsAdmin("ops", "secret", _response => admin = !_response.HasErrors);
+			EngineLoop.RunUntil(() => admin != null, 30);
+			Assert.True(admin);
+			GameOfferContent content = new GameOfferContent { windowLayout = GameOfferContent.GameOffersWindowLayout.CUSTOMIZABLE, offerName = "Weekend sale" };
+			content.offer1.hardCoinsContent = 300;
+			content.offer1.guaranteeCustomizationWildCard = 2;
+			LogEventResponse saved = null;
+			GFFOnlineManager.Instance.SetCollectionEntry<GameOfferContent>("shopOffers", GFFSerializator<GameOfferContent>.Serialize(content), offerId, _response => saved = _response);
+			EngineLoop.RunUntil(() => saved != null, 30);
+			Assert.False(saved.HasErrors);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
+		}
+		DDNA.TestAnswerNextEngagement("OffersRequest", new Dictionary<string, object>
+		{
+			{ "parameters", new Dictionary<string, object> { { "offerInfoId", offerId }, { "offerInfoDuration", "2d" }, { "offerInfoShowDuration", "True" }, { "offerInfoInApp1Id", "offer.special1" } } },
+			{ "eventParams", new Dictionary<string, object> { { "responseEngagementName", "weekendSale" } } }
+		});
+		EngineLoop.Reset();
+		Boot();
+		GameOffersButton button = CityHud.Instance.specialOfferButton;
+		EngineLoop.RunUntil(() => button.gameObject.activeSelf, 30);
+		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+
+		Tap(button.GetComponent<RebornButton>());
+		GameOfferWindowCustomizationOfferLayout layout = GladiatorShopWindows.Instance.offerWindow.customizationLayout;
+		Assert.True(layout.gameObject.activeInHierarchy);
+		Assert.Equal("300", layout.hardCoinsText.text);
+		Assert.Equal("2", layout.customizationWildCardText.text);
+		Tap(layout.buyButton.buyButton);
+
+		EngineLoop.Step();
+		Assert.Equal(RebornLocalization.Get("PURCHASE_FAILED") + " (Purchasing Unavailable)", ShopManager.Instance.purchaseInfoPanel.messageLabel.text);
+		Assert.Equal(hardCoins, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Empty(GameFSM.gameData.pendingRewardsFromGifts);
+		Assert.DoesNotContain("weekendSale", GameFSM.gameData.specialOffersCampaingsIdConsumed);
+		Assert.True(button.gameObject.activeSelf);
+	}
+
+	/// <summary>Boots to the city, as a new process does (the game's static click delay, window stack and store
+	/// connection start afresh).</summary>
+	static void Boot()
+	{
 		typeof(ShopManager).GetField("unityStoreController", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		typeof(ShopManager).GetField("unityStoreExtensionProvider", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		GFFUIFloat.NextClick = 0f;
