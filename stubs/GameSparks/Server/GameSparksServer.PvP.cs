@@ -1,6 +1,7 @@
 // Stand-in for the game's GameSparks backend (see GameSparksServer.cs): leaderboards, PvP matches, league seasons, shards.
 //   - leaderboards: LeaderboardDataRequest and AroundMeLeaderboardRequest answer a board's entries, best first (by
-//     SCORE1, then SCORE2, then SCORE), ranked from 1; CLAN_RANKING(_QUARANTINE) is the clan ranking
+//     SCORE1, then SCORE2, then SCORE), ranked from 1 (LeaderboardDataRequest with scriptData.extraData: each listed
+//     player's division and level from the saved user info); CLAN_RANKING(_QUARANTINE) is the clan ranking
 //     (GameSparksServer.Clans.cs). POST_FAME_AND_POWER posts SCORE1 (fame), SCORE2 (power) and COUNTRY to
 //     GENERAL_RANKING_LB, GENERAL_RANKING_LB_LOCAL and MATCHMAKING_POWER_LB (and keeps the country);
 //     DEBUG_SET_FAME_AND_POWER sets the caller's fame and power and posts them the same way; POST_SCORE posts
@@ -343,7 +344,19 @@ namespace GameSparks.Server
 			}
 			int count = (int)(request.GetLong("entryCount") ?? ranked.Count);
 			int offset = (int)(request.GetLong("offset") ?? 0);
-			return new Dictionary<string, object> { { "leaderboardShortCode", shortCode }, { "data", ranked.Skip(offset).Take(count).Cast<object>().ToList() } };
+			List<Dictionary<string, object>> page = ranked.Skip(offset).Take(count).ToList();
+			// Each listed player's division and level, from the saved user info, as the ranking rows show them.
+			Dictionary<string, object> extraData = new Dictionary<string, object>();
+			foreach (Player player in page.Select(e => FindPlayer((string)e["userId"])).Where(p => p != null))
+			{
+				extraData[player.Id] = new Dictionary<string, object> { { "division", (long)Stat(player, "division") }, { "level", (long)Stat(player, "level") } };
+			}
+			return new Dictionary<string, object>
+			{
+				{ "leaderboardShortCode", shortCode },
+				{ "data", page.Cast<object>().ToList() },
+				{ "scriptData", new Dictionary<string, object> { { "extraData", extraData } } }
+			};
 		}
 
 		private Dictionary<string, object> AroundMeLeaderboard(Session session, GSData request)
