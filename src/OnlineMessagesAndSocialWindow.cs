@@ -2,12 +2,16 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Inbox window: one entry per online message, newest first, beside the social links. Opening it
-/// marks every message as read.
+/// Inbox window: one entry per online message, newest first, beside the social links; each entry is
+/// a copy of the template for its message's kind (information, gift, clan action, restore). Opening
+/// it marks every message as read.
 /// </summary>
 public class OnlineMessagesAndSocialWindow : GFFWindow
 {
-	public OnlineMessageAbstract messageTemplate;
+	public OnlineMessageAbstract infoTemplate;
+	public OnlineMessageAbstract giftTemplate;
+	public OnlineMessageAbstract clanTemplate;
+	public OnlineMessageAbstract restoreTemplate;
 	public SocialWindowContent socialContent;
 
 	private List<OnlineMessageAbstract> entries = new List<OnlineMessageAbstract>();
@@ -56,19 +60,38 @@ public class OnlineMessagesAndSocialWindow : GFFWindow
 			messages.Insert(0, _first);
 		}
 
-		// The template is kept active while cloning so the clones start active, then hidden again.
-		messageTemplate.gameObject.SetActive(true);
 		foreach (OnlineMessage message in messages)
 		{
-			OnlineMessageAbstract entry = Instantiate(messageTemplate);
+			// The template is kept active while cloning so the clone starts active, then hidden again.
+			OnlineMessageAbstract template = TemplateFor(message.messageType);
+			template.gameObject.SetActive(true);
+			OnlineMessageAbstract entry = Instantiate(template);
+			template.gameObject.SetActive(false);
 			entry.name = message.id;
-			entry.transform.SetParent(messageTemplate.transform.parent, false);
+			entry.transform.SetParent(template.transform.parent, false);
 			entry.Initialize(message);
 			entries.Add(entry);
 		}
-		messageTemplate.gameObject.SetActive(false);
 
 		OnlineMessagesController.Instance.MarkAllMessagesAsRead();
+	}
+
+	/// <summary>
+	/// Season-end and clan war results arrive as gifts; a URL message is shown as information.
+	/// </summary>
+	private OnlineMessageAbstract TemplateFor(OnlineMessageType _type)
+	{
+		switch (_type)
+		{
+			case OnlineMessageType.TYPE_GIFT:
+				return giftTemplate;
+			case OnlineMessageType.TYPE_CLAN_ACTION:
+				return clanTemplate;
+			case OnlineMessageType.TYPE_RECOVERY_DATA:
+				return restoreTemplate;
+			default:
+				return infoTemplate;
+		}
 	}
 
 	private void ClearEntries()
