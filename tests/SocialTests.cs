@@ -130,6 +130,20 @@ public class SocialTests : GameTest
 		Assert.False(rate.CanShow());
 	}
 
+	[Fact]
+	public void TheOptionWindowsFacebookButtonLogsInAndShowsTheFailureOfTheNeverLoggedInStandIn()
+	{
+		Boot();
+		GFFOptionWindow window = CityHud.Instance.optionWindow;
+		window.Open();
+		Tap(window.fbButton);
+		// The login's answer reaches the button: it is usable again, the window stays open and no login is kept.
+		EngineLoop.RunUntil(() => window.fbButton.interactable, 30);
+		Assert.True(window.fbButton.interactable);
+		Assert.True(window.IsOpened);
+		Assert.False(GameFSM.userSaveGame.autoLoginFacebook);
+	}
+
 	/// <summary>Boots to the city, as a new process does (the game's static click delay and window stack start
 	/// afresh).</summary>
 	static void Boot()
