@@ -5,6 +5,7 @@ using Helpshift;
 using Prime31;
 using Reborn.TaskManaging;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -140,6 +141,7 @@ public class SocialTests : GameTest
 		// The login's answer reaches the button: it is usable again, the window stays open and no login is kept.
 		EngineLoop.RunUntil(() => window.fbButton.interactable, 30);
 		Assert.True(window.fbButton.interactable);
+		Assert.Equal(RebornLocalization.Get("SETTINGS_LOGIN"), window.facebookText.GetComponent<Text>().text);
 		Assert.True(window.IsOpened);
 		Assert.False(GameFSM.userSaveGame.autoLoginFacebook);
 	}
