@@ -1,12 +1,19 @@
 // Stand-in for the Unity engine's immediate-mode GUI (UnityEngine): GUI, GUILayout, GUILayoutOption,
-// GUISkin and GUIStyle. Nothing is drawn and nothing is clicked: buttons return false, text fields
-// return the text they were given, scroll views stay where they are; styles keep their settings.
+// GUISkin and GUIStyle. Nothing is drawn: text fields return the text they were given, scroll views stay where they
+// are; styles keep their settings. A button is clicked by a caller: GUI.Press(label) presses the button of that label
+// on the next OnGUI pass of the frame loop (once, and only while GUI.enabled), as a click would; other buttons return
+// false. A caller types into a text field with GUI.Type(shown, typed): on the next pass the first text field showing
+// that text returns the typed text instead.
 using System.Collections.Generic;
 namespace UnityEngine
 {
 	public sealed class GUI
 	{
 		private static GUISkin s_skin;
+		private static readonly List<string> s_toPress = new List<string>();
+		private static readonly List<string> s_pressing = new List<string>();
+		private static readonly List<KeyValuePair<string, string>> s_toType = new List<KeyValuePair<string, string>>();
+		private static readonly List<KeyValuePair<string, string>> s_typing = new List<KeyValuePair<string, string>>();
 
 		public static Color color { get; set; } = Color.white;
 		public static bool enabled { get; set; } = true;
@@ -26,12 +33,59 @@ namespace UnityEngine
 
 		public static bool Button(Rect position, string text)
 		{
-			return false;
+			return Pressed(text);
+		}
+
+		/// <summary>Stand-in only: the button of that label is pressed on the next OnGUI pass.</summary>
+		public static void Press(string text)
+		{
+			s_toPress.Add(text);
+		}
+
+		/// <summary>True once for a label pressed before this pass, while the GUI is enabled.</summary>
+		internal static bool Pressed(string text)
+		{
+			return enabled && s_pressing.Remove(text);
+		}
+
+		/// <summary>Stand-in only: the first text field showing that text gets the typed text on the next OnGUI pass.</summary>
+		public static void Type(string shown, string typed)
+		{
+			s_toType.Add(new KeyValuePair<string, string>(shown, typed));
+		}
+
+		/// <summary>What a text field showing that text returns in this pass.</summary>
+		internal static string Typed(string text)
+		{
+			int i = s_typing.FindIndex(t => t.Key == text);
+			if (!enabled || i < 0)
+			{
+				return text;
+			}
+			string typed = s_typing[i].Value;
+			s_typing.RemoveAt(i);
+			return typed;
+		}
+
+		/// <summary>The frame loop's OnGUI pass begins: the presses and typing made so far are this pass's.</summary>
+		internal static void BeginPass()
+		{
+			s_pressing.AddRange(s_toPress);
+			s_toPress.Clear();
+			s_typing.AddRange(s_toType);
+			s_toType.Clear();
+		}
+
+		/// <summary>The pass ends: a press or typing no control took is dropped, as a click on nothing.</summary>
+		internal static void EndPass()
+		{
+			s_pressing.Clear();
+			s_typing.Clear();
 		}
 
 		public static string TextField(Rect position, string text)
 		{
-			return text;
+			return Typed(text);
 		}
 
 		public static void BeginGroup(Rect position)
@@ -57,12 +111,12 @@ namespace UnityEngine
 
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{
-			return false;
+			return GUI.Pressed(text);
 		}
 
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return false;
+			return GUI.Pressed(text);
 		}
 
 		public static void Label(string text, params GUILayoutOption[] options)
@@ -75,7 +129,7 @@ namespace UnityEngine
 
 		public static string TextField(string text, params GUILayoutOption[] options)
 		{
-			return text;
+			return GUI.Typed(text);
 		}
 
 		public static void Space(float pixels)
