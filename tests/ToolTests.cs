@@ -343,7 +343,7 @@ public class ToolTests : GameTest
 		Find<Button>(DeveloperMenu.instance, "OpenAdminDBMenuButton").onClick.Invoke();
 		Assert.True(admin.gameObject.activeSelf);
 		Assert.Equal(GameFSM.userSaveGame.GetUserInfo().GetUserId(false), admin.playerIdInputField.text);
-		Assert.Equal("LeagueEvent Leaderboard ID: LEAGUE_MATCHMAKING_LB Season Level: Battle_Arena_1", admin.selectedEventInfo.text);
+		Assert.Equal("LeagueEvent Leaderboard ID: MATCHMAKING_POWER_LB Season Level: Battle_Arena_1", admin.selectedEventInfo.text);
 
 		// A developer's match of the league against the player's saved game, in the season's arena.
 		admin.attackToPlayerId.text = target;

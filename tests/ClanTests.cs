@@ -1,0 +1,460 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameSparks.Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Players on devices of their own, each booting the game (Program.Run) on its own data folder: its device id (the
+/// account the server stand-in knows it by) and PlayerPrefs. The game reads its save folder once a process
+/// (LocalSaveGame), so the saves of a device whose game is closed are put aside until it opens again, as the phone
+/// keeps them. The server stand-in is new for each test and keeps its data beside the devices.
+/// </summary>
+public abstract class OnlinePlayersTest : GameTest
+{
+	string playing;
+
+	protected OnlinePlayersTest()
+	{
+		// The save folder is the data folder for every kind of save, however the tests are ordered.
+		LocalSaveGame<GameData>.GetSaveFolderRoot();
+		LocalSaveGame<UserLocalData>.GetSaveFolderRoot();
+		LocalSaveGame<MatchResult>.GetSaveFolderRoot();
+		LocalSaveGame<OnlineTaskManagerData>.GetSaveFolderRoot();
+		LocalSaveGame<UserAnalyticsData>.GetSaveFolderRoot();
+		GameSparksServer.Instance = new GameSparksServer(Path.Combine(DataPath, "server"));
+	}
+
+	public override void Dispose()
+	{
+		if (GFFOnlineManager.Instance != null)
+		{
+			GFFOnlineManager.Instance.Disconnect();
+		}
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+		base.Dispose();
+	}
+
+	static string Device(string _name)
+	{
+		return Path.Combine(DataPath, "device-" + _name);
+	}
+
+	static void MoveFiles(string _from, string _to)
+	{
+		Directory.CreateDirectory(_to);
+		foreach (string file in Directory.GetFiles(_from))
+		{
+			File.Move(file, Path.Combine(_to, Path.GetFileName(file)), true);
+		}
+	}
+
+	/// <summary>Closes the game on the device that plays (its saves kept) and opens it on the named one, which boots
+	/// to the city online: a new device makes, registers and saves a new game. Gives the player's id.</summary>
+	protected string PlayOn(string _device)
+	{
+		if (playing != null)
+		{
+			RunUntil(() => !SaveGameManager.Instance.IsSaving);
+			SaveGameManager.Instance.ForceLocalSave();
+			RunUntil(() => !SaveGameManager.Instance.IsSaving);
+			GFFOnlineManager.Instance.Disconnect();
+			EngineLoop.Reset();
+			MoveFiles(DataPath, Path.Combine(Device(playing), "saves"));
+		}
+		if (Directory.Exists(Path.Combine(Device(_device), "saves")))
+		{
+			MoveFiles(Path.Combine(Device(_device), "saves"), DataPath);
+		}
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Device(_device));
+		playing = _device;
+		// A new process: no save is loaded, no clan known, no window open.
+		GameFSM.gameData = new GameData();
+		Clan.Current = null;
+		GameFSM.userSaveGame = null;
+		GameFSM.gameData = null;
+		SceneLoader.ForceCanLoad();
+		GFFWindow.Reset();
+		GFFUIFloat.NextClick = 0f;
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		RunUntil(() => GFFOnlineManager.Instance.IsReady() && !string.IsNullOrEmpty(GameFSM.userSaveGame.GetUserInfo().GetUserId(false)));
+		// A new game asks once whether to send notifications: the player says no.
+		if (!GameFSM.userSaveGame.hasBeenAskedAboutNotifications)
+		{
+			EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
+			if (CityHud.Instance.yesNoWindow.IsOpened)
+			{
+				Click(CityHud.Instance.yesNoWindow.noButton);
+			}
+		}
+		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+	}
+
+	protected static void RunUntil(Func<bool> _done, int _frames = 600)
+	{
+		EngineLoop.RunUntil(_done, _frames);
+		Assert.True(_done());
+	}
+
+	protected static void Frames(int _count)
+	{
+		for (int i = 0; i < _count; i++)
+		{
+			EngineLoop.Step();
+		}
+	}
+
+	protected static void Click(Component _button)
+	{
+		_button.GetComponent<Button>().onClick.Invoke();
+	}
+
+	protected static T Find<T>(Component _root, string _path) where T : Component
+	{
+		return _root.transform.Find(_path).GetComponent<T>();
+	}
+}
+
+/// <summary>
+/// The clans (jobs 36-41) through the clan window, the clan chat and the clan ranking of the city HUD, as the players
+/// tap them, against the server stand-in.
+/// </summary>
+public class ClanTests : OnlinePlayersTest
+{
+	static ClanWindow OpenClanWindow()
+	{
+		ClanWindow window = CityHud.Instance.clanWindow;
+		// What the clan building's button opens (CityHud.OpenSpecialBuildingWindow); its refresh of the player's clan
+		// answers in the next frames.
+		window.Open((Building)null);
+		Frames(5);
+		return window;
+	}
+
+	static T Content<T>(ClanWindow _window) where T : ClanWindowBaseContent
+	{
+		RunUntil(() => _window.mainContent.GetComponentInChildren<T>() != null);
+		return _window.mainContent.GetComponentInChildren<T>();
+	}
+
+	static ClanWindowCreateContent CreateClan(string _name, string _description, bool _open)
+	{
+		ClanWindow window = OpenClanWindow();
+		Click(window.createButton);
+		ClanWindowCreateContent create = Content<ClanWindowCreateContent>(window);
+		Find<InputField>(create, "CreateClanWindow/Name").text = _name;
+		Find<InputField>(create, "CreateClanWindow/Description").text = _description;
+		if (!_open)
+		{
+			Click(Find<RebornButton>(create, "CreateClanWindow/Permission/Next"));
+		}
+		EngineLoop.Step();
+		Click(create.createClanButton);
+		RunUntil(() => Clan.HasClan);
+		return create;
+	}
+
+	[Fact]
+	public void AClanIsCreatedFromTheCreateContentThenEdited()
+	{
+		PlayOn("A");
+		ClanWindow window = OpenClanWindow();
+		Click(window.createButton);
+		ClanWindowCreateContent create = Content<ClanWindowCreateContent>(window);
+		EngineLoop.Step();
+		Assert.False(create.createClanButton.interactable);
+
+		// The banner: the flag editor's next pattern, saved back to the create content.
+		Click(create.editFlagButton);
+		ClanFlagEditorWindow editor = create.flagEditor;
+		Click(editor.patternModel.nextColor);
+		string banner = editor.bannerData.ToBase64();
+		Click(editor.saveChangesButton);
+		Find<InputField>(create, "CreateClanWindow/Name").text = "Spartans";
+		EngineLoop.Step();
+		Assert.False(create.createClanButton.interactable);
+		Find<InputField>(create, "CreateClanWindow/Description").text = "For Sparta";
+		EngineLoop.Step();
+		Assert.True(create.createClanButton.interactable);
+		Click(create.createClanButton);
+		RunUntil(() => Clan.HasClan && window.windowState == ClanWindow.WindowState.MYCLANSTATE);
+		Assert.Equal(("Spartans", "For Sparta", banner), (Clan.Current.teamName, Clan.Current.description, Clan.Current.bannerBase64));
+
+		ClanWindowMyClanContent mine = Content<ClanWindowMyClanContent>(window);
+		RunUntil(() => mine.content.activeSelf);
+		Assert.Equal("Spartans", mine.clanName.text);
+		Click(mine.editClanButton);
+		ClanWindowCreateContent edit = Content<ClanWindowCreateContent>(window);
+		Find<InputField>(edit, "CreateClanWindow/Name").text = "Spartans of Leonidas";
+		Click(edit.applyChangeButton);
+		RunUntil(() => Clan.Current.teamName == "Spartans of Leonidas");
+		Assert.Equal("For Sparta", Clan.Current.description);
+	}
+
+	static UIClanChat OpenChat()
+	{
+		RunUntil(() => CityHud.Instance.chatButton.gameObject.activeInHierarchy);
+		Click(CityHud.Instance.chatButton.button);
+		UIClanChat chat = CityHud.Instance.uiClanChat;
+		RunUntil(() => chat.HasHistory);
+		Frames(2);
+		return chat;
+	}
+
+	/// <summary>The chat's rows the scroller shows.</summary>
+	static List<UIClanChatTemplate> ChatRows(UIClanChat _chat)
+	{
+		return _chat.scroller.Content.GetComponentsInChildren<UIClanChatTemplate>().Where(r => r.Index >= 0).ToList();
+	}
+
+	static ClanWindowJoinClanTemplate FindClanRow(string _name)
+	{
+		ClanWindow window = OpenClanWindow();
+		ClanWindowJoinContent join = Content<ClanWindowJoinContent>(window);
+		// The list of every clan comes first.
+		Frames(3);
+		Find<InputField>(join, "SearchField").text = _name;
+		Click(join.searchButton);
+		Frames(3);
+		return join.GetComponentsInChildren<ClanWindowJoinClanTemplate>().Single(r => r.clanName.text == _name);
+	}
+
+	[Fact]
+	public void ASecondPlayerFindsAClosedClanAsksToJoinAndTheMasterAcceptsTheRequest()
+	{
+		string joiner = PlayOn("B");
+		string master = PlayOn("A");
+		CreateClan("Closed", "Ask first", false);
+		Assert.False(Clan.Current.isOpen);
+
+		PlayOn("B");
+		ClanWindowJoinClanTemplate row = FindClanRow("Closed");
+		Assert.Equal("1 / 50", row.clanMembers.text);
+		Click(row.joinButton.joinButton);
+		RunUntil(() => row.joinButton.joinButtonText.GetComponent<Text>().text == RebornLocalization.Get("_CLAN_PENDING"));
+		Assert.False(Clan.HasClan);
+
+		// The master sees the request in the clan's chat, its row with the asker, and accepts it there.
+		PlayOn("A");
+		UIClanChat chat = OpenChat();
+		UIClanMember request = ChatRows(chat).Select(r => r.GetComponentInChildren<UIClanMember>()).Single(m => m != null);
+		Assert.Equal(joiner, request.PlayerId);
+		Click(Find<Button>(request, "Buttons/AcceptButton"));
+		RunUntil(() => !Find<Button>(request, "Buttons/AcceptButton").gameObject.activeSelf);
+
+		PlayOn("B");
+		Assert.True(Clan.HasClan);
+		Assert.Equal(new[] { master, joiner }, Clan.Current.members.ConvertAll(m => m.id));
+	}
+
+	[Fact]
+	public void AMessageSentInTheChatIsReadByTheOtherMember()
+	{
+		PlayOn("B");
+		PlayOn("A");
+		CreateClan("Spartans", "For Sparta", true);
+		PlayOn("B");
+		Click(FindClanRow("Spartans").joinButton.joinButton);
+		RunUntil(() => Clan.HasClan);
+
+		UIClanChat chat = OpenChat();
+		chat.messageInput.text = "Ave!";
+		Click(chat.sendButton);
+		RunUntil(() => chat.ScrollerMessages.Any(m => m.Message == "Ave!"));
+		Assert.Equal(string.Empty, chat.messageInput.text);
+
+		PlayOn("A");
+		chat = OpenChat();
+		ChatSimpleMessage read = ChatRows(chat).Select(r => r.GetComponentInChildren<ChatSimpleMessage>()).Single(m => m != null);
+		Assert.Equal(("Ave!", GameSparksServer.Instance.Players.Single(p => p.Id != GameFSM.userSaveGame.GetUserInfo().GetUserId(false)).DisplayName),
+			(read.message.text, read.playerName.text));
+	}
+
+	[Fact]
+	public void TheClanRankingListsTheClansByTheirMembersFame()
+	{
+		PlayOn("B");
+		CreateClan("Small", "Few", true);
+		PlayOn("A");
+		CreateClan("Great", "Many", true);
+		// The fame of the player's matches, kept in the save the game uploads.
+		GameFSM.userSaveGame.GetUserInfo().AddFame(300);
+		SaveGameManager.Instance.SaveGameAndUpload("test");
+		RunUntil(() => !SaveGameManager.Instance.IsSaving);
+		Frames(5);
+
+		ClanWindow window = OpenClanWindow();
+		ClanWindowMyClanContent mine = Content<ClanWindowMyClanContent>(window);
+		RunUntil(() => mine.content.activeSelf);
+		Click(mine.goToRankingButton);
+		GFFClanRankingWindows ranking = CityHud.Instance.clanRankingWindow;
+		Assert.True(ranking.IsOpened);
+		RunUntil(() => ranking.gridTransform.GetComponentsInChildren<UIClanOverview>().Length == 2);
+		List<string> rows = ranking.gridTransform.GetComponentsInChildren<UIClanOverview>()
+			.Select(r => Find<Text>(r, "Ranking").text + " " + Find<Text>(r, "Name").text + " " + Find<Text>(r, "Fame").text).ToList();
+		Assert.Equal(new[] { "1 Great 300", "2 Small 0" }, rows);
+	}
+
+	/// <summary>The city's clan war window through the multiplayer events' clan war panel (what the HUD's
+	/// multiplayer button opens), once the manager has read the clan's war.</summary>
+	static ClanWarsInfoWindow OpenClanWarInfo()
+	{
+		Frames(5);
+		RunUntil(() => !ClanWarsManager.Instance.IsRequestingDetails());
+		MultiplayerEventsWindow events = CityHud.Instance.multiplayerEventsWindow;
+		events.Open();
+		RunUntil(() => !events.syncronizingParent.activeSelf);
+		MultiplayerEventClanWarInfo panel = events.defaultEventInfoTemplate.transform.parent.GetComponentInChildren<MultiplayerEventClanWarInfo>();
+		Click(panel.goToClanWarSceneButton);
+		Click(events.closeButton);
+		ClanWarsInfoWindow window = CityHud.Instance.clanWarInfoWindow;
+		Assert.True(window.IsOpened);
+		return window;
+	}
+
+	[Fact]
+	public void TwoClansAreMatchedAndTheirWarRunsThroughPreviewWarAndResultsOnTheMap()
+	{
+		string enemy = PlayOn("B");
+		CreateClan("Persians", "Immortals", true);
+		// Its member's team, saved and uploaded.
+		StatueSO persian = FighterManager.Instance.statueTypesAvailables[0];
+		CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(persian, GameFSM.gameData.GetHqLevel()));
+		SaveGameManager.Instance.SaveGameAndUpload("test");
+		RunUntil(() => GameSparksServer.Instance.FindPlayer(enemy).UserInfo.ContainsKey("gameDataUploadId"));
+		ClanWarsInfoWindow info = OpenClanWarInfo();
+		Assert.True(info.seachStateSection.activeSelf);
+		Click(info.startWarButton);
+		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.Searching && info.searchingStateSection.activeSelf);
+		Assert.True(info.searchingStateSection.activeSelf);
+
+		PlayOn("A");
+		CreateClan("Spartans", "For Sparta", true);
+		info = OpenClanWarInfo();
+		Click(info.startWarButton);
+		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.InPreview);
+		Assert.True(info.warInfoStateSection.activeSelf);
+		Assert.Equal(("Spartans", "Persians"), (ClanWarsManager.Instance.MyTeam.teamName, ClanWarsManager.Instance.EnemyTeam.teamName));
+
+		// The HUD's clan wars button (shown in the preview and the war) leads to the map.
+		Click(info.closeButton);
+		RunUntil(() => CityHud.Instance.clanWarsButton.gameObject.activeSelf);
+		Click(CityHud.Instance.clanWarsButton);
+		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GameFSM.CLAN_WARS_SCENE && ClanWarsHud.Instance != null
+			&& SceneLoader.CanLoad());
+		Frames(5);
+		ClanWarsMap map = UnityEngine.Object.FindObjectOfType<ClanWarsMap>();
+		ClanWarsCapturePointVisual center = (ClanWarsCapturePointVisual)map.visualCapturePoints[1];
+		Assert.Same(ClanWarsManager.Instance.ClanWarGraph.GetCapturePoint(1), center.capturePoint);
+		Assert.Equal("Spartans", ClanWarsHud.Instance.score.myTeamName.text);
+		Click(center);
+		ClanWarsCapturePointWindows window = ClanWarsHud.Instance.capturePointWindow;
+		RunUntil(() => window.IsOpened && Find<Transform>(window, "Content").gameObject.activeSelf);
+		// No attack counts in the preview.
+		Click(Find<RebornButton>(window, "Content/PlayButton"));
+		Assert.Equal(GameFSM.CLAN_WARS_SCENE, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+		// The developer's skip of the preview (ClanWarsDemo's): the war has started when the game opens again.
+		string teamId = Clan.Current.teamId;
+		bool? skipped = null;
+		GFFOnlineManager.Instance.ClanWarsSkipPreview(teamId, ok => skipped = ok);
+		RunUntil(() => skipped == true);
+		PlayOn("A");
+		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.InWar);
+
+		// An attack on the clan's own base, the capture point it may fight for: a member of the enemy clan is found.
+		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
+		for (int i = 0; i < 2; i++)
+		{
+			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
+		}
+		Click(CityHud.Instance.clanWarsButton);
+		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GameFSM.CLAN_WARS_SCENE && ClanWarsHud.Instance != null
+			&& SceneLoader.CanLoad());
+		Frames(5);
+		map = UnityEngine.Object.FindObjectOfType<ClanWarsMap>();
+		Click(map.visualCapturePoints[0]);
+		window = ClanWarsHud.Instance.capturePointWindow;
+		RunUntil(() => window.IsOpened && Find<Transform>(window, "Content").gameObject.activeSelf);
+		Click(Find<RebornButton>(window, "Content/PlayButton"));
+		RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState
+			&& UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.StartsWith("Battle_"), 600);
+		Frames(2);
+		// The war's battle against the enemy clan's member, in the clan war event.
+		Assert.Equal(enemy, CombatManager.Instance.MatchSnapshot.enemyInfo.id);
+		Assert.Equal(ClanWarsManager.Instance.LoadClanWarsMultiplayerEvent().GetName(), CombatManager.Instance.BaseMatch.GetName());
+
+		// And its end: the war's results are shown in the city.
+		skipped = null;
+		GFFOnlineManager.Instance.ClanWarsSkipWar(teamId, ok => skipped = ok);
+		RunUntil(() => skipped == true);
+		PlayOn("A");
+		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.Ended || ClanWarsManager.Instance.ClanWarState == ClanWarState.None);
+		Assert.True(ClanWarsManager.Instance.HasPreviousClanWars());
+		// The clan window's button for the last war's results.
+		ClanWindowMyClanContent mine = Content<ClanWindowMyClanContent>(OpenClanWindow());
+		RunUntil(() => mine.content.activeSelf);
+		Click(mine.clanWarsPreviousResult);
+		ClanWarsPreviousInfoWindows results = CityHud.Instance.pastClanWarInfoWindow;
+		Assert.True(results.IsOpened);
+		Assert.Equal(RebornLocalization.Get("_DRAW"), results.lastWarInfo.resultText.text);
+	}
+
+	/// <summary>The member's row in the clan window's member list, tapped: its tooltip with what the viewer may do.</summary>
+	static ClanMemberTooltip TapMember(string _id)
+	{
+		ClanWindowMyClanContent mine = Content<ClanWindowMyClanContent>(OpenClanWindow());
+		RunUntil(() => mine.content.activeSelf);
+		ClanWindowMyClanMemberTemplate row = mine.clanMemberTemplate.transform.parent.GetComponentsInChildren<ClanWindowMyClanMemberTemplate>()
+			.Single(r => Clan.Current.members.Find(m => m.id == _id).name == r.playerName.text.Substring(r.playerName.text.IndexOf(". ") + 2).TrimEnd());
+		Click(row);
+		Assert.True(row.clanMemberTooltip.gameObject.activeSelf);
+		return row.clanMemberTooltip;
+	}
+
+	/// <summary>Taps the tooltip's button and says yes to its question.</summary>
+	static void Confirm(RebornButton _button)
+	{
+		Click(_button);
+		Assert.True(CityHud.Instance.confirmationWindow.IsOpened);
+		Click(CityHud.Instance.confirmationWindow.yesButton);
+	}
+
+	[Fact(Skip = "Waits on the city HUD's confirmation window (confirmationWindow, p17), which kick, leave and disband ask")]
+	public void TheMasterPromotesAndKicksThroughTheMemberTooltipAMemberLeavesAndTheLastOneDisbands()
+	{
+		string member = PlayOn("B");
+		string master = PlayOn("A");
+		CreateClan("Spartans", "For Sparta", true);
+		PlayOn("B");
+		Click(FindClanRow("Spartans").joinButton.joinButton);
+		RunUntil(() => Clan.HasClan);
+
+		PlayOn("A");
+		ClanMemberTooltip tooltip = TapMember(member);
+		Assert.False(tooltip.leaveButton.gameObject.activeSelf);
+		Click(tooltip.promoteButton);
+		RunUntil(() => Clan.Current.members.Find(m => m.id == member).role == ClanRole.General);
+
+		Confirm(TapMember(member).kickButton);
+		RunUntil(() => Clan.Current.members.Count == 1);
+
+		PlayOn("B");
+		Assert.False(Clan.HasClan);
+		Click(FindClanRow("Spartans").joinButton.joinButton);
+		RunUntil(() => Clan.HasClan);
+		Confirm(TapMember(member).leaveButton);
+		RunUntil(() => !Clan.HasClan);
+
+		// The master alone: leaving drops the clan.
+		PlayOn("A");
+		Assert.Equal(new[] { master }, Clan.Current.members.ConvertAll(m => m.id));
+		Confirm(TapMember(master).leaveButton);
+		RunUntil(() => !Clan.HasClan);
+		Assert.Empty(GameSparksServer.Instance.Teams);
+	}
+}
