@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using GameSparks.Api.Responses;
 using GameSparks.Server;
 using Helpshift;
 using Prime31;
@@ -146,6 +148,94 @@ public class SocialTests : GameTest
 		Assert.False(GameFSM.userSaveGame.autoLoginFacebook);
 	}
 
+	[Fact]
+	public void TheRankingWindowListsThePlayersTheServerRanksWithThePlayersOwnRow()
+	{
+		Boot();
+		string first = PostFameOnNewDevice("device-A", "Aurelia", 500);
+		string me = PostFameOnNewDevice("device-B", "Brutus", 300);
+
+		GFFRankingWindow window = CityHud.Instance.rankingWindow;
+		window.Open(MultiplayerEventsController.Instance.GetAllLocalEvents().OfType<LeagueEvent>().Single());
+		EngineLoop.RunUntil(() => window.GetComponentsInChildren<GFFRankingRow>().Length >= 2, 30);
+		GFFRankingRow[] rows = window.GetComponentsInChildren<GFFRankingRow>();
+		Assert.Equal(new[] { first, me }, rows.Select(_row => _row.userID).Take(2));
+		Assert.Equal(new[] { "1.", "2." }, rows.Select(_row => _row.rankPosTxt.text).Take(2));
+		Assert.Equal("500", rows[0].fameTxt.text);
+		Assert.Equal(rows[1].colorActiveUser, rows[1].GetComponent<Image>().color);
+		Assert.NotEqual(rows[0].colorActiveUser, rows[0].GetComponent<Image>().color);
+	}
+
+	[Fact(Skip = "Waits on the spectator HUD's views in the city HUD prefab (xpBar, userName, fame, prestige: SpectatorHud.Init reads them; the change is in the p21 report)")]
+	public void FromARankingRowAnotherPlayersCityOpensAsASpectatorAndGoingHomeReturnsToThePlayersOwnCity()
+	{
+		Boot();
+		string visited = PostFameOnNewDevice("device-A", "Aurelia", 500);
+		PostFameOnNewDevice("device-B", "Brutus", 300);
+
+		GFFRankingWindow window = CityHud.Instance.rankingWindow;
+		window.Open(MultiplayerEventsController.Instance.GetAllLocalEvents().OfType<LeagueEvent>().Single());
+		EngineLoop.RunUntil(() => window.GetComponentsInChildren<GFFRankingRow>().Length >= 2, 30);
+		GFFRankingRow row = window.GetComponentsInChildren<GFFRankingRow>().Single(_row => _row.userID == visited);
+		Tap(row.rowBtn);
+		Tap(row.optionsTooltip.visitCity);
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		Assert.True(GameFSM.Instance.isSpectator);
+		SpectatorHud spectator = CityHud.Instance.spectatorHud.GetComponent<SpectatorHud>();
+		Assert.True(spectator.gameObject.activeInHierarchy);
+		Assert.Equal("Aurelia", spectator.userName.text);
+		Assert.False(CityHud.Instance.hud.activeSelf);
+
+		Tap(spectator.goBackButton);
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		Assert.False(GameFSM.Instance.isSpectator);
+		Assert.False(CityHud.Instance.spectatorHud.activeSelf);
+		Assert.True(CityHud.Instance.hud.activeSelf);
+		Assert.Equal("Brutus", CityHud.Instance.userName.text);
+	}
+
+	[Fact(Skip = "Waits on the city's building buttons and object renderer (p17), which the pending gifts window closes and renders its chest with")]
+	public void AGiftAndAnAutogiftPostedToThePlayerReachTheMessagesWindowAndTheGiftClaimedAddsItsRewards()
+	{
+		Boot();
+		string me = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		// The operators send the player a gift to open from the inbox and an autogift.
+		AsOperator(() =>
+		{
+			OnlineGiftMessageSO.GiftContent gift = new OnlineGiftMessageSO.GiftContent { chestReward = new ChestReward.ChestRewardInfo() };
+			gift.concreteGifts.Add(new GiftManager.Gift("ResourceGift", "Hard Reward", 50));
+			Send(new OnlineMessage { messageType = OnlineMessageType.TYPE_GIFT, messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL, targetPlayerIds = me, titleKey = "GIFT_TITLE", descriptionKey = "GIFT_DESCRIPTION", body = GFFSerializator<OnlineGiftMessageSO.GiftContent>.Serialize(gift) });
+			Send(new OnlineMessage { messageType = OnlineMessageType.TYPE_AUTOGIFT, messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL, targetPlayerIds = me, titleKey = "AUTOGIFT_TITLE", descriptionKey = "GIFT_DESCRIPTION",
+				body = GFFSerializator<List<GiftManager.Gift>>.Serialize(new List<GiftManager.Gift> { new GiftManager.Gift("ResourceGift", "Gold Reward", 120) }) });
+		});
+		Reboot();
+		OnlineMessagesController.Instance.ForceCheckForNewOnlineMessages();
+		EngineLoop.RunUntil(() => GameFSM.gameData.pendingRewardsFromGifts.Count > 0, 30);
+		RewardsRegistry.SaveableRegistry autogift = Assert.Single(GameFSM.gameData.pendingRewardsFromGifts);
+		Assert.Equal("AUTOGIFT_TITLE", autogift.msg);
+
+		CityHud.Instance.OpenOnlineMessagesWindow();
+		OnlineMessagesAndSocialWindow inbox = CityHud.Instance.onlineMessageAndSocialWindow;
+		OnlineMessageGift entry = Assert.IsType<OnlineMessageGift>(Assert.Single(inbox.GetComponentsInChildren<OnlineMessageAbstract>()));
+		Assert.Equal(RebornLocalization.Get("GIFT_TITLE"), entry.titleLabel.text);
+		Tap(entry.showAndHideButton);
+		Tap(entry.openGiftButton);
+		PendingRewardsWindow gifts = CityHud.Instance.pendingGiftRewardsWindow;
+		EngineLoop.RunUntil(() => gifts.IsOpened, 30);
+		Assert.True(gifts.IsOpened);
+		Assert.False(entry.openGiftButton.interactable);
+
+		// The chest opens on a tap and shows the gift's rewards; the claim adds them.
+		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+		Tap(gifts.areaToClickAndOpenChest);
+		ChestRewardsWindow rewards = null;
+		EngineLoop.RunUntil(() => (rewards = gifts.GetComponentInChildren<ChestRewardsWindow>()) != null, 60);
+		Tap(rewards.claimBtn);
+		Assert.Equal(hardCoins + 50, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
+		Assert.False(gifts.IsOpened);
+	}
+
 	/// <summary>Boots to the city, as a new process does (the game's static click delay and window stack start
 	/// afresh).</summary>
 	static void Boot()
@@ -161,6 +251,49 @@ public class SocialTests : GameTest
 	{
 		EngineLoop.Reset();
 		Boot();
+	}
+
+	/// <summary>The game is played on another device (a new player there, given a name), whose fame reaches the
+	/// rankings and whose save is uploaded; gives the player's id.</summary>
+	static string PostFameOnNewDevice(string _deviceId, string _name, int _fame)
+	{
+		GameFSM.gameData.SetNewUniqueDeviceId(_deviceId);
+		SaveGameManager.Instance.ForceLocalSave();
+		Reboot();
+		GameFSM.userSaveGame.GetUserInfo().SetUserName(_name);
+		bool? posted = null;
+		GFFOnlineManager.Instance.PostFameAndPower(_fame, _fame / 10, _ok => posted = _ok);
+		EngineLoop.RunUntil(() => posted != null, 30);
+		SaveGameManager.Instance.SaveGameAndUpload("test");
+		EngineLoop.RunUntil(() => !SaveGameManager.Instance.IsSaving && !SaveGameManager.Instance.IsUploading, 300);
+		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+	}
+
+	/// <summary>The operators' session on the game's connection (an admin account the server's setting names).</summary>
+	static void AsOperator(Action _work)
+	{
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "ops:secret");
+		try
+		{
+			bool? admin = null;
+			GFFOnlineManager.Instance.AuthenticateAsAdmin("ops", "secret", _response => admin = !_response.HasErrors);
+			EngineLoop.RunUntil(() => admin != null, 30);
+			Assert.True(admin);
+			_work();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
+		}
+	}
+
+	/// <summary>An online message sent through the game's own call.</summary>
+	static void Send(OnlineMessage _message)
+	{
+		LogEventResponse sent = null;
+		GFFOnlineManager.Instance.SendOnlineMessage(_message, _response => sent = _response);
+		EngineLoop.RunUntil(() => sent != null, 30);
+		Assert.False(sent.HasErrors);
 	}
 
 	/// <summary>A player's tap on a shown, usable button.</summary>
