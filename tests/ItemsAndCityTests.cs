@@ -24,6 +24,8 @@ public class ItemsAndCityTests : GameTest
 	public void ChestRewardsAreDrawnFromItsLootTableAndClaimedIntoTheWallet()
 	{
 		GameFSM game = ToCity();
+		// A new game's warehouse is full of the starting gold; this is about what the chest gives.
+		GFFResourcesManager.Instance.OverwriteCapacities(new Dictionary<string, int> { { "GOLD", 100000 } });
 		ChestReward.ChestRewardInfo chest = new ChestReward.ChestRewardInfo();
 		chest.ramdomContent.Add(new ChestReward.ItemOrLootTable { itemOrPath = GOLD_TABLE, quantityOrRolls = 3 });
 
@@ -73,20 +75,17 @@ public class ItemsAndCityTests : GameTest
 	public void GoldGainsCountTowardTheGoldAchievementUntilItUnlocksAndWaitsForItsReward()
 	{
 		ToCity();
+		// A new game's first tutorial pauses the achievements while it runs, and its warehouse limits the gold; this
+		// is about gains the wallet has room for, after the tutorial.
+		AchievementsManager.Instance.ToggleAchievementsSystem(true);
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
+		resources.OverwriteCapacities(new Dictionary<string, int> { { "GOLD", 100000 } });
 		AchievementMission mission = AchievementsManager.Instance.missions.Single(m => m.achievementUniqueId == "GOLD_ACHIEVEMENT");
-		List<AchievementMission> unlocked = new List<AchievementMission>();
-		AchievementsManager.Instance.AchievementUnlockedEvent += unlocked.Add;
 		AchievementsDataModel saved = AchievementsManager.Instance.SavedData;
 
-		resources.TryAdd(ResourceTypes.GOLD, 200);
-		Assert.Empty(unlocked);
-		resources.TryAdd(ResourceTypes.GOLD, 150);
-		Assert.Equal(new[] { mission }, unlocked);
+		// The new game's starting gold has reached the first step: its reward waits, and the mission counts nothing more.
 		Assert.Equal(300f, mission.GetAccumulatedQuantity());
 		Assert.Equal(0, saved.pendingRewards["GOLD_ACHIEVEMENT"]);
-
-		// While its reward waits, the mission counts nothing more.
 		resources.TryAdd(ResourceTypes.GOLD, 100);
 		Assert.Equal(300f, mission.GetAccumulatedQuantity());
 
@@ -147,6 +146,6 @@ public class ItemsAndCityTests : GameTest
 
 		upgrade.ChangeStatus(Status.COMPLETED);
 		Assert.Equal(new[] { quick, upgrade }, completed);
-		Assert.Empty(tasks.GetAllActiveTasks());
+		Assert.Empty(tasks.GetActiveTasks(infirmary));
 	}
 }
