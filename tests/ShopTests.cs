@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DeltaDNA;
 using GameSparks.Api.Responses;
-using System.Reflection;
 using GameSparks.Server;
 using UnityEngine;
 using Xunit;
@@ -18,7 +17,7 @@ public class ShopTests : GameTest
 	public ShopTests()
 	{
 		GameSparksServer.Instance = new GameSparksServer();
-		Boot();
+		SocialTests.CityAfterTheFirstTutorial();
 	}
 
 	[Fact]
@@ -51,7 +50,7 @@ public class ShopTests : GameTest
 			{ "eventParams", new Dictionary<string, object> { { "responseEngagementName", "weekendSale" } } }
 		});
 		EngineLoop.Reset();
-		Boot();
+		SocialTests.Boot();
 		GameOffersButton button = CityHud.Instance.specialOfferButton;
 		EngineLoop.RunUntil(() => button.gameObject.activeSelf, 30);
 		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
@@ -69,18 +68,6 @@ public class ShopTests : GameTest
 		Assert.Empty(GameFSM.gameData.pendingRewardsFromGifts);
 		Assert.DoesNotContain("weekendSale", GameFSM.gameData.specialOffersCampaingsIdConsumed);
 		Assert.True(button.gameObject.activeSelf);
-	}
-
-	/// <summary>Boots to the city, as a new process does (the game's static click delay, window stack and store
-	/// connection start afresh).</summary>
-	static void Boot()
-	{
-		typeof(ShopManager).GetField("unityStoreController", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		typeof(ShopManager).GetField("unityStoreExtensionProvider", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		GFFUIFloat.NextClick = 0f;
-		GFFWindow.Reset();
-		int frames;
-		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
 
 	[Fact]
@@ -126,9 +113,6 @@ public class ShopTests : GameTest
 	/// <summary>A player's tap on a shown, usable button.</summary>
 	static void Tap(RebornButton _button)
 	{
-		EngineLoop.RunUntil(() => Time.unscaledTime >= GFFUIFloat.NextClick, 30);
-		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
-		Assert.True(_button.interactable, _button.name + " is not usable");
-		_button.Button.onClick.Invoke();
+		SocialTests.Tap(_button);
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GameSparks.Api.Responses;
 using GameSparks.Server;
 using Helpshift;
@@ -24,8 +25,10 @@ public class SocialTests : GameTest
 	[Fact]
 	public void GoldCollectedCompletesTheGoldAchievementWhoseRewardTheWindowGivesOnce()
 	{
-		Boot();
+		CityAfterTheFirstTutorial();
 		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		// Gold spent leaves the warehouse room for what is collected and for the reward.
+		wallet.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
 		wallet.TryAdd(ResourceTypes.GOLD, 300);
 		int gold = wallet.GetResource(ResourceTypes.GOLD);
 
@@ -47,7 +50,7 @@ public class SocialTests : GameTest
 	[Fact]
 	public void SoundMusicQualityAndLanguageSetInTheOptionWindowAreAppliedAndKeptAfterAReload()
 	{
-		Boot();
+		CityAfterTheFirstTutorial();
 		GFFOptionWindow window = CityHud.Instance.optionWindow;
 		window.Open();
 		Tap(window.musicToggle.btn);
@@ -195,7 +198,7 @@ public class SocialTests : GameTest
 		Assert.Equal("Brutus", CityHud.Instance.userName.text);
 	}
 
-	[Fact(Skip = "Waits on the city's building buttons and object renderer (p17), which the pending gifts window closes and renders its chest with")]
+	[Fact]
 	public void AGiftAndAnAutogiftPostedToThePlayerReachTheMessagesWindowAndTheGiftClaimedAddsItsRewards()
 	{
 		Boot();
@@ -224,7 +227,7 @@ public class SocialTests : GameTest
 		PendingRewardsWindow gifts = CityHud.Instance.pendingGiftRewardsWindow;
 		EngineLoop.RunUntil(() => gifts.IsOpened, 30);
 		Assert.True(gifts.IsOpened);
-		Assert.False(entry.openGiftButton.interactable);
+		Assert.True(Assert.Single(OnlineMessagesController.Instance.Messages).actionPerformed);
 
 		// The chest opens on a tap and shows the gift's rewards; the claim adds them.
 		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
@@ -236,14 +239,50 @@ public class SocialTests : GameTest
 		Assert.False(gifts.IsOpened);
 	}
 
-	/// <summary>Boots to the city, as a new process does (the game's static click delay and window stack start
-	/// afresh).</summary>
-	static void Boot()
+	/// <summary>Boots to the city, as a new process does (the game's static click delay, window stack and store
+	/// connection start afresh).</summary>
+	internal static void Boot()
 	{
 		GFFUIFloat.NextClick = 0f;
 		GFFWindow.Reset();
+		foreach (string store in new[] { "unityStoreController", "unityStoreExtensionProvider" })
+		{
+			typeof(ShopManager).GetField(store, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+	}
+
+	/// <summary>Boots a new game and plays its first tutorial through as the city's tests do (the name kept, the
+	/// residence built), then says no to the notifications question that follows.</summary>
+	internal static void CityAfterTheFirstTutorial()
+	{
+		Boot();
+		NextDialog();
+		NextDialog();
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
+		Input.EndTap();
+		EngineLoop.Step();
+		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
+		GameFSM.liveData.serverTimeSet = true;
+		GameFSM.liveData.authenticateUTC = TimeManager.Instance.GetServerTime().AddMinutes(11);
+		TimeManager.Instance.Initialize();
+		EngineLoop.RunUntil(() => false, 31);
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		CityManager.Instance.UnselectBuilding();
+		EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
+		Tap(CityHud.Instance.yesNoWindow.noButton);
+	}
+
+	/// <summary>Waits for the tutorial's dialog and taps its next button.</summary>
+	static void NextDialog()
+	{
+		EngineLoop.Step();
+		Tap(TutorialPanel.Instance.nextButton);
 	}
 
 	/// <summary>The game is closed and opened again on the same data.</summary>
@@ -297,7 +336,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>A player's tap on a shown, usable button.</summary>
-	static void Tap(RebornButton _button)
+	internal static void Tap(RebornButton _button)
 	{
 		EngineLoop.RunUntil(() => Time.unscaledTime >= GFFUIFloat.NextClick, 30);
 		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
