@@ -172,7 +172,8 @@ public class SocialTests : GameTest
 	[Fact(Skip = "Waits on the spectator HUD's views in the city HUD prefab (xpBar, userName, fame, prestige: SpectatorHud.Init reads them; the change is in the p21 report)")]
 	public void FromARankingRowAnotherPlayersCityOpensAsASpectatorAndGoingHomeReturnsToThePlayersOwnCity()
 	{
-		Boot();
+		// Past the first tutorial, the game is saved and uploaded.
+		CityAfterTheFirstTutorial();
 		string visited = PostFameOnNewDevice("device-A", "Aurelia", 500);
 		PostFameOnNewDevice("device-B", "Brutus", 300);
 
