@@ -1,0 +1,347 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GameSparks.Api.Responses;
+using GameSparks.Server;
+using Helpshift;
+using Prime31;
+using Reborn.TaskManaging;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The social and meta jobs from the booted city (Program.Run), through the HUD's windows as a player taps them:
+/// the achievement window's claim.
+/// </summary>
+public class SocialTests : GameTest
+{
+	public SocialTests()
+	{
+		GameSparksServer.Instance = new GameSparksServer();
+	}
+
+	[Fact]
+	public void GoldCollectedCompletesTheGoldAchievementWhoseRewardTheWindowGivesOnce()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		// Gold spent leaves the warehouse room for what is collected and for the reward.
+		wallet.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
+		wallet.TryAdd(ResourceTypes.GOLD, 300);
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+
+		GFFAchievementWindow window = CityHud.Instance.achievementWindow;
+		window.Open();
+		GFFAchievementInfo row = window.GetComponentsInChildren<GFFAchievementInfo>().Single(_row => _row.myMission.achievementUniqueId == "GOLD_ACHIEVEMENT");
+		Assert.Equal(GFFAchievementInfo.States.complete, row.states);
+		Assert.Equal("50", row.revenue.text);
+		RebornButton claim = row.btnReclaim;
+		Tap(claim);
+		Assert.Equal(gold + 50, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(GFFAchievementInfo.States.incomplete, row.states);
+		Assert.False(claim.gameObject.activeInHierarchy);
+		claim.Button.onClick.Invoke();
+		Assert.Equal(gold + 50, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(1, row.myMission.GetCurrentDifficulty());
+	}
+
+	[Fact]
+	public void SoundMusicQualityAndLanguageSetInTheOptionWindowAreAppliedAndKeptAfterAReload()
+	{
+		CityAfterTheFirstTutorial();
+		GFFOptionWindow window = CityHud.Instance.optionWindow;
+		window.Open();
+		Tap(window.musicToggle.btn);
+		Tap(window.fxToggle.btn);
+		Assert.Equal(0f, SoundManager.Instance.GetMusicVolume());
+		Tap(window.graphicsButton);
+		window.shadowQuality.value = 2;
+		window.resolutionMultiplier.value = 2;
+		window.multipleFighters.isOn = true;
+		Assert.Equal(RebornLocalization.Get("SHADOW_QUALITY_HIGH"), window.shadowQualityLabel.text);
+		Tap(window.languageButton);
+		Assert.Equal("FR", LocalizationManager.getInstance().getLanguageLoaded());
+		Assert.Equal("Français", window.languageLabel.text);
+		Tap(window.closeButton);
+		Assert.Equal(4, QualitySettings.GetQualityLevel());
+		Assert.Equal(10, QualitySettingsConfigurator.Instance.MaxNumberOfFightersInCity);
+
+		Reboot();
+		Assert.False(GameFSM.userSaveGame.music);
+		Assert.False(GameFSM.userSaveGame.fx);
+		Assert.Equal(0f, SoundManager.Instance.GetMusicVolume());
+		Assert.Equal("FR", LocalizationManager.getInstance().getLanguageLoaded());
+		Assert.Equal(10, QualitySettingsConfigurator.Instance.MaxNumberOfFightersInCity);
+		window = CityHud.Instance.optionWindow;
+		window.Open();
+		Assert.False(window.musicToggle.isOn);
+		Assert.Equal(2f, window.shadowQuality.value);
+		Assert.Equal("Hautes", window.shadowQualityLabel.text);
+	}
+
+	[Fact]
+	public void NotificationsSwitchedOnInTheOptionsAreScheduledWhenTheGameGoesToTheBackgroundAndClearedOnReturn()
+	{
+		Boot();
+		Building infirmary = CityManager.Instance.InstantiateBuilding(Resources.Load<Building>("Buildings/Logic/Infirmary"), Vector3.zero);
+		infirmary.ManuallyInitializeBuilding("Infirmary");
+		CityManager.Instance.AddBuilding(infirmary, false);
+		TaskManager<TaskTypes>.Instance.CreateTask(infirmary, 600, TaskTypes.UPGRADE, false);
+		GFFOptionWindow window = CityHud.Instance.optionWindow;
+		window.Open();
+		Tap(window.notificationsButton);
+		Assert.False(window.notificationsToggle.isOn);
+		window.notificationsToggle.isOn = true;
+		Assert.True(GameFSM.userSaveGame.localNotifications);
+
+		EngineLoop.Pause(true);
+		string[] scheduled = GameFSM.userSaveGame.androidNotificationsId.Select(_id => EtceteraAndroid.Scheduled[_id].title).ToArray();
+		Assert.Contains(RebornLocalization.Get("BUILDING_UPGRADE_NOTIFICATION", RebornLocalization.Get(infirmary.nameKey)), scheduled);
+		Assert.Contains(RebornLocalization.Get("TOURNAMENT_ENDED_BODY"), scheduled);
+		int[] ids = GameFSM.userSaveGame.androidNotificationsId.ToArray();
+
+		// Back in the game: they are cleared, and the game starts again to the city.
+		EngineLoop.Pause(false);
+		Assert.Empty(GameFSM.userSaveGame.androidNotificationsId);
+		Assert.DoesNotContain(EtceteraAndroid.Scheduled.Keys, ids.Contains);
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+	}
+
+	[Fact]
+	public void TheHelpButtonsOpenTheSupportDeskAndTheRateWindowSendsThePlayerToTheStoreOnce()
+	{
+		Boot();
+		HelpshiftSdk support = HelpshiftSdk.getInstance();
+		GFFOptionWindow options = CityHud.Instance.optionWindow;
+		options.Open();
+		Tap(options.helpButton);
+		Assert.Equal("faqs", support.Shown);
+		Tap(options.termsAndConditions);
+		Assert.Equal("section:55", support.Shown);
+		Tap(options.closeButton);
+		// The HUD's feedback button.
+		CityHud.Instance.WriteYourOpinionClick(null);
+		Assert.Equal("conversation", support.Shown);
+
+		RateWindow rate = CityHud.Instance.rateWindow;
+		CityHud.Instance.OpenRateWindow();
+		Assert.Equal(1, GameFSM.userSaveGame.timesRateWindowHasBeenShowed);
+		Tap(rate.rateBtn);
+		Assert.StartsWith("https://play.google.com/store/apps/details?id=", Application.openedURL);
+		Assert.True(GameFSM.userSaveGame.rateThisApp);
+		Assert.False(rate.IsOpened);
+		Assert.False(rate.CanShow());
+	}
+
+	[Fact]
+	public void TheOptionWindowsFacebookButtonLogsInAndShowsTheFailureOfTheNeverLoggedInStandIn()
+	{
+		Boot();
+		GFFOptionWindow window = CityHud.Instance.optionWindow;
+		window.Open();
+		Tap(window.fbButton);
+		// The login's answer reaches the button: it is usable again, the window stays open and no login is kept.
+		EngineLoop.RunUntil(() => window.fbButton.interactable, 30);
+		Assert.True(window.fbButton.interactable);
+		Assert.Equal(RebornLocalization.Get("SETTINGS_LOGIN"), window.facebookText.GetComponent<Text>().text);
+		Assert.True(window.IsOpened);
+		Assert.False(GameFSM.userSaveGame.autoLoginFacebook);
+	}
+
+	[Fact]
+	public void TheRankingWindowListsThePlayersTheServerRanksWithThePlayersOwnRow()
+	{
+		Boot();
+		string first = PostFameOnNewDevice("device-A", "Aurelia", 500);
+		string me = PostFameOnNewDevice("device-B", "Brutus", 300);
+
+		GFFRankingWindow window = CityHud.Instance.rankingWindow;
+		window.Open(MultiplayerEventsController.Instance.GetAllLocalEvents().OfType<LeagueEvent>().Single());
+		EngineLoop.RunUntil(() => window.GetComponentsInChildren<GFFRankingRow>().Length >= 2, 30);
+		GFFRankingRow[] rows = window.GetComponentsInChildren<GFFRankingRow>();
+		Assert.Equal(new[] { first, me }, rows.Select(_row => _row.userID).Take(2));
+		Assert.Equal(new[] { "1.", "2." }, rows.Select(_row => _row.rankPosTxt.text).Take(2));
+		Assert.Equal("500", rows[0].fameTxt.text);
+		Assert.Equal(rows[1].colorActiveUser, rows[1].GetComponent<Image>().color);
+		Assert.NotEqual(rows[0].colorActiveUser, rows[0].GetComponent<Image>().color);
+	}
+
+	[Fact(Skip = "Waits on the spectator HUD's views in the city HUD prefab (xpBar, userName, fame, prestige: SpectatorHud.Init reads them; the change is in the p21 report)")]
+	public void FromARankingRowAnotherPlayersCityOpensAsASpectatorAndGoingHomeReturnsToThePlayersOwnCity()
+	{
+		// Past the first tutorial, the game is saved and uploaded.
+		CityAfterTheFirstTutorial();
+		string visited = PostFameOnNewDevice("device-A", "Aurelia", 500);
+		PostFameOnNewDevice("device-B", "Brutus", 300);
+
+		GFFRankingWindow window = CityHud.Instance.rankingWindow;
+		window.Open(MultiplayerEventsController.Instance.GetAllLocalEvents().OfType<LeagueEvent>().Single());
+		EngineLoop.RunUntil(() => window.GetComponentsInChildren<GFFRankingRow>().Length >= 2, 30);
+		GFFRankingRow row = window.GetComponentsInChildren<GFFRankingRow>().Single(_row => _row.userID == visited);
+		Tap(row.rowBtn);
+		Tap(row.optionsTooltip.visitCity);
+		int frames;
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		Assert.True(GameFSM.Instance.isSpectator);
+		SpectatorHud spectator = CityHud.Instance.spectatorHud.GetComponent<SpectatorHud>();
+		Assert.True(spectator.gameObject.activeInHierarchy);
+		Assert.Equal("Aurelia", spectator.userName.text);
+		Assert.False(CityHud.Instance.hud.activeSelf);
+
+		Tap(spectator.goBackButton);
+		Assert.True(Program.RunUntilInCity(Program.DefaultFrameLimit, out frames));
+		Assert.False(GameFSM.Instance.isSpectator);
+		Assert.False(CityHud.Instance.spectatorHud.activeSelf);
+		Assert.True(CityHud.Instance.hud.activeSelf);
+		Assert.Equal("Brutus", CityHud.Instance.userName.text);
+	}
+
+	[Fact]
+	public void AGiftAndAnAutogiftPostedToThePlayerReachTheMessagesWindowAndTheGiftClaimedAddsItsRewards()
+	{
+		Boot();
+		string me = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		// The operators send the player a gift to open from the inbox and an autogift.
+		AsOperator(() =>
+		{
+			OnlineGiftMessageSO.GiftContent gift = new OnlineGiftMessageSO.GiftContent { chestReward = new ChestReward.ChestRewardInfo() };
+			gift.concreteGifts.Add(new GiftManager.Gift("ResourceGift", "Hard Reward", 50));
+			Send(new OnlineMessage { messageType = OnlineMessageType.TYPE_GIFT, messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL, targetPlayerIds = me, titleKey = "GIFT_TITLE", descriptionKey = "GIFT_DESCRIPTION", body = GFFSerializator<OnlineGiftMessageSO.GiftContent>.Serialize(gift) });
+			Send(new OnlineMessage { messageType = OnlineMessageType.TYPE_AUTOGIFT, messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL, targetPlayerIds = me, titleKey = "AUTOGIFT_TITLE", descriptionKey = "GIFT_DESCRIPTION",
+				body = GFFSerializator<List<GiftManager.Gift>>.Serialize(new List<GiftManager.Gift> { new GiftManager.Gift("ResourceGift", "Gold Reward", 120) }) });
+		});
+		Reboot();
+		OnlineMessagesController.Instance.ForceCheckForNewOnlineMessages();
+		EngineLoop.RunUntil(() => GameFSM.gameData.pendingRewardsFromGifts.Count > 0, 30);
+		RewardsRegistry.SaveableRegistry autogift = Assert.Single(GameFSM.gameData.pendingRewardsFromGifts);
+		Assert.Equal("AUTOGIFT_TITLE", autogift.msg);
+
+		CityHud.Instance.OpenOnlineMessagesWindow();
+		OnlineMessagesAndSocialWindow inbox = CityHud.Instance.onlineMessageAndSocialWindow;
+		OnlineMessageGift entry = Assert.IsType<OnlineMessageGift>(Assert.Single(inbox.GetComponentsInChildren<OnlineMessageAbstract>()));
+		Assert.Equal(RebornLocalization.Get("GIFT_TITLE"), entry.titleLabel.text);
+		Tap(entry.showAndHideButton);
+		Tap(entry.openGiftButton);
+		PendingRewardsWindow gifts = CityHud.Instance.pendingGiftRewardsWindow;
+		EngineLoop.RunUntil(() => gifts.IsOpened, 30);
+		Assert.True(gifts.IsOpened);
+		Assert.True(Assert.Single(OnlineMessagesController.Instance.Messages).actionPerformed);
+
+		// The chest opens on a tap and shows the gift's rewards; the claim adds them.
+		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+		Tap(gifts.areaToClickAndOpenChest);
+		ChestRewardsWindow rewards = null;
+		EngineLoop.RunUntil(() => (rewards = gifts.GetComponentInChildren<ChestRewardsWindow>()) != null, 60);
+		Tap(rewards.claimBtn);
+		Assert.Equal(hardCoins + 50, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
+		Assert.False(gifts.IsOpened);
+	}
+
+	/// <summary>Boots to the city, as a new process does (the game's static click delay, window stack and store
+	/// connection start afresh).</summary>
+	internal static void Boot()
+	{
+		GFFUIFloat.NextClick = 0f;
+		GFFWindow.Reset();
+		foreach (string store in new[] { "unityStoreController", "unityStoreExtensionProvider" })
+		{
+			typeof(ShopManager).GetField(store, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+	}
+
+	/// <summary>Boots a new game and plays its first tutorial through as the city's tests do (the name kept, the
+	/// residence built), then says no to the notifications question that follows.</summary>
+	internal static void CityAfterTheFirstTutorial()
+	{
+		Boot();
+		NextDialog();
+		NextDialog();
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
+		Input.EndTap();
+		EngineLoop.Step();
+		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
+		GameFSM.liveData.serverTimeSet = true;
+		GameFSM.liveData.authenticateUTC = TimeManager.Instance.GetServerTime().AddMinutes(11);
+		TimeManager.Instance.Initialize();
+		EngineLoop.RunUntil(() => false, 31);
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		CityManager.Instance.UnselectBuilding();
+		EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
+		Tap(CityHud.Instance.yesNoWindow.noButton);
+	}
+
+	/// <summary>Waits for the tutorial's dialog and taps its next button.</summary>
+	static void NextDialog()
+	{
+		EngineLoop.Step();
+		Tap(TutorialPanel.Instance.nextButton);
+	}
+
+	/// <summary>The game is closed and opened again on the same data.</summary>
+	static void Reboot()
+	{
+		EngineLoop.Reset();
+		Boot();
+	}
+
+	/// <summary>The game is played on another device (a new player there, given a name), whose fame reaches the
+	/// rankings and whose save is uploaded; gives the player's id.</summary>
+	static string PostFameOnNewDevice(string _deviceId, string _name, int _fame)
+	{
+		GameFSM.gameData.SetNewUniqueDeviceId(_deviceId);
+		SaveGameManager.Instance.ForceLocalSave();
+		Reboot();
+		GameFSM.userSaveGame.GetUserInfo().SetUserName(_name);
+		bool? posted = null;
+		GFFOnlineManager.Instance.PostFameAndPower(_fame, _fame / 10, _ok => posted = _ok);
+		EngineLoop.RunUntil(() => posted != null, 30);
+		SaveGameManager.Instance.SaveGameAndUpload("test");
+		EngineLoop.RunUntil(() => !SaveGameManager.Instance.IsSaving && !SaveGameManager.Instance.IsUploading, 300);
+		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+	}
+
+	/// <summary>The operators' session on the game's connection (an admin account the server's setting names).</summary>
+	static void AsOperator(Action _work)
+	{
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "ops:secret");
+		try
+		{
+			bool? admin = null;
+			GFFOnlineManager.Instance.AuthenticateAsAdmin("ops", "secret", _response => admin = !_response.HasErrors);
+			EngineLoop.RunUntil(() => admin != null, 30);
+			Assert.True(admin);
+			_work();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
+		}
+	}
+
+	/// <summary>An online message sent through the game's own call.</summary>
+	static void Send(OnlineMessage _message)
+	{
+		LogEventResponse sent = null;
+		GFFOnlineManager.Instance.SendOnlineMessage(_message, _response => sent = _response);
+		EngineLoop.RunUntil(() => sent != null, 30);
+		Assert.False(sent.HasErrors);
+	}
+
+	/// <summary>A player's tap on a shown, usable button.</summary>
+	internal static void Tap(RebornButton _button)
+	{
+		EngineLoop.RunUntil(() => Time.unscaledTime >= GFFUIFloat.NextClick, 30);
+		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
+		Assert.True(_button.interactable, _button.name + " is not usable");
+		_button.Button.onClick.Invoke();
+	}
+}
