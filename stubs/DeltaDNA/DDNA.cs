@@ -1,6 +1,9 @@
 // Stand-in for the DeltaDNA analytics SDK (DeltaDNA): the SDK object lives on its own GameObject kept across scene loads.
 // No analytics server is reached: recorded events are dropped, and an engagement request answers on the next frame
-// with an empty response (no "parameters"), so the game falls back to its defaults.
+// with the campaign an operator set up for its decision point (SetCampaign: its "parameters" and "eventParams"), or, as
+// with none, an empty response (no "parameters"), so the game falls back to its defaults. Campaigns are kept for the
+// process, as the analytics platform keeps them across the game's sessions; nothing sets one but an operator's (a
+// test's) own call.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -44,19 +47,37 @@ namespace DeltaDNA
 
 	public class DDNA : Singleton<DDNA>
 	{
-		readonly List<Action<Dictionary<string, object>>> pending = new List<Action<Dictionary<string, object>>>();
+		static readonly Dictionary<string, Dictionary<string, object>> campaigns = new Dictionary<string, Dictionary<string, object>>();
+		readonly List<KeyValuePair<string, Action<Dictionary<string, object>>>> pending = new List<KeyValuePair<string, Action<Dictionary<string, object>>>>();
+
+		/// <summary>Stand-in only: an operator's campaign on a decision point, answered to every engagement asking it
+		/// (null parameters end it).</summary>
+		public static void SetCampaign(string decisionPoint, Dictionary<string, object> parameters, Dictionary<string, object> eventParams)
+		{
+			if (parameters == null)
+			{
+				campaigns.Remove(decisionPoint);
+				return;
+			}
+			Dictionary<string, object> response = new Dictionary<string, object> { { "parameters", parameters } };
+			if (eventParams != null)
+			{
+				response["eventParams"] = eventParams;
+			}
+			campaigns[decisionPoint] = response;
+		}
 
 		/// <summary>Accepted and dropped: no analytics server is reached.</summary>
 		public void RecordEvent(string eventName, Dictionary<string, object> eventParams)
 		{
 		}
 
-		/// <summary>Answers on the next frame with an empty response.</summary>
+		/// <summary>Answers on the next frame with the decision point's campaign, or an empty response.</summary>
 		public void RequestEngagement(Engagement engagement, Action<Dictionary<string, object>> callback)
 		{
 			if (callback != null)
 			{
-				pending.Add(callback);
+				pending.Add(new KeyValuePair<string, Action<Dictionary<string, object>>>(engagement.DecisionPoint, callback));
 			}
 		}
 
@@ -66,11 +87,12 @@ namespace DeltaDNA
 			{
 				return;
 			}
-			List<Action<Dictionary<string, object>>> due = new List<Action<Dictionary<string, object>>>(pending);
+			List<KeyValuePair<string, Action<Dictionary<string, object>>>> due = new List<KeyValuePair<string, Action<Dictionary<string, object>>>>(pending);
 			pending.Clear();
-			foreach (Action<Dictionary<string, object>> callback in due)
+			foreach (KeyValuePair<string, Action<Dictionary<string, object>>> request in due)
 			{
-				callback(new Dictionary<string, object>());
+				Dictionary<string, object> campaign;
+				request.Value(campaigns.TryGetValue(request.Key ?? string.Empty, out campaign) ? new Dictionary<string, object>(campaign) : new Dictionary<string, object>());
 			}
 		}
 	}
