@@ -1,11 +1,14 @@
 // Stand-in for the Unity engine's legacy Animation component and its clips (UnityEngine): Animation,
-// AnimationState, AnimationClip and AnimationEvent keep their clips, speeds and events; nothing plays.
+// AnimationState, AnimationClip and AnimationEvent keep their clips, speeds and events; nothing plays. An Animation
+// holds the clips its data lists ("m_Animations", as the engine serialises them) besides its default clip.
 using System.Collections.Generic;
 namespace UnityEngine
 {
 	public class Animation : Behaviour
 	{
 		private readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
+		[SerializeField]
+		private AnimationClip[] m_Animations = new AnimationClip[0];
 
 		/// The default clip, played by Play().
 		public AnimationClip clip { get; set; }
@@ -26,10 +29,15 @@ namespace UnityEngine
 			}
 		}
 
-		/// The clip of that name among the clips this component holds: the default clip only.
+		/// The clip of that name among the clips this component holds: the default clip and the listed ones.
 		public AnimationClip GetClip(string name)
 		{
-			return clip != null && clip.name == name ? clip : null;
+			if (clip != null && clip.name == name)
+				return clip;
+			foreach (AnimationClip listed in m_Animations)
+				if (listed != null && listed.name == name)
+					return listed;
+			return null;
 		}
 
 		public bool Play()
