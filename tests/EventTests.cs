@@ -28,6 +28,8 @@ public class EventTests : GameTest
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
 		resources.TryAdd(ResourceTypes.TOKEN_CHALLENGE_GOLD, 4);
+		// Room in the warehouse for the gold the chest may hold.
+		resources.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
 		int gold = resources.GetResource(ResourceTypes.GOLD);
 		int coins = resources.GetResource(ResourceTypes.HARD_COIN);
 
@@ -43,18 +45,141 @@ public class EventTests : GameTest
 		Assert.Equal(4, resources.GetResource(ResourceTypes.TOKEN_CHALLENGE_GOLD));
 		Assert.False(hud.merchantRewardsWindow.IsOpened);
 		Assert.Empty(GameFSM.gameData.pendingRewards);
+		Assert.True(hud.buyHardWindow.IsOpened);
+		hud.buyHardWindow.closeButton.Button.onClick.Invoke();
+		Assert.True(hud.merchantPreviewWindow.gameObject.activeSelf);
 
 		resources.TryAdd(ResourceTypes.TOKEN_CHALLENGE_GOLD, 1);
 		hud.merchantPreviewWindow.buyButton.buyButton.Button.onClick.Invoke();
 		Assert.Equal(0, resources.GetResource(ResourceTypes.TOKEN_CHALLENGE_GOLD));
 		Assert.True(hud.merchantRewardsWindow.IsOpened);
+
+		// What the generator drew waits as the player's pending reward until the chest's window gives it: a tap opens
+		// the chest, each tap shows the next reward, then all show with the claim button.
+		RewardsRegistry drawn = GameFSM.gameData.pendingRewards.Single().LoadRegistry();
+		int drawnGold = Quantity(drawn, ResourceTypes.GOLD);
+		Assert.InRange(drawnGold, 100, 400);
+		Assert.Equal(5, Quantity(drawn, ResourceTypes.HARD_COIN));
+		Assert.Equal(2, ClaimChest(hud.merchantRewardsWindow));
+		Assert.Equal(gold + drawnGold, resources.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(coins + 5, resources.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Empty(GameFSM.gameData.pendingRewards);
+		Assert.False(hud.merchantRewardsWindow.IsOpened);
 	}
 
 	[Fact]
 	public void ASpinPlayedInTheSpinWindowEndsInARewardOrALossAsTheMinigameDecides()
 	{
 		BootWithLiveEvent(HalloweenEvent, HalloweenCarnival);
-		Assert.True(LiveEventManager.Instance.currentEvent.ThereIsACanival());
+		GFFResourcesManager resources = GFFResourcesManager.Instance;
+		resources.TryAdd(ResourceTypes.HALLOWEEN_SPECIAL_TICKET, 2);
+		CityHud hud = CityHud.Instance;
+		SeasonEventSpinWindow window = hud.seasonEventSpinWindow;
+
+		// The carnival's spin in the city opens the spin window; the city waits in its minigame state.
+		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<SeasonEventSpin>());
+		hud.buildingSelectedButtons.specialButton.Button.onClick.Invoke();
+		Assert.True(window.IsOpened);
+		Assert.Same(CityManager.Instance.minigameState, CityManager.Instance.Fsm.GetCurrentState());
+		SpinMinigameFsm minigame = window.spinMinigameFsm;
+
+		// Spinning takes the two tickets; the host pulls the awning up on the first round's wheel.
+		window.startSpinButton.buyButton.Button.onClick.Invoke();
+		Assert.Equal(0, resources.GetResource(ResourceTypes.HALLOWEEN_SPECIAL_TICKET));
+		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() == minigame.idleState, 300);
+		Assert.Equal(minigame.idleState, minigame.fsm.GetCurrentState());
+		Assert.Equal(3, minigame.spinController.GetSpinPieces().Count);
+
+		// A swipe sets the wheel running; it slows down and stops on the slice that decides the round.
+		Input.Swipe(new Vector2(100, 300), new Vector2(400, 300), 5);
+		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() == minigame.runningState || minigame.fsm.GetCurrentState() == minigame.slowingDown, 30);
+		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() != minigame.slowingDown, 1000);
+		float stop = minigame.spinTransform.localEulerAngles.y;
+		SpinPiece landed = minigame.spinController.GetSpinPieces().Single(_piece => stop <= _piece.initRadialPos && stop > _piece.finalRadialPos);
+		Assert.Equal(landed.prize.isDead, window.retryButton.gameObject.activeSelf);
+		if (landed.prize.isDead)
+		{
+			// A loss: the prizes go unless the player pays to retry; giving up closes the window.
+			Assert.Empty(minigame.rewardsCollected);
+			window.finishButton.Button.onClick.Invoke();
+			window.miniGameYesNoWindow.yesButton.Button.onClick.Invoke();
+			Assert.False(window.IsOpened);
+			return;
+		}
+
+		// A reward: it joins the prizes, and the next round's wheel comes up (the special round's two slices).
+		RewardCollection prize = landed.rewardCollection;
+		Assert.Same(prize, minigame.rewardsCollected.Single());
+		EngineLoop.RunUntil(() => minigame.spinController.actualRound == 1 && minigame.fsm.GetCurrentState() == minigame.idleState, 600);
+		Assert.Equal(2, minigame.spinController.GetSpinPieces().Count);
+
+		// Collecting opens the prizes' chest and closes the minigame; the chest's window gives them.
+		resources.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
+		int before = resources.GetResource(((ResourceReward)prize.rewardType).resourceType);
+		EngineLoop.RunUntil(() => window.collectButton.interactable, 300);
+		window.collectButton.Button.onClick.Invoke();
+		Assert.False(window.IsOpened);
+		Assert.Same(CityManager.Instance.idleState, CityManager.Instance.Fsm.GetCurrentState());
+		Assert.True(hud.merchantRewardsWindow.IsOpened);
+		ClaimChest(hud.merchantRewardsWindow);
+		Assert.Equal(before + prize.quantity, resources.GetResource(((ResourceReward)prize.rewardType).resourceType));
+	}
+
+	/// <summary>Taps the rewards window's chest open and through its rewards, then claims them all; gives how many
+	/// cards it showed.</summary>
+	static int ClaimChest(MerchantRewardsWindow _window)
+	{
+		// The cards' window shows on the HUD's front canvas.
+		System.Func<ChestRewardsWindow> claimable = () => UnityEngine.Object.FindObjectsOfType<ChestRewardsWindow>().FirstOrDefault(_cards => _cards.claimBtn.gameObject.activeInHierarchy);
+		for (int taps = 0; taps < 10 && claimable() == null; taps++)
+		{
+			EngineLoop.RunUntil(() => _window.areaToClickAndOpenChest.gameObject.activeInHierarchy, 120);
+			_window.areaToClickAndOpenChest.Button.onClick.Invoke();
+			EngineLoop.RunUntil(() => false, 120);
+		}
+		ChestRewardsWindow cards = claimable();
+		int shown = cards.GetComponentsInChildren<ChestRewardInfo>().Length;
+		cards.claimBtn.Button.onClick.Invoke();
+		return shown;
+	}
+
+	/// <summary>How much of a resource a registry gives.</summary>
+	static int Quantity(RewardsRegistry _registry, ResourceTypes _resource)
+	{
+		return _registry.GetAllRewardsInOrder().Where(_reward => _reward.rewardType is ResourceReward && ((ResourceReward)_reward.rewardType).resourceType == _resource)
+			.Sum(_reward => _reward.quantity);
+	}
+
+	[Fact]
+	public void TheSeasonMerchantOpensTheCarnivalsChestForItsKeyAndRefusesWithoutOne()
+	{
+		BootWithLiveEvent(HalloweenEvent, HalloweenCarnival);
+		GFFResourcesManager resources = GFFResourcesManager.Instance;
+		CityHud hud = CityHud.Instance;
+		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<SeasonEventMerchant>());
+		hud.buildingSelectedButtons.specialButton.Button.onClick.Invoke();
+		SeasonEventMerchantWindow window = hud.seasonEventMerchantWindow;
+		Assert.True(window.IsOpened);
+		SeasonEventMerchantWindowChest special = window.chests.Single(_chest => _chest.type == SeasonEventMerchantWindowChest.ChestType.SPECIAL);
+
+		// No special key: an error, nothing opened; closing it shows the merchant again.
+		special.openButton.buyButton.Button.onClick.Invoke();
+		Assert.True(hud.errorInfoWindow.IsOpened);
+		Assert.Equal("Not enough to buy this chest.", hud.errorInfoWindow.msgLabel.text);
+		Assert.False(hud.merchantRewardsWindow.IsOpened);
+		hud.errorInfoWindow.closeButton.Button.onClick.Invoke();
+		Assert.True(window.gameObject.activeSelf);
+
+		// With the key, the chest opens with the carnival's special content: ten coins and gold.
+		resources.TryAdd(ResourceTypes.HALLOWEEN_SPECIAL_KEY, 1);
+		resources.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
+		int coins = resources.GetResource(ResourceTypes.HARD_COIN);
+		special.openButton.buyButton.Button.onClick.Invoke();
+		Assert.Equal(0, resources.GetResource(ResourceTypes.HALLOWEEN_SPECIAL_KEY));
+		Assert.False(window.IsOpened);
+		Assert.True(hud.merchantRewardsWindow.IsOpened);
+		ClaimChest(hud.merchantRewardsWindow);
+		Assert.Equal(coins + 10, resources.GetResource(ResourceTypes.HARD_COIN));
 	}
 
 	const string LiveEventsDecisionPoint = "LiveEvents";
@@ -71,7 +196,7 @@ public class EventTests : GameTest
 		""m_themeCityPrefabPath"": ""Season Events/Halloween/HalloweenCity"",
 		""m_smallChestPrefabPath"": ""Merchant/MerchantChest"", ""m_specialChestPrefabPath"": ""Merchant/MerchantChest"",
 		""m_spinConfiguratorPath"": ""Season Events/Halloween/SpinConfigurator"" }";
-	const string HalloweenEvent = @"{ ""m_titleKey"": ""HALLOWEEN_EVENT_TITLE"", ""m_descKey"": ""HALLOWEEN_EVENT_DESC"", ""m_tag"": ""halloween"",
+	const string HalloweenEvent = @"{ ""m_titleKey"": ""HALLOWEEN_EVENT_TITLE"", ""m_descKey"": ""HALLOWEEN_EVENT_DESC"", ""m_tag"": ""halloween"", ""m_imageUrl"": ""events/halloween.png"",
 		""m_rouletteId"": ""carnival-halloween"" }";
 
 	/// <summary>An operator posts the live event (and its carnival) to the server through the game's admin calls and names
