@@ -97,6 +97,7 @@ namespace UnityEngine
 			s_FixedAccumulator = 0f;
 			SceneManager.ResetScenes();
 			Time.ResetTime();
+			Input.ResetSwipe();
 			PlayerPrefs.Drop();
 			Resources.ClearCache();
 		}

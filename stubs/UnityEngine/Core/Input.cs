@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Input (UnityEngine) with Touch, TouchPhase, KeyCode and the location service: a
-// headless player has no touches, no keys or buttons down, the mouse at the origin and location services off.
+// headless player has no touches, no keys or buttons down, the mouse at the origin and location services off, unless a
+// test swipes the screen (Swipe): then one finger touches down, moves and lifts over the frames that follow.
 namespace UnityEngine
 {
 	public static class Input
@@ -8,13 +9,20 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
+		public static int touchCount { get { return touches.Length; } }
+		public static Touch[] touches
+		{
+			get
+			{
+				Touch touch;
+				return SwipeTouch(out touch) ? new[] { touch } : new Touch[0];
+			}
+		}
 		public static bool touchPressureSupported { get { return false; } }
 		public static bool simulateMouseWithTouches { get; set; } = true;
 		public static LocationService location { get { return s_Location; } }
 
-		public static Touch GetTouch(int index) { return default(Touch); }
+		public static Touch GetTouch(int index) { return index < touchCount ? touches[index] : default(Touch); }
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
@@ -23,6 +31,38 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) { return false; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static float GetAxis(string axisName) { return 0f; }
+
+		static Vector2 s_SwipeFrom, s_SwipeTo;
+		static int s_SwipeFrame = -1, s_SwipeSteps;
+
+		/// <summary>Stand-in only: a test's finger swipes the screen from one point to another: it touches down in the
+		/// next frame, moves there in equal steps over the given frames and lifts in the frame after.</summary>
+		public static void Swipe(Vector2 from, Vector2 to, int frames)
+		{
+			s_SwipeFrom = from;
+			s_SwipeTo = to;
+			s_SwipeSteps = Mathf.Max(1, frames);
+			s_SwipeFrame = Time.frameCount + 1;
+		}
+
+		internal static void ResetSwipe()
+		{
+			s_SwipeFrame = -1;
+		}
+
+		/// <summary>The swiping finger's touch in this frame, if it is on the screen.</summary>
+		static bool SwipeTouch(out Touch touch)
+		{
+			touch = default(Touch);
+			int step = Time.frameCount - s_SwipeFrame;
+			if (s_SwipeFrame < 0 || step < 0 || step > s_SwipeSteps + 1)
+				return false;
+			Vector2 delta = (s_SwipeTo - s_SwipeFrom) / s_SwipeSteps;
+			touch.position = s_SwipeFrom + delta * Mathf.Min(step, s_SwipeSteps);
+			touch.deltaPosition = step == 0 || step > s_SwipeSteps ? Vector2.zero : delta;
+			touch.phase = step == 0 ? TouchPhase.Began : step > s_SwipeSteps ? TouchPhase.Ended : TouchPhase.Moved;
+			return true;
+		}
 	}
 
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
