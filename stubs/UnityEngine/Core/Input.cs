@@ -1,13 +1,30 @@
 // Stand-in for the Unity engine's Input (UnityEngine) with Touch, TouchPhase, KeyCode and the location service: a
-// headless player has no touches, no keys or buttons down, the mouse at the origin and location services off, unless a
-// test swipes the screen (Swipe): then one finger touches down, moves and lifts over the frames that follow.
+// headless player has no touches, no keys down, location services off, and the mouse at the origin with its buttons up
+// unless a test taps the screen (Tap): the left button goes down at that point in the next frame and up in the one after;
+// no touches unless a test swipes the screen (Swipe): one finger touches down, moves and lifts over the frames that follow.
 namespace UnityEngine
 {
 	public static class Input
 	{
 		static readonly LocationService s_Location = new LocationService();
 
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		static Vector3 s_TapPosition;
+		static int s_TapFrame = -1;
+
+		/// <summary>Stand-in only: a test's tap on the screen at this point, seen by the next frame.</summary>
+		public static void Tap(Vector3 screenPosition)
+		{
+			s_TapPosition = screenPosition;
+			s_TapFrame = Time.frameCount + 1;
+		}
+
+		internal static void ResetTap()
+		{
+			s_TapFrame = -1;
+			s_SwipeFrame = -1;
+		}
+
+		public static Vector3 mousePosition { get { return s_TapFrame >= 0 ? s_TapPosition : Vector3.zero; } }
 		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
 		public static int touchCount { get { return touches.Length; } }
 		public static Touch[] touches
@@ -23,9 +40,9 @@ namespace UnityEngine
 		public static LocationService location { get { return s_Location; } }
 
 		public static Touch GetTouch(int index) { return index < touchCount ? touches[index] : default(Touch); }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetMouseButton(int button) { return button == 0 && Time.frameCount == s_TapFrame; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_TapFrame; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_TapFrame + 1; }
 		public static bool GetKey(KeyCode key) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKeyDown(string name) { return false; }
@@ -43,11 +60,6 @@ namespace UnityEngine
 			s_SwipeTo = to;
 			s_SwipeSteps = Mathf.Max(1, frames);
 			s_SwipeFrame = Time.frameCount + 1;
-		}
-
-		internal static void ResetSwipe()
-		{
-			s_SwipeFrame = -1;
 		}
 
 		/// <summary>The swiping finger's touch in this frame, if it is on the screen.</summary>
