@@ -23,7 +23,8 @@
 //   (e.g. CanvasGroup "alpha"). A field that holds an engine object (alone, in an array or list, or inside a nested
 //   class) names it as:
 //     { "$asset": "Folder/Name" }   another asset, loaded with Resources.Load(path, the field's type) (a material,
-//                                     a mesh or an audio clip, art that does not ship, is a blank one named so);
+//                                     a mesh, an audio clip or an animation clip, art that does not ship, is a blank
+//                                     one named so);
 //     { "$ref": "Child/Grandchild" } the GameObject at that path under this prefab's root ("" is the root), or its
 //                                     component of the field's type;
 //     null                           nothing.
@@ -344,6 +345,8 @@ namespace UnityEngine
 				return new Mesh { name = name };
 			if (type == typeof(AudioClip))
 				return new AudioClip { name = name };
+			if (type == typeof(AnimationClip))
+				return new AnimationClip { name = name };
 			return null;
 		}
 
