@@ -4,7 +4,9 @@ using System.Linq;
 using DeltaDNA;
 using GameSparks.Server;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
+using Zalrinix.Hexagons;
 
 /// <summary>
 /// The merchant, the season merchant with its spin and the single-player events, in the booted city, through the
@@ -13,6 +15,15 @@ using Xunit;
 public class EventTests : GameTest
 {
 	const string Operator = "operator", OperatorPassword = "secret";
+
+	/// <summary>Cells the player taps to place the two gladiators, far from the enemies' side.</summary>
+	static readonly HexCoord[] PlayerCells = { new HexCoord(0, -3), new HexCoord(1, -3) };
+
+	public EventTests()
+	{
+		// The windows' stack is static: a window an earlier test of this process left open would hide the next.
+		GFFWindow.Reset();
+	}
 
 	public override void Dispose()
 	{
@@ -182,6 +193,65 @@ public class EventTests : GameTest
 		Assert.Equal(coins + 10, resources.GetResource(ResourceTypes.HARD_COIN));
 	}
 
+	[Fact]
+	public void ASinglePlayerEventsStagePaidAndFoughtFromItsWindowAdvancesTheEvent()
+	{
+		BootWithLiveEvent(ArenaEvent, HalloweenCarnival, ArenaMatches);
+		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
+		for (int i = 0; i < 2; i++)
+		{
+			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
+		}
+		SerializableLiveEvent liveEvent = LiveEventManager.Instance.currentEvent;
+		Assert.True(liveEvent.ThereIsLiveMathesAndCanBePlayed());
+		LiveEventData data = GameFSM.gameData.GetLiveEventData(liveEvent.GetEventDataID());
+		Assert.Equal(-1, data.stageIndex);
+
+		// The event's city button opens its window, whose next button leads to the world map.
+		CityHud.Instance.singlePlayerEventInfoWindow.Open();
+		Assert.Equal("Arena week", CityHud.Instance.singlePlayerEventInfoWindow.title.text);
+		CityHud.Instance.singlePlayerEventInfoWindow.nextButton.Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
+		Assert.True(MapManager.Instance.IsIdle());
+
+		// The event stands on the map; its window offers the first stage's combat.
+		SinglePlayerEventMissionButton eventButton = MapManager.Instance.generateSinglePlayerEvents.SinglePlayersEventsButtonsCreated.Single();
+		EngineLoop.RunUntil(() => eventButton.gameObject.activeInHierarchy && MapManager.Instance.IsIdle(), 300);
+		eventButton.btn.Button.onClick.Invoke();
+		SinglePlayerEventWindow window = MapHud.Instance.singlePlayerEventWindow;
+		Assert.True(window.IsOpened);
+		EngineLoop.RunUntil(() => window.combatButton.gameObject.activeSelf, 60);
+		Assert.True(window.combatButton.gameObject.activeSelf);
+		window.combatButton.buyButton.Button.onClick.Invoke();
+
+		PlaceTeamAndStart();
+		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		Assert.True(CombatManager.Instance.MatchResults.IAmTheWinner());
+
+		// The won stage is the event's: its next stage is the second.
+		Assert.Equal(0, data.stageIndex);
+		Assert.Equal(1, liveEvent.GetChainedMatch().GetNextStageIndex(data.stageIndex, data.playerHqLevelWhenJoined));
+	}
+
+	/// <summary>Waits for the battle's placement, places each gladiator by tapping its card and then a cell, and
+	/// taps the HUD's button to start the combat.</summary>
+	static void PlaceTeamAndStart()
+	{
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		CombatFighterInfo[] cards = hud.placeFightersState.fightersScroll.ToArray();
+		for (int i = 0; i < cards.Length; i++)
+		{
+			cards[i].button.Button.onClick.Invoke();
+			EngineLoop.Step();
+			Input.Tap(Camera.main.WorldToScreenPoint(PlayerCells[i].Position3D()));
+			EngineLoop.RunUntil(() => CombatManager.Instance.GetFighters(true).Length == i + 1, 120);
+		}
+		EngineLoop.RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		hud.placeFightersState.toCombatButton.Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.combatState, 300);
+	}
+
 	const string LiveEventsDecisionPoint = "LiveEvents";
 	const string HalloweenCarnival = @"{
 		""m_windowItemsNameKey"": ""HALLOWEEN_ITEMS"", ""m_theme"": ""Halloween"",
@@ -196,12 +266,17 @@ public class EventTests : GameTest
 		""m_themeCityPrefabPath"": ""Season Events/Halloween/HalloweenCity"",
 		""m_smallChestPrefabPath"": ""Merchant/MerchantChest"", ""m_specialChestPrefabPath"": ""Merchant/MerchantChest"",
 		""m_spinConfiguratorPath"": ""Season Events/Halloween/SpinConfigurator"" }";
+	const string ArenaEvent = @"{ ""m_titleKey"": ""ARENA_EVENT_TITLE"", ""m_descKey"": ""ARENA_EVENT_DESC"", ""m_tag"": ""arena"", ""m_imageUrl"": ""events/arena.png"",
+		""m_liveMatchesType"": ""FIXED"", ""m_liveMatchesId"": ""matches-arena"" }";
+	const string ArenaMatches = @"{ ""m_chainedMatch"": { ""chainedType"": ""COMBAT"", ""basePower"": 100, ""stages"": [
+		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": true, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] },
+		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": true, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] } ] } }";
 	const string HalloweenEvent = @"{ ""m_titleKey"": ""HALLOWEEN_EVENT_TITLE"", ""m_descKey"": ""HALLOWEEN_EVENT_DESC"", ""m_tag"": ""halloween"", ""m_imageUrl"": ""events/halloween.png"",
 		""m_rouletteId"": ""carnival-halloween"" }";
 
 	/// <summary>An operator posts the live event (and its carnival) to the server through the game's admin calls and names
 	/// it in the analytics campaign the game asks at boot; then the player's game boots to the city.</summary>
-	static void BootWithLiveEvent(string _liveEvent, string _carnival)
+	static void BootWithLiveEvent(string _liveEvent, string _carnival, string _matches = null)
 	{
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, Operator + ":" + OperatorPassword);
 		int frames;
@@ -210,11 +285,15 @@ public class EventTests : GameTest
 		GFFOnlineManager.Instance.AuthenticateAsAdmin(Operator, OperatorPassword, _response => admin = !_response.HasErrors);
 		EngineLoop.RunUntil(() => admin != null, 60);
 		Assert.True(admin);
-		int posted = 0;
+		int posted = 0, posts = _matches != null ? 3 : 2;
 		GFFOnlineManager.Instance.SetCollectionEntry<SerializableCarnival>("liveEventsCarnival", _carnival, "carnival-halloween", _response => posted += _response.HasErrors ? 0 : 1);
 		GFFOnlineManager.Instance.SetCollectionEntry<SerializableLiveEvent>("liveEvents", _liveEvent, "live-halloween", _response => posted += _response.HasErrors ? 0 : 1);
-		EngineLoop.RunUntil(() => posted == 2, 60);
-		Assert.Equal(2, posted);
+		if (_matches != null)
+		{
+			GFFOnlineManager.Instance.SetCollectionEntry<SerializableLiveMatchesFixed>("liveEventsMatches", _matches, "matches-arena", _response => posted += _response.HasErrors ? 0 : 1);
+		}
+		EngineLoop.RunUntil(() => posted == posts, 60);
+		Assert.Equal(posts, posted);
 
 		// The event runs a week, ending in three days.
 		string end = DateTime.UtcNow.AddDays(3).ToString("yyyy-MM-dd HH:mm:ss");
