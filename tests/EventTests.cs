@@ -194,7 +194,7 @@ public class EventTests : GameTest
 	}
 
 	[Fact]
-	public void ASinglePlayerEventsStagePaidAndFoughtFromItsWindowAdvancesTheEvent()
+	public void ASinglePlayerEventsStageStartedFromItsWindowAndWonAdvancesTheEvent()
 	{
 		BootWithLiveEvent(ArenaEvent, HalloweenCarnival, ArenaMatches);
 		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
@@ -222,7 +222,10 @@ public class EventTests : GameTest
 		Assert.True(window.IsOpened);
 		EngineLoop.RunUntil(() => window.combatButton.gameObject.activeSelf, 60);
 		Assert.True(window.combatButton.gameObject.activeSelf);
+		// The window's button pays the stage's cost, which an event's match does not carry: nothing is taken.
+		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
 		window.combatButton.buyButton.Button.onClick.Invoke();
+		Assert.Equal(gold, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
 
 		PlaceTeamAndStart();
 		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
