@@ -201,6 +201,12 @@ public partial class GameFSM
 			}
 
 			RaiseSceneInitialized(UserInfo);
+
+			// The player's own city runs its tutorials; the first one places a new game's starting buildings.
+			if (CityManager.Instance != null && cityData == null)
+			{
+				Tutorial.Init();
+			}
 			myOwner.EndLoadingScreen();
 		}
 

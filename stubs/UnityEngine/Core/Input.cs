@@ -1,13 +1,16 @@
 // Stand-in for the Unity engine's Input (UnityEngine) with Touch, TouchPhase, KeyCode and the location service: a
 // headless player has no touches, no keys down, location services off, and the mouse at the origin with its buttons up
 // unless a test taps the screen (Tap): the left button goes down at that point in the next frame and up in the one after;
-// a key pressed by a caller (PressKey) goes down in the next frame and up in the one after the same way; no touches
-// unless a test swipes the screen (Swipe): one finger touches down, moves and lifts over the frames that follow.
+// a key pressed by a caller (PressKey) goes down in the next frame and up in the one after the same way. A tap a test
+// makes on a control ends with the finger lifted: EndTap makes GetMouseButtonUp(0) hold during the next frame, as the
+// engine reports it in the frame a tap ends. No touches unless a test swipes the screen (Swipe): one finger touches
+// down, moves and lifts over the frames that follow.
 namespace UnityEngine
 {
 	public static class Input
 	{
 		static readonly LocationService s_Location = new LocationService();
+		static int s_ButtonUpFrame = -1;
 
 		static Vector3 s_TapPosition;
 		static int s_TapFrame = -1;
@@ -33,6 +36,7 @@ namespace UnityEngine
 		{
 			s_TapFrame = -1;
 			s_KeyFrame = -1;
+			s_ButtonUpFrame = -1;
 			s_SwipeFrame = -1;
 		}
 
@@ -54,12 +58,15 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { return index < touchCount ? touches[index] : default(Touch); }
 		public static bool GetMouseButton(int button) { return button == 0 && Time.frameCount == s_TapFrame; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_TapFrame; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_TapFrame + 1; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && (Time.frameCount == s_TapFrame + 1 || Time.frameCount == s_ButtonUpFrame); }
 		public static bool GetKey(KeyCode key) { return key == s_Key && Time.frameCount == s_KeyFrame; }
 		public static bool GetKeyDown(KeyCode key) { return key == s_Key && Time.frameCount == s_KeyFrame; }
 		public static bool GetKeyDown(string name) { return false; }
 		public static bool GetKeyUp(KeyCode key) { return key == s_Key && Time.frameCount == s_KeyFrame + 1; }
 		public static float GetAxis(string axisName) { return 0f; }
+
+		/// <summary>Stand-in only: the finger that tapped lifts; the next frame sees the mouse button released.</summary>
+		public static void EndTap() { s_ButtonUpFrame = Time.frameCount + 1; }
 
 		static Vector2 s_SwipeFrom, s_SwipeTo;
 		static int s_SwipeFrame = -1, s_SwipeSteps;

@@ -1,0 +1,301 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameSparks.Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The PvP league (jobs 30-35) through the multiplayer events window of the city HUD (what the HUD's multiplayer
+/// button opens) and the windows it leads to, with players on devices of their own against the server stand-in.
+/// </summary>
+public class PvpTests : OnlinePlayersTest
+{
+	/// <summary>An operator's event on the events board (the collection the window reads the server's events from).</summary>
+	static void PostBoardEvent(string _id, Dictionary<string, object> _entry)
+	{
+		Dictionary<string, object> body = new Dictionary<string, object>
+		{
+			{ "eventType", "LeagueEvent" }, { "titleKey", "LEAGUE_EVENT_NAME" }, { "descriptionKey", "LEAGUE_EVENT_DESCRIPTION" },
+			{ "eventNameForMatchmaking", "MATCHMAKING_POWER_LB" }, { "eventNameForScores", "GENERAL_RANKING_LB" },
+			{ "eventNameForLocalScores", "GENERAL_RANKING_LB_LOCAL" },
+		};
+		foreach (KeyValuePair<string, object> field in _entry)
+		{
+			body[field.Key] = field.Value;
+		}
+		if (!GameSparksServer.Instance.Collections.ContainsKey("multiPlayerEventsBoard"))
+		{
+			GameSparksServer.Instance.Collections["multiPlayerEventsBoard"] = new List<Dictionary<string, object>>();
+		}
+		GameSparksServer.Instance.Collections["multiPlayerEventsBoard"].Add(new Dictionary<string, object>
+		{
+			{ "_id", new Dictionary<string, object> { { "$oid", _id } } }, { "body", body }
+		});
+	}
+
+	/// <summary>What the HUD's multiplayer button opens (InteligentMultiplayerButton): the events window, once the
+	/// server's board has answered.</summary>
+	static MultiplayerEventsWindow OpenEvents()
+	{
+		MultiplayerEventsWindow window = CityHud.Instance.multiplayerEventsWindow;
+		window.Open();
+		RunUntil(() => !window.syncronizingParent.activeSelf);
+		return window;
+	}
+
+	static List<MultiplayerEventInfo> Panels(MultiplayerEventsWindow _window)
+	{
+		return _window.defaultEventInfoTemplate.transform.parent.GetComponentsInChildren<MultiplayerEventInfo>().ToList();
+	}
+
+	/// <summary>Cells the player taps to place its two gladiators (BattleTests'), far from the enemies' side.</summary>
+	static readonly Zalrinix.Hexagons.HexCoord[] PlayerCells = { new Zalrinix.Hexagons.HexCoord(0, -3), new Zalrinix.Hexagons.HexCoord(1, -3) };
+
+	/// <summary>Two gladiators hired with the fighter manager's statue, and gold for the league's fees.</summary>
+	static void HireTwoGladiators()
+	{
+		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
+		for (int i = 0; i < 2; i++)
+		{
+			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
+		}
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
+	}
+
+	/// <summary>Places the gladiators by tapping a card and then a cell, card after card (one that cannot fight, a
+	/// dead one, stays where it is), until two stand in the arena.</summary>
+	static NewCombatHud PlaceTeam(NewCombatHud.BasePlaceFightersState _state, int _count = 2)
+	{
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		int placed = 0;
+		foreach (CombatFighterInfo card in _state.fightersScroll.ToArray())
+		{
+			if (placed == _count)
+			{
+				break;
+			}
+			Click(card.button);
+			EngineLoop.Step();
+			Input.Tap(Camera.main.WorldToScreenPoint(PlayerCells[placed].Position3D()));
+			int before = placed;
+			EngineLoop.RunUntil(() => CombatManager.Instance.GetFighters(true).Length > before, 60);
+			placed = CombatManager.Instance.GetFighters(true).Length;
+		}
+		Assert.Equal(_count, placed);
+		return hud;
+	}
+
+	static void WaitForPlacement()
+	{
+		RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState
+			&& UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.StartsWith("Battle_"), 600);
+		Frames(2);
+	}
+
+	/// <summary>The league panel's defence set-up: the team (of the given size) placed in the arena and saved, back to
+	/// the city.</summary>
+	static void ConfigureDefence(int _count = 2)
+	{
+		MultiplayerEventsWindow window = OpenEvents();
+		MultiplayerEventInfoWithDifficulty league = League(window);
+		Assert.True(league.configureButton.gameObject.activeSelf);
+		Click(league.configureButton);
+		WaitForPlacement();
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		PlaceTeam(hud.multiplayerEventConfigState, _count);
+		RunUntil(() => hud.multiplayerEventConfigState.saveConfigButton.interactable);
+		Click(hud.multiplayerEventConfigState.saveConfigButton);
+		int frames;
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+	}
+
+	[Fact]
+	public void TheDefenceTeamChosenForTheLeagueIsSavedAndUploaded()
+	{
+		PlayOn("B");
+		HireTwoGladiators();
+		ConfigureDefence();
+		MultiplayerEventData defence = GameFSM.gameData.SearchMultiplayerEvent("LeagueEvent");
+		Assert.Equal(GameFSM.gameData.fighters.Select(f => f.id).OrderBy(id => id), defence.fightersConfig.Select(f => f.fighterId).OrderBy(id => id));
+		Assert.True(GameFSM.userSaveGame.GetUserInfo().IsTakingPartInEvent("LeagueEvent"));
+		// What an attacker downloads: the player's info on the server, then the save it names.
+		UserInfo info = null;
+		GFFOnlineManager.Instance.DownloadUserInfo((user, ok) => info = user, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
+		RunUntil(() => info != null);
+		GameData uploaded = null;
+		SaveGameManager.Instance.DownloadByUploadId<GameData>(info.gameDataUploadId, (data, ok) => uploaded = data);
+		RunUntil(() => uploaded != null);
+		Assert.Equal(defence.fightersConfig.Count, uploaded.SearchMultiplayerEvent("LeagueEvent").fightersConfig.Count);
+	}
+
+	/// <summary>The league panel's attack: its fee paid, the opponent found and fought, the battle run to its results
+	/// and back to the city.</summary>
+	static MatchResult Attack()
+	{
+		MultiplayerEventsWindow window = OpenEvents();
+		MultiplayerEventInfoWithDifficulty league = League(window);
+		Assert.True(league.enterCombatButton.gameObject.activeSelf);
+		Click(league.enterCombatButton.buyButton);
+		WaitForPlacement();
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		PlaceTeam(hud.multiplayerState);
+		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		Click(hud.multiplayerState.toCombatButton);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		MatchResult result = CombatManager.Instance.MatchResults;
+		RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		Click(hud.endGameWindow.skipBtn);
+		return result;
+	}
+
+	/// <summary>The defender ("B") set up its league team (one gladiator against the attacker's two)
+	/// and played its first match (against a made-up opponent, as
+	/// nobody had posted yet), which posted its power; the attacker ("A") set up its own team and attacks. Gives the
+	/// attacker's match, back in its city.</summary>
+	MatchResult DefenderSetUpThenAttacked(out string _defender, out string _attacker)
+	{
+		_defender = PlayOn("B");
+		HireTwoGladiators();
+		ConfigureDefence(1);
+		Assert.False(Attack().matchSnapshot.enemyInfo.isHuman);
+		int frames;
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+		_attacker = PlayOn("A");
+		HireTwoGladiators();
+		ConfigureDefence();
+		MatchResult result = Attack();
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+		return result;
+	}
+
+	/// <summary>The defender's game opens: its new results are read from the server and the results window lists
+	/// them (the city opens it by itself).</summary>
+	MultiplayerResultInfo DefenderReadsItsResult()
+	{
+		PlayOn("B");
+		MultiplayerResultsWindow results = CityHud.Instance.multiplayerResultsWindow;
+		RunUntil(() => results.IsOpened, 900);
+		return results.multiplayerResultInfoTemplate.transform.parent.GetComponentsInChildren<MultiplayerResultInfo>().Single();
+	}
+
+	[Fact(Skip = "Waits on the city HUD's yes/no window (yesNoWindow, p17): the new game's notifications question, which the city asks before it opens the results")]
+	public void TheLeagueFindsTheOtherPlayerByPowerFightsItsSaveAndTheDefenderSeesTheResult()
+	{
+		string defender, attacker;
+		MatchResult result = DefenderSetUpThenAttacked(out defender, out attacker);
+		Assert.Equal(defender, result.matchSnapshot.enemyInfo.id);
+		// The defender's team, as it was set up and uploaded.
+		Assert.Single(result.matchSnapshot.enemyInfo.fighters);
+		// The result and the attacker's new score are on the server.
+		Assert.Contains(attacker, GameSparksServer.Instance.Leaderboards["GENERAL_RANKING_LB"].Keys);
+
+		MultiplayerResultInfo row = DefenderReadsItsResult();
+		MatchResultSummary summary = Assert.Single(GameFSM.gameData.GetMatchResultsLog());
+		Assert.Equal((attacker, defender), (summary.attacker.playerId, summary.defender.playerId));
+		Assert.Equal(summary.attacker.name, row.userNameLabel.text);
+		Assert.Equal(RebornLocalization.Get(summary.IAmTheWinner() ? "BATTLE_WON_TITLE" : "BATTLE_LOST_TITLE"), row.wonOrLostTitle.text);
+	}
+
+	[Fact(Skip = "Waits on the city HUD's yes/no window (yesNoWindow, p17): the new game's notifications question, which the city asks before it opens the results")]
+	public void TheDefendersResultIsClaimedForTheRewardTheMatchFactoryComputes()
+	{
+		string defender, attacker;
+		DefenderSetUpThenAttacked(out defender, out attacker);
+		MultiplayerResultInfo row = DefenderReadsItsResult();
+		MatchResultSummary summary = GameFSM.gameData.GetMatchResultsLog().Single();
+		int reward = MatchsFactory.Instance.GetHardsCoindsForOnlineMatchs(summary);
+		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+		Click(row.claimRewardsButton);
+		Assert.True(summary.rewardClaimed);
+		Assert.Equal(hardCoins + reward, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
+	}
+
+	[Fact(Skip = "Waits on the city HUD's yes/no window (yesNoWindow, p17): the new game's notifications question, which the city asks before it opens the results")]
+	public void FromADefenceResultTheAttackerIsFoughtBack()
+	{
+		string defender, attacker;
+		DefenderSetUpThenAttacked(out defender, out attacker);
+		MultiplayerResultInfo row = DefenderReadsItsResult();
+		// Two more gladiators, should the first two have died in the first match.
+		HireTwoGladiators();
+		Assert.True(row.revengeButton.interactable);
+		Click(row.revengeButton);
+		WaitForPlacement();
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		PlaceTeam(hud.multiplayerState);
+		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		Click(hud.multiplayerState.toCombatButton);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		MatchResult revenge = CombatManager.Instance.MatchResults;
+		Assert.Equal(attacker, revenge.matchSnapshot.enemyInfo.id);
+		Assert.True(revenge.matchSnapshot.IsRevenge());
+		Assert.True(GameFSM.gameData.GetMatchResultsLog().Single().IsAvenged());
+	}
+
+	[Fact]
+	public void AnEventLockedToAPlaceIsNotOfferedWithoutTheDevicePosition()
+	{
+		PlayOn("A");
+		PostBoardEvent("madrid", new Dictionary<string, object> { { "gpsCoordinates", "40.4168,-3.7038" }, { "gpsRadius", 1000 } });
+		PostBoardEvent("everywhere", new Dictionary<string, object>());
+
+		MultiplayerEventsWindow window = OpenEvents();
+		// The clan war and the league that ship, the server's open event; not the one locked to Madrid, whose place the device cannot
+		// tell (its location service is off).
+		Assert.Equal(new[] { "ClanWarMultiplayerEvent", "LeagueEvent", "LeagueEvent_SERVER_everywhere" },
+			Panels(window).Select(p => GetEvent(p).GetName()).OrderBy(n => n).ToArray());
+		Assert.Null(GameFSM.gameData.SearchMultiplayerEvent("LeagueEvent_SERVER_madrid"));
+
+		// The distance decides: 500 m from the event's point is inside its 1000 m, 5 km is not.
+		Vector2 madrid = new Vector2(40.4168f, -3.7038f);
+		Assert.True(GameFSM.Instance.CheckIfPositionInsideARadius(madrid, new Vector2(40.4213f, -3.7038f), 1000));
+		Assert.False(GameFSM.Instance.CheckIfPositionInsideARadius(madrid, new Vector2(40.4618f, -3.7038f), 1000));
+	}
+
+	static MultiplayerEvent GetEvent(MultiplayerEventInfo _panel)
+	{
+		return (MultiplayerEvent)typeof(MultiplayerEventInfo).GetField("multiplayerEvent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(_panel);
+	}
+
+	static MultiplayerEventInfoWithDifficulty League(MultiplayerEventsWindow _window)
+	{
+		return Panels(_window).OfType<MultiplayerEventInfoWithDifficulty>().Single();
+	}
+
+	[Fact(Skip = "Waits on the city HUD's gifts window (pendingGiftRewardsWindow) and yes/no window (p17): the prize opens the former")]
+	public void APlayerInAShardGetsTheFinalRankingsPrizeAtTheSeasonsEnd()
+	{
+		string other = PlayOn("B");
+		string me = PlayOn("A");
+		// The boot put the player into a shard of the week's season, beside the other player.
+		Assert.Equal(new[] { me, other }.OrderBy(id => id), MultiplayerManager.Instance.Leaderboard.Select(r => r.m_playerId).OrderBy(id => id));
+
+		// A league match posts its score to the shard; the shard tool's post (ShardDebugTool) brings it to the
+		// prize's minimum.
+		HireTwoGladiators();
+		ConfigureDefence();
+		MatchResult match = Attack();
+		int frames;
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+		MultiplayerManager.Instance.RefreshServerData();
+		RunUntil(() => !MultiplayerManager.Instance.WaitingForServer && MultiplayerManager.Instance.Score == match.m_score);
+		bool? posted = null;
+		GFFOnlineManager.Instance.PostToShard(MultiplayerManager.Instance.MinScore - match.m_score, 0, ok => posted = ok);
+		RunUntil(() => posted == true);
+
+		// A week later the season is over: the final ranking and its prize, tokens and coins.
+		GameSparksServer.Instance.Clock = () => DateTime.UtcNow.AddDays(GameSparksServer.SeasonDays + 1);
+		PlayOn("A");
+		RunUntil(() => MultiplayerManager.Instance.SeasonHasEnded && !MultiplayerManager.Instance.WaitingForServer);
+		Assert.Equal(1, MultiplayerManager.Instance.SeasonRanking);
+		MultiplayerEventsWindow window = OpenEvents();
+		MultiplayerEventInfoWithDifficulty league = League(window);
+		Assert.True(Find<Transform>(league, "End").gameObject.activeSelf);
+		MultiplayerPrize prize = MultiplayerManager.Instance.Rewards[0];
+		Assert.Equal(prize.GetAmounts().Select(a => a.ToString()), new[] { "Reward0", "Reward1" }.Select(r => Find<Text>(league, "End/Rewards/" + r + "/Amount").text.TrimStart('+')));
+		Click(Find<Button>(league, "End/ClaimButton"));
+		RunUntil(() => CityHud.Instance.pendingGiftRewardsWindow.IsOpened);
+	}
+}
