@@ -44,8 +44,14 @@ public class EventTests : GameTest
 		int gold = resources.GetResource(ResourceTypes.GOLD);
 		int coins = resources.GetResource(ResourceTypes.HARD_COIN);
 
+		// A merchant stands in the city; its window opens from its special button.
+		Building merchant = CityManager.Instance.InstantiateBuilding(Resources.Load<Building>("Buildings/Logic/Merchant"), Vector3.zero);
+		merchant.ManuallyInitializeBuilding("Merchant");
+		CityManager.Instance.AddBuilding(merchant, false);
 		CityHud hud = CityHud.Instance;
-		hud.merchantWindow.Open();
+		CityManager.Instance.SelectBuildingManually(merchant);
+		hud.buildingSelectedButtons.specialButton.Button.onClick.Invoke();
+		Assert.True(hud.merchantWindow.IsOpened);
 		MerchantChestButton chest = hud.merchantWindow.chestColumns[0].chestButtons[0];
 		chest.chestButton.Button.onClick.Invoke();
 		Assert.True(hud.merchantPreviewWindow.IsOpened);
@@ -267,7 +273,7 @@ public class EventTests : GameTest
 		""m_carnivalSpinCost"": { ""type"": ""HALLOWEEN_SPECIAL_TICKET"", ""quantity"": 2 },
 		""m_themeWeaponsPaths"": [],
 		""m_themeCityPrefabPath"": ""Season Events/Halloween/HalloweenCity"",
-		""m_smallChestPrefabPath"": ""Merchant/MerchantChest"", ""m_specialChestPrefabPath"": ""Merchant/MerchantChest"",
+		""m_smallChestPrefabPath"": ""CityHud/Rewards/Chest"", ""m_specialChestPrefabPath"": ""CityHud/Rewards/Chest"",
 		""m_spinConfiguratorPath"": ""Season Events/Halloween/SpinConfigurator"" }";
 	const string ArenaEvent = @"{ ""m_titleKey"": ""ARENA_EVENT_TITLE"", ""m_descKey"": ""ARENA_EVENT_DESC"", ""m_tag"": ""arena"", ""m_imageUrl"": ""events/arena.png"",
 		""m_liveMatchesType"": ""FIXED"", ""m_liveMatchesId"": ""matches-arena"" }";
