@@ -87,7 +87,7 @@ public class EventTests : GameTest
 	[Fact]
 	public void ASpinPlayedInTheSpinWindowEndsInARewardOrALossAsTheMinigameDecides()
 	{
-		BootWithLiveEvent(HalloweenEvent, HalloweenCarnival);
+		BootWithLiveEvent(HalloweenEvent, ("liveEventsCarnival", "carnival-halloween", HalloweenCarnival));
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
 		resources.TryAdd(ResourceTypes.HALLOWEEN_SPECIAL_TICKET, 2);
 		CityHud hud = CityHud.Instance;
@@ -142,35 +142,10 @@ public class EventTests : GameTest
 		Assert.Equal(before + prize.quantity, resources.GetResource(((ResourceReward)prize.rewardType).resourceType));
 	}
 
-	/// <summary>Taps the rewards window's chest open and through its rewards, then claims them all; gives how many
-	/// cards it showed.</summary>
-	static int ClaimChest(MerchantRewardsWindow _window)
-	{
-		// The cards' window shows on the HUD's front canvas.
-		System.Func<ChestRewardsWindow> claimable = () => UnityEngine.Object.FindObjectsOfType<ChestRewardsWindow>().FirstOrDefault(_cards => _cards.claimBtn.gameObject.activeInHierarchy);
-		for (int taps = 0; taps < 10 && claimable() == null; taps++)
-		{
-			EngineLoop.RunUntil(() => _window.areaToClickAndOpenChest.gameObject.activeInHierarchy, 120);
-			_window.areaToClickAndOpenChest.Button.onClick.Invoke();
-			EngineLoop.RunUntil(() => false, 120);
-		}
-		ChestRewardsWindow cards = claimable();
-		int shown = cards.GetComponentsInChildren<ChestRewardInfo>().Length;
-		cards.claimBtn.Button.onClick.Invoke();
-		return shown;
-	}
-
-	/// <summary>How much of a resource a registry gives.</summary>
-	static int Quantity(RewardsRegistry _registry, ResourceTypes _resource)
-	{
-		return _registry.GetAllRewardsInOrder().Where(_reward => _reward.rewardType is ResourceReward && ((ResourceReward)_reward.rewardType).resourceType == _resource)
-			.Sum(_reward => _reward.quantity);
-	}
-
 	[Fact]
 	public void TheSeasonMerchantOpensTheCarnivalsChestForItsKeyAndRefusesWithoutOne()
 	{
-		BootWithLiveEvent(HalloweenEvent, HalloweenCarnival);
+		BootWithLiveEvent(HalloweenEvent, ("liveEventsCarnival", "carnival-halloween", HalloweenCarnival));
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
 		CityHud hud = CityHud.Instance;
 		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<SeasonEventMerchant>());
@@ -202,7 +177,7 @@ public class EventTests : GameTest
 	[Fact]
 	public void ASinglePlayerEventsStageStartedFromItsWindowAndWonAdvancesTheEvent()
 	{
-		BootWithLiveEvent(ArenaEvent, HalloweenCarnival, ArenaMatches);
+		BootWithLiveEvent(ArenaEvent, ("liveEventsMatches", "matches-arena", ArenaMatches));
 		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
 		for (int i = 0; i < 2; i++)
 		{
@@ -213,7 +188,8 @@ public class EventTests : GameTest
 		LiveEventData data = GameFSM.gameData.GetLiveEventData(liveEvent.GetEventDataID());
 		Assert.Equal(-1, data.stageIndex);
 
-		// The event's city button opens its window, whose next button leads to the world map.
+		// The event's window, as its city button's handler opens it (SinglePlayerEventsCityButton.OnClickButtonHandler),
+		// leads to the world map by its next button.
 		CityHud.Instance.singlePlayerEventInfoWindow.Open();
 		Assert.Equal("Arena week", CityHud.Instance.singlePlayerEventInfoWindow.title.text);
 		CityHud.Instance.singlePlayerEventInfoWindow.nextButton.Button.onClick.Invoke();
@@ -240,6 +216,31 @@ public class EventTests : GameTest
 		// The won stage is the event's: its next stage is the second.
 		Assert.Equal(0, data.stageIndex);
 		Assert.Equal(1, liveEvent.GetChainedMatch().GetNextStageIndex(data.stageIndex, data.playerHqLevelWhenJoined));
+	}
+
+	/// <summary>Taps the rewards window's chest open and through its rewards, then claims them all; gives how many
+	/// cards it showed.</summary>
+	static int ClaimChest(MerchantRewardsWindow _window)
+	{
+		// The cards' window shows on the HUD's front canvas.
+		System.Func<ChestRewardsWindow> claimable = () => UnityEngine.Object.FindObjectsOfType<ChestRewardsWindow>().FirstOrDefault(_cards => _cards.claimBtn.gameObject.activeInHierarchy);
+		for (int taps = 0; taps < 10 && claimable() == null; taps++)
+		{
+			EngineLoop.RunUntil(() => _window.areaToClickAndOpenChest.gameObject.activeInHierarchy, 120);
+			_window.areaToClickAndOpenChest.Button.onClick.Invoke();
+			EngineLoop.RunUntil(() => false, 120);
+		}
+		ChestRewardsWindow cards = claimable();
+		int shown = cards.GetComponentsInChildren<ChestRewardInfo>().Length;
+		cards.claimBtn.Button.onClick.Invoke();
+		return shown;
+	}
+
+	/// <summary>How much of a resource a registry gives.</summary>
+	static int Quantity(RewardsRegistry _registry, ResourceTypes _resource)
+	{
+		return _registry.GetAllRewardsInOrder().Where(_reward => _reward.rewardType is ResourceReward && ((ResourceReward)_reward.rewardType).resourceType == _resource)
+			.Sum(_reward => _reward.quantity);
 	}
 
 	/// <summary>Waits for the battle's placement, places each gladiator by tapping its card and then a cell, and
@@ -283,9 +284,9 @@ public class EventTests : GameTest
 	const string HalloweenEvent = @"{ ""m_titleKey"": ""HALLOWEEN_EVENT_TITLE"", ""m_descKey"": ""HALLOWEEN_EVENT_DESC"", ""m_tag"": ""halloween"", ""m_imageUrl"": ""events/halloween.png"",
 		""m_rouletteId"": ""carnival-halloween"" }";
 
-	/// <summary>An operator posts the live event (and its carnival) to the server through the game's admin calls and names
-	/// it in the analytics campaign the game asks at boot; then the player's game boots to the city.</summary>
-	static void BootWithLiveEvent(string _liveEvent, string _carnival, string _matches = null)
+	/// <summary>An operator posts the live event and its content to the server through the game's admin calls and names
+	/// the event in the analytics campaign the game asks at boot; then the player's game boots to the city.</summary>
+	static void BootWithLiveEvent(string _liveEvent, params (string collection, string id, string json)[] _content)
 	{
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, Operator + ":" + OperatorPassword);
 		int frames;
@@ -294,19 +295,18 @@ public class EventTests : GameTest
 		GFFOnlineManager.Instance.AuthenticateAsAdmin(Operator, OperatorPassword, _response => admin = !_response.HasErrors);
 		EngineLoop.RunUntil(() => admin != null, 60);
 		Assert.True(admin);
-		int posted = 0, posts = _matches != null ? 3 : 2;
-		GFFOnlineManager.Instance.SetCollectionEntry<SerializableCarnival>("liveEventsCarnival", _carnival, "carnival-halloween", _response => posted += _response.HasErrors ? 0 : 1);
-		GFFOnlineManager.Instance.SetCollectionEntry<SerializableLiveEvent>("liveEvents", _liveEvent, "live-halloween", _response => posted += _response.HasErrors ? 0 : 1);
-		if (_matches != null)
+		int posted = 0;
+		GFFOnlineManager.Instance.SetCollectionEntry<SerializableLiveEvent>("liveEvents", _liveEvent, "live-event", _response => posted += _response.HasErrors ? 0 : 1);
+		foreach (var entry in _content)
 		{
-			GFFOnlineManager.Instance.SetCollectionEntry<SerializableLiveMatchesFixed>("liveEventsMatches", _matches, "matches-arena", _response => posted += _response.HasErrors ? 0 : 1);
+			GFFOnlineManager.Instance.SetCollectionEntry<CollectionEntry>(entry.collection, entry.json, entry.id, _response => posted += _response.HasErrors ? 0 : 1);
 		}
-		EngineLoop.RunUntil(() => posted == posts, 60);
-		Assert.Equal(posts, posted);
+		EngineLoop.RunUntil(() => posted == _content.Length + 1, 60);
+		Assert.Equal(_content.Length + 1, posted);
 
 		// The event runs a week, ending in three days.
 		string end = DateTime.UtcNow.AddDays(3).ToString("yyyy-MM-dd HH:mm:ss");
-		DDNA.SetCampaign(LiveEventsDecisionPoint, new Dictionary<string, object> { { "liveEventId", "live-halloween" }, { "responseEngagementName", "Halloween#" + end } },
+		DDNA.SetCampaign(LiveEventsDecisionPoint, new Dictionary<string, object> { { "liveEventId", "live-event" }, { "responseEngagementName", "LiveEvent#" + end } },
 			new Dictionary<string, object> { { "eventLiveDuration", "7" }, { "eventPreviewDuration", "1" } });
 		EngineLoop.Reset();
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
