@@ -85,7 +85,7 @@ public class EventTests : GameTest
 	}
 
 	[Fact]
-	public void ASpinPlayedInTheSpinWindowEndsInARewardOrALossAsTheMinigameDecides()
+	public void ASpinPlayedInTheSpinWindowStopsOnAPrizeThatIsCollectedAfterTheNextRoundComesUp()
 	{
 		BootWithLiveEvent(HalloweenEvent, ("liveEventsCarnival", "carnival-halloween", HalloweenCarnival));
 		GFFResourcesManager resources = GFFResourcesManager.Instance;
@@ -107,22 +107,16 @@ public class EventTests : GameTest
 		Assert.Equal(minigame.idleState, minigame.fsm.GetCurrentState());
 		Assert.Equal(3, minigame.spinController.GetSpinPieces().Count);
 
-		// A swipe sets the wheel running; it slows down and stops on the slice that decides the round.
+		// A swipe sets the wheel running; it slows down and stops on the slice that decides the round, a prize in
+		// this draw.
+		UnityEngine.Random.InitState(1);
 		Input.Swipe(new Vector2(100, 300), new Vector2(400, 300), 5);
 		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() == minigame.runningState || minigame.fsm.GetCurrentState() == minigame.slowingDown, 30);
 		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() != minigame.slowingDown, 1000);
 		float stop = minigame.spinTransform.localEulerAngles.y;
 		SpinPiece landed = minigame.spinController.GetSpinPieces().Single(_piece => stop <= _piece.initRadialPos && stop > _piece.finalRadialPos);
-		Assert.Equal(landed.prize.isDead, window.retryButton.gameObject.activeSelf);
-		if (landed.prize.isDead)
-		{
-			// A loss: the prizes go unless the player pays to retry; giving up closes the window.
-			Assert.Empty(minigame.rewardsCollected);
-			window.finishButton.Button.onClick.Invoke();
-			window.miniGameYesNoWindow.yesButton.Button.onClick.Invoke();
-			Assert.False(window.IsOpened);
-			return;
-		}
+		Assert.False(landed.prize.isDead);
+		Assert.False(window.retryButton.gameObject.activeSelf);
 
 		// A reward: it joins the prizes, and the next round's wheel comes up (the special round's two slices).
 		RewardCollection prize = landed.rewardCollection;
@@ -140,6 +134,45 @@ public class EventTests : GameTest
 		Assert.True(hud.merchantRewardsWindow.IsOpened);
 		ClaimChest(hud.merchantRewardsWindow);
 		Assert.Equal(before + prize.quantity, resources.GetResource(((ResourceReward)prize.rewardType).resourceType));
+	}
+
+	/// <summary>
+	/// A lost spin keeps the player on the round: its retry costs the first of the retry prices in coins and puts the
+	/// wheel back to idle on the same round, one retry counted (it lowers the dead slice's chance on the next spin).
+	/// </summary>
+	[Fact]
+	public void ALostSpinIsRetriedForCoinsOnTheSameRound()
+	{
+		BootWithLiveEvent(HalloweenEvent, ("liveEventsCarnival", "carnival-halloween", HalloweenCarnival));
+		GFFResourcesManager resources = GFFResourcesManager.Instance;
+		resources.TryAdd(ResourceTypes.HALLOWEEN_SPECIAL_TICKET, 2);
+		resources.TryAdd(ResourceTypes.HARD_COIN, 30);
+		int coins = resources.GetResource(ResourceTypes.HARD_COIN);
+		CityHud hud = CityHud.Instance;
+		SeasonEventSpinWindow window = hud.seasonEventSpinWindow;
+		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<SeasonEventSpin>());
+		hud.buildingSelectedButtons.specialButton.Button.onClick.Invoke();
+		SpinMinigameFsm minigame = window.spinMinigameFsm;
+		window.startSpinButton.buyButton.Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() == minigame.idleState, 300);
+
+		// This draw of the wheel lands on the dead slice.
+		UnityEngine.Random.InitState(2);
+		Input.Swipe(new Vector2(100, 300), new Vector2(400, 300), 5);
+		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() == minigame.gameOverState, 1000);
+		Assert.Same(minigame.gameOverState, minigame.fsm.GetCurrentState());
+		Assert.Empty(minigame.rewardsCollected);
+		Assert.True(window.retryButton.gameObject.activeSelf);
+		Assert.True(window.finishButton.gameObject.activeSelf);
+		Assert.False(window.closeButton.gameObject.activeSelf);
+		Assert.Equal("30", window.retryButton.hardCostLabel.text);
+
+		window.retryButton.buyHardButton.Button.onClick.Invoke();
+		Assert.Equal(coins - 30, resources.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Same(minigame.idleState, minigame.fsm.GetCurrentState());
+		Assert.Equal(0, minigame.spinController.actualRound);
+		Assert.Equal(1, minigame.spinController.actualRetrys);
+		Assert.False(window.retryButton.gameObject.activeSelf);
 	}
 
 	[Fact]
