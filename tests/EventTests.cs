@@ -82,6 +82,14 @@ public class EventTests : GameTest
 		Assert.Equal(coins + 5, resources.GetResource(ResourceTypes.HARD_COIN));
 		Assert.Empty(GameFSM.gameData.pendingRewards);
 		Assert.False(hud.merchantRewardsWindow.IsOpened);
+
+		// A token chest bought waits its hour: the merchant shows its timer, and a tap only tells the player so.
+		CityManager.Instance.SelectBuildingManually(merchant);
+		hud.buildingSelectedButtons.specialButton.Button.onClick.Invoke();
+		Assert.True(chest.timer.activeSelf);
+		chest.chestButton.Button.onClick.Invoke();
+		Assert.False(hud.merchantPreviewWindow.IsOpened);
+		Assert.Equal("This chest is not ready yet.", hud.errorInfoWindow.msgLabel.text);
 	}
 
 	[Fact]
