@@ -90,6 +90,9 @@ public class EventTests : GameTest
 		chest.chestButton.Button.onClick.Invoke();
 		Assert.False(hud.merchantPreviewWindow.IsOpened);
 		Assert.Equal("This chest is not ready yet.", hud.errorInfoWindow.msgLabel.text);
+		hud.errorInfoWindow.closeButton.Button.onClick.Invoke();
+		hud.merchantWindow.closeButton.Button.onClick.Invoke();
+		Assert.Equal(0, GFFWindow.GetOpenedWindows());
 	}
 
 	[Fact]
@@ -181,6 +184,11 @@ public class EventTests : GameTest
 		Assert.Equal(0, minigame.spinController.actualRound);
 		Assert.Equal(1, minigame.spinController.actualRetrys);
 		Assert.False(window.retryButton.gameObject.activeSelf);
+
+		// Leaving with nothing won closes the minigame; the city is idle again.
+		window.closeButton.Button.onClick.Invoke();
+		Assert.False(window.IsOpened);
+		Assert.Same(CityManager.Instance.idleState, CityManager.Instance.Fsm.GetCurrentState());
 	}
 
 	[Fact]
