@@ -44,11 +44,8 @@ public class ShopTests : GameTest
 		{
 			Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
 		}
-		DDNA.TestAnswerNextEngagement("OffersRequest", new Dictionary<string, object>
-		{
-			{ "parameters", new Dictionary<string, object> { { "offerInfoId", offerId }, { "offerInfoDuration", "2d" }, { "offerInfoShowDuration", "True" }, { "offerInfoInApp1Id", "offer.special1" } } },
-			{ "eventParams", new Dictionary<string, object> { { "responseEngagementName", "weekendSale" } } }
-		});
+		DDNA.SetCampaign("OffersRequest", new Dictionary<string, object> { { "offerInfoId", offerId }, { "offerInfoDuration", "2d" }, { "offerInfoShowDuration", "True" }, { "offerInfoInApp1Id", "offer.special1" } },
+			new Dictionary<string, object> { { "responseEngagementName", "weekendSale" } });
 		EngineLoop.Reset();
 		SocialTests.Boot();
 		GameOffersButton button = CityHud.Instance.specialOfferButton;
@@ -68,6 +65,7 @@ public class ShopTests : GameTest
 		Assert.Empty(GameFSM.gameData.pendingRewardsFromGifts);
 		Assert.DoesNotContain("weekendSale", GameFSM.gameData.specialOffersCampaingsIdConsumed);
 		Assert.True(button.gameObject.activeSelf);
+		DDNA.SetCampaign("OffersRequest", null, null);
 	}
 
 	[Fact]

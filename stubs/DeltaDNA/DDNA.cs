@@ -1,8 +1,9 @@
 // Stand-in for the DeltaDNA analytics SDK (DeltaDNA): the SDK object lives on its own GameObject kept across scene loads.
 // No analytics server is reached: recorded events are dropped, and an engagement request answers on the next frame
-// with an empty response (no "parameters"), so the game falls back to its defaults; only a test's own call
-// (DDNA.TestAnswerNextEngagement, a campaign the operators would set up) makes the next request for a decision point
-// answer something else.
+// with the campaign an operator set up for its decision point (SetCampaign: its "parameters" and "eventParams"), or, as
+// with none, an empty response (no "parameters"), so the game falls back to its defaults. Campaigns are kept for the
+// process, as the analytics platform keeps them across the game's sessions; nothing sets one but an operator's (a
+// test's) own call.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -47,14 +48,22 @@ namespace DeltaDNA
 	public class DDNA : Singleton<DDNA>
 	{
 		static readonly Dictionary<string, Dictionary<string, object>> campaigns = new Dictionary<string, Dictionary<string, object>>();
-		readonly List<KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>>> pending = new List<KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>>>();
+		readonly List<KeyValuePair<string, Action<Dictionary<string, object>>>> pending = new List<KeyValuePair<string, Action<Dictionary<string, object>>>>();
 
-		/// <summary>
-		/// For tests only (the game never calls it): the next engagement request for the decision point answers this
-		/// response ("parameters", "eventParams"...) instead of an empty one.
-		/// </summary>
-		public static void TestAnswerNextEngagement(string decisionPoint, Dictionary<string, object> response)
+		/// <summary>Stand-in only: an operator's campaign on a decision point, answered to every engagement asking it
+		/// (null parameters end it).</summary>
+		public static void SetCampaign(string decisionPoint, Dictionary<string, object> parameters, Dictionary<string, object> eventParams)
 		{
+			if (parameters == null)
+			{
+				campaigns.Remove(decisionPoint);
+				return;
+			}
+			Dictionary<string, object> response = new Dictionary<string, object> { { "parameters", parameters } };
+			if (eventParams != null)
+			{
+				response["eventParams"] = eventParams;
+			}
 			campaigns[decisionPoint] = response;
 		}
 
@@ -63,21 +72,12 @@ namespace DeltaDNA
 		{
 		}
 
-		/// <summary>Answers on the next frame with an empty response (or the one a test set for the decision point).</summary>
+		/// <summary>Answers on the next frame with the decision point's campaign, or an empty response.</summary>
 		public void RequestEngagement(Engagement engagement, Action<Dictionary<string, object>> callback)
 		{
-			Dictionary<string, object> response;
-			if (campaigns.TryGetValue(engagement.DecisionPoint, out response))
-			{
-				campaigns.Remove(engagement.DecisionPoint);
-			}
-			else
-			{
-				response = new Dictionary<string, object>();
-			}
 			if (callback != null)
 			{
-				pending.Add(new KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>>(callback, response));
+				pending.Add(new KeyValuePair<string, Action<Dictionary<string, object>>>(engagement.DecisionPoint, callback));
 			}
 		}
 
@@ -87,11 +87,12 @@ namespace DeltaDNA
 			{
 				return;
 			}
-			List<KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>>> due = new List<KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>>>(pending);
+			List<KeyValuePair<string, Action<Dictionary<string, object>>>> due = new List<KeyValuePair<string, Action<Dictionary<string, object>>>>(pending);
 			pending.Clear();
-			foreach (KeyValuePair<Action<Dictionary<string, object>>, Dictionary<string, object>> answer in due)
+			foreach (KeyValuePair<string, Action<Dictionary<string, object>>> request in due)
 			{
-				answer.Key(answer.Value);
+				Dictionary<string, object> campaign;
+				request.Value(campaigns.TryGetValue(request.Key ?? string.Empty, out campaign) ? new Dictionary<string, object>(campaign) : new Dictionary<string, object>());
 			}
 		}
 	}
