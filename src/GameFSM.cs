@@ -360,6 +360,16 @@ public partial class GameFSM : MonoBehaviour
 			TimeManager.Instance.Initialize();
 		}
 
+		// The shop's offers of the analytics campaigns (starter pack, special offer, attribution gift) and the
+		// weekend offer; each is built once its content is read from the server.
+		if (ShopOffersManager.Instance != null)
+		{
+			ShopOffersManager.Instance.DownloadStarterPack(null);
+			ShopOffersManager.Instance.DownloadSpecialOffer(null);
+			ShopOffersManager.Instance.DownloadAtributtionGift(null);
+			ShopOffersManager.Instance.CheckForSecutityOffers(_found => { });
+		}
+
 		SetInitializationProgress(0.6f);
 
 		fsm.ChangeState(downloadContentState);
@@ -405,7 +415,8 @@ public partial class GameFSM : MonoBehaviour
 	/// <summary>
 	/// The first boot reads the saves from disk; with no file a new game and new user are made. A
 	/// restart goes on with the saves in memory, as the callers left them (OverwriteData, an
-	/// unlinked device id). The texts of the saved language (the device's on a first run) are loaded.
+	/// unlinked device id). The texts of the saved language (the device's on a first run) are loaded,
+	/// and the saved music and sound settings applied.
 	/// </summary>
 	private void LoadSaves()
 	{
@@ -416,6 +427,8 @@ public partial class GameFSM : MonoBehaviour
 		FirstExecution = !userSaveGame.user.hasEverBeenSaved;
 		userSaveGame.user.OnLoad();
 		LocalizationManager.getInstance().LoadLanguageV2(userSaveGame.language);
+		SoundManager.Instance.SetMusicVolume(userSaveGame.music ? SoundManager.Instance.defaultMusicVolume : 0f);
+		SoundManager.Instance.SetFXVolume(userSaveGame.fx ? SoundManager.Instance.defaultFXVolume : 0f);
 	}
 
 	/// <summary>

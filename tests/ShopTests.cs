@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DeltaDNA;
+using GameSparks.Api.Responses;
+using GameSparks.Server;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The shop from the booted city (Program.Run), as a player taps through it: a product bought from the shop window,
+/// the VIP subscription, an offer; billing (the store stand-in) answers unpaid, so nothing is given and the
+/// purchase window says so.
+/// </summary>
+public class ShopTests : GameTest
+{
+	public ShopTests()
+	{
+		GameSparksServer.Instance = new GameSparksServer();
+		SocialTests.CityAfterTheFirstTutorial();
+	}
+
+	[Fact]
+	public void TheSpecialOfferOfACampaignIsShownByItsButtonAndWindowAndItsPurchaseIsRefusedByBilling()
+	{
+		// The operators lay out the offer on the server, and the analytics campaign offers it to the player.
+		const string offerId = "5c1a00000000000000000001";
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "ops:secret");
+		try
+		{
+			bool? admin = null;
+			GFFOnlineManager.Instance.AuthenticateAsAdmin("ops", "secret", _response => admin = !_response.HasErrors);
+			EngineLoop.RunUntil(() => admin != null, 30);
+			Assert.True(admin);
+			GameOfferContent content = new GameOfferContent { windowLayout = GameOfferContent.GameOffersWindowLayout.CUSTOMIZABLE, offerName = "Weekend sale" };
+			content.offer1.hardCoinsContent = 300;
+			content.offer1.guaranteeCustomizationWildCard = 2;
+			LogEventResponse saved = null;
+			GFFOnlineManager.Instance.SetCollectionEntry<GameOfferContent>("shopOffers", GFFSerializator<GameOfferContent>.Serialize(content), offerId, _response => saved = _response);
+			EngineLoop.RunUntil(() => saved != null, 30);
+			Assert.False(saved.HasErrors);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
+		}
+		DDNA.SetCampaign("OffersRequest", new Dictionary<string, object> { { "offerInfoId", offerId }, { "offerInfoDuration", "2d" }, { "offerInfoShowDuration", "True" }, { "offerInfoInApp1Id", "offer.special1" } },
+			new Dictionary<string, object> { { "responseEngagementName", "weekendSale" } });
+		EngineLoop.Reset();
+		SocialTests.Boot();
+		GameOffersButton button = CityHud.Instance.specialOfferButton;
+		EngineLoop.RunUntil(() => button.gameObject.activeSelf, 30);
+		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+
+		Tap(button.GetComponent<RebornButton>());
+		GameOfferWindowCustomizationOfferLayout layout = GladiatorShopWindows.Instance.offerWindow.customizationLayout;
+		Assert.True(layout.gameObject.activeInHierarchy);
+		Assert.Equal("300", layout.hardCoinsText.text);
+		Assert.Equal("2", layout.customizationWildCardText.text);
+		Tap(layout.buyButton.buyButton);
+
+		EngineLoop.Step();
+		Assert.Equal(RebornLocalization.Get("PURCHASE_FAILED") + " (Purchasing Unavailable)", ShopManager.Instance.purchaseInfoPanel.messageLabel.text);
+		Assert.Equal(hardCoins, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Empty(GameFSM.gameData.pendingRewardsFromGifts);
+		Assert.DoesNotContain("weekendSale", GameFSM.gameData.specialOffersCampaingsIdConsumed);
+		Assert.True(button.gameObject.activeSelf);
+		DDNA.SetCampaign("OffersRequest", null, null);
+	}
+
+	[Fact]
+	public void AProductBoughtFromTheShopWindowIsRefusedByBillingAndNothingIsGiven()
+	{
+		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+		Tap(CityHud.Instance.addHardCoinsButton);
+		GladiatorShopWindows shop = GladiatorShopWindows.Instance;
+		Assert.True(shop.gameObject.activeSelf);
+		Assert.True(shop.shopContent.activeSelf);
+
+		Tap(shop.shopContent.GetComponentsInChildren<BravoShopItemButton>().Single(_row => _row.shopItem.inGameItemName == "hardCoinPack0").buyButton);
+		EngineLoop.Step();
+		Assert.Equal(hardCoins, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Empty(GameFSM.gameData.pendingRewardsFromGifts);
+		Assert.False(ShopManager.Instance.PendingTransactions);
+		GenericMesageWindows panel = ShopManager.Instance.purchaseInfoPanel;
+		Assert.True(panel.gameObject.activeSelf);
+		Assert.Equal(RebornLocalization.Get("PURCHASE_FAILED") + " (Purchasing Unavailable)", panel.messageLabel.text);
+	}
+
+	[Fact]
+	public void ThePlayerIsNoVipAndTheSubscriptionBoughtFromItsWindowIsRefusedByBilling()
+	{
+		Assert.False(GameFSM.gameData.GetImVIP());
+		Tap(CityHud.Instance.addHardCoinsButton);
+		GladiatorShopWindows shop = GladiatorShopWindows.Instance;
+		Tap(shop.shopContent.GetComponentsInChildren<BravoShopItemButton>().Single(_row => _row.shopItem.isSubcription).buyButton);
+		SubscriptionInfoWindow subscription = shop.subscriptionWindow;
+		Assert.True(subscription.gameObject.activeSelf);
+		RebornButton buy = subscription.GetComponentsInChildren<RebornButton>().Single(_button => _button.name == "BuyButton");
+		Tap(buy);
+		Assert.True(shop.subscriptionConfirmationWindow.IsOpened);
+		Tap(shop.subscriptionConfirmationWindow.yesButton);
+
+		EngineLoop.Step();
+		Assert.False(GameFSM.gameData.GetImVIP());
+		Assert.False(ShopManager.Instance.PendingTransactions);
+		Assert.True(subscription.gameObject.activeSelf);
+		Assert.Equal(RebornLocalization.Get("PURCHASE_FAILED") + " (Purchasing Unavailable)", ShopManager.Instance.purchaseInfoPanel.messageLabel.text);
+	}
+
+	/// <summary>A player's tap on a shown, usable button.</summary>
+	static void Tap(RebornButton _button)
+	{
+		SocialTests.Tap(_button);
+	}
+}
