@@ -82,14 +82,12 @@ public abstract class OnlinePlayersTest : GameTest
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		RunUntil(() => GFFOnlineManager.Instance.IsReady() && !string.IsNullOrEmpty(GameFSM.userSaveGame.GetUserInfo().GetUserId(false)));
-		// A new game asks once whether to send notifications: the player says no.
-		if (!GameFSM.userSaveGame.hasBeenAskedAboutNotifications)
+		// A new game first plays the city's first tutorial (which ends with the notifications question): a player past
+		// it.
+		if (!Tutorial.Instance.isTutorialDone<StartingTutorial>())
 		{
-			EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
-			if (CityHud.Instance.yesNoWindow.IsOpened)
-			{
-				Click(CityHud.Instance.yesNoWindow.noButton);
-			}
+			PlayTheFirstTutorial();
+			RunUntil(() => !SaveGameManager.Instance.IsSaving);
 		}
 		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
 	}
