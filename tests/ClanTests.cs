@@ -422,7 +422,7 @@ public class ClanTests : OnlinePlayersTest
 		Click(CityHud.Instance.confirmationWindow.yesButton);
 	}
 
-	[Fact(Skip = "Waits on the city HUD's confirmation window (confirmationWindow, p17), which kick, leave and disband ask")]
+	[Fact]
 	public void TheMasterPromotesAndKicksThroughTheMemberTooltipAMemberLeavesAndTheLastOneDisbands()
 	{
 		string member = PlayOn("B");

@@ -180,7 +180,7 @@ public class PvpTests : OnlinePlayersTest
 		return results.multiplayerResultInfoTemplate.transform.parent.GetComponentsInChildren<MultiplayerResultInfo>().Single();
 	}
 
-	[Fact(Skip = "Waits on the city HUD's yes/no window (yesNoWindow, p17): the new game's notifications question, which the city asks before it opens the results")]
+	[Fact]
 	public void TheLeagueFindsTheOtherPlayerByPowerFightsItsSaveAndTheDefenderSeesTheResult()
 	{
 		string defender, attacker;
@@ -198,7 +198,7 @@ public class PvpTests : OnlinePlayersTest
 		Assert.Equal(RebornLocalization.Get(summary.IAmTheWinner() ? "BATTLE_WON_TITLE" : "BATTLE_LOST_TITLE"), row.wonOrLostTitle.text);
 	}
 
-	[Fact(Skip = "Waits on the city HUD's yes/no window (yesNoWindow, p17): the new game's notifications question, which the city asks before it opens the results")]
+	[Fact]
 	public void TheDefendersResultIsClaimedForTheRewardTheMatchFactoryComputes()
 	{
 		string defender, attacker;
@@ -212,7 +212,7 @@ public class PvpTests : OnlinePlayersTest
 		Assert.Equal(hardCoins + reward, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
 	}
 
-	[Fact(Skip = "Waits on the city HUD's yes/no window (yesNoWindow, p17): the new game's notifications question, which the city asks before it opens the results")]
+	[Fact]
 	public void FromADefenceResultTheAttackerIsFoughtBack()
 	{
 		string defender, attacker;
@@ -264,7 +264,7 @@ public class PvpTests : OnlinePlayersTest
 		return Panels(_window).OfType<MultiplayerEventInfoWithDifficulty>().Single();
 	}
 
-	[Fact(Skip = "Waits on the city HUD's gifts window (pendingGiftRewardsWindow) and yes/no window (p17): the prize opens the former")]
+	[Fact]
 	public void APlayerInAShardGetsTheFinalRankingsPrizeAtTheSeasonsEnd()
 	{
 		string other = PlayOn("B");
