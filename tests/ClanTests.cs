@@ -273,6 +273,43 @@ public class ClanTests : OnlinePlayersTest
 	}
 
 	[Fact]
+	public void AnOrbRequestInTheChatGetsTheOrbsAnotherMemberDonates()
+	{
+		PlayOn("B");
+		PlayOn("A");
+		CreateClan("Spartans", "For Sparta", true);
+		PlayOn("B");
+		Click(FindClanRow("Spartans").joinButton.joinButton);
+		RunUntil(() => Clan.HasClan);
+		// The member asks for orbs (the game has no entry for it: RequestOrbs has no caller).
+		bool? asked = null;
+		GFFOnlineManager.Instance.RequestOrbs(Clan.Current.teamId, "Orbs, please", 5, (ok, error) => asked = ok);
+		RunUntil(() => asked == true);
+		int before = GFFResourcesManager.Instance.GetResource(ResourceTypes.CLAN_BLUE_ORB);
+
+		// The other member has two small blue orbs; from the request in the chat it gives them.
+		PlayOn("A");
+		OrbManager.Instance.Add(new OrbCollection(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL, 2));
+		UIClanChat chat = OpenChat();
+		UIOrbRequest request = ChatRows(chat).Select(r => r.GetComponentInChildren<UIOrbRequest>()).Single(m => m != null);
+		Click(Find<RebornButton>(request, "DonateButton"));
+		UIDonateOrbs donate = chat.donatePanel;
+		Assert.True(donate.gameObject.activeSelf);
+		Frames(3);
+		ClanChatOrbsTemplate blue = donate.orbsTemplate.Single(o => o.type == OrbManager.OrbColor.BLUE && o.size == OrbManager.OrbSize.SMALL);
+		Click(blue.button);
+		Click(blue.button);
+		Assert.Equal(0, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL));
+		Click(donate.donateButton);
+		RunUntil(() => !donate.gameObject.activeSelf);
+		Assert.Equal(0, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL));
+
+		// The asker's game opens: the donation is its.
+		PlayOn("B");
+		RunUntil(() => GFFResourcesManager.Instance.GetResource(ResourceTypes.CLAN_BLUE_ORB) == before + 2);
+	}
+
+	[Fact]
 	public void TheClanRankingListsTheClansByTheirMembersFame()
 	{
 		PlayOn("B");
