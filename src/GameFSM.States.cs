@@ -503,7 +503,10 @@ public partial class GameFSM
 
 			if (enemyUser != null && enemyGameData != null)
 			{
-				MultiplayerEventData enemyEventData = enemyGameData.SearchMultiplayerEvent(multiplayerEvent.GetName());
+				// A clan war has no team of its own (its panel offers no set-up): the enemy member defends with its
+				// league team.
+				ClanWarMultiplayerEvent clanWar = multiplayerEvent as ClanWarMultiplayerEvent;
+				MultiplayerEventData enemyEventData = enemyGameData.SearchMultiplayerEvent(clanWar != null ? clanWar.leagueEvent.GetName() : multiplayerEvent.GetName());
 				matchSnapshot = MatchsFactory.Instance.GenerateOnlineMatch(multiplayerEvent, enemyUser, enemyEventData, enemyGameData, difficulty, serverTime, revengeId);
 			}
 			else
