@@ -356,10 +356,9 @@ public class ClanTests : OnlinePlayersTest
 	{
 		string enemy = PlayOn("B");
 		CreateClan("Persians", "Immortals", true);
-		// Its member's team, saved and uploaded.
-		StatueSO persian = FighterManager.Instance.statueTypesAvailables[0];
-		CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(persian, GameFSM.gameData.GetHqLevel()));
-		SaveGameManager.Instance.SaveGameAndUpload("test");
+		// Its member's defence team, set up in the league and uploaded.
+		PvpTests.HireTwoGladiators();
+		PvpTests.ConfigureDefence(1);
 		RunUntil(() => GameSparksServer.Instance.FindPlayer(enemy).UserInfo.ContainsKey("gameDataUploadId"));
 		ClanWarsInfoWindow info = OpenClanWarInfo();
 		Assert.True(info.seachStateSection.activeSelf);
@@ -422,6 +421,22 @@ public class ClanTests : OnlinePlayersTest
 		// The war's battle against the enemy clan's member, in the clan war event.
 		Assert.Equal(enemy, CombatManager.Instance.MatchSnapshot.enemyInfo.id);
 		Assert.Equal(ClanWarsManager.Instance.LoadClanWarsMultiplayerEvent().GetName(), CombatManager.Instance.BaseMatch.GetName());
+		// Fought to its result, back to the city.
+		Assert.NotEmpty(CombatManager.Instance.MatchSnapshot.enemyInfo.fighters);
+		NewCombatHud hud = PvpTests.PlaceTeam(UnityEngine.Object.FindObjectOfType<NewCombatHud>().multiplayerState);
+		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		Click(hud.multiplayerState.toCombatButton);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		MatchResult fought = CombatManager.Instance.MatchResults;
+		RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		Click(hud.endGameWindow.skipBtn);
+		int frames;
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+		// Its score is posted to the capture point (none for a lost battle).
+		Assert.Single(fought.matchSnapshot.enemyInfo.fighters);
+		int points = ClanWarsManager.Instance.LoadClanWarsMultiplayerEvent().CalculateMatchScore(fought);
+		Assert.Equal(fought.IAmTheWinner(), points > 0);
+		RunUntil(() => ClanWarsManager.Instance.GetClanWarData().serverDetails.extraData.arenas[0].score == points);
 
 		// And its end: the war's results are shown in the city.
 		skipped = null;

@@ -54,7 +54,7 @@ public class PvpTests : OnlinePlayersTest
 	static readonly Zalrinix.Hexagons.HexCoord[] PlayerCells = { new Zalrinix.Hexagons.HexCoord(0, -3), new Zalrinix.Hexagons.HexCoord(1, -3) };
 
 	/// <summary>Two gladiators hired with the fighter manager's statue, and gold for the league's fees.</summary>
-	static void HireTwoGladiators()
+	internal static void HireTwoGladiators()
 	{
 		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
 		for (int i = 0; i < 2; i++)
@@ -66,7 +66,7 @@ public class PvpTests : OnlinePlayersTest
 
 	/// <summary>Places the gladiators by tapping a card and then a cell, card after card (one that cannot fight, a
 	/// dead one, stays where it is), until two stand in the arena.</summary>
-	static NewCombatHud PlaceTeam(NewCombatHud.BasePlaceFightersState _state, int _count = 2)
+	internal static NewCombatHud PlaceTeam(NewCombatHud.BasePlaceFightersState _state, int _count = 2)
 	{
 		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
 		int placed = 0;
@@ -96,7 +96,7 @@ public class PvpTests : OnlinePlayersTest
 
 	/// <summary>The league panel's defence set-up: the team (of the given size) placed in the arena and saved, back to
 	/// the city.</summary>
-	static void ConfigureDefence(int _count = 2)
+	internal static void ConfigureDefence(int _count = 2)
 	{
 		MultiplayerEventsWindow window = OpenEvents();
 		MultiplayerEventInfoWithDifficulty league = League(window);
