@@ -87,6 +87,65 @@ public class PvpTests : OnlinePlayersTest
 		return hud;
 	}
 
+	/// <summary>The city gains the experience of its next level (the level the multiplayer tutorials wait for) and the
+	/// player taps through the level-up's chest and rewards.</summary>
+	internal static void ReachTheNextCityLevel()
+	{
+		int level = CityManager.GetCityLevel();
+		CityManager.Instance.AddXp(CityManager.GetTotalExperienceToLevel(level) - GameFSM.userSaveGame.GetUserInfo().GetXp(), CityHud.Instance.xpBar.transform);
+		Assert.Equal(level + 1, CityManager.GetCityLevel());
+		CityLevelUpWindow levelUp = CityHud.Instance.levelUpWindow;
+		Assert.True(levelUp.IsOpened);
+		EngineLoop.RunUntil(() => levelUp.areaToClickAndOpenChest.gameObject.activeInHierarchy, 300);
+		EngineLoop.RunUntil(() => false, 30);
+		Tap(levelUp.areaToClickAndOpenChest);
+		ChestRewardsWindow rewards = levelUp.GetComponentInChildren<ChestRewardsWindow>(true);
+		RunUntil(() => rewards.IsOpen(), 60);
+		Tap(rewards.claimBtn);
+		// A full storage asks first: the player claims anyway.
+		ApplyRewardsErrorsWindow full = UnityEngine.Object.FindObjectOfType<ApplyRewardsErrorsWindow>();
+		if (full != null)
+		{
+			Tap(full.claimAnywayButton);
+		}
+		RunUntil(() => !levelUp.IsOpened);
+	}
+
+	/// <summary>The multiplayer tutorials, as a player at their city level plays them (two gladiators hired): the first one's dialogs, then
+	/// its arrows to the HUD's multiplayer button and the league's defence set-up (the team, of the given size, placed
+	/// and saved); back in the city the second one's dialogs and arrows to the button and the league's first attack,
+	/// fought to its end and back to the city. Gives that match.</summary>
+	internal static MatchResult PlayTheMultiplayerTutorials(int _defenders = 2)
+	{
+		ReachTheNextCityLevel();
+		HireTwoGladiators();
+		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity1Tutorial);
+		NextDialog();
+		NextDialog();
+		Tap(CityHud.Instance.multiplayerButton);
+		MultiplayerEventsWindow window = CityHud.Instance.multiplayerEventsWindow;
+		Assert.True(window.IsOpened);
+		Tap(League(window).configureButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity1Tutorial>());
+		WaitForPlacement();
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		PlaceTeam(hud.multiplayerEventConfigState, _defenders);
+		RunUntil(() => hud.multiplayerEventConfigState.saveConfigButton.interactable);
+		Click(hud.multiplayerEventConfigState.saveConfigButton);
+		int frames;
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+
+		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity2Tutorial);
+		NextDialog();
+		NextDialog();
+		Tap(CityHud.Instance.multiplayerButton);
+		RunUntil(() => Tutorial.Instance.ActiveStage.CurrentStage == 3);
+		MatchResult result = FightTheLeague(League(window));
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity2Tutorial>());
+		return result;
+	}
+
 	static void WaitForPlacement()
 	{
 		RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState
@@ -134,10 +193,14 @@ public class PvpTests : OnlinePlayersTest
 	/// and back to the city.</summary>
 	static MatchResult Attack()
 	{
-		MultiplayerEventsWindow window = OpenEvents();
-		MultiplayerEventInfoWithDifficulty league = League(window);
+		return FightTheLeague(League(OpenEvents()));
+	}
+
+	/// <summary>The attack from the league's panel of the open events window.</summary>
+	static MatchResult FightTheLeague(MultiplayerEventInfoWithDifficulty league)
+	{
 		Assert.True(league.enterCombatButton.gameObject.activeSelf);
-		Click(league.enterCombatButton.buyButton);
+		Tap(league.enterCombatButton.buyButton);
 		WaitForPlacement();
 		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
 		PlaceTeam(hud.multiplayerState);
@@ -234,6 +297,19 @@ public class PvpTests : OnlinePlayersTest
 		Assert.True(GameFSM.gameData.GetMatchResultsLog().Single().IsAvenged());
 	}
 
+	[Fact]
+	public void ACityAtTheTutorialsLevelPlaysTheMultiplayerTutorialsThroughTheLeaguesDefenceAndFirstAttack()
+	{
+		PlayOn("A");
+		// Below the tutorial's level the HUD hides the multiplayer button.
+		Assert.False(CityHud.Instance.multiplayerButton.gameObject.activeSelf);
+		MatchResult match = PlayTheMultiplayerTutorials();
+		Assert.Equal(2, GameFSM.gameData.SearchMultiplayerEvent("LeagueEvent").fightersConfig.Count);
+		Assert.Equal(GladiatorManager.Enums.MatchTypes.MULTIPLAYER, match.matchSnapshot.type);
+		Assert.True(CityHud.Instance.multiplayerButton.gameObject.activeSelf);
+		Assert.Null(Tutorial.Instance.ActiveStage);
+	}
+
 	[Fact(Skip = "Waits on the multiplayer tutorials (MultiplayerCity1Tutorial, MultiplayerCity2Tutorial) in the City scene's tutorial: the events window asks the server's board only once both are done, and only the first tutorial ships")]
 	public void AnEventLockedToAPlaceIsNotOfferedWithoutTheDevicePosition()
 	{
@@ -298,4 +374,5 @@ public class PvpTests : OnlinePlayersTest
 		Click(Find<Button>(league, "End/ClaimButton"));
 		RunUntil(() => CityHud.Instance.pendingGiftRewardsWindow.IsOpened);
 	}
+
 }
