@@ -36,11 +36,11 @@ public class PvpTests : OnlinePlayersTest
 	}
 
 	/// <summary>What the HUD's multiplayer button opens (InteligentMultiplayerButton): the events window, once the
-	/// server's board has answered.</summary>
+	/// server's board has answered (past the multiplayer tutorials).</summary>
 	static MultiplayerEventsWindow OpenEvents()
 	{
 		MultiplayerEventsWindow window = CityHud.Instance.multiplayerEventsWindow;
-		window.Open();
+		Tap(CityHud.Instance.multiplayerButton);
 		RunUntil(() => !window.syncronizingParent.activeSelf);
 		return window;
 	}
@@ -174,8 +174,7 @@ public class PvpTests : OnlinePlayersTest
 	public void TheDefenceTeamChosenForTheLeagueIsSavedAndUploaded()
 	{
 		PlayOn("B");
-		HireTwoGladiators();
-		ConfigureDefence();
+		PlayTheMultiplayerTutorials();
 		MultiplayerEventData defence = GameFSM.gameData.SearchMultiplayerEvent("LeagueEvent");
 		Assert.Equal(GameFSM.gameData.fighters.Select(f => f.id).OrderBy(id => id), defence.fightersConfig.Select(f => f.fighterId).OrderBy(id => id));
 		Assert.True(GameFSM.userSaveGame.GetUserInfo().IsTakingPartInEvent("LeagueEvent"));
@@ -213,24 +212,16 @@ public class PvpTests : OnlinePlayersTest
 		return result;
 	}
 
-	/// <summary>The defender ("B") set up its league team (one gladiator against the attacker's two)
-	/// and played its first match (against a made-up opponent, as
-	/// nobody had posted yet), which posted its power; the attacker ("A") set up its own team and attacks. Gives the
-	/// attacker's match, back in its city.</summary>
+	/// <summary>The defender ("B") played the multiplayer tutorials: set up its league team (one gladiator against the
+	/// attacker's two) and played its first match (against a made-up opponent, as nobody had posted yet), which posted
+	/// its power; the attacker ("A") played them too: set up its own team and attacked. Gives the attacker's match,
+	/// back in its city.</summary>
 	MatchResult DefenderSetUpThenAttacked(out string _defender, out string _attacker)
 	{
 		_defender = PlayOn("B");
-		HireTwoGladiators();
-		ConfigureDefence(1);
-		Assert.False(Attack().matchSnapshot.enemyInfo.isHuman);
-		int frames;
-		Assert.True(Program.RunUntilInCity(1200, out frames));
+		Assert.False(PlayTheMultiplayerTutorials(1).matchSnapshot.enemyInfo.isHuman);
 		_attacker = PlayOn("A");
-		HireTwoGladiators();
-		ConfigureDefence();
-		MatchResult result = Attack();
-		Assert.True(Program.RunUntilInCity(1200, out frames));
-		return result;
+		return PlayTheMultiplayerTutorials();
 	}
 
 	/// <summary>The defender's game opens: its new results are read from the server and the results window lists
@@ -310,10 +301,11 @@ public class PvpTests : OnlinePlayersTest
 		Assert.Null(Tutorial.Instance.ActiveStage);
 	}
 
-	[Fact(Skip = "Waits on the multiplayer tutorials (MultiplayerCity1Tutorial, MultiplayerCity2Tutorial) in the City scene's tutorial: the events window asks the server's board only once both are done, and only the first tutorial ships")]
+	[Fact]
 	public void AnEventLockedToAPlaceIsNotOfferedWithoutTheDevicePosition()
 	{
 		PlayOn("A");
+		PlayTheMultiplayerTutorials();
 		PostBoardEvent("madrid", new Dictionary<string, object> { { "gpsCoordinates", "40.4168,-3.7038" }, { "gpsRadius", 1000 } });
 		PostBoardEvent("everywhere", new Dictionary<string, object>());
 
@@ -350,11 +342,7 @@ public class PvpTests : OnlinePlayersTest
 
 		// A league match posts its score to the shard; the shard tool's post (ShardDebugTool) brings it to the
 		// prize's minimum.
-		HireTwoGladiators();
-		ConfigureDefence();
-		MatchResult match = Attack();
-		int frames;
-		Assert.True(Program.RunUntilInCity(1200, out frames));
+		MatchResult match = PlayTheMultiplayerTutorials();
 		MultiplayerManager.Instance.RefreshServerData();
 		RunUntil(() => !MultiplayerManager.Instance.WaitingForServer && MultiplayerManager.Instance.Score == match.m_score);
 		bool? posted = null;
