@@ -335,13 +335,13 @@ public class ClanTests : OnlinePlayersTest
 	}
 
 	/// <summary>The city's clan war window through the multiplayer events' clan war panel (what the HUD's
-	/// multiplayer button opens), once the manager has read the clan's war.</summary>
+	/// multiplayer button opens, past the multiplayer tutorials), once the manager has read the clan's war.</summary>
 	static ClanWarsInfoWindow OpenClanWarInfo()
 	{
 		Frames(5);
 		RunUntil(() => !ClanWarsManager.Instance.IsRequestingDetails());
 		MultiplayerEventsWindow events = CityHud.Instance.multiplayerEventsWindow;
-		events.Open();
+		Tap(CityHud.Instance.multiplayerButton);
 		RunUntil(() => !events.syncronizingParent.activeSelf);
 		MultiplayerEventClanWarInfo panel = events.defaultEventInfoTemplate.transform.parent.GetComponentInChildren<MultiplayerEventClanWarInfo>();
 		Click(panel.goToClanWarSceneButton);
@@ -355,10 +355,9 @@ public class ClanTests : OnlinePlayersTest
 	public void TwoClansAreMatchedAndTheirWarRunsThroughPreviewWarAndResultsOnTheMap()
 	{
 		string enemy = PlayOn("B");
+		// Its member's defence team, set up in the league (by the multiplayer tutorials) and uploaded.
+		PvpTests.PlayTheMultiplayerTutorials(1);
 		CreateClan("Persians", "Immortals", true);
-		// Its member's defence team, set up in the league and uploaded.
-		PvpTests.HireTwoGladiators();
-		PvpTests.ConfigureDefence(1);
 		RunUntil(() => GameSparksServer.Instance.FindPlayer(enemy).UserInfo.ContainsKey("gameDataUploadId"));
 		ClanWarsInfoWindow info = OpenClanWarInfo();
 		Assert.True(info.seachStateSection.activeSelf);
@@ -367,6 +366,7 @@ public class ClanTests : OnlinePlayersTest
 		Assert.True(info.searchingStateSection.activeSelf);
 
 		PlayOn("A");
+		PvpTests.PlayTheMultiplayerTutorials();
 		CreateClan("Spartans", "For Sparta", true);
 		info = OpenClanWarInfo();
 		Click(info.startWarButton);
