@@ -260,8 +260,16 @@ public class PvpTests : OnlinePlayersTest
 		MultiplayerResultInfo row = DefenderReadsItsResult();
 		MatchResultSummary summary = GameFSM.gameData.GetMatchResultsLog().Single();
 		int reward = MatchsFactory.Instance.GetHardsCoindsForOnlineMatchs(summary);
+		// The battle is fought out, so its result varies: a defence lost to an unhurt attacker earns nothing, and the
+		// row offers no claim.
+		Assert.Equal(reward == 0, row.noRewardButton.gameObject.activeSelf);
+		if (reward == 0)
+		{
+			Assert.False(row.claimRewardsButton.gameObject.activeSelf);
+			return;
+		}
 		int hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
-		Click(row.claimRewardsButton);
+		Tap(row.claimRewardsButton);
 		Assert.True(summary.rewardClaimed);
 		Assert.Equal(hardCoins + reward, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
 	}
