@@ -9,11 +9,7 @@ using Xunit;
 /// </summary>
 public class GladiatorTests : GameTest
 {
-	/// <summary>The jobs run on the city's buildings, its general windows and the fighter data named in the branch's
-	/// report; until those are merged the tests wait.</summary>
-	const string WAITS = "Waits for the city's buildings and windows (issue 17) and the data changes p18's report lists";
-
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void AnItemAndAConsumableEquippedFromTheDetailViewChangeTheGladiatorsStatsAndUnequippingReturnsTheItem()
 	{
 		Building infirmary = ToCityWith("Infirmary");
@@ -49,7 +45,7 @@ public class GladiatorTests : GameTest
 		Assert.Contains(gladius, GameFSM.gameData.armory.GetAllItems(true));
 	}
 
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void TheInfirmaryHealsByMissingHealthOneAtATimeAtLevelOneAndHardCoinsFinishItAtOnce()
 	{
 		Building infirmary = ToCityWith("Infirmary");
@@ -80,7 +76,7 @@ public class GladiatorTests : GameTest
 		Assert.Equal(hardCoins - finishNow.TotalHardCost, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
 	}
 
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void AGladiatorAttachedInTheTrainingWindowGainsItsTrainingWhenTheTaskEndsAndABusyOneIsRefused()
 	{
 		Building training = ToCityWith("SwordShieldTraining", "Infirmary");
@@ -111,7 +107,7 @@ public class GladiatorTests : GameTest
 		Assert.Equal(TaskTypes.NONE, crixus.GetCurrentAction());
 	}
 
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void ANewNameWrittenFromTheDetailViewIsShownAndSaved()
 	{
 		FighterDetailView detail = OpenDetailView(ToCityWith("Infirmary"), Hire());
@@ -134,7 +130,7 @@ public class GladiatorTests : GameTest
 		Assert.Equal("Verus", GameFSM.gameData.GetFighter(crixus.Data.id).name);
 	}
 
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void AStatueBoughtAndOpenedInTheHiringWindowGivesAGladiatorTheResidenceTakesUntilItIsFull()
 	{
 		ToCityWith();
@@ -181,7 +177,7 @@ public class GladiatorTests : GameTest
 		Assert.False(hiring.openButton.interactable);
 	}
 
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void AGladiatorWithEnoughExperienceIsPromotedAndTheSkillItPicksStaysAfterAReload()
 	{
 		Building infirmary = ToCityWith("Infirmary", "SwordShieldTraining");
@@ -213,7 +209,7 @@ public class GladiatorTests : GameTest
 		Assert.True(GameFSM.gameData.GetFighter(crixus.Data.id).SkillExist(pick.Skill.ID(), true));
 	}
 
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void TwoItemsMergedInTheForgeWindowGiveTheMainOneTheForgeDatasExperienceAndTheSpareOneIsGone()
 	{
 		Building forge = ToCityWith("Forge", "Armory");
@@ -248,7 +244,7 @@ public class GladiatorTests : GameTest
 		Assert.Equal(gold - 150, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
 	}
 
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void ARetiredGladiatorLeavesTheCityAndTheSaveAndItsPriceIsPaidOut()
 	{
 		Building infirmary = ToCityWith("Infirmary");
@@ -273,7 +269,7 @@ public class GladiatorTests : GameTest
 		Assert.Null(GameFSM.gameData.GetFighter(crixus.Data.id));
 	}
 
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void TheCustomisationBuildingListsTheGladiatorsAndOpensTheCustomisationWindowOnTheOnePicked()
 	{
 		Building customization = ToCityWith("CustomizationBuilding");
@@ -292,7 +288,7 @@ public class GladiatorTests : GameTest
 		Assert.Equal(spartacus.Data.id, window.FighterGO.name);
 	}
 
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void AHeroUnlockedFromItsTokensJoinsTheHeroResidence()
 	{
 		Building residence = ToCityWith("HeroResidence");
@@ -320,7 +316,7 @@ public class GladiatorTests : GameTest
 		Assert.True(template.unlockGameObject.activeSelf);
 	}
 
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void AStatueOrderedInTheSculptorWindowIsMadeDeployedAndItsBonusAppliesUntilItIsClaimed()
 	{
 		Building sculptor = ToCityWith("Sculptor");
@@ -366,7 +362,7 @@ public class GladiatorTests : GameTest
 		Assert.True(OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.MEDIUM) > orbsBefore);
 	}
 
-	[Fact(Skip = WAITS)]
+	[Fact]
 	public void AClassStatueUnlocksItsClassForHireBeforeTheHeadquartersReachItsLevel()
 	{
 		ToCityWith();
@@ -396,24 +392,7 @@ public class GladiatorTests : GameTest
 	{
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
-		NextDialog();
-		NextDialog();
-		Tap(CityHud.Instance.writeNameWindow.okButton);
-		NextDialog();
-		Tap(CityHud.Instance.buildButton);
-		Tap(CityHud.Instance.constructionWindow.buttons[1]);
-		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
-		Input.Tap(Vector3.zero);
-		EngineLoop.Step();
-		EngineLoop.Step();
-		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
-		PassTime(System.TimeSpan.FromMinutes(11));
-		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
-		// When the city opened with no window up, the game asked whether to send notifications; the player declines.
-		if (CityHud.Instance.yesNoWindow.IsOpened)
-		{
-			Tap(CityHud.Instance.yesNoWindow.noButton);
-		}
+		PlayTheFirstTutorial();
 		EngineLoop.Step();
 		Building first = null;
 		for (int i = 0; i < _buildings.Length; i++)
@@ -432,6 +411,7 @@ public class GladiatorTests : GameTest
 	static void Reboot()
 	{
 		EngineLoop.Reset();
+		NewProcess();
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
@@ -458,30 +438,5 @@ public class GladiatorTests : GameTest
 	{
 		FighterData data = FighterManager.Instance.GetRandomStatueFighter(Resources.Load<StatueSO>("Statues/Fighter_Statue_Wood"), GameFSM.gameData.GetHqLevel());
 		return CityManager.Instance.AddGladiator(data);
-	}
-
-	/// <summary>The server's clock moves on, and the game runs frames until its task manager has looked at the tasks
-	/// again.</summary>
-	static void PassTime(System.TimeSpan _time)
-	{
-		GameFSM.liveData.serverTimeSet = true;
-		GameFSM.liveData.authenticateUTC = TimeManager.Instance.GetServerTime().Add(_time);
-		TimeManager.Instance.Initialize();
-		EngineLoop.RunUntil(() => false, 31);
-	}
-
-	/// <summary>Waits for the tutorial's dialog and taps its next button.</summary>
-	static void NextDialog()
-	{
-		EngineLoop.Step();
-		Tap(TutorialPanel.Instance.nextButton);
-	}
-
-	/// <summary>A player's tap on a button they can see and use.</summary>
-	static void Tap(RebornButton _button)
-	{
-		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
-		Assert.True(_button.interactable, _button.name + " is not usable");
-		_button.Button.onClick.Invoke();
 	}
 }
