@@ -79,6 +79,19 @@ namespace UnityEngine
 			return go;
 		}
 
+		/// <summary>
+		/// Stand-in only: wakes a loaded scene's inactive roots as the engine does on a load: every root is in the scene
+		/// (FindObjectOfType sees it) before the first Awake runs, then each root wakes in the order given. The start
+		/// program builds a scene's roots with it.
+		/// </summary>
+		public static void ActivateSceneRoots(params GameObject[] roots)
+		{
+			foreach (GameObject root in roots)
+				root.m_ActiveSelf = true;
+			foreach (GameObject root in roots)
+				Propagate(root, true);
+		}
+
 		/// <summary>For tests: destroys every object (DontDestroyOnLoad ones too), leaves one empty active scene,
 		/// resets Time and drops PlayerPrefs' in-memory copy.</summary>
 		public static void Reset()
