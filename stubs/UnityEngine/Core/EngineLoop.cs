@@ -93,7 +93,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>For tests: destroys every object (DontDestroyOnLoad ones too), leaves one empty active scene,
-		/// resets Time and drops PlayerPrefs' in-memory copy.</summary>
+		/// resets Time and Random and drops PlayerPrefs' in-memory copy.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in LiveObjects().Where(g => g.transform.parent == null).ToArray())
@@ -111,6 +111,7 @@ namespace UnityEngine
 			s_FixedAccumulator = 0f;
 			SceneManager.ResetScenes();
 			Time.ResetTime();
+			Random.InitState(0);
 			Input.ResetTap();
 			PlayerPrefs.Drop();
 			Resources.ClearCache();
