@@ -31,13 +31,12 @@ public static partial class Program
 		{
 			Tag(battle, tagged, tagged);
 		}
-		battle.SetActive(true);
 		GameObject hud = Resources.Load<GameObject>("Combat/CombatHud");
 		hud.SetActive(false);
 		hud = Object.Instantiate(hud);
 		hud.name = "CombatHud";
 		hud.tag = "HudCamera";
-		hud.SetActive(true);
+		EngineLoop.ActivateSceneRoots(battle, hud);
 	}
 
 	static void Tag(GameObject _root, string _child, string _tag)
