@@ -10,10 +10,21 @@ namespace DRAVOLIN
 	/// </summary>
 	public class DependentRandom : Singleton<DependentRandom>
 	{
-		/// <summary>Name of the CombatRandom stream the rolls are drawn from.</summary>
-		public static string seedID = "DependentRandom";
+		private static string s_seedID = "DependentRandom";
 
-		private Dictionary<string, int[]> m_misses = new Dictionary<string, int[]>();
+		/// <summary>Name of the CombatRandom stream the rolls are drawn from. Naming it, as a combat does before it
+		/// seeds the stream, starts the misses anew, so the rolls depend on the seed alone and a replay repeats them.</summary>
+		public static string seedID
+		{
+			get { return s_seedID; }
+			set
+			{
+				s_seedID = value;
+				s_misses.Clear();
+			}
+		}
+
+		private static readonly Dictionary<string, int[]> s_misses = new Dictionary<string, int[]>();
 
 		/// <summary>
 		/// Returns the index of the outcome rolled from _weights (any non-negative values; they
@@ -98,10 +109,10 @@ namespace DRAVOLIN
 		{
 			string key = _key ?? string.Empty;
 			int[] misses;
-			if (!m_misses.TryGetValue(key, out misses) || misses.Length != _count)
+			if (!s_misses.TryGetValue(key, out misses) || misses.Length != _count)
 			{
 				misses = new int[_count];
-				m_misses[key] = misses;
+				s_misses[key] = misses;
 			}
 			return misses;
 		}
