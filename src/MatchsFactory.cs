@@ -162,7 +162,9 @@ public class MatchsFactory : MonoBehaviour
         newMatch.compatibilityVersion = GameFSM.Instance.compatibilityVersion;
 
         // == Seeds ==
-        newMatch.fixedSeed = _campaignMatch.name.GetHashCode();
+        // The engine's string hash, the same in every session as the mission's fixed seed needs (.NET's
+        // string.GetHashCode changes from process to process).
+        newMatch.fixedSeed = Animator.StringToHash(_campaignMatch.name);
         // Casting ticks to int keeps only the low 32 bits, so the value can be negative. It is
         // only used as a seed.
         newMatch.randomSeed = (int)DateTime.UtcNow.Ticks;
