@@ -18,6 +18,10 @@ public class BattleTests : GameTest
 	/// <summary>Frames a battle may take from its start to its results (one runs in about 1500).</summary>
 	const int BattleFrames = 4000;
 
+	/// <summary>The seed a test gives a match where the game takes it from the clock (a campaign match's combat
+	/// seed; a challenge's enemies and combat seed), so the battle repeats from run to run.</summary>
+	const int BattleSeed = 1;
+
 	public BattleTests()
 	{
 		// The windows' stack is static: a window an earlier test of this process left open would make the map ignore
@@ -35,6 +39,7 @@ public class BattleTests : GameTest
 		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
 		Assert.True(window.gameObject.activeInHierarchy);
 		Assert.Equal("Campaign_Mission_0_0", window.MatchSnapshot.baseMatchName);
+		window.MatchSnapshot.randomSeed = BattleSeed;
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
 		window.costButton.buyButton.Button.onClick.Invoke();
 		Assert.Equal(gold - 10, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
@@ -67,11 +72,13 @@ public class BattleTests : GameTest
 		OpenMap();
 
 		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First();
+		((RandomMapMission)challenge.mapMission).RandomMatchSnapshot.fixedSeed = BattleSeed;
 		challenge.btn.Button.onClick.Invoke();
 		RandomMissionWindow window = (RandomMissionWindow)MapHud.Instance.randomMissionWindow;
 		Assert.True(window.gameObject.activeInHierarchy);
 		Assert.Equal(GladiatorManager.Enums.MatchTypes.CHALLENGE, window.MatchSnapshot.type);
 		Assert.Equal(MatchMode.RANDOM, window.MatchSnapshot.mode);
+		window.MatchSnapshot.randomSeed = BattleSeed;
 		window.costButton.buyButton.Button.onClick.Invoke();
 
 		NewCombatHud hud = PlaceTeamAndStart();
@@ -94,6 +101,55 @@ public class BattleTests : GameTest
 		EngineLoop.RunUntil(() => GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN) > coins, 120);
 		Assert.True(GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN) > coins);
 		Assert.Empty(GameFSM.gameData.progress.GetCampaignProgress(MapManager.DEFAULT_CAMPAIGN_ID).chestsPositions);
+	}
+
+	/// <summary>
+	/// A campaign battle records its replay (the player turns the auto mode off: its input); back in the city the replay loads through GameFSM with the four fighters
+	/// as they were placed, plays from the HUD's start button to its end with every verification mark holding, and the
+	/// fighters end with the health the match recorded.
+	/// </summary>
+	[Fact]
+	public void AFinishedBattlesReplayReachesTheSameResult()
+	{
+		BootWithTwoGladiators();
+		OpenMap();
+		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
+		MapHud.Instance.campaignMissionWindow.MatchSnapshot.randomSeed = BattleSeed;
+		MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+		NewCombatHud hud = PlaceTeamAndStart();
+		EngineLoop.RunUntil(() => false, 90);
+		Assert.True(CombatManager.Instance.IsAutoModeEnabled());
+		hud.autoButton.Button.onClick.Invoke();
+		Assert.False(CombatManager.Instance.IsAutoModeEnabled());
+		MatchResult result = RunToResults();
+		Assert.True(result.replayInfo.ThereIsReplay());
+		OpenChestAndClaim(hud);
+		int frames;
+		Assert.True(Program.RunUntilInCity(600, out frames));
+
+		GameFSM.Instance.GoToCombatReplay(result);
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Initialized && SceneLoader.CanLoad(), 300);
+		Assert.True(CombatManager.Instance.IsReplayAvailable);
+		Assert.Equal(4, CombatManager.Instance.GetFighters().Length);
+		hud = Object.FindObjectOfType<NewCombatHud>();
+		EngineLoop.RunUntil(() => hud.Fsm.GetCurrentState() == hud.replayIdleState, 300);
+		bool failed = false;
+		CombatManager.Instance.ReplayManager.OnReplayVerificationFailed += () => failed = true;
+		hud.replayIdleState.startReplay.Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => CombatManager.Instance.ReplayManager.IsPlaying, 120);
+		Assert.True(CombatManager.Instance.IsAutoModeEnabled());
+
+		RunToResults();
+		Assert.False(failed);
+		Assert.False(CombatManager.Instance.IsAutoModeEnabled());
+		Assert.False(hud.errorInfoWindow.gameObject.activeInHierarchy);
+		MatchResult.RoundResult round = result.GetRoundResult(0);
+		Assert.Equal(2, round.winnerFightersResults.Count);
+		foreach (MatchResult.FighterResult fighter in round.winnerFightersResults.Values.Concat(round.loserFighterResults.Values))
+		{
+			Assert.Equal(fighter.originalNormalizedHealth, CombatManager.Instance.GetFighter(fighter.fighterId).MyLifeModule.GetPercentage());
+		}
+		Assert.True(CombatManager.Instance.GetFighters(false).All(f => f.IsDead()));
 	}
 
 	/// <summary>
