@@ -104,39 +104,17 @@ public class BattleTests : GameTest
 	}
 
 	/// <summary>
-	/// A campaign battle records its replay (the player turns the auto mode off: its input); back in the city the replay loads through GameFSM with the four fighters
-	/// as they were placed, plays from the HUD's start button to its end with every verification mark holding, and the
-	/// fighters end with the health the match recorded.
+	/// A campaign battle records its replay (the player turns the auto mode off: its input); back in the city the
+	/// replay loads through GameFSM with the four fighters as they were placed, plays from the HUD's start button to
+	/// its end with every verification mark holding, and the fighters end with the health the match recorded.
 	/// </summary>
 	[Fact]
 	public void AFinishedBattlesReplayReachesTheSameResult()
 	{
-		BootWithTwoGladiators();
-		OpenMap();
-		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
-		MapHud.Instance.campaignMissionWindow.MatchSnapshot.randomSeed = BattleSeed;
-		MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
-		NewCombatHud hud = PlaceTeamAndStart();
-		EngineLoop.RunUntil(() => false, 90);
-		Assert.True(CombatManager.Instance.IsAutoModeEnabled());
-		hud.autoButton.Button.onClick.Invoke();
-		Assert.False(CombatManager.Instance.IsAutoModeEnabled());
-		MatchResult result = RunToResults();
-		Assert.True(result.replayInfo.ThereIsReplay());
-		OpenChestAndClaim(hud);
-		int frames;
-		Assert.True(Program.RunUntilInCity(600, out frames));
-
-		GameFSM.Instance.GoToCombatReplay(result);
-		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Initialized && SceneLoader.CanLoad(), 300);
-		Assert.True(CombatManager.Instance.IsReplayAvailable);
-		Assert.Equal(4, CombatManager.Instance.GetFighters().Length);
-		hud = Object.FindObjectOfType<NewCombatHud>();
-		EngineLoop.RunUntil(() => hud.Fsm.GetCurrentState() == hud.replayIdleState, 300);
+		MatchResult result = FightCampaignBattleForItsReplay();
+		NewCombatHud hud = LoadAndStartReplay(result);
 		bool failed = false;
 		CombatManager.Instance.ReplayManager.OnReplayVerificationFailed += () => failed = true;
-		hud.replayIdleState.startReplay.Button.onClick.Invoke();
-		EngineLoop.RunUntil(() => CombatManager.Instance.ReplayManager.IsPlaying, 120);
 		Assert.True(CombatManager.Instance.IsAutoModeEnabled());
 
 		RunToResults();
@@ -149,6 +127,30 @@ public class BattleTests : GameTest
 		{
 			Assert.Equal(fighter.originalNormalizedHealth, CombatManager.Instance.GetFighter(fighter.fighterId).MyLifeModule.GetPercentage());
 		}
+		Assert.True(CombatManager.Instance.GetFighters(false).All(f => f.IsDead()));
+	}
+
+	/// <summary>
+	/// A replay that leaves its recording (a mark's recorded life is not the one played) stops at that mark, pauses
+	/// the battle and shows the combat HUD's error window; closing it gives the fighters the recorded outcome (this
+	/// is a release build) and the battle ends with the losers dead.
+	/// </summary>
+	[Fact]
+	public void AReplayThatLeavesItsRecordingStopsAndEndsWithTheRecordedOutcome()
+	{
+		MatchResult result = FightCampaignBattleForItsReplay();
+		ReplayManager.ReplayMatchInfo.ReplayVerificationInfo mark = result.replayInfo.replayVerificationsMarks[120];
+		string fighter = mark.attackersFinalLife.Keys.First();
+		mark.attackersFinalLife[fighter] += 1;
+		NewCombatHud hud = LoadAndStartReplay(result);
+
+		EngineLoop.RunUntil(() => hud.errorInfoWindow.gameObject.activeInHierarchy, BattleFrames);
+		Assert.True(hud.errorInfoWindow.gameObject.activeInHierarchy);
+		Assert.False(CombatManager.Instance.ReplayManager.IsPlaying);
+		Assert.True(CombatManager.Instance.CombatPaused);
+		hud.errorInfoWindow.closeButton.Button.onClick.Invoke();
+		Assert.False(CombatManager.Instance.CombatPaused);
+		RunToResults();
 		Assert.True(CombatManager.Instance.GetFighters(false).All(f => f.IsDead()));
 	}
 
@@ -172,6 +174,44 @@ public class BattleTests : GameTest
 		PlaceTeamAndStart();
 		Assert.Same(CombatManager.Instance.combatState, CombatManager.Instance.Fsm.GetCurrentState());
 		Assert.Null(ArFsm.Instance);
+	}
+
+	/// <summary>Fights the map's first campaign mission with its replay recorded (the player turns the auto mode off
+	/// after the start), claims its chest and returns to the city; returns the match's result.</summary>
+	static MatchResult FightCampaignBattleForItsReplay()
+	{
+		BootWithTwoGladiators();
+		OpenMap();
+		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
+		MapHud.Instance.campaignMissionWindow.MatchSnapshot.randomSeed = BattleSeed;
+		MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+		NewCombatHud hud = PlaceTeamAndStart();
+		EngineLoop.RunUntil(() => false, 90);
+		Assert.True(CombatManager.Instance.IsAutoModeEnabled());
+		hud.autoButton.Button.onClick.Invoke();
+		Assert.False(CombatManager.Instance.IsAutoModeEnabled());
+		MatchResult result = RunToResults();
+		Assert.True(result.replayInfo.ThereIsReplay());
+		OpenChestAndClaim(hud);
+		int frames;
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		return result;
+	}
+
+	/// <summary>Loads the replay through GameFSM, checks the four fighters are back, and taps the replay HUD's start
+	/// button; returns when the replay plays.</summary>
+	static NewCombatHud LoadAndStartReplay(MatchResult _result)
+	{
+		GameFSM.Instance.GoToCombatReplay(_result);
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Initialized && SceneLoader.CanLoad(), 300);
+		Assert.True(CombatManager.Instance.IsReplayAvailable);
+		Assert.Equal(4, CombatManager.Instance.GetFighters().Length);
+		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
+		EngineLoop.RunUntil(() => hud.Fsm.GetCurrentState() == hud.replayIdleState, 300);
+		hud.replayIdleState.startReplay.Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => CombatManager.Instance.ReplayManager.IsPlaying, 120);
+		Assert.True(CombatManager.Instance.ReplayManager.IsPlaying);
+		return hud;
 	}
 
 	/// <summary>What the battle's fighters did: moves started, strikes dealt, skills applied, and the simulator's
