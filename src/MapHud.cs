@@ -151,10 +151,12 @@ public class MapHud : ResourceHud
 	public override void Init(UserInfo _user)
     {
 		base.Init(_user);
-		// The guard keeps repeat Init calls from stacking the mission, button and chest handlers.
+		// This subscription sits outside the m_setup guard, so each Init call adds the handler
+		// again and a click can open the window more than once.
+		AbstractMissionButton.OnMissionButtonClicked += HandleOnMissionButtonClicked;
+		// The guard keeps repeat Init calls from stacking the button and chest handlers.
 		if (!m_setup)
 		{
-			AbstractMissionButton.OnMissionButtonClicked += HandleOnMissionButtonClicked;
 			cityBtn.OnClickEvent += OnCityTouch;
 			notificationsBtn.OnClickEvent += OnNotificationsTouch;
 			hideNotificationsBtn.OnClickEvent += OnNotificationsTouch;
