@@ -4,7 +4,8 @@
 public static class CombatMode
 {
 	/// <summary>
-	/// A mission whose enemies' preset holds a boss.
+	/// A mission whose enemies' preset holds a boss: a default combat, as the boss's intro and the match factory
+	/// read it.
 	/// </summary>
-	public const MatchMode BOSS = MatchMode.BOSS;
+	public const MatchMode BOSS = MatchMode.DEFAULT;
 }

@@ -10,6 +10,5 @@ public enum MatchMode
 	ROUNDS_HORDE,
 	ROUNDS_SURVIVAL,
 	CHAINED,
-	RANDOM,
-	BOSS
+	RANDOM
 }

@@ -6,7 +6,8 @@ namespace GladiatorManager.Enums
 	public enum MatchTypes
 	{
 		CAMPAIGN,
-		MISSION_CAMPAIGN,
+		/// <summary>The campaign mission's other name, the one the map's boss compares with.</summary>
+		MISSION_CAMPAIGN = CAMPAIGN,
 		CHALLENGE,
 		ADVENTURE,
 		SINGLE_PLAYER_EVENT,
