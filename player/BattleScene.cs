@@ -6,13 +6,13 @@ public static partial class Program
 	/// <summary>Scenes whose name starts with this are battle arenas.</summary>
 	public const string BattleScenePrefix = "Battle_";
 
-	/// <summary>The arena's objects the code finds by a tag of their own name: the drag area and the camera and
-	/// fighter anchors of the results and chest shots.</summary>
+	/// <summary>The arena's objects the code finds by a tag of their own name: the drag area, the camera and
+	/// fighter anchors of the results and chest shots, and the intro's camera anchor.</summary>
 	static readonly string[] BattleTaggedObjects =
 	{
 		"DragFighterArea", "ShowingChestPositionAnchor", "ShowingResultsFighterPositionLeft", "ShowingResultsFighterPositionRight",
 		"ShowingResultsPositionAnchor", "ShowingResultsLookAtAnchor", "ShowingChestCameraPositionAnchor", "ShowingChestCameraLookAtAnchor",
-		"ShowingMultiChestsCameraPositionAnchor", "ShowingMultiChestsCameraLookAtAnchor",
+		"ShowingMultiChestsCameraPositionAnchor", "ShowingMultiChestsCameraLookAtAnchor", "IntroCameraAnchor",
 	};
 
 	/// <summary>What a battle scene holds: the arena (src/Resources/Combat/Battle.prefab.json: camera, grid, turns,
