@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -27,6 +28,9 @@ public class BattleTests : GameTest
 		// The windows' stack is static: a window an earlier test of this process left open would make the map ignore
 		// taps on its missions.
 		GFFWindow.Reset();
+		// So is the map's mission tap event, which the game clears when a scene is left: a world reset leaves none,
+		// and the map HUD of an earlier test would still take the taps.
+		typeof(AbstractMissionButton).GetField("OnMissionButtonClicked", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
 	[Fact]
@@ -87,6 +91,50 @@ public class BattleTests : GameTest
 		Assert.Equal(log.simulation.attackerWon, result.IAmTheWinner());
 		Assert.True(result.IAmTheWinner());
 		Assert.Equal(1, GameFSM.gameData.progress.GetChallengesWon(MatchDifficulties.NORMAL));
+	}
+
+	/// <summary>
+	/// The path's boss (its second campaign mission, whose map spot has a MapBossInfo) stands on the map at its anchor
+	/// and speaks the first time, until a tap; when its mission is the next one, it is fought as a campaign mission
+	/// after its intro (the boss's presentation and dialog, a tap to go on) and the battle runs until the boss falls.
+	/// </summary>
+	[Fact]
+	public void ThePathsBossStandsOnTheMapAndIsFoughtAfterItsIntro()
+	{
+		BootWithTwoGladiators();
+		OpenMap();
+		MapBossInfo boss = MapManager.Instance.paths[0].campaignMissions[1].GetComponent<MapBossInfo>();
+		Assert.NotNull(boss.bossAnchor.GetComponentInChildren<CityFighter>());
+		Assert.Equal("Campaign_Mission_0_1", GameFSM.gameData.currentBossLevel);
+		BossDialog dialog = Object.FindObjectOfType<BossDialog>();
+		Assert.Equal(boss.bossAnchor.GetComponentInChildren<CityFighter>().Data.name, dialog.bossName.text);
+		Input.Tap(Vector3.zero);
+		EngineLoop.Step();
+		EngineLoop.Step();
+		Assert.Null(Object.FindObjectOfType<BossDialog>());
+
+		// A player who has won the path's first mission: the next one is the boss's.
+		GameFSM.gameData.progress.SetCampaignResultStars(MapManager.DEFAULT_CAMPAIGN_ID, "Path 0", "Campaign_Mission_0_0", 1);
+		GameFSM.Instance.GoToCityScene();
+		int frames;
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		OpenMap();
+		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
+		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
+		Assert.Equal("Campaign_Mission_0_1", window.MatchSnapshot.baseMatchName);
+		window.MatchSnapshot.randomSeed = BattleSeed;
+		window.costButton.buyButton.Button.onClick.Invoke();
+
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.MatchIntro is BossIntro && CombatManager.Instance.MatchIntro.AlreadyInitialized, 300);
+		AbstractFighter bossFighter = CombatManager.Instance.GetFighter(CombatManager.Instance.MatchSnapshot.enemyInfo.rounds[0].fightersIds[0]);
+		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
+		EngineLoop.RunUntil(() => hud.bossPresentation.gameObject.activeInHierarchy && Object.FindObjectOfType<BossDialog>() != null, 300);
+		Assert.Equal(bossFighter.GetFighterName(), hud.bossPresentation.bossName.text);
+		Assert.Same(CombatManager.Instance.introState, CombatManager.Instance.Fsm.GetCurrentState());
+		Input.Tap(Vector3.zero);
+		PlaceTeamAndStart();
+		RunToResults();
+		Assert.True(bossFighter.IsDead());
 	}
 
 	[Fact]
