@@ -379,10 +379,15 @@ public class TurnsManager : MonoBehaviour
 
     private IEnumerator DelayStepEnd(ITurnTarget _target, float _delay)
     {
-        // A zero delay skips the wait and ends the step within the same call.
+        // A zero delay skips the wait and ends the step within the same call. After a wait, an end whose step is no
+        // longer the current one is dropped, as EndStep drops it (a fighter dying on its step ends it twice).
         if (_delay != 0f)
         {
             yield return new WaitForSeconds(_delay);
+            if (_target != StepTarget)
+            {
+                yield break;
+            }
         }
         StepEnds(_target);
     }
