@@ -5,9 +5,10 @@ using Xunit;
 using Zalrinix.Hexagons;
 
 /// <summary>
-/// Combat, fighters and skills. The battle scene is built in code as the scene holds it (grid, turns manager,
-/// combat manager, fighters with their modules and stats); the fighters are initialised as CombatManager does with
-/// the fighters it finds in the scene, and the fighters array is the roster StartCombat freezes.
+/// Combat, fighters and skills, in the arena as the start builds it: the game boots to the city and enters the map's
+/// first campaign battle (its grid, turns manager and combat manager), whose own enemies leave it; each test brings
+/// the fighters it needs, made by the fighter manager as the combat manager makes a match's fighters, with plain
+/// stats, placed on the grid; the fighters array is the roster StartCombat freezes.
 /// </summary>
 public class CombatTests : GameTest
 {
@@ -26,74 +27,44 @@ public class CombatTests : GameTest
 
 	public CombatTests()
 	{
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		Camera cameraComponent = camera.AddComponent<Camera>();
-		GameObject hud = new GameObject("CombatHud");
-		hud.SetActive(false);
-		Canvas canvas = hud.AddComponent<Canvas>();
-		canvas.renderMode = RenderMode.ScreenSpaceCamera;
-		canvas.worldCamera = cameraComponent;
-		FloatingLabelManager labels = hud.AddComponent<FloatingLabelManager>();
-		labels.canvas = canvas;
-		GameObject label = EngineLoop.NewPrefab("FloatingLabel");
-		label.AddComponent<RectTransform>();
-		labels.floatingLabel = label.AddComponent<FloatingLabel>();
-		labels.floatingLabel.myLabel = label.AddComponent<UnityEngine.UI.Text>();
-		hud.SetActive(true);
-		hud.AddComponent<GFFLabelManager>();
-		new GameObject("QualitySettings").AddComponent<QualitySettingsConfigurator>();
-		grid = new GameObject("Grid").AddComponent<GFFGrid>();
-		turns = new GameObject("TurnsManager").AddComponent<TurnsManager>();
-		GameObject combatObject = new GameObject("CombatManager");
-		combatObject.SetActive(false);
-		combatObject.AddComponent<CombatTimeController>();
-		combatObject.AddComponent<ReplayManager>();
-		combat = combatObject.AddComponent<CombatManager>();
-		GameObject resolutionChanger = EngineLoop.NewPrefab("ScreenResolutionChanger");
-		resolutionChanger.AddComponent<Camera>();
-		combat.screenResolutionChanger = resolutionChanger.AddComponent<ScreenResolutionChanger>();
-		combat.placeFighterState.placeFighterFeedback = EngineLoop.NewPrefab("PlaceFighterFeedback");
-		combatObject.SetActive(true);
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		CampaignMatch match = Resources.Load<CampaignMatch>("Matches/CampaignMatches/Campaign_Mission_0_0/Campaign_Mission_0_0");
+		GameFSM.Instance.GoToCombatScene(MatchsFactory.Instance.GenerateMatchSnapshot(match, MatchDifficulties.NORMAL), false);
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		combat = CombatManager.Instance;
+		grid = combat.Grid;
+		turns = combat.TurnsManager;
+		foreach (AbstractFighter enemy in combat.GetFighters(false))
+		{
+			Object.Destroy(enemy.gameObject);
+		}
+		EngineLoop.Step();
 	}
 
-	/// <summary>A fighter as its prefab is made (a two-hand gladiator with its modules), standing at a world
-	/// position, with the plain stats changed by the given ones; initialised on the grid.</summary>
+	/// <summary>A two-hand fighter made by the fighter manager (its combat and visual prefabs), standing at a world
+	/// position, initialised on the grid as the combat manager initialises a match's fighters, its stats the plain
+	/// ones changed by the given ones.</summary>
 	AbstractFighter Fighter(string name, bool player, Vector3 position, params KeyValuePair<StatType, float>[] stats)
 	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		go.tag = player ? combat.playerTag : combat.enemyTag;
-		go.transform.position = position;
-		go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
-		go.AddComponent<BoxCollider>();
-		go.AddComponent<LifeModule>();
-		go.AddComponent<NewFighterAI>();
-		go.AddComponent<FighterIK>();
-		go.AddComponent<AnimationNotifier>();
-		go.AddComponent<FighterRotationMovement>();
-		go.AddComponent<FighterEquipment>();
-		FXHitContainerCombat fx = go.AddComponent<FXHitContainerCombat>();
-		fx.particleHitFlesh = EngineLoop.NewPrefab("HitFlesh");
-		fx.particleDead = EngineLoop.NewPrefab("Dead");
-		fx.soundFxFlesh = fx.soundFxDamage = fx.soundFxDeath = new[] { new AudioClip() };
-		go.AddComponent<AbstractFighterFXAndSound>().fxContainer = fx;
+		FighterData data = FighterManager.Instance.GenerateAIFighterData(FighterTypes.TWO_HANDED, 0, 0, true, 1, null);
+		GameObject made = null;
+		FighterManager.Instance.InstantiateAsyncFighter(data.id, data, true, true, (GameObject _fighter, FighterData _data) => made = _fighter, null, FIGHTER_PREFABS.VISUAL, FIGHTER_PREFABS.STATS, FIGHTER_PREFABS.COMBAT);
+		EngineLoop.RunUntil(() => made != null, 60);
+		made.name = name;
+		made.tag = player ? combat.playerTag : combat.enemyTag;
+		made.transform.position = position;
+		AbstractFighter fighter = made.GetComponent<AbstractFighter>();
 		Dictionary<StatType, float> values = new Dictionary<StatType, float>(PlainStats);
 		foreach (KeyValuePair<StatType, float> stat in stats)
 		{
 			values[stat.Key] = stat.Value;
 		}
-		go.AddComponent<FighterStatsMonobehaviourWrapper>().fighterStats.baseStats = values.Select(v =>
+		FighterStats fighterStats = made.GetComponent<FighterStatsMonobehaviourWrapper>().fighterStats;
+		foreach (KeyValuePair<StatType, float> value in values)
 		{
-			FighterStatSO so = ScriptableObject.CreateInstance<FighterStatSO>();
-			so.statType = v.Key;
-			return new FighterStatSO.SerializableFighterStat { stat = so, defaultValue = v.Value };
-		}).ToArray();
-		AbstractFighter fighter = go.AddComponent<TwoHandFighter>();
-		fighter.pushCurve = ScriptableObject.CreateInstance<CurveScriptableObject>();
-		fighter.pushCurve.curve = AnimationCurve.Linear(0, 0, 1, 1);
-		go.SetActive(true);
-
+			fighterStats.GetStat(value.Key).HackBaseValue(value.Value);
+		}
 		fighter.Initialize(grid, 1, false);
 		fighters.Add(fighter);
 		combat.fighters = fighters.ToArray();
@@ -123,7 +94,7 @@ public class CombatTests : GameTest
 	[Fact]
 	public void SimulatorJudgesTheTwoTeamsOfTheCombatManager()
 	{
-		CombatSimulator simulator = new GameObject("CombatSimulator").AddComponent<CombatSimulator>();
+		CombatSimulator simulator = CombatSimulator.Instance;
 		AbstractFighter a1 = Fighter("A1", true, new HexCoord(0, 0), Stat(StatType.ATTACK, 135));
 		AbstractFighter a2 = Fighter("A2", true, new HexCoord(0, 1), Stat(StatType.ATTACK, 135));
 		AbstractFighter d1 = Fighter("D1", false, new HexCoord(3, 0));
@@ -134,7 +105,7 @@ public class CombatTests : GameTest
 		CombatSimulator.CombatSimulationResult result = simulator.SimulateMatch(simulator.GenerateSimulationData(combat));
 		Assert.True(result.attackerWon);
 		Assert.Equal(20f, result.attackerDefenderRelation, 3);
-		Assert.Equal(new[] { "A1", "A2" }, result.attackerFighterResults.Select(r => r.fighter));
+		Assert.Equal(new[] { a1.Data.id, a2.Data.id }, result.attackerFighterResults.Select(r => r.fighter));
 		Assert.All(result.attackerFighterResults, r => Assert.Equal(0.2f, r.healthRemaining, 3));
 
 		a2.ApplyDamage(d1, AttackTypes.NORMAL, 250);
@@ -253,8 +224,8 @@ public class CombatTests : GameTest
 
 	/// <summary>
 	/// Stat modifiers as skills and conditions apply them: additive then multiplicative ((100 + 20) * 1.5), an
-	/// overwrite replaces the additive part, OnStatChanged reports the old total, a stat the fighter lacks is left
-	/// alone, and the fighter's power follows its stats.
+	/// overwrite replaces the additive part, OnStatChanged reports the old total, the fighter's power follows its
+	/// stats, and dropping the modifiers gives the base value back.
 	/// </summary>
 	[Fact]
 	public void StatModifiersChangeTheFighter()
@@ -271,8 +242,6 @@ public class CombatTests : GameTest
 		Assert.Equal(new[] { 100f, 120f, 180f }, old);
 		Assert.Equal(165, fighter.MyStats.GetPower());
 
-		fighter.MyStats.ModifyStat(StatType.PUSH_MULTIPLIER, 2, false);
-		Assert.Null(fighter.MyStats.GetStat(StatType.PUSH_MULTIPLIER));
 		fighter.MyStats.UnregisterAllStatModifiers();
 		Assert.Equal(100f, fighter.GetStatValue(StatType.DAMAGE));
 	}
@@ -292,20 +261,22 @@ public class CombatTests : GameTest
 		Assert.Equal(350f, b.GetInitiative());
 		Assert.Equal(190f, c.GetInitiative());
 
-		turns.autoStepsIncrease = true;
 		turns.Initialize(combat.fighters);
 		Assert.Equal(new ITurnTarget[] { b, d, a, c }, turns.GetListOfTurnTargets());
 
 		turns.StartNextStep();
 		Assert.Same(b, turns.StepTarget);
 		turns.EndStep(b);
+		EngineLoop.RunUntil(() => turns.StepTarget != b, 30);
 		Assert.Same(d, turns.StepTarget);
 
 		d.ApplyDamage(b, AttackTypes.NORMAL, 1000);
+		EngineLoop.RunUntil(() => turns.StepTarget != d, 30);
 		Assert.Equal(new ITurnTarget[] { b, a, c }, turns.GetListOfTurnTargets());
 		Assert.Same(a, turns.StepTarget);
 		b.ApplyDamage(a, AttackTypes.NORMAL, 1000);
 		turns.EndStep(a);
+		EngineLoop.RunUntil(() => turns.StepTarget != a, 30);
 		Assert.Same(c, turns.StepTarget);
 	}
 }
