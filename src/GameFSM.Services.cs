@@ -47,8 +47,8 @@ public partial class GameFSM
 	}
 
 	/// <summary>
-	/// Stores the defence team placed in the snapshot as the player's data for the event, then
-	/// saves and uploads; the callback gets whether the upload succeeded.
+	/// Stores the defence team placed in the snapshot as the player's data for the event (the player
+	/// takes part in it), then saves and uploads; the callback gets whether the upload succeeded.
 	/// </summary>
 	public void SaveAndUploadMultiplayerEventData(MatchSnapshot _matchSnapshot, Action<bool> _onCompleted)
 	{
@@ -60,8 +60,13 @@ public partial class GameFSM
 			eventData.CopyExtraDataAndStatsFrom(oldEventData);
 		}
 
-		eventData.RefreshDate(TimeManager.Instance.GetServerTime());
+		DateTime serverTime = TimeManager.Instance.GetServerTime();
+		eventData.RefreshDate(serverTime);
+		// The team is this season's: an event data of another season is outdated.
+		eventData.RefreshSeasonIndex(_matchSnapshot.LoadBaseMatch<MultiplayerEvent>().GetCurrentSeasonConfigIndex(userSaveGame.GetUserInfo(), serverTime));
 		gameData.UpdateOrCreateMultiplayerEvent(eventData);
+		// The player takes part in the event from now on: its scores are posted on the event's triggers.
+		userSaveGame.GetUserInfo().CreateMultiplayerEventIfNeeded(eventData);
 
 		SaveGameManager.SaveGameHandler onUploaded = null;
 		onUploaded = (bool _success) =>

@@ -325,13 +325,16 @@ public partial class GameFSM : MonoBehaviour
 			yield break;
 		}
 
-		if (GFFOnlineManager.PerformingMaintenance)
+		// The operator's tools that boot in maintenance without a player (the events calendar) read no player's data.
+		if (GFFOnlineManager.PerformingMaintenance && !string.IsNullOrEmpty(GFFOnlineManager.Instance.UserMaintenanceID))
 		{
 			bool targetLoaded = false;
 			GFFOnlineManager.Instance.AdminGetGameData(GFFOnlineManager.Instance.UserMaintenanceID, (GameData _gameData, UserInfo _userInfo, bool _success) =>
 			{
 				if (_success)
 				{
+					// The player's game keeps this device's id, so the operator's device signs in as itself again.
+					_gameData.uniqueDeviceId = gameData.GetUniqueDeviceId();
 					DoOverwrite(_userInfo, _gameData);
 				}
 
@@ -355,6 +358,16 @@ public partial class GameFSM : MonoBehaviour
 		if (TimeManager.Instance != null)
 		{
 			TimeManager.Instance.Initialize();
+		}
+
+		// The shop's offers of the analytics campaigns (starter pack, special offer, attribution gift) and the
+		// weekend offer; each is built once its content is read from the server.
+		if (ShopOffersManager.Instance != null)
+		{
+			ShopOffersManager.Instance.DownloadStarterPack(null);
+			ShopOffersManager.Instance.DownloadSpecialOffer(null);
+			ShopOffersManager.Instance.DownloadAtributtionGift(null);
+			ShopOffersManager.Instance.CheckForSecutityOffers(_found => { });
 		}
 
 		SetInitializationProgress(0.6f);
@@ -391,13 +404,19 @@ public partial class GameFSM : MonoBehaviour
 			yield return null;
 		}
 
-		GoToCityScene();
+		// From the first scene the boot goes on to the city; a tool's scene that boots (maintenance, the events
+		// calendar, the admin menus) stays where it is.
+		if (SceneManager.GetActiveScene().name == FIRST_SCENE)
+		{
+			GoToCityScene();
+		}
 	}
 
 	/// <summary>
 	/// The first boot reads the saves from disk; with no file a new game and new user are made. A
 	/// restart goes on with the saves in memory, as the callers left them (OverwriteData, an
-	/// unlinked device id). The texts of the saved language (the device's on a first run) are loaded.
+	/// unlinked device id). The texts of the saved language (the device's on a first run) are loaded,
+	/// and the saved music and sound settings applied.
 	/// </summary>
 	private void LoadSaves()
 	{
@@ -408,6 +427,8 @@ public partial class GameFSM : MonoBehaviour
 		FirstExecution = !userSaveGame.user.hasEverBeenSaved;
 		userSaveGame.user.OnLoad();
 		LocalizationManager.getInstance().LoadLanguageV2(userSaveGame.language);
+		SoundManager.Instance.SetMusicVolume(userSaveGame.music ? SoundManager.Instance.defaultMusicVolume : 0f);
+		SoundManager.Instance.SetFXVolume(userSaveGame.fx ? SoundManager.Instance.defaultFXVolume : 0f);
 	}
 
 	/// <summary>
@@ -486,8 +507,9 @@ public partial class GameFSM : MonoBehaviour
 
 			if (checker.InternetAvailable)
 			{
-				bool initFinished = onlineManager.Initialized;
-				bool initSucceeded = onlineManager.Initialized;
+				// A connection closed since (a reset, an admin login elsewhere) is opened again.
+				bool initFinished = onlineManager.Initialized && onlineManager.IsAvailable();
+				bool initSucceeded = initFinished;
 
 				if (!initFinished)
 				{
@@ -506,6 +528,14 @@ public partial class GameFSM : MonoBehaviour
 				if (initSucceeded)
 				{
 					yield return StartCoroutine(Login(onlineManager));
+				}
+
+				if (onlineManager.IsReady())
+				{
+					// The player's clan is known from the login on; the clan war starts from it once it is read.
+					Clan.RequestRunning = true;
+					Clan.GetMyClan((bool _success) => Clan.RequestRunning = false);
+					ClanWarsManager.Instance.Initialize();
 				}
 			}
 		}

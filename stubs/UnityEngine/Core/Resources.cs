@@ -10,6 +10,7 @@
 // Instantiate copies it into the active scene as a live object (Awake/OnEnable, then Start on the next frame).
 //   node: { "name": "Root",                 (the root's name defaults to the file's name, a child's to "GameObject")
 //           "active": true,                 (optional, default true)
+//           "tag": "CityObstacle",          (optional, default "Untagged")
 //           "position": [0, 0, 0], "rotation": [0, 0, 0], "scale": [1, 1, 1],   (optional, local; rotation in Euler degrees)
 //           "components": [ { "type": "SceneTransition" or "Namespace.TypeName",
 //                             "enabled": true,                      (optional, Behaviours)
@@ -23,7 +24,8 @@
 //   (e.g. CanvasGroup "alpha"). A field that holds an engine object (alone, in an array or list, or inside a nested
 //   class) names it as:
 //     { "$asset": "Folder/Name" }   another asset, loaded with Resources.Load(path, the field's type) (a material,
-//                                     a mesh or an audio clip, art that does not ship, is a blank one named so);
+//                                     a mesh, an audio clip or an animation clip, art that does not ship, is a blank
+//                                     one named so);
 //     { "$ref": "Child/Grandchild" } the GameObject at that path under this prefab's root ("" is the root), or its
 //                                     component of the field's type;
 //     null                           nothing.
@@ -225,6 +227,7 @@ namespace UnityEngine
 			go.m_IsAsset = true;
 			go.m_Name = (string)node["name"] ?? defaultName;
 			go.m_ActiveSelf = (bool?)node["active"] ?? true;
+			go.tag = (string)node["tag"];
 			go.SetTransform(new Transform());
 			if (parent != null)
 			{
@@ -321,6 +324,12 @@ namespace UnityEngine
 				return members;
 			}
 
+			/// <summary>A component's fields are set as an object's, also on a Transform (which lists its children).</summary>
+			protected override JsonContract CreateContract(Type objectType)
+			{
+				return typeof(Component).IsAssignableFrom(objectType) ? CreateObjectContract(objectType) : base.CreateContract(objectType);
+			}
+
 			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
 			{
 				JsonProperty p = base.CreateProperty(member, memberSerialization);
@@ -344,6 +353,8 @@ namespace UnityEngine
 				return new Mesh { name = name };
 			if (type == typeof(AudioClip))
 				return new AudioClip { name = name };
+			if (type == typeof(AnimationClip))
+				return new AnimationClip { name = name };
 			return null;
 		}
 
