@@ -298,18 +298,20 @@ public class BattleTests : GameTest
 		return gold;
 	}
 
-	/// <summary>Boots to the city, hires two gladiators with the fighter manager's statue and gives the player gold.</summary>
+	/// <summary>Boots to the city, plays the first tutorial as a player past it and hires two gladiators with the
+	/// fighter manager's statue; gold spent leaves the warehouse room for the chests' gold.</summary>
 	static void BootWithTwoGladiators()
 	{
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
 		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
 		for (int i = 0; i < 2; i++)
 		{
 			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
 		}
 		Assert.Equal(2, GameFSM.gameData.fighters.Count);
-		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
+		GFFResourcesManager.Instance.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
 	}
 
 	/// <summary>Opens the map from the city, as the city HUD's map button does, and waits until it is idle.</summary>
