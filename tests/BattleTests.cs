@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -22,16 +21,6 @@ public class BattleTests : GameTest
 	/// <summary>The seed a test gives a match where the game takes it from the clock (a campaign match's combat
 	/// seed; a challenge's enemies and combat seed), so the battle repeats from run to run.</summary>
 	const int BattleSeed = 1;
-
-	public BattleTests()
-	{
-		// The windows' stack is static: a window an earlier test of this process left open would make the map ignore
-		// taps on its missions.
-		GFFWindow.Reset();
-		// So is the map's mission tap event, which the game clears when a scene is left: a world reset leaves none,
-		// and the map HUD of an earlier test would still take the taps.
-		typeof(AbstractMissionButton).GetField("OnMissionButtonClicked", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-	}
 
 	[Fact]
 	public void ACampaignMissionChosenOnTheMapIsFoughtToTheEndAndItsProgressSaved()
