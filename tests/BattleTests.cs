@@ -18,12 +18,9 @@ public class BattleTests : GameTest
 	/// <summary>Frames a battle may take from its start to its results (one runs in about 1500).</summary>
 	const int BattleFrames = 4000;
 
-	public BattleTests()
-	{
-		// The windows' stack is static: a window an earlier test of this process left open would make the map ignore
-		// taps on its missions.
-		GFFWindow.Reset();
-	}
+	/// <summary>The seed a test gives a match where the game takes it from the clock (a campaign match's combat
+	/// seed; a challenge's enemies and combat seed), so the battle repeats from run to run.</summary>
+	const int BattleSeed = 1;
 
 	[Fact]
 	public void ACampaignMissionChosenOnTheMapIsFoughtToTheEndAndItsProgressSaved()
@@ -35,6 +32,7 @@ public class BattleTests : GameTest
 		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
 		Assert.True(window.gameObject.activeInHierarchy);
 		Assert.Equal("Campaign_Mission_0_0", window.MatchSnapshot.baseMatchName);
+		window.MatchSnapshot.randomSeed = BattleSeed;
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
 		window.costButton.buyButton.Button.onClick.Invoke();
 		Assert.Equal(gold - 10, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
@@ -67,11 +65,13 @@ public class BattleTests : GameTest
 		OpenMap();
 
 		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First();
+		((RandomMapMission)challenge.mapMission).RandomMatchSnapshot.fixedSeed = BattleSeed;
 		challenge.btn.Button.onClick.Invoke();
 		RandomMissionWindow window = (RandomMissionWindow)MapHud.Instance.randomMissionWindow;
 		Assert.True(window.gameObject.activeInHierarchy);
 		Assert.Equal(GladiatorManager.Enums.MatchTypes.CHALLENGE, window.MatchSnapshot.type);
 		Assert.Equal(MatchMode.RANDOM, window.MatchSnapshot.mode);
+		window.MatchSnapshot.randomSeed = BattleSeed;
 		window.costButton.buyButton.Button.onClick.Invoke();
 
 		NewCombatHud hud = PlaceTeamAndStart();
@@ -80,6 +80,50 @@ public class BattleTests : GameTest
 		Assert.Equal(log.simulation.attackerWon, result.IAmTheWinner());
 		Assert.True(result.IAmTheWinner());
 		Assert.Equal(1, GameFSM.gameData.progress.GetChallengesWon(MatchDifficulties.NORMAL));
+	}
+
+	/// <summary>
+	/// The path's boss (its second campaign mission, whose map spot has a MapBossInfo) stands on the map at its anchor
+	/// and speaks the first time, until a tap; when its mission is the next one, it is fought as a campaign mission
+	/// after its intro (the boss's presentation and dialog, a tap to go on) and the battle runs until the boss falls.
+	/// </summary>
+	[Fact]
+	public void ThePathsBossStandsOnTheMapAndIsFoughtAfterItsIntro()
+	{
+		BootWithTwoGladiators();
+		OpenMap();
+		MapBossInfo boss = MapManager.Instance.paths[0].campaignMissions[1].GetComponent<MapBossInfo>();
+		Assert.NotNull(boss.bossAnchor.GetComponentInChildren<CityFighter>());
+		Assert.Equal("Campaign_Mission_0_1", GameFSM.gameData.currentBossLevel);
+		BossDialog dialog = Object.FindObjectOfType<BossDialog>();
+		Assert.Equal(boss.bossAnchor.GetComponentInChildren<CityFighter>().Data.name, dialog.bossName.text);
+		Input.Tap(Vector3.zero);
+		EngineLoop.Step();
+		EngineLoop.Step();
+		Assert.Null(Object.FindObjectOfType<BossDialog>());
+
+		// A player who has won the path's first mission: the next one is the boss's.
+		GameFSM.gameData.progress.SetCampaignResultStars(MapManager.DEFAULT_CAMPAIGN_ID, "Path 0", "Campaign_Mission_0_0", 1);
+		GameFSM.Instance.GoToCityScene();
+		int frames;
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		OpenMap();
+		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
+		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
+		Assert.Equal("Campaign_Mission_0_1", window.MatchSnapshot.baseMatchName);
+		window.MatchSnapshot.randomSeed = BattleSeed;
+		window.costButton.buyButton.Button.onClick.Invoke();
+
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.MatchIntro is BossIntro && CombatManager.Instance.MatchIntro.AlreadyInitialized, 300);
+		AbstractFighter bossFighter = CombatManager.Instance.GetFighter(CombatManager.Instance.MatchSnapshot.enemyInfo.rounds[0].fightersIds[0]);
+		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
+		EngineLoop.RunUntil(() => hud.bossPresentation.gameObject.activeInHierarchy && Object.FindObjectOfType<BossDialog>() != null, 300);
+		Assert.Equal(bossFighter.GetFighterName(), hud.bossPresentation.bossName.text);
+		Assert.Same(CombatManager.Instance.introState, CombatManager.Instance.Fsm.GetCurrentState());
+		Input.Tap(Vector3.zero);
+		PlaceTeamAndStart();
+		RunToResults();
+		Assert.True(bossFighter.IsDead());
 	}
 
 	[Fact]
@@ -94,6 +138,57 @@ public class BattleTests : GameTest
 		EngineLoop.RunUntil(() => GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN) > coins, 120);
 		Assert.True(GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN) > coins);
 		Assert.Empty(GameFSM.gameData.progress.GetCampaignProgress(MapManager.DEFAULT_CAMPAIGN_ID).chestsPositions);
+	}
+
+	/// <summary>
+	/// A campaign battle records its replay (the player turns the auto mode off: its input); back in the city the
+	/// replay loads through GameFSM with the four fighters as they were placed, plays from the HUD's start button to
+	/// its end with every verification mark holding, and the fighters end with the health the match recorded.
+	/// </summary>
+	[Fact]
+	public void AFinishedBattlesReplayReachesTheSameResult()
+	{
+		MatchResult result = FightCampaignBattleForItsReplay();
+		NewCombatHud hud = LoadAndStartReplay(result);
+		bool failed = false;
+		CombatManager.Instance.ReplayManager.OnReplayVerificationFailed += () => failed = true;
+		Assert.True(CombatManager.Instance.IsAutoModeEnabled());
+
+		RunToResults();
+		Assert.False(failed);
+		Assert.False(CombatManager.Instance.IsAutoModeEnabled());
+		Assert.False(hud.errorInfoWindow.gameObject.activeInHierarchy);
+		MatchResult.RoundResult round = result.GetRoundResult(0);
+		Assert.Equal(2, round.winnerFightersResults.Count);
+		foreach (MatchResult.FighterResult fighter in round.winnerFightersResults.Values.Concat(round.loserFighterResults.Values))
+		{
+			Assert.Equal(fighter.originalNormalizedHealth, CombatManager.Instance.GetFighter(fighter.fighterId).MyLifeModule.GetPercentage());
+		}
+		Assert.True(CombatManager.Instance.GetFighters(false).All(f => f.IsDead()));
+	}
+
+	/// <summary>
+	/// A replay that leaves its recording (a mark's recorded life is not the one played) stops at that mark, pauses
+	/// the battle and shows the combat HUD's error window; closing it gives the fighters the recorded outcome (this
+	/// is a release build) and the battle ends with the losers dead.
+	/// </summary>
+	[Fact]
+	public void AReplayThatLeavesItsRecordingStopsAndEndsWithTheRecordedOutcome()
+	{
+		MatchResult result = FightCampaignBattleForItsReplay();
+		ReplayManager.ReplayMatchInfo.ReplayVerificationInfo mark = result.replayInfo.replayVerificationsMarks[120];
+		string fighter = mark.attackersFinalLife.Keys.First();
+		mark.attackersFinalLife[fighter] += 1;
+		NewCombatHud hud = LoadAndStartReplay(result);
+
+		EngineLoop.RunUntil(() => hud.errorInfoWindow.gameObject.activeInHierarchy, BattleFrames);
+		Assert.True(hud.errorInfoWindow.gameObject.activeInHierarchy);
+		Assert.False(CombatManager.Instance.ReplayManager.IsPlaying);
+		Assert.True(CombatManager.Instance.CombatPaused);
+		hud.errorInfoWindow.closeButton.Button.onClick.Invoke();
+		Assert.False(CombatManager.Instance.CombatPaused);
+		RunToResults();
+		Assert.True(CombatManager.Instance.GetFighters(false).All(f => f.IsDead()));
 	}
 
 	/// <summary>
@@ -116,6 +211,44 @@ public class BattleTests : GameTest
 		PlaceTeamAndStart();
 		Assert.Same(CombatManager.Instance.combatState, CombatManager.Instance.Fsm.GetCurrentState());
 		Assert.Null(ArFsm.Instance);
+	}
+
+	/// <summary>Fights the map's first campaign mission with its replay recorded (the player turns the auto mode off
+	/// after the start), claims its chest and returns to the city; returns the match's result.</summary>
+	static MatchResult FightCampaignBattleForItsReplay()
+	{
+		BootWithTwoGladiators();
+		OpenMap();
+		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
+		MapHud.Instance.campaignMissionWindow.MatchSnapshot.randomSeed = BattleSeed;
+		MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+		NewCombatHud hud = PlaceTeamAndStart();
+		EngineLoop.RunUntil(() => false, 90);
+		Assert.True(CombatManager.Instance.IsAutoModeEnabled());
+		hud.autoButton.Button.onClick.Invoke();
+		Assert.False(CombatManager.Instance.IsAutoModeEnabled());
+		MatchResult result = RunToResults();
+		Assert.True(result.replayInfo.ThereIsReplay());
+		OpenChestAndClaim(hud);
+		int frames;
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		return result;
+	}
+
+	/// <summary>Loads the replay through GameFSM, checks the four fighters are back, and taps the replay HUD's start
+	/// button; returns when the replay plays.</summary>
+	static NewCombatHud LoadAndStartReplay(MatchResult _result)
+	{
+		GameFSM.Instance.GoToCombatReplay(_result);
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Initialized && SceneLoader.CanLoad(), 300);
+		Assert.True(CombatManager.Instance.IsReplayAvailable);
+		Assert.Equal(4, CombatManager.Instance.GetFighters().Length);
+		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
+		EngineLoop.RunUntil(() => hud.Fsm.GetCurrentState() == hud.replayIdleState, 300);
+		hud.replayIdleState.startReplay.Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => CombatManager.Instance.ReplayManager.IsPlaying, 120);
+		Assert.True(CombatManager.Instance.ReplayManager.IsPlaying);
+		return hud;
 	}
 
 	/// <summary>What the battle's fighters did: moves started, strikes dealt, skills applied, and the simulator's
@@ -154,18 +287,20 @@ public class BattleTests : GameTest
 		return gold;
 	}
 
-	/// <summary>Boots to the city, hires two gladiators with the fighter manager's statue and gives the player gold.</summary>
+	/// <summary>Boots to the city, plays the first tutorial as a player past it and hires two gladiators with the
+	/// fighter manager's statue; gold spent leaves the warehouse room for the chests' gold.</summary>
 	static void BootWithTwoGladiators()
 	{
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
 		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
 		for (int i = 0; i < 2; i++)
 		{
 			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
 		}
 		Assert.Equal(2, GameFSM.gameData.fighters.Count);
-		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
+		GFFResourcesManager.Instance.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
 	}
 
 	/// <summary>Opens the map from the city, as the city HUD's map button does, and waits until it is idle.</summary>

@@ -82,14 +82,12 @@ public abstract class OnlinePlayersTest : GameTest
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		RunUntil(() => GFFOnlineManager.Instance.IsReady() && !string.IsNullOrEmpty(GameFSM.userSaveGame.GetUserInfo().GetUserId(false)));
-		// A new game asks once whether to send notifications: the player says no.
-		if (!GameFSM.userSaveGame.hasBeenAskedAboutNotifications)
+		// A new game first plays the city's first tutorial (which ends with the notifications question): a player past
+		// it.
+		if (!Tutorial.Instance.isTutorialDone<StartingTutorial>())
 		{
-			EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
-			if (CityHud.Instance.yesNoWindow.IsOpened)
-			{
-				Click(CityHud.Instance.yesNoWindow.noButton);
-			}
+			PlayTheFirstTutorial();
+			RunUntil(() => !SaveGameManager.Instance.IsSaving);
 		}
 		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
 	}
@@ -275,6 +273,43 @@ public class ClanTests : OnlinePlayersTest
 	}
 
 	[Fact]
+	public void AnOrbRequestInTheChatGetsTheOrbsAnotherMemberDonates()
+	{
+		PlayOn("B");
+		PlayOn("A");
+		CreateClan("Spartans", "For Sparta", true);
+		PlayOn("B");
+		Click(FindClanRow("Spartans").joinButton.joinButton);
+		RunUntil(() => Clan.HasClan);
+		// The member asks for orbs (the game has no entry for it: RequestOrbs has no caller).
+		bool? asked = null;
+		GFFOnlineManager.Instance.RequestOrbs(Clan.Current.teamId, "Orbs, please", 5, (ok, error) => asked = ok);
+		RunUntil(() => asked == true);
+		int before = GFFResourcesManager.Instance.GetResource(ResourceTypes.CLAN_BLUE_ORB);
+
+		// The other member has two small blue orbs; from the request in the chat it gives them.
+		PlayOn("A");
+		OrbManager.Instance.Add(new OrbCollection(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL, 2));
+		UIClanChat chat = OpenChat();
+		UIOrbRequest request = ChatRows(chat).Select(r => r.GetComponentInChildren<UIOrbRequest>()).Single(m => m != null);
+		Click(Find<RebornButton>(request, "DonateButton"));
+		UIDonateOrbs donate = chat.donatePanel;
+		Assert.True(donate.gameObject.activeSelf);
+		Frames(3);
+		ClanChatOrbsTemplate blue = donate.orbsTemplate.Single(o => o.type == OrbManager.OrbColor.BLUE && o.size == OrbManager.OrbSize.SMALL);
+		Click(blue.button);
+		Click(blue.button);
+		Assert.Equal(0, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL));
+		Click(donate.donateButton);
+		RunUntil(() => !donate.gameObject.activeSelf);
+		Assert.Equal(0, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL));
+
+		// The asker's game opens: the donation is its.
+		PlayOn("B");
+		RunUntil(() => GFFResourcesManager.Instance.GetResource(ResourceTypes.CLAN_BLUE_ORB) == before + 2);
+	}
+
+	[Fact]
 	public void TheClanRankingListsTheClansByTheirMembersFame()
 	{
 		PlayOn("B");
@@ -321,10 +356,9 @@ public class ClanTests : OnlinePlayersTest
 	{
 		string enemy = PlayOn("B");
 		CreateClan("Persians", "Immortals", true);
-		// Its member's team, saved and uploaded.
-		StatueSO persian = FighterManager.Instance.statueTypesAvailables[0];
-		CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(persian, GameFSM.gameData.GetHqLevel()));
-		SaveGameManager.Instance.SaveGameAndUpload("test");
+		// Its member's defence team, set up in the league and uploaded.
+		PvpTests.HireTwoGladiators();
+		PvpTests.ConfigureDefence(1);
 		RunUntil(() => GameSparksServer.Instance.FindPlayer(enemy).UserInfo.ContainsKey("gameDataUploadId"));
 		ClanWarsInfoWindow info = OpenClanWarInfo();
 		Assert.True(info.seachStateSection.activeSelf);
@@ -387,6 +421,22 @@ public class ClanTests : OnlinePlayersTest
 		// The war's battle against the enemy clan's member, in the clan war event.
 		Assert.Equal(enemy, CombatManager.Instance.MatchSnapshot.enemyInfo.id);
 		Assert.Equal(ClanWarsManager.Instance.LoadClanWarsMultiplayerEvent().GetName(), CombatManager.Instance.BaseMatch.GetName());
+		// Fought to its result, back to the city.
+		Assert.NotEmpty(CombatManager.Instance.MatchSnapshot.enemyInfo.fighters);
+		NewCombatHud hud = PvpTests.PlaceTeam(UnityEngine.Object.FindObjectOfType<NewCombatHud>().multiplayerState);
+		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		Click(hud.multiplayerState.toCombatButton);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		MatchResult fought = CombatManager.Instance.MatchResults;
+		RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		Click(hud.endGameWindow.skipBtn);
+		int frames;
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+		// Its score is posted to the capture point (none for a lost battle).
+		Assert.Single(fought.matchSnapshot.enemyInfo.fighters);
+		int points = ClanWarsManager.Instance.LoadClanWarsMultiplayerEvent().CalculateMatchScore(fought);
+		Assert.Equal(fought.IAmTheWinner(), points > 0);
+		RunUntil(() => ClanWarsManager.Instance.GetClanWarData().serverDetails.extraData.arenas[0].score == points);
 
 		// And its end: the war's results are shown in the city.
 		skipped = null;
@@ -424,7 +474,7 @@ public class ClanTests : OnlinePlayersTest
 		Click(CityHud.Instance.confirmationWindow.yesButton);
 	}
 
-	[Fact(Skip = "Waits on the city HUD's confirmation window (confirmationWindow, p17), which kick, leave and disband ask")]
+	[Fact]
 	public void TheMasterPromotesAndKicksThroughTheMemberTooltipAMemberLeavesAndTheLastOneDisbands()
 	{
 		string member = PlayOn("B");

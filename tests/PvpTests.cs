@@ -54,7 +54,7 @@ public class PvpTests : OnlinePlayersTest
 	static readonly Zalrinix.Hexagons.HexCoord[] PlayerCells = { new Zalrinix.Hexagons.HexCoord(0, -3), new Zalrinix.Hexagons.HexCoord(1, -3) };
 
 	/// <summary>Two gladiators hired with the fighter manager's statue, and gold for the league's fees.</summary>
-	static void HireTwoGladiators()
+	internal static void HireTwoGladiators()
 	{
 		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
 		for (int i = 0; i < 2; i++)
@@ -66,7 +66,7 @@ public class PvpTests : OnlinePlayersTest
 
 	/// <summary>Places the gladiators by tapping a card and then a cell, card after card (one that cannot fight, a
 	/// dead one, stays where it is), until two stand in the arena.</summary>
-	static NewCombatHud PlaceTeam(NewCombatHud.BasePlaceFightersState _state, int _count = 2)
+	internal static NewCombatHud PlaceTeam(NewCombatHud.BasePlaceFightersState _state, int _count = 2)
 	{
 		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
 		int placed = 0;
@@ -96,7 +96,7 @@ public class PvpTests : OnlinePlayersTest
 
 	/// <summary>The league panel's defence set-up: the team (of the given size) placed in the arena and saved, back to
 	/// the city.</summary>
-	static void ConfigureDefence(int _count = 2)
+	internal static void ConfigureDefence(int _count = 2)
 	{
 		MultiplayerEventsWindow window = OpenEvents();
 		MultiplayerEventInfoWithDifficulty league = League(window);
@@ -180,7 +180,7 @@ public class PvpTests : OnlinePlayersTest
 		return results.multiplayerResultInfoTemplate.transform.parent.GetComponentsInChildren<MultiplayerResultInfo>().Single();
 	}
 
-	[Fact(Skip = "Waits on the city HUD's yes/no window (yesNoWindow, p17): the new game's notifications question, which the city asks before it opens the results")]
+	[Fact]
 	public void TheLeagueFindsTheOtherPlayerByPowerFightsItsSaveAndTheDefenderSeesTheResult()
 	{
 		string defender, attacker;
@@ -198,7 +198,7 @@ public class PvpTests : OnlinePlayersTest
 		Assert.Equal(RebornLocalization.Get(summary.IAmTheWinner() ? "BATTLE_WON_TITLE" : "BATTLE_LOST_TITLE"), row.wonOrLostTitle.text);
 	}
 
-	[Fact(Skip = "Waits on the city HUD's yes/no window (yesNoWindow, p17): the new game's notifications question, which the city asks before it opens the results")]
+	[Fact]
 	public void TheDefendersResultIsClaimedForTheRewardTheMatchFactoryComputes()
 	{
 		string defender, attacker;
@@ -212,7 +212,7 @@ public class PvpTests : OnlinePlayersTest
 		Assert.Equal(hardCoins + reward, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
 	}
 
-	[Fact(Skip = "Waits on the city HUD's yes/no window (yesNoWindow, p17): the new game's notifications question, which the city asks before it opens the results")]
+	[Fact]
 	public void FromADefenceResultTheAttackerIsFoughtBack()
 	{
 		string defender, attacker;
@@ -234,7 +234,7 @@ public class PvpTests : OnlinePlayersTest
 		Assert.True(GameFSM.gameData.GetMatchResultsLog().Single().IsAvenged());
 	}
 
-	[Fact]
+	[Fact(Skip = "Waits on the multiplayer tutorials (MultiplayerCity1Tutorial, MultiplayerCity2Tutorial) in the City scene's tutorial: the events window asks the server's board only once both are done, and only the first tutorial ships")]
 	public void AnEventLockedToAPlaceIsNotOfferedWithoutTheDevicePosition()
 	{
 		PlayOn("A");
@@ -264,7 +264,7 @@ public class PvpTests : OnlinePlayersTest
 		return Panels(_window).OfType<MultiplayerEventInfoWithDifficulty>().Single();
 	}
 
-	[Fact(Skip = "Waits on the city HUD's gifts window (pendingGiftRewardsWindow) and yes/no window (p17): the prize opens the former")]
+	[Fact]
 	public void APlayerInAShardGetsTheFinalRankingsPrizeAtTheSeasonsEnd()
 	{
 		string other = PlayOn("B");
