@@ -349,6 +349,39 @@ public class CityTests : GameTest
 		Assert.Equal(RebornLocalization.Get("LEAGUE_LEVEL", RebornLocalization.Get("DIVISION_SILVER")), division.leagueLevelTitle.text);
 	}
 
+	[Fact]
+	public void AnItemSoldFromTheArmoryPaysItsValueAndTheRecoverTabBuysItBackForTheSame()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		Building armory = Build(0, "Armory");
+		PassTime(TimeSpan.FromMinutes(11));
+		Tap(ManualTaskIcon.GetManualTaskIcon(armory).button_Upgrade);
+		EquipableItemData gladius = new EquipableItemData("EquipableItems/ONEHAND/Gladius");
+		GameFSM.gameData.AddArmoryItem(gladius, true);
+		CityManager.Instance.SelectBuildingManually(armory);
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		GFFArmoryWindow window = CityHud.Instance.armoryWindow;
+		Assert.True(window.IsOpened);
+		GFFSlotArmory slot = window.slots.OfType<GFFSlotArmory>().Single(_slot => _slot.Item == gladius);
+		int value = int.Parse(slot.price.text);
+		Assert.True(value > 0);
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+
+		Tap(slot.sell);
+		Assert.Equal(gold + value, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.DoesNotContain(gladius, GameFSM.gameData.armory.GetAllItems(true));
+		Assert.Contains(gladius, GameFSM.gameData.armory.GetAllRecoverItems());
+
+		// Bought back from the recover tab, it costs what it paid and the tab, now empty, hides.
+		Tap(window.buttons[1]);
+		Tap(window.slots.OfType<GFFSlotArmory>().Single(_slot => _slot.Item == gladius).sell);
+		Assert.Equal(gold, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Contains(gladius, GameFSM.gameData.armory.GetAllItems(true));
+		Assert.Empty(GameFSM.gameData.armory.GetAllRecoverItems());
+		Assert.False(window.buttons[1].gameObject.activeSelf);
+	}
+
 	/// <summary>A tap on the obstacle of that name, then on its removal button and the buy window's button.</summary>
 	static void RemoveObstacle(string _name)
 	{
