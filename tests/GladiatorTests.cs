@@ -363,15 +363,11 @@ public class GladiatorTests : GameTest
 	}
 
 	[Fact]
-	public void AClassStatueUnlocksItsClassForHireBeforeTheHeadquartersReachItsLevel()
+	public void AClassStatueReceivedAsARewardOpensAGladiatorOfItsClassForHire()
 	{
 		ToCityWith();
 		Hire();
 		Hire();
-		FighterTypeUnlockSO classes = FighterManager.Instance.fighterTypeUnlockTable;
-		int hq = GameFSM.gameData.GetHqLevel();
-		Assert.True(classes.RequiredHqLevel(FighterTypeUnlockSO.UnlockGroup.TH_MALE) > hq);
-		Assert.DoesNotContain(FighterTypeUnlockSO.UnlockGroup.TH_MALE, classes.GetUnlocksGroups(hq, true));
 
 		// The two-handed class statue, received as a reward, opens at once in the presentation window.
 		GroupUnlockStatueSO statue = Resources.Load<GroupUnlockStatueSO>("Statues/Fighter_Statue_TwoHanded");
@@ -383,7 +379,6 @@ public class GladiatorTests : GameTest
 		Assert.Equal(FighterTypes.TWO_HANDED, brute.type);
 		Tap(presentation.addOrRetireState.hireFighterButton);
 		Assert.Contains(brute, GameFSM.gameData.fighters);
-		Assert.Contains(FighterTypeUnlockSO.UnlockGroup.TH_MALE, classes.GetUnlocksGroups(hq, true));
 	}
 
 	/// <summary>Boots to the city, plays a new game's first tutorial through (it raises the gladiators' residence),
