@@ -382,6 +382,60 @@ public class CityTests : GameTest
 		Assert.False(window.buttons[1].gameObject.activeSelf);
 	}
 
+	[Fact]
+	public void AConsumableSoldFromTheStorehousePaysHardCoinsAndTheRecoverTabBuysItBack()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		ConsumableItemData potion = new ConsumableItemData("ConsumableItems/HEALING/HealingPotion");
+		GameFSM.gameData.AddConsumableItem(potion, true);
+		GFFStorehouseWindow window = BuildAndOpenTheStorehouse();
+		GFFConsumableStorehouseSlotBase slot = window.slots.OfType<GFFConsumableStorehouseSlotBase>().Single(_slot => _slot.Item == potion);
+		int price = int.Parse(slot.cosumanblePrice.text);
+		Assert.True(price > 0);
+		int hardCoins = wallet.GetResource(ResourceTypes.HARD_COIN);
+
+		Tap(slot.sellButton);
+		Assert.Equal(hardCoins + price, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Empty(GameFSM.gameData.inventoryConsumable.GetAllItems(true));
+		Assert.Contains(potion, GameFSM.gameData.inventoryConsumable.GetAllRecoverItems());
+
+		Tap(window.buttons[1]);
+		Tap(window.slots.OfType<GFFConsumableStorehouseSlotBase>().Single(_slot => _slot.Item == potion).sellButton);
+		Assert.Equal(hardCoins, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Contains(potion, GameFSM.gameData.inventoryConsumable.GetAllItems(true));
+		Assert.Empty(GameFSM.gameData.inventoryConsumable.GetAllRecoverItems());
+	}
+
+	[Fact]
+	public void ABoosterUsedFromTheStorehouseRunsForItsHoursAndASecondOneReplacesItThroughTheConflictWindow()
+	{
+		CityAfterTheFirstTutorial();
+		GameFSM.gameData.AddConsumableItem(new ConsumableItemData("ConsumableItems/BOOSTER/XpBooster"), true);
+		GameFSM.gameData.AddConsumableItem(new ConsumableItemData("ConsumableItems/BOOSTER/XpBooster"), true);
+		GFFStorehouseWindow window = BuildAndOpenTheStorehouse();
+		GFFConsumableStorehouseSlotBase[] boosters = window.slots.OfType<GFFConsumableStorehouseSlotBase>().Where(_slot => _slot.Item != null).ToArray();
+		Assert.Equal(2, boosters.Length);
+
+		Tap(boosters[0].useButton);
+		Assert.True(BoosterManager.Instance.CheckIfBoosterTypeIsActive(BoosterType.XP));
+		Assert.Single(GameFSM.gameData.inventoryConsumable.GetAllItems(true));
+
+		// Half an hour on, the second one asks whether to replace the running one, and starts a new hour.
+		PassTime(TimeSpan.FromMinutes(30));
+		Tap(boosters[1].useButton);
+		GFFStorehouseConflictWindow conflict = window.boosterConflictWindow;
+		Assert.True(conflict.gameObject.activeSelf);
+		Tap(conflict.transform.Find("Use").GetComponent<RebornButton>());
+		EngineLoop.RunUntil(() => !conflict.gameObject.activeSelf, 10);
+		Assert.Empty(GameFSM.gameData.inventoryConsumable.GetAllItems(true));
+		Assert.InRange(BoosterManager.Instance.GetPendingTime(BoosterType.XP), 3590f, 3600f);
+
+		PassTime(TimeSpan.FromMinutes(61));
+		Assert.False(BoosterManager.Instance.CheckIfBoosterTypeIsActive(BoosterType.XP));
+		Assert.Empty(BoosterManager.Instance.GetActiveBoosters());
+	}
+
 	/// <summary>A tap on the obstacle of that name, then on its removal button and the buy window's button.</summary>
 	static void RemoveObstacle(string _name)
 	{
@@ -418,6 +472,19 @@ public class CityTests : GameTest
 		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo(_name).buildButton);
 		Place();
 		return CityManager.Instance.buildingsInsideCity.Last();
+	}
+
+	/// <summary>Builds the storehouse from the construction window, finishes it and opens its window from its
+	/// special button.</summary>
+	static GFFStorehouseWindow BuildAndOpenTheStorehouse()
+	{
+		Building storehouse = Build(0, "Storehouse");
+		PassTime(TimeSpan.FromMinutes(11));
+		Tap(ManualTaskIcon.GetManualTaskIcon(storehouse).button_Upgrade);
+		CityManager.Instance.SelectBuildingManually(storehouse);
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		Assert.True(CityHud.Instance.storehouseWindow.IsOpened);
+		return CityHud.Instance.storehouseWindow;
 	}
 
 	/// <summary>Boots to the city (a new game on an empty data folder).</summary>
