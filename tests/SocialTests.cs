@@ -169,7 +169,7 @@ public class SocialTests : GameTest
 		Assert.NotEqual(rows[0].colorActiveUser, rows[0].GetComponent<Image>().color);
 	}
 
-	[Fact(Skip = "Waits on the spectator HUD's views in the city HUD prefab (xpBar, userName, fame, prestige: SpectatorHud.Init reads them; the change is in the p21 report)")]
+	[Fact]
 	public void FromARankingRowAnotherPlayersCityOpensAsASpectatorAndGoingHomeReturnsToThePlayersOwnCity()
 	{
 		// Past the first tutorial, the game is saved and uploaded.
