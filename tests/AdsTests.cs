@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Zalrinix.Hexagons;
+
+/// <summary>
+/// The rewarded video, from the booted city: a challenge won on the map ends in the multi-chest rewards window, whose
+/// video button, once the keys are spent, plays a video (the ads stand-in) and gives a key for one more chest.
+/// </summary>
+public class AdsTests : GameTest
+{
+	/// <summary>Cells the player taps to place the two gladiators, far from the enemies' side.</summary>
+	static readonly HexCoord[] PlayerCells = { new HexCoord(0, -3), new HexCoord(1, -3) };
+
+	[Fact(Skip = "Waits on the battle data (p27's files): Challenge_Normal's multiChestsRewardProbability 1 and Combat/Chest's chestRenderer and plane (in the psoc report)")]
+	public void TheVideoWatchedFromTheMultiChestWindowGivesAKeyThatOpensOneMoreChestWhoseRewardIsClaimed()
+	{
+		NewCombatHud hud = WinANormalChallenge();
+		Assert.True(CombatManager.Instance.MatchResults.multiChests);
+		hud.endGameWindow.skipBtn.Button.onClick.Invoke();
+		MultiChestsRewardsWindow window = hud.multiChestsRewardsWindow;
+		ChestController[] chests = null;
+		EngineLoop.RunUntil(() => window.IsOpened && (chests = Object.FindObjectsOfType<ChestController>()).Length == 3 && chests.All(_chest => _chest.ReadyToBeOpened), 600);
+		MultiChestsController multiChests = MatchsFactory.Instance.multiChestController;
+		List<RewardCollection> opened = new List<RewardCollection>();
+		multiChests.OnChestOpened += (ChestController _chest, RewardCollection _reward, int _keys) => opened.Add(_reward);
+		Assert.Equal(1, multiChests.AvailableKeys);
+
+		// The one key opens a chest; then the window offers the video for another.
+		Assert.False(window.watchVideo.gameObject.activeInHierarchy);
+		OpenChest(chests[0]);
+		EngineLoop.RunUntil(() => window.watchVideo.gameObject.activeInHierarchy, 300);
+		Assert.Equal(0, multiChests.AvailableKeys);
+		Tap(window.watchVideo);
+		Assert.True(window.VideoAlreadyWatched);
+		Assert.Equal(1, multiChests.AvailableKeys);
+		Assert.True(CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.chestState);
+
+		OpenChest(chests[1]);
+		Assert.Equal(2, multiChests.UsedKeys);
+		EngineLoop.RunUntil(() => window.nextButton.gameObject.activeInHierarchy, 300);
+		Tap(window.nextButton);
+		// The claim holds the match's fixed rewards and what both chests gave.
+		MatchResult result = CombatManager.Instance.MatchResults;
+		Assert.Equal(2, opened.Count);
+		Assert.Equal(result.GetLoadedFixedRewards().rewards.Values.SelectMany(_rewards => _rewards.Values).Sum(_reward => _reward.quantity) + opened.Sum(_reward => _reward.quantity),
+			result.randomRewardsRegistry.saveableRewards.Values.SelectMany(_rewards => _rewards.Values).Sum(_reward => _reward.quantity));
+	}
+
+	/// <summary>A tap on a chest of the window, and the frames until it has opened.</summary>
+	static void OpenChest(ChestController _chest)
+	{
+		int used = MatchsFactory.Instance.multiChestController.UsedKeys;
+		_chest.GetComponent<RebornButton>().Button.onClick.Invoke();
+		Assert.Equal(used + 1, MatchsFactory.Instance.multiChestController.UsedKeys);
+		EngineLoop.RunUntil(() => false, 120);
+	}
+
+	/// <summary>Boots to the city with two gladiators hired at the fighter manager's statue, opens the map, buys the
+	/// first normal challenge, places the team by tapping its cards and cells, starts the combat and runs it to its
+	/// results, which are a win.</summary>
+	static NewCombatHud WinANormalChallenge()
+	{
+		// The engine's generator starts as in a new process, so the seeded battle is the same whatever ran before.
+		Random.InitState(0);
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
+		for (int i = 0; i < 2; i++)
+		{
+			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
+		}
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
+		GameFSM.Instance.GoToMapScene();
+		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
+		MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First().btn.Button.onClick.Invoke();
+		MapHud.Instance.randomMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
+		CombatFighterInfo[] cards = hud.placeFightersState.fightersScroll.ToArray();
+		for (int i = 0; i < cards.Length; i++)
+		{
+			cards[i].button.Button.onClick.Invoke();
+			EngineLoop.Step();
+			Input.Tap(Camera.main.WorldToScreenPoint(PlayerCells[i].Position3D()));
+			EngineLoop.RunUntil(() => CombatManager.Instance.GetFighters(true).Length == i + 1, 120);
+		}
+		EngineLoop.RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		hud.placeFightersState.toCombatButton.Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 5000);
+		Assert.True(CombatManager.Instance.MatchResults.IAmTheWinner());
+		EngineLoop.RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		return hud;
+	}
+}
