@@ -420,9 +420,14 @@ public class ToolTests : GameTest
 		Assert.Equal(configurator.validColor, configurator.discountBg.color);
 		RunUntil(() => admin.responseWindow.gameObject.activeSelf, 30);
 		Assert.True(admin.responseWindow.succes.activeSelf);
-		var saved = (Dictionary<string, object>)GameSparksServer.Instance.Collections["shopOffers"].Single()["body"];
+		Dictionary<string, object> entry = GameSparksServer.Instance.Collections["shopOffers"].Single();
+		var saved = (Dictionary<string, object>)entry["body"];
 		Assert.Equal(30L, Convert.ToInt64(saved["percentageOfSavings"]));
 		Assert.Equal(100L, Convert.ToInt64(((Dictionary<string, object>)saved["offer1"])["hardCoinsContent"]));
+		// The window shows the id the server gave the offer, by which the game reads it.
+		string offerId = (string)((Dictionary<string, object>)entry["_id"])["$oid"];
+		Assert.False(string.IsNullOrEmpty(offerId));
+		Assert.Equal(offerId, admin.responseWindow.id.text);
 	}
 
 	[Fact]

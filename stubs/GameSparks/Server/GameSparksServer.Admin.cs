@@ -16,7 +16,7 @@
 //     (admin; lists the players with a user name and no password).
 //   - collections: documents {_id: {$oid}, body} by collection name. GET_COLLECTION (result list), GET_COLLECTION_ENTRY
 //     (collectionName, entryId: result; the version is not kept), GET_MY_COLLECTION_ENTRY (the caller's own document,
-//     e.g. its orb request), SET_COLLECTION_ENTRY (admin; body, a new entry when entryId is empty), SAVE_COLLECTION_ENTRY
+//     e.g. its orb request), SET_COLLECTION_ENTRY (admin; body, a new entry when entryId is empty: insertedDocId), SAVE_COLLECTION_ENTRY
 //     (admin; jsonEntry as a new entry), DELETE_FROM_COLLECTION (admin; the entries whose fieldName is fieldValue; for
 //     "playerData" the players' user info; only with the magic word the setting GAMESPARKS_COLLECTION_DELETE_KEY names,
 //     so with no setting nothing is deleted), CLEAN_UP_TASK (admin; at most entryCount entries whose timestampName is
@@ -224,7 +224,7 @@ namespace GameSparks.Server
 				{
 					entry["body"] = new Dictionary<string, object>(body.BaseData);
 				}
-				return ScriptData(new Dictionary<string, object> { { "result", entry } });
+				return ScriptData(new Dictionary<string, object> { { "insertedDocId", EntryId(entry) } });
 			};
 			Events["SAVE_COLLECTION_ENTRY"] = (session, request) =>
 			{
