@@ -337,6 +337,48 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
+	public void TheClanWarsPanelStartsAWarWithANamedClanThenSkipsItsPreviewAndItsWar()
+	{
+		// A rival clan, of another device's player.
+		BootOnDevice("rival-device");
+		string rival = null;
+		GFFOnlineManager.Instance.CreateClan("Persians", (_teamId, _success) => rival = _teamId);
+		RunUntil(() => rival != null, 60);
+
+		OpenOperatorScene<ClanWarsDemo>("ClanWarsDemo");
+		GFFOnlineManager.Instance.CreateClan("Spartans", (_teamId, _success) => GFFOnlineManager.Instance.GetMyClan((_clan, _found) => Clan.Current = _clan));
+		RunUntil(() => Clan.Current != null, 60);
+		string clan = Clan.Current.teamId;
+		Assert.Equal(ClanWarState.None, Clan.Current.clanWarState);
+
+		GUI.Type("GHAdminTEST", rival);
+		EngineLoop.Step();
+		GUI.Press("By TeamID");
+		RunUntil(() => GameSparksServer.Instance.ClanWars.Count == 1, 30);
+		Assert.Equal(new[] { clan, rival }, GameSparksServer.Instance.ClanWars.Single().TeamIds);
+		Assert.Equal(ClanWarState.InPreview, WarState());
+
+		GUI.Press("Skip Preview");
+		RunUntil(() => GameSparksServer.Instance.ClanWars.Single().PreviewEnd <= GameSparksServer.Instance.Now(), 30);
+		Assert.Equal(ClanWarState.InWar, WarState());
+
+		GUI.Press("Skip War");
+		RunUntil(() => GameSparksServer.Instance.ClanWars.Count == 0, 30);
+		Assert.Equal(ClanWarState.None, WarState());
+		Assert.Single(GameSparksServer.Instance.WarHistory[clan]);
+		Assert.Single(GameSparksServer.Instance.WarHistory[rival]);
+	}
+
+	/// <summary>The player's clan's war as the game reads it from the server.</summary>
+	static ClanWarState WarState()
+	{
+		Clan clan = null;
+		GFFOnlineManager.Instance.GetMyClan((_clan, _found) => clan = _clan);
+		RunUntil(() => clan != null, 30);
+		return clan.clanWarState;
+	}
+
+	[Fact]
 	public void AdminDBMenuShowsTheLeagueAndAttacksAPlayersSavedTeam()
 	{
 		// A player whose game is on the server.
