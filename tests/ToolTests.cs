@@ -432,7 +432,7 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
-	public void OfferConfiguratorLaysOutAnOfferRefusesABadDiscountAndSavesItToTheServer()
+	public void OfferConfiguratorLaysOutAnOfferRefusesABadDiscountSavesItAndTheAdminSendsItAsAGiftByTheIdShown()
 	{
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "operator:secret");
 		OfferConfigurator configurator = OpenBooted<OfferConfigurator>("OfferConfigurator");
@@ -470,6 +470,21 @@ public class ToolTests : GameTest
 		string offerId = (string)((Dictionary<string, object>)entry["_id"])["$oid"];
 		Assert.False(string.IsNullOrEmpty(offerId));
 		Assert.Equal(offerId, admin.responseWindow.id.text);
+
+		// The operator sends that offer to a player as a gift: the menu reads it back by the id shown.
+		Tap(admin.responseWindow.acceptButton);
+		Assert.False(admin.responseWindow.gameObject.activeSelf);
+		string player = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		admin.messageOfferId.text = admin.responseWindow.id.text;
+		admin.playerIds.text = player;
+		Assert.True(admin.sendOffer.gameObject.activeSelf);
+		admin.sendOffer.Button.onClick.Invoke();
+		RunUntil(() => admin.responseWindow.gameObject.activeSelf, 60);
+		Assert.True(admin.responseWindow.succes.activeSelf);
+		Assert.Equal(player, BootOnDevice(SystemInfo.deviceUniqueIdentifier));
+		OnlineMessage gift = Inbox().Single();
+		Assert.Equal(OnlineMessageType.TYPE_GIFT, gift.messageType);
+		Assert.Equal(100, GFFSerializator<OnlineGiftMessageSO.GiftContent>.Deserialize(gift.body, Newtonsoft.Json.TypeNameHandling.None).chestReward.hardCoinsContent);
 	}
 
 	[Fact]
