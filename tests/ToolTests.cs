@@ -405,6 +405,34 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
+	public void AdminDBMenuListsThePlayersTheLeaguesMatchmakingFindsAndAttacksOneFromItsRow()
+	{
+		// A player with a save on the server, on the league's matchmaking board by its fame and power.
+		string target = UploadedPlayer("target-device");
+		string upload = (string)GameSparksServer.Instance.FindPlayer(target).UserInfo["gameDataUploadId"];
+		bool? posted = null;
+		GFFOnlineManager.Instance.PostFameAndPower(300, 100, _ok => posted = _ok);
+		RunUntil(() => posted != null, 30);
+		BootOnDevice(SystemInfo.deviceUniqueIdentifier);
+		EngineLoop.Reset();
+		NewProcess();
+
+		AdminDBMenu admin = OpenBooted<AdminDBMenu>("AdminDBMenu");
+		Find<Button>(DeveloperMenu.instance, "OpenAdminDBMenuButton").onClick.Invoke();
+		admin.matchmakingButton.onClick.Invoke();
+		Func<PlayerMatchmakingDeveloperRow[]> rows = () => admin.playerMatchmakingDeveloperRowTemplate.transform.parent.GetComponentsInChildren<PlayerMatchmakingDeveloperRow>()
+			.Where(_row => _row != admin.playerMatchmakingDeveloperRowTemplate).ToArray();
+		RunUntil(() => rows().Length > 0, 60);
+		Assert.False(admin.playerMatchmakingDeveloperRowTemplate.gameObject.activeSelf);
+		PlayerMatchmakingDeveloperRow row = rows().Single(_row => _row.userId.text == target);
+		Assert.Equal(upload, row.uploadIdLabel.text);
+
+		row.attackButton.onClick.Invoke();
+		RunUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.combatState, 120);
+		Assert.Equal(target, GameFSM.Instance.combatState.matchSnapshot.enemyInfo.id);
+	}
+
+	[Fact]
 	public void AdminDBMenuLogsOutOfFacebookAndUnlinksTheAccount()
 	{
 		AdminDBMenu admin = OpenBooted<AdminDBMenu>("AdminDBMenu");
