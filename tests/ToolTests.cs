@@ -334,6 +334,28 @@ public class ToolTests : GameTest
 		RunUntil(() => Clan.Current != null, 60);
 		GUI.Press("Find a Match");
 		RunUntil(() => GameSparksServer.Instance.WarSearching.ContainsKey(Clan.Current.teamId), 30);
+
+		// The misc panel switches the thumbnails' cache off and on again, and outdates each fighter's cached thumbnail
+		// (of a player who hired a gladiator).
+		EngineLoop.Reset();
+		NewProcess();
+		BootOnDevice("misc-device");
+		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
+		CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
+		SaveDevice("misc-device");
+		OpenBooted<MiscDebugTool>("MiscDebugTool");
+		ThumbnailsCache cache = ThumbnailManager.Instance.CacheSystem;
+		bool enabled = cache.CacheSystemEnabled;
+		GUI.Press(enabled ? "Off" : "On");
+		EngineLoop.Step();
+		Assert.Equal(!enabled, cache.CacheSystemEnabled);
+		GUI.Press(enabled ? "On" : "Off");
+		EngineLoop.Step();
+		Assert.Equal(enabled, cache.CacheSystemEnabled);
+		Assert.NotEmpty(GameFSM.gameData.fighters);
+		GUI.Press("Clean TH Cache");
+		EngineLoop.Step();
+		Assert.All(GameFSM.gameData.fighters, _fighter => Assert.Equal("OUTDATED", GameFSM.userSaveGame.fighterThumbnailsCache[_fighter.id].fighterHash));
 	}
 
 	[Fact]
