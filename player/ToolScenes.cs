@@ -33,6 +33,7 @@ public static partial class Program
 		{ "CombatRandomTest", new KeyValuePair<Type, bool>(typeof(CombatRandomTest), false) },
 		{ "ScrambledIntTest", new KeyValuePair<Type, bool>(typeof(ScrambledIntTest), false) },
 		{ "RollbackTest", new KeyValuePair<Type, bool>(typeof(RollbackTest), false) },
+		{ "GSFacebookBugTest", new KeyValuePair<Type, bool>(typeof(GSFacebookBugTest), true) },
 	};
 
 	/// <summary>The layout of the tool's scene last created.</summary>

@@ -219,6 +219,16 @@ public class ToolTests : GameTest
 		CityFighter[] fighters = Object.FindObjectsOfType<CityFighter>().OrderBy(_fighter => _fighter.transform.position.x).ToArray();
 		Assert.Equal(new[] { 0f, 5f }, fighters.Select(_fighter => _fighter.transform.position.x));
 		Assert.Equal(new[] { FighterTypes.SWORD_SHIELD, FighterTypes.TWO_HANDED }, fighters.Select(_fighter => _fighter.Data.type));
+
+		// The login template signs in (Facebook not logged in) as the device whose id is typed in its field: an account
+		// of that name, made at its first login.
+		EngineLoop.Reset();
+		OpenBooted<GSFacebookBugTest>("GSFacebookBugTest");
+		Assert.DoesNotContain(GameSparksServer.Instance.Players, _player => _player.UserName == "typed-device");
+		GUI.Type("", "typed-device");
+		EngineLoop.Step();
+		GUI.Press("Login");
+		RunUntil(() => GameSparksServer.Instance.Players.Any(_player => _player.UserName == "typed-device"), 120);
 	}
 
 	[Fact]
