@@ -219,6 +219,16 @@ public class ToolTests : GameTest
 		CityFighter[] fighters = Object.FindObjectsOfType<CityFighter>().OrderBy(_fighter => _fighter.transform.position.x).ToArray();
 		Assert.Equal(new[] { 0f, 5f }, fighters.Select(_fighter => _fighter.transform.position.x));
 		Assert.Equal(new[] { FighterTypes.SWORD_SHIELD, FighterTypes.TWO_HANDED }, fighters.Select(_fighter => _fighter.Data.type));
+
+		// The login template signs in (Facebook not logged in) as the device whose id is typed in its field: an account
+		// of that name, made at its first login.
+		EngineLoop.Reset();
+		OpenBooted<GSFacebookBugTest>("GSFacebookBugTest");
+		Assert.DoesNotContain(GameSparksServer.Instance.Players, _player => _player.UserName == "typed-device");
+		GUI.Type("", "typed-device");
+		EngineLoop.Step();
+		GUI.Press("Login");
+		RunUntil(() => GameSparksServer.Instance.Players.Any(_player => _player.UserName == "typed-device"), 120);
 	}
 
 	[Fact]
@@ -334,6 +344,70 @@ public class ToolTests : GameTest
 		RunUntil(() => Clan.Current != null, 60);
 		GUI.Press("Find a Match");
 		RunUntil(() => GameSparksServer.Instance.WarSearching.ContainsKey(Clan.Current.teamId), 30);
+
+		// The misc panel switches the thumbnails' cache off and on again, and outdates each fighter's cached thumbnail
+		// (of a player who hired a gladiator).
+		EngineLoop.Reset();
+		NewProcess();
+		BootOnDevice("misc-device");
+		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
+		CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
+		SaveDevice("misc-device");
+		OpenBooted<MiscDebugTool>("MiscDebugTool");
+		ThumbnailsCache cache = ThumbnailManager.Instance.CacheSystem;
+		bool enabled = cache.CacheSystemEnabled;
+		GUI.Press(enabled ? "Off" : "On");
+		EngineLoop.Step();
+		Assert.Equal(!enabled, cache.CacheSystemEnabled);
+		GUI.Press(enabled ? "On" : "Off");
+		EngineLoop.Step();
+		Assert.Equal(enabled, cache.CacheSystemEnabled);
+		Assert.NotEmpty(GameFSM.gameData.fighters);
+		GUI.Press("Clean TH Cache");
+		EngineLoop.Step();
+		Assert.All(GameFSM.gameData.fighters, _fighter => Assert.Equal("OUTDATED", GameFSM.userSaveGame.fighterThumbnailsCache[_fighter.id].fighterHash));
+	}
+
+	[Fact]
+	public void TheClanWarsPanelStartsAWarWithANamedClanThenSkipsItsPreviewAndItsWar()
+	{
+		// A rival clan, of another device's player.
+		BootOnDevice("rival-device");
+		string rival = null;
+		GFFOnlineManager.Instance.CreateClan("Persians", (_teamId, _success) => rival = _teamId);
+		RunUntil(() => rival != null, 60);
+
+		OpenOperatorScene<ClanWarsDemo>("ClanWarsDemo");
+		GFFOnlineManager.Instance.CreateClan("Spartans", (_teamId, _success) => GFFOnlineManager.Instance.GetMyClan((_clan, _found) => Clan.Current = _clan));
+		RunUntil(() => Clan.Current != null, 60);
+		string clan = Clan.Current.teamId;
+		Assert.Equal(ClanWarState.None, Clan.Current.clanWarState);
+
+		GUI.Type("GHAdminTEST", rival);
+		EngineLoop.Step();
+		GUI.Press("By TeamID");
+		RunUntil(() => GameSparksServer.Instance.ClanWars.Count == 1, 30);
+		Assert.Equal(new[] { clan, rival }, GameSparksServer.Instance.ClanWars.Single().TeamIds);
+		Assert.Equal(ClanWarState.InPreview, WarState());
+
+		GUI.Press("Skip Preview");
+		RunUntil(() => GameSparksServer.Instance.ClanWars.Single().PreviewEnd <= GameSparksServer.Instance.Now(), 30);
+		Assert.Equal(ClanWarState.InWar, WarState());
+
+		GUI.Press("Skip War");
+		RunUntil(() => GameSparksServer.Instance.ClanWars.Count == 0, 30);
+		Assert.Equal(ClanWarState.None, WarState());
+		Assert.Single(GameSparksServer.Instance.WarHistory[clan]);
+		Assert.Single(GameSparksServer.Instance.WarHistory[rival]);
+	}
+
+	/// <summary>The player's clan's war as the game reads it from the server.</summary>
+	static ClanWarState WarState()
+	{
+		Clan clan = null;
+		GFFOnlineManager.Instance.GetMyClan((_clan, _found) => clan = _clan);
+		RunUntil(() => clan != null, 30);
+		return clan.clanWarState;
 	}
 
 	[Fact]
@@ -360,6 +434,34 @@ public class ToolTests : GameTest
 		MatchSnapshot match = GameFSM.Instance.combatState.matchSnapshot;
 		Assert.Equal(target, match.enemyInfo.id);
 		RunUntil(() => SceneManager.GetActiveScene().name == "Battle_Arena_1", 120);
+	}
+
+	[Fact]
+	public void AdminDBMenuListsThePlayersTheLeaguesMatchmakingFindsAndAttacksOneFromItsRow()
+	{
+		// A player with a save on the server, on the league's matchmaking board by its fame and power.
+		string target = UploadedPlayer("target-device");
+		string upload = (string)GameSparksServer.Instance.FindPlayer(target).UserInfo["gameDataUploadId"];
+		bool? posted = null;
+		GFFOnlineManager.Instance.PostFameAndPower(300, 100, _ok => posted = _ok);
+		RunUntil(() => posted != null, 30);
+		BootOnDevice(SystemInfo.deviceUniqueIdentifier);
+		EngineLoop.Reset();
+		NewProcess();
+
+		AdminDBMenu admin = OpenBooted<AdminDBMenu>("AdminDBMenu");
+		Find<Button>(DeveloperMenu.instance, "OpenAdminDBMenuButton").onClick.Invoke();
+		admin.matchmakingButton.onClick.Invoke();
+		Func<PlayerMatchmakingDeveloperRow[]> rows = () => admin.playerMatchmakingDeveloperRowTemplate.transform.parent.GetComponentsInChildren<PlayerMatchmakingDeveloperRow>()
+			.Where(_row => _row != admin.playerMatchmakingDeveloperRowTemplate).ToArray();
+		RunUntil(() => rows().Length > 0, 60);
+		Assert.False(admin.playerMatchmakingDeveloperRowTemplate.gameObject.activeSelf);
+		PlayerMatchmakingDeveloperRow row = rows().Single(_row => _row.userId.text == target);
+		Assert.Equal(upload, row.uploadIdLabel.text);
+
+		row.attackButton.onClick.Invoke();
+		RunUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.combatState, 120);
+		Assert.Equal(target, GameFSM.Instance.combatState.matchSnapshot.enemyInfo.id);
 	}
 
 	[Fact]
@@ -390,7 +492,7 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
-	public void OfferConfiguratorLaysOutAnOfferRefusesABadDiscountAndSavesItToTheServer()
+	public void OfferConfiguratorLaysOutAnOfferRefusesABadDiscountSavesItAndTheAdminSendsItAsAGiftByTheIdShown()
 	{
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "operator:secret");
 		OfferConfigurator configurator = OpenBooted<OfferConfigurator>("OfferConfigurator");
@@ -420,9 +522,29 @@ public class ToolTests : GameTest
 		Assert.Equal(configurator.validColor, configurator.discountBg.color);
 		RunUntil(() => admin.responseWindow.gameObject.activeSelf, 30);
 		Assert.True(admin.responseWindow.succes.activeSelf);
-		var saved = (Dictionary<string, object>)GameSparksServer.Instance.Collections["shopOffers"].Single()["body"];
+		Dictionary<string, object> entry = GameSparksServer.Instance.Collections["shopOffers"].Single();
+		var saved = (Dictionary<string, object>)entry["body"];
 		Assert.Equal(30L, Convert.ToInt64(saved["percentageOfSavings"]));
 		Assert.Equal(100L, Convert.ToInt64(((Dictionary<string, object>)saved["offer1"])["hardCoinsContent"]));
+		// The window shows the id the server gave the offer, by which the game reads it.
+		string offerId = (string)((Dictionary<string, object>)entry["_id"])["$oid"];
+		Assert.False(string.IsNullOrEmpty(offerId));
+		Assert.Equal(offerId, admin.responseWindow.id.text);
+
+		// The operator sends that offer to a player as a gift: the menu reads it back by the id shown.
+		Tap(admin.responseWindow.acceptButton);
+		Assert.False(admin.responseWindow.gameObject.activeSelf);
+		string player = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		admin.messageOfferId.text = admin.responseWindow.id.text;
+		admin.playerIds.text = player;
+		Assert.True(admin.sendOffer.gameObject.activeSelf);
+		admin.sendOffer.Button.onClick.Invoke();
+		RunUntil(() => admin.responseWindow.gameObject.activeSelf, 60);
+		Assert.True(admin.responseWindow.succes.activeSelf);
+		Assert.Equal(player, BootOnDevice(SystemInfo.deviceUniqueIdentifier));
+		OnlineMessage gift = Inbox().Single();
+		Assert.Equal(OnlineMessageType.TYPE_GIFT, gift.messageType);
+		Assert.Equal(100, GFFSerializator<OnlineGiftMessageSO.GiftContent>.Deserialize(gift.body, Newtonsoft.Json.TypeNameHandling.None).chestReward.hardCoinsContent);
 	}
 
 	[Fact]
