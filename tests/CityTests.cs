@@ -333,12 +333,19 @@ public class CityTests : GameTest
 		ChestRewardsWindow rewards = levelUp.GetComponentInChildren<ChestRewardsWindow>(true);
 		EngineLoop.RunUntil(() => rewards.IsOpen(), 60);
 		Assert.Equal(2, rewards.GetComponentsInChildren<ResourceRewardInfo>().Length);
-		// Meanwhile the player's league matches have brought 150 fame (the rewards' claim saves the game).
-		GameFSM.userSaveGame.GetUserInfo().OverrideFame(150);
 		Tap(rewards.claimBtn);
 		Assert.Equal(gold + 300, wallet.GetResource(ResourceTypes.GOLD));
 		Assert.Equal(hardCoins + 5, wallet.GetResource(ResourceTypes.HARD_COIN));
 		Assert.False(levelUp.IsOpened);
+	}
+
+	[Fact]
+	public void ThePlayersLeagueFameAnnouncesItsNewDivisionBackInTheCity()
+	{
+		CityAfterTheFirstTutorial();
+		// The player's league matches have brought 150 fame, and the game is saved.
+		GameFSM.userSaveGame.GetUserInfo().OverrideFame(150);
+		SaveGameManager.Instance.SaveGame();
 
 		// Back in the city, the league's second division (from 100 fame) is announced.
 		Reboot();
