@@ -227,6 +227,8 @@ public class EventTests : GameTest
 	public void ASinglePlayerEventsStageStartedFromItsWindowAndWonAdvancesTheEvent()
 	{
 		BootWithLiveEvent(ArenaEvent, ("liveEventsMatches", "matches-arena", ArenaMatches));
+		// The HUD's buttons are locked until the first tutorial is over.
+		PlayTheFirstTutorial();
 		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
 		for (int i = 0; i < 2; i++)
 		{
@@ -239,7 +241,7 @@ public class EventTests : GameTest
 
 		// The event's city button opens its window, which leads to the world map by its next button.
 		SinglePlayerEventsCityButton cityButton = CityHud.Instance.GetComponentInChildren<SinglePlayerEventsCityButton>();
-		cityButton.button.Button.onClick.Invoke();
+		Tap(cityButton.button);
 		Assert.True(CityHud.Instance.singlePlayerEventInfoWindow.IsOpened);
 		Assert.Equal("Arena week", CityHud.Instance.singlePlayerEventInfoWindow.title.text);
 		CityHud.Instance.singlePlayerEventInfoWindow.nextButton.Button.onClick.Invoke();
