@@ -65,8 +65,6 @@ public class ToolTests : GameTest
 		SaveGameManager.SaveGameHandler onUploaded = _ok => uploaded = _ok;
 		SaveGameManager.Instance.UploadCompleteHandler += onUploaded;
 		SaveGameManager.Instance.SaveGameAndUpload("Test");
-		EngineLoop.RunUntil(() => uploaded != null, 300);
-		if (uploaded == null) Console.WriteLine("DBG saving=" + SaveGameManager.Instance.IsSaving + " can=" + SaveGameManager.Instance.CanSave() + " active=" + SaveGameManager.Instance.IsActive() + " maint=" + GFFOnlineManager.PerformingMaintenance + " tut=" + Tutorial.Instance.isTutorialDone<StartingTutorial>() + " avail=" + GameSparks.Core.GS.Available + " auth=" + GameSparks.Core.GS.Authenticated + " ready=" + GFFOnlineManager.Instance.IsReady() + " user=" + GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
 		RunUntil(() => uploaded != null, 300);
 		SaveGameManager.Instance.UploadCompleteHandler -= onUploaded;
 		Assert.True(uploaded);
