@@ -18,7 +18,8 @@ using Xunit;
 /// an empty world (EngineLoop.Reset), the game's statics as a new process has them (NewProcess) and an empty data
 /// folder (Application.persistentDataPath), so saves, PlayerPrefs and statics of one test do not reach another. The
 /// folder is the same for every test of the run, emptied before and after each: the game reads the path once per
-/// process (LocalSaveGame.PERSISTENT_DATA_PATH), as a player does.
+/// process (LocalSaveGame.PERSISTENT_DATA_PATH), as a player does. The server stand-in, whose data is kept in that
+/// folder, starts empty too.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -42,6 +43,7 @@ public abstract class GameTest : IDisposable
 		EngineLoop.Reset();
 		NewProcess();
 		DeleteData();
+		GameSparksServer.Instance = new GameSparksServer();
 	}
 
 	public virtual void Dispose()
