@@ -22,7 +22,6 @@ public class BootTests : GameTest
 
 	public BootTests()
 	{
-		GameSparksServer.Instance = new GameSparksServer();
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		// A new game: the player plays its first tutorial, which holds the saves until its end.

@@ -19,12 +19,6 @@ public class EventTests : GameTest
 	/// <summary>Cells the player taps to place the two gladiators, far from the enemies' side.</summary>
 	static readonly HexCoord[] PlayerCells = { new HexCoord(0, -3), new HexCoord(1, -3) };
 
-	public EventTests()
-	{
-		// The windows' stack is static: a window an earlier test of this process left open would hide the next.
-		GFFWindow.Reset();
-	}
-
 	public override void Dispose()
 	{
 		DDNA.SetCampaign(LiveEventsDecisionPoint, null, null);

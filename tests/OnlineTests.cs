@@ -16,9 +16,6 @@ public class OnlineTests : GameTest
 {
 	public OnlineTests()
 	{
-		GameSparksServer.Instance = new GameSparksServer();
-		GameFSM.gameData = new GameData();
-		Clan.Current = null;
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		Assert.True(GFFOnlineManager.Instance.IsReady());
