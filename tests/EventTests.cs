@@ -330,8 +330,9 @@ public class EventTests : GameTest
 	const string HalloweenEvent = @"{ ""m_titleKey"": ""HALLOWEEN_EVENT_TITLE"", ""m_descKey"": ""HALLOWEEN_EVENT_DESC"", ""m_tag"": ""halloween"", ""m_imageUrl"": ""events/halloween.png"",
 		""m_rouletteId"": ""carnival-halloween"" }";
 
-	/// <summary>An operator posts the live event and its content to the server through the game's admin calls and names
-	/// the event in the analytics campaign the game asks at boot; then the player's game boots to the city.</summary>
+	/// <summary>An operator posts the live event and its content to the server through the game's admin calls (from a
+	/// game run that then closes) and names the event in the analytics campaign the game asks at boot; then the
+	/// player's game boots anew to the city.</summary>
 	static void BootWithLiveEvent(string _liveEvent, params (string collection, string id, string json)[] _content)
 	{
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, Operator + ":" + OperatorPassword);
@@ -350,11 +351,13 @@ public class EventTests : GameTest
 		EngineLoop.RunUntil(() => posted == _content.Length + 1, 60);
 		Assert.Equal(_content.Length + 1, posted);
 
+		EngineLoop.Reset();
+		NewProcess();
+
 		// The event runs a week, ending in three days.
 		string end = DateTime.UtcNow.AddDays(3).ToString("yyyy-MM-dd HH:mm:ss");
 		DDNA.SetCampaign(LiveEventsDecisionPoint, new Dictionary<string, object> { { "liveEventId", "live-event" }, { "responseEngagementName", "LiveEvent#" + end } },
 			new Dictionary<string, object> { { "eventLiveDuration", "7" }, { "eventPreviewDuration", "1" } });
-		EngineLoop.Reset();
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
 }

@@ -25,6 +25,7 @@ public class StartTests : GameTest
 		Assert.Equal("v.2.9.0_2", GameFSM.gameData.gameVersion);
 
 		EngineLoop.Reset();
+		NewProcess();
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		Assert.False(GameFSM.Instance.FirstExecution);
 		Assert.Equal(userId, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
