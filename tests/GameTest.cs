@@ -96,7 +96,8 @@ public abstract class GameTest : IDisposable
 	/// The game's process as a new one starts: no window stack, scene load, store connection, singleton, handler,
 	/// flag, server connection or tween of an earlier run (the engine stand-in's world is EngineLoop.Reset's). A test
 	/// that closes the game and opens it again calls it after EngineLoop.Reset. A mutable object a field starts with
-	/// (a list, the tutorial helper) is made anew or emptied.
+	/// (a list, the tutorial helper) is made anew or emptied; the analytics stand-in's campaigns too, so a test sets
+	/// its campaign (DDNA.SetCampaign) after it.
 	/// </summary>
 	protected static void NewProcess()
 	{
