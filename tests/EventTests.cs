@@ -21,7 +21,6 @@ public class EventTests : GameTest
 
 	public override void Dispose()
 	{
-		DDNA.SetCampaign(LiveEventsDecisionPoint, null, null);
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
 		base.Dispose();
 	}
