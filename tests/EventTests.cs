@@ -19,15 +19,8 @@ public class EventTests : GameTest
 	/// <summary>Cells the player taps to place the two gladiators, far from the enemies' side.</summary>
 	static readonly HexCoord[] PlayerCells = { new HexCoord(0, -3), new HexCoord(1, -3) };
 
-	public EventTests()
-	{
-		// The windows' stack is static: a window an earlier test of this process left open would hide the next.
-		GFFWindow.Reset();
-	}
-
 	public override void Dispose()
 	{
-		DDNA.SetCampaign(LiveEventsDecisionPoint, null, null);
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
 		base.Dispose();
 	}
@@ -227,6 +220,8 @@ public class EventTests : GameTest
 	public void ASinglePlayerEventsStageStartedFromItsWindowAndWonAdvancesTheEvent()
 	{
 		BootWithLiveEvent(ArenaEvent, ("liveEventsMatches", "matches-arena", ArenaMatches));
+		// The HUD's buttons are locked until the first tutorial is over.
+		PlayTheFirstTutorial();
 		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
 		for (int i = 0; i < 2; i++)
 		{
@@ -239,7 +234,7 @@ public class EventTests : GameTest
 
 		// The event's city button opens its window, which leads to the world map by its next button.
 		SinglePlayerEventsCityButton cityButton = CityHud.Instance.GetComponentInChildren<SinglePlayerEventsCityButton>();
-		cityButton.button.Button.onClick.Invoke();
+		Tap(cityButton.button);
 		Assert.True(CityHud.Instance.singlePlayerEventInfoWindow.IsOpened);
 		Assert.Equal("Arena week", CityHud.Instance.singlePlayerEventInfoWindow.title.text);
 		CityHud.Instance.singlePlayerEventInfoWindow.nextButton.Button.onClick.Invoke();
@@ -334,8 +329,9 @@ public class EventTests : GameTest
 	const string HalloweenEvent = @"{ ""m_titleKey"": ""HALLOWEEN_EVENT_TITLE"", ""m_descKey"": ""HALLOWEEN_EVENT_DESC"", ""m_tag"": ""halloween"", ""m_imageUrl"": ""events/halloween.png"",
 		""m_rouletteId"": ""carnival-halloween"" }";
 
-	/// <summary>An operator posts the live event and its content to the server through the game's admin calls and names
-	/// the event in the analytics campaign the game asks at boot; then the player's game boots to the city.</summary>
+	/// <summary>An operator posts the live event and its content to the server through the game's admin calls (from a
+	/// game run that then closes) and names the event in the analytics campaign the game asks at boot; then the
+	/// player's game boots anew to the city.</summary>
 	static void BootWithLiveEvent(string _liveEvent, params (string collection, string id, string json)[] _content)
 	{
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, Operator + ":" + OperatorPassword);
@@ -354,11 +350,13 @@ public class EventTests : GameTest
 		EngineLoop.RunUntil(() => posted == _content.Length + 1, 60);
 		Assert.Equal(_content.Length + 1, posted);
 
+		EngineLoop.Reset();
+		NewProcess();
+
 		// The event runs a week, ending in three days.
 		string end = DateTime.UtcNow.AddDays(3).ToString("yyyy-MM-dd HH:mm:ss");
 		DDNA.SetCampaign(LiveEventsDecisionPoint, new Dictionary<string, object> { { "liveEventId", "live-event" }, { "responseEngagementName", "LiveEvent#" + end } },
 			new Dictionary<string, object> { { "eventLiveDuration", "7" }, { "eventPreviewDuration", "1" } });
-		EngineLoop.Reset();
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
 }

@@ -18,7 +18,8 @@ using Xunit;
 /// an empty world (EngineLoop.Reset), the game's statics as a new process has them (NewProcess) and an empty data
 /// folder (Application.persistentDataPath), so saves, PlayerPrefs and statics of one test do not reach another. The
 /// folder is the same for every test of the run, emptied before and after each: the game reads the path once per
-/// process (LocalSaveGame.PERSISTENT_DATA_PATH), as a player does.
+/// process (LocalSaveGame.PERSISTENT_DATA_PATH), as a player does. The server stand-in, whose data is kept in that
+/// folder, starts empty too.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -42,6 +43,7 @@ public abstract class GameTest : IDisposable
 		EngineLoop.Reset();
 		NewProcess();
 		DeleteData();
+		GameSparksServer.Instance = new GameSparksServer();
 	}
 
 	public virtual void Dispose()
@@ -94,7 +96,8 @@ public abstract class GameTest : IDisposable
 	/// The game's process as a new one starts: no window stack, scene load, store connection, singleton, handler,
 	/// flag, server connection or tween of an earlier run (the engine stand-in's world is EngineLoop.Reset's). A test
 	/// that closes the game and opens it again calls it after EngineLoop.Reset. A mutable object a field starts with
-	/// (a list, the tutorial helper) is made anew or emptied.
+	/// (a list, the tutorial helper) is made anew or emptied; the analytics stand-in's campaigns too, so a test sets
+	/// its campaign (DDNA.SetCampaign) after it.
 	/// </summary>
 	protected static void NewProcess()
 	{
