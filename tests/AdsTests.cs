@@ -63,8 +63,6 @@ public class AdsTests : GameTest
 	/// results, which are a win.</summary>
 	static NewCombatHud WinANormalChallenge()
 	{
-		// The engine's generator starts as in a new process, so the seeded battle is the same whatever ran before.
-		Random.InitState(0);
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
@@ -75,7 +73,11 @@ public class AdsTests : GameTest
 		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
 		GameFSM.Instance.GoToMapScene();
 		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
-		MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First().btn.Button.onClick.Invoke();
+		// The challenge's seeds, which the game takes from the clock, are fixed, so the battle repeats.
+		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First();
+		((RandomMapMission)challenge.mapMission).RandomMatchSnapshot.fixedSeed = 1;
+		challenge.btn.Button.onClick.Invoke();
+		MapHud.Instance.randomMissionWindow.MatchSnapshot.randomSeed = 1;
 		MapHud.Instance.randomMissionWindow.costButton.buyButton.Button.onClick.Invoke();
 
 		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
