@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -6,7 +7,7 @@ using Zalrinix.Hexagons;
 
 /// <summary>
 /// The world map and its battles, from the booted city: a campaign mission chosen in its window and fought to the
-/// end, a challenge generated on the map, the chests of a battle and of the map, a finished battle's replay, and the
+/// end, a challenge generated on the map, the chests of a battle and of the map, the multi-chest window whose video button no ready ad lets work, a finished battle's replay, and the
 /// battle without AR. The team is two gladiators hired through the fighter manager's statue; the battle is placed by
 /// tapping cells and then runs by itself, seeded, until one side is dead.
 /// </summary>
@@ -287,6 +288,49 @@ public class BattleTests : GameTest
 		return gold;
 	}
 
+	[Fact]
+	public void WithNoVideoReadyTheMultiChestWindowsVideoButtonStaysOffAndTheClaimHoldsTheOneChestTheKeyOpened()
+	{
+		NewCombatHud hud = WinANormalChallenge();
+		Assert.True(CombatManager.Instance.MatchResults.multiChests);
+		hud.endGameWindow.skipBtn.Button.onClick.Invoke();
+		MultiChestsRewardsWindow window = hud.multiChestsRewardsWindow;
+		ChestController[] chests = null;
+		EngineLoop.RunUntil(() => window.IsOpened && (chests = Object.FindObjectsOfType<ChestController>()).Length == 3 && chests.All(_chest => _chest.ReadyToBeOpened), 600);
+		MultiChestsController multiChests = MatchsFactory.Instance.multiChestController;
+		List<RewardCollection> opened = new List<RewardCollection>();
+		multiChests.OnChestOpened += (ChestController _chest, RewardCollection _reward, int _keys) => opened.Add(_reward);
+		Assert.Equal(1, multiChests.AvailableKeys);
+
+		// The one key opens a chest; then the window shows the video button, which no ready ad lets work.
+		Assert.False(window.watchVideo.gameObject.activeInHierarchy);
+		OpenChest(chests[0]);
+		EngineLoop.RunUntil(() => window.watchVideo.gameObject.activeInHierarchy, 300);
+		Assert.Equal(0, multiChests.AvailableKeys);
+		Assert.False(window.watchVideo.interactable);
+		window.watchVideo.Button.onClick.Invoke();
+		EngineLoop.Step();
+		Assert.False(window.VideoAlreadyWatched);
+		Assert.Equal(0, multiChests.AvailableKeys);
+
+		EngineLoop.RunUntil(() => window.nextButton.gameObject.activeInHierarchy, 300);
+		Tap(window.nextButton);
+		// The claim holds the match's fixed rewards and what the one chest gave.
+		MatchResult result = CombatManager.Instance.MatchResults;
+		Assert.Single(opened);
+		Assert.Equal(result.GetLoadedFixedRewards().rewards.Values.SelectMany(_rewards => _rewards.Values).Sum(_reward => _reward.quantity) + opened.Sum(_reward => _reward.quantity),
+			result.randomRewardsRegistry.saveableRewards.Values.SelectMany(_rewards => _rewards.Values).Sum(_reward => _reward.quantity));
+	}
+
+	/// <summary>A tap on a chest of the window, and the frames until it has opened.</summary>
+	static void OpenChest(ChestController _chest)
+	{
+		int used = MatchsFactory.Instance.multiChestController.UsedKeys;
+		_chest.GetComponent<RebornButton>().Button.onClick.Invoke();
+		Assert.Equal(used + 1, MatchsFactory.Instance.multiChestController.UsedKeys);
+		EngineLoop.RunUntil(() => false, 120);
+	}
+
 	/// <summary>Boots to the city, plays the first tutorial as a player past it and hires two gladiators with the
 	/// fighter manager's statue; gold spent leaves the warehouse room for the chests' gold.</summary>
 	static void BootWithTwoGladiators()
@@ -310,6 +354,23 @@ public class BattleTests : GameTest
 		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
 		Assert.Equal(GameFSM.MAP_SCENE, SceneManager.GetActiveScene().name);
 		Assert.True(MapManager.Instance.IsIdle());
+	}
+
+	/// <summary>Boots to the city with two gladiators, opens the map, buys the first normal challenge with its seeds
+	/// fixed, places the team and runs the combat to its results, which are a win.</summary>
+	static NewCombatHud WinANormalChallenge()
+	{
+		BootWithTwoGladiators();
+		OpenMap();
+		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First();
+		((RandomMapMission)challenge.mapMission).RandomMatchSnapshot.fixedSeed = BattleSeed;
+		challenge.btn.Button.onClick.Invoke();
+		MapHud.Instance.randomMissionWindow.MatchSnapshot.randomSeed = BattleSeed;
+		MapHud.Instance.randomMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+		NewCombatHud hud = PlaceTeamAndStart();
+		Assert.True(RunToResults().IAmTheWinner());
+		EngineLoop.RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		return hud;
 	}
 
 	/// <summary>Waits for the battle's placement, places each gladiator by tapping its card and then a cell, and
