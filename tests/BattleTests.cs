@@ -6,10 +6,11 @@ using Xunit;
 using Zalrinix.Hexagons;
 
 /// <summary>
-/// The world map and its battles, from the booted city: a campaign mission chosen in its window and fought to the
-/// end, a challenge generated on the map, the chests of a battle and of the map, the multi-chest window whose video button no ready ad lets work, a finished battle's replay, and the
-/// battle without AR. The team is two gladiators hired through the fighter manager's statue; the battle is placed by
-/// tapping cells and then runs by itself, seeded, until one side is dead.
+/// The world map and its battles, from the booted city: a campaign mission chosen in its window and fought to the end,
+/// a challenge generated on the map, the chests of a battle and of the map, the multi-chest window whose video button
+/// no ready ad lets work, a finished battle's replay, and the battle without AR. The team is two gladiators hired
+/// through the fighter manager's statue; the battle is placed by tapping cells and then runs by itself, seeded, until
+/// one side is dead.
 /// </summary>
 public class BattleTests : GameTest
 {
