@@ -42,7 +42,7 @@ namespace UnityEngine
 			ForEachStarted(m => m.Update);
 			RunInvokes();
 			foreach (Coroutine c in s_Coroutines.ToArray())
-				if (c.Ready())
+				if (c.Ready() && !c.m_Owner.m_Destroyed)
 					c.Resume();
 			Animator.UpdateAll(Time.deltaTime);
 			ForEachStarted(m => m.LateUpdate);
