@@ -23,7 +23,6 @@ public class CombatEvaluator : MonoBehaviour
         {
             gameObject.name = "CombatEvaluatorInstance";
             DontDestroyOnLoad (gameObject);
-            Initialize ();
         }
     }
 
@@ -56,7 +55,8 @@ public class CombatEvaluator : MonoBehaviour
 
     private void Update ()
     {
-        if (this.combatManager == null)
+        // Waits for each combat the game sets up: its match and fighters are in place once it is initialized.
+        if (this.combatManager == null && CombatManager.Instance != null && CombatManager.Instance.Initialized)
         {
             Initialize ();
         }
@@ -81,7 +81,7 @@ public class CombatEvaluator : MonoBehaviour
                 enemyWins++;
             }
             this.combatManager.Fsm.OnStateChange -= CombatManager_Instance_Fsm_OnStateChange;
-            if (this.numberOfMatches >= playerWins + enemyWins)
+            if (this.numberOfMatches > playerWins + enemyWins)
             {
                 GameFSM.Instance.RetryCombatOnlyForDevelopment();
             }
