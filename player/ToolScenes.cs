@@ -3,7 +3,8 @@
 // Tools/<scene> (src/Resources/Tools/), and, when it is the first scene, the game itself (the Splash scene's GameFSM,
 // Splash/GameFSM, with the prefabs its boot instantiates) where the tool's code reaches for it; the game's boot then
 // runs in the tool's scene and stays there. Where a harness is worked from the editor (an inspector button, a key), the start
-// works it once as its operator would; at the end it prints the tool's fields as the inspector shows them.
+// works it once as its operator would; at the end it prints the tool's fields as the
+// inspector's debug mode shows them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,24 +35,40 @@ public static partial class Program
 		{ "ScrambledIntTest", new KeyValuePair<Type, bool>(typeof(ScrambledIntTest), false) },
 		{ "RollbackTest", new KeyValuePair<Type, bool>(typeof(RollbackTest), false) },
 		{ "GSFacebookBugTest", new KeyValuePair<Type, bool>(typeof(GSFacebookBugTest), true) },
+		{ "CombatEvaluator", new KeyValuePair<Type, bool>(typeof(CombatEvaluator), true) },
+		{ "AITester", new KeyValuePair<Type, bool>(typeof(AITester), true) },
 	};
+
+	/// <summary>The harnesses that stand in a battle arena.</summary>
+	static readonly HashSet<string> CombatHarnesses = new HashSet<string> { "CombatEvaluator", "AITester" };
 
 	/// <summary>The layout of the tool's scene last created.</summary>
 	static GameObject s_toolLayout;
 
 	/// <summary>What a tool's scene holds: the game when it is the first scene and the tool needs it, then the tool's
-	/// layout.</summary>
+	/// layout. A combat harness's scene holds only the game; the harness stands in its battle scene (Battle_ and its
+	/// name), beside the arena (CreateBattleScene), where the start enters a combat (EnterHarnessCombat).</summary>
 	static partial void CreateToolScene(string _scene)
 	{
 		KeyValuePair<Type, bool> tool;
-		if (!ToolScenes.TryGetValue(_scene, out tool))
+		string harness = _scene.StartsWith(BattleScenePrefix) ? _scene.Substring(BattleScenePrefix.Length) : null;
+		if (CombatHarnesses.Contains(harness))
+		{
+			_scene = harness;
+		}
+		else if (!ToolScenes.TryGetValue(_scene, out tool))
 		{
 			return;
 		}
-		if (tool.Value && GameFSM.Instance == null)
+		else if (tool.Value && GameFSM.Instance == null)
 		{
 			// The Splash scene's GameFSM, without the transition that covers the Splash scene's first load.
 			Object.Instantiate(Resources.Load<GameFSM>("Splash/GameFSM")).name = "GameFSM";
+		}
+		s_toolLayout = null;
+		if (CombatHarnesses.Contains(_scene) && harness == null)
+		{
+			return;
 		}
 		GameObject layout = Resources.Load<GameObject>("Tools/" + _scene);
 		s_toolLayout = Object.Instantiate(layout);
@@ -70,6 +87,10 @@ public static partial class Program
 		{
 			frames += EngineLoop.RunUntil(() => GameFSM.Instance.IsInitializationDone || GameFSM.initFailed, _frameLimit - frames);
 		}
+		if (CombatHarnesses.Contains(_scene))
+		{
+			tool = EnterHarnessCombat(_scene, ref frames, _frameLimit);
+		}
 		WorkHarness(tool);
 		frames += EngineLoop.RunUntil(() => tool == null, _frameLimit - frames);
 		Console.WriteLine(tool != null ? "Ran " + _scene + " for " + frames + " frames." : _scene + " closed after " + frames + " frames.");
@@ -87,7 +108,18 @@ public static partial class Program
 		HookSceneLoads();
 		SceneManager.LoadSceneAsync(_scene);
 		EngineLoop.Step();
-		return s_toolLayout.GetComponentsInChildren<MonoBehaviour>(true).FirstOrDefault(ToolScenes[_scene].Key.IsInstanceOfType);
+		return s_toolLayout == null ? null : s_toolLayout.GetComponentsInChildren<MonoBehaviour>(true).FirstOrDefault(ToolScenes[_scene].Key.IsInstanceOfType);
+	}
+
+	/// <summary>Enters, once the game has booted, the battle scene of a combat harness as the developer's dummy battle
+	/// window enters the scene it is given: the development match there, against copies of the player's fighters.
+	/// Gives the harness, once that scene has loaded.</summary>
+	public static MonoBehaviour EnterHarnessCombat(string _scene, ref int _frames, int _frameLimit)
+	{
+		MatchSnapshot match = MatchsFactory.Instance.GenerateDummyMatch(BattleScenePrefix + _scene, null, GameFSM.gameData.fighters);
+		GameFSM.Instance.GoToCombatScene(match, false);
+		_frames += EngineLoop.RunUntil(() => s_toolLayout != null, _frameLimit - _frames);
+		return s_toolLayout == null ? null : s_toolLayout.GetComponentsInChildren<MonoBehaviour>(true).FirstOrDefault(ToolScenes[_scene].Key.IsInstanceOfType);
 	}
 
 	/// <summary>The editor's part for a harness worked by hand (inspector buttons, keys): worked once.</summary>
@@ -112,15 +144,14 @@ public static partial class Program
 		}
 	}
 
-	/// <summary>The tool's plain fields (its own and static ones, serialised or public), as the inspector shows them.</summary>
+	/// <summary>The tool's plain fields (its own and static ones), as the inspector's debug mode shows them.</summary>
 	static void PrintFields(MonoBehaviour _tool)
 	{
 		Type type = _tool.GetType();
 		foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 		{
-			bool shown = field.IsPublic || field.GetCustomAttributes(typeof(SerializeField), false).Length > 0;
 			Type fieldType = field.FieldType;
-			if (shown && !field.IsLiteral && (fieldType.IsPrimitive || fieldType.IsEnum || fieldType == typeof(string)))
+			if (!field.IsLiteral && (fieldType.IsPrimitive || fieldType.IsEnum || fieldType == typeof(string)))
 			{
 				Console.WriteLine(type.Name + "." + field.Name + " = " + field.GetValue(field.IsStatic ? null : _tool));
 			}

@@ -231,6 +231,35 @@ public class ToolTests : GameTest
 		RunUntil(() => GameSparksServer.Instance.Players.Any(_player => _player.UserName == "typed-device"), 120);
 	}
 
+	/// <summary>
+	/// The combat harnesses stand in a combat the game sets up: a player with two gladiators opens the harness's scene,
+	/// whose start enters the development match in the harness's battle scene against copies of them. CombatEvaluator's
+	/// two preset fighters fight it at ten times the speed, the match restarted until it has been played its number of
+	/// times, each counted as a win for one side.
+	/// </summary>
+	[Fact]
+	public void CombatHarnessesRunInTheCombatTheirSceneEnters()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
+		for (int i = 0; i < 2; i++)
+		{
+			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
+		}
+		RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
+		EngineLoop.Reset();
+		NewProcess();
+
+		var evaluator = Start("CombatEvaluator", 6000);
+		Assert.Equal(0, evaluator.code);
+		Assert.DoesNotContain("Exception", evaluator.output);
+		Assert.Contains("CombatEvaluator.numberOfMatches = 2", evaluator.output);
+		int[] wins = new[] { "playerWins", "enemyWins" }.Select(_side => int.Parse(evaluator.output.Split("CombatEvaluator." + _side + " = ")[1].Split('\n')[0])).ToArray();
+		Assert.Equal(2, wins.Sum());
+	}
+
 	[Fact]
 	public void MaintenanceRefusesAnEmptyIdAndLoadsThePlayerItIsGiven()
 	{
