@@ -11,6 +11,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Zalrinix.Hexagons;
 using Object = UnityEngine.Object;
 
 public static partial class Program
@@ -41,6 +42,9 @@ public static partial class Program
 
 	/// <summary>The harnesses that stand in a battle arena.</summary>
 	static readonly HashSet<string> CombatHarnesses = new HashSet<string> { "CombatEvaluator", "AITester" };
+
+	/// <summary>The cell the operator clicks in AITester's scene.</summary>
+	static readonly HexCoord AITesterCell = new HexCoord(0, -3);
 
 	/// <summary>The layout of the tool's scene last created.</summary>
 	static GameObject s_toolLayout;
@@ -98,6 +102,13 @@ public static partial class Program
 		{
 			PrintFields(tool);
 		}
+		if (tool is AITester)
+		{
+			// What the query leaves on the grid: the cells the fighter may move to from the clicked one.
+			AbstractFighter fighter = ((AITester)tool).fighter;
+			HexPathNode[] candidates = fighter.GetComponent<NewFighterAI>().SelectTargetCandidatePoints;
+			Console.WriteLine("AITester: from " + CombatManager.Instance.Grid.GetPoint(fighter.transform.position) + " to " + string.Join(" ", (candidates ?? new HexPathNode[0]).Select(_cell => _cell.Location)));
+		}
 		_exitCode = tool != null ? 0 : 1;
 	}
 
@@ -118,7 +129,7 @@ public static partial class Program
 	{
 		MatchSnapshot match = MatchsFactory.Instance.GenerateDummyMatch(BattleScenePrefix + _scene, null, GameFSM.gameData.fighters);
 		GameFSM.Instance.GoToCombatScene(match, false);
-		_frames += EngineLoop.RunUntil(() => s_toolLayout != null, _frameLimit - _frames);
+		_frames += EngineLoop.RunUntil(() => s_toolLayout != null && CombatManager.Instance != null && CombatManager.Instance.Initialized, _frameLimit - _frames);
 		return s_toolLayout == null ? null : s_toolLayout.GetComponentsInChildren<MonoBehaviour>(true).FirstOrDefault(ToolScenes[_scene].Key.IsInstanceOfType);
 	}
 
@@ -141,6 +152,16 @@ public static partial class Program
 		else if (_tool is FightersGeneratorTester)
 		{
 			Input.PressKey(KeyCode.Space);
+		}
+		else if (_tool is AITester)
+		{
+			// The operator points the tester at a fighter of the combat, opens it, starts the combat (the query reads
+			// its turns) and clicks a cell.
+			AITester tester = (AITester)_tool;
+			tester.fighter = CombatManager.Instance.GetFighters(false)[0];
+			tester.gameObject.SetActive(true);
+			CombatManager.Instance.StartCombat();
+			Input.Tap(Camera.main.WorldToScreenPoint(AITesterCell.Position3D()));
 		}
 	}
 

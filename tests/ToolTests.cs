@@ -235,7 +235,7 @@ public class ToolTests : GameTest
 	/// The combat harnesses stand in a combat the game sets up: a player with two gladiators opens the harness's scene,
 	/// whose start enters the development match in the harness's battle scene against copies of them. CombatEvaluator's
 	/// two preset fighters fight it at ten times the speed, the match restarted until it has been played its number of
-	/// times, each counted as a win for one side.
+	/// times, each counted as a win for one side. AITester queries the AI of a fighter the combat made.
 	/// </summary>
 	[Fact]
 	public void CombatHarnessesRunInTheCombatTheirSceneEnters()
@@ -258,6 +258,18 @@ public class ToolTests : GameTest
 		Assert.Contains("CombatEvaluator.numberOfMatches = 2", evaluator.output);
 		int[] wins = new[] { "playerWins", "enemyWins" }.Select(_side => int.Parse(evaluator.output.Split("CombatEvaluator." + _side + " = ")[1].Split('\n')[0])).ToArray();
 		Assert.Equal(2, wins.Sum());
+
+		EngineLoop.Reset();
+		NewProcess();
+		// AITester, pointed at an enemy of the started combat: the click moves the fighter to the clicked cell and the
+		// AI's query from there lists the cells it may move to, its own cell last.
+		var tester = Start("AITester", 600);
+		Assert.Equal(0, tester.code);
+		Assert.DoesNotContain("Exception", tester.output);
+		string query = tester.output.Split("AITester: from ")[1].Split('\n')[0];
+		Assert.StartsWith("(0,-3) to (", query);
+		Assert.EndsWith(" (0,-3)", query.TrimEnd());
+		Assert.True(query.Split(" to ")[1].Split(' ').Length > 6);
 	}
 
 	[Fact]
