@@ -17,11 +17,7 @@ public static partial class Program
 		grid.bounds = new Bounds(Vector3.zero, new Vector3(100f, 10f, 100f));
 		gridObject.SetActive(true);
 
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		camera.AddComponent<RTSCamera>();
-		camera.AddComponent<CameraBehaviour>();
+		CreateMapCamera();
 
 		GameObject taskManager = new GameObject("TaskManager");
 		taskManager.SetActive(false);

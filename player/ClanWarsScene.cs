@@ -12,11 +12,7 @@ public static partial class Program
 		{
 			return;
 		}
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		camera.AddComponent<RTSCamera>();
-		camera.AddComponent<CameraBehaviour>();
+		CreateMapCamera();
 
 		ClanWarsMap map = Object.Instantiate(Resources.Load<ClanWarsMap>("ClanWars/ClanWarsMap"));
 		map.name = "ClanWarsMap";

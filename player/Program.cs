@@ -97,6 +97,18 @@ public static partial class Program
 	/// (player/ToolScenes.cs).</summary>
 	static partial void RunToolScene(string _scene, int _frameLimit, ref int _exitCode);
 
+	/// <summary>The main camera of the city and the maps: panned and zoomed by the player (RTSCamera,
+	/// CameraBehaviour).</summary>
+	static GameObject CreateMapCamera()
+	{
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.AddComponent<RTSCamera>();
+		camera.AddComponent<CameraBehaviour>();
+		return camera;
+	}
+
 	/// <summary>Sets a private serialised field, as the engine does when it loads a scene or a prefab.</summary>
 	static void SetSerialized(object _target, string _field, object _value)
 	{

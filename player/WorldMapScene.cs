@@ -13,11 +13,7 @@ public static partial class Program
 		{
 			return;
 		}
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		camera.AddComponent<RTSCamera>();
-		camera.AddComponent<CameraBehaviour>();
+		CreateMapCamera();
 		Object.Instantiate(Resources.Load<GameObject>("WorldMap/MapHud")).name = "WorldMapHud";
 		Object.Instantiate(Resources.Load<GameObject>("WorldMap/MapManager")).name = "WorldMap";
 	}
