@@ -66,10 +66,7 @@ public class BattleTests : GameTest
 		BootWithTwoGladiators();
 		OpenMap();
 
-		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First();
-		((RandomMapMission)challenge.mapMission).RandomMatchSnapshot.fixedSeed = BattleSeed;
-		challenge.btn.Button.onClick.Invoke();
-		RandomMissionWindow window = (RandomMissionWindow)MapHud.Instance.randomMissionWindow;
+		RandomMissionWindow window = OpenTheFirstNormalChallenge();
 		Assert.True(window.gameObject.activeInHierarchy);
 		Assert.Equal(GladiatorManager.Enums.MatchTypes.CHALLENGE, window.MatchSnapshot.type);
 		Assert.Equal(MatchMode.RANDOM, window.MatchSnapshot.mode);
@@ -339,11 +336,7 @@ public class BattleTests : GameTest
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		PlayTheFirstTutorial();
-		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
-		for (int i = 0; i < 2; i++)
-		{
-			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
-		}
+		HireTwoGladiators();
 		Assert.Equal(2, GameFSM.gameData.fighters.Count);
 		GFFResourcesManager.Instance.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
 	}
@@ -357,17 +350,24 @@ public class BattleTests : GameTest
 		Assert.True(MapManager.Instance.IsIdle());
 	}
 
+	/// <summary>Taps the map's first normal challenge, its enemies' seed fixed, and gives the window it opens.</summary>
+	static RandomMissionWindow OpenTheFirstNormalChallenge()
+	{
+		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First();
+		((RandomMapMission)challenge.mapMission).RandomMatchSnapshot.fixedSeed = BattleSeed;
+		challenge.btn.Button.onClick.Invoke();
+		return (RandomMissionWindow)MapHud.Instance.randomMissionWindow;
+	}
+
 	/// <summary>Boots to the city with two gladiators, opens the map, buys the first normal challenge with its seeds
 	/// fixed, places the team and runs the combat to its results, which are a win.</summary>
 	static NewCombatHud WinANormalChallenge()
 	{
 		BootWithTwoGladiators();
 		OpenMap();
-		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First();
-		((RandomMapMission)challenge.mapMission).RandomMatchSnapshot.fixedSeed = BattleSeed;
-		challenge.btn.Button.onClick.Invoke();
-		MapHud.Instance.randomMissionWindow.MatchSnapshot.randomSeed = BattleSeed;
-		MapHud.Instance.randomMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+		RandomMissionWindow window = OpenTheFirstNormalChallenge();
+		window.MatchSnapshot.randomSeed = BattleSeed;
+		window.costButton.buyButton.Button.onClick.Invoke();
 		NewCombatHud hud = PlaceTeamAndStart();
 		Assert.True(RunToResults().IAmTheWinner());
 		EngineLoop.RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
@@ -376,7 +376,7 @@ public class BattleTests : GameTest
 
 	/// <summary>Waits for the battle's placement, places each gladiator by tapping its card and then a cell, and
 	/// taps the HUD's button to start the combat.</summary>
-	static NewCombatHud PlaceTeamAndStart()
+	internal static NewCombatHud PlaceTeamAndStart()
 	{
 		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
 		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();

@@ -249,8 +249,9 @@ public class ClanTests : OnlinePlayersTest
 		Assert.Equal(new[] { master, joiner }, Clan.Current.members.ConvertAll(m => m.id));
 	}
 
-	[Fact]
-	public void AMessageSentInTheChatIsReadByTheOtherMember()
+	/// <summary>A second player, then the master, play on their devices; the master creates an open clan, which the
+	/// second player finds and joins; its game stays open.</summary>
+	void SecondPlayerJoinsAnOpenClan()
 	{
 		PlayOn("B");
 		PlayOn("A");
@@ -258,6 +259,12 @@ public class ClanTests : OnlinePlayersTest
 		PlayOn("B");
 		Click(FindClanRow("Spartans").joinButton.joinButton);
 		RunUntil(() => Clan.HasClan);
+	}
+
+	[Fact]
+	public void AMessageSentInTheChatIsReadByTheOtherMember()
+	{
+		SecondPlayerJoinsAnOpenClan();
 
 		UIClanChat chat = OpenChat();
 		chat.messageInput.text = "Ave!";
@@ -275,12 +282,7 @@ public class ClanTests : OnlinePlayersTest
 	[Fact]
 	public void AnOrbRequestInTheChatGetsTheOrbsAnotherMemberDonates()
 	{
-		PlayOn("B");
-		PlayOn("A");
-		CreateClan("Spartans", "For Sparta", true);
-		PlayOn("B");
-		Click(FindClanRow("Spartans").joinButton.joinButton);
-		RunUntil(() => Clan.HasClan);
+		SecondPlayerJoinsAnOpenClan();
 		// The member asks for orbs (the game has no entry for it: RequestOrbs has no caller).
 		bool? asked = null;
 		GFFOnlineManager.Instance.RequestOrbs(Clan.Current.teamId, "Orbs, please", 5, (ok, error) => asked = ok);
@@ -401,11 +403,7 @@ public class ClanTests : OnlinePlayersTest
 		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.InWar);
 
 		// An attack on the clan's own base, the capture point it may fight for: a member of the enemy clan is found.
-		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
-		for (int i = 0; i < 2; i++)
-		{
-			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
-		}
+		HireTwoGladiators();
 		Click(CityHud.Instance.clanWarsButton);
 		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GameFSM.CLAN_WARS_SCENE && ClanWarsHud.Instance != null
 			&& SceneLoader.CanLoad());

@@ -6,7 +6,6 @@ using GameSparks.Server;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Zalrinix.Hexagons;
 
 /// <summary>
 /// The merchant, the season merchant with its spin and the single-player events, in the booted city, through the
@@ -15,9 +14,6 @@ using Zalrinix.Hexagons;
 public class EventTests : GameTest
 {
 	const string Operator = "operator", OperatorPassword = "secret";
-
-	/// <summary>Cells the player taps to place the two gladiators, far from the enemies' side.</summary>
-	static readonly HexCoord[] PlayerCells = { new HexCoord(0, -3), new HexCoord(1, -3) };
 
 	public override void Dispose()
 	{
@@ -222,11 +218,7 @@ public class EventTests : GameTest
 		BootWithLiveEvent(ArenaEvent, ("liveEventsMatches", "matches-arena", ArenaMatches));
 		// The HUD's buttons are locked until the first tutorial is over.
 		PlayTheFirstTutorial();
-		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
-		for (int i = 0; i < 2; i++)
-		{
-			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
-		}
+		HireTwoGladiators();
 		SerializableLiveEvent liveEvent = LiveEventManager.Instance.currentEvent;
 		Assert.True(liveEvent.ThereIsLiveMathesAndCanBePlayed());
 		LiveEventData data = GameFSM.gameData.GetLiveEventData(liveEvent.GetEventDataID());
@@ -254,7 +246,7 @@ public class EventTests : GameTest
 		window.combatButton.buyButton.Button.onClick.Invoke();
 		Assert.Equal(gold, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
 
-		PlaceTeamAndStart();
+		BattleTests.PlaceTeamAndStart();
 		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
 		Assert.True(CombatManager.Instance.MatchResults.IAmTheWinner());
 
@@ -286,25 +278,6 @@ public class EventTests : GameTest
 	{
 		return _registry.GetAllRewardsInOrder().Where(_reward => _reward.rewardType is ResourceReward && ((ResourceReward)_reward.rewardType).resourceType == _resource)
 			.Sum(_reward => _reward.quantity);
-	}
-
-	/// <summary>Waits for the battle's placement, places each gladiator by tapping its card and then a cell, and
-	/// taps the HUD's button to start the combat.</summary>
-	static void PlaceTeamAndStart()
-	{
-		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
-		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
-		CombatFighterInfo[] cards = hud.placeFightersState.fightersScroll.ToArray();
-		for (int i = 0; i < cards.Length; i++)
-		{
-			cards[i].button.Button.onClick.Invoke();
-			EngineLoop.Step();
-			Input.Tap(Camera.main.WorldToScreenPoint(PlayerCells[i].Position3D()));
-			EngineLoop.RunUntil(() => CombatManager.Instance.GetFighters(true).Length == i + 1, 120);
-		}
-		EngineLoop.RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
-		hud.placeFightersState.toCombatButton.Button.onClick.Invoke();
-		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.combatState, 300);
 	}
 
 	const string LiveEventsDecisionPoint = "LiveEvents";

@@ -137,6 +137,16 @@ public abstract class GameTest : IDisposable
 		_button.Button.onClick.Invoke();
 	}
 
+	/// <summary>Two gladiators from the fighter manager's first statue, hired into the city: the tests' team.</summary>
+	protected static void HireTwoGladiators()
+	{
+		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
+		for (int i = 0; i < 2; i++)
+		{
+			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
+		}
+	}
+
 	/// <summary>Waits for the tutorial's dialog and taps its next button.</summary>
 	protected static void NextDialog()
 	{

@@ -54,13 +54,9 @@ public class PvpTests : OnlinePlayersTest
 	static readonly Zalrinix.Hexagons.HexCoord[] PlayerCells = { new Zalrinix.Hexagons.HexCoord(0, -3), new Zalrinix.Hexagons.HexCoord(1, -3) };
 
 	/// <summary>Two gladiators hired with the fighter manager's statue, and gold for the league's fees.</summary>
-	internal static void HireTwoGladiators()
+	internal static void HireTwoGladiatorsWithGoldForFees()
 	{
-		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
-		for (int i = 0; i < 2; i++)
-		{
-			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
-		}
+		HireTwoGladiators();
 		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
 	}
 
@@ -118,7 +114,7 @@ public class PvpTests : OnlinePlayersTest
 	internal static MatchResult PlayTheMultiplayerTutorials(int _defenders = 2)
 	{
 		ReachTheNextCityLevel();
-		HireTwoGladiators();
+		HireTwoGladiatorsWithGoldForFees();
 		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity1Tutorial);
 		NextDialog();
 		NextDialog();
@@ -127,13 +123,7 @@ public class PvpTests : OnlinePlayersTest
 		Assert.True(window.IsOpened);
 		Tap(League(window).configureButton);
 		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity1Tutorial>());
-		WaitForPlacement();
-		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
-		PlaceTeam(hud.multiplayerEventConfigState, _defenders);
-		RunUntil(() => hud.multiplayerEventConfigState.saveConfigButton.interactable);
-		Click(hud.multiplayerEventConfigState.saveConfigButton);
-		int frames;
-		Assert.True(Program.RunUntilInCity(1200, out frames));
+		PlaceAndSaveTheDefence(_defenders);
 
 		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity2Tutorial);
 		NextDialog();
@@ -141,6 +131,7 @@ public class PvpTests : OnlinePlayersTest
 		Tap(CityHud.Instance.multiplayerButton);
 		RunUntil(() => Tutorial.Instance.ActiveStage.CurrentStage == 3);
 		MatchResult result = FightTheLeague(League(window));
+		int frames;
 		Assert.True(Program.RunUntilInCity(1200, out frames));
 		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity2Tutorial>());
 		return result;
@@ -161,6 +152,13 @@ public class PvpTests : OnlinePlayersTest
 		MultiplayerEventInfoWithDifficulty league = League(window);
 		Assert.True(league.configureButton.gameObject.activeSelf);
 		Click(league.configureButton);
+		PlaceAndSaveTheDefence(_count);
+	}
+
+	/// <summary>In the arena the league's configure button opened, the team (of the given size) placed and saved, back
+	/// to the city.</summary>
+	static void PlaceAndSaveTheDefence(int _count)
+	{
 		WaitForPlacement();
 		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
 		PlaceTeam(hud.multiplayerEventConfigState, _count);
@@ -195,18 +193,25 @@ public class PvpTests : OnlinePlayersTest
 		return FightTheLeague(League(OpenEvents()));
 	}
 
+	/// <summary>In the arena an attack opened: the team placed, the combat started and fought to its results.</summary>
+	static MatchResult PlaceTheTeamAndFight(out NewCombatHud _hud)
+	{
+		WaitForPlacement();
+		_hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		PlaceTeam(_hud.multiplayerState);
+		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		Click(_hud.multiplayerState.toCombatButton);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		return CombatManager.Instance.MatchResults;
+	}
+
 	/// <summary>The attack from the league's panel of the open events window.</summary>
 	static MatchResult FightTheLeague(MultiplayerEventInfoWithDifficulty league)
 	{
 		Assert.True(league.enterCombatButton.gameObject.activeSelf);
 		Tap(league.enterCombatButton.buyButton);
-		WaitForPlacement();
-		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
-		PlaceTeam(hud.multiplayerState);
-		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
-		Click(hud.multiplayerState.toCombatButton);
-		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
-		MatchResult result = CombatManager.Instance.MatchResults;
+		NewCombatHud hud;
+		MatchResult result = PlaceTheTeamAndFight(out hud);
 		RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
 		Click(hud.endGameWindow.skipBtn);
 		return result;
@@ -273,16 +278,11 @@ public class PvpTests : OnlinePlayersTest
 		DefenderSetUpThenAttacked(out defender, out attacker);
 		MultiplayerResultInfo row = DefenderReadsItsResult();
 		// Two more gladiators, should the first two have died in the first match.
-		HireTwoGladiators();
+		HireTwoGladiatorsWithGoldForFees();
 		Assert.True(row.revengeButton.interactable);
 		Click(row.revengeButton);
-		WaitForPlacement();
-		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
-		PlaceTeam(hud.multiplayerState);
-		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
-		Click(hud.multiplayerState.toCombatButton);
-		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
-		MatchResult revenge = CombatManager.Instance.MatchResults;
+		NewCombatHud hud;
+		MatchResult revenge = PlaceTheTeamAndFight(out hud);
 		Assert.Equal(attacker, revenge.matchSnapshot.enemyInfo.id);
 		Assert.True(revenge.matchSnapshot.IsRevenge());
 		Assert.True(GameFSM.gameData.GetMatchResultsLog().Single().IsAvenged());

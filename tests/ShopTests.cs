@@ -44,9 +44,11 @@ public class ShopTests : GameTest
 		{
 			Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
 		}
+		// The game opens again, as a new process, on the campaign the operators set up.
+		EngineLoop.Reset();
+		NewProcess();
 		DDNA.SetCampaign("OffersRequest", new Dictionary<string, object> { { "offerInfoId", offerId }, { "offerInfoDuration", "2d" }, { "offerInfoShowDuration", "True" }, { "offerInfoInApp1Id", "offer.special1" } },
 			new Dictionary<string, object> { { "responseEngagementName", "weekendSale" } });
-		EngineLoop.Reset();
 		SocialTests.Boot();
 		GameOffersButton button = CityHud.Instance.specialOfferButton;
 		EngineLoop.RunUntil(() => button.gameObject.activeSelf, 30);
@@ -106,11 +108,5 @@ public class ShopTests : GameTest
 		Assert.False(ShopManager.Instance.PendingTransactions);
 		Assert.True(subscription.gameObject.activeSelf);
 		Assert.Equal(RebornLocalization.Get("PURCHASE_FAILED") + " (Purchasing Unavailable)", ShopManager.Instance.purchaseInfoPanel.messageLabel.text);
-	}
-
-	/// <summary>A player's tap on a shown, usable button.</summary>
-	static void Tap(RebornButton _button)
-	{
-		SocialTests.Tap(_button);
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GameSparks.Api.Responses;
 using GameSparks.Server;
 using Helpshift;
@@ -240,16 +239,9 @@ public class SocialTests : GameTest
 		Assert.False(gifts.IsOpened);
 	}
 
-	/// <summary>Boots to the city, as a new process does (the game's static click delay, window stack and store
-	/// connection start afresh).</summary>
+	/// <summary>Boots to the city.</summary>
 	internal static void Boot()
 	{
-		GFFUIFloat.NextClick = 0f;
-		GFFWindow.Reset();
-		foreach (string store in new[] { "unityStoreController", "unityStoreExtensionProvider" })
-		{
-			typeof(ShopManager).GetField(store, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		}
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
@@ -259,37 +251,14 @@ public class SocialTests : GameTest
 	internal static void CityAfterTheFirstTutorial()
 	{
 		Boot();
-		NextDialog();
-		NextDialog();
-		Tap(CityHud.Instance.writeNameWindow.okButton);
-		NextDialog();
-		Tap(CityHud.Instance.buildButton);
-		Tap(CityHud.Instance.constructionWindow.buttons[1]);
-		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
-		Input.EndTap();
-		EngineLoop.Step();
-		Tap(CityHud.Instance.placeBuildingsButtons.okButton);
-		GameFSM.liveData.serverTimeSet = true;
-		GameFSM.liveData.authenticateUTC = TimeManager.Instance.GetServerTime().AddMinutes(11);
-		TimeManager.Instance.Initialize();
-		EngineLoop.RunUntil(() => false, 31);
-		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
-		CityManager.Instance.UnselectBuilding();
-		EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
-		Tap(CityHud.Instance.yesNoWindow.noButton);
-	}
-
-	/// <summary>Waits for the tutorial's dialog and taps its next button.</summary>
-	static void NextDialog()
-	{
-		EngineLoop.Step();
-		Tap(TutorialPanel.Instance.nextButton);
+		PlayTheFirstTutorial();
 	}
 
 	/// <summary>The game is closed and opened again on the same data.</summary>
 	static void Reboot()
 	{
 		EngineLoop.Reset();
+		NewProcess();
 		Boot();
 	}
 
@@ -334,14 +303,5 @@ public class SocialTests : GameTest
 		GFFOnlineManager.Instance.SendOnlineMessage(_message, _response => sent = _response);
 		EngineLoop.RunUntil(() => sent != null, 30);
 		Assert.False(sent.HasErrors);
-	}
-
-	/// <summary>A player's tap on a shown, usable button.</summary>
-	internal static void Tap(RebornButton _button)
-	{
-		EngineLoop.RunUntil(() => Time.unscaledTime >= GFFUIFloat.NextClick, 30);
-		Assert.True(_button.gameObject.activeInHierarchy, _button.name + " is not shown");
-		Assert.True(_button.interactable, _button.name + " is not usable");
-		_button.Button.onClick.Invoke();
 	}
 }

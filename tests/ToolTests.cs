@@ -241,11 +241,7 @@ public class ToolTests : GameTest
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		PlayTheFirstTutorial();
-		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
-		for (int i = 0; i < 2; i++)
-		{
-			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
-		}
+		HireTwoGladiators();
 		RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
 		EngineLoop.Reset();
 		NewProcess();
