@@ -17,9 +17,6 @@ using Xunit;
 /// </summary>
 public class BootTests : GameTest
 {
-	const string Operator = "operator";
-	const string OperatorPassword = "secret";
-
 	public BootTests()
 	{
 		int frames;
@@ -30,7 +27,6 @@ public class BootTests : GameTest
 
 	public override void Dispose()
 	{
-		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
 		GFFOnlineManager.Instance.Disconnect();
 		base.Dispose();
 	}
@@ -57,16 +53,6 @@ public class BootTests : GameTest
 		Assert.Equal(GameFSM.FIRST_SCENE, SceneManager.GetActiveScene().name);
 		Assert.False(GameFSM.Instance.InitBoostrapRunning);
 		Assert.False(GameFSM.Instance.IsInitializationDone);
-	}
-
-	/// <summary>The operator's tools sign in on the game's connection with an account the admin setting names.</summary>
-	static void SignInAsOperator()
-	{
-		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, Operator + ":" + OperatorPassword);
-		ServerTimedAuthenticationResponse answer = null;
-		GFFOnlineManager.Instance.AuthenticateAsAdmin(Operator, OperatorPassword, r => answer = r);
-		RunUntil(() => answer != null);
-		Assert.False(answer.HasErrors);
 	}
 
 	static void AsOperator(Action<Action<LogEventResponse>> _call)

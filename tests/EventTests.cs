@@ -13,14 +13,6 @@ using Xunit;
 /// </summary>
 public class EventTests : GameTest
 {
-	const string Operator = "operator", OperatorPassword = "secret";
-
-	public override void Dispose()
-	{
-		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
-		base.Dispose();
-	}
-
 	[Fact]
 	public void AMerchantChestBoughtForTokensGivesWhatItsGeneratorDrawsAndTooFewTakeNothing()
 	{
@@ -307,13 +299,9 @@ public class EventTests : GameTest
 	/// player's game boots anew to the city.</summary>
 	static void BootWithLiveEvent(string _liveEvent, params (string collection, string id, string json)[] _content)
 	{
-		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, Operator + ":" + OperatorPassword);
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
-		bool? admin = null;
-		GFFOnlineManager.Instance.AuthenticateAsAdmin(Operator, OperatorPassword, _response => admin = !_response.HasErrors);
-		EngineLoop.RunUntil(() => admin != null, 60);
-		Assert.True(admin);
+		SignInAsOperator();
 		int posted = 0;
 		GFFOnlineManager.Instance.SetCollectionEntry<SerializableLiveEvent>("liveEvents", _liveEvent, "live-event", _response => posted += _response.HasErrors ? 0 : 1);
 		foreach (var entry in _content)

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using GameSparks.Api.Responses;
 using GameSparks.Core;
 using GameSparks.Server;
 using UnityEngine;
@@ -23,6 +24,9 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
+	/// <summary>The operators' account, which a test names in the server's admin setting.</summary>
+	protected const string Operator = "operator", OperatorPassword = "secret";
+
 	protected static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
 	/// <summary>The statics of the game's process with the values a new process gives them, read when the tests'
@@ -48,6 +52,7 @@ public abstract class GameTest : IDisposable
 
 	public virtual void Dispose()
 	{
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
 		EngineLoop.Reset();
 		DeleteData();
 	}
@@ -125,6 +130,18 @@ public abstract class GameTest : IDisposable
 				field.Key.SetValue(null, value);
 			}
 		}
+	}
+
+	/// <summary>The operators sign in as admin on the game's connection, with the account the server's admin setting
+	/// names.</summary>
+	protected static void SignInAsOperator()
+	{
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, Operator + ":" + OperatorPassword);
+		ServerTimedAuthenticationResponse answer = null;
+		GFFOnlineManager.Instance.AuthenticateAsAdmin(Operator, OperatorPassword, _response => answer = _response);
+		EngineLoop.RunUntil(() => answer != null, Program.DefaultFrameLimit);
+		Assert.NotNull(answer);
+		Assert.False(answer.HasErrors);
 	}
 
 	/// <summary>A player's tap on a button they can see and use, a moment after the last one (floating buttons

@@ -25,25 +25,14 @@ public class ShopTests : GameTest
 	{
 		// The operators lay out the offer on the server, and the analytics campaign offers it to the player.
 		const string offerId = "5c1a00000000000000000001";
-		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "ops:secret");
-		try
-		{
-			bool? admin = null;
-			GFFOnlineManager.Instance.AuthenticateAsAdmin("ops", "secret", _response => admin = !_response.HasErrors);
-			EngineLoop.RunUntil(() => admin != null, 30);
-			Assert.True(admin);
-			GameOfferContent content = new GameOfferContent { windowLayout = GameOfferContent.GameOffersWindowLayout.CUSTOMIZABLE, offerName = "Weekend sale" };
-			content.offer1.hardCoinsContent = 300;
-			content.offer1.guaranteeCustomizationWildCard = 2;
-			LogEventResponse saved = null;
-			GFFOnlineManager.Instance.SetCollectionEntry<GameOfferContent>("shopOffers", GFFSerializator<GameOfferContent>.Serialize(content), offerId, _response => saved = _response);
-			EngineLoop.RunUntil(() => saved != null, 30);
-			Assert.False(saved.HasErrors);
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
-		}
+		SignInAsOperator();
+		GameOfferContent content = new GameOfferContent { windowLayout = GameOfferContent.GameOffersWindowLayout.CUSTOMIZABLE, offerName = "Weekend sale" };
+		content.offer1.hardCoinsContent = 300;
+		content.offer1.guaranteeCustomizationWildCard = 2;
+		LogEventResponse saved = null;
+		GFFOnlineManager.Instance.SetCollectionEntry<GameOfferContent>("shopOffers", GFFSerializator<GameOfferContent>.Serialize(content), offerId, _response => saved = _response);
+		EngineLoop.RunUntil(() => saved != null, 30);
+		Assert.False(saved.HasErrors);
 		// The game opens again, as a new process, on the campaign the operators set up.
 		EngineLoop.Reset();
 		NewProcess();

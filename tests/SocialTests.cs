@@ -204,14 +204,12 @@ public class SocialTests : GameTest
 		Boot();
 		string me = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
 		// The operators send the player a gift to open from the inbox and an autogift.
-		AsOperator(() =>
-		{
-			OnlineGiftMessageSO.GiftContent gift = new OnlineGiftMessageSO.GiftContent { chestReward = new ChestReward.ChestRewardInfo() };
-			gift.concreteGifts.Add(new GiftManager.Gift("ResourceGift", "Hard Reward", 50));
-			Send(new OnlineMessage { messageType = OnlineMessageType.TYPE_GIFT, messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL, targetPlayerIds = me, titleKey = "GIFT_TITLE", descriptionKey = "GIFT_DESCRIPTION", body = GFFSerializator<OnlineGiftMessageSO.GiftContent>.Serialize(gift) });
-			Send(new OnlineMessage { messageType = OnlineMessageType.TYPE_AUTOGIFT, messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL, targetPlayerIds = me, titleKey = "AUTOGIFT_TITLE", descriptionKey = "GIFT_DESCRIPTION",
-				body = GFFSerializator<List<GiftManager.Gift>>.Serialize(new List<GiftManager.Gift> { new GiftManager.Gift("ResourceGift", "Gold Reward", 120) }) });
-		});
+		SignInAsOperator();
+		OnlineGiftMessageSO.GiftContent gift = new OnlineGiftMessageSO.GiftContent { chestReward = new ChestReward.ChestRewardInfo() };
+		gift.concreteGifts.Add(new GiftManager.Gift("ResourceGift", "Hard Reward", 50));
+		Send(new OnlineMessage { messageType = OnlineMessageType.TYPE_GIFT, messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL, targetPlayerIds = me, titleKey = "GIFT_TITLE", descriptionKey = "GIFT_DESCRIPTION", body = GFFSerializator<OnlineGiftMessageSO.GiftContent>.Serialize(gift) });
+		Send(new OnlineMessage { messageType = OnlineMessageType.TYPE_AUTOGIFT, messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL, targetPlayerIds = me, titleKey = "AUTOGIFT_TITLE", descriptionKey = "GIFT_DESCRIPTION",
+			body = GFFSerializator<List<GiftManager.Gift>>.Serialize(new List<GiftManager.Gift> { new GiftManager.Gift("ResourceGift", "Gold Reward", 120) }) });
 		Reboot();
 		OnlineMessagesController.Instance.ForceCheckForNewOnlineMessages();
 		EngineLoop.RunUntil(() => GameFSM.gameData.pendingRewardsFromGifts.Count > 0, 30);
@@ -276,24 +274,6 @@ public class SocialTests : GameTest
 		SaveGameManager.Instance.SaveGameAndUpload("test");
 		EngineLoop.RunUntil(() => !SaveGameManager.Instance.IsSaving && !SaveGameManager.Instance.IsUploading, 300);
 		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
-	}
-
-	/// <summary>The operators' session on the game's connection (an admin account the server's setting names).</summary>
-	static void AsOperator(Action _work)
-	{
-		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "ops:secret");
-		try
-		{
-			bool? admin = null;
-			GFFOnlineManager.Instance.AuthenticateAsAdmin("ops", "secret", _response => admin = !_response.HasErrors);
-			EngineLoop.RunUntil(() => admin != null, 30);
-			Assert.True(admin);
-			_work();
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
-		}
 	}
 
 	/// <summary>An online message sent through the game's own call.</summary>

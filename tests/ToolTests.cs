@@ -23,12 +23,6 @@ public class ToolTests : GameTest
 		GameSparksServer.Instance = new GameSparksServer();
 	}
 
-	public override void Dispose()
-	{
-		base.Dispose();
-		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
-	}
-
 	/// <summary>Ends this run of the game (as closing it would) and boots it again on the same data folder, after the
 	/// save is given the device id: the player of that device logs in. A new game's player plays its first tutorial,
 	/// which holds the saves until its end, on that device.</summary>
