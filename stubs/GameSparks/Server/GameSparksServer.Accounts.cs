@@ -41,6 +41,13 @@ namespace GameSparks.Server
 		/// <summary>The setting naming the admin accounts ("user:password" entries, or a file of them).</summary>
 		public const string AdminAccountsVariable = "GAMESPARKS_ADMIN_ACCOUNTS";
 
+		/// <summary>A player's country: the one posted with its scores, else its nationality.</summary>
+		private static string CountryOf(Player player)
+		{
+			GSData info = new GSData(player.UserInfo);
+			return info.GetString("country") ?? info.GetString("nationality");
+		}
+
 		private void RegisterAccountHandlers()
 		{
 			Events["SAVE_USER_INFO"] = SaveUserInfo;
@@ -69,8 +76,7 @@ namespace GameSparks.Server
 			};
 			Events["GET_COUNTRY"] = (session, request) =>
 			{
-				GSData info = new GSData(session.Player.UserInfo);
-				string country = info.GetString("country") ?? info.GetString("nationality");
+				string country = CountryOf(session.Player);
 				return ScriptData(country == null ? new Dictionary<string, object>() : new Dictionary<string, object> { { "country", country } });
 			};
 			Events["GET_CREATION_DATE"] = (session, request) =>

@@ -6,7 +6,9 @@
 //     GENERAL_RANKING_LB, GENERAL_RANKING_LB_LOCAL and MATCHMAKING_POWER_LB (and keeps the country);
 //     DEBUG_SET_FAME_AND_POWER sets the caller's fame and power and posts them the same way; POST_SCORE posts
 //     SCORE and CITY_NAME to the POST_SCORE board; DELETE_LEADERBOARD_ENTRY (admin) drops targetPlayerId from
-//     leaderboardId; FILL_LEADERBOARD (admin) posts every player's saved fame and power.
+//     leaderboardId; FILL_LEADERBOARD (admin) posts every player's saved fame and power. A board's partition by
+//     country, "BOARD.COUNTRY.XX" (as GameSparks names them), answers BOARD's entries whose COUNTRY (else their
+//     player's country, as GET_COUNTRY answers it) is XX.
 //   - matchmaking: AROUND_DIFFICULTY_LEADERBOARD_REQUEST picks, among the players who posted on lbShortCode and
 //     uploaded a save (a gameDataUploadId), the numResults whose SCORE2 is nearest matchmakingPower (not the caller;
 //     with useShield 1, not shielded players), in scriptData.leaderboardDataResponse.data, with onlineUsers and
@@ -81,6 +83,9 @@ namespace GameSparks.Server
 		[JsonProperty] public long ShardSeasonEnd;
 
 		private static readonly string[] FameAndPowerBoards = { "GENERAL_RANKING_LB", "GENERAL_RANKING_LB_LOCAL", "MATCHMAKING_POWER_LB" };
+
+		/// <summary>What joins a board's name and a country in the name of its partition by country.</summary>
+		private const string CountryPartition = ".COUNTRY.";
 
 		private void RegisterPvPHandlers()
 		{
@@ -312,11 +317,23 @@ namespace GameSparks.Server
 		public List<Dictionary<string, object>> Ranked(string leaderboard)
 		{
 			Dictionary<string, Dictionary<string, object>> board;
-			if (!Leaderboards.TryGetValue(leaderboard, out board))
+			IEnumerable<Dictionary<string, object>> entries;
+			int partition = leaderboard.IndexOf(CountryPartition, StringComparison.Ordinal);
+			if (Leaderboards.TryGetValue(leaderboard, out board))
+			{
+				entries = board.Values;
+			}
+			else if (partition > 0 && Leaderboards.TryGetValue(leaderboard.Substring(0, partition), out board))
+			{
+				// The board's partition by country: the entries of its players of that country.
+				string country = leaderboard.Substring(partition + CountryPartition.Length);
+				entries = board.Values.Where(e => EntryCountry(e) == country);
+			}
+			else
 			{
 				return null;
 			}
-			List<Dictionary<string, object>> ranked = board.Values
+			List<Dictionary<string, object>> ranked = entries
 				.OrderByDescending(e => Score(e, "SCORE1"))
 				.ThenByDescending(e => Score(e, "SCORE2"))
 				.ThenByDescending(e => Score(e, "SCORE"))
@@ -327,6 +344,14 @@ namespace GameSparks.Server
 				ranked[i]["rank"] = (long)(i + 1);
 			}
 			return ranked;
+		}
+
+		/// <summary>The country of a board's entry: the one posted with it, else its player's (as GET_COUNTRY answers it).</summary>
+		private string EntryCountry(Dictionary<string, object> entry)
+		{
+			string country = new GSData(entry).GetString("COUNTRY");
+			Player player = FindPlayer((string)entry["userId"]);
+			return !string.IsNullOrEmpty(country) ? country : (player == null ? null : CountryOf(player)) ?? string.Empty;
 		}
 
 		private static double Score(Dictionary<string, object> entry, string key)
