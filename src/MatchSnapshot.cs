@@ -163,7 +163,9 @@ public class MatchSnapshot
                 // Throws if originalBaseMatchReference is null on a non-live-event snapshot.
                 if(originalBaseMatchReference.Contains(MultiplayerEvent.NAME_SUFFIX_FOR_SERVER_EVENTS))
                 {
-                    match = BaseMatch.GetBaseMatchFromMultiplayerEventsController(id);
+                    // The server's event is found by its name, the last part of the reference (the snapshot's id
+                    // adds the player and the date to it).
+                    match = BaseMatch.GetBaseMatchFromMultiplayerEventsController(originalBaseMatchReference.Substring(originalBaseMatchReference.LastIndexOf('/') + 1));
                 }
                 else {
                     match = (T)BaseMatch.LoadBaseMatchFromResources<T>(originalBaseMatchReference);

@@ -1,10 +1,15 @@
 // Stand-in for the Unity engine's Input (UnityEngine) with Touch, TouchPhase, KeyCode and the location service: a
-// headless player has no touches, no keys down, location services off, and the mouse at the origin with its buttons up
+// headless player has no touches, no keys down, and the mouse at the origin with its buttons up
 // unless a test taps the screen (Tap): the left button goes down at that point in the next frame and up in the one after;
 // a key pressed by a caller (PressKey) goes down in the next frame and up in the one after the same way. A tap a test
 // makes on a control ends with the finger lifted: EndTap makes GetMouseButtonUp(0) hold during the next frame, as the
 // engine reports it in the frame a tap ends. No touches unless a test swipes the screen (Swipe): one finger touches
-// down, moves and lifts over the frames that follow.
+// down, moves and lifts over the frames that follow. The location service is the device's GPS: it reports the position
+// the setting UNITY_DEVICE_LOCATION names ("latitude,longitude" in degrees, e.g. "40.4168,-3.7038"), running from Start
+// to Stop; with the setting unset (or not a position) the player has not allowed it and it stays stopped.
+using System;
+using System.Globalization;
+
 namespace UnityEngine
 {
 	public static class Input
@@ -110,17 +115,37 @@ namespace UnityEngine
 
 	public struct LocationInfo
 	{
-		public float latitude { get { return 0f; } }
-		public float longitude { get { return 0f; } }
+		public float latitude { get; internal set; }
+		public float longitude { get; internal set; }
 	}
 
 	public class LocationService
 	{
-		public bool isEnabledByUser { get { return false; } }
-		public LocationServiceStatus status { get { return LocationServiceStatus.Stopped; } }
-		public LocationInfo lastData { get { return default(LocationInfo); } }
-		public void Start() { }
-		public void Stop() { }
+		/// <summary>The setting naming the device's position, "latitude,longitude".</summary>
+		public const string PositionVariable = "UNITY_DEVICE_LOCATION";
+
+		bool m_Started;
+
+		/// <summary>The position the setting names, if it names one.</summary>
+		static bool Position(out LocationInfo info)
+		{
+			info = default(LocationInfo);
+			string[] parts = (Environment.GetEnvironmentVariable(PositionVariable) ?? string.Empty).Split(',');
+			float latitude, longitude;
+			if (parts.Length != 2
+				|| !float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out latitude)
+				|| !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out longitude))
+				return false;
+			info.latitude = latitude;
+			info.longitude = longitude;
+			return true;
+		}
+
+		public bool isEnabledByUser { get { LocationInfo info; return Position(out info); } }
+		public LocationServiceStatus status { get { return m_Started && isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Stopped; } }
+		public LocationInfo lastData { get { LocationInfo info; return status == LocationServiceStatus.Running && Position(out info) ? info : default(LocationInfo); } }
+		public void Start() { m_Started = true; }
+		public void Stop() { m_Started = false; }
 	}
 
 	public enum KeyCode
