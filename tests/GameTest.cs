@@ -53,6 +53,7 @@ public abstract class GameTest : IDisposable
 	public virtual void Dispose()
 	{
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
+		Environment.SetEnvironmentVariable(LocationService.PositionVariable, null);
 		EngineLoop.Reset();
 		DeleteData();
 	}

@@ -176,14 +176,19 @@ public class PvpTests : OnlinePlayersTest
 		MultiplayerEventData defence = GameFSM.gameData.SearchMultiplayerEvent("LeagueEvent");
 		Assert.Equal(GameFSM.gameData.fighters.Select(f => f.id).OrderBy(id => id), defence.fightersConfig.Select(f => f.fighterId).OrderBy(id => id));
 		Assert.True(GameFSM.userSaveGame.GetUserInfo().IsTakingPartInEvent("LeagueEvent"));
-		// What an attacker downloads: the player's info on the server, then the save it names.
+		Assert.Equal(defence.fightersConfig.Count, UploadedGame().SearchMultiplayerEvent("LeagueEvent").fightersConfig.Count);
+	}
+
+	/// <summary>What an attacker downloads of the player: its info on the server, then the save it names.</summary>
+	static GameData UploadedGame()
+	{
 		UserInfo info = null;
 		GFFOnlineManager.Instance.DownloadUserInfo((user, ok) => info = user, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
 		RunUntil(() => info != null);
 		GameData uploaded = null;
 		SaveGameManager.Instance.DownloadByUploadId<GameData>(info.gameDataUploadId, (data, ok) => uploaded = data);
 		RunUntil(() => uploaded != null);
-		Assert.Equal(defence.fightersConfig.Count, uploaded.SearchMultiplayerEvent("LeagueEvent").fightersConfig.Count);
+		return uploaded;
 	}
 
 	/// <summary>The league panel's attack: its fee paid, the opponent found and fought, the battle run to its results
@@ -205,8 +210,8 @@ public class PvpTests : OnlinePlayersTest
 		return CombatManager.Instance.MatchResults;
 	}
 
-	/// <summary>The attack from the league's panel of the open events window.</summary>
-	static MatchResult FightTheLeague(MultiplayerEventInfoWithDifficulty league)
+	/// <summary>The attack from the league's panel (or another event's) of the open events window.</summary>
+	static MatchResult FightTheLeague(MultiplayerEventInfo league)
 	{
 		Assert.True(league.enterCombatButton.gameObject.activeSelf);
 		Tap(league.enterCombatButton.buyButton);
@@ -363,4 +368,82 @@ public class PvpTests : OnlinePlayersTest
 		RunUntil(() => CityHud.Instance.pendingGiftRewardsWindow.IsOpened);
 	}
 
+	/// <summary>The fighters of the player's league defence, as saved.</summary>
+	static string[] Defence()
+	{
+		return GameFSM.gameData.SearchMultiplayerEvent("LeagueEvent").fightersConfig.Select(f => f.fighterId).ToArray();
+	}
+
+	[Fact]
+	public void APlayerWithADefenceChangesItFromTheLeaguesDetailWindowAndTheServerHoldsTheNewTeam()
+	{
+		PlayOn("A");
+		PlayTheMultiplayerTutorials(1);
+		string defender = Assert.Single(Defence());
+		HireTwoGladiatorsWithGoldForFees();
+
+		// With a defence set the league panel offers no configure button; its info button opens the detail window,
+		// whose team module shows the defence.
+		MultiplayerEventInfoWithDifficulty league = League(OpenEvents());
+		Assert.False(league.configureButton.gameObject.activeSelf);
+		Tap(league.infoButton);
+		MultiplayerEventDetailWindow detail = CityHud.Instance.multiplayerEventsDetailWindow;
+		Assert.True(detail.IsOpened);
+		MultiplayerEventDetailWindowCurrentTeamModule team = detail.GetComponentInChildren<MultiplayerEventDetailWindowCurrentTeamModule>();
+		Assert.Equal(GameFSM.gameData.GetFighter(defender).name, team.fightersInfo[0].fighterName.text);
+		Assert.False(team.fightersInfo[1].nameObject.activeSelf);
+
+		Tap(team.changeBlue);
+		PlaceAndSaveTheDefence(2);
+		Assert.Equal(2, Defence().Length);
+		RunUntil(() => !SaveGameManager.Instance.IsSaving && !SaveGameManager.Instance.IsUploading);
+		Assert.Equal(Defence(), UploadedGame().SearchMultiplayerEvent("LeagueEvent").fightersConfig.Select(f => f.fighterId));
+	}
+
+	[Fact]
+	public void AnEventLockedToAPlaceIsOfferedAndFoughtOnlyWithinItsRadiusOfTheDevicePosition()
+	{
+		PlayOn("A");
+		PlayTheMultiplayerTutorials();
+		HireTwoGladiatorsWithGoldForFees();
+		PostBoardEvent("madrid", new Dictionary<string, object> { { "gpsCoordinates", "40.4168,-3.7038" }, { "gpsRadius", 1000 } });
+		Func<MultiplayerEventsWindow, MultiplayerEventInfo> madrid = w => Panels(w).SingleOrDefault(p => GetEvent(p).GetName() == "LeagueEvent_SERVER_madrid");
+
+		// 5 km from the event's point: not listed.
+		Environment.SetEnvironmentVariable(LocationService.PositionVariable, "40.4618,-3.7038");
+		MultiplayerEventsWindow window = OpenEvents();
+		Assert.Null(madrid(window));
+		Tap(window.closeButton);
+
+		// 500 m from it: listed; the player sets its defence there, then attacks in it.
+		Environment.SetEnvironmentVariable(LocationService.PositionVariable, "40.4213,-3.7038");
+		Tap(madrid(OpenEvents()).configureButton);
+		PlaceAndSaveTheDefence(2);
+		MatchResult match = FightTheLeague(madrid(OpenEvents()));
+		Assert.Equal("Matches/OnlineMatches/LeagueEvent_SERVER_madrid", match.matchSnapshot.originalBaseMatchReference);
+	}
+
+	[Fact]
+	public void TheLeaguePanelsRankingButtonListsThePlayersByTheirScoresGlobalAndLocal()
+	{
+		string defender, attacker;
+		DefenderSetUpThenAttacked(out defender, out attacker);
+		Tap(Find<RebornButton>(League(OpenEvents()), "RankingButton"));
+		GFFRankingWindow window = CityHud.Instance.rankingWindow;
+		Assert.True(window.IsOpened);
+		foreach (RebornButton tab in new[] { window.globalButton, window.localButton })
+		{
+			if (tab == window.localButton)
+			{
+				Tap(tab);
+				Frames(1);
+			}
+			RunUntil(() => window.GetComponentsInChildren<GFFRankingRow>().Length == 2, 60);
+			GFFRankingRow[] rows = window.GetComponentsInChildren<GFFRankingRow>();
+			Assert.Equal(new[] { attacker, defender }.OrderBy(id => id), rows.Select(r => r.userID).OrderBy(id => id));
+			int[] fame = rows.Select(r => int.Parse(r.fameTxt.text)).ToArray();
+			Assert.Equal(fame.OrderByDescending(f => f), fame);
+			Assert.Equal(new[] { "1.", "2." }, rows.Select(r => r.rankPosTxt.text));
+		}
+	}
 }
