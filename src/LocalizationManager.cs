@@ -18,9 +18,10 @@ public class LocalizationManager
 	public event LanguageChangedHandler onLanguageChanged;
 
 	/// <summary>
-	/// Codes of the languages the game ships, in the order the options window cycles them.
+	/// Codes of the languages the game ships (a text file under Resources/Localization holding every key of the
+	/// first), in the order the options window cycles them.
 	/// </summary>
-	private static readonly string[] LANGUAGES = { "EN", "FR", "DE", "ES", "PT", "IT", "NL", "RU", "JA", "CH", "KO", "TK", "AR" };
+	private static readonly string[] LANGUAGES = { "EN", "FR" };
 
 	/// <summary>
 	/// System language names (as saved by default) and the code each one loads.

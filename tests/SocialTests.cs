@@ -80,6 +80,58 @@ public class SocialTests : GameTest
 		Assert.Equal("Hautes", window.shadowQualityLabel.text);
 	}
 
+	/// <summary>A language's texts as shipped (Localization/CODE), by key.</summary>
+	static Dictionary<string, string> Texts(string _language)
+	{
+		return Resources.Load<TextAsset>("Localization/" + _language).text.Split('\n').Where(_line => _line.IndexOf('=') > 0)
+			.GroupBy(_line => _line.Substring(0, _line.IndexOf('='))).ToDictionary(_key => _key.Key, _key => _key.Last().Substring(_key.Key.Length + 1));
+	}
+
+	[Fact]
+	public void EachLanguageTheOptionsOfferHoldsEveryTextOfTheDefaultOneAndSwitchingChangesTheTextsOfTheWindows()
+	{
+		// Every key of the default language (the first) has a text, with the same values to fill, in each language
+		// offered.
+		string[] languages = LocalizationManager.GetAllAvailableLanguages();
+		Dictionary<string, string> defaults = Texts(languages[0]);
+		Func<string, string> values = _text => string.Join(" ", System.Text.RegularExpressions.Regex.Matches(_text, @"\[VALUE\d*\]").Select(_match => _match.Value).OrderBy(_value => _value));
+		foreach (string language in languages)
+		{
+			Dictionary<string, string> texts = Texts(language);
+			Assert.Empty(defaults.Keys.Where(_key => !texts.ContainsKey(_key) || string.IsNullOrWhiteSpace(texts[_key]) || values(texts[_key]) != values(defaults[_key])));
+		}
+
+		CityAfterTheFirstTutorial();
+		CityManager city = CityManager.Instance;
+		Building mine = city.FindBuilding("GoldMine");
+		city.SelectBuildingManually(mine);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		GFFBuildingSelectedWindow window = CityHud.Instance.buildingSelectedWindow;
+		Assert.Equal("GOLD MINE", window.title.text);
+		Tap(window.closeButton);
+		city.UnselectBuilding();
+
+		// The options cycle to the second language; the windows a player opens then show its texts.
+		GFFOptionWindow options = CityHud.Instance.optionWindow;
+		options.Open();
+		Tap(options.languageButton);
+		Assert.Equal(languages[1], LocalizationManager.getInstance().getLanguageLoaded());
+		Assert.Equal(Texts(languages[1])["_" + languages[1]], options.languageLabel.text);
+		Tap(options.closeButton);
+		city.SelectBuildingManually(mine);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		Assert.True(window.IsOpened);
+		Assert.Equal("MINE D'OR", window.title.text);
+		Tap(window.closeButton);
+		city.UnselectBuilding();
+		Tap(CityHud.Instance.buildButton);
+		Assert.True(CityHud.Instance.constructionWindow.IsOpened);
+		Tap(CityHud.Instance.constructionWindow.closeButton);
+		CityHud.Instance.achievementWindow.Open();
+		GFFAchievementInfo row = CityHud.Instance.achievementWindow.GetComponentsInChildren<GFFAchievementInfo>().Single(_row => _row.myMission.achievementUniqueId == "GOLD_ACHIEVEMENT");
+		Assert.StartsWith("Récoltez ", row.desc.text);
+	}
+
 	[Fact]
 	public void NotificationsSwitchedOnInTheOptionsAreScheduledWhenTheGameGoesToTheBackgroundAndClearedOnReturn()
 	{
