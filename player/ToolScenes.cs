@@ -24,6 +24,7 @@ public static partial class Program
 		{ "AdminDBMenu", new KeyValuePair<Type, bool>(typeof(AdminDBMenu), true) },
 		{ "OfferConfigurator", new KeyValuePair<Type, bool>(typeof(OfferConfigurator), true) },
 		{ "OnlineMessagesAdminMenu", new KeyValuePair<Type, bool>(typeof(OnlineMessagesAdminMenu), true) },
+		{ "OnlineMessagingMenu", new KeyValuePair<Type, bool>(typeof(OnlineMessagingMenu), true) },
 		{ "EventsCalendar", new KeyValuePair<Type, bool>(typeof(EventsCalendar), true) },
 		{ "PlayerDebugTool", new KeyValuePair<Type, bool>(typeof(PlayerDebugTool), true) },
 		{ "ShardDebugTool", new KeyValuePair<Type, bool>(typeof(ShardDebugTool), true) },

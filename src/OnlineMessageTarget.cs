@@ -3,8 +3,10 @@
 /// </summary>
 public enum OnlineMessageTarget
 {
-	TARGET_INDIVIDUAL,
+	// In the order OnlineMessagingMenu's target dropdown lists them: every player, a group, the players named, a
+	// custom query.
 	TARGET_BROADCAST,
 	TARGET_GROUP,
+	TARGET_INDIVIDUAL,
 	TARGET_CUSTOM
 }

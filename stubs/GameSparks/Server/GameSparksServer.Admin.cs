@@ -295,7 +295,7 @@ namespace GameSparks.Server
 				string message = JsonConvert.SerializeObject(new Dictionary<string, object>
 				{
 					{ "messageType", RecoveryMessageType },
-					{ "messageTarget", 0 },
+					{ "messageTarget", "TARGET_INDIVIDUAL" },
 					{ "targetPlayerIds", player.Id },
 					{ "body", body }
 				});

@@ -833,7 +833,7 @@ namespace GameSparks.Server
 					string message = JsonConvert.SerializeObject(new Dictionary<string, object>
 					{
 						{ "messageType", ClanWarResultMessageType },
-						{ "messageTarget", 0 },
+						{ "messageTarget", "TARGET_INDIVIDUAL" },
 						{ "targetPlayerIds", player.Id },
 						{ "body", body }
 					});
