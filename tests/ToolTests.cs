@@ -520,8 +520,9 @@ public class ToolTests : GameTest
 		Assert.Equal(deviceAccount, GameFSM.userSaveGame.GetUserInfo().GetUserId(false));
 	}
 
-	[Fact]
-	public void OfferConfiguratorLaysOutAnOfferRefusesABadDiscountSavesItAndTheAdminSendsItAsAGiftByTheIdShown()
+	/// <summary>Opens the offer configurator's scene: its admin menu signs the operator in (preview) and the
+	/// configurator opens.</summary>
+	static OfferConfigurator OpenOfferConfigurator(out OnlineMessagesAdminMenu _admin)
 	{
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "operator:secret");
 		OfferConfigurator configurator = OpenBooted<OfferConfigurator>("OfferConfigurator");
@@ -532,6 +533,34 @@ public class ToolTests : GameTest
 		RunUntil(() => admin.messagesScreen.activeSelf, 60);
 		configurator.transform.parent.Find("OpenButton").GetComponent<Button>().onClick.Invoke();
 		Assert.True(configurator.gameObject.activeSelf);
+		_admin = admin;
+		return configurator;
+	}
+
+	/// <summary>Once the offer is saved, the operator sends it as a gift to the player of this device, by the id the
+	/// response window shows; gives the gift's content as the player finds it in its inbox.</summary>
+	static OnlineGiftMessageSO.GiftContent SendTheSavedOfferAsAGift(OnlineMessagesAdminMenu _admin)
+	{
+		Tap(_admin.responseWindow.acceptButton);
+		Assert.False(_admin.responseWindow.gameObject.activeSelf);
+		string player = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		_admin.messageOfferId.text = _admin.responseWindow.id.text;
+		_admin.playerIds.text = player;
+		Assert.True(_admin.sendOffer.gameObject.activeSelf);
+		_admin.sendOffer.Button.onClick.Invoke();
+		RunUntil(() => _admin.responseWindow.gameObject.activeSelf, 60);
+		Assert.True(_admin.responseWindow.succes.activeSelf);
+		Assert.Equal(player, BootOnDevice(SystemInfo.deviceUniqueIdentifier));
+		OnlineMessage gift = Inbox().Single();
+		Assert.Equal(OnlineMessageType.TYPE_GIFT, gift.messageType);
+		return GFFSerializator<OnlineGiftMessageSO.GiftContent>.Deserialize(gift.body, Newtonsoft.Json.TypeNameHandling.None);
+	}
+
+	[Fact]
+	public void OfferConfiguratorLaysOutAnOfferRefusesABadDiscountSavesItAndTheAdminSendsItAsAGiftByTheIdShown()
+	{
+		OnlineMessagesAdminMenu admin;
+		OfferConfigurator configurator = OpenOfferConfigurator(out admin);
 
 		// The class unlock layout: a discount and a single content, here hard coins.
 		configurator.layout.value = 7;
@@ -561,19 +590,30 @@ public class ToolTests : GameTest
 		Assert.Equal(offerId, admin.responseWindow.id.text);
 
 		// The operator sends that offer to a player as a gift: the menu reads it back by the id shown.
-		Tap(admin.responseWindow.acceptButton);
-		Assert.False(admin.responseWindow.gameObject.activeSelf);
-		string player = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
-		admin.messageOfferId.text = admin.responseWindow.id.text;
-		admin.playerIds.text = player;
-		Assert.True(admin.sendOffer.gameObject.activeSelf);
-		admin.sendOffer.Button.onClick.Invoke();
-		RunUntil(() => admin.responseWindow.gameObject.activeSelf, 60);
+		Assert.Equal(100, SendTheSavedOfferAsAGift(admin).chestReward.hardCoinsContent);
+	}
+
+	[Fact]
+	public void AnOfferItemRowSavedWithARarityReachesThePlayersGiftWithThatRarity()
+	{
+		OnlineMessagesAdminMenu admin;
+		OfferConfigurator configurator = OpenOfferConfigurator(out admin);
+		// The items layout: hard coins and an item row, its rarity picked in the row's dropdown.
+		configurator.layout.value = 3;
+		configurator.discount.text = "30";
+		configurator.template1.hardCoinsQuantity.text = "100";
+		Find<Button>(configurator.template1.items, "AddButton").onClick.Invoke();
+		OfferEntry row = configurator.template1.items.GetComponentsInChildren<OfferEntry>().Single();
+		Assert.Equal(new[] { "R1", "R2", "R3", "R4", "R5" }, row.value.options.Select(_option => _option.text));
+		row.value.value = 2;
+		row.quantity.text = "1";
+		Find<Button>(configurator, "SaveButton").onClick.Invoke();
+		RunUntil(() => admin.responseWindow.gameObject.activeSelf, 30);
 		Assert.True(admin.responseWindow.succes.activeSelf);
-		Assert.Equal(player, BootOnDevice(SystemInfo.deviceUniqueIdentifier));
-		OnlineMessage gift = Inbox().Single();
-		Assert.Equal(OnlineMessageType.TYPE_GIFT, gift.messageType);
-		Assert.Equal(100, GFFSerializator<OnlineGiftMessageSO.GiftContent>.Deserialize(gift.body, Newtonsoft.Json.TypeNameHandling.None).chestReward.hardCoinsContent);
+
+		ChestReward.ItemOrLootTable item = Assert.Single(SendTheSavedOfferAsAGift(admin).chestReward.guaranteeEquipable);
+		Assert.Equal(Rarity.R3, item.rarity);
+		Assert.Equal(1, item.quantityOrRolls);
 	}
 
 	[Fact]
@@ -614,6 +654,55 @@ public class ToolTests : GameTest
 			Assert.Equal("WELCOME_TITLE", message.titleKey);
 			Assert.Equal("WELCOME_MESSAGE", message.descriptionKey);
 		}
+	}
+
+	[Fact]
+	public void AMessageMadeWithCreateIsSentAndOneScheduledInTheMessagingMenuReachesTheInboxOnlyAfterItsDeliveryDate()
+	{
+		string player = BootOnDevice("player-device");
+		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "operator:secret");
+		EngineLoop.Reset();
+		OnlineMessagesAdminMenu admin = OpenBooted<OnlineMessagesAdminMenu>("OnlineMessagesAdminMenu");
+		SetAccount(admin, "operator", "secret");
+		admin.messagesBtn.Button.onClick.Invoke();
+		admin.loginPreview.Button.onClick.Invoke();
+		RunUntil(() => admin.messagesScreen.activeSelf, 60);
+
+		// A new message, named in the name window before it joins the menu's list, then sent to the player.
+		admin.newMessage.Button.onClick.Invoke();
+		OnlineMessageSceneNewMessageWindow create = admin.createMessageWindow;
+		create.titleKey.text = "NEWS_TITLE";
+		create.messageKey.text = "NEWS_MESSAGE";
+		create.createMessageButton.Button.onClick.Invoke();
+		OnlineMessagesSceneMessageNameWindow name = create.messageNameWindow;
+		Assert.True(name.gameObject.activeSelf);
+		Assert.False(name.acceptButton.gameObject.activeSelf);
+		name.messageName.text = "News";
+		name.acceptButton.Button.onClick.Invoke();
+		Assert.False(create.gameObject.activeSelf);
+		admin.allMessages.value = admin.allMessages.options.Count - 1;
+		admin.playerIds.text = player;
+		admin.sendMessage.Button.onClick.Invoke();
+		RunUntil(() => admin.responseWindow.gameObject.activeSelf, 60);
+		Assert.True(admin.responseWindow.succes.activeSelf);
+
+		// The messaging menu schedules another for a day later.
+		EngineLoop.Reset();
+		OnlineMessagingMenu menu = OpenBooted<OnlineMessagingMenu>("OnlineMessagingMenu");
+		menu.messageTargetDropdown.value = (int)OnlineMessageTarget.TARGET_INDIVIDUAL;
+		Assert.True(menu.playerIds.gameObject.activeSelf);
+		menu.playerIds.text = player;
+		menu.titleKey.text = "LATER_TITLE";
+		menu.isScheduledToggle.isOn = true;
+		DateTime delivery = DateTime.Now.AddDays(1);
+		menu.deliveryDate.text = delivery.Day + "/" + delivery.Month + "/" + delivery.Year + " " + delivery.Hour + ":" + delivery.Minute + ":" + delivery.Second;
+		menu.sendMessageButton.onClick.Invoke();
+		RunUntil(() => GameSparksServer.Instance.Inboxes[player].Count == 2, 30);
+
+		Assert.Equal(player, BootOnDevice("player-device"));
+		Assert.Equal(new[] { "NEWS_TITLE" }, Inbox().Select(_message => _message.titleKey));
+		GameSparksServer.Instance.Clock = () => DateTime.UtcNow.AddDays(2);
+		Assert.Equal(new[] { "LATER_TITLE", "NEWS_TITLE" }, Inbox().Select(_message => _message.titleKey).OrderBy(_title => _title));
 	}
 
 	[Fact]
