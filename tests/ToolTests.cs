@@ -656,17 +656,25 @@ public class ToolTests : GameTest
 		}
 	}
 
-	[Fact]
-	public void AMessageMadeWithCreateIsSentAndOneScheduledInTheMessagingMenuReachesTheInboxOnlyAfterItsDeliveryDate()
+	/// <summary>Opens the online messages admin scene (a new run of the game) and signs the operator in to the preview
+	/// server, for its messages screen or its recovery screen.</summary>
+	static OnlineMessagesAdminMenu SignInToTheMessagesAdminMenu(bool _recovery)
 	{
-		string player = BootOnDevice("player-device");
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "operator:secret");
 		EngineLoop.Reset();
 		OnlineMessagesAdminMenu admin = OpenBooted<OnlineMessagesAdminMenu>("OnlineMessagesAdminMenu");
 		SetAccount(admin, "operator", "secret");
-		admin.messagesBtn.Button.onClick.Invoke();
+		(_recovery ? admin.recoverySystemBtn : admin.messagesBtn).Button.onClick.Invoke();
 		admin.loginPreview.Button.onClick.Invoke();
-		RunUntil(() => admin.messagesScreen.activeSelf, 60);
+		RunUntil(() => (_recovery ? admin.recoveryScreen : admin.messagesScreen).activeSelf, 60);
+		return admin;
+	}
+
+	[Fact]
+	public void AMessageMadeWithCreateIsSentAndOneScheduledInTheMessagingMenuReachesTheInboxOnlyAfterItsDeliveryDate()
+	{
+		string player = BootOnDevice("player-device");
+		OnlineMessagesAdminMenu admin = SignInToTheMessagesAdminMenu(false);
 
 		// A new message, named in the name window before it joins the menu's list, then sent to the player.
 		admin.newMessage.Button.onClick.Invoke();
@@ -711,14 +719,7 @@ public class ToolTests : GameTest
 		string player = BootOnDevice("player-device");
 		Upload();
 		RunUntil(() => GameSparksServer.Instance.Snapshots.ContainsKey(player), 300);
-		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, "operator:secret");
-
-		EngineLoop.Reset();
-		OnlineMessagesAdminMenu admin = OpenBooted<OnlineMessagesAdminMenu>("OnlineMessagesAdminMenu");
-		SetAccount(admin, "operator", "secret");
-		admin.recoverySystemBtn.Button.onClick.Invoke();
-		admin.loginPreview.Button.onClick.Invoke();
-		RunUntil(() => admin.recoveryScreen.activeSelf, 60);
+		OnlineMessagesAdminMenu admin = SignInToTheMessagesAdminMenu(true);
 		UIRecoverySystemPopup recovery = admin.recoveryScreen.GetComponentInChildren<UIRecoverySystemPopup>();
 		Find<InputField>(recovery, "PlayerId").text = player;
 		Find<Button>(recovery, "FindButton").onClick.Invoke();
