@@ -360,14 +360,15 @@ public partial class GameFSM : MonoBehaviour
 			TimeManager.Instance.Initialize();
 		}
 
-		// The shop's offers of the analytics campaigns (starter pack, special offer, attribution gift) and the
-		// weekend offer; each is built once its content is read from the server.
+		// The shop's offers of the analytics campaigns (starter pack, special offer, attribution gift), the
+		// weekend offer and the savings pot's switch; each is built once its content is read from the server.
 		if (ShopOffersManager.Instance != null)
 		{
 			ShopOffersManager.Instance.DownloadStarterPack(null);
 			ShopOffersManager.Instance.DownloadSpecialOffer(null);
 			ShopOffersManager.Instance.DownloadAtributtionGift(null);
 			ShopOffersManager.Instance.CheckForSecutityOffers(_found => { });
+			ShopOffersManager.Instance.GetSavingActivation(HardCoinsSavingsController.DataReceivedFromDelta);
 		}
 
 		SetInitializationProgress(0.6f);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DeltaDNA;
 using GameSparks.Server;
 using Reborn.TaskManaging;
 using UnityEngine;
@@ -278,12 +279,13 @@ public class CityTests : GameTest
 	}
 
 	[Fact]
-	public void TheSavingsPotShowsTheHardCoinsSavedAndItsPurchaseGoesToBillingWhichLeavesItUnpaid()
+	public void TheSavingsPotSwitchedOnByItsEngagementSavesAShareOfTheHardCoinsSpentAndItsPurchaseGoesToBillingWhichLeavesItUnpaid()
 	{
+		// The analytics service's engagement, asked at the boot, switches this player's savings pot on.
+		DDNA.SetCampaign("SavingsHardCoins", new Dictionary<string, object> { { "enableSavingsFeature", "true" } }, null);
 		CityAfterTheFirstTutorial();
 		GFFResourcesManager wallet = GFFResourcesManager.Instance;
-		// The analytics service answers that this player's savings pot is on.
-		HardCoinsSavingsController.DataReceivedFromDelta(true);
+		Assert.False(CityHud.Instance.hardCoinsSavingsButton.gameObject.activeSelf);
 		Building warehouse = CityManager.Instance.FindBuilding("Warehouse");
 		CityManager.Instance.SelectBuildingManually(warehouse);
 		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
@@ -305,6 +307,18 @@ public class CityTests : GameTest
 		Assert.Equal(hardCoins, wallet.GetResource(ResourceTypes.HARD_COIN));
 		Assert.Equal(saved, HardCoinsSavingsController.Instance.GetSavings());
 		Assert.False(CityHud.Instance.pendingRewardsWindow.IsOpened);
+
+		// Opened again with no engagement, the pot is off: its button hides, and hard coins spent save nothing.
+		Wait(5f);
+		Reboot();
+		Assert.Equal(saved, HardCoinsSavingsController.Instance.GetSavings());
+		Assert.False(CityHud.Instance.hardCoinsSavingsButton.gameObject.activeSelf);
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding("GoldMine"));
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+		Tap(CityHud.Instance.buildingSelectedWindow.hardButtonAnchor.GetComponentInChildren<GFFBuyHardButton>().buyHardButton);
+		Assert.True(GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN) < hardCoins);
+		Assert.Equal(saved, HardCoinsSavingsController.Instance.GetSavings());
 	}
 
 	[Fact]
