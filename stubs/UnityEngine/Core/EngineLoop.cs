@@ -110,12 +110,15 @@ namespace UnityEngine
 				Propagate(root, true);
 		}
 
-		/// <summary>For tests: destroys every object (DontDestroyOnLoad ones too), leaves one empty active scene,
-		/// resets Time and Random and drops PlayerPrefs' in-memory copy.</summary>
+		/// <summary>For tests: destroys every object (DontDestroyOnLoad ones too, and what their OnDisable or
+		/// OnDestroy creates), leaves one empty active scene, resets Time and Random and drops PlayerPrefs' in-memory
+		/// copy.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in LiveObjects().Where(g => g.transform.parent == null).ToArray())
-				DestroyNow(go);
+			GameObject[] roots;
+			while ((roots = LiveObjects().Where(g => g.transform.parent == null).ToArray()).Length > 0)
+				foreach (GameObject go in roots)
+					DestroyNow(go);
 			foreach (Object o in s_Assets.ToArray())
 				DestroyNow(o);
 			s_Objects.Clear();
