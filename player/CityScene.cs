@@ -1,13 +1,15 @@
 // The start's part for the "City" scene: what that scene holds.
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class Program
 {
 	/// <summary>What the City scene holds: the grid, the city's camera, the task manager (its task properties load
-	/// from Buildings/Tasks), the HUD's factory (it loads the CityHud prefab), the obstacles (City/Obstacles), the
-	/// camera that renders a building or a fighter into a window (City/ObjectRenderer), the tutorial with its stages
-	/// (City/Tutorial) and the CityManager object (City/CityManager, with the prefabs and data it reads: the
-	/// headquarters, the moving building grids, the level-up rewards, the league event).</summary>
+	/// from Buildings/Tasks), the HUD's factory (it loads the CityHud prefab and hands it the city's 3D name label; the
+	/// HUD's canvas is tagged "HudCamera"), the obstacles (City/Obstacles), the camera that renders a building or a
+	/// fighter into a window (City/ObjectRenderer), the tutorial with its stages (City/Tutorial) and the CityManager
+	/// object (City/CityManager, with the prefabs and data it reads: the headquarters, the moving building grids, the
+	/// level-up rewards, the league event).</summary>
 	public static CityManager CreateCityScene()
 	{
 		GameObject gridObject = new GameObject("Grid");
@@ -23,7 +25,15 @@ public static partial class Program
 		taskManager.SetActive(false);
 		taskManager.AddComponent<GFFTaskManager>().pathTaskProperties = "Buildings/Tasks";
 		taskManager.SetActive(true);
-		new GameObject("CityHudFactory").AddComponent<CityHudFactory>();
+		// The city's 3D name label, which the HUD's factory hands to the HUD; the HUD's canvas, found by its tag, whose
+		// camera sizes the thumbnails and places the floating buttons.
+		GameObject factory = new GameObject("CityHudFactory");
+		factory.SetActive(false);
+		SetSerialized(factory.AddComponent<CityHudFactory>(), "m_userName3d", new GameObject("UserName3d").AddComponent<Text>());
+		factory.SetActive(true);
+		Canvas hudCanvas = CityHud.Instance.GetComponent<Canvas>();
+		hudCanvas.worldCamera = CityHud.Instance.hudCamera;
+		hudCanvas.gameObject.tag = "HudCamera";
 
 		Object.Instantiate(Resources.Load<GameObject>("City/Obstacles")).name = "Obstacles";
 		Object.Instantiate(Resources.Load<GameObject>("City/ObjectRenderer")).name = "ObjectRenderer";

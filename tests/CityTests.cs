@@ -28,8 +28,13 @@ public class CityTests : GameTest
 		NextDialog();
 		NextDialog();
 		Assert.True(CityHud.Instance.writeNameWindow.IsOpen);
+		// The player types the city's name: the HUD and the city's 3D label show it.
+		InputField cityName = CityHud.Instance.writeNameWindow.inputText;
+		cityName.text = "Nova Roma";
+		cityName.DeactivateInputField();
+		Assert.Equal("Nova Roma", CityHud.Instance.userName3d.text);
 		Tap(CityHud.Instance.writeNameWindow.okButton);
-		Assert.Equal(CityHud.Instance.writeNameWindow.inputText.text, GameFSM.userSaveGame.GetUserInfo().GetUserName());
+		Assert.Equal("Nova Roma", GameFSM.userSaveGame.GetUserInfo().GetUserName());
 		NextDialog();
 		Tap(CityHud.Instance.buildButton);
 		Tap(CityHud.Instance.constructionWindow.buttons[1]);

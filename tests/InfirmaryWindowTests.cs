@@ -25,6 +25,9 @@ public class InfirmaryWindowTests : GameTest
 		CityHud.Instance.OpenSpecialBuildingWindow(infirmary, null, "Building");
 		GFFInfirmaryWindow window = CityHud.Instance.infirmaryWindow;
 		Assert.Equal(new[] { wounded, bruised }, window.gladiatorListInfo.Select(_row => _row.gladiator));
+		// Each row shows its gladiator's picture, sized by the HUD's camera.
+		EngineLoop.RunUntil(() => window.gladiatorListInfo.All(_row => _row.iconGladiator.isSetted), 30);
+		Assert.All(window.gladiatorListInfo, _row => Assert.True(_row.iconGladiator.isSetted));
 		window.FindGladiator(bruised).actionButton.Button.onClick.Invoke();
 		Assert.Equal(TaskTypes.HEALING, bruised.GetCurrentAction());
 
