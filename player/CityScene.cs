@@ -9,7 +9,8 @@ public static partial class Program
 	/// HUD's canvas is tagged "HudCamera"), the obstacles (City/Obstacles), the camera that renders a building or a
 	/// fighter into a window (City/ObjectRenderer), the tutorial with its stages (City/Tutorial) and the CityManager
 	/// object (City/CityManager, with the prefabs and data it reads: the headquarters, the moving building grids, the
-	/// level-up rewards, the league event).</summary>
+	/// level-up rewards, the league event), with the merchant among its special buildings (Buildings/Logic/Merchant,
+	/// built at the place the scene marks).</summary>
 	public static CityManager CreateCityScene()
 	{
 		GameObject gridObject = new GameObject("Grid");
@@ -40,6 +41,10 @@ public static partial class Program
 		Object.Instantiate(Resources.Load<Tutorial>("City/Tutorial")).name = "Tutorial";
 		CityManager city = Object.Instantiate(Resources.Load<CityManager>("City/CityManager"));
 		city.name = "CityManager";
+		// The merchant, which the CityManager builds where the scene marks it.
+		GameObject merchantPlace = new GameObject("MerchantPlace");
+		merchantPlace.transform.position = new Vector3(34f, 0f, 50f);
+		city.specialBuildings.Add(new SpecialsBuildingToBuildAutomactlyAtTheBeginning { building = Resources.Load<Building>("Buildings/Logic/Merchant"), positioToBuild = merchantPlace.transform });
 		return city;
 	}
 }

@@ -11,7 +11,7 @@ using Xunit;
 /// <summary>
 /// The city's jobs from the start (Program.Run), through the shipped HUD, its windows and the buildings' data: the
 /// first tutorial of a new game, building and upgrading, production, obstacles, the alchemist, armory and
-/// storehouse, the savings pot, boosters, the city's levels, and the save a second boot loads.
+/// storehouse, the savings pot, the merchant, boosters, the city's levels, and the save a second boot loads.
 /// </summary>
 public class CityTests : GameTest
 {
@@ -324,6 +324,49 @@ public class CityTests : GameTest
 		Tap(CityHud.Instance.buildingSelectedWindow.hardButtonAnchor.GetComponentInChildren<GFFBuyHardButton>().buyHardButton);
 		Assert.True(GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN) < hardCoins);
 		Assert.Equal(saved, HardCoinsSavingsController.Instance.GetSavings());
+	}
+
+	[Fact]
+	public void TheMerchantStandingInTheCityOpensItsWindowWhoseCoinChestIsPaidAndGivesItsRewardsAndTooFewCoinsTakeNothing()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		CityHud hud = CityHud.Instance;
+		// Room in the warehouse for the gold the chest holds.
+		wallet.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
+		wallet.TryAdd(ResourceTypes.HARD_COIN, 60 - wallet.GetResource(ResourceTypes.HARD_COIN));
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+
+		// A tap on the merchant, then on its special button, opens its window; the coin chest asks 50.
+		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<Merchant>());
+		Tap(hud.buildingSelectedButtons.specialButton);
+		Assert.True(hud.merchantWindow.IsOpened);
+		MerchantChestButton chest = hud.merchantWindow.chestColumns[1].chestButtons[0];
+		Assert.Equal("50", chest.price.quantityLabel.text);
+		Tap(chest.chestButton);
+		Assert.True(hud.merchantPreviewWindow.IsOpened);
+		Tap(hud.merchantPreviewWindow.buyButton.buyButton);
+		Assert.Equal(10, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.True(hud.merchantRewardsWindow.IsOpened);
+
+		// Its three gold pouches wait as the player's pending reward until the chest's window gives them.
+		RewardsRegistry drawn = GameFSM.gameData.pendingRewards.Single().LoadRegistry();
+		int drawnGold = EventTests.Quantity(drawn, ResourceTypes.GOLD);
+		Assert.InRange(drawnGold, 150, 600);
+		EventTests.ClaimChest(hud.merchantRewardsWindow);
+		Assert.Equal(gold + drawnGold, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Empty(GameFSM.gameData.pendingRewards);
+
+		// Ten coins left: the chest is refused, the coins' shop opens and nothing is taken.
+		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<Merchant>());
+		Tap(hud.buildingSelectedButtons.specialButton);
+		Tap(chest.chestButton);
+		Tap(hud.merchantPreviewWindow.buyButton.buyButton);
+		Assert.True(GladiatorShopWindows.Instance.shopContent.activeInHierarchy);
+		Assert.Equal(10, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Equal(gold + drawnGold, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Empty(GameFSM.gameData.pendingRewards);
+		Assert.False(hud.merchantRewardsWindow.IsOpened);
 	}
 
 	[Fact]

@@ -25,10 +25,8 @@ public class EventTests : GameTest
 		int gold = resources.GetResource(ResourceTypes.GOLD);
 		int coins = resources.GetResource(ResourceTypes.HARD_COIN);
 
-		// A merchant stands in the city; its window opens from its special button.
-		Building merchant = CityManager.Instance.InstantiateBuilding(Resources.Load<Building>("Buildings/Logic/Merchant"), Vector3.zero);
-		merchant.ManuallyInitializeBuilding("Merchant");
-		CityManager.Instance.AddBuilding(merchant, false);
+		// The merchant stands in the city; its window opens from its special button.
+		Merchant merchant = UnityEngine.Object.FindObjectOfType<Merchant>();
 		CityHud hud = CityHud.Instance;
 		CityManager.Instance.SelectBuildingManually(merchant);
 		hud.buildingSelectedButtons.specialButton.Button.onClick.Invoke();
@@ -249,7 +247,7 @@ public class EventTests : GameTest
 
 	/// <summary>Taps the rewards window's chest open and through its rewards, then claims them all; gives how many
 	/// cards it showed.</summary>
-	static int ClaimChest(MerchantRewardsWindow _window)
+	internal static int ClaimChest(MerchantRewardsWindow _window)
 	{
 		// The cards' window shows on the HUD's front canvas.
 		System.Func<ChestRewardsWindow> claimable = () => UnityEngine.Object.FindObjectsOfType<ChestRewardsWindow>().FirstOrDefault(_cards => _cards.claimBtn.gameObject.activeInHierarchy);
@@ -266,7 +264,7 @@ public class EventTests : GameTest
 	}
 
 	/// <summary>How much of a resource a registry gives.</summary>
-	static int Quantity(RewardsRegistry _registry, ResourceTypes _resource)
+	internal static int Quantity(RewardsRegistry _registry, ResourceTypes _resource)
 	{
 		return _registry.GetAllRewardsInOrder().Where(_reward => _reward.rewardType is ResourceReward && ((ResourceReward)_reward.rewardType).resourceType == _resource)
 			.Sum(_reward => _reward.quantity);
