@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DeltaDNA;
 using GameSparks.Server;
 using Reborn.TaskManaging;
 using UnityEngine;
@@ -10,7 +11,7 @@ using Xunit;
 /// <summary>
 /// The city's jobs from the start (Program.Run), through the shipped HUD, its windows and the buildings' data: the
 /// first tutorial of a new game, building and upgrading, production, obstacles, the alchemist, armory and
-/// storehouse, the savings pot, boosters, the city's levels, and the save a second boot loads.
+/// storehouse, the savings pot, the merchant, boosters, the city's levels, and the save a second boot loads.
 /// </summary>
 public class CityTests : GameTest
 {
@@ -27,8 +28,13 @@ public class CityTests : GameTest
 		NextDialog();
 		NextDialog();
 		Assert.True(CityHud.Instance.writeNameWindow.IsOpen);
+		// The player types the city's name: the HUD and the city's 3D label show it.
+		InputField cityName = CityHud.Instance.writeNameWindow.inputText;
+		cityName.text = "Nova Roma";
+		cityName.DeactivateInputField();
+		Assert.Equal("Nova Roma", CityHud.Instance.userName3d.text);
 		Tap(CityHud.Instance.writeNameWindow.okButton);
-		Assert.Equal(CityHud.Instance.writeNameWindow.inputText.text, GameFSM.userSaveGame.GetUserInfo().GetUserName());
+		Assert.Equal("Nova Roma", GameFSM.userSaveGame.GetUserInfo().GetUserName());
 		NextDialog();
 		Tap(CityHud.Instance.buildButton);
 		Tap(CityHud.Instance.constructionWindow.buttons[1]);
@@ -278,12 +284,13 @@ public class CityTests : GameTest
 	}
 
 	[Fact]
-	public void TheSavingsPotShowsTheHardCoinsSavedAndItsPurchaseGoesToBillingWhichLeavesItUnpaid()
+	public void TheSavingsPotSwitchedOnByItsEngagementSavesAShareOfTheHardCoinsSpentAndItsPurchaseGoesToBillingWhichLeavesItUnpaid()
 	{
+		// The analytics service's engagement, asked at the boot, switches this player's savings pot on.
+		DDNA.SetCampaign("SavingsHardCoins", new Dictionary<string, object> { { "enableSavingsFeature", "true" } }, null);
 		CityAfterTheFirstTutorial();
 		GFFResourcesManager wallet = GFFResourcesManager.Instance;
-		// The analytics service answers that this player's savings pot is on.
-		HardCoinsSavingsController.DataReceivedFromDelta(true);
+		Assert.False(CityHud.Instance.hardCoinsSavingsButton.gameObject.activeSelf);
 		Building warehouse = CityManager.Instance.FindBuilding("Warehouse");
 		CityManager.Instance.SelectBuildingManually(warehouse);
 		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
@@ -305,6 +312,61 @@ public class CityTests : GameTest
 		Assert.Equal(hardCoins, wallet.GetResource(ResourceTypes.HARD_COIN));
 		Assert.Equal(saved, HardCoinsSavingsController.Instance.GetSavings());
 		Assert.False(CityHud.Instance.pendingRewardsWindow.IsOpened);
+
+		// Opened again with no engagement, the pot is off: its button hides, and hard coins spent save nothing.
+		Wait(5f);
+		Reboot();
+		Assert.Equal(saved, HardCoinsSavingsController.Instance.GetSavings());
+		Assert.False(CityHud.Instance.hardCoinsSavingsButton.gameObject.activeSelf);
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding("GoldMine"));
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		hardCoins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+		Tap(CityHud.Instance.buildingSelectedWindow.hardButtonAnchor.GetComponentInChildren<GFFBuyHardButton>().buyHardButton);
+		Assert.True(GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN) < hardCoins);
+		Assert.Equal(saved, HardCoinsSavingsController.Instance.GetSavings());
+	}
+
+	[Fact]
+	public void TheMerchantStandingInTheCityOpensItsWindowWhoseCoinChestIsPaidAndGivesItsRewardsAndTooFewCoinsTakeNothing()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		CityHud hud = CityHud.Instance;
+		// Room in the warehouse for the gold the chest holds.
+		wallet.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
+		wallet.TryAdd(ResourceTypes.HARD_COIN, 60 - wallet.GetResource(ResourceTypes.HARD_COIN));
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+
+		// A tap on the merchant, then on its special button, opens its window; the coin chest asks 50.
+		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<Merchant>());
+		Tap(hud.buildingSelectedButtons.specialButton);
+		Assert.True(hud.merchantWindow.IsOpened);
+		MerchantChestButton chest = hud.merchantWindow.chestColumns[1].chestButtons[0];
+		Assert.Equal("50", chest.price.quantityLabel.text);
+		Tap(chest.chestButton);
+		Assert.True(hud.merchantPreviewWindow.IsOpened);
+		Tap(hud.merchantPreviewWindow.buyButton.buyButton);
+		Assert.Equal(10, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.True(hud.merchantRewardsWindow.IsOpened);
+
+		// Its three gold pouches wait as the player's pending reward until the chest's window gives them.
+		RewardsRegistry drawn = GameFSM.gameData.pendingRewards.Single().LoadRegistry();
+		int drawnGold = EventTests.Quantity(drawn, ResourceTypes.GOLD);
+		Assert.InRange(drawnGold, 150, 600);
+		EventTests.ClaimChest(hud.merchantRewardsWindow);
+		Assert.Equal(gold + drawnGold, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Empty(GameFSM.gameData.pendingRewards);
+
+		// Ten coins left: the chest is refused, the coins' shop opens and nothing is taken.
+		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<Merchant>());
+		Tap(hud.buildingSelectedButtons.specialButton);
+		Tap(chest.chestButton);
+		Tap(hud.merchantPreviewWindow.buyButton.buyButton);
+		Assert.True(GladiatorShopWindows.Instance.shopContent.activeInHierarchy);
+		Assert.Equal(10, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Equal(gold + drawnGold, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Empty(GameFSM.gameData.pendingRewards);
+		Assert.False(hud.merchantRewardsWindow.IsOpened);
 	}
 
 	[Fact]
