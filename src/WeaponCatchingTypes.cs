@@ -5,5 +5,6 @@ public enum WeaponCatchingTypes
 {
 	NO_WEAPONS,
 	RIGHT_ONLY,
-	LEFT_ONLY
+	LEFT_ONLY,
+	BOTH
 }
