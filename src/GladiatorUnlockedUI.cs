@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Card of a fighter class (or hero): its full-body art, locked until the headquarters reach the
-/// class's level, and a "coming soon" mark.
+/// class's level or the class is opened otherwise (its statue, a purchase), a "coming soon" mark and the button that unlocks the class by in-app purchase.
 /// </summary>
 public class GladiatorUnlockedUI : MonoBehaviour
 {
@@ -13,6 +13,7 @@ public class GladiatorUnlockedUI : MonoBehaviour
 	public GameObject lockedGroup;
 	public Text unlockLevelText;
 	public GameObject comingSoon;
+	public UnlockNewClassByInAppButton unlockByInAppButton;
 
 	public void Initialize(FighterTypeUnlockSO _unlockTable, FighterTypeUnlockSO.UnlockGroupSerializableContent _content)
 	{
@@ -23,9 +24,14 @@ public class GladiatorUnlockedUI : MonoBehaviour
 			fullBody.sprite = _content.sprite != null ? _content.sprite : _unlockTable.GetSpriteFullBody(_content);
 		}
 
-		bool locked = GameFSM.gameData.GetHqLevel() < _content.hqLevel;
+		bool locked = GameFSM.gameData.GetHqLevel() < _content.hqLevel && !_unlockTable.IsUnlockByInApp(_content.unlockGroup);
 		SetLocked(locked, _content.hqLevel);
 		SetComingSoon(_content.comingSoon);
+
+		if (unlockByInAppButton != null)
+		{
+			unlockByInAppButton.Init(_unlockTable, _content);
+		}
 	}
 
 	public void Initialize(HeroFigtherSO _hero)
