@@ -280,19 +280,29 @@ public class ClanTests : OnlinePlayersTest
 	}
 
 	[Fact]
-	public void AnOrbRequestInTheChatGetsTheOrbsAnotherMemberDonates()
+	public void AnOrbRequestFromTheOrbTabGetsTheOrbsAnotherMemberWonAndDonatesFromTheChat()
 	{
 		SecondPlayerJoinsAnOpenClan();
-		// The member asks for orbs (the game has no entry for it: RequestOrbs has no caller).
-		bool? asked = null;
-		GFFOnlineManager.Instance.RequestOrbs(Clan.Current.teamId, "Orbs, please", 5, (ok, error) => asked = ok);
-		RunUntil(() => asked == true);
+		// The member asks from the orb tab of the clan window, for the room its clan building has left.
+		Raise("ClanBuilding", new Vector3(-40f, 0f, 30f));
+		ClanWindow window = OpenClanWindow();
+		Click(window.orbsButton);
+		ClanWindowOrbContent orbs = Content<ClanWindowOrbContent>(window);
+		RunUntil(() => orbs.askClanButton.interactable);
+		Click(orbs.askClanButton);
+		InputMessageWindow ask = CityHud.Instance.orbsRequestWindow;
+		Assert.True(ask.IsOpened);
+		Click(ask.sendButton);
+		UIClanChat chat = OpenChat();
+		RunUntil(() => ChatRows(chat).Any(r => r.GetComponentInChildren<UIOrbRequest>() != null));
 		int before = GFFResourcesManager.Instance.GetResource(ResourceTypes.CLAN_BLUE_ORB);
 
-		// The other member has two small blue orbs; from the request in the chat it gives them.
+		// The other member wins small blue orbs in the merchant's chest; from the request in the chat it gives two.
 		PlayOn("A");
-		OrbManager.Instance.Add(new OrbCollection(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL, 2));
-		UIClanChat chat = OpenChat();
+		EventTests.BuyTheMerchantsHardCoinChest();
+		int won = OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL);
+		Assert.True(won >= 2);
+		chat = OpenChat();
 		UIOrbRequest request = ChatRows(chat).Select(r => r.GetComponentInChildren<UIOrbRequest>()).Single(m => m != null);
 		Click(Find<RebornButton>(request, "DonateButton"));
 		UIDonateOrbs donate = chat.donatePanel;
@@ -301,10 +311,9 @@ public class ClanTests : OnlinePlayersTest
 		ClanChatOrbsTemplate blue = donate.orbsTemplate.Single(o => o.type == OrbManager.OrbColor.BLUE && o.size == OrbManager.OrbSize.SMALL);
 		Click(blue.button);
 		Click(blue.button);
-		Assert.Equal(0, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL));
 		Click(donate.donateButton);
 		RunUntil(() => !donate.gameObject.activeSelf);
-		Assert.Equal(0, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL));
+		Assert.Equal(won - 2, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL));
 
 		// The asker's game opens: the donation is its.
 		PlayOn("B");

@@ -25,14 +25,8 @@ public class EventTests : GameTest
 		int gold = resources.GetResource(ResourceTypes.GOLD);
 		int coins = resources.GetResource(ResourceTypes.HARD_COIN);
 
-		// A merchant stands in the city; its window opens from its special button.
-		Building merchant = CityManager.Instance.InstantiateBuilding(Resources.Load<Building>("Buildings/Logic/Merchant"), Vector3.zero);
-		merchant.ManuallyInitializeBuilding("Merchant");
-		CityManager.Instance.AddBuilding(merchant, false);
+		Building merchant = OpenTheMerchant();
 		CityHud hud = CityHud.Instance;
-		CityManager.Instance.SelectBuildingManually(merchant);
-		hud.buildingSelectedButtons.specialButton.Button.onClick.Invoke();
-		Assert.True(hud.merchantWindow.IsOpened);
 		MerchantChestButton chest = hud.merchantWindow.chestColumns[0].chestButtons[0];
 		chest.chestButton.Button.onClick.Invoke();
 		Assert.True(hud.merchantPreviewWindow.IsOpened);
@@ -245,6 +239,37 @@ public class EventTests : GameTest
 		// The won stage is the event's: its next stage is the second.
 		Assert.Equal(0, data.stageIndex);
 		Assert.Equal(1, liveEvent.GetChainedMatch().GetNextStageIndex(data.stageIndex, data.playerHqLevelWhenJoined));
+	}
+
+	/// <summary>A merchant stands in the city; its window opens from its special button.</summary>
+	static Building OpenTheMerchant()
+	{
+		Building merchant = Raise("Merchant", Vector3.zero);
+		CityManager.Instance.SelectBuildingManually(merchant);
+		CityHud.Instance.buildingSelectedButtons.specialButton.Button.onClick.Invoke();
+		Assert.True(CityHud.Instance.merchantWindow.IsOpened);
+		return merchant;
+	}
+
+	/// <summary>The merchant's chest for hard coins is bought and claimed: with its gold it holds orbs.</summary>
+	internal static void BuyTheMerchantsHardCoinChest()
+	{
+		CityHud hud = CityHud.Instance;
+		OpenTheMerchant();
+		hud.merchantWindow.chestColumns[1].chestButtons[0].chestButton.Button.onClick.Invoke();
+		Assert.True(hud.merchantPreviewWindow.IsOpened);
+		EngineLoop.Step();
+		hud.merchantPreviewWindow.buyButton.buyButton.Button.onClick.Invoke();
+		Assert.True(hud.merchantRewardsWindow.IsOpened);
+		ClaimChest(hud.merchantRewardsWindow);
+		// A warehouse too full for all of its gold asks first; the player claims anyway.
+		ApplyRewardsErrorsWindow full = UnityEngine.Object.FindObjectsOfType<ApplyRewardsErrorsWindow>().FirstOrDefault(_window => _window.gameObject.activeInHierarchy);
+		if (full != null)
+		{
+			full.claimAnywayButton.Button.onClick.Invoke();
+		}
+		Assert.False(hud.merchantRewardsWindow.IsOpened);
+		GFFWindow.CloseAll();
 	}
 
 	/// <summary>Taps the rewards window's chest open and through its rewards, then claims them all; gives how many

@@ -164,6 +164,16 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
+	/// <summary>A building of the named prefab stands in the city at the given spot, as a save that holds it loads
+	/// it.</summary>
+	protected static Building Raise(string _building, Vector3 _position)
+	{
+		Building building = CityManager.Instance.InstantiateBuilding(Resources.Load<Building>("Buildings/Logic/" + _building), _position);
+		building.ManuallyInitializeBuilding(_building);
+		CityManager.Instance.AddBuilding(building, false);
+		return building;
+	}
+
 	/// <summary>Waits for the tutorial's dialog and taps its next button.</summary>
 	protected static void NextDialog()
 	{

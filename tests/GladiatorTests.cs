@@ -10,7 +10,7 @@ using Xunit;
 public class GladiatorTests : GameTest
 {
 	[Fact]
-	public void AnItemAndAConsumableEquippedFromTheDetailViewChangeTheGladiatorsStatsAndUnequippingReturnsTheItem()
+	public void AWeaponAShieldAndAConsumableEquippedFromTheDetailViewChangeTheGladiatorsStatsAndUnequippingReturnsTheItem()
 	{
 		Building infirmary = ToCityWith("Infirmary");
 		CityFighter crixus = Hire();
@@ -27,6 +27,17 @@ public class GladiatorTests : GameTest
 		Assert.Same(gladius, crixus.Data.GetItem(SlotType.RightWeapon));
 		Assert.Equal(damage + 10, crixus.GladiatorStats.GetStat(StatType.DAMAGE).GetTotalValue());
 		Assert.DoesNotContain(gladius, GameFSM.gameData.armory.GetAllItems(true));
+
+		// A sword-and-shield gladiator holds a shield in its other hand.
+		Assert.Equal(FighterTypes.SWORD_SHIELD, crixus.Data.type);
+		EquipableItemData shield = new EquipableItemData("EquipableItems/SHIELD/RoundShield");
+		GameFSM.gameData.AddArmoryItem(shield, true);
+		float defense = crixus.GladiatorStats.GetStat(StatType.DEFENSE).GetTotalValue();
+		Tap(detail.leftItem.btn);
+		Tap(detail.itemsOverlay.itemsList.Single(_row => _row.Item == shield).btn);
+		EngineLoop.Step();
+		Assert.Same(shield, crixus.Data.GetItem(SlotType.LeftWeapon));
+		Assert.Equal(defense + 8, crixus.GladiatorStats.GetStat(StatType.DEFENSE).GetTotalValue());
 
 		// Back from a fight with a quarter of its health, it drinks a healing potion from the storehouse.
 		crixus.Data.normalizedHealth = 0.25f;
@@ -108,6 +119,25 @@ public class GladiatorTests : GameTest
 	}
 
 	[Fact]
+	public void ATwoHandedGladiatorTrainsInItsOwnSchoolWhichRefusesTheOtherClass()
+	{
+		Building school = ToCityWith("TwoHandedTraining");
+		CityFighter crixus = Hire();
+		CityFighter brute = Hire();
+		Assert.Equal(FighterTypes.TWO_HANDED, brute.Data.type);
+		OpenSpecialWindow(school);
+		Tap(CityHud.Instance.trainingWindow.FindGladiator(crixus).actionButton);
+		Assert.Equal(RebornLocalization.Get("GLADIATOR_TYPE_TRAINING"), CityHud.Instance.errorInfoWindow.msgLabel.text);
+		Tap(CityHud.Instance.errorInfoWindow.closeButton);
+
+		Tap(CityHud.Instance.trainingWindow.FindGladiator(brute).actionButton);
+		Task<TaskTypes> task = TaskManager<TaskTypes>.Instance.GetActiveTasks(brute, TaskTypes.TRAINING).Single();
+		Assert.Same(school, task.GetSource());
+		PassTime(System.TimeSpan.FromSeconds(task.GetLength() + 1));
+		Assert.Equal(1, brute.Data.training);
+	}
+
+	[Fact]
 	public void ANewNameWrittenFromTheDetailViewIsShownAndSaved()
 	{
 		FighterDetailView detail = OpenDetailView(ToCityWith("Infirmary"), Hire());
@@ -150,18 +180,10 @@ public class GladiatorTests : GameTest
 		Assert.Equal(hardCoins - wood.GetCurrentCost().quantity, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
 		Assert.Equal(1u, GameFSM.gameData.GetOwnedStatues(wood));
 		Tap(hiring.openButton);
-		GladiatorPresentationWindow presentation = CityHud.Instance.gladiatorPresentationWindow;
-		Assert.True(presentation.IsOpened);
 		Assert.Equal(0u, GameFSM.gameData.GetOwnedStatues(wood));
-		EngineLoop.RunUntil(() => presentation.addOrRetireState.hireFighterButton.gameObject.activeInHierarchy, 600);
-		FighterData candidate = GameFSM.gameData.GetPendingFighterToHire();
-		Tap(presentation.addOrRetireState.hireFighterButton);
+		FighterData candidate = HireThePresentedGladiator();
 		Assert.Contains(candidate, GameFSM.gameData.fighters);
 		Assert.NotNull(CityManager.Instance.GetEntity(candidate.id));
-		Tap(CityHud.Instance.writeNameWindow.okButton);
-		EngineLoop.RunUntil(() => presentation.showOffState.exitButton.gameObject.activeInHierarchy, 300);
-		Tap(presentation.showOffState.exitButton);
-		Assert.False(presentation.IsOpened);
 		Assert.Null(GameFSM.gameData.GetPendingFighterToHire());
 
 		// With the residence full, the window says so and the statue stays closed.
@@ -210,10 +232,11 @@ public class GladiatorTests : GameTest
 	}
 
 	[Fact]
-	public void TwoItemsMergedInTheForgeWindowGiveTheMainOneTheForgeDatasExperienceAndTheSpareOneIsGone()
+	public void TwoItemsMergedInTheForgeWindowWhileAGladiatorWearsAWeaponGiveTheMainOneTheForgeDatasExperienceAndTheSpareOneIsGone()
 	{
 		Building forge = ToCityWith("Forge", "Armory");
-		Hire();
+		// One of the gladiators wears a sword: the spare list shows it as worn.
+		Hire().Data.AddItem(new EquipableItemData("EquipableItems/ONEHAND/Gladius"), SlotType.RightWeapon);
 		Hire();
 		EquipableItemData main = new EquipableItemData("EquipableItems/ONEHAND/Gladius");
 		EquipableItemData spare = new EquipableItemData("EquipableItems/ONEHAND/Gladius");
@@ -317,24 +340,25 @@ public class GladiatorTests : GameTest
 	}
 
 	[Fact]
-	public void AStatueOrderedInTheSculptorWindowIsMadeDeployedAndItsBonusAppliesUntilItIsClaimed()
+	public void AStatueOrderedInTheSculptorWindowWithOrbsFromTheMerchantIsMadeDeployedAndItsBonusAppliesUntilItIsClaimed()
 	{
 		Building sculptor = ToCityWith("Sculptor");
 		Hire();
 		Hire();
-		OrbCollection greenOrb = new OrbCollection(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.SMALL);
-		OrbManager.Instance.Add(greenOrb);
-		int orbs = OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.SMALL);
+		// The merchant's chest gives small blue orbs.
+		EventTests.BuyTheMerchantsHardCoinChest();
+		int orbs = OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL);
+		Assert.True(orbs > 0);
 		OpenSpecialWindow(sculptor);
 		GFFSculptorWindow window = CityHud.Instance.sculptorWindow;
 		Assert.True(window.IsOpened);
-		GFFSculptorStatueInfo green = window.rowTemplate.transform.parent.GetComponentsInChildren<GFFSculptorStatueInfo>().Single(_statue => _statue.gameObject.activeSelf && _statue.Statue != null && _statue.Statue.orbColor == OrbManager.OrbColor.GREEN && _statue.Statue.orbSize == OrbManager.OrbSize.SMALL);
-		Tap(green.GetComponent<RebornButton>());
+		GFFSculptorStatueInfo blue = window.rowTemplate.transform.parent.GetComponentsInChildren<GFFSculptorStatueInfo>().Single(_statue => _statue.gameObject.activeSelf && _statue.Statue != null && _statue.Statue.orbColor == OrbManager.OrbColor.BLUE && _statue.Statue.orbSize == OrbManager.OrbSize.SMALL);
+		Tap(blue.GetComponent<RebornButton>());
 
 		GFFSculptorDeployWindow deploy = CityHud.Instance.sculptorDeployWindow;
 		Assert.True(deploy.IsOpened);
 		Task<TaskTypes> task = TaskManager<TaskTypes>.Instance.GetActiveTasks(TaskTypes.BUILDING_STATUE).Single();
-		Assert.Equal(orbs - 1, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.SMALL));
+		Assert.Equal(orbs - 1, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL));
 		PassTime(System.TimeSpan.FromSeconds(task.GetLength() + 1));
 		EngineLoop.RunUntil(() => deploy.BonusData != null, 120);
 		Assert.NotNull(deploy.BonusData);
@@ -349,17 +373,17 @@ public class GladiatorTests : GameTest
 		SculptorStatue statue = CityManager.Instance.GetEntitiesOfType<SculptorStatue>().Single();
 		Assert.Equal(1, statue.GetLevel());
 		Assert.True(statue.GetBonusValue() > 0f);
-		Assert.Equal(statue.GetBonusValue(), GameFSM.gameData.GetGlobalAccumulatedBonus(BonusTypes.BUILD_TIME));
+		Assert.Equal(statue.GetBonusValue(), GameFSM.gameData.GetGlobalAccumulatedBonus(BonusTypes.HEALING_TRAINING_TIME));
 
 		// Claimed back, it leaves the city with its bonus and gives an orb a size larger.
-		int orbsBefore = OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.MEDIUM);
+		int orbsBefore = OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.MEDIUM);
 		CityManager.Instance.SelectBuildingManually(statue);
 		Tap(CityHud.Instance.buildingSelectedButtons.claimStatueButton);
 		Tap(CityHud.Instance.claimStatueWindow.yesButton);
 		EngineLoop.Step();
 		Assert.Empty(CityManager.Instance.GetEntitiesOfType<SculptorStatue>());
-		Assert.Equal(0f, GameFSM.gameData.GetGlobalAccumulatedBonus(BonusTypes.BUILD_TIME));
-		Assert.True(OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.MEDIUM) > orbsBefore);
+		Assert.Equal(0f, GameFSM.gameData.GetGlobalAccumulatedBonus(BonusTypes.HEALING_TRAINING_TIME));
+		Assert.True(OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.MEDIUM) > orbsBefore);
 	}
 
 	[Fact]
@@ -372,13 +396,49 @@ public class GladiatorTests : GameTest
 		// The two-handed class statue, received as a reward, opens at once in the presentation window.
 		GroupUnlockStatueSO statue = Resources.Load<GroupUnlockStatueSO>("Statues/Fighter_Statue_TwoHanded");
 		statue.ApplyReward(new RewardCollection(statue) { quantity = 1 }, "Gift");
-		GladiatorPresentationWindow presentation = CityHud.Instance.gladiatorPresentationWindow;
-		Assert.True(presentation.IsOpened);
-		EngineLoop.RunUntil(() => presentation.addOrRetireState.hireFighterButton.gameObject.activeInHierarchy, 600);
-		FighterData brute = GameFSM.gameData.GetPendingFighterToHire();
+		FighterData brute = HireThePresentedGladiator();
 		Assert.Equal(FighterTypes.TWO_HANDED, brute.type);
-		Tap(presentation.addOrRetireState.hireFighterButton);
 		Assert.Contains(brute, GameFSM.gameData.fighters);
+	}
+
+	[Fact]
+	public void ALockedClassOpensWithItsStatueFromTheHiringWindowAndItsPairsInAppButtonIsRefusedByBilling()
+	{
+		ToCityWith();
+		Hire();
+		Hire();
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		Tap(CityHud.Instance.buildingSelectedButtons.hireGladiatorButton);
+		GladiatorsHiringWindow hiring = CityHud.Instance.gladiatorHiringWindow;
+		GladiatorUnlockedUI dual = hiring.gladiatorsType[2];
+		Assert.True(dual.lockedGroup.activeSelf);
+
+		// The women's sword-and-shield class, paired with the open one, offers its purchase: billing refuses it.
+		GladiatorUnlockedUI swordWomen = hiring.gladiatorsType[4];
+		Assert.False(dual.unlockByInAppButton.gameObject.activeSelf);
+		string refused = null;
+		ShopManager.Instance.OnGHPurchaseFailed += (_product, _reason) => refused = _product.definition.id + ": " + _reason;
+		Tap(swordWomen.unlockByInAppButton.buyButton);
+		EngineLoop.Step();
+		Assert.Equal(swordWomen.unlockByInAppButton.shopItem.premiumAndroidProductId + ": Purchasing Unavailable", refused);
+		Assert.False(GameFSM.gameData.IsFighterUnlocked(FighterTypeUnlockSO.UnlockGroup.SS_FEMALE));
+		Assert.True(swordWomen.lockedGroup.activeSelf);
+
+		// The player scrolls to the dual-weapon statue, buys it and opens it: a dual-weapon gladiator is hired.
+		hiring.scrollContent.anchoredPosition = new Vector2(-400f, 0f);
+		EngineLoop.Step();
+		StatueSO statue = Resources.Load<StatueSO>("Statues/Fighter_Statue_DualWeapon");
+		Assert.Equal(RebornLocalization.Get(statue.key), hiring.stauteTypeText.text);
+		Tap(hiring.hardButton.buyHardButton);
+		Tap(hiring.openButton);
+		FighterData hired = HireThePresentedGladiator();
+		Assert.Equal(FighterTypes.DUAL_WEAPON, hired.type);
+		Assert.Contains(hired, GameFSM.gameData.fighters);
+
+		// The class is open from now on.
+		Tap(CityHud.Instance.buildingSelectedButtons.hireGladiatorButton);
+		Assert.False(dual.lockedGroup.activeSelf);
+		Assert.Contains(FighterTypes.DUAL_WEAPON, FighterManager.Instance.fighterTypeUnlockTable.GetFighterTypesAtHqLevel(GameFSM.gameData.GetHqLevel()));
 	}
 
 	/// <summary>Boots to the city, plays a new game's first tutorial through (it raises the gladiators' residence),
@@ -392,9 +452,7 @@ public class GladiatorTests : GameTest
 		Building first = null;
 		for (int i = 0; i < _buildings.Length; i++)
 		{
-			Building building = CityManager.Instance.InstantiateBuilding(Resources.Load<Building>("Buildings/Logic/" + _buildings[i]), new Vector3(-40f + 8f * i, 0f, 30f));
-			building.ManuallyInitializeBuilding(_buildings[i]);
-			CityManager.Instance.AddBuilding(building, false);
+			Building building = Raise(_buildings[i], new Vector3(-40f + 8f * i, 0f, 30f));
 			first = first ?? building;
 		}
 		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 1000);
@@ -426,6 +484,22 @@ public class GladiatorTests : GameTest
 		Tap(CityHud.Instance.infirmaryWindow.FindGladiator(_fighter).infoButton);
 		EngineLoop.RunUntil(() => CityHud.Instance.FighterWindow.FighterGO != null, 30);
 		return CityHud.Instance.FighterWindow.fighterView.fighterView;
+	}
+
+	/// <summary>The gladiator of an opened statue, shown in the presentation window, is hired and keeps its
+	/// name; the window is left.</summary>
+	static FighterData HireThePresentedGladiator()
+	{
+		GladiatorPresentationWindow presentation = CityHud.Instance.gladiatorPresentationWindow;
+		Assert.True(presentation.IsOpened);
+		EngineLoop.RunUntil(() => presentation.addOrRetireState.hireFighterButton.gameObject.activeInHierarchy, 600);
+		FighterData candidate = GameFSM.gameData.GetPendingFighterToHire();
+		Tap(presentation.addOrRetireState.hireFighterButton);
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		EngineLoop.RunUntil(() => presentation.showOffState.exitButton.gameObject.activeInHierarchy, 300);
+		Tap(presentation.showOffState.exitButton);
+		Assert.False(presentation.IsOpened);
+		return candidate;
 	}
 
 	/// <summary>A gladiator from the bronze statue, hired into the city.</summary>
