@@ -18,24 +18,16 @@ public class GladiatorTests : GameTest
 		FighterDetailView detail = OpenDetailView(infirmary, crixus);
 		Assert.Same(crixus, detail.CurrentFighter);
 
-		EquipableItemData gladius = new EquipableItemData("EquipableItems/ONEHAND/Gladius");
-		GameFSM.gameData.AddArmoryItem(gladius, true);
 		float damage = crixus.GladiatorStats.GetStat(StatType.DAMAGE).GetTotalValue();
-		Tap(detail.rightItem.btn);
-		Tap(detail.itemsOverlay.itemsList.Single(_row => _row.Item == gladius).btn);
-		EngineLoop.Step();
+		EquipableItemData gladius = EquipFromTheArmory(detail, detail.rightItem, "EquipableItems/ONEHAND/Gladius");
 		Assert.Same(gladius, crixus.Data.GetItem(SlotType.RightWeapon));
 		Assert.Equal(damage + 10, crixus.GladiatorStats.GetStat(StatType.DAMAGE).GetTotalValue());
 		Assert.DoesNotContain(gladius, GameFSM.gameData.armory.GetAllItems(true));
 
 		// A sword-and-shield gladiator holds a shield in its other hand.
 		Assert.Equal(FighterTypes.SWORD_SHIELD, crixus.Data.type);
-		EquipableItemData shield = new EquipableItemData("EquipableItems/SHIELD/RoundShield");
-		GameFSM.gameData.AddArmoryItem(shield, true);
 		float defense = crixus.GladiatorStats.GetStat(StatType.DEFENSE).GetTotalValue();
-		Tap(detail.leftItem.btn);
-		Tap(detail.itemsOverlay.itemsList.Single(_row => _row.Item == shield).btn);
-		EngineLoop.Step();
+		EquipableItemData shield = EquipFromTheArmory(detail, detail.leftItem, "EquipableItems/SHIELD/RoundShield");
 		Assert.Same(shield, crixus.Data.GetItem(SlotType.LeftWeapon));
 		Assert.Equal(defense + 8, crixus.GladiatorStats.GetStat(StatType.DEFENSE).GetTotalValue());
 
@@ -484,6 +476,18 @@ public class GladiatorTests : GameTest
 		Tap(CityHud.Instance.infirmaryWindow.FindGladiator(_fighter).infoButton);
 		EngineLoop.RunUntil(() => CityHud.Instance.FighterWindow.FighterGO != null, 30);
 		return CityHud.Instance.FighterWindow.fighterView.fighterView;
+	}
+
+	/// <summary>A new item of the given path lies in the armory; the player taps the detail view's slot and then the
+	/// item's row in the list that opens.</summary>
+	static EquipableItemData EquipFromTheArmory(FighterDetailView _detail, FighterDetailSlot _slot, string _item)
+	{
+		EquipableItemData item = new EquipableItemData(_item);
+		GameFSM.gameData.AddArmoryItem(item, true);
+		Tap(_slot.btn);
+		Tap(_detail.itemsOverlay.itemsList.Single(_row => _row.Item == item).btn);
+		EngineLoop.Step();
+		return item;
 	}
 
 	/// <summary>The gladiator of an opened statue, shown in the presentation window, is hired and keeps its
