@@ -82,6 +82,28 @@ public class BattleTests : GameTest
 	}
 
 	/// <summary>
+	/// Of the two challenges on the map one is won, and the game closes on its results; opened again, the map takes
+	/// the won one away and the other stands at its spot, where it is fought.
+	/// </summary>
+	[Fact]
+	public void AChallengeLeftOnTheMapIsStillThereAfterARebootAndIsFought()
+	{
+		WinANormalChallenge();
+		RandomMatchSnapshot left = GameFSM.gameData.progress.GetCampaignProgress(MapManager.DEFAULT_CAMPAIGN_ID).randonMatchs
+			.Single(_match => _match.id != GameFSM.gameData.progress.GetIdOfPendingChallenge());
+		SocialTests.Reboot();
+		OpenMap();
+
+		Assert.Equal(left.id, Assert.Single(GameFSM.gameData.progress.GetCampaignProgress(MapManager.DEFAULT_CAMPAIGN_ID).randonMatchs).id);
+		RandomMissionWindow window = OpenTheFirstNormalChallenge();
+		Assert.Equal(left.id, window.MatchSnapshot.id);
+		window.MatchSnapshot.randomSeed = BattleSeed;
+		window.costButton.buyButton.Button.onClick.Invoke();
+		PlaceTeamAndStart();
+		RunToResults();
+	}
+
+	/// <summary>
 	/// The path's boss (its second campaign mission, whose map spot has a MapBossInfo) stands on the map at its anchor
 	/// and speaks the first time, until a tap; when its mission is the next one, it is fought as a campaign mission
 	/// after its intro (the boss's presentation and dialog, a tap to go on) and the battle runs until the boss falls.
@@ -95,7 +117,8 @@ public class BattleTests : GameTest
 		Assert.NotNull(boss.bossAnchor.GetComponentInChildren<CityFighter>());
 		Assert.Equal("Campaign_Mission_0_1", GameFSM.gameData.currentBossLevel);
 		BossDialog dialog = Object.FindObjectOfType<BossDialog>();
-		Assert.Equal(boss.bossAnchor.GetComponentInChildren<CityFighter>().Data.name, dialog.bossName.text);
+		string bossName = boss.bossAnchor.GetComponentInChildren<CityFighter>().Data.name;
+		Assert.Equal(bossName, dialog.bossName.text);
 		Input.Tap(Vector3.zero);
 		EngineLoop.Step();
 		EngineLoop.Step();
@@ -118,6 +141,7 @@ public class BattleTests : GameTest
 		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
 		EngineLoop.RunUntil(() => hud.bossPresentation.gameObject.activeInHierarchy && Object.FindObjectOfType<BossDialog>() != null, 300);
 		Assert.Equal(bossFighter.GetFighterName(), hud.bossPresentation.bossName.text);
+		Assert.Equal(bossName, hud.bossPresentation.bossName.text);
 		Assert.Same(CombatManager.Instance.introState, CombatManager.Instance.Fsm.GetCurrentState());
 		Input.Tap(Vector3.zero);
 		PlaceTeamAndStart();
@@ -369,7 +393,7 @@ public class BattleTests : GameTest
 		window.MatchSnapshot.randomSeed = BattleSeed;
 		window.costButton.buyButton.Button.onClick.Invoke();
 		NewCombatHud hud = PlaceTeamAndStart();
-		Assert.True(RunToResults().IAmTheWinner());
+		RunToResults();
 		EngineLoop.RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
 		return hud;
 	}

@@ -253,7 +253,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>The game is closed and opened again on the same data.</summary>
-	static void Reboot()
+	internal static void Reboot()
 	{
 		EngineLoop.Reset();
 		NewProcess();
