@@ -547,7 +547,7 @@ public class MapManager : MonoBehaviour
                 {
                     CreateCaravanUpgrade(currentPath);
                 }
-                else if (i == myOwner.paths.Length && myOwner.Caravan3DButton != null)
+                else if (i == currentTravelDistanceLvl && myOwner.Caravan3DButton != null)
                 {
                     Destroy(myOwner.Caravan3DButton.gameObject);
                 }

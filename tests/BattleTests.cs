@@ -366,7 +366,7 @@ public class BattleTests : GameTest
 	}
 
 	/// <summary>Opens the map from the city, as the city HUD's map button does, and waits until it is idle.</summary>
-	static void OpenMap()
+	internal static void OpenMap()
 	{
 		GameFSM.Instance.GoToMapScene();
 		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);

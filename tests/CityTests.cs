@@ -251,6 +251,62 @@ public class CityTests : GameTest
 		Assert.Equal(new[] { 2 }, GameFSM.gameData.GetBuildingLevels("Caravan"));
 	}
 
+	/// <summary>
+	/// The caravan's levels open the map's paths: without a caravan the first path stands alone with the caravan's
+	/// button on it; built, the caravan opens the second path, whose missions show, and its button moves there; at
+	/// its last level the third path opens and the button is gone; the second path's first mission, next after the
+	/// first path won, is entered from its button.
+	/// </summary>
+	[Fact]
+	public void EachCaravanLevelUnlocksTheMapsNextPathWhoseMissionsAreEntered()
+	{
+		CityAfterTheFirstTutorial();
+		HireTwoGladiators();
+		BattleTests.OpenMap();
+		MapManager map = MapManager.Instance;
+		Assert.False(map.paths[1].isUnlocked);
+		Assert.Same(map.paths[0].caravanTransform, map.Caravan3DButton.transform.parent);
+		Assert.True(map.Caravan3DButton.gameObject.activeInHierarchy);
+
+		// Built, the caravan travels to the second path; a player who has won the first one.
+		Tap(MapHud.Instance.cityBtn);
+		int frames;
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		Caravan caravan = (Caravan)Build(0, "Caravan");
+		PassTime(TimeSpan.FromMinutes(10));
+		Tap(ManualTaskIcon.GetManualTaskIcon(caravan).button_Upgrade);
+		foreach (CampaignMapMission mission in map.paths[0].campaignMissions)
+		{
+			GameFSM.gameData.progress.SetCampaignResultStars(MapManager.DEFAULT_CAMPAIGN_ID, "Path 0", mission.mission.GetName(), 1);
+		}
+		BattleTests.OpenMap();
+		Assert.True(map.paths[1].isUnlocked);
+		Assert.True(map.paths[1].campaignMissions.All(_mission => _mission.uiBtn != null && _mission.uiBtn.gameObject.activeInHierarchy));
+		Assert.False(map.paths[2].isUnlocked);
+		Assert.Same(map.paths[1].caravanTransform, map.Caravan3DButton.transform.parent);
+
+		// Its last level reaches the third path: no path is left to open, and no button.
+		Tap(MapHud.Instance.cityBtn);
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		caravan = (Caravan)CityManager.Instance.FindBuilding("Caravan");
+		CityManager.Instance.SelectBuildingManually(caravan);
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		Tap(UpgradeButton(CityHud.Instance.buildingSelectedWindow));
+		TapGround();
+		PassTime(TimeSpan.FromMinutes(40));
+		Tap(ManualTaskIcon.GetManualTaskIcon(caravan).button_Upgrade);
+		BattleTests.OpenMap();
+		Assert.True(map.paths[2].isUnlocked);
+		Assert.True(map.Caravan3DButton == null);
+
+		Tap(map.LastCampaignMission3DButton.btn);
+		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
+		Assert.Equal("Campaign_Mission_1_0", window.MatchSnapshot.baseMatchName);
+		Tap(window.costButton.buyButton);
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		Assert.Equal("Path 1", ((CampaignMatch)CombatManager.Instance.BaseMatch).pathId);
+	}
+
 	[Fact]
 	public void TheCityIsSavedAndUploadedAndASecondBootLoadsItsBuildings()
 	{
