@@ -295,7 +295,7 @@ public class BattleTests : GameTest
 
 	/// <summary>Taps the results window's next button, then the chest when it has landed, then the rewards
 	/// window's claim button; returns the gold held before the claim.</summary>
-	static int OpenChestAndClaim(NewCombatHud _hud)
+	internal static int OpenChestAndClaim(NewCombatHud _hud)
 	{
 		EngineLoop.RunUntil(() => _hud.endGameWindow.gameObject.activeInHierarchy, 300);
 		_hud.endGameWindow.skipBtn.Button.onClick.Invoke();
@@ -345,7 +345,7 @@ public class BattleTests : GameTest
 	}
 
 	/// <summary>A tap on a chest of the window, and the frames until it has opened.</summary>
-	static void OpenChest(ChestController _chest)
+	internal static void OpenChest(ChestController _chest)
 	{
 		int used = MatchsFactory.Instance.multiChestController.UsedKeys;
 		_chest.GetComponent<RebornButton>().Button.onClick.Invoke();

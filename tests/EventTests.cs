@@ -225,7 +225,56 @@ public class EventTests : GameTest
 		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
 		Assert.True(MapManager.Instance.IsIdle());
 
-		// The event stands on the map; its window offers the first stage's combat.
+		// The event stands on the map; its window offers the first stage's combat, which is won.
+		Assert.True(FightTheEventsStage().IAmTheWinner());
+
+		// The won stage is the event's: its next stage is the second.
+		Assert.Equal(0, data.stageIndex);
+		Assert.Equal(1, liveEvent.GetChainedMatch().GetNextStageIndex(data.stageIndex, data.playerHqLevelWhenJoined));
+	}
+
+	/// <summary>
+	/// An event whose middle stage is no checkpoint (its stages two and three are played in a row): from the map its
+	/// stages are fought one after the other, and the game closed after the second boots again with the event where
+	/// it was left.
+	/// </summary>
+	[Fact]
+	public void AnEventsStagesBetweenCheckpointsArePlayedOneByOneAndTheGameBootsAgainWithThemSaved()
+	{
+		BootWithLiveEvent(ArenaEvent, ("liveEventsMatches", "matches-arena", ChainedArenaMatches));
+		PlayTheFirstTutorial();
+		HireTwoGladiators();
+		string eventId = LiveEventManager.Instance.currentEvent.GetEventDataID();
+		BattleTests.OpenMap();
+		Assert.True(FightTheEventsStage().IAmTheWinner());
+		Assert.Equal(0, GameFSM.gameData.GetLiveEventData(eventId).stageIndex);
+
+		// A chest opened with the key, the window's next button leads to the second stage's combat.
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		EngineLoop.RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		Tap(hud.endGameWindow.skipBtn);
+		ChestController[] chests = null;
+		EngineLoop.RunUntil(() => hud.multiChestsRewardsWindow.IsOpened && (chests = UnityEngine.Object.FindObjectsOfType<ChestController>()).Length == 3 && chests.All(_chest => _chest.ReadyToBeOpened), 600);
+		BattleTests.OpenChest(chests[0]);
+		EngineLoop.RunUntil(() => hud.multiChestsRewardsWindow.nextButton.gameObject.activeInHierarchy, 300);
+		Tap(hud.multiChestsRewardsWindow.nextButton);
+		PlaceTeamAndFight();
+		Assert.Equal(1, CombatManager.Instance.MatchSnapshot.stageIndex);
+
+		// Only a checkpoint's win is kept: the game closed on the results boots again with the event at its first
+		// stage, the second next.
+		EngineLoop.Reset();
+		NewProcess();
+		OpenTheGameWithTheLiveEvent();
+		LiveEventData data = GameFSM.gameData.GetLiveEventData(eventId);
+		Assert.Equal(0, data.stageIndex);
+		Assert.Equal(1, LiveEventManager.Instance.currentEvent.GetChainedMatch().GetNextStageIndex(data.stageIndex, data.playerHqLevelWhenJoined));
+	}
+
+	/// <summary>The event's button on the map opens its window, whose combat button pays the stage's cost (which an
+	/// event's match does not carry: nothing is taken); the team is placed and the combat fought to its results.</summary>
+	static MatchResult FightTheEventsStage()
+	{
 		SinglePlayerEventMissionButton eventButton = MapManager.Instance.generateSinglePlayerEvents.SinglePlayersEventsButtonsCreated.Single();
 		EngineLoop.RunUntil(() => eventButton.gameObject.activeInHierarchy && MapManager.Instance.IsIdle(), 300);
 		eventButton.btn.Button.onClick.Invoke();
@@ -233,18 +282,23 @@ public class EventTests : GameTest
 		Assert.True(window.IsOpened);
 		EngineLoop.RunUntil(() => window.combatButton.gameObject.activeSelf, 60);
 		Assert.True(window.combatButton.gameObject.activeSelf);
-		// The window's button pays the stage's cost, which an event's match does not carry: nothing is taken.
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		// The seed of the event's stages, which the game takes from the clock.
+		GameFSM.gameData.GetLiveEventData(LiveEventManager.Instance.currentEvent.GetEventDataID()).generationDataForSnapshots = new MatchsFactory.GenerationDataForSnapshots { fixedSeed = 1 };
 		window.combatButton.buyButton.Button.onClick.Invoke();
 		Assert.Equal(gold, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+		return PlaceTeamAndFight();
+	}
 
+	/// <summary>In the arena of an event's stage, with the combat's seed fixed, the team is placed and the combat
+	/// fought to its results.</summary>
+	static MatchResult PlaceTeamAndFight()
+	{
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		CombatManager.Instance.MatchSnapshot.randomSeed = 1;
 		BattleTests.PlaceTeamAndStart();
 		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
-		Assert.True(CombatManager.Instance.MatchResults.IAmTheWinner());
-
-		// The won stage is the event's: its next stage is the second.
-		Assert.Equal(0, data.stageIndex);
-		Assert.Equal(1, liveEvent.GetChainedMatch().GetNextStageIndex(data.stageIndex, data.playerHqLevelWhenJoined));
+		return CombatManager.Instance.MatchResults;
 	}
 
 	/// <summary>Taps the rewards window's chest open and through its rewards, then claims them all; gives how many
@@ -291,6 +345,10 @@ public class EventTests : GameTest
 	const string ArenaMatches = @"{ ""m_chainedMatch"": { ""chainedType"": ""COMBAT"", ""basePower"": 100, ""stages"": [
 		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": true, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] },
 		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": true, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] } ] } }";
+	const string ChainedArenaMatches = @"{ ""m_chainedMatch"": { ""chainedType"": ""COMBAT"", ""basePower"": 100, ""stages"": [
+		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": true, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] },
+		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": false, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] },
+		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": true, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] } ] } }";
 	const string HalloweenEvent = @"{ ""m_titleKey"": ""HALLOWEEN_EVENT_TITLE"", ""m_descKey"": ""HALLOWEEN_EVENT_DESC"", ""m_tag"": ""halloween"", ""m_imageUrl"": ""events/halloween.png"",
 		""m_rouletteId"": ""carnival-halloween"" }";
 
@@ -313,11 +371,17 @@ public class EventTests : GameTest
 
 		EngineLoop.Reset();
 		NewProcess();
+		OpenTheGameWithTheLiveEvent();
+	}
 
-		// The event runs a week, ending in three days.
+	/// <summary>The analytics campaign the game asks at boot names the posted live event, which runs a week, ending in
+	/// three days; the game boots to the city.</summary>
+	static void OpenTheGameWithTheLiveEvent()
+	{
 		string end = DateTime.UtcNow.AddDays(3).ToString("yyyy-MM-dd HH:mm:ss");
 		DDNA.SetCampaign(LiveEventsDecisionPoint, new Dictionary<string, object> { { "liveEventId", "live-event" }, { "responseEngagementName", "LiveEvent#" + end } },
 			new Dictionary<string, object> { { "eventLiveDuration", "7" }, { "eventPreviewDuration", "1" } });
+		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
 }
