@@ -101,12 +101,7 @@ public class EventTests : GameTest
 
 		// A swipe sets the wheel running; it slows down and stops on the slice that decides the round, a prize in
 		// this draw.
-		UnityEngine.Random.InitState(1);
-		Input.Swipe(new Vector2(100, 300), new Vector2(400, 300), 5);
-		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() == minigame.runningState || minigame.fsm.GetCurrentState() == minigame.slowingDown, 30);
-		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() != minigame.slowingDown, 1000);
-		float stop = minigame.spinTransform.localEulerAngles.y;
-		SpinPiece landed = minigame.spinController.GetSpinPieces().Single(_piece => stop <= _piece.initRadialPos && stop > _piece.finalRadialPos);
+		SpinPiece landed = SwipeTheWheel(minigame);
 		Assert.False(landed.prize.isDead);
 		Assert.False(window.retryButton.gameObject.activeSelf);
 
@@ -202,6 +197,80 @@ public class EventTests : GameTest
 		Assert.True(hud.merchantRewardsWindow.IsOpened);
 		ClaimChest(hud.merchantRewardsWindow);
 		Assert.Equal(coins + 10, resources.GetResource(ResourceTypes.HARD_COIN));
+	}
+
+	/// <summary>
+	/// The season's special key bought with coins from the season merchant's chest opens that chest; two tickets an
+	/// operator gives the player, opened from the inbox, spin the wheel to a prize.
+	/// </summary>
+	[Fact]
+	public void ASpecialKeyBoughtWithCoinsOpensTheSpecialChestAndTicketsFromAnOperatorsGiftSpinTheWheel()
+	{
+		BootWithLiveEvent(HalloweenEvent, ("liveEventsCarnival", "carnival-halloween", HalloweenCarnival));
+		string me = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		SignInAsOperator();
+		OnlineGiftMessageSO.GiftContent gift = new OnlineGiftMessageSO.GiftContent { chestReward = new ChestReward.ChestRewardInfo() };
+		gift.concreteGifts.Add(new GiftManager.Gift("ResourceGift", "Halloween Ticket Reward", 2));
+		SocialTests.Send(new OnlineMessage { messageType = OnlineMessageType.TYPE_GIFT, messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL, targetPlayerIds = me, titleKey = "GIFT_TITLE", descriptionKey = "GIFT_DESCRIPTION", body = GFFSerializator<OnlineGiftMessageSO.GiftContent>.Serialize(gift) });
+		EngineLoop.Reset();
+		NewProcess();
+		OpenTheGameWithTheLiveEvent();
+		GFFResourcesManager resources = GFFResourcesManager.Instance;
+		CityHud hud = CityHud.Instance;
+
+		// Ten coins buy the special key, which opens the special chest: its ten coins come back.
+		resources.TryAdd(ResourceTypes.HARD_COIN, 10);
+		resources.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
+		int coins = resources.GetResource(ResourceTypes.HARD_COIN);
+		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<SeasonEventMerchant>());
+		Tap(hud.buildingSelectedButtons.specialButton);
+		SeasonEventMerchantWindowChest special = hud.seasonEventMerchantWindow.chests.Single(_chest => _chest.type == SeasonEventMerchantWindowChest.ChestType.SPECIAL);
+		Tap(special.buyButton);
+		Assert.True(hud.buyHardWindow.IsOpened);
+		Tap(hud.buyHardWindow.hardButton.buyHardButton);
+		Assert.Equal(coins - 10, resources.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Equal(1, resources.GetResource(ResourceTypes.HALLOWEEN_SPECIAL_KEY));
+		Assert.True(hud.seasonEventMerchantWindow.IsOpened);
+		Tap(special.openButton.buyButton);
+		Assert.True(hud.merchantRewardsWindow.IsOpened);
+		ClaimChest(hud.merchantRewardsWindow);
+		Assert.Equal(coins, resources.GetResource(ResourceTypes.HARD_COIN));
+
+		// The operator's gift from the inbox: its chest opened, the two tickets claimed.
+		OnlineMessagesController.Instance.ForceCheckForNewOnlineMessages();
+		EngineLoop.RunUntil(() => OnlineMessagesController.Instance.Messages.Count > 0, 30);
+		hud.OpenOnlineMessagesWindow();
+		OnlineMessageGift entry = Assert.IsType<OnlineMessageGift>(Assert.Single(hud.onlineMessageAndSocialWindow.GetComponentsInChildren<OnlineMessageAbstract>()));
+		Tap(entry.showAndHideButton);
+		Tap(entry.openGiftButton);
+		PendingRewardsWindow gifts = hud.pendingGiftRewardsWindow;
+		EngineLoop.RunUntil(() => gifts.IsOpened, 30);
+		Tap(gifts.areaToClickAndOpenChest);
+		ChestRewardsWindow rewards = null;
+		EngineLoop.RunUntil(() => (rewards = gifts.GetComponentInChildren<ChestRewardsWindow>()) != null, 60);
+		Tap(rewards.claimBtn);
+		Assert.Equal(2, resources.GetResource(ResourceTypes.HALLOWEEN_SPECIAL_TICKET));
+
+		// They pay the spin, and the wheel stops on a prize.
+		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<SeasonEventSpin>());
+		Tap(hud.buildingSelectedButtons.specialButton);
+		SpinMinigameFsm minigame = hud.seasonEventSpinWindow.spinMinigameFsm;
+		Tap(hud.seasonEventSpinWindow.startSpinButton.buyButton);
+		Assert.Equal(0, resources.GetResource(ResourceTypes.HALLOWEEN_SPECIAL_TICKET));
+		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() == minigame.idleState, 300);
+		Assert.Same(SwipeTheWheel(minigame).rewardCollection, minigame.rewardsCollected.Single());
+	}
+
+	/// <summary>A swipe sets the wheel running (its draw seeded); it slows down and stops. Gives the slice it stopped
+	/// on.</summary>
+	static SpinPiece SwipeTheWheel(SpinMinigameFsm _minigame)
+	{
+		UnityEngine.Random.InitState(1);
+		Input.Swipe(new Vector2(100, 300), new Vector2(400, 300), 5);
+		EngineLoop.RunUntil(() => _minigame.fsm.GetCurrentState() == _minigame.runningState || _minigame.fsm.GetCurrentState() == _minigame.slowingDown, 30);
+		EngineLoop.RunUntil(() => _minigame.fsm.GetCurrentState() != _minigame.slowingDown, 1000);
+		float stop = _minigame.spinTransform.localEulerAngles.y;
+		return _minigame.spinController.GetSpinPieces().Single(_piece => stop <= _piece.initRadialPos && stop > _piece.finalRadialPos);
 	}
 
 	[Fact]

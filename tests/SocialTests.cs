@@ -277,7 +277,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>An online message sent through the game's own call.</summary>
-	static void Send(OnlineMessage _message)
+	internal static void Send(OnlineMessage _message)
 	{
 		LogEventResponse sent = null;
 		GFFOnlineManager.Instance.SendOnlineMessage(_message, _response => sent = _response);
