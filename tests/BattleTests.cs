@@ -236,6 +236,33 @@ public class BattleTests : GameTest
 		Assert.Null(ArFsm.Instance);
 	}
 
+	/// <summary>
+	/// A battle entered with a dead gladiator while an infirmary stands: the placement HUD shows the team's cards, the
+	/// dead one with its button to revive it for coins.
+	/// </summary>
+	[Fact]
+	public void ABattleEnteredWithADeadGladiatorAndAnInfirmaryShowsThePlacementHud()
+	{
+		BootWithTwoGladiators();
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 300);
+		Building infirmary = CityTests.Build(1, "Infirmary");
+		PassTime(System.TimeSpan.FromMinutes(11));
+		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
+		GameFSM.gameData.fighters[0].normalizedHealth = 0;
+		OpenMap();
+		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
+		MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
+		Assert.Same(hud.placeFightersState, hud.Fsm.GetCurrentState());
+		Assert.False(hud.placeFightersState.referenceFighterInfo.gameObject.activeSelf);
+		Assert.Equal(2, hud.placeFightersState.fightersScroll.Count);
+		CombatFighterInfo dead = hud.placeFightersState.fightersScroll.Single(_card => _card.deadIcon.activeSelf);
+		Assert.False(dead.power.gameObject.activeSelf);
+		Assert.True(dead.hardButton.gameObject.activeSelf);
+	}
+
 	/// <summary>Fights the map's first campaign mission with its replay recorded (the player turns the auto mode off
 	/// after the start), claims its chest and returns to the city; returns the match's result.</summary>
 	static MatchResult FightCampaignBattleForItsReplay()

@@ -525,7 +525,7 @@ public class CityTests : GameTest
 	}
 
 	/// <summary>Builds a building from the construction window's tab: picked, placed and confirmed.</summary>
-	static Building Build(int _tab, string _name)
+	internal static Building Build(int _tab, string _name)
 	{
 		Tap(CityHud.Instance.buildButton);
 		if (_tab != 0)
