@@ -288,6 +288,60 @@ public class PvpTests : OnlinePlayersTest
 		Assert.True(GameFSM.gameData.GetMatchResultsLog().Single().IsAvenged());
 	}
 
+	/// <summary>
+	/// In a second league attack the attacker orders one of its gladiators at the enemy farthest from it (a tap on
+	/// that enemy at the gladiator's step), which changes the fight; the defender's results window lists that fight,
+	/// whose replay button plays it again, the order included, to the result the match recorded.
+	/// </summary>
+	[Fact]
+	public void TheDefenderReplaysFromItsResultsALeagueFightInWhichTheAttackerGaveAnOrder()
+	{
+		// The operators' campaign puts the players in the group that gives orders in battle.
+		DeltaDNA.DDNA.SetCampaign(SegmentsBoard.ORDER_SYSTEM_DECISION_POINT, new Dictionary<string, object> { { "userGroup", "B" } }, null);
+		// The defender's team of two, which the attacker first meets in its tutorial's attack.
+		PlayOn("B");
+		PlayTheMultiplayerTutorials();
+		PlayOn("A");
+		PlayTheMultiplayerTutorials();
+		DefenderReadsItsResult();
+		PlayOn("A");
+		HireTwoGladiatorsWithGoldForFees();
+		Tap(League(OpenEvents()).enterCombatButton.buyButton);
+		WaitForPlacement();
+		// The seed the game takes from the clock.
+		CombatManager.Instance.MatchSnapshot.randomSeed = 1;
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		PlaceTeam(hud.multiplayerState);
+		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		Click(hud.multiplayerState.toCombatButton);
+		RunUntil(() => CombatManager.Instance.TurnsManager.StepTarget is AbstractFighter && ((AbstractFighter)CombatManager.Instance.TurnsManager.StepTarget).IsPlayer, 600);
+		// The tap on an enemy's cell, as the combat HUD hands it on (the engine stand-in's physics finds no floor to
+		// raycast).
+		AbstractFighter ordered = (AbstractFighter)CombatManager.Instance.TurnsManager.StepTarget;
+		AbstractFighter farthest = CombatManager.Instance.GetFighters(false).OrderBy(_enemy => Zalrinix.Hexagons.HexCoord.Distance(_enemy.GetPoint(), ordered.GetPoint())).Last();
+		Assert.True(CombatManager.Instance.SoftOrderSystem.RegisterTapOrder(OrderTargetType.Enemy, farthest.GetPoint()));
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		MatchResult attack = CombatManager.Instance.MatchResults;
+		Assert.Contains(attack.replayInfo.replayActionsDictionary.Values.SelectMany(_actions => _actions), _action => _action.actionType == ReplayManager.ActionTypes.ORDER);
+		RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		Click(hud.endGameWindow.skipBtn);
+		int frames;
+		Assert.True(Program.RunUntilInCity(1200, out frames));
+
+		MultiplayerResultInfo row = DefenderReadsItsResult();
+		RunUntil(() => row.replayButton.interactable);
+		Tap(row.replayButton);
+		RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Initialized && SceneLoader.CanLoad());
+		hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		RunUntil(() => hud.Fsm.GetCurrentState() == hud.replayIdleState);
+		bool failed = false;
+		CombatManager.Instance.ReplayManager.OnReplayVerificationFailed += () => failed = true;
+		Click(hud.replayIdleState.startReplay);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		Assert.False(failed);
+		Assert.Equal(attack.winner.id, CombatManager.Instance.MatchResults.winner.id);
+	}
+
 	[Fact]
 	public void ACityAtTheTutorialsLevelPlaysTheMultiplayerTutorialsThroughTheLeaguesDefenceAndFirstAttack()
 	{
