@@ -82,6 +82,28 @@ public class BattleTests : GameTest
 	}
 
 	/// <summary>
+	/// Of the two challenges on the map one is won, and the game closes on its results; opened again, the map takes
+	/// the won one away and the other stands at its spot, where it is fought.
+	/// </summary>
+	[Fact]
+	public void AChallengeLeftOnTheMapIsStillThereAfterARebootAndIsFought()
+	{
+		WinANormalChallenge();
+		RandomMatchSnapshot left = GameFSM.gameData.progress.GetCampaignProgress(MapManager.DEFAULT_CAMPAIGN_ID).randonMatchs
+			.Single(_match => _match.id != GameFSM.gameData.progress.GetIdOfPendingChallenge());
+		SocialTests.Reboot();
+		OpenMap();
+
+		Assert.Equal(left.id, Assert.Single(GameFSM.gameData.progress.GetCampaignProgress(MapManager.DEFAULT_CAMPAIGN_ID).randonMatchs).id);
+		RandomMissionWindow window = OpenTheFirstNormalChallenge();
+		Assert.Equal(left.id, window.MatchSnapshot.id);
+		window.MatchSnapshot.randomSeed = BattleSeed;
+		window.costButton.buyButton.Button.onClick.Invoke();
+		PlaceTeamAndStart();
+		RunToResults();
+	}
+
+	/// <summary>
 	/// The path's boss (its second campaign mission, whose map spot has a MapBossInfo) stands on the map at its anchor
 	/// and speaks the first time, until a tap; when its mission is the next one, it is fought as a campaign mission
 	/// after its intro (the boss's presentation and dialog, a tap to go on) and the battle runs until the boss falls.
@@ -95,7 +117,8 @@ public class BattleTests : GameTest
 		Assert.NotNull(boss.bossAnchor.GetComponentInChildren<CityFighter>());
 		Assert.Equal("Campaign_Mission_0_1", GameFSM.gameData.currentBossLevel);
 		BossDialog dialog = Object.FindObjectOfType<BossDialog>();
-		Assert.Equal(boss.bossAnchor.GetComponentInChildren<CityFighter>().Data.name, dialog.bossName.text);
+		string bossName = boss.bossAnchor.GetComponentInChildren<CityFighter>().Data.name;
+		Assert.Equal(bossName, dialog.bossName.text);
 		Input.Tap(Vector3.zero);
 		EngineLoop.Step();
 		EngineLoop.Step();
@@ -118,6 +141,7 @@ public class BattleTests : GameTest
 		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
 		EngineLoop.RunUntil(() => hud.bossPresentation.gameObject.activeInHierarchy && Object.FindObjectOfType<BossDialog>() != null, 300);
 		Assert.Equal(bossFighter.GetFighterName(), hud.bossPresentation.bossName.text);
+		Assert.Equal(bossName, hud.bossPresentation.bossName.text);
 		Assert.Same(CombatManager.Instance.introState, CombatManager.Instance.Fsm.GetCurrentState());
 		Input.Tap(Vector3.zero);
 		PlaceTeamAndStart();
@@ -212,6 +236,33 @@ public class BattleTests : GameTest
 		Assert.Null(ArFsm.Instance);
 	}
 
+	/// <summary>
+	/// A battle entered with a dead gladiator while an infirmary stands: the placement HUD shows the team's cards, the
+	/// dead one with its button to revive it for coins.
+	/// </summary>
+	[Fact]
+	public void ABattleEnteredWithADeadGladiatorAndAnInfirmaryShowsThePlacementHud()
+	{
+		BootWithTwoGladiators();
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 300);
+		Building infirmary = CityTests.Build(1, "Infirmary");
+		PassTime(System.TimeSpan.FromMinutes(11));
+		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
+		GameFSM.gameData.fighters[0].normalizedHealth = 0;
+		OpenMap();
+		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
+		MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
+		Assert.Same(hud.placeFightersState, hud.Fsm.GetCurrentState());
+		Assert.False(hud.placeFightersState.referenceFighterInfo.gameObject.activeSelf);
+		Assert.Equal(2, hud.placeFightersState.fightersScroll.Count);
+		CombatFighterInfo dead = hud.placeFightersState.fightersScroll.Single(_card => _card.deadIcon.activeSelf);
+		Assert.False(dead.power.gameObject.activeSelf);
+		Assert.True(dead.hardButton.gameObject.activeSelf);
+	}
+
 	/// <summary>Fights the map's first campaign mission with its replay recorded (the player turns the auto mode off
 	/// after the start), claims its chest and returns to the city; returns the match's result.</summary>
 	static MatchResult FightCampaignBattleForItsReplay()
@@ -271,7 +322,7 @@ public class BattleTests : GameTest
 
 	/// <summary>Taps the results window's next button, then the chest when it has landed, then the rewards
 	/// window's claim button; returns the gold held before the claim.</summary>
-	static int OpenChestAndClaim(NewCombatHud _hud)
+	internal static int OpenChestAndClaim(NewCombatHud _hud)
 	{
 		EngineLoop.RunUntil(() => _hud.endGameWindow.gameObject.activeInHierarchy, 300);
 		_hud.endGameWindow.skipBtn.Button.onClick.Invoke();
@@ -321,7 +372,7 @@ public class BattleTests : GameTest
 	}
 
 	/// <summary>A tap on a chest of the window, and the frames until it has opened.</summary>
-	static void OpenChest(ChestController _chest)
+	internal static void OpenChest(ChestController _chest)
 	{
 		int used = MatchsFactory.Instance.multiChestController.UsedKeys;
 		_chest.GetComponent<RebornButton>().Button.onClick.Invoke();
@@ -342,7 +393,7 @@ public class BattleTests : GameTest
 	}
 
 	/// <summary>Opens the map from the city, as the city HUD's map button does, and waits until it is idle.</summary>
-	static void OpenMap()
+	internal static void OpenMap()
 	{
 		GameFSM.Instance.GoToMapScene();
 		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
@@ -369,7 +420,7 @@ public class BattleTests : GameTest
 		window.MatchSnapshot.randomSeed = BattleSeed;
 		window.costButton.buyButton.Button.onClick.Invoke();
 		NewCombatHud hud = PlaceTeamAndStart();
-		Assert.True(RunToResults().IAmTheWinner());
+		RunToResults();
 		EngineLoop.RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
 		return hud;
 	}

@@ -95,12 +95,7 @@ public class EventTests : GameTest
 
 		// A swipe sets the wheel running; it slows down and stops on the slice that decides the round, a prize in
 		// this draw.
-		UnityEngine.Random.InitState(1);
-		Input.Swipe(new Vector2(100, 300), new Vector2(400, 300), 5);
-		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() == minigame.runningState || minigame.fsm.GetCurrentState() == minigame.slowingDown, 30);
-		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() != minigame.slowingDown, 1000);
-		float stop = minigame.spinTransform.localEulerAngles.y;
-		SpinPiece landed = minigame.spinController.GetSpinPieces().Single(_piece => stop <= _piece.initRadialPos && stop > _piece.finalRadialPos);
+		SpinPiece landed = SwipeTheWheel(minigame);
 		Assert.False(landed.prize.isDead);
 		Assert.False(window.retryButton.gameObject.activeSelf);
 
@@ -198,6 +193,80 @@ public class EventTests : GameTest
 		Assert.Equal(coins + 10, resources.GetResource(ResourceTypes.HARD_COIN));
 	}
 
+	/// <summary>
+	/// The season's special key bought with coins from the season merchant's chest opens that chest; two tickets an
+	/// operator gives the player, opened from the inbox, spin the wheel to a prize.
+	/// </summary>
+	[Fact]
+	public void ASpecialKeyBoughtWithCoinsOpensTheSpecialChestAndTicketsFromAnOperatorsGiftSpinTheWheel()
+	{
+		BootWithLiveEvent(HalloweenEvent, ("liveEventsCarnival", "carnival-halloween", HalloweenCarnival));
+		string me = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		SignInAsOperator();
+		OnlineGiftMessageSO.GiftContent gift = new OnlineGiftMessageSO.GiftContent { chestReward = new ChestReward.ChestRewardInfo() };
+		gift.concreteGifts.Add(new GiftManager.Gift("ResourceGift", "Halloween Ticket Reward", 2));
+		SocialTests.Send(new OnlineMessage { messageType = OnlineMessageType.TYPE_GIFT, messageTarget = OnlineMessageTarget.TARGET_INDIVIDUAL, targetPlayerIds = me, titleKey = "GIFT_TITLE", descriptionKey = "GIFT_DESCRIPTION", body = GFFSerializator<OnlineGiftMessageSO.GiftContent>.Serialize(gift) });
+		EngineLoop.Reset();
+		NewProcess();
+		OpenTheGameWithTheLiveEvent();
+		GFFResourcesManager resources = GFFResourcesManager.Instance;
+		CityHud hud = CityHud.Instance;
+
+		// Ten coins buy the special key, which opens the special chest: its ten coins come back.
+		resources.TryAdd(ResourceTypes.HARD_COIN, 10);
+		resources.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
+		int coins = resources.GetResource(ResourceTypes.HARD_COIN);
+		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<SeasonEventMerchant>());
+		Tap(hud.buildingSelectedButtons.specialButton);
+		SeasonEventMerchantWindowChest special = hud.seasonEventMerchantWindow.chests.Single(_chest => _chest.type == SeasonEventMerchantWindowChest.ChestType.SPECIAL);
+		Tap(special.buyButton);
+		Assert.True(hud.buyHardWindow.IsOpened);
+		Tap(hud.buyHardWindow.hardButton.buyHardButton);
+		Assert.Equal(coins - 10, resources.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Equal(1, resources.GetResource(ResourceTypes.HALLOWEEN_SPECIAL_KEY));
+		Assert.True(hud.seasonEventMerchantWindow.IsOpened);
+		Tap(special.openButton.buyButton);
+		Assert.True(hud.merchantRewardsWindow.IsOpened);
+		ClaimChest(hud.merchantRewardsWindow);
+		Assert.Equal(coins, resources.GetResource(ResourceTypes.HARD_COIN));
+
+		// The operator's gift from the inbox: its chest opened, the two tickets claimed.
+		OnlineMessagesController.Instance.ForceCheckForNewOnlineMessages();
+		EngineLoop.RunUntil(() => OnlineMessagesController.Instance.Messages.Count > 0, 30);
+		hud.OpenOnlineMessagesWindow();
+		OnlineMessageGift entry = Assert.IsType<OnlineMessageGift>(Assert.Single(hud.onlineMessageAndSocialWindow.GetComponentsInChildren<OnlineMessageAbstract>()));
+		Tap(entry.showAndHideButton);
+		Tap(entry.openGiftButton);
+		PendingRewardsWindow gifts = hud.pendingGiftRewardsWindow;
+		EngineLoop.RunUntil(() => gifts.IsOpened, 30);
+		Tap(gifts.areaToClickAndOpenChest);
+		ChestRewardsWindow rewards = null;
+		EngineLoop.RunUntil(() => (rewards = gifts.GetComponentInChildren<ChestRewardsWindow>()) != null, 60);
+		Tap(rewards.claimBtn);
+		Assert.Equal(2, resources.GetResource(ResourceTypes.HALLOWEEN_SPECIAL_TICKET));
+
+		// They pay the spin, and the wheel stops on a prize.
+		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<SeasonEventSpin>());
+		Tap(hud.buildingSelectedButtons.specialButton);
+		SpinMinigameFsm minigame = hud.seasonEventSpinWindow.spinMinigameFsm;
+		Tap(hud.seasonEventSpinWindow.startSpinButton.buyButton);
+		Assert.Equal(0, resources.GetResource(ResourceTypes.HALLOWEEN_SPECIAL_TICKET));
+		EngineLoop.RunUntil(() => minigame.fsm.GetCurrentState() == minigame.idleState, 300);
+		Assert.Same(SwipeTheWheel(minigame).rewardCollection, minigame.rewardsCollected.Single());
+	}
+
+	/// <summary>A swipe sets the wheel running (its draw seeded); it slows down and stops. Gives the slice it stopped
+	/// on.</summary>
+	static SpinPiece SwipeTheWheel(SpinMinigameFsm _minigame)
+	{
+		UnityEngine.Random.InitState(1);
+		Input.Swipe(new Vector2(100, 300), new Vector2(400, 300), 5);
+		EngineLoop.RunUntil(() => _minigame.fsm.GetCurrentState() == _minigame.runningState || _minigame.fsm.GetCurrentState() == _minigame.slowingDown, 30);
+		EngineLoop.RunUntil(() => _minigame.fsm.GetCurrentState() != _minigame.slowingDown, 1000);
+		float stop = _minigame.spinTransform.localEulerAngles.y;
+		return _minigame.spinController.GetSpinPieces().Single(_piece => stop <= _piece.initRadialPos && stop > _piece.finalRadialPos);
+	}
+
 	[Fact]
 	public void ASinglePlayerEventsStageStartedFromItsWindowAndWonAdvancesTheEvent()
 	{
@@ -219,7 +288,56 @@ public class EventTests : GameTest
 		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
 		Assert.True(MapManager.Instance.IsIdle());
 
-		// The event stands on the map; its window offers the first stage's combat.
+		// The event stands on the map; its window offers the first stage's combat, which is won.
+		Assert.True(FightTheEventsStage().IAmTheWinner());
+
+		// The won stage is the event's: its next stage is the second.
+		Assert.Equal(0, data.stageIndex);
+		Assert.Equal(1, liveEvent.GetChainedMatch().GetNextStageIndex(data.stageIndex, data.playerHqLevelWhenJoined));
+	}
+
+	/// <summary>
+	/// An event whose middle stage is no checkpoint (its stages two and three are played in a row): from the map its
+	/// stages are fought one after the other, and the game closed after the second boots again with the event where
+	/// it was left.
+	/// </summary>
+	[Fact]
+	public void AnEventsStagesBetweenCheckpointsArePlayedOneByOneAndTheGameBootsAgainWithThemSaved()
+	{
+		BootWithLiveEvent(ArenaEvent, ("liveEventsMatches", "matches-arena", ChainedArenaMatches));
+		PlayTheFirstTutorial();
+		HireTwoGladiators();
+		string eventId = LiveEventManager.Instance.currentEvent.GetEventDataID();
+		BattleTests.OpenMap();
+		Assert.True(FightTheEventsStage().IAmTheWinner());
+		Assert.Equal(0, GameFSM.gameData.GetLiveEventData(eventId).stageIndex);
+
+		// A chest opened with the key, the window's next button leads to the second stage's combat.
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		EngineLoop.RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		Tap(hud.endGameWindow.skipBtn);
+		ChestController[] chests = null;
+		EngineLoop.RunUntil(() => hud.multiChestsRewardsWindow.IsOpened && (chests = UnityEngine.Object.FindObjectsOfType<ChestController>()).Length == 3 && chests.All(_chest => _chest.ReadyToBeOpened), 600);
+		BattleTests.OpenChest(chests[0]);
+		EngineLoop.RunUntil(() => hud.multiChestsRewardsWindow.nextButton.gameObject.activeInHierarchy, 300);
+		Tap(hud.multiChestsRewardsWindow.nextButton);
+		PlaceTeamAndFight();
+		Assert.Equal(1, CombatManager.Instance.MatchSnapshot.stageIndex);
+
+		// Only a checkpoint's win is kept: the game closed on the results boots again with the event at its first
+		// stage, the second next.
+		EngineLoop.Reset();
+		NewProcess();
+		OpenTheGameWithTheLiveEvent();
+		LiveEventData data = GameFSM.gameData.GetLiveEventData(eventId);
+		Assert.Equal(0, data.stageIndex);
+		Assert.Equal(1, LiveEventManager.Instance.currentEvent.GetChainedMatch().GetNextStageIndex(data.stageIndex, data.playerHqLevelWhenJoined));
+	}
+
+	/// <summary>The event's button on the map opens its window, whose combat button pays the stage's cost (which an
+	/// event's match does not carry: nothing is taken); the team is placed and the combat fought to its results.</summary>
+	static MatchResult FightTheEventsStage()
+	{
 		SinglePlayerEventMissionButton eventButton = MapManager.Instance.generateSinglePlayerEvents.SinglePlayersEventsButtonsCreated.Single();
 		EngineLoop.RunUntil(() => eventButton.gameObject.activeInHierarchy && MapManager.Instance.IsIdle(), 300);
 		eventButton.btn.Button.onClick.Invoke();
@@ -227,18 +345,23 @@ public class EventTests : GameTest
 		Assert.True(window.IsOpened);
 		EngineLoop.RunUntil(() => window.combatButton.gameObject.activeSelf, 60);
 		Assert.True(window.combatButton.gameObject.activeSelf);
-		// The window's button pays the stage's cost, which an event's match does not carry: nothing is taken.
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		// The seed of the event's stages, which the game takes from the clock.
+		GameFSM.gameData.GetLiveEventData(LiveEventManager.Instance.currentEvent.GetEventDataID()).generationDataForSnapshots = new MatchsFactory.GenerationDataForSnapshots { fixedSeed = 1 };
 		window.combatButton.buyButton.Button.onClick.Invoke();
 		Assert.Equal(gold, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+		return PlaceTeamAndFight();
+	}
 
+	/// <summary>In the arena of an event's stage, with the combat's seed fixed, the team is placed and the combat
+	/// fought to its results.</summary>
+	static MatchResult PlaceTeamAndFight()
+	{
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		CombatManager.Instance.MatchSnapshot.randomSeed = 1;
 		BattleTests.PlaceTeamAndStart();
 		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
-		Assert.True(CombatManager.Instance.MatchResults.IAmTheWinner());
-
-		// The won stage is the event's: its next stage is the second.
-		Assert.Equal(0, data.stageIndex);
-		Assert.Equal(1, liveEvent.GetChainedMatch().GetNextStageIndex(data.stageIndex, data.playerHqLevelWhenJoined));
+		return CombatManager.Instance.MatchResults;
 	}
 
 	/// <summary>The merchant stands in the city; its window opens from its special button.</summary>
@@ -316,6 +439,10 @@ public class EventTests : GameTest
 	const string ArenaMatches = @"{ ""m_chainedMatch"": { ""chainedType"": ""COMBAT"", ""basePower"": 100, ""stages"": [
 		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": true, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] },
 		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": true, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] } ] } }";
+	const string ChainedArenaMatches = @"{ ""m_chainedMatch"": { ""chainedType"": ""COMBAT"", ""basePower"": 100, ""stages"": [
+		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": true, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] },
+		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": false, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] },
+		{ ""matchMode"": ""RANDOM"", ""difficulty"": ""NORMAL"", ""scene"": ""Battle_Arena_1"", ""isCheckpoint"": true, ""customLootTables"": [], ""fighterClassRestrictions"": [], ""combats"": [ { ""combatPreset"": ""ArenaRecruits"" } ] } ] } }";
 	const string HalloweenEvent = @"{ ""m_titleKey"": ""HALLOWEEN_EVENT_TITLE"", ""m_descKey"": ""HALLOWEEN_EVENT_DESC"", ""m_tag"": ""halloween"", ""m_imageUrl"": ""events/halloween.png"",
 		""m_rouletteId"": ""carnival-halloween"" }";
 
@@ -338,11 +465,17 @@ public class EventTests : GameTest
 
 		EngineLoop.Reset();
 		NewProcess();
+		OpenTheGameWithTheLiveEvent();
+	}
 
-		// The event runs a week, ending in three days.
+	/// <summary>The analytics campaign the game asks at boot names the posted live event, which runs a week, ending in
+	/// three days; the game boots to the city.</summary>
+	static void OpenTheGameWithTheLiveEvent()
+	{
 		string end = DateTime.UtcNow.AddDays(3).ToString("yyyy-MM-dd HH:mm:ss");
 		DDNA.SetCampaign(LiveEventsDecisionPoint, new Dictionary<string, object> { { "liveEventId", "live-event" }, { "responseEngagementName", "LiveEvent#" + end } },
 			new Dictionary<string, object> { { "eventLiveDuration", "7" }, { "eventPreviewDuration", "1" } });
+		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
 }

@@ -305,7 +305,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>The game is closed and opened again on the same data.</summary>
-	static void Reboot()
+	internal static void Reboot()
 	{
 		EngineLoop.Reset();
 		NewProcess();
@@ -329,7 +329,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>An online message sent through the game's own call.</summary>
-	static void Send(OnlineMessage _message)
+	internal static void Send(OnlineMessage _message)
 	{
 		LogEventResponse sent = null;
 		GFFOnlineManager.Instance.SendOnlineMessage(_message, _response => sent = _response);
