@@ -21,8 +21,9 @@ public class BattleTests : GameTest
 	const int BattleFrames = 4000;
 
 	/// <summary>The seed a test gives a match where the game takes it from the clock (a campaign match's combat
-	/// seed; a challenge's enemies and combat seed), so the battle repeats from run to run.</summary>
-	const int BattleSeed = 1;
+	/// seed; a challenge's enemies and combat seed; an online or development match's combat seed; a single-player
+	/// event stage's seed), so the battle repeats from run to run.</summary>
+	internal const int BattleSeed = 1;
 
 	[Fact]
 	public void ACampaignMissionChosenOnTheMapIsFoughtToTheEndAndItsProgressSaved()
@@ -200,8 +201,9 @@ public class BattleTests : GameTest
 		Assert.False(ElmeNex.ARController.IsSupported());
 		BootWithTwoGladiators();
 		OpenMap();
-		MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First().btn.Button.onClick.Invoke();
-		MapHud.Instance.randomMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+		RandomMissionWindow window = OpenTheFirstNormalChallenge();
+		window.MatchSnapshot.randomSeed = BattleSeed;
+		window.costButton.buyButton.Button.onClick.Invoke();
 		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
 		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
 		Assert.Same(hud.placeFightersState, hud.Fsm.GetCurrentState());

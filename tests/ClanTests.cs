@@ -423,6 +423,8 @@ public class ClanTests : OnlinePlayersTest
 		Assert.NotEmpty(CombatManager.Instance.MatchSnapshot.enemyInfo.fighters);
 		NewCombatHud hud = PvpTests.PlaceTeam(UnityEngine.Object.FindObjectOfType<NewCombatHud>().multiplayerState);
 		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		// Its combat seed, which the game takes from the clock, fixed so the battle repeats.
+		CombatManager.Instance.MatchSnapshot.randomSeed = BattleTests.BattleSeed;
 		Click(hud.multiplayerState.toCombatButton);
 		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
 		MatchResult fought = CombatManager.Instance.MatchResults;

@@ -231,6 +231,9 @@ public class EventTests : GameTest
 		Assert.True(window.IsOpened);
 		EngineLoop.RunUntil(() => window.combatButton.gameObject.activeSelf, 60);
 		Assert.True(window.combatButton.gameObject.activeSelf);
+		// The stage's match takes its seed (its enemies' and its combat's) from the clock, but from the event's
+		// generation data where the player's event holds one: one with that seed alone, so the battle repeats.
+		data.generationDataForSnapshots = new MatchsFactory.GenerationDataForSnapshots { fixedSeed = BattleTests.BattleSeed };
 		// The window's button pays the stage's cost, which an event's match does not carry: nothing is taken.
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
 		window.combatButton.buyButton.Button.onClick.Invoke();

@@ -205,6 +205,8 @@ public class PvpTests : OnlinePlayersTest
 		_hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
 		PlaceTeam(_hud.multiplayerState);
 		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
+		// The match's combat seed, which the game takes from the clock, fixed so the fight repeats.
+		CombatManager.Instance.MatchSnapshot.randomSeed = BattleTests.BattleSeed;
 		Click(_hud.multiplayerState.toCombatButton);
 		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
 		return CombatManager.Instance.MatchResults;

@@ -239,6 +239,16 @@ public class ToolTests : GameTest
 		RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
 		EngineLoop.Reset();
 		NewProcess();
+		// The development match the start enters takes its combat seed from the clock: fixed on the match as its
+		// battle scene loads, before either harness starts the combat, so the combats repeat.
+		Action<Scene, LoadSceneMode> fixSeed = (_scene, _mode) =>
+		{
+			if (GameFSM.Instance != null && GameFSM.Instance.combatState.matchSnapshot != null)
+			{
+				GameFSM.Instance.combatState.matchSnapshot.randomSeed = BattleTests.BattleSeed;
+			}
+		};
+		SceneManager.sceneLoaded += fixSeed;
 
 		var evaluator = Start("CombatEvaluator", 6000);
 		Assert.Equal(0, evaluator.code);
@@ -252,6 +262,7 @@ public class ToolTests : GameTest
 		// AITester, pointed at an enemy of the started combat: the click moves the fighter to the clicked cell and the
 		// AI's query from there lists the cells it may move to, its own cell last.
 		var tester = Start("AITester", 600);
+		SceneManager.sceneLoaded -= fixSeed;
 		Assert.Equal(0, tester.code);
 		Assert.DoesNotContain("Exception", tester.output);
 		string query = tester.output.Split("AITester: from ")[1].Split('\n')[0];
