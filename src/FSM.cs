@@ -60,7 +60,7 @@ public class FSM : MonoBehaviour
 	/// <summary>
 	/// The current state exits (told which state comes next), the new state enters with the
 	/// parameters, then OnStateChange is raised. A state asked to enter again while it is entering
-	/// is not entered again.
+	/// is not entered again; an Enter that fails ends its entering too.
 	/// </summary>
 	public void ChangeState(FSMState _newState, Hashtable _parameters = null)
 	{
@@ -84,8 +84,14 @@ public class FSM : MonoBehaviour
 		{
 			FSMState outerEntering = entering;
 			entering = _newState;
-			_newState.Enter(_parameters);
-			entering = outerEntering;
+			try
+			{
+				_newState.Enter(_parameters);
+			}
+			finally
+			{
+				entering = outerEntering;
+			}
 		}
 
 		if (OnStateChange != null)
