@@ -17,7 +17,8 @@ public static partial class Program
 
 	/// <summary>What a battle scene holds: the arena (src/Resources/Combat/Battle.prefab.json: camera, grid, turns,
 	/// skills, AI director, combat manager and the anchors it finds by tag) and the combat HUD
-	/// (Combat/CombatHud.prefab.json). The tags the code finds objects by are set here, as the scene file sets them.</summary>
+	/// (Combat/CombatHud.prefab.json) and the battle's tutorial (Combat/Tutorial, its stages). The tags the code finds
+	/// objects by are set here, as the scene file sets them.</summary>
 	static partial void CreateBattleScene(string _scene)
 	{
 		if (!_scene.StartsWith(BattleScenePrefix))
@@ -37,6 +38,7 @@ public static partial class Program
 		hud.name = "CombatHud";
 		hud.tag = "HudCamera";
 		EngineLoop.ActivateSceneRoots(battle, hud);
+		Object.Instantiate(Resources.Load<Tutorial>("Combat/Tutorial")).name = "Tutorial";
 	}
 
 	static void Tag(GameObject _root, string _child, string _tag)

@@ -6,7 +6,8 @@ public static partial class Program
 	/// <summary>What the world map scene holds: the map's camera, the map (src/Resources/WorldMap/MapManager.prefab.json:
 	/// MapManager with its path, missions, challenge and event spots, chests and states) and the map HUD
 	/// (WorldMap/MapHud.prefab.json with its windows). Both keep themselves across loads, so a later load's copies
-	/// remove themselves, as the scene's copies do.</summary>
+	/// remove themselves, as the scene's copies do. The map's tutorial (WorldMap/Tutorial, its stages) is the scene's
+	/// own, made on every load, and the map refers to it.</summary>
 	static partial void CreateMapScene(string _scene)
 	{
 		if (_scene != GameFSM.MAP_SCENE)
@@ -16,5 +17,8 @@ public static partial class Program
 		CreateMapCamera();
 		Object.Instantiate(Resources.Load<GameObject>("WorldMap/MapHud")).name = "WorldMapHud";
 		Object.Instantiate(Resources.Load<GameObject>("WorldMap/MapManager")).name = "WorldMap";
+		Tutorial tutorial = Object.Instantiate(Resources.Load<Tutorial>("WorldMap/Tutorial"));
+		tutorial.name = "Tutorial";
+		MapManager.Instance.tutorial = tutorial;
 	}
 }

@@ -240,6 +240,8 @@ public partial class GameFSM
 			}
 
 			RaiseSceneInitialized(userSaveGame.GetUserInfo());
+			// The map runs its own tutorials.
+			Tutorial.Init();
 			myOwner.EndLoadingScreen();
 		}
 
@@ -309,6 +311,8 @@ public partial class GameFSM
 			}
 
 			RaiseSceneInitialized(userSaveGame.GetUserInfo());
+			// The battle runs its own tutorials.
+			Tutorial.Init();
 		}
 	}
 

@@ -17,29 +17,23 @@ public class BattleTests : GameTest
 	/// <summary>Cells the player taps to place the two gladiators, far from the enemies' side.</summary>
 	static readonly HexCoord[] PlayerCells = { new HexCoord(0, -3), new HexCoord(1, -3) };
 
-	/// <summary>Frames a battle may take from its start to its results (one runs in about 1500).</summary>
-	const int BattleFrames = 4000;
-
-	/// <summary>The seed a test gives a match where the game takes it from the clock (a campaign match's combat
-	/// seed; a challenge's enemies and combat seed), so the battle repeats from run to run.</summary>
-	const int BattleSeed = 1;
-
 	[Fact]
 	public void ACampaignMissionChosenOnTheMapIsFoughtToTheEndAndItsProgressSaved()
 	{
-		BootWithTwoGladiators();
+		// A new player's first battle: the map's and the battle's tutorials lead to it, with the one gladiator hired.
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		GFFResourcesManager.Instance.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
 		OpenMap();
-
-		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
-		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
+		CampaignMissionWindow window = PlayTheMapsFirstMissionTutorial();
 		Assert.True(window.gameObject.activeInHierarchy);
 		Assert.Equal("Campaign_Mission_0_0", window.MatchSnapshot.baseMatchName);
-		window.MatchSnapshot.randomSeed = BattleSeed;
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
-		window.costButton.buyButton.Button.onClick.Invoke();
+		Tap(window.costButton.buyButton);
 		Assert.Equal(gold - 10, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
 
-		NewCombatHud hud = PlaceTeamAndStart();
+		NewCombatHud hud = PlayTheFirstBattlesTutorial();
 		BattleLog log = new BattleLog();
 		MatchResult result = RunToResults();
 
@@ -53,7 +47,6 @@ public class BattleTests : GameTest
 		// mission counts as played, and the map's city button leads home with the rewards.
 		int goldBeforeChest = OpenChestAndClaim(hud);
 		Assert.True(GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD) > goldBeforeChest);
-		int frames;
 		Assert.True(Program.RunUntilInCity(600, out frames));
 		Assert.Equal(1, GameFSM.gameData.progress.GetCampaignResult(MapManager.DEFAULT_CAMPAIGN_ID, "Path 0", "Campaign_Mission_0_0").stars);
 		OpenMap();
@@ -101,12 +94,7 @@ public class BattleTests : GameTest
 		EngineLoop.Step();
 		Assert.Null(Object.FindObjectOfType<BossDialog>());
 
-		// A player who has won the path's first mission: the next one is the boss's.
-		GameFSM.gameData.progress.SetCampaignResultStars(MapManager.DEFAULT_CAMPAIGN_ID, "Path 0", "Campaign_Mission_0_0", 1);
-		GameFSM.Instance.GoToCityScene();
-		int frames;
-		Assert.True(Program.RunUntilInCity(600, out frames));
-		OpenMap();
+		// The player has won the path's first battle: the next mission is the boss's.
 		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
 		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
 		Assert.Equal("Campaign_Mission_0_1", window.MatchSnapshot.baseMatchName);
@@ -212,13 +200,13 @@ public class BattleTests : GameTest
 		Assert.Null(ArFsm.Instance);
 	}
 
-	/// <summary>Fights the map's first campaign mission with its replay recorded (the player turns the auto mode off
-	/// after the start), claims its chest and returns to the city; returns the match's result.</summary>
+	/// <summary>Fights the map's first campaign mission again, with its replay recorded (the player turns the auto mode
+	/// off after the start), claims its chest and returns to the city; returns the match's result.</summary>
 	static MatchResult FightCampaignBattleForItsReplay()
 	{
 		BootWithTwoGladiators();
 		OpenMap();
-		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
+		MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn.Button.onClick.Invoke();
 		MapHud.Instance.campaignMissionWindow.MatchSnapshot.randomSeed = BattleSeed;
 		MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
 		NewCombatHud hud = PlaceTeamAndStart();
@@ -269,23 +257,6 @@ public class BattleTests : GameTest
 		}
 	}
 
-	/// <summary>Taps the results window's next button, then the chest when it has landed, then the rewards
-	/// window's claim button; returns the gold held before the claim.</summary>
-	static int OpenChestAndClaim(NewCombatHud _hud)
-	{
-		EngineLoop.RunUntil(() => _hud.endGameWindow.gameObject.activeInHierarchy, 300);
-		_hud.endGameWindow.skipBtn.Button.onClick.Invoke();
-		Assert.Same(CombatManager.Instance.chestState, CombatManager.Instance.Fsm.GetCurrentState());
-		ChestController chest = null;
-		EngineLoop.RunUntil(() => (chest = Object.FindObjectOfType<ChestController>()) != null && chest.ReadyToBeOpened, 300);
-		chest.GetComponent<RebornButton>().Button.onClick.Invoke();
-		EngineLoop.RunUntil(() => _hud.chestRewardsWindow.gameObject.activeInHierarchy, 300);
-		EngineLoop.RunUntil(() => false, 60);
-		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
-		_hud.chestRewardsWindow.claimBtn.Button.onClick.Invoke();
-		return gold;
-	}
-
 	[Fact]
 	public void WithNoVideoReadyTheMultiChestWindowsVideoButtonStaysOffAndTheClaimHoldsTheOneChestTheKeyOpened()
 	{
@@ -329,13 +300,15 @@ public class BattleTests : GameTest
 		EngineLoop.RunUntil(() => false, 120);
 	}
 
-	/// <summary>Boots to the city, plays the first tutorial as a player past it and hires two gladiators with the
-	/// fighter manager's statue; gold spent leaves the warehouse room for the chests' gold.</summary>
+	/// <summary>Boots to the city, plays the first tutorials and the first battle as a player past them and hires
+	/// the team's second gladiator with the fighter manager's statue; gold spent leaves the warehouse room for the
+	/// chests' gold.</summary>
 	static void BootWithTwoGladiators()
 	{
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		PlayTheFirstTutorial();
+		PlayTheFirstBattle();
 		HireTwoGladiators();
 		Assert.Equal(2, GameFSM.gameData.fighters.Count);
 		GFFResourcesManager.Instance.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
@@ -393,12 +366,5 @@ public class BattleTests : GameTest
 		hud.placeFightersState.toCombatButton.Button.onClick.Invoke();
 		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.combatState, 300);
 		return hud;
-	}
-
-	static MatchResult RunToResults()
-	{
-		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, BattleFrames);
-		Assert.Same(CombatManager.Instance.shwoingResultsState, CombatManager.Instance.Fsm.GetCurrentState());
-		return CombatManager.Instance.MatchResults;
 	}
 }

@@ -41,13 +41,12 @@ public class CityTests : GameTest
 		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
 		city.SelectBuildingManually(residence);
 		Assert.Equal(1, residence.GetLevel());
-		Assert.False(GameFSM.tutorialHelper.blockingButtons);
-		Assert.Null(Tutorial.Instance.ActiveStage);
-		AnswerTheNotificationsQuestion();
+		// The built residence starts its own tutorial.
+		Assert.IsType<StatueTutorial>(Tutorial.Instance.ActiveStage);
 
 		Reboot();
 		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
-		Assert.Null(Tutorial.Instance.ActiveStage);
+		Assert.IsType<StatueTutorial>(Tutorial.Instance.ActiveStage);
 		Assert.Equal(1, CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE).GetLevel());
 	}
 
@@ -255,6 +254,7 @@ public class CityTests : GameTest
 	public void TheCityIsSavedAndUploadedAndASecondBootLoadsItsBuildings()
 	{
 		CityAfterTheFirstTutorial();
+		PlayTheFirstBattle();
 		Building warehouse = Build(0, "Warehouse");
 		PassTime(TimeSpan.FromMinutes(6));
 		Tap(ManualTaskIcon.GetManualTaskIcon(warehouse).button_Upgrade);
@@ -343,6 +343,7 @@ public class CityTests : GameTest
 	public void ThePlayersLeagueFameAnnouncesItsNewDivisionBackInTheCity()
 	{
 		CityAfterTheFirstTutorial();
+		PlayTheFirstBattle();
 		// The player's league matches have brought 150 fame, and the game is saved.
 		GameFSM.userSaveGame.GetUserInfo().OverrideFame(150);
 		SaveGameManager.Instance.SaveGame();

@@ -71,22 +71,16 @@ public abstract class OnlinePlayersTest : GameTest
 		}
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Device(_device));
 		playing = _device;
-		// A new process: no save is loaded, no clan known, no window open.
-		GameFSM.gameData = new GameData();
-		Clan.Current = null;
-		GameFSM.userSaveGame = null;
-		GameFSM.gameData = null;
-		SceneLoader.ForceCanLoad();
-		GFFWindow.Reset();
-		GFFUIFloat.NextClick = 0f;
+		// A new process: no save is loaded, no clan known, no window open, no handler of the other device's game.
+		NewProcess();
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		RunUntil(() => GFFOnlineManager.Instance.IsReady() && !string.IsNullOrEmpty(GameFSM.userSaveGame.GetUserInfo().GetUserId(false)));
-		// A new game first plays the city's first tutorial (which ends with the notifications question): a player past
-		// it.
+		// A new game first plays the city's first tutorials and its first battle: a player past them.
 		if (!Tutorial.Instance.isTutorialDone<StartingTutorial>())
 		{
 			PlayTheFirstTutorial();
+			PlayTheFirstBattle();
 			RunUntil(() => !SaveGameManager.Instance.IsSaving);
 		}
 		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);

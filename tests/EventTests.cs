@@ -208,8 +208,9 @@ public class EventTests : GameTest
 	public void ASinglePlayerEventsStageStartedFromItsWindowAndWonAdvancesTheEvent()
 	{
 		BootWithLiveEvent(ArenaEvent, ("liveEventsMatches", "matches-arena", ArenaMatches));
-		// The HUD's buttons are locked until the first tutorial is over.
+		// The HUD's buttons are locked until the first tutorials and the first battle are over.
 		PlayTheFirstTutorial();
+		PlayTheFirstBattle();
 		HireTwoGladiators();
 		SerializableLiveEvent liveEvent = LiveEventManager.Instance.currentEvent;
 		Assert.True(liveEvent.ThereIsLiveMathesAndCanBePlayed());

@@ -9,7 +9,9 @@ using GameSparks.Api.Responses;
 using GameSparks.Core;
 using GameSparks.Server;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
+using Zalrinix.Hexagons;
 
 // The engine stand-in keeps one world per process, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -154,11 +156,18 @@ public abstract class GameTest : IDisposable
 		_button.Button.onClick.Invoke();
 	}
 
-	/// <summary>Two gladiators from the fighter manager's first statue, hired into the city: the tests' team.</summary>
+	/// <summary>The city's gladiators made two, the tests' team: beside the one the statue tutorial hired, gladiators
+	/// from the fighter manager's first statue.</summary>
 	protected static void HireTwoGladiators()
 	{
+		HireGladiators(2 - GameFSM.gameData.fighters.Count);
+	}
+
+	/// <summary>Gladiators from the fighter manager's first statue, hired into the city.</summary>
+	protected static void HireGladiators(int _count)
+	{
 		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < _count; i++)
 		{
 			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
 		}
@@ -190,9 +199,9 @@ public abstract class GameTest : IDisposable
 		EngineLoop.RunUntil(() => false, 31);
 	}
 
-	/// <summary>A new game's first tutorial, played through in the booted city: the city is named, the gladiators'
-	/// residence built and, after its ten minutes, visited; then the game asks whether to send notifications and the
-	/// player says no. The headquarters, the residences, a gold mine and a warehouse stand at level 1.</summary>
+	/// <summary>A new game's first tutorials, played through in the booted city: the city is named, the gladiators'
+	/// residence built and, after its ten minutes, visited; then the residence's tutorial hires the first gladiator
+	/// (PlayTheStatueTutorial). The headquarters, the residences, a gold mine and a warehouse stand at level 1.</summary>
 	protected static void PlayTheFirstTutorial()
 	{
 		NextDialog();
@@ -207,13 +216,118 @@ public abstract class GameTest : IDisposable
 		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
 		CityManager.Instance.UnselectBuilding();
 		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
-		AnswerTheNotificationsQuestion();
+		PlayTheStatueTutorial();
 	}
 
-	/// <summary>Once the first tutorial is over the game asks whether to send notifications; the player says no.</summary>
-	protected static void AnswerTheNotificationsQuestion()
+	/// <summary>The residence's tutorial, which starts once the residence is built: the player taps the residence and
+	/// its hire button, buys the statue with the hard coins the tutorial gives, opens it, hires the gladiator inside,
+	/// keeps its name and leaves the presentation, which opens the gladiator's window. That window's first opening is
+	/// the tutorial's last step, which closes every window as the window opens, and the fighter view then fails on its
+	/// skill-reveal part, which never woke (the engine's event system would log that): the game's own fault, left
+	/// alone.</summary>
+	protected static void PlayTheStatueTutorial()
 	{
-		EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
-		Tap(CityHud.Instance.yesNoWindow.noButton);
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is StatueTutorial, 60);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.hireGladiatorButton);
+		NextDialog();
+		Tap(CityHud.Instance.gladiatorHiringWindow.hardButton.buyHardButton);
+		Tap(CityHud.Instance.gladiatorHiringWindow.openButton);
+		GladiatorPresentationWindow presentation = CityHud.Instance.gladiatorPresentationWindow;
+		EngineLoop.RunUntil(() => presentation.addOrRetireState.hireFighterButton.gameObject.activeInHierarchy, 600);
+		Tap(presentation.addOrRetireState.hireFighterButton);
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		EngineLoop.RunUntil(() => presentation.showOffState.exitButton.gameObject.activeInHierarchy, 300);
+		Assert.Throws<NullReferenceException>(() => Tap(presentation.showOffState.exitButton));
+		Assert.True(Tutorial.Instance.isTutorialDone<StatueTutorial>());
+		Assert.Null(Tutorial.Instance.ActiveStage);
+	}
+
+	/// <summary>Frames a battle may take from its start to its results (one runs in about 1500).</summary>
+	protected const int BattleFrames = 4000;
+
+	/// <summary>The seed a test gives a match where the game takes it from the clock (a campaign match's combat
+	/// seed; a challenge's enemies and combat seed), so the battle repeats from run to run.</summary>
+	protected const int BattleSeed = 1;
+
+	/// <summary>The seed of the new player's first battle, one the lone gladiator wins.</summary>
+	protected const int FirstBattleSeed = 7;
+
+	/// <summary>The map's first tutorial, once the player past the first tutorials has left for the map: the tutorial's
+	/// dialog is read and its arrow's mission, the path's first, tapped; gives the mission's window, its combat seed
+	/// fixed, where the arrow points at the price.</summary>
+	protected static CampaignMissionWindow PlayTheMapsFirstMissionTutorial()
+	{
+		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
+		Assert.IsType<MissionOneTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		Tap(MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn);
+		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
+		window.MatchSnapshot.randomSeed = FirstBattleSeed;
+		return window;
+	}
+
+	/// <summary>The first battle's tutorial, once the player has paid the mission the map's tutorial chose: in the
+	/// battle, the player taps the first gladiator's card, a cell of the player's side and the combat button, as the
+	/// arrows say; gives the combat HUD once the combat runs.</summary>
+	protected static NewCombatHud PlayTheFirstBattlesTutorial()
+	{
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		Assert.IsType<SelectCombatGladiatorTutorial>(Tutorial.Instance.ActiveStage);
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		Tap(hud.placeFightersState.fightersScroll[0].button);
+		EngineLoop.Step();
+		Input.Tap(Camera.main.WorldToScreenPoint(new HexCoord(0, -3).Position3D()));
+		EngineLoop.RunUntil(() => CombatManager.Instance.CanStartCombat() && hud.placeFightersState.toCombatButton.interactable, 120);
+		Tap(hud.placeFightersState.toCombatButton);
+		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.combatState, 300);
+		return hud;
+	}
+
+	/// <summary>A new player's first battle, from the city past the first tutorials: the map opens (as its button does,
+	/// which the city's tutorial points at when the game opens again), the map's tutorial leads to the
+	/// path's first mission and its price, the battle's tutorial places the first gladiator, the combat runs to its
+	/// results (a win; the player speeds the combat up), which end the map's and the battle's tutorials, and the chest
+	/// is claimed, which leads back to the city.</summary>
+	protected static MatchResult PlayTheFirstBattle()
+	{
+		GameFSM.Instance.GoToMapScene();
+		Tap(PlayTheMapsFirstMissionTutorial().costButton.buyButton);
+		NewCombatHud hud = PlayTheFirstBattlesTutorial();
+		Tap(hud.speedButton);
+		MatchResult result = RunToResults();
+		Assert.True(result.IAmTheWinner());
+		Assert.True(Tutorial.Instance.isTutorialDone<SelectCombatGladiatorTutorial>());
+		OpenChestAndClaim(hud);
+		int frames;
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		return result;
+	}
+
+	/// <summary>Runs the combat until its results show; gives them.</summary>
+	protected static MatchResult RunToResults()
+	{
+		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, BattleFrames);
+		Assert.Same(CombatManager.Instance.shwoingResultsState, CombatManager.Instance.Fsm.GetCurrentState());
+		return CombatManager.Instance.MatchResults;
+	}
+
+	/// <summary>Taps the results window's next button, then the chest when it has landed, then the rewards
+	/// window's claim button; returns the gold held before the claim.</summary>
+	protected static int OpenChestAndClaim(NewCombatHud _hud)
+	{
+		EngineLoop.RunUntil(() => _hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		_hud.endGameWindow.skipBtn.Button.onClick.Invoke();
+		Assert.Same(CombatManager.Instance.chestState, CombatManager.Instance.Fsm.GetCurrentState());
+		ChestController chest = null;
+		EngineLoop.RunUntil(() => (chest = UnityEngine.Object.FindObjectOfType<ChestController>()) != null && chest.ReadyToBeOpened, 300);
+		chest.GetComponent<RebornButton>().Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => _hud.chestRewardsWindow.gameObject.activeInHierarchy, 300);
+		EngineLoop.RunUntil(() => false, 60);
+		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		_hud.chestRewardsWindow.claimBtn.Button.onClick.Invoke();
+		return gold;
 	}
 }

@@ -13,7 +13,7 @@ public class GladiatorTests : GameTest
 	public void AnItemAndAConsumableEquippedFromTheDetailViewChangeTheGladiatorsStatsAndUnequippingReturnsTheItem()
 	{
 		Building infirmary = ToCityWith("Infirmary");
-		CityFighter crixus = Hire();
+		CityFighter crixus = Hired();
 		Hire();
 		FighterDetailView detail = OpenDetailView(infirmary, crixus);
 		Assert.Same(crixus, detail.CurrentFighter);
@@ -80,7 +80,7 @@ public class GladiatorTests : GameTest
 	public void AGladiatorAttachedInTheTrainingWindowGainsItsTrainingWhenTheTaskEndsAndABusyOneIsRefused()
 	{
 		Building training = ToCityWith("SwordShieldTraining", "Infirmary");
-		CityFighter crixus = Hire();
+		CityFighter crixus = Hired();
 		Hire();
 		crixus.Data.normalizedHealth = 0.5f;
 		OpenSpecialWindow(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
@@ -181,7 +181,7 @@ public class GladiatorTests : GameTest
 	public void AGladiatorWithEnoughExperienceIsPromotedAndTheSkillItPicksStaysAfterAReload()
 	{
 		Building infirmary = ToCityWith("Infirmary", "SwordShieldTraining");
-		FighterDetailView detail = OpenDetailView(infirmary, Hire());
+		FighterDetailView detail = OpenDetailView(infirmary, Hired());
 		CityFighter crixus = detail.CurrentFighter;
 		GameFSM.gameData.AddConsumableItem(new ConsumableItemData("ConsumableItems/XP/XpTome"), true);
 		Tap(detail.consumablesBtn);
@@ -248,7 +248,7 @@ public class GladiatorTests : GameTest
 	public void ARetiredGladiatorLeavesTheCityAndTheSaveAndItsPriceIsPaidOut()
 	{
 		Building infirmary = ToCityWith("Infirmary");
-		CityFighter crixus = Hire();
+		CityFighter crixus = Hired();
 		CityFighter spartacus = Hire();
 		FighterDetailView detail = OpenDetailView(infirmary, crixus);
 		GFFResourcesCollection price = FighterManager.Instance.GetFighterPrice(crixus.Data, true)[0];
@@ -426,6 +426,12 @@ public class GladiatorTests : GameTest
 		Tap(CityHud.Instance.infirmaryWindow.FindGladiator(_fighter).infoButton);
 		EngineLoop.RunUntil(() => CityHud.Instance.FighterWindow.FighterGO != null, 30);
 		return CityHud.Instance.FighterWindow.fighterView.fighterView;
+	}
+
+	/// <summary>The gladiator the residence's tutorial hired, the city's first.</summary>
+	static CityFighter Hired()
+	{
+		return (CityFighter)CityManager.Instance.GetEntity(GameFSM.gameData.fighters[0].id);
 	}
 
 	/// <summary>A gladiator from the bronze statue, hired into the city.</summary>

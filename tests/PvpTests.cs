@@ -277,8 +277,9 @@ public class PvpTests : OnlinePlayersTest
 		string defender, attacker;
 		DefenderSetUpThenAttacked(out defender, out attacker);
 		MultiplayerResultInfo row = DefenderReadsItsResult();
-		// Two more gladiators, should the first two have died in the first match.
-		HireTwoGladiatorsWithGoldForFees();
+		// Two more gladiators, should the first two have died in the first match, and gold for the fee.
+		HireGladiators(2);
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
 		Assert.True(row.revengeButton.interactable);
 		Click(row.revengeButton);
 		NewCombatHud hud;

@@ -23,6 +23,8 @@ public class ShopTests : GameTest
 	[Fact]
 	public void TheSpecialOfferOfACampaignIsShownByItsButtonAndWindowAndItsPurchaseIsRefusedByBilling()
 	{
+		// A player past the first battle, whose tutorials would hold the offer's button when the game opens again.
+		PlayTheFirstBattle();
 		// The operators lay out the offer on the server, and the analytics campaign offers it to the player.
 		const string offerId = "5c1a00000000000000000001";
 		SignInAsOperator();

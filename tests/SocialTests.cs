@@ -171,8 +171,9 @@ public class SocialTests : GameTest
 	[Fact]
 	public void FromARankingRowAnotherPlayersCityOpensAsASpectatorAndGoingHomeReturnsToThePlayersOwnCity()
 	{
-		// Past the first tutorial, the game is saved and uploaded.
+		// Past the first tutorials and the first battle, the game is saved and uploaded.
 		CityAfterTheFirstTutorial();
+		PlayTheFirstBattle();
 		string visited = PostFameOnNewDevice("device-A", "Aurelia", 500);
 		PostFameOnNewDevice("device-B", "Brutus", 300);
 

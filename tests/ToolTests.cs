@@ -46,6 +46,7 @@ public class ToolTests : GameTest
 		if (!Tutorial.Instance.isTutorialDone<StartingTutorial>())
 		{
 			PlayTheFirstTutorial();
+			PlayTheFirstBattle();
 		}
 		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
 	}
