@@ -82,7 +82,13 @@ public class BattleTests : GameTest
 	[Fact]
 	public void ThePathsBossStandsOnTheMapAndIsFoughtAfterItsIntro()
 	{
+		// The boss speaks on the first visit that no tutorial holds: after the map's challenge tutorial.
 		BootWithTwoGladiators();
+		OpenMap();
+		Tap(PlayTheFirstChallengeTutorial().closeButton);
+		GameFSM.Instance.GoToCityScene();
+		int frames;
+		Assert.True(Program.RunUntilInCity(600, out frames));
 		OpenMap();
 		MapBossInfo boss = MapManager.Instance.paths[0].campaignMissions[1].GetComponent<MapBossInfo>();
 		Assert.NotNull(boss.bossAnchor.GetComponentInChildren<CityFighter>());
@@ -118,6 +124,7 @@ public class BattleTests : GameTest
 	{
 		BootWithTwoGladiators();
 		OpenMap();
+		Tap(PlayTheFirstChallengeTutorial().closeButton);
 
 		ChestController chest = MapManager.Instance.paths[0].chestSpawnPoints[0].GetComponentInChildren<ChestController>();
 		int coins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
@@ -188,8 +195,7 @@ public class BattleTests : GameTest
 		Assert.False(ElmeNex.ARController.IsSupported());
 		BootWithTwoGladiators();
 		OpenMap();
-		MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First().btn.Button.onClick.Invoke();
-		MapHud.Instance.randomMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+		OpenTheFirstNormalChallenge().costButton.buyButton.Button.onClick.Invoke();
 		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
 		NewCombatHud hud = Object.FindObjectOfType<NewCombatHud>();
 		Assert.Same(hud.placeFightersState, hud.Fsm.GetCurrentState());
@@ -206,6 +212,7 @@ public class BattleTests : GameTest
 	{
 		BootWithTwoGladiators();
 		OpenMap();
+		Tap(PlayTheFirstChallengeTutorial().closeButton);
 		MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn.Button.onClick.Invoke();
 		MapHud.Instance.campaignMissionWindow.MatchSnapshot.randomSeed = BattleSeed;
 		MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
@@ -323,13 +330,13 @@ public class BattleTests : GameTest
 		Assert.True(MapManager.Instance.IsIdle());
 	}
 
-	/// <summary>Taps the map's first normal challenge, its enemies' seed fixed, and gives the window it opens.</summary>
+	/// <summary>Taps the map's first normal challenge, its enemies' seed fixed, as the map's challenge tutorial points
+	/// at it, and gives the window it opens.</summary>
 	static RandomMissionWindow OpenTheFirstNormalChallenge()
 	{
 		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First();
 		((RandomMapMission)challenge.mapMission).RandomMatchSnapshot.fixedSeed = BattleSeed;
-		challenge.btn.Button.onClick.Invoke();
-		return (RandomMissionWindow)MapHud.Instance.randomMissionWindow;
+		return PlayTheFirstChallengeTutorial();
 	}
 
 	/// <summary>Boots to the city with two gladiators, opens the map, buys the first normal challenge with its seeds

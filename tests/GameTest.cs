@@ -201,7 +201,8 @@ public abstract class GameTest : IDisposable
 
 	/// <summary>A new game's first tutorials, played through in the booted city: the city is named, the gladiators'
 	/// residence built and, after its ten minutes, visited; then the residence's tutorial hires the first gladiator
-	/// (PlayTheStatueTutorial). The headquarters, the residences, a gold mine and a warehouse stand at level 1.</summary>
+	/// (PlayTheStatueTutorial); then the game asks whether to send notifications and the player says no. The
+	/// headquarters, the residences, a gold mine and a warehouse stand at level 1.</summary>
 	protected static void PlayTheFirstTutorial()
 	{
 		NextDialog();
@@ -217,6 +218,15 @@ public abstract class GameTest : IDisposable
 		CityManager.Instance.UnselectBuilding();
 		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
 		PlayTheStatueTutorial();
+		AnswerTheNotificationsQuestion();
+	}
+
+	/// <summary>Once the first tutorials are over the game asks whether to send notifications; the player says
+	/// no.</summary>
+	protected static void AnswerTheNotificationsQuestion()
+	{
+		EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
+		Tap(CityHud.Instance.yesNoWindow.noButton);
 	}
 
 	/// <summary>The residence's tutorial, which starts once the residence is built: the player taps the residence and
@@ -304,6 +314,20 @@ public abstract class GameTest : IDisposable
 		int frames;
 		Assert.True(Program.RunUntilInCity(600, out frames));
 		return result;
+	}
+
+	/// <summary>The map's challenge tutorial, which a player past the first battle meets on the map once challenges
+	/// stand on it: its two dialogs read and the challenge its arrow points at (the first) tapped, which opens that
+	/// challenge's window; gives the window.</summary>
+	protected static RandomMissionWindow PlayTheFirstChallengeTutorial()
+	{
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is FirstChallengeTutorial, 60);
+		Assert.IsType<FirstChallengeTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		NextDialog();
+		Tap(MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated[0].btn);
+		Assert.True(Tutorial.Instance.isTutorialDone<FirstChallengeTutorial>());
+		return (RandomMissionWindow)MapHud.Instance.randomMissionWindow;
 	}
 
 	/// <summary>Runs the combat until its results show; gives them.</summary>

@@ -110,7 +110,7 @@ public class PvpTests : OnlinePlayersTest
 	/// <summary>The multiplayer tutorials, as a player at their city level plays them (two gladiators hired): the first one's dialogs, then
 	/// its arrows to the HUD's multiplayer button and the league's defence set-up (the team, of the given size, placed
 	/// and saved); back in the city the second one's dialogs and arrows to the button and the league's first attack,
-	/// fought to its end and back to the city. Gives that match.</summary>
+	/// fought to its end and back to the city, where the third one's dialog comments on it. Gives that match.</summary>
 	internal static MatchResult PlayTheMultiplayerTutorials(int _defenders = 2)
 	{
 		ReachTheNextCityLevel();
@@ -134,6 +134,10 @@ public class PvpTests : OnlinePlayersTest
 		int frames;
 		Assert.True(Program.RunUntilInCity(1200, out frames));
 		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity2Tutorial>());
+		// Back in the city, the third one comments on that match.
+		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity3Tutorial);
+		NextDialog();
+		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity3Tutorial>());
 		return result;
 	}
 
@@ -236,6 +240,9 @@ public class PvpTests : OnlinePlayersTest
 		PlayOn("B");
 		MultiplayerResultsWindow results = CityHud.Instance.multiplayerResultsWindow;
 		RunUntil(() => results.IsOpened, 900);
+		// The fourth multiplayer tutorial explains the defence's results.
+		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity4Tutorial);
+		NextDialog();
 		return results.multiplayerResultInfoTemplate.transform.parent.GetComponentsInChildren<MultiplayerResultInfo>().Single();
 	}
 
