@@ -1,16 +1,19 @@
+using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The tutorials (job 52), from the start (Program.Run) on a new game, as a player who follows the arrows meets them:
 /// after the first tutorial the residence's (the first gladiator hired); when the game opens again, with a gladiator
-/// in the city, the city's arrow to the map, the map's first mission and the first battle's. Each ends by its own
-/// steps and is saved consumed, and a later boot repeats none of them.
+/// in the city, the city's arrow to the map, the map's first mission and the first battle's; once an infirmary stands,
+/// the infirmary's (the wounded gladiator healed). Each ends by its own steps and is saved consumed, and a later boot
+/// repeats none of them.
 /// </summary>
 public class TutorialTests : GameTest
 {
 	[Fact]
-	public void ANewPlayerFollowingTheArrowsPlaysTheResidenceMapAndFirstBattleTutorialsAndABootRepeatsNone()
+	public void ANewPlayerFollowingTheArrowsPlaysTheResidenceMapFirstBattleAndInfirmaryTutorialsAndABootRepeatsNone()
 	{
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
@@ -34,12 +37,40 @@ public class TutorialTests : GameTest
 		OpenChestAndClaim(hud);
 		Assert.True(Program.RunUntilInCity(600, out frames));
 		Assert.Null(Tutorial.Instance.ActiveStage);
+		// The game opened again before it kept the first answer: it asks again.
+		AnswerTheNotificationsQuestion();
+
+		// The gladiator came back wounded; the player builds an infirmary, whose tutorial, when the game opens again,
+		// leads to it and has the gladiator healed.
+		CityFighter gladiator = CityManager.Instance.GetAllFighters().Single();
+		Assert.True(gladiator.Data.normalizedHealth < 1f);
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("Infirmary").buildButton);
+		Place();
+		PassTime(TimeSpan.FromMinutes(11));
+		Tap(ManualTaskIcon.GetManualTaskIcon(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY)).button_Upgrade);
+		// The game saves the finished infirmary on its own, a moment later.
+		EngineLoop.RunUntil(() => false, 30);
+		Reboot();
+		Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		Tap(CityHud.Instance.infirmaryWindow.FindGladiator(CityManager.Instance.GetAllFighters().Single()).actionButton);
+		Assert.Equal(TaskTypes.HEALING, CityManager.Instance.GetAllFighters().Single().GetCurrentAction());
+		Assert.True(Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>());
+		Assert.Null(Tutorial.Instance.ActiveStage);
 
 		Reboot();
 		Assert.Null(Tutorial.Instance.ActiveStage);
-		Assert.True(Tutorial.Instance.isTutorialDone<GoToMapTutorial>());
-		Assert.True(Tutorial.Instance.isTutorialDone<MissionOneTutorial>());
-		Assert.True(Tutorial.Instance.isTutorialDone<SelectCombatGladiatorTutorial>());
+		foreach (bool done in new[] { Tutorial.Instance.isTutorialDone<StatueTutorial>(), Tutorial.Instance.isTutorialDone<GoToMapTutorial>(),
+			Tutorial.Instance.isTutorialDone<MissionOneTutorial>(), Tutorial.Instance.isTutorialDone<SelectCombatGladiatorTutorial>(),
+			Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>() })
+		{
+			Assert.True(done);
+		}
 		Assert.True(CityHud.Instance.mapButton.gameObject.activeSelf);
 	}
 
