@@ -271,8 +271,9 @@ public class EventTests : GameTest
 	public void ASinglePlayerEventsStageStartedFromItsWindowAndWonAdvancesTheEvent()
 	{
 		BootWithLiveEvent(ArenaEvent, ("liveEventsMatches", "matches-arena", ArenaMatches));
-		// The HUD's buttons are locked until the first tutorial is over.
+		// The HUD's buttons are locked until the first tutorials and the first battle are over.
 		PlayTheFirstTutorial();
+		PlayTheFirstBattle();
 		HireTwoGladiators();
 		SerializableLiveEvent liveEvent = LiveEventManager.Instance.currentEvent;
 		Assert.True(liveEvent.ThereIsLiveMathesAndCanBePlayed());
@@ -287,6 +288,7 @@ public class EventTests : GameTest
 		CityHud.Instance.singlePlayerEventInfoWindow.nextButton.Button.onClick.Invoke();
 		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
 		Assert.True(MapManager.Instance.IsIdle());
+		Tap(PlayTheFirstChallengeTutorial().closeButton);
 
 		// The event stands on the map; its window offers the first stage's combat, which is won.
 		Assert.True(FightTheEventsStage().IAmTheWinner());

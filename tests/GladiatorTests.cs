@@ -13,7 +13,7 @@ public class GladiatorTests : GameTest
 	public void AWeaponAShieldAndAConsumableEquippedFromTheDetailViewChangeTheGladiatorsStatsAndUnequippingReturnsTheItem()
 	{
 		Building infirmary = ToCityWith("Infirmary");
-		CityFighter crixus = Hire();
+		CityFighter crixus = Hired();
 		Hire();
 		FighterDetailView detail = OpenDetailView(infirmary, crixus);
 		Assert.Same(crixus, detail.CurrentFighter);
@@ -83,7 +83,7 @@ public class GladiatorTests : GameTest
 	public void AGladiatorAttachedInTheTrainingWindowGainsItsTrainingWhenTheTaskEndsAndABusyOneIsRefused()
 	{
 		Building training = ToCityWith("SwordShieldTraining", "Infirmary");
-		CityFighter crixus = Hire();
+		CityFighter crixus = Hired();
 		Hire();
 		crixus.Data.normalizedHealth = 0.5f;
 		OpenSpecialWindow(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
@@ -195,7 +195,7 @@ public class GladiatorTests : GameTest
 	public void AGladiatorWithEnoughExperienceIsPromotedAndTheSkillItPicksStaysAfterAReload()
 	{
 		Building infirmary = ToCityWith("Infirmary", "SwordShieldTraining");
-		FighterDetailView detail = OpenDetailView(infirmary, Hire());
+		FighterDetailView detail = OpenDetailView(infirmary, Hired());
 		CityFighter crixus = detail.CurrentFighter;
 		GameFSM.gameData.AddConsumableItem(new ConsumableItemData("ConsumableItems/XP/XpTome"), true);
 		Tap(detail.consumablesBtn);
@@ -263,7 +263,7 @@ public class GladiatorTests : GameTest
 	public void ARetiredGladiatorLeavesTheCityAndTheSaveAndItsPriceIsPaidOut()
 	{
 		Building infirmary = ToCityWith("Infirmary");
-		CityFighter crixus = Hire();
+		CityFighter crixus = Hired();
 		CityFighter spartacus = Hire();
 		FighterDetailView detail = OpenDetailView(infirmary, crixus);
 		GFFResourcesCollection price = FighterManager.Instance.GetFighterPrice(crixus.Data, true)[0];
@@ -504,6 +504,12 @@ public class GladiatorTests : GameTest
 		Tap(presentation.showOffState.exitButton);
 		Assert.False(presentation.IsOpened);
 		return candidate;
+	}
+
+	/// <summary>The gladiator the residence's tutorial hired, the city's first.</summary>
+	static CityFighter Hired()
+	{
+		return (CityFighter)CityManager.Instance.GetEntity(GameFSM.gameData.fighters[0].id);
 	}
 
 	/// <summary>A gladiator from the bronze statue, hired into the city.</summary>
