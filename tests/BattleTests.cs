@@ -246,7 +246,8 @@ public class BattleTests : GameTest
 		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
 		GameFSM.gameData.fighters[0].normalizedHealth = 0;
 		OpenMap();
-		MapManager.Instance.LastCampaignMission3DButton.btn.Button.onClick.Invoke();
+		Tap(PlayTheFirstChallengeTutorial().closeButton);
+		MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn.Button.onClick.Invoke();
 		MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
 
 		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
@@ -383,13 +384,18 @@ public class BattleTests : GameTest
 		Assert.True(MapManager.Instance.IsIdle());
 	}
 
-	/// <summary>Taps the map's first normal challenge, its enemies' seed fixed, as the map's challenge tutorial points
-	/// at it, and gives the window it opens.</summary>
+	/// <summary>Taps the map's first normal challenge still standing (a won one's button is gone), its enemies' seed
+	/// fixed, as the map's challenge tutorial points at it on its visit, and gives the window it opens.</summary>
 	static RandomMissionWindow OpenTheFirstNormalChallenge()
 	{
-		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First();
+		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First(_challenge => _challenge != null);
 		((RandomMapMission)challenge.mapMission).RandomMatchSnapshot.fixedSeed = BattleSeed;
-		return PlayTheFirstChallengeTutorial();
+		if (!Tutorial.Instance.isTutorialDone<FirstChallengeTutorial>())
+		{
+			return PlayTheFirstChallengeTutorial();
+		}
+		Tap(challenge.btn);
+		return (RandomMissionWindow)MapHud.Instance.randomMissionWindow;
 	}
 
 	/// <summary>Boots to the city with two gladiators, opens the map, buys the first normal challenge with its seeds

@@ -266,8 +266,10 @@ public class CityTests : GameTest
 	public void EachCaravanLevelUnlocksTheMapsNextPathWhoseMissionsAreEntered()
 	{
 		CityAfterTheFirstTutorial();
+		PlayTheFirstBattle();
 		HireTwoGladiators();
 		BattleTests.OpenMap();
+		Tap(PlayTheFirstChallengeTutorial().closeButton);
 		MapManager map = MapManager.Instance;
 		Assert.False(map.paths[1].isUnlocked);
 		Assert.Same(map.paths[0].caravanTransform, map.Caravan3DButton.transform.parent);
@@ -342,9 +344,14 @@ public class CityTests : GameTest
 	[Fact]
 	public void TheSavingsPotSwitchedOnByItsEngagementSavesAShareOfTheHardCoinsSpentAndItsPurchaseGoesToBillingWhichLeavesItUnpaid()
 	{
-		// The analytics service's engagement, asked at the boot, switches this player's savings pot on.
-		DDNA.SetCampaign("SavingsHardCoins", new Dictionary<string, object> { { "enableSavingsFeature", "true" } }, null);
+		// The analytics service's engagement, asked at the boot, switches this player's savings pot on: a player past
+		// the first tutorials (whose statue the pot, still off, saved nothing of) and the first battle opens the game.
 		CityAfterTheFirstTutorial();
+		PlayTheFirstBattle();
+		EngineLoop.Reset();
+		NewProcess();
+		DDNA.SetCampaign("SavingsHardCoins", new Dictionary<string, object> { { "enableSavingsFeature", "true" } }, null);
+		Boot();
 		GFFResourcesManager wallet = GFFResourcesManager.Instance;
 		Assert.False(CityHud.Instance.hardCoinsSavingsButton.gameObject.activeSelf);
 		Building warehouse = CityManager.Instance.FindBuilding("Warehouse");

@@ -17,6 +17,10 @@ public abstract class OnlinePlayersTest : GameTest
 {
 	string playing;
 
+	/// <summary>The operators' analytics campaigns of the test, which the analytics platform keeps across the game's
+	/// sessions: set again on each device's new process, which starts without them.</summary>
+	protected Action campaigns;
+
 	protected OnlinePlayersTest()
 	{
 		// The save folder is the data folder for every kind of save, however the tests are ordered.
@@ -73,6 +77,10 @@ public abstract class OnlinePlayersTest : GameTest
 		playing = _device;
 		// A new process: no save is loaded, no clan known, no window open, no handler of the other device's game.
 		NewProcess();
+		if (campaigns != null)
+		{
+			campaigns();
+		}
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		RunUntil(() => GFFOnlineManager.Instance.IsReady() && !string.IsNullOrEmpty(GameFSM.userSaveGame.GetUserInfo().GetUserId(false)));

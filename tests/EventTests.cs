@@ -308,9 +308,11 @@ public class EventTests : GameTest
 	{
 		BootWithLiveEvent(ArenaEvent, ("liveEventsMatches", "matches-arena", ChainedArenaMatches));
 		PlayTheFirstTutorial();
+		PlayTheFirstBattle();
 		HireTwoGladiators();
 		string eventId = LiveEventManager.Instance.currentEvent.GetEventDataID();
 		BattleTests.OpenMap();
+		Tap(PlayTheFirstChallengeTutorial().closeButton);
 		Assert.True(FightTheEventsStage().IAmTheWinner());
 		Assert.Equal(0, GameFSM.gameData.GetLiveEventData(eventId).stageIndex);
 
@@ -381,7 +383,11 @@ public class EventTests : GameTest
 	{
 		CityHud hud = CityHud.Instance;
 		OpenTheMerchant();
-		hud.merchantWindow.chestColumns[1].chestButtons[0].chestButton.Button.onClick.Invoke();
+		// The chest's price in hand: a new player's coins were fewer once the residence's tutorial had bought the first
+		// statue.
+		MerchantChestButton chest = hud.merchantWindow.chestColumns[1].chestButtons[0];
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.HARD_COIN, Math.Max(0, int.Parse(chest.price.quantityLabel.text) - GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN)));
+		chest.chestButton.Button.onClick.Invoke();
 		Assert.True(hud.merchantPreviewWindow.IsOpened);
 		EngineLoop.Step();
 		hud.merchantPreviewWindow.buyButton.buyButton.Button.onClick.Invoke();

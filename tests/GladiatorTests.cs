@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Reborn.TaskManaging;
 using UnityEngine;
@@ -114,7 +115,7 @@ public class GladiatorTests : GameTest
 	public void ATwoHandedGladiatorTrainsInItsOwnSchoolWhichRefusesTheOtherClass()
 	{
 		Building school = ToCityWith("TwoHandedTraining");
-		CityFighter crixus = Hire();
+		CityFighter crixus = Hired();
 		CityFighter brute = Hire();
 		Assert.Equal(FighterTypes.TWO_HANDED, brute.Data.type);
 		OpenSpecialWindow(school);
@@ -398,7 +399,6 @@ public class GladiatorTests : GameTest
 	{
 		ToCityWith();
 		Hire();
-		Hire();
 		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
 		Tap(CityHud.Instance.buildingSelectedButtons.hireGladiatorButton);
 		GladiatorsHiringWindow hiring = CityHud.Instance.gladiatorHiringWindow;
@@ -421,6 +421,8 @@ public class GladiatorTests : GameTest
 		EngineLoop.Step();
 		StatueSO statue = Resources.Load<StatueSO>("Statues/Fighter_Statue_DualWeapon");
 		Assert.Equal(RebornLocalization.Get(statue.key), hiring.stauteTypeText.text);
+		// The statue's price in hand: the residence's tutorial bought the first statue with the player's coins.
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.HARD_COIN, Math.Max(0, hiring.hardButton.TotalHardCost - GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN)));
 		Tap(hiring.hardButton.buyHardButton);
 		Tap(hiring.openButton);
 		FighterData hired = HireThePresentedGladiator();

@@ -53,10 +53,11 @@ public class PvpTests : OnlinePlayersTest
 	/// <summary>Cells the player taps to place its two gladiators (BattleTests'), far from the enemies' side.</summary>
 	static readonly Zalrinix.Hexagons.HexCoord[] PlayerCells = { new Zalrinix.Hexagons.HexCoord(0, -3), new Zalrinix.Hexagons.HexCoord(1, -3) };
 
-	/// <summary>Two gladiators hired with the fighter manager's statue, and gold for the league's fees.</summary>
+	/// <summary>Two more gladiators hired with the fighter manager's statue, should the team have died in an earlier
+	/// match, and gold for the league's fees.</summary>
 	internal static void HireTwoGladiatorsWithGoldForFees()
 	{
-		HireTwoGladiators();
+		HireGladiators(2);
 		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
 	}
 
@@ -114,7 +115,9 @@ public class PvpTests : OnlinePlayersTest
 	internal static MatchResult PlayTheMultiplayerTutorials(int _defenders = 2)
 	{
 		ReachTheNextCityLevel();
-		HireTwoGladiatorsWithGoldForFees();
+		// The tests' team of two, and gold for the league's fees.
+		HireTwoGladiators();
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
 		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity1Tutorial);
 		NextDialog();
 		NextDialog();
@@ -247,9 +250,12 @@ public class PvpTests : OnlinePlayersTest
 		PlayOn("B");
 		MultiplayerResultsWindow results = CityHud.Instance.multiplayerResultsWindow;
 		RunUntil(() => results.IsOpened, 900);
-		// The fourth multiplayer tutorial explains the defence's results.
-		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity4Tutorial);
-		NextDialog();
+		// The fourth multiplayer tutorial explains the defence's first results.
+		if (!Tutorial.Instance.isTutorialDone<MultiplayerCity4Tutorial>())
+		{
+			RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity4Tutorial);
+			NextDialog();
+		}
 		return results.multiplayerResultInfoTemplate.transform.parent.GetComponentsInChildren<MultiplayerResultInfo>().Single();
 	}
 
@@ -291,9 +297,7 @@ public class PvpTests : OnlinePlayersTest
 		string defender, attacker;
 		DefenderSetUpThenAttacked(out defender, out attacker);
 		MultiplayerResultInfo row = DefenderReadsItsResult();
-		// Two more gladiators, should the first two have died in the first match, and gold for the fee.
-		HireGladiators(2);
-		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
+		HireTwoGladiatorsWithGoldForFees();
 		Assert.True(row.revengeButton.interactable);
 		Click(row.revengeButton);
 		NewCombatHud hud;
@@ -312,7 +316,7 @@ public class PvpTests : OnlinePlayersTest
 	public void TheDefenderReplaysFromItsResultsALeagueFightInWhichTheAttackerGaveAnOrder()
 	{
 		// The operators' campaign puts the players in the group that gives orders in battle.
-		DeltaDNA.DDNA.SetCampaign(SegmentsBoard.ORDER_SYSTEM_DECISION_POINT, new Dictionary<string, object> { { "userGroup", "B" } }, null);
+		campaigns = () => DeltaDNA.DDNA.SetCampaign(SegmentsBoard.ORDER_SYSTEM_DECISION_POINT, new Dictionary<string, object> { { "userGroup", "B" } }, null);
 		// The defender's team of two, which the attacker first meets in its tutorial's attack.
 		PlayOn("B");
 		PlayTheMultiplayerTutorials();
