@@ -154,7 +154,7 @@ public class ConsumablesTutorial : CityTutorial
 	private void OnBuildingCompleted(Task<TaskTypes> _task)
 	{
 		// Only a finished Storehouse construction starts this tutorial. Any other task is ignored.
-		if(_task.type == TaskTypes.ConstructionTask)
+		if(_task.type == TaskTypes.UPGRADE)
 		{
 			Building building = _task.GetTarget() as Building;
 

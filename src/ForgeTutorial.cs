@@ -251,7 +251,7 @@ public class ForgeTutorial : CityTutorial
 			CityHud.Instance.levelUpWindow.OnClose -= HandleLevelUpOnClosed;
 		}
 
-		if(task.type == TaskTypes.ConstructionTask)
+		if(task.type == TaskTypes.UPGRADE)
 		{
 			Building building = task.GetTarget() as Building;
 

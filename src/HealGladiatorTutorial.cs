@@ -183,7 +183,7 @@ public class HealGladiatorTutorial : CityTutorial
 
         // The building found at build time becomes the helper's exception once the build task
         // targets it.
-        if (_task.type == TaskTypes.BUILDING_BUILT && _task.GetTarget() == infirmaryBuilding)
+        if (_task.type == TaskTypes.UPGRADE && _task.GetTarget() == infirmaryBuilding)
         {
             TaskManager<TaskTypes>.Instance.OnManualTask -= HandleOnManualTask;
             GameFSM.tutorialHelper.exception              = infirmaryBuilding;
@@ -264,7 +264,7 @@ public class HealGladiatorTutorial : CityTutorial
 
     private void HandleOnTaskComplete(Task<TaskTypes> _task)
     {
-        if (_task.type == TaskTypes.BUILDING_BUILT)
+        if (_task.type == TaskTypes.UPGRADE)
         {
             Building building = _task.GetTarget() as Building;
 

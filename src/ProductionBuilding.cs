@@ -359,7 +359,7 @@ public class ProductionBuilding : Building
 	{
 		// Construction on this building stops production; it restarts when that construction
 		// completes.
-		if (_task.type == TaskTypes.CONSTRUCTION && _task.GetTarget () == this && currentproductionTask != null) {
+		if (_task.type == TaskTypes.UPGRADE && _task.GetTarget () == this && currentproductionTask != null) {
 			currentproductionTask.ChangeStatus (Status.CANCELLED, true);
 			currentproductionTask = null;
 		}
@@ -367,7 +367,7 @@ public class ProductionBuilding : Building
 
 	private void HandleOnTaskComplete (Task<TaskTypes> _task)
 	{
-		if (_task.type == TaskTypes.CONSTRUCTION && _task.GetTarget () == this) {
+		if (_task.type == TaskTypes.UPGRADE && _task.GetTarget () == this) {
 			StartToProduce (0f);
 		}
 	}

@@ -43,7 +43,7 @@ public class SculptorStatueTutorial : CityTutorial
     void OnTaskCompleted(Task<TaskTypes> _task)
     {
         // Only finished constructions count; other task types are ignored.
-        if (_task.type != TaskTypes.CONSTRUCTION)
+        if (_task.type != TaskTypes.UPGRADE)
         {
             return;        
         }

@@ -35,7 +35,7 @@ public class SculptorTutorial : CityTutorial
 
     void OnTaskCompleted(Task<TaskTypes> _task)
     {
-        if (_task.type != TaskTypes.CONSTRUCTION)
+        if (_task.type != TaskTypes.UPGRADE)
         {
             return;
         }

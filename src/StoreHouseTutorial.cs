@@ -159,7 +159,7 @@ public class StoreHouseTutorial : CityTutorial
             CityHud.Instance.levelUpWindow.OnClose -= HandleLevelUpOnClosed;
         }
 
-        if (task.type == TaskTypes.BUILDING)
+        if (task.type == TaskTypes.UPGRADE)
         {
             Building building = task.GetTarget() as Building;
             // Only a finished storehouse build starts the tutorial; other buildings are ignored.

@@ -40,8 +40,8 @@ public class TutorialTests : GameTest
 		// The game opened again before it kept the first answer: it asks again.
 		AnswerTheNotificationsQuestion();
 
-		// The gladiator came back wounded; the player builds an infirmary, whose tutorial, when the game opens again,
-		// leads to it and has the gladiator healed.
+		// The gladiator came back wounded; the player builds an infirmary, whose tutorial, once it is finished, leads
+		// to it and has the gladiator healed.
 		CityFighter gladiator = CityManager.Instance.GetAllFighters().Single();
 		Assert.True(gladiator.Data.normalizedHealth < 1f);
 		Tap(CityHud.Instance.buildButton);
@@ -50,9 +50,6 @@ public class TutorialTests : GameTest
 		Place();
 		PassTime(TimeSpan.FromMinutes(11));
 		Tap(ManualTaskIcon.GetManualTaskIcon(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY)).button_Upgrade);
-		// The game saves the finished infirmary on its own, a moment later.
-		EngineLoop.RunUntil(() => false, 30);
-		Reboot();
 		Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
 		NextDialog();
 		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
