@@ -179,6 +179,17 @@ public class CityTests : GameTest
 	}
 
 	[Fact]
+	public void ASecondMineBuiltFromTheConstructionWindowProducesOnceFinished()
+	{
+		CityAfterTheFirstTutorial();
+		ProductionBuilding mine = (ProductionBuilding)Build(0, "GoldMine");
+		PassTime(TimeSpan.FromMinutes(6));
+		Tap(ManualTaskIcon.GetManualTaskIcon(mine).button_Upgrade);
+		PassTime(TimeSpan.FromMinutes(20));
+		Assert.Equal(60, mine.GetStoredResources());
+	}
+
+	[Fact]
 	public void AnObstacleIsRemovedForItsPriceThroughItsButtonGivesItsResourceAndStaysRemoved()
 	{
 		CityAfterTheFirstTutorial();
