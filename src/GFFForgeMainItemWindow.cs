@@ -44,12 +44,9 @@ public class GFFForgeMainItemWindow : GFFForgeItemBaseWindow
     /// <param name="_tutorialItem">The tutorial item to insert in the grid.</param>
     public void Open(List<EquipableItemData> _items, GFFForgeWindow _source, EquipableItemData[] _forgedItemsSelected, List<CityFighter> _fighters, EquipableItemData _tutorialItem)
     {
-        // The tutorial item is put into the grid before the base open adds the regular items.
+        // The tutorial item joins the regular items the base open puts into the grid.
         CleanGrid();
-        this.InsertItemsInGrid(
-            _tutorialItem,
-            true,
-            true);
+        _items.Insert(0, _tutorialItem);
         base.Open(_items, _source, _fighters, true, true, _forgedItemsSelected);
     }
 
