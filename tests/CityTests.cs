@@ -114,6 +114,7 @@ public class CityTests : GameTest
 		PassTime(TimeSpan.FromMinutes(31));
 		Tap(ManualTaskIcon.GetManualTaskIcon(headquarters).button_Upgrade);
 		Assert.Equal(2, CityManager.GetHqLevel());
+		PlayTheHeroesResidenceTutorial();
 
 		Building mine = city.FindBuilding("GoldMine");
 		city.SelectBuildingManually(mine);
@@ -408,7 +409,7 @@ public class CityTests : GameTest
 		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<Merchant>());
 		Tap(hud.buildingSelectedButtons.specialButton);
 		Assert.True(hud.merchantWindow.IsOpened);
-		MerchantChestButton chest = hud.merchantWindow.chestColumns[1].chestButtons[0];
+		MerchantChestButton chest = hud.merchantWindow.chestColumns[2].chestButtons[0];
 		Assert.Equal("50", chest.price.quantityLabel.text);
 		Tap(chest.chestButton);
 		Assert.True(hud.merchantPreviewWindow.IsOpened);
@@ -491,7 +492,7 @@ public class CityTests : GameTest
 	{
 		CityAfterTheFirstTutorial();
 		GFFResourcesManager wallet = GFFResourcesManager.Instance;
-		Building armory = Build(0, "Armory");
+		Building armory = Build(1, "Armory");
 		PassTime(TimeSpan.FromMinutes(11));
 		Tap(ManualTaskIcon.GetManualTaskIcon(armory).button_Upgrade);
 		EquipableItemData gladius = new EquipableItemData("EquipableItems/ONEHAND/Gladius");
@@ -549,18 +550,15 @@ public class CityTests : GameTest
 	{
 		CityAfterTheFirstTutorial();
 		GameFSM.gameData.AddConsumableItem(new ConsumableItemData("ConsumableItems/BOOSTER/XpBooster"), true);
-		GameFSM.gameData.AddConsumableItem(new ConsumableItemData("ConsumableItems/BOOSTER/XpBooster"), true);
+		// The storehouse's tutorial has the booster it gives used.
 		GFFStorehouseWindow window = BuildAndOpenTheStorehouse();
-		GFFConsumableStorehouseSlotBase[] boosters = window.slots.OfType<GFFConsumableStorehouseSlotBase>().Where(_slot => _slot.Item != null).ToArray();
-		Assert.Equal(2, boosters.Length);
-
-		Tap(boosters[0].useButton);
 		Assert.True(BoosterManager.Instance.CheckIfBoosterTypeIsActive(BoosterType.XP));
+		GFFConsumableStorehouseSlotBase booster = window.slots.OfType<GFFConsumableStorehouseSlotBase>().Single(_slot => _slot.Item != null);
 		Assert.Single(GameFSM.gameData.inventoryConsumable.GetAllItems(true));
 
 		// Half an hour on, the second one asks whether to replace the running one, and starts a new hour.
 		PassTime(TimeSpan.FromMinutes(30));
-		Tap(boosters[1].useButton);
+		Tap(booster.useButton);
 		GFFStorehouseConflictWindow conflict = window.boosterConflictWindow;
 		Assert.True(conflict.gameObject.activeSelf);
 		Tap(conflict.transform.Find("Use").GetComponent<RebornButton>());
@@ -611,13 +609,14 @@ public class CityTests : GameTest
 		return CityManager.Instance.buildingsInsideCity.Last();
 	}
 
-	/// <summary>Builds the storehouse from the construction window, finishes it and opens its window from its
-	/// special button.</summary>
+	/// <summary>Builds the storehouse from the construction window, finishes it, plays its tutorial (which has a
+	/// booster used) and opens its window from its special button.</summary>
 	static GFFStorehouseWindow BuildAndOpenTheStorehouse()
 	{
 		Building storehouse = Build(0, "Storehouse");
 		PassTime(TimeSpan.FromMinutes(11));
 		Tap(ManualTaskIcon.GetManualTaskIcon(storehouse).button_Upgrade);
+		PlayTheStorehouseTutorial(storehouse);
 		CityManager.Instance.SelectBuildingManually(storehouse);
 		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
 		Assert.True(CityHud.Instance.storehouseWindow.IsOpened);

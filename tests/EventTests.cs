@@ -27,7 +27,7 @@ public class EventTests : GameTest
 
 		Building merchant = OpenTheMerchant();
 		CityHud hud = CityHud.Instance;
-		MerchantChestButton chest = hud.merchantWindow.chestColumns[0].chestButtons[0];
+		MerchantChestButton chest = hud.merchantWindow.chestColumns[0].chestButtons[1];
 		chest.chestButton.Button.onClick.Invoke();
 		Assert.True(hud.merchantPreviewWindow.IsOpened);
 		EngineLoop.Step();
@@ -381,7 +381,7 @@ public class EventTests : GameTest
 	{
 		CityHud hud = CityHud.Instance;
 		OpenTheMerchant();
-		hud.merchantWindow.chestColumns[1].chestButtons[0].chestButton.Button.onClick.Invoke();
+		hud.merchantWindow.chestColumns[2].chestButtons[0].chestButton.Button.onClick.Invoke();
 		Assert.True(hud.merchantPreviewWindow.IsOpened);
 		EngineLoop.Step();
 		hud.merchantPreviewWindow.buyButton.buyButton.Button.onClick.Invoke();

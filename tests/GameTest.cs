@@ -266,6 +266,36 @@ public abstract class GameTest : IDisposable
 		Assert.Null(Tutorial.Instance.ActiveStage);
 	}
 
+	/// <summary>The storehouse's tutorial, which starts as the storehouse is finished: its dialog read, the player taps
+	/// the storehouse and its special button, reads the second dialog and uses the booster the tutorial gave, which
+	/// closes the window.</summary>
+	protected static void PlayTheStorehouseTutorial(Building _storehouse)
+	{
+		Assert.IsType<StoreHouseTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(_storehouse);
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		NextDialog();
+		string booster = Resources.Load<ConsumableItemPrefab>("ConsumableItems/BOOSTER/XpBooster").infoPrefabPath;
+		Tap(CityHud.Instance.storehouseWindow.slots.Select(_slot => _slot.GetComponent<GFFConsumableStorehouseSlotBase>())
+			.First(_slot => _slot.Item != null && _slot.Item.objPath == booster).useButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<StoreHouseTutorial>());
+	}
+
+	/// <summary>The heroes' residence's tutorial, which starts as the headquarters reaches level 2: its dialog read,
+	/// the player taps the build button and the tab its arrow points at, where the heroes' residence is built, and
+	/// closes the window.</summary>
+	protected static void PlayTheHeroesResidenceTutorial()
+	{
+		Assert.IsType<HeroesTutorialShowBuilding>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<HeroesTutorialShowBuilding>());
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.closeButton);
+	}
+
 	/// <summary>Frames a battle may take from its start to its results (one runs in about 1500).</summary>
 	protected const int BattleFrames = 4000;
 

@@ -71,6 +71,31 @@ public class TutorialTests : GameTest
 		Assert.True(CityHud.Instance.mapButton.gameObject.activeSelf);
 	}
 
+	/// <summary>The forge's tutorial, met with no armory to hold its weapon, offers the weapon it brings as the one to
+	/// forge, and its secondary ones beside it.</summary>
+	[Fact]
+	public void TheForgesTutorialWithNoRoomInTheArmoryOffersItsOwnWeaponToForge()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		Building forge = CityTests.Build(1, "Forge");
+		PassTime(TimeSpan.FromMinutes(31));
+		Tap(ManualTaskIcon.GetManualTaskIcon(forge).button_Upgrade);
+		Assert.IsType<ForgeTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(forge);
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		NextDialog();
+		Tap(CityHud.Instance.forgeWindow.mainItemButton);
+		Tap(CityHud.Instance.forgeMainItemWindow.slots.Single().btn);
+		Assert.Same(CityHud.Instance.forgeWindow.tutorialMainItem, CityHud.Instance.forgeWindow.mainItemData);
+		NextDialog();
+		Tap(CityHud.Instance.forgeWindow.forgedItem1Button);
+		Assert.Equal(4, CityHud.Instance.forgeSecondaryItemWindow.slots.Count);
+	}
+
 	/// <summary>The game is closed and opened again on the same data.</summary>
 	static void Reboot()
 	{
