@@ -27,7 +27,7 @@ public class EventTests : GameTest
 
 		Building merchant = OpenTheMerchant();
 		CityHud hud = CityHud.Instance;
-		MerchantChestButton chest = hud.merchantWindow.chestColumns[0].chestButtons[0];
+		MerchantChestButton chest = hud.merchantWindow.chestColumns[0].chestButtons[1];
 		chest.chestButton.Button.onClick.Invoke();
 		Assert.True(hud.merchantPreviewWindow.IsOpened);
 		EngineLoop.Step();
@@ -385,7 +385,7 @@ public class EventTests : GameTest
 		OpenTheMerchant();
 		// The chest's price in hand: a new player's coins were fewer once the residence's tutorial had bought the first
 		// statue.
-		MerchantChestButton chest = hud.merchantWindow.chestColumns[1].chestButtons[0];
+		MerchantChestButton chest = hud.merchantWindow.chestColumns[2].chestButtons[0];
 		GFFResourcesManager.Instance.TryAdd(ResourceTypes.HARD_COIN, Math.Max(0, int.Parse(chest.price.quantityLabel.text) - GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN)));
 		chest.chestButton.Button.onClick.Invoke();
 		Assert.True(hud.merchantPreviewWindow.IsOpened);

@@ -40,8 +40,8 @@ public class TutorialTests : GameTest
 		// The game opened again before it kept the first answer: it asks again.
 		AnswerTheNotificationsQuestion();
 
-		// The gladiator came back wounded; the player builds an infirmary, whose tutorial, when the game opens again,
-		// leads to it and has the gladiator healed.
+		// The gladiator came back wounded; the player builds an infirmary, whose tutorial, once it is finished, leads
+		// to it and has the gladiator healed.
 		CityFighter gladiator = CityManager.Instance.GetAllFighters().Single();
 		Assert.True(gladiator.Data.normalizedHealth < 1f);
 		Tap(CityHud.Instance.buildButton);
@@ -50,9 +50,6 @@ public class TutorialTests : GameTest
 		Place();
 		PassTime(TimeSpan.FromMinutes(11));
 		Tap(ManualTaskIcon.GetManualTaskIcon(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY)).button_Upgrade);
-		// The game saves the finished infirmary on its own, a moment later.
-		EngineLoop.RunUntil(() => false, 30);
-		Reboot();
 		Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
 		NextDialog();
 		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
@@ -72,6 +69,31 @@ public class TutorialTests : GameTest
 			Assert.True(done);
 		}
 		Assert.True(CityHud.Instance.mapButton.gameObject.activeSelf);
+	}
+
+	/// <summary>The forge's tutorial, met with no armory to hold its weapon, offers the weapon it brings as the one to
+	/// forge, and its secondary ones beside it.</summary>
+	[Fact]
+	public void TheForgesTutorialWithNoRoomInTheArmoryOffersItsOwnWeaponToForge()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		Building forge = CityTests.Build(1, "Forge");
+		PassTime(TimeSpan.FromMinutes(31));
+		Tap(ManualTaskIcon.GetManualTaskIcon(forge).button_Upgrade);
+		Assert.IsType<ForgeTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(forge);
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		NextDialog();
+		Tap(CityHud.Instance.forgeWindow.mainItemButton);
+		Tap(CityHud.Instance.forgeMainItemWindow.slots.Single().btn);
+		Assert.Same(CityHud.Instance.forgeWindow.tutorialMainItem, CityHud.Instance.forgeWindow.mainItemData);
+		NextDialog();
+		Tap(CityHud.Instance.forgeWindow.forgedItem1Button);
+		Assert.Equal(4, CityHud.Instance.forgeSecondaryItemWindow.slots.Count);
 	}
 
 	/// <summary>The game is closed and opened again on the same data.</summary>
