@@ -1049,7 +1049,7 @@ public class CityManager : MonoBehaviour
 				{
 					TrainingBuilding trainingBuilding = entity.GetComponent<TrainingBuilding>();
 
-					if (trainingBuilding != null && trainingBuilding.type == FighterTypes.MAIN_HAND)
+					if (trainingBuilding != null && trainingBuilding.type == FighterTypes.SWORD_SHIELD)
 					{
 						return entity as Building;
 					}

@@ -104,13 +104,9 @@ public class BattleTests : GameTest
 	[Fact]
 	public void ThePathsBossStandsOnTheMapAndIsFoughtAfterItsIntro()
 	{
-		// The boss speaks on the first visit that no tutorial holds: after the map's challenge tutorial.
+		// The boss speaks on the first visit that no tutorial holds: after the map's challenge tutorial, which the first
+		// battle's level-up tutorial led to.
 		BootWithTwoGladiators();
-		OpenMap();
-		Tap(PlayTheFirstChallengeTutorial().closeButton);
-		GameFSM.Instance.GoToCityScene();
-		int frames;
-		Assert.True(Program.RunUntilInCity(600, out frames));
 		OpenMap();
 		MapBossInfo boss = MapManager.Instance.paths[0].campaignMissions[1].GetComponent<MapBossInfo>();
 		Assert.NotNull(boss.bossAnchor.GetComponentInChildren<CityFighter>());
@@ -148,7 +144,6 @@ public class BattleTests : GameTest
 	{
 		BootWithTwoGladiators();
 		OpenMap();
-		Tap(PlayTheFirstChallengeTutorial().closeButton);
 
 		ChestController chest = MapManager.Instance.paths[0].chestSpawnPoints[0].GetComponentInChildren<ChestController>();
 		int coins = GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
@@ -265,7 +260,6 @@ public class BattleTests : GameTest
 	{
 		BootWithTwoGladiators();
 		OpenMap();
-		Tap(PlayTheFirstChallengeTutorial().closeButton);
 		MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn.Button.onClick.Invoke();
 		MapHud.Instance.campaignMissionWindow.MatchSnapshot.randomSeed = BattleSeed;
 		MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
@@ -383,13 +377,14 @@ public class BattleTests : GameTest
 		Assert.True(MapManager.Instance.IsIdle());
 	}
 
-	/// <summary>Taps the map's first normal challenge, its enemies' seed fixed, as the map's challenge tutorial points
-	/// at it, and gives the window it opens.</summary>
+	/// <summary>Taps the map's first normal challenge, its enemies' seed fixed (the one the map's challenge tutorial
+	/// pointed at), and gives the window it opens.</summary>
 	static RandomMissionWindow OpenTheFirstNormalChallenge()
 	{
 		RandomMissionButton challenge = MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated.First();
 		((RandomMapMission)challenge.mapMission).RandomMatchSnapshot.fixedSeed = BattleSeed;
-		return PlayTheFirstChallengeTutorial();
+		Tap(challenge.btn);
+		return (RandomMissionWindow)MapHud.Instance.randomMissionWindow;
 	}
 
 	/// <summary>Boots to the city with two gladiators, opens the map, buys the first normal challenge with its seeds

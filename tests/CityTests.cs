@@ -321,7 +321,8 @@ public class CityTests : GameTest
 		PassTime(TimeSpan.FromMinutes(6));
 		Tap(ManualTaskIcon.GetManualTaskIcon(warehouse).button_Upgrade);
 		string[] city = CityManager.Instance.buildingsInsideCity.Select(_b => _b.GetId() + " " + _b.GetLevel()).OrderBy(_b => _b).ToArray();
-		Assert.Equal(6, city.Length);
+		// The first tutorial's five, the school the level-up tutorial built and the warehouse.
+		Assert.Equal(7, city.Length);
 
 		// A few seconds on, the game has saved and sent its save to the server, where it is the player's game data.
 		Wait(5f);

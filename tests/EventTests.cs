@@ -288,7 +288,6 @@ public class EventTests : GameTest
 		CityHud.Instance.singlePlayerEventInfoWindow.nextButton.Button.onClick.Invoke();
 		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
 		Assert.True(MapManager.Instance.IsIdle());
-		Tap(PlayTheFirstChallengeTutorial().closeButton);
 
 		// The event stands on the map; its window offers the first stage's combat, which is won.
 		Assert.True(FightTheEventsStage().IAmTheWinner());

@@ -8,6 +8,7 @@ using System.Runtime.CompilerServices;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
 using GameSparks.Server;
+using Reborn.TaskManaging;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -297,6 +298,14 @@ public abstract class GameTest : IDisposable
 	{
 		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
 		Assert.IsType<SelectCombatGladiatorTutorial>(Tutorial.Instance.ActiveStage);
+		return PlaceTheFirstGladiatorAndStart();
+	}
+
+	/// <summary>In a battle's placement, the player taps the first gladiator's card, a cell of the player's side and the
+	/// combat button; gives the combat HUD once the combat runs.</summary>
+	protected static NewCombatHud PlaceTheFirstGladiatorAndStart()
+	{
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
 		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
 		Tap(hud.placeFightersState.fightersScroll[0].button);
 		EngineLoop.Step();
@@ -307,14 +316,19 @@ public abstract class GameTest : IDisposable
 		return hud;
 	}
 
-	/// <summary>A new player's first battle, from the city past the first tutorials: the map opens (as its button does,
-	/// which the city's tutorial points at when the game opens again), the map's tutorial leads to the
-	/// path's first mission and its price, the battle's tutorial places the first gladiator, the combat runs to its
-	/// results (a win; the player speeds the combat up), which end the map's and the battle's tutorials, and the chest
-	/// is claimed, which leads back to the city.</summary>
+	/// <summary>A new player's first battle, from the city past the first tutorials: the map opens by its button (which
+	/// the first tutorial hid and the city's tutorial shows and points at when the game opens again; here the game is not
+	/// opened again, so it is shown as that tutorial shows it), the map's tutorial leads to the path's first mission and
+	/// its price, the battle's tutorial places the first gladiator, the combat runs to its results (a win; the player
+	/// speeds the combat up), which end the map's and the battle's tutorials, and the chest is claimed, which leads back
+	/// to the city. There the gladiator has the experience for its next level: the level-up tutorial is played
+	/// (PlayTheLevelUpTutorial), which ends on the map, where the challenge tutorial is played and the challenge's
+	/// window closed; the map's city button leads back to the city, where the dialog that follows the level-up is
+	/// read.</summary>
 	protected static MatchResult PlayTheFirstBattle()
 	{
-		GameFSM.Instance.GoToMapScene();
+		CityHud.Instance.mapButton.gameObject.SetActive(true);
+		Tap(CityHud.Instance.mapButton);
 		Tap(PlayTheMapsFirstMissionTutorial().costButton.buyButton);
 		NewCombatHud hud = PlayTheFirstBattlesTutorial();
 		Tap(hud.speedButton);
@@ -324,7 +338,88 @@ public abstract class GameTest : IDisposable
 		OpenChestAndClaim(hud);
 		int frames;
 		Assert.True(Program.RunUntilInCity(600, out frames));
+		PlayTheLevelUpTutorial();
+		Tap(PlayTheFirstChallengeTutorial().closeButton);
+		Tap(MapHud.Instance.cityBtn);
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		Assert.IsType<DialogAfterLevelUpTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		Assert.Null(Tutorial.Instance.ActiveStage);
 		return result;
+	}
+
+	/// <summary>The level-up tutorial, which starts in the city once the first battle is won and a gladiator has the
+	/// experience for its next level: its dialog read, the sword-and-shield school built from the construction window's
+	/// gladiators tab, its building time waited out (the tutorial leaves no button to hurry it) and the school tapped,
+	/// the next dialog read; the residence, its gladiators button, the gladiator and its promote button tapped and the
+	/// promotion paid (the tutorial gives what it costs); its time waited out and the school tapped, which promotes the
+	/// gladiator: the first skill it is offered picked and its window closed; the last dialog read and the map button
+	/// tapped, which ends the tutorial and leads to the map.</summary>
+	protected static void PlayTheLevelUpTutorial()
+	{
+		Assert.IsType<LevelUpTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("SwordShieldTraining").buildButton);
+		Place();
+		Building school = CityManager.Instance.FindBuilding(UniqueBuildingTypes.SWORD_SHIELD_TRAINING);
+		PassTime(TimeSpan.FromSeconds(TaskManager<TaskTypes>.Instance.GetActiveTasks(school, TaskTypes.UPGRADE).Single().GetLength() + 1));
+		CityManager.Instance.SelectBuildingManually(school);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		CityFighter gladiator = CityManager.Instance.GetAllFighters().Single();
+		Tap(CityHud.Instance.userFightersWindow.gladiatorsInfoArray.Single(_info => _info.fighter == gladiator).btn);
+		Tap(CityHud.Instance.FighterWindow.fighterView.fighterView.promoteBtn);
+		Tap(CityHud.Instance.FighterWindow.promoteView.promoteView.multiResourcesButtonInstance.buyButton);
+		PassTime(TimeSpan.FromSeconds(TaskManager<TaskTypes>.Instance.GetActiveTasks(gladiator, TaskTypes.LEVELING_UP).Single().GetLength() + 1));
+		CityManager.Instance.SelectBuildingManually(school);
+		SkillSelectionWindow skills = CityHud.Instance.skillSelectionWindow;
+		EngineLoop.RunUntil(() => skills.IsOpened, 300);
+		Tap(skills.contentParent.GetComponentsInChildren<SkillInfo>().First(_row => _row.gameObject.activeSelf).selectButton);
+		EngineLoop.RunUntil(() => !skills.IsOpened, 120);
+		Tap(CityHud.Instance.FighterWindow.closeButton);
+		NextDialog();
+		Tap(CityHud.Instance.mapButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<LevelUpTutorial>());
+		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
+	}
+
+	/// <summary>The infirmary's tutorial, which starts on a city load past the level-up tutorial when a gladiator is
+	/// wounded and no infirmary stands: its dialog read, the infirmary built from the construction window's gladiators
+	/// tab (the tutorial gives what it costs), its building time waited out (the tutorial leaves no button to hurry it)
+	/// and its finished work tapped; gives the infirmary.</summary>
+	protected static Building PlayTheInfirmaryTutorial()
+	{
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is BuildInfirmaryTutorial, 60);
+		Assert.IsType<BuildInfirmaryTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("Infirmary").buildButton);
+		Place();
+		Building infirmary = CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY);
+		PassTime(TimeSpan.FromSeconds(TaskManager<TaskTypes>.Instance.GetActiveTasks(infirmary, TaskTypes.UPGRADE).Single().GetLength() + 1));
+		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
+		Assert.True(Tutorial.Instance.isTutorialDone<BuildInfirmaryTutorial>());
+		return infirmary;
+	}
+
+	/// <summary>The heal tutorial, which starts on a city load when an infirmary stands and a gladiator is wounded and
+	/// idle: its dialog read, the infirmary tapped, its heal button tapped and, in its window, the first gladiator's heal
+	/// button (the tutorial gives what it costs), which starts the healing and ends the tutorial.</summary>
+	protected static void PlayTheHealTutorial()
+	{
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is HealGladiatorTutorial, 60);
+		Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		Tap(CityHud.Instance.infirmaryWindow.gladiatorListInfo[0].actionButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>());
 	}
 
 	/// <summary>The map's challenge tutorial, which a player past the first battle meets on the map once challenges

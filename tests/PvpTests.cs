@@ -110,7 +110,8 @@ public class PvpTests : OnlinePlayersTest
 	/// <summary>The multiplayer tutorials, as a player at their city level plays them (two gladiators hired): the first one's dialogs, then
 	/// its arrows to the HUD's multiplayer button and the league's defence set-up (the team, of the given size, placed
 	/// and saved); back in the city the second one's dialogs and arrows to the button and the league's first attack,
-	/// fought to its end and back to the city, where the third one's dialog comments on it. Gives that match.</summary>
+	/// fought to its end and back to the city, where, the team wounded, the infirmary's tutorial is played (PlayTheInfirmaryTutorial)
+	/// and the third one's dialog comments on the match. Gives that match.</summary>
 	internal static MatchResult PlayTheMultiplayerTutorials(int _defenders = 2)
 	{
 		ReachTheNextCityLevel();
@@ -134,7 +135,9 @@ public class PvpTests : OnlinePlayersTest
 		int frames;
 		Assert.True(Program.RunUntilInCity(1200, out frames));
 		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity2Tutorial>());
-		// Back in the city, the third one comments on that match.
+		// Back in the city with the team wounded, the infirmary's tutorial has one built; then the third one comments
+		// on that match.
+		PlayTheInfirmaryTutorial();
 		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity3Tutorial);
 		NextDialog();
 		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity3Tutorial>());
@@ -245,6 +248,8 @@ public class PvpTests : OnlinePlayersTest
 	MultiplayerResultInfo DefenderReadsItsResult()
 	{
 		PlayOn("B");
+		// Its team came back wounded from its first league match to the infirmary the tutorial had built.
+		PlayTheHealTutorial();
 		MultiplayerResultsWindow results = CityHud.Instance.multiplayerResultsWindow;
 		RunUntil(() => results.IsOpened, 900);
 		// The fourth multiplayer tutorial explains the defence's results.
@@ -421,6 +426,8 @@ public class PvpTests : OnlinePlayersTest
 		// A week later the season is over: the final ranking and its prize, tokens and coins.
 		GameSparksServer.Instance.Clock = () => DateTime.UtcNow.AddDays(GameSparksServer.SeasonDays + 1);
 		PlayOn("A");
+		// Its team came back wounded from its first league match to the infirmary the tutorial had built.
+		PlayTheHealTutorial();
 		RunUntil(() => MultiplayerManager.Instance.SeasonHasEnded && !MultiplayerManager.Instance.WaitingForServer);
 		Assert.Equal(1, MultiplayerManager.Instance.SeasonRanking);
 		MultiplayerEventsWindow window = OpenEvents();

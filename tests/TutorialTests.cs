@@ -6,14 +6,16 @@ using Xunit;
 /// <summary>
 /// The tutorials (job 52), from the start (Program.Run) on a new game, as a player who follows the arrows meets them:
 /// after the first tutorial the residence's (the first gladiator hired); when the game opens again, with a gladiator
-/// in the city, the city's arrow to the map, the map's first mission and the first battle's; once an infirmary stands,
-/// the infirmary's (the wounded gladiator healed). Each ends by its own steps and is saved consumed, and a later boot
-/// repeats none of them.
+/// in the city, the city's arrow to the map, the map's first mission and the first battle's; back in the city, the
+/// level-up's (the school built, the gladiator promoted), which leads to the map's challenge tutorial; back from the
+/// first mission, fought again, with a wounded gladiator, the dialog after the level-up and the infirmary's (one built), then, when the game
+/// opens again, the heal tutorial (the gladiator healed). Each ends by its own steps and is saved consumed, and a later
+/// boot repeats none of them.
 /// </summary>
 public class TutorialTests : GameTest
 {
 	[Fact]
-	public void ANewPlayerFollowingTheArrowsPlaysTheResidenceMapFirstBattleAndInfirmaryTutorialsAndABootRepeatsNone()
+	public void ANewPlayerFollowingTheArrowsPlaysTheResidenceMapFirstBattleLevelUpAndInfirmaryTutorialsAndABootRepeatsNone()
 	{
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
@@ -36,38 +38,42 @@ public class TutorialTests : GameTest
 		Assert.True(Tutorial.Instance.isTutorialDone<GoToMapTutorial>());
 		OpenChestAndClaim(hud);
 		Assert.True(Program.RunUntilInCity(600, out frames));
-		Assert.Null(Tutorial.Instance.ActiveStage);
-		// The game opened again before it kept the first answer: it asks again.
+
+		// The gladiator has the experience for its next level: the level-up tutorial has the school built and the
+		// gladiator promoted, and leads to the map, whose challenge tutorial is played; the first mission is fought again.
+		PlayTheLevelUpTutorial();
+		Tap(PlayTheFirstChallengeTutorial().closeButton);
+		Tap(MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn);
+		window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
+		window.MatchSnapshot.randomSeed = BattleSeed;
+		Tap(window.costButton.buyButton);
+		hud = PlaceTheFirstGladiatorAndStart();
+		RunToResults();
+		OpenChestAndClaim(hud);
+		Assert.True(Program.RunUntilInCity(600, out frames));
+
+		// Back in the city after the level-up, a dialog follows it; the gladiator came back wounded, and the
+		// infirmary's tutorial has one built.
+		Assert.True(CityManager.Instance.GetAllFighters().Single().Data.normalizedHealth < 1f);
+		Assert.IsType<DialogAfterLevelUpTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		PlayTheInfirmaryTutorial();
+		// The game opened again before it kept the first answer: once the city's tutorials are over, it asks again.
 		AnswerTheNotificationsQuestion();
 
-		// The gladiator came back wounded; the player builds an infirmary, whose tutorial, when the game opens again,
-		// leads to it and has the gladiator healed.
-		CityFighter gladiator = CityManager.Instance.GetAllFighters().Single();
-		Assert.True(gladiator.Data.normalizedHealth < 1f);
-		Tap(CityHud.Instance.buildButton);
-		Tap(CityHud.Instance.constructionWindow.buttons[1]);
-		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("Infirmary").buildButton);
-		Place();
-		PassTime(TimeSpan.FromMinutes(11));
-		Tap(ManualTaskIcon.GetManualTaskIcon(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY)).button_Upgrade);
-		// The game saves the finished infirmary on its own, a moment later.
-		EngineLoop.RunUntil(() => false, 30);
+		// When the game opens again, the heal tutorial leads to the infirmary and has the gladiator healed.
 		Reboot();
 		Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
-		NextDialog();
-		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
-		EngineLoop.Step();
-		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
-		Tap(CityHud.Instance.infirmaryWindow.FindGladiator(CityManager.Instance.GetAllFighters().Single()).actionButton);
+		PlayTheHealTutorial();
 		Assert.Equal(TaskTypes.HEALING, CityManager.Instance.GetAllFighters().Single().GetCurrentAction());
-		Assert.True(Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>());
 		Assert.Null(Tutorial.Instance.ActiveStage);
 
 		Reboot();
 		Assert.Null(Tutorial.Instance.ActiveStage);
 		foreach (bool done in new[] { Tutorial.Instance.isTutorialDone<StatueTutorial>(), Tutorial.Instance.isTutorialDone<GoToMapTutorial>(),
 			Tutorial.Instance.isTutorialDone<MissionOneTutorial>(), Tutorial.Instance.isTutorialDone<SelectCombatGladiatorTutorial>(),
-			Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>() })
+			Tutorial.Instance.isTutorialDone<LevelUpTutorial>(), Tutorial.Instance.isTutorialDone<DialogAfterLevelUpTutorial>(),
+			Tutorial.Instance.isTutorialDone<BuildInfirmaryTutorial>(), Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>() })
 		{
 			Assert.True(done);
 		}
