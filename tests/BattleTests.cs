@@ -241,7 +241,6 @@ public class BattleTests : GameTest
 		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
 		GameFSM.gameData.fighters[0].normalizedHealth = 0;
 		OpenMap();
-		Tap(PlayTheFirstChallengeTutorial().closeButton);
 		MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn.Button.onClick.Invoke();
 		MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
 

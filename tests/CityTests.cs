@@ -281,7 +281,6 @@ public class CityTests : GameTest
 		PlayTheFirstBattle();
 		HireTwoGladiators();
 		BattleTests.OpenMap();
-		Tap(PlayTheFirstChallengeTutorial().closeButton);
 		MapManager map = MapManager.Instance;
 		Assert.False(map.paths[1].isUnlocked);
 		Assert.Same(map.paths[0].caravanTransform, map.Caravan3DButton.transform.parent);

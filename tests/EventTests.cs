@@ -311,7 +311,6 @@ public class EventTests : GameTest
 		HireTwoGladiators();
 		string eventId = LiveEventManager.Instance.currentEvent.GetEventDataID();
 		BattleTests.OpenMap();
-		Tap(PlayTheFirstChallengeTutorial().closeButton);
 		Assert.True(FightTheEventsStage().IAmTheWinner());
 		Assert.Equal(0, GameFSM.gameData.GetLiveEventData(eventId).stageIndex);
 

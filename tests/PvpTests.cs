@@ -111,8 +111,9 @@ public class PvpTests : OnlinePlayersTest
 	/// <summary>The multiplayer tutorials, as a player at their city level plays them (two gladiators hired): the first one's dialogs, then
 	/// its arrows to the HUD's multiplayer button and the league's defence set-up (the team, of the given size, placed
 	/// and saved); back in the city the second one's dialogs and arrows to the button and the league's first attack,
-	/// fought to its end and back to the city, where, the team wounded, the infirmary's tutorial is played (PlayTheInfirmaryTutorial)
-	/// and the third one's dialog comments on the match. Gives that match.</summary>
+	/// fought to its end and back to the city, where, the team wounded, the infirmary's tutorial is played (PlayTheInfirmaryTutorial),
+	/// the third one's dialog comments on the match and the heal tutorial that the finished infirmary started is played
+	/// (PlayTheHealTutorial). Gives that match.</summary>
 	internal static MatchResult PlayTheMultiplayerTutorials(int _defenders = 2)
 	{
 		ReachTheNextCityLevel();
@@ -144,6 +145,7 @@ public class PvpTests : OnlinePlayersTest
 		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity3Tutorial);
 		NextDialog();
 		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity3Tutorial>());
+		PlayTheHealTutorial();
 		return result;
 	}
 
