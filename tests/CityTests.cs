@@ -307,6 +307,8 @@ public class CityTests : GameTest
 		Tap(MapHud.Instance.cityBtn);
 		Assert.True(Program.RunUntilInCity(600, out frames));
 		caravan = (Caravan)CityManager.Instance.FindBuilding("Caravan");
+		// The gold its last level costs, more than the city holds past the first battle and the level-up tutorial.
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 600);
 		CityManager.Instance.SelectBuildingManually(caravan);
 		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
 		Tap(UpgradeButton(CityHud.Instance.buildingSelectedWindow));

@@ -411,8 +411,6 @@ public class ClanTests : OnlinePlayersTest
 		GFFOnlineManager.Instance.ClanWarsSkipPreview(teamId, ok => skipped = ok);
 		RunUntil(() => skipped == true);
 		PlayOn("A");
-		// Its team came back wounded from its first league match to the infirmary the tutorial had built.
-		PlayTheHealTutorial();
 		RunUntil(() => ClanWarsManager.Instance.ClanWarState == ClanWarState.InWar);
 
 		// An attack on the clan's own base, the capture point it may fight for: a member of the enemy clan is found.

@@ -113,7 +113,7 @@ public class PvpTests : OnlinePlayersTest
 	/// and saved); back in the city the second one's dialogs and arrows to the button and the league's first attack,
 	/// fought to its end and back to the city, where, the team wounded, the infirmary's tutorial is played (PlayTheInfirmaryTutorial),
 	/// the third one's dialog comments on the match and the heal tutorial that the finished infirmary started is played
-	/// (PlayTheHealTutorial). Gives that match.</summary>
+	/// (PlayTheHealTutorial), its healing waited out. Gives that match.</summary>
 	internal static MatchResult PlayTheMultiplayerTutorials(int _defenders = 2)
 	{
 		ReachTheNextCityLevel();
@@ -146,6 +146,10 @@ public class PvpTests : OnlinePlayersTest
 		NextDialog();
 		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity3Tutorial>());
 		PlayTheHealTutorial();
+		// The healing waited out: the team stands ready again.
+		PassTime(TimeSpan.FromSeconds(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.GetActiveTasks(CityManager.Instance.GetAllFighters()
+			.Single(_fighter => _fighter.GetCurrentAction() == TaskTypes.HEALING), TaskTypes.HEALING).Single().GetLength() + 1));
+		Assert.True(CityManager.Instance.GetAllFighters().All(_fighter => _fighter.GetCurrentAction() == TaskTypes.NONE));
 		return result;
 	}
 
@@ -253,8 +257,6 @@ public class PvpTests : OnlinePlayersTest
 	MultiplayerResultInfo DefenderReadsItsResult()
 	{
 		PlayOn("B");
-		// Its team came back wounded from its first league match to the infirmary the tutorial had built.
-		PlayTheHealTutorial();
 		MultiplayerResultsWindow results = CityHud.Instance.multiplayerResultsWindow;
 		RunUntil(() => results.IsOpened, 900);
 		// The fourth multiplayer tutorial explains the defence's first results.
@@ -432,8 +434,6 @@ public class PvpTests : OnlinePlayersTest
 		// A week later the season is over: the final ranking and its prize, tokens and coins.
 		GameSparksServer.Instance.Clock = () => DateTime.UtcNow.AddDays(GameSparksServer.SeasonDays + 1);
 		PlayOn("A");
-		// Its team came back wounded from its first league match to the infirmary the tutorial had built.
-		PlayTheHealTutorial();
 		RunUntil(() => MultiplayerManager.Instance.SeasonHasEnded && !MultiplayerManager.Instance.WaitingForServer);
 		Assert.Equal(1, MultiplayerManager.Instance.SeasonRanking);
 		MultiplayerEventsWindow window = OpenEvents();
