@@ -46,11 +46,11 @@ public class TutorialTests : GameTest
 
 		Reboot();
 		Assert.Null(Tutorial.Instance.ActiveStage);
-		foreach (bool done in new[] { Tutorial.Instance.isTutorialDone<StatueTutorial>(), Tutorial.Instance.isTutorialDone<GoToMapTutorial>(),
-			Tutorial.Instance.isTutorialDone<MissionOneTutorial>(), Tutorial.Instance.isTutorialDone<SelectCombatGladiatorTutorial>(),
-			Tutorial.Instance.isTutorialDone<LevelUpTutorial>(), Tutorial.Instance.isTutorialDone<FirstChallengeTutorial>(),
-			Tutorial.Instance.isTutorialDone<DialogAfterLevelUpTutorial>(), Tutorial.Instance.isTutorialDone<BuildInfirmaryTutorial>(),
-			Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>() })
+		foreach (bool done in new[] { Tutorial.Instance.isTutorialDone<StartingTutorial>(), Tutorial.Instance.isTutorialDone<StatueTutorial>(),
+			Tutorial.Instance.isTutorialDone<GoToMapTutorial>(), Tutorial.Instance.isTutorialDone<MissionOneTutorial>(),
+			Tutorial.Instance.isTutorialDone<SelectCombatGladiatorTutorial>(), Tutorial.Instance.isTutorialDone<LevelUpTutorial>(),
+			Tutorial.Instance.isTutorialDone<FirstChallengeTutorial>(), Tutorial.Instance.isTutorialDone<DialogAfterLevelUpTutorial>(),
+			Tutorial.Instance.isTutorialDone<BuildInfirmaryTutorial>(), Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>() })
 		{
 			Assert.True(done);
 		}
