@@ -370,6 +370,9 @@ public abstract class GameTest : IDisposable
 		Assert.True(Program.RunUntilInCity(600, out frames));
 		PlayTheLevelUpTutorial();
 		Tap(PlayTheFirstChallengeTutorial().closeButton);
+		// The map's challenges, generated on this visit, left the game's shared random on a seed from the clock
+		// (MatchsFactory.SetSeed): fixed, so what the game draws next (the gladiators hired, the league's opponents) repeats.
+		UnityEngine.Random.InitState(BattleSeed);
 		Tap(MapHud.Instance.cityBtn);
 		Assert.True(Program.RunUntilInCity(600, out frames));
 		Assert.IsType<DialogAfterLevelUpTutorial>(Tutorial.Instance.ActiveStage);
