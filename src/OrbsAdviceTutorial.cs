@@ -41,6 +41,7 @@ public class OrbsAdviceTutorial : CityTutorial
 
     protected bool CheckIfAnyOrbAvailable()
     {
-        return (GameFSM.gameData.orbs.Count > 0);
+        // The save holds a count for every colour and size, owned or not.
+        return System.Linq.Enumerable.Any(GameFSM.gameData.orbs.Values, _quantity => _quantity > 0);
     }
 }

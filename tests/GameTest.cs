@@ -212,8 +212,8 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>A new game's first tutorials, played through in the booted city: the city is named, the gladiators'
-	/// residence built and, after its ten minutes, visited; then the residence's tutorial hires the first gladiator
-	/// (PlayTheStatueTutorial); then the game asks whether to send notifications and the player says no. The
+	/// residence built; after its ten minutes the game asks whether to send notifications and the player says no; the
+	/// residence is visited and its tutorial hires the first gladiator (PlayTheStatueTutorial). The
 	/// headquarters, the residences, a gold mine and a warehouse stand at level 1.</summary>
 	protected static void PlayTheFirstTutorial()
 	{
@@ -226,11 +226,11 @@ public abstract class GameTest : IDisposable
 		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
 		Place();
 		PassTime(TimeSpan.FromMinutes(11));
+		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
+		AnswerTheNotificationsQuestion();
 		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
 		CityManager.Instance.UnselectBuilding();
-		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
 		PlayTheStatueTutorial();
-		AnswerTheNotificationsQuestion();
 	}
 
 	/// <summary>Once the first tutorials are over the game asks whether to send notifications; the player says
