@@ -80,6 +80,16 @@ public partial class GameFSM
 		};
 
 		SaveGameManager.Instance.UploadCompleteHandler += onUploaded;
+		StartCoroutine(SaveAndUploadWhenSavingIsOn());
+	}
+
+	/// <summary>
+	/// Saving is off while a tutorial runs: the defence set-up's own one ends on the same tap of the save button, after
+	/// its handler, so the save and upload wait until saving is on again.
+	/// </summary>
+	private IEnumerator SaveAndUploadWhenSavingIsOn()
+	{
+		yield return new WaitWhile(() => !SaveGameManager.Instance.CanSave());
 		SaveGameManager.Instance.SaveGameAndUpload("Multiplayer Event Config");
 	}
 

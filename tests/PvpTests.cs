@@ -109,15 +109,17 @@ public class PvpTests : OnlinePlayersTest
 	}
 
 	/// <summary>The multiplayer tutorials, as a player at their city level plays them (two gladiators hired): the first one's dialogs, then
-	/// its arrows to the HUD's multiplayer button and the league's defence set-up (the team, of the given size, placed
-	/// and saved); back in the city the second one's dialogs and arrows to the button and the league's first attack,
+	/// its arrows to the HUD's multiplayer button and the league's defence set-up, whose tutorial waits for the team (of
+	/// the given size: every gladiator the city then has) placed and points at the save button, tapped; then the team
+	/// made two; back in the city the second one's dialogs and arrows to the button and the league's first attack,
 	/// fought to its end and back to the city, where, the team wounded, the infirmary's tutorial is played (PlayTheInfirmaryTutorial)
 	/// and the third one's dialog comments on the match. Gives that match.</summary>
 	internal static MatchResult PlayTheMultiplayerTutorials(int _defenders = 2)
 	{
 		ReachTheNextCityLevel();
-		// The tests' team of two, and gold for the league's fees.
-		HireTwoGladiators();
+		// The defence's gladiators (the set-up's tutorial saves only a team of every gladiator, up to three), and gold
+		// for the league's fees.
+		HireGladiators(_defenders - GameFSM.gameData.fighters.Count);
 		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
 		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity1Tutorial);
 		NextDialog();
@@ -128,6 +130,9 @@ public class PvpTests : OnlinePlayersTest
 		Tap(League(window).configureButton);
 		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity1Tutorial>());
 		PlaceAndSaveTheDefence(_defenders);
+		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCombatTutorial>());
+		// The tests' team of two.
+		HireTwoGladiators();
 
 		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity2Tutorial);
 		NextDialog();
