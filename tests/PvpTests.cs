@@ -526,4 +526,22 @@ public class PvpTests : OnlinePlayersTest
 			Assert.Equal(new[] { "1.", "2." }, rows.Select(r => r.rankPosTxt.text));
 		}
 	}
+
+	[Fact]
+	public void TheFirstDefenceSetUpsTutorialKeepsTheSaveButtonOffUntilTheTeamHoldsEveryGladiator()
+	{
+		PlayOn("A");
+		ReachTheNextCityLevel();
+		HireTwoGladiators();
+		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity1Tutorial);
+		NextDialog();
+		NextDialog();
+		Tap(CityHud.Instance.multiplayerButton);
+		Tap(League(CityHud.Instance.multiplayerEventsWindow).configureButton);
+		WaitForPlacement();
+		NewCombatHud hud = PlaceTeam(UnityEngine.Object.FindObjectOfType<NewCombatHud>().multiplayerEventConfigState, 1);
+		Frames(2);
+		Assert.True(Tutorial.Instance.ActiveStage is MultiplayerCombatTutorial);
+		Assert.False(hud.multiplayerEventConfigState.saveConfigButton.interactable);
+	}
 }
