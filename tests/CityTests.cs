@@ -47,13 +47,12 @@ public class CityTests : GameTest
 		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
 		city.SelectBuildingManually(residence);
 		Assert.Equal(1, residence.GetLevel());
-		Assert.False(GameFSM.tutorialHelper.blockingButtons);
-		Assert.Null(Tutorial.Instance.ActiveStage);
-		AnswerTheNotificationsQuestion();
+		// The built residence starts its own tutorial.
+		Assert.IsType<StatueTutorial>(Tutorial.Instance.ActiveStage);
 
 		Reboot();
 		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
-		Assert.Null(Tutorial.Instance.ActiveStage);
+		Assert.IsType<StatueTutorial>(Tutorial.Instance.ActiveStage);
 		Assert.Equal(1, CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE).GetLevel());
 	}
 
@@ -115,6 +114,7 @@ public class CityTests : GameTest
 		PassTime(TimeSpan.FromMinutes(31));
 		Tap(ManualTaskIcon.GetManualTaskIcon(headquarters).button_Upgrade);
 		Assert.Equal(2, CityManager.GetHqLevel());
+		PlayTheHeroesResidenceTutorial();
 
 		Building mine = city.FindBuilding("GoldMine");
 		city.SelectBuildingManually(mine);
@@ -177,6 +177,17 @@ public class CityTests : GameTest
 		Assert.Equal(1000, wallet.GetResource(ResourceTypes.GOLD));
 		Assert.True(CityHud.Instance.errorInfoWindow.IsOpened);
 		Tap(CityHud.Instance.errorInfoWindow.closeButton);
+	}
+
+	[Fact]
+	public void ASecondMineBuiltFromTheConstructionWindowProducesOnceFinished()
+	{
+		CityAfterTheFirstTutorial();
+		ProductionBuilding mine = (ProductionBuilding)Build(0, "GoldMine");
+		PassTime(TimeSpan.FromMinutes(6));
+		Tap(ManualTaskIcon.GetManualTaskIcon(mine).button_Upgrade);
+		PassTime(TimeSpan.FromMinutes(20));
+		Assert.Equal(60, mine.GetStoredResources());
 	}
 
 	[Fact]
@@ -267,6 +278,7 @@ public class CityTests : GameTest
 	public void EachCaravanLevelUnlocksTheMapsNextPathWhoseMissionsAreEntered()
 	{
 		CityAfterTheFirstTutorial();
+		PlayTheFirstBattle();
 		HireTwoGladiators();
 		BattleTests.OpenMap();
 		MapManager map = MapManager.Instance;
@@ -295,6 +307,8 @@ public class CityTests : GameTest
 		Tap(MapHud.Instance.cityBtn);
 		Assert.True(Program.RunUntilInCity(600, out frames));
 		caravan = (Caravan)CityManager.Instance.FindBuilding("Caravan");
+		// The gold its last level costs, more than the city holds past the first battle and the level-up tutorial.
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 600);
 		CityManager.Instance.SelectBuildingManually(caravan);
 		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
 		Tap(UpgradeButton(CityHud.Instance.buildingSelectedWindow));
@@ -317,11 +331,13 @@ public class CityTests : GameTest
 	public void TheCityIsSavedAndUploadedAndASecondBootLoadsItsBuildings()
 	{
 		CityAfterTheFirstTutorial();
+		PlayTheFirstBattle();
 		Building warehouse = Build(0, "Warehouse");
 		PassTime(TimeSpan.FromMinutes(6));
 		Tap(ManualTaskIcon.GetManualTaskIcon(warehouse).button_Upgrade);
 		string[] city = CityManager.Instance.buildingsInsideCity.Select(_b => _b.GetId() + " " + _b.GetLevel()).OrderBy(_b => _b).ToArray();
-		Assert.Equal(6, city.Length);
+		// The first tutorial's five, the school the level-up tutorial built and the warehouse.
+		Assert.Equal(7, city.Length);
 
 		// A few seconds on, the game has saved and sent its save to the server, where it is the player's game data.
 		Wait(5f);
@@ -342,9 +358,14 @@ public class CityTests : GameTest
 	[Fact]
 	public void TheSavingsPotSwitchedOnByItsEngagementSavesAShareOfTheHardCoinsSpentAndItsPurchaseGoesToBillingWhichLeavesItUnpaid()
 	{
-		// The analytics service's engagement, asked at the boot, switches this player's savings pot on.
-		DDNA.SetCampaign("SavingsHardCoins", new Dictionary<string, object> { { "enableSavingsFeature", "true" } }, null);
+		// The analytics service's engagement, asked at the boot, switches this player's savings pot on: a player past
+		// the first tutorials (whose statue the pot, still off, saved nothing of) and the first battle opens the game.
 		CityAfterTheFirstTutorial();
+		PlayTheFirstBattle();
+		EngineLoop.Reset();
+		NewProcess();
+		DDNA.SetCampaign("SavingsHardCoins", new Dictionary<string, object> { { "enableSavingsFeature", "true" } }, null);
+		Boot();
 		GFFResourcesManager wallet = GFFResourcesManager.Instance;
 		Assert.False(CityHud.Instance.hardCoinsSavingsButton.gameObject.activeSelf);
 		Building warehouse = CityManager.Instance.FindBuilding("Warehouse");
@@ -397,7 +418,7 @@ public class CityTests : GameTest
 		CityManager.Instance.SelectBuildingManually(UnityEngine.Object.FindObjectOfType<Merchant>());
 		Tap(hud.buildingSelectedButtons.specialButton);
 		Assert.True(hud.merchantWindow.IsOpened);
-		MerchantChestButton chest = hud.merchantWindow.chestColumns[1].chestButtons[0];
+		MerchantChestButton chest = hud.merchantWindow.chestColumns[2].chestButtons[0];
 		Assert.Equal("50", chest.price.quantityLabel.text);
 		Tap(chest.chestButton);
 		Assert.True(hud.merchantPreviewWindow.IsOpened);
@@ -461,6 +482,7 @@ public class CityTests : GameTest
 	public void ThePlayersLeagueFameAnnouncesItsNewDivisionBackInTheCity()
 	{
 		CityAfterTheFirstTutorial();
+		PlayTheFirstBattle();
 		// The player's league matches have brought 150 fame, and the game is saved.
 		GameFSM.userSaveGame.GetUserInfo().OverrideFame(150);
 		SaveGameManager.Instance.SaveGame();
@@ -479,7 +501,7 @@ public class CityTests : GameTest
 	{
 		CityAfterTheFirstTutorial();
 		GFFResourcesManager wallet = GFFResourcesManager.Instance;
-		Building armory = Build(0, "Armory");
+		Building armory = Build(1, "Armory");
 		PassTime(TimeSpan.FromMinutes(11));
 		Tap(ManualTaskIcon.GetManualTaskIcon(armory).button_Upgrade);
 		EquipableItemData gladius = new EquipableItemData("EquipableItems/ONEHAND/Gladius");
@@ -537,18 +559,15 @@ public class CityTests : GameTest
 	{
 		CityAfterTheFirstTutorial();
 		GameFSM.gameData.AddConsumableItem(new ConsumableItemData("ConsumableItems/BOOSTER/XpBooster"), true);
-		GameFSM.gameData.AddConsumableItem(new ConsumableItemData("ConsumableItems/BOOSTER/XpBooster"), true);
+		// The storehouse's tutorial has the booster it gives used.
 		GFFStorehouseWindow window = BuildAndOpenTheStorehouse();
-		GFFConsumableStorehouseSlotBase[] boosters = window.slots.OfType<GFFConsumableStorehouseSlotBase>().Where(_slot => _slot.Item != null).ToArray();
-		Assert.Equal(2, boosters.Length);
-
-		Tap(boosters[0].useButton);
 		Assert.True(BoosterManager.Instance.CheckIfBoosterTypeIsActive(BoosterType.XP));
+		GFFConsumableStorehouseSlotBase booster = window.slots.OfType<GFFConsumableStorehouseSlotBase>().Single(_slot => _slot.Item != null);
 		Assert.Single(GameFSM.gameData.inventoryConsumable.GetAllItems(true));
 
 		// Half an hour on, the second one asks whether to replace the running one, and starts a new hour.
 		PassTime(TimeSpan.FromMinutes(30));
-		Tap(boosters[1].useButton);
+		Tap(booster.useButton);
 		GFFStorehouseConflictWindow conflict = window.boosterConflictWindow;
 		Assert.True(conflict.gameObject.activeSelf);
 		Tap(conflict.transform.Find("Use").GetComponent<RebornButton>());
@@ -599,13 +618,14 @@ public class CityTests : GameTest
 		return CityManager.Instance.buildingsInsideCity.Last();
 	}
 
-	/// <summary>Builds the storehouse from the construction window, finishes it and opens its window from its
-	/// special button.</summary>
+	/// <summary>Builds the storehouse from the construction window, finishes it, plays its tutorial (which has a
+	/// booster used) and opens its window from its special button.</summary>
 	static GFFStorehouseWindow BuildAndOpenTheStorehouse()
 	{
 		Building storehouse = Build(0, "Storehouse");
 		PassTime(TimeSpan.FromMinutes(11));
 		Tap(ManualTaskIcon.GetManualTaskIcon(storehouse).button_Upgrade);
+		PlayTheStorehouseTutorial(storehouse);
 		CityManager.Instance.SelectBuildingManually(storehouse);
 		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
 		Assert.True(CityHud.Instance.storehouseWindow.IsOpened);

@@ -17,6 +17,10 @@ public abstract class OnlinePlayersTest : GameTest
 {
 	string playing;
 
+	/// <summary>The operators' analytics campaigns of the test, which the analytics platform keeps across the game's
+	/// sessions: set again on each device's new process, which starts without them.</summary>
+	protected Action campaigns;
+
 	protected OnlinePlayersTest()
 	{
 		// The save folder is the data folder for every kind of save, however the tests are ordered.
@@ -71,22 +75,20 @@ public abstract class OnlinePlayersTest : GameTest
 		}
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Device(_device));
 		playing = _device;
-		// A new process: no save is loaded, no clan known, no window open.
-		GameFSM.gameData = new GameData();
-		Clan.Current = null;
-		GameFSM.userSaveGame = null;
-		GameFSM.gameData = null;
-		SceneLoader.ForceCanLoad();
-		GFFWindow.Reset();
-		GFFUIFloat.NextClick = 0f;
+		// A new process: no save is loaded, no clan known, no window open, no handler of the other device's game.
+		NewProcess();
+		if (campaigns != null)
+		{
+			campaigns();
+		}
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		RunUntil(() => GFFOnlineManager.Instance.IsReady() && !string.IsNullOrEmpty(GameFSM.userSaveGame.GetUserInfo().GetUserId(false)));
-		// A new game first plays the city's first tutorial (which ends with the notifications question): a player past
-		// it.
+		// A new game first plays the city's first tutorials and its first battle: a player past them.
 		if (!Tutorial.Instance.isTutorialDone<StartingTutorial>())
 		{
 			PlayTheFirstTutorial();
+			PlayTheFirstBattle();
 			RunUntil(() => !SaveGameManager.Instance.IsSaving);
 		}
 		return GameFSM.userSaveGame.GetUserInfo().GetUserId(false);

@@ -27,7 +27,7 @@ public class EventTests : GameTest
 
 		Building merchant = OpenTheMerchant();
 		CityHud hud = CityHud.Instance;
-		MerchantChestButton chest = hud.merchantWindow.chestColumns[0].chestButtons[0];
+		MerchantChestButton chest = hud.merchantWindow.chestColumns[0].chestButtons[1];
 		chest.chestButton.Button.onClick.Invoke();
 		Assert.True(hud.merchantPreviewWindow.IsOpened);
 		EngineLoop.Step();
@@ -271,8 +271,9 @@ public class EventTests : GameTest
 	public void ASinglePlayerEventsStageStartedFromItsWindowAndWonAdvancesTheEvent()
 	{
 		BootWithLiveEvent(ArenaEvent, ("liveEventsMatches", "matches-arena", ArenaMatches));
-		// The HUD's buttons are locked until the first tutorial is over.
+		// The HUD's buttons are locked until the first tutorials and the first battle are over.
 		PlayTheFirstTutorial();
+		PlayTheFirstBattle();
 		HireTwoGladiators();
 		SerializableLiveEvent liveEvent = LiveEventManager.Instance.currentEvent;
 		Assert.True(liveEvent.ThereIsLiveMathesAndCanBePlayed());
@@ -306,6 +307,7 @@ public class EventTests : GameTest
 	{
 		BootWithLiveEvent(ArenaEvent, ("liveEventsMatches", "matches-arena", ChainedArenaMatches));
 		PlayTheFirstTutorial();
+		PlayTheFirstBattle();
 		HireTwoGladiators();
 		string eventId = LiveEventManager.Instance.currentEvent.GetEventDataID();
 		BattleTests.OpenMap();
@@ -379,7 +381,11 @@ public class EventTests : GameTest
 	{
 		CityHud hud = CityHud.Instance;
 		OpenTheMerchant();
-		hud.merchantWindow.chestColumns[1].chestButtons[0].chestButton.Button.onClick.Invoke();
+		// The chest's price in hand: a new player's coins were fewer once the residence's tutorial had bought the first
+		// statue.
+		MerchantChestButton chest = hud.merchantWindow.chestColumns[2].chestButtons[0];
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.HARD_COIN, Math.Max(0, int.Parse(chest.price.quantityLabel.text) - GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN)));
+		chest.chestButton.Button.onClick.Invoke();
 		Assert.True(hud.merchantPreviewWindow.IsOpened);
 		EngineLoop.Step();
 		hud.merchantPreviewWindow.buyButton.buyButton.Button.onClick.Invoke();

@@ -8,8 +8,11 @@ using System.Runtime.CompilerServices;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
 using GameSparks.Server;
+using Reborn.TaskManaging;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
+using Zalrinix.Hexagons;
 
 // The engine stand-in keeps one world per process, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -155,11 +158,18 @@ public abstract class GameTest : IDisposable
 		_button.Button.onClick.Invoke();
 	}
 
-	/// <summary>Two gladiators from the fighter manager's first statue, hired into the city: the tests' team.</summary>
+	/// <summary>The city's gladiators made two, the tests' team: beside the one the statue tutorial hired, gladiators
+	/// from the fighter manager's first statue.</summary>
 	protected static void HireTwoGladiators()
 	{
+		HireGladiators(2 - GameFSM.gameData.fighters.Count);
+	}
+
+	/// <summary>Gladiators from the fighter manager's first statue, hired into the city.</summary>
+	protected static void HireGladiators(int _count)
+	{
 		StatueSO statue = FighterManager.Instance.statueTypesAvailables[0];
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < _count; i++)
 		{
 			CityManager.Instance.AddGladiator(FighterManager.Instance.GetRandomStatueFighter(statue, GameFSM.gameData.GetHqLevel()));
 		}
@@ -201,9 +211,10 @@ public abstract class GameTest : IDisposable
 		EngineLoop.RunUntil(() => false, 31);
 	}
 
-	/// <summary>A new game's first tutorial, played through in the booted city: the city is named, the gladiators'
-	/// residence built and, after its ten minutes, visited; then the game asks whether to send notifications and the
-	/// player says no. The headquarters, the residences, a gold mine and a warehouse stand at level 1.</summary>
+	/// <summary>A new game's first tutorials, played through in the booted city: the city is named, the gladiators'
+	/// residence built; after its ten minutes the game asks whether to send notifications and the player says no; the
+	/// residence is visited and its tutorial hires the first gladiator (PlayTheStatueTutorial). The
+	/// headquarters, the residences, a gold mine and a warehouse stand at level 1.</summary>
 	protected static void PlayTheFirstTutorial()
 	{
 		NextDialog();
@@ -215,16 +226,271 @@ public abstract class GameTest : IDisposable
 		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("GladiatorResidence").buildButton);
 		Place();
 		PassTime(TimeSpan.FromMinutes(11));
-		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
-		CityManager.Instance.UnselectBuilding();
 		Assert.True(Tutorial.Instance.isTutorialDone<StartingTutorial>());
 		AnswerTheNotificationsQuestion();
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		CityManager.Instance.UnselectBuilding();
+		PlayTheStatueTutorial();
 	}
 
-	/// <summary>Once the first tutorial is over the game asks whether to send notifications; the player says no.</summary>
+	/// <summary>Once the first tutorials are over the game asks whether to send notifications; the player says
+	/// no.</summary>
 	protected static void AnswerTheNotificationsQuestion()
 	{
 		EngineLoop.RunUntil(() => CityHud.Instance.yesNoWindow.IsOpened, 60);
 		Tap(CityHud.Instance.yesNoWindow.noButton);
+	}
+
+	/// <summary>The residence's tutorial, which starts once the residence is built: the player taps the residence and
+	/// its hire button, buys the statue with the hard coins the tutorial gives, opens it, hires the gladiator inside,
+	/// keeps its name and leaves the presentation, which opens the gladiator's window. That window's first opening is
+	/// the tutorial's last step, which closes every window as the window opens, and the fighter view then fails on its
+	/// skill-reveal part, which never woke (the engine's event system would log that): the game's own fault, left
+	/// alone.</summary>
+	protected static void PlayTheStatueTutorial()
+	{
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is StatueTutorial, 60);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.hireGladiatorButton);
+		NextDialog();
+		Tap(CityHud.Instance.gladiatorHiringWindow.hardButton.buyHardButton);
+		Tap(CityHud.Instance.gladiatorHiringWindow.openButton);
+		GladiatorPresentationWindow presentation = CityHud.Instance.gladiatorPresentationWindow;
+		EngineLoop.RunUntil(() => presentation.addOrRetireState.hireFighterButton.gameObject.activeInHierarchy, 600);
+		Tap(presentation.addOrRetireState.hireFighterButton);
+		Tap(CityHud.Instance.writeNameWindow.okButton);
+		EngineLoop.RunUntil(() => presentation.showOffState.exitButton.gameObject.activeInHierarchy, 300);
+		Assert.Throws<NullReferenceException>(() => Tap(presentation.showOffState.exitButton));
+		Assert.True(Tutorial.Instance.isTutorialDone<StatueTutorial>());
+		Assert.Null(Tutorial.Instance.ActiveStage);
+	}
+
+	/// <summary>The storehouse's tutorial, which starts as the storehouse is finished: its dialog read, the player taps
+	/// the storehouse and its special button, reads the second dialog and uses the booster the tutorial gave, which
+	/// closes the window.</summary>
+	protected static void PlayTheStorehouseTutorial(Building _storehouse)
+	{
+		Assert.IsType<StoreHouseTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(_storehouse);
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		NextDialog();
+		string booster = Resources.Load<ConsumableItemPrefab>("ConsumableItems/BOOSTER/XpBooster").infoPrefabPath;
+		Tap(CityHud.Instance.storehouseWindow.slots.Select(_slot => _slot.GetComponent<GFFConsumableStorehouseSlotBase>())
+			.First(_slot => _slot.Item != null && _slot.Item.objPath == booster).useButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<StoreHouseTutorial>());
+	}
+
+	/// <summary>The heroes' residence's tutorial, which starts as the headquarters reaches level 2: its dialog read,
+	/// the player taps the build button and the tab its arrow points at, where the heroes' residence is built, and
+	/// closes the window.</summary>
+	protected static void PlayTheHeroesResidenceTutorial()
+	{
+		Assert.IsType<HeroesTutorialShowBuilding>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<HeroesTutorialShowBuilding>());
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.closeButton);
+	}
+
+	/// <summary>Frames a battle may take from its start to its results (one runs in about 1500).</summary>
+	protected const int BattleFrames = 4000;
+
+	/// <summary>The seed a test gives a match where the game takes it from the clock (a campaign match's combat
+	/// seed; a challenge's enemies and combat seed), so the battle repeats from run to run.</summary>
+	protected const int BattleSeed = 1;
+
+	/// <summary>The seed of the new player's first battle, one the lone gladiator wins.</summary>
+	protected const int FirstBattleSeed = 7;
+
+	/// <summary>The map's first tutorial, once the player past the first tutorials has left for the map: the tutorial's
+	/// dialog is read and its arrow's mission, the path's first, tapped; gives the mission's window, its combat seed
+	/// fixed, where the arrow points at the price.</summary>
+	protected static CampaignMissionWindow PlayTheMapsFirstMissionTutorial()
+	{
+		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
+		Assert.IsType<MissionOneTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		Tap(MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn);
+		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
+		window.MatchSnapshot.randomSeed = FirstBattleSeed;
+		return window;
+	}
+
+	/// <summary>The first battle's tutorial, once the player has paid the mission the map's tutorial chose: in the
+	/// battle, the player taps the first gladiator's card, a cell of the player's side and the combat button, as the
+	/// arrows say; gives the combat HUD once the combat runs.</summary>
+	protected static NewCombatHud PlayTheFirstBattlesTutorial()
+	{
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		Assert.IsType<SelectCombatGladiatorTutorial>(Tutorial.Instance.ActiveStage);
+		return PlaceTheFirstGladiatorAndStart();
+	}
+
+	/// <summary>In a battle's placement, the player taps the first gladiator's card, a cell of the player's side and the
+	/// combat button; gives the combat HUD once the combat runs.</summary>
+	protected static NewCombatHud PlaceTheFirstGladiatorAndStart()
+	{
+		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
+		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
+		Tap(hud.placeFightersState.fightersScroll[0].button);
+		EngineLoop.Step();
+		Input.Tap(Camera.main.WorldToScreenPoint(new HexCoord(0, -3).Position3D()));
+		EngineLoop.RunUntil(() => CombatManager.Instance.CanStartCombat() && hud.placeFightersState.toCombatButton.interactable, 120);
+		Tap(hud.placeFightersState.toCombatButton);
+		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.combatState, 300);
+		return hud;
+	}
+
+	/// <summary>A new player's first battle, from the city past the first tutorials: the map opens by its button (which
+	/// the first tutorial hid and the city's tutorial shows and points at when the game opens again; here the game is not
+	/// opened again, so it is shown as that tutorial shows it), the map's tutorial leads to the path's first mission and
+	/// its price, the battle's tutorial places the first gladiator, the combat runs to its results (a win; the player
+	/// speeds the combat up), which end the map's and the battle's tutorials, and the chest is claimed, which leads back
+	/// to the city. There the gladiator has the experience for its next level: the level-up tutorial is played
+	/// (PlayTheLevelUpTutorial), which ends on the map, where the challenge tutorial is played and the challenge's
+	/// window closed; the map's city button leads back to the city, where the dialog that follows the level-up is
+	/// read.</summary>
+	protected static MatchResult PlayTheFirstBattle()
+	{
+		CityHud.Instance.mapButton.gameObject.SetActive(true);
+		Tap(CityHud.Instance.mapButton);
+		Tap(PlayTheMapsFirstMissionTutorial().costButton.buyButton);
+		NewCombatHud hud = PlayTheFirstBattlesTutorial();
+		Tap(hud.speedButton);
+		MatchResult result = RunToResults();
+		Assert.True(result.IAmTheWinner());
+		Assert.True(Tutorial.Instance.isTutorialDone<SelectCombatGladiatorTutorial>());
+		OpenChestAndClaim(hud);
+		int frames;
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		PlayTheLevelUpTutorial();
+		Tap(PlayTheFirstChallengeTutorial().closeButton);
+		// The map's challenges, generated on this visit, left the game's shared random on a seed from the clock
+		// (MatchsFactory.SetSeed): fixed, so what the game draws next (the gladiators hired, the league's opponents) repeats.
+		UnityEngine.Random.InitState(BattleSeed);
+		Tap(MapHud.Instance.cityBtn);
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		Assert.IsType<DialogAfterLevelUpTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		Assert.Null(Tutorial.Instance.ActiveStage);
+		return result;
+	}
+
+	/// <summary>The level-up tutorial, which starts in the city once the first battle is won and a gladiator has the
+	/// experience for its next level: its dialog read, the sword-and-shield school built from the construction window's
+	/// gladiators tab, its building time waited out (the tutorial leaves no button to hurry it) and the school tapped,
+	/// the next dialog read; the residence, its gladiators button, the gladiator and its promote button tapped and the
+	/// promotion paid (the tutorial gives what it costs); its time waited out and the school tapped, which promotes the
+	/// gladiator: the first skill it is offered picked and its window closed; the last dialog read and the map button
+	/// tapped, which ends the tutorial and leads to the map.</summary>
+	protected static void PlayTheLevelUpTutorial()
+	{
+		Assert.IsType<LevelUpTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("SwordShieldTraining").buildButton);
+		Place();
+		Building school = CityManager.Instance.FindBuilding(UniqueBuildingTypes.SWORD_SHIELD_TRAINING);
+		PassTime(TimeSpan.FromSeconds(TaskManager<TaskTypes>.Instance.GetActiveTasks(school, TaskTypes.UPGRADE).Single().GetLength() + 1));
+		CityManager.Instance.SelectBuildingManually(school);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		CityFighter gladiator = CityManager.Instance.GetAllFighters().Single();
+		Tap(CityHud.Instance.userFightersWindow.gladiatorsInfoArray.Single(_info => _info.fighter == gladiator).btn);
+		Tap(CityHud.Instance.FighterWindow.fighterView.fighterView.promoteBtn);
+		Tap(CityHud.Instance.FighterWindow.promoteView.promoteView.multiResourcesButtonInstance.buyButton);
+		PassTime(TimeSpan.FromSeconds(TaskManager<TaskTypes>.Instance.GetActiveTasks(gladiator, TaskTypes.LEVELING_UP).Single().GetLength() + 1));
+		CityManager.Instance.SelectBuildingManually(school);
+		SkillSelectionWindow skills = CityHud.Instance.skillSelectionWindow;
+		EngineLoop.RunUntil(() => skills.IsOpened, 300);
+		Tap(skills.contentParent.GetComponentsInChildren<SkillInfo>().First(_row => _row.gameObject.activeSelf).selectButton);
+		EngineLoop.RunUntil(() => !skills.IsOpened, 120);
+		Tap(CityHud.Instance.FighterWindow.closeButton);
+		NextDialog();
+		Tap(CityHud.Instance.mapButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<LevelUpTutorial>());
+		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
+	}
+
+	/// <summary>The infirmary's tutorial, which starts on a city load past the level-up tutorial when a gladiator is
+	/// wounded and no infirmary stands: its dialog read, the infirmary built from the construction window's gladiators
+	/// tab (the tutorial gives what it costs), its building time waited out (the tutorial leaves no button to hurry it)
+	/// and its finished work tapped; gives the infirmary.</summary>
+	protected static Building PlayTheInfirmaryTutorial()
+	{
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is BuildInfirmaryTutorial, 60);
+		Assert.IsType<BuildInfirmaryTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.buttons[1]);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("Infirmary").buildButton);
+		Place();
+		Building infirmary = CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY);
+		PassTime(TimeSpan.FromSeconds(TaskManager<TaskTypes>.Instance.GetActiveTasks(infirmary, TaskTypes.UPGRADE).Single().GetLength() + 1));
+		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
+		Assert.True(Tutorial.Instance.isTutorialDone<BuildInfirmaryTutorial>());
+		return infirmary;
+	}
+
+	/// <summary>The heal tutorial, which starts on a city load when an infirmary stands and a gladiator is wounded and
+	/// idle: its dialog read, the infirmary tapped, its heal button tapped and, in its window, the first gladiator's heal
+	/// button (the tutorial gives what it costs), which starts the healing and ends the tutorial.</summary>
+	protected static void PlayTheHealTutorial()
+	{
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is HealGladiatorTutorial, 60);
+		Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		Tap(CityHud.Instance.infirmaryWindow.gladiatorListInfo[0].actionButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>());
+	}
+
+	/// <summary>The map's challenge tutorial, which a player past the first battle meets on the map once challenges
+	/// stand on it: its two dialogs read and the challenge its arrow points at (the first) tapped, which opens that
+	/// challenge's window; gives the window.</summary>
+	protected static RandomMissionWindow PlayTheFirstChallengeTutorial()
+	{
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is FirstChallengeTutorial, 60);
+		Assert.IsType<FirstChallengeTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		NextDialog();
+		Tap(MapManager.Instance.generateNormalChallenges.ChallengesButtonsCreated[0].btn);
+		Assert.True(Tutorial.Instance.isTutorialDone<FirstChallengeTutorial>());
+		return (RandomMissionWindow)MapHud.Instance.randomMissionWindow;
+	}
+
+	/// <summary>Runs the combat until its results show; gives them.</summary>
+	protected static MatchResult RunToResults()
+	{
+		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, BattleFrames);
+		Assert.Same(CombatManager.Instance.shwoingResultsState, CombatManager.Instance.Fsm.GetCurrentState());
+		return CombatManager.Instance.MatchResults;
+	}
+
+	/// <summary>Taps the results window's next button, then the chest when it has landed, then the rewards
+	/// window's claim button; returns the gold held before the claim.</summary>
+	protected static int OpenChestAndClaim(NewCombatHud _hud)
+	{
+		EngineLoop.RunUntil(() => _hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		_hud.endGameWindow.skipBtn.Button.onClick.Invoke();
+		Assert.Same(CombatManager.Instance.chestState, CombatManager.Instance.Fsm.GetCurrentState());
+		ChestController chest = null;
+		EngineLoop.RunUntil(() => (chest = UnityEngine.Object.FindObjectOfType<ChestController>()) != null && chest.ReadyToBeOpened, 300);
+		chest.GetComponent<RebornButton>().Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => _hud.chestRewardsWindow.gameObject.activeInHierarchy, 300);
+		EngineLoop.RunUntil(() => false, 60);
+		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		_hud.chestRewardsWindow.claimBtn.Button.onClick.Invoke();
+		return gold;
 	}
 }

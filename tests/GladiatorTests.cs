@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Reborn.TaskManaging;
 using UnityEngine;
@@ -13,7 +14,7 @@ public class GladiatorTests : GameTest
 	public void AWeaponAShieldAndAConsumableEquippedFromTheDetailViewChangeTheGladiatorsStatsAndUnequippingReturnsTheItem()
 	{
 		Building infirmary = ToCityWith("Infirmary");
-		CityFighter crixus = Hire();
+		CityFighter crixus = Hired();
 		Hire();
 		FighterDetailView detail = OpenDetailView(infirmary, crixus);
 		Assert.Same(crixus, detail.CurrentFighter);
@@ -83,7 +84,7 @@ public class GladiatorTests : GameTest
 	public void AGladiatorAttachedInTheTrainingWindowGainsItsTrainingWhenTheTaskEndsAndABusyOneIsRefused()
 	{
 		Building training = ToCityWith("SwordShieldTraining", "Infirmary");
-		CityFighter crixus = Hire();
+		CityFighter crixus = Hired();
 		Hire();
 		crixus.Data.normalizedHealth = 0.5f;
 		OpenSpecialWindow(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
@@ -114,7 +115,7 @@ public class GladiatorTests : GameTest
 	public void ATwoHandedGladiatorTrainsInItsOwnSchoolWhichRefusesTheOtherClass()
 	{
 		Building school = ToCityWith("TwoHandedTraining");
-		CityFighter crixus = Hire();
+		CityFighter crixus = Hired();
 		CityFighter brute = Hire();
 		Assert.Equal(FighterTypes.TWO_HANDED, brute.Data.type);
 		OpenSpecialWindow(school);
@@ -195,7 +196,7 @@ public class GladiatorTests : GameTest
 	public void AGladiatorWithEnoughExperienceIsPromotedAndTheSkillItPicksStaysAfterAReload()
 	{
 		Building infirmary = ToCityWith("Infirmary", "SwordShieldTraining");
-		FighterDetailView detail = OpenDetailView(infirmary, Hire());
+		FighterDetailView detail = OpenDetailView(infirmary, Hired());
 		CityFighter crixus = detail.CurrentFighter;
 		GameFSM.gameData.AddConsumableItem(new ConsumableItemData("ConsumableItems/XP/XpTome"), true);
 		Tap(detail.consumablesBtn);
@@ -263,7 +264,7 @@ public class GladiatorTests : GameTest
 	public void ARetiredGladiatorLeavesTheCityAndTheSaveAndItsPriceIsPaidOut()
 	{
 		Building infirmary = ToCityWith("Infirmary");
-		CityFighter crixus = Hire();
+		CityFighter crixus = Hired();
 		CityFighter spartacus = Hire();
 		FighterDetailView detail = OpenDetailView(infirmary, crixus);
 		GFFResourcesCollection price = FighterManager.Instance.GetFighterPrice(crixus.Data, true)[0];
@@ -398,7 +399,6 @@ public class GladiatorTests : GameTest
 	{
 		ToCityWith();
 		Hire();
-		Hire();
 		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
 		Tap(CityHud.Instance.buildingSelectedButtons.hireGladiatorButton);
 		GladiatorsHiringWindow hiring = CityHud.Instance.gladiatorHiringWindow;
@@ -421,6 +421,8 @@ public class GladiatorTests : GameTest
 		EngineLoop.Step();
 		StatueSO statue = Resources.Load<StatueSO>("Statues/Fighter_Statue_DualWeapon");
 		Assert.Equal(RebornLocalization.Get(statue.key), hiring.stauteTypeText.text);
+		// The statue's price in hand: the residence's tutorial bought the first statue with the player's coins.
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.HARD_COIN, Math.Max(0, hiring.hardButton.TotalHardCost - GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN)));
 		Tap(hiring.hardButton.buyHardButton);
 		Tap(hiring.openButton);
 		FighterData hired = HireThePresentedGladiator();
@@ -504,6 +506,12 @@ public class GladiatorTests : GameTest
 		Tap(presentation.showOffState.exitButton);
 		Assert.False(presentation.IsOpened);
 		return candidate;
+	}
+
+	/// <summary>The gladiator the residence's tutorial hired, the city's first.</summary>
+	static CityFighter Hired()
+	{
+		return (CityFighter)CityManager.Instance.GetEntity(GameFSM.gameData.fighters[0].id);
 	}
 
 	/// <summary>A gladiator from the bronze statue, hired into the city.</summary>

@@ -53,10 +53,11 @@ public class PvpTests : OnlinePlayersTest
 	/// <summary>Cells the player taps to place its two gladiators (BattleTests'), far from the enemies' side.</summary>
 	static readonly Zalrinix.Hexagons.HexCoord[] PlayerCells = { new Zalrinix.Hexagons.HexCoord(0, -3), new Zalrinix.Hexagons.HexCoord(1, -3) };
 
-	/// <summary>Two gladiators hired with the fighter manager's statue, and gold for the league's fees.</summary>
+	/// <summary>Two more gladiators hired with the fighter manager's statue, should the team have died in an earlier
+	/// match, and gold for the league's fees.</summary>
 	internal static void HireTwoGladiatorsWithGoldForFees()
 	{
-		HireTwoGladiators();
+		HireGladiators(2);
 		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
 	}
 
@@ -108,13 +109,19 @@ public class PvpTests : OnlinePlayersTest
 	}
 
 	/// <summary>The multiplayer tutorials, as a player at their city level plays them (two gladiators hired): the first one's dialogs, then
-	/// its arrows to the HUD's multiplayer button and the league's defence set-up (the team, of the given size, placed
-	/// and saved); back in the city the second one's dialogs and arrows to the button and the league's first attack,
-	/// fought to its end and back to the city. Gives that match.</summary>
+	/// its arrows to the HUD's multiplayer button and the league's defence set-up, whose tutorial waits for the team (of
+	/// the given size: every gladiator the city then has) placed and points at the save button, tapped; then the team
+	/// made two; back in the city the second one's dialogs and arrows to the button and the league's first attack,
+	/// fought to its end and back to the city, where, the team wounded, the infirmary's tutorial is played (PlayTheInfirmaryTutorial),
+	/// the third one's dialog comments on the match and the heal tutorial that the finished infirmary started is played
+	/// (PlayTheHealTutorial), its healing waited out. Gives that match.</summary>
 	internal static MatchResult PlayTheMultiplayerTutorials(int _defenders = 2)
 	{
 		ReachTheNextCityLevel();
-		HireTwoGladiatorsWithGoldForFees();
+		// The defence's gladiators (the set-up's tutorial saves only a team of every gladiator, up to three), and gold
+		// for the league's fees.
+		HireGladiators(_defenders - GameFSM.gameData.fighters.Count);
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.GOLD, 500);
 		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity1Tutorial);
 		NextDialog();
 		NextDialog();
@@ -124,6 +131,9 @@ public class PvpTests : OnlinePlayersTest
 		Tap(League(window).configureButton);
 		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity1Tutorial>());
 		PlaceAndSaveTheDefence(_defenders);
+		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCombatTutorial>());
+		// The tests' team of two.
+		HireTwoGladiators();
 
 		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity2Tutorial);
 		NextDialog();
@@ -134,6 +144,17 @@ public class PvpTests : OnlinePlayersTest
 		int frames;
 		Assert.True(Program.RunUntilInCity(1200, out frames));
 		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity2Tutorial>());
+		// Back in the city with the team wounded, the infirmary's tutorial has one built; then the third one comments
+		// on that match.
+		PlayTheInfirmaryTutorial();
+		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity3Tutorial);
+		NextDialog();
+		Assert.True(Tutorial.Instance.isTutorialDone<MultiplayerCity3Tutorial>());
+		PlayTheHealTutorial();
+		// The healing waited out: the team stands ready again.
+		PassTime(TimeSpan.FromSeconds(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.GetActiveTasks(CityManager.Instance.GetAllFighters()
+			.Single(_fighter => _fighter.GetCurrentAction() == TaskTypes.HEALING), TaskTypes.HEALING).Single().GetLength() + 1));
+		Assert.True(CityManager.Instance.GetAllFighters().All(_fighter => _fighter.GetCurrentAction() == TaskTypes.NONE));
 		return result;
 	}
 
@@ -243,6 +264,12 @@ public class PvpTests : OnlinePlayersTest
 		PlayOn("B");
 		MultiplayerResultsWindow results = CityHud.Instance.multiplayerResultsWindow;
 		RunUntil(() => results.IsOpened, 900);
+		// The fourth multiplayer tutorial explains the defence's first results.
+		if (!Tutorial.Instance.isTutorialDone<MultiplayerCity4Tutorial>())
+		{
+			RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity4Tutorial);
+			NextDialog();
+		}
 		return results.multiplayerResultInfoTemplate.transform.parent.GetComponentsInChildren<MultiplayerResultInfo>().Single();
 	}
 
@@ -284,7 +311,6 @@ public class PvpTests : OnlinePlayersTest
 		string defender, attacker;
 		DefenderSetUpThenAttacked(out defender, out attacker);
 		MultiplayerResultInfo row = DefenderReadsItsResult();
-		// Two more gladiators, should the first two have died in the first match.
 		HireTwoGladiatorsWithGoldForFees();
 		Assert.True(row.revengeButton.interactable);
 		Click(row.revengeButton);
@@ -304,7 +330,7 @@ public class PvpTests : OnlinePlayersTest
 	public void TheDefenderReplaysFromItsResultsALeagueFightInWhichTheAttackerGaveAnOrder()
 	{
 		// The operators' campaign puts the players in the group that gives orders in battle.
-		DeltaDNA.DDNA.SetCampaign(SegmentsBoard.ORDER_SYSTEM_DECISION_POINT, new Dictionary<string, object> { { "userGroup", "B" } }, null);
+		campaigns = () => DeltaDNA.DDNA.SetCampaign(SegmentsBoard.ORDER_SYSTEM_DECISION_POINT, new Dictionary<string, object> { { "userGroup", "B" } }, null);
 		// The defender's team of two, which the attacker first meets in its tutorial's attack.
 		PlayOn("B");
 		PlayTheMultiplayerTutorials();
@@ -501,5 +527,23 @@ public class PvpTests : OnlinePlayersTest
 			Assert.Equal(fame.OrderByDescending(f => f), fame);
 			Assert.Equal(new[] { "1.", "2." }, rows.Select(r => r.rankPosTxt.text));
 		}
+	}
+
+	[Fact]
+	public void TheFirstDefenceSetUpsTutorialKeepsTheSaveButtonOffUntilTheTeamHoldsEveryGladiator()
+	{
+		PlayOn("A");
+		ReachTheNextCityLevel();
+		HireTwoGladiators();
+		RunUntil(() => Tutorial.Instance.ActiveStage is MultiplayerCity1Tutorial);
+		NextDialog();
+		NextDialog();
+		Tap(CityHud.Instance.multiplayerButton);
+		Tap(League(CityHud.Instance.multiplayerEventsWindow).configureButton);
+		WaitForPlacement();
+		NewCombatHud hud = PlaceTeam(UnityEngine.Object.FindObjectOfType<NewCombatHud>().multiplayerEventConfigState, 1);
+		Frames(2);
+		Assert.True(Tutorial.Instance.ActiveStage is MultiplayerCombatTutorial);
+		Assert.False(hud.multiplayerEventConfigState.saveConfigButton.interactable);
 	}
 }

@@ -1,0 +1,93 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// The tutorials (job 52), from the start (Program.Run) on a new game, as a player who follows the arrows meets them:
+/// after the first tutorial (the residence's too), when the game opens again, the city's arrow to the map, the map's
+/// first mission and the first battle's, and then the level-up's and the map's challenge tutorial (PlayTheFirstBattle);
+/// back from the first mission, fought again, with a wounded gladiator, the infirmary's (one built) and, as it is
+/// finished, the heal tutorial (the gladiator healed). Each ends by its own steps and is saved consumed, and a later
+/// boot repeats none of them.
+/// </summary>
+public class TutorialTests : GameTest
+{
+	[Fact]
+	public void ANewPlayerFollowingTheArrowsPlaysTheMapFirstBattleInfirmaryAndHealTutorialsAndABootRepeatsNone()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		Assert.False(CityHud.Instance.mapButton.gameObject.activeSelf);
+
+		Reboot();
+		Assert.IsType<GoToMapTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		PlayTheFirstBattle();
+
+		// The first mission fought again: the gladiator comes back wounded, and the infirmary's tutorial has one built,
+		// whose heal tutorial has the gladiator healed.
+		Tap(CityHud.Instance.mapButton);
+		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
+		Tap(MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn);
+		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
+		window.MatchSnapshot.randomSeed = BattleSeed;
+		Tap(window.costButton.buyButton);
+		NewCombatHud hud = PlaceTheFirstGladiatorAndStart();
+		RunToResults();
+		OpenChestAndClaim(hud);
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		Assert.True(CityManager.Instance.GetAllFighters().Single().Data.normalizedHealth < 1f);
+		PlayTheInfirmaryTutorial();
+		PlayTheHealTutorial();
+		Assert.Equal(TaskTypes.HEALING, CityManager.Instance.GetAllFighters().Single().GetCurrentAction());
+
+		Reboot();
+		Assert.Null(Tutorial.Instance.ActiveStage);
+		foreach (bool done in new[] { Tutorial.Instance.isTutorialDone<StartingTutorial>(), Tutorial.Instance.isTutorialDone<StatueTutorial>(),
+			Tutorial.Instance.isTutorialDone<GoToMapTutorial>(), Tutorial.Instance.isTutorialDone<MissionOneTutorial>(),
+			Tutorial.Instance.isTutorialDone<SelectCombatGladiatorTutorial>(), Tutorial.Instance.isTutorialDone<LevelUpTutorial>(),
+			Tutorial.Instance.isTutorialDone<FirstChallengeTutorial>(), Tutorial.Instance.isTutorialDone<DialogAfterLevelUpTutorial>(),
+			Tutorial.Instance.isTutorialDone<BuildInfirmaryTutorial>(), Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>() })
+		{
+			Assert.True(done);
+		}
+		Assert.True(CityHud.Instance.mapButton.gameObject.activeSelf);
+	}
+
+	/// <summary>The forge's tutorial, met with no armory to hold its weapon, offers the weapon it brings as the one to
+	/// forge, and its secondary ones beside it.</summary>
+	[Fact]
+	public void TheForgesTutorialWithNoRoomInTheArmoryOffersItsOwnWeaponToForge()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		Building forge = CityTests.Build(1, "Forge");
+		PassTime(TimeSpan.FromMinutes(31));
+		Tap(ManualTaskIcon.GetManualTaskIcon(forge).button_Upgrade);
+		Assert.IsType<ForgeTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(forge);
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		NextDialog();
+		Tap(CityHud.Instance.forgeWindow.mainItemButton);
+		Tap(CityHud.Instance.forgeMainItemWindow.slots.Single().btn);
+		Assert.Same(CityHud.Instance.forgeWindow.tutorialMainItem, CityHud.Instance.forgeWindow.mainItemData);
+		NextDialog();
+		Tap(CityHud.Instance.forgeWindow.forgedItem1Button);
+		Assert.Equal(4, CityHud.Instance.forgeSecondaryItemWindow.slots.Count);
+	}
+
+	/// <summary>The game is closed and opened again on the same data.</summary>
+	static void Reboot()
+	{
+		EngineLoop.Reset();
+		NewProcess();
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+	}
+}
