@@ -267,6 +267,15 @@ public abstract class GameTest : IDisposable
 		Assert.Null(Tutorial.Instance.ActiveStage);
 	}
 
+	/// <summary>The player selects a building in the city and taps its special button, which opens its window (a frame
+	/// after the selection, as a running tutorial's arrow needs).</summary>
+	protected static void OpenSpecialWindow(Building _building)
+	{
+		CityManager.Instance.SelectBuildingManually(_building);
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+	}
+
 	/// <summary>The storehouse's tutorial, which starts as the storehouse is finished: its dialog read, the player taps
 	/// the storehouse and its special button, reads the second dialog and uses the booster the tutorial gave, which
 	/// closes the window.</summary>
@@ -274,9 +283,7 @@ public abstract class GameTest : IDisposable
 	{
 		Assert.IsType<StoreHouseTutorial>(Tutorial.Instance.ActiveStage);
 		NextDialog();
-		CityManager.Instance.SelectBuildingManually(_storehouse);
-		EngineLoop.Step();
-		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		OpenSpecialWindow(_storehouse);
 		NextDialog();
 		string booster = Resources.Load<ConsumableItemPrefab>("ConsumableItems/BOOSTER/XpBooster").infoPrefabPath;
 		Tap(CityHud.Instance.storehouseWindow.slots.Select(_slot => _slot.GetComponent<GFFConsumableStorehouseSlotBase>())
@@ -392,17 +399,11 @@ public abstract class GameTest : IDisposable
 	{
 		Assert.IsType<LevelUpTutorial>(Tutorial.Instance.ActiveStage);
 		NextDialog();
-		Tap(CityHud.Instance.buildButton);
-		Tap(CityHud.Instance.constructionWindow.buttons[1]);
-		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("SwordShieldTraining").buildButton);
-		Place();
-		Building school = CityManager.Instance.FindBuilding(UniqueBuildingTypes.SWORD_SHIELD_TRAINING);
+		Building school = CityTests.Build(1, "SwordShieldTraining");
 		PassTime(TimeSpan.FromSeconds(TaskManager<TaskTypes>.Instance.GetActiveTasks(school, TaskTypes.UPGRADE).Single().GetLength() + 1));
 		CityManager.Instance.SelectBuildingManually(school);
 		NextDialog();
-		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
-		EngineLoop.Step();
-		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		OpenSpecialWindow(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
 		CityFighter gladiator = CityManager.Instance.GetAllFighters().Single();
 		Tap(CityHud.Instance.userFightersWindow.gladiatorsInfoArray.Single(_info => _info.fighter == gladiator).btn);
 		Tap(CityHud.Instance.FighterWindow.fighterView.fighterView.promoteBtn);
@@ -429,11 +430,7 @@ public abstract class GameTest : IDisposable
 		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is BuildInfirmaryTutorial, 60);
 		Assert.IsType<BuildInfirmaryTutorial>(Tutorial.Instance.ActiveStage);
 		NextDialog();
-		Tap(CityHud.Instance.buildButton);
-		Tap(CityHud.Instance.constructionWindow.buttons[1]);
-		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("Infirmary").buildButton);
-		Place();
-		Building infirmary = CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY);
+		Building infirmary = CityTests.Build(1, "Infirmary");
 		PassTime(TimeSpan.FromSeconds(TaskManager<TaskTypes>.Instance.GetActiveTasks(infirmary, TaskTypes.UPGRADE).Single().GetLength() + 1));
 		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
 		Assert.True(Tutorial.Instance.isTutorialDone<BuildInfirmaryTutorial>());
@@ -448,9 +445,7 @@ public abstract class GameTest : IDisposable
 		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is HealGladiatorTutorial, 60);
 		Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
 		NextDialog();
-		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
-		EngineLoop.Step();
-		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		OpenSpecialWindow(CityManager.Instance.FindBuilding(UniqueBuildingTypes.INFIRMARY));
 		Tap(CityHud.Instance.infirmaryWindow.gladiatorListInfo[0].actionButton);
 		Assert.True(Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>());
 	}

@@ -463,13 +463,6 @@ public class GladiatorTests : GameTest
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
 
-	/// <summary>The player selects a building in the city and taps its special button, which opens its window.</summary>
-	static void OpenSpecialWindow(Building _building)
-	{
-		CityManager.Instance.SelectBuildingManually(_building);
-		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
-	}
-
 	/// <summary>Opens the fighter window on a gladiator from its row in the infirmary, as a player reaches it from
 	/// the infirmary's special button, and waits for its model.</summary>
 	static FighterDetailView OpenDetailView(Building _infirmary, CityFighter _fighter)

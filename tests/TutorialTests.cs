@@ -70,9 +70,7 @@ public class TutorialTests : GameTest
 		Tap(ManualTaskIcon.GetManualTaskIcon(forge).button_Upgrade);
 		Assert.IsType<ForgeTutorial>(Tutorial.Instance.ActiveStage);
 		NextDialog();
-		CityManager.Instance.SelectBuildingManually(forge);
-		EngineLoop.Step();
-		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
+		OpenSpecialWindow(forge);
 		NextDialog();
 		Tap(CityHud.Instance.forgeWindow.mainItemButton);
 		Tap(CityHud.Instance.forgeMainItemWindow.slots.Single().btn);
