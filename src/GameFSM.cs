@@ -52,6 +52,10 @@ public partial class GameFSM : MonoBehaviour
 	public const string MAP_SCENE = "WorldMap";
 	public const string CLAN_WARS_SCENE = "ClanWarsMap";
 	public const string DEVELOPER_SCENE = "DeveloperScene";
+	/// <summary>The opening fight's campaign matches (not on the map): with the drag-and-tap orders (segment B) and
+	/// without.</summary>
+	public const string FIRST_COMBAT_NO_ORDERS = "Matches/CampaignMatches/FirstCombatNoOrders/FirstCombatNoOrders";
+	public const string FIRST_COMBAT_WITH_ORDERS = "Matches/CampaignMatches/FirstCombatWithOrders/FirstCombatWithOrders";
 
 	public static GameFSM Instance { get; private set; }
 
@@ -409,7 +413,17 @@ public partial class GameFSM : MonoBehaviour
 		// calendar, the admin menus) stays where it is.
 		if (SceneManager.GetActiveScene().name == FIRST_SCENE)
 		{
-			GoToCityScene();
+			// A new game opens with the first fight; a game that has played it (its healing lesson, which both intros
+			// teach, consumed) or already has a city goes to the city.
+			if (gameData.GetHqLevel() == 0 && !gameData.IsTutorialCompleted(typeof(AddHealthTutorial)))
+			{
+				CampaignMatch firstCombat = Resources.Load<CampaignMatch>(SegmentsBoard.Instance.OrderSystem == SegmentTypes.B ? FIRST_COMBAT_WITH_ORDERS : FIRST_COMBAT_NO_ORDERS);
+				GoToCombatScene(MatchsFactory.Instance.GenerateMatchSnapshot(firstCombat, MatchDifficulties.NORMAL), true);
+			}
+			else
+			{
+				GoToCityScene();
+			}
 		}
 	}
 
