@@ -16,7 +16,7 @@ public static partial class Program
 	};
 
 	/// <summary>What a battle scene holds: the arena (src/Resources/Combat/Battle.prefab.json: camera, grid, turns,
-	/// skills, AI director, combat manager and the anchors it finds by tag) and the combat HUD
+	/// skills, AI director, combat manager and the anchors it finds by tag; the floor's collider) and the combat HUD
 	/// (Combat/CombatHud.prefab.json) and the battle's tutorial (Combat/Tutorial, its stages). The tags the code finds
 	/// objects by are set here, as the scene file sets them.</summary>
 	static partial void CreateBattleScene(string _scene)
@@ -37,6 +37,11 @@ public static partial class Program
 		hud = Object.Instantiate(hud);
 		hud.name = "CombatHud";
 		hud.tag = "HudCamera";
+		// The arena's floor: the grid's collider on the floor layer, which the skills' and orders' taps hit.
+		GameObject grid = battle.transform.Find("Grid").gameObject;
+		grid.layer = LayerMask.NameToLayer("Floor");
+		grid.AddComponent<BoxCollider>().size = new Vector3(60f, 0.02f, 60f);
+		battle.transform.Find("SkillsManager").GetComponent<SkillsManager>().floorMask = 1 << grid.layer;
 		EngineLoop.ActivateSceneRoots(battle, hud);
 		Object.Instantiate(Resources.Load<Tutorial>("Combat/Tutorial")).name = "Tutorial";
 	}
