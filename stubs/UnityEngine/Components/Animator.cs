@@ -4,7 +4,12 @@
 // of its clip whose times were passed are sent to the object's scripts (as the engine's animation events, by
 // SendMessage), and a state that is not looping goes, once its clip has ended, to its next state (the default state
 // unless it names one). Play/CrossFade make the named state current at once (no blending). Nothing is posed; the
-// state's root-motion speed is only reported (velocity), never applied.
+// state's root-motion speed is only reported (velocity), never applied. State behaviours (StateMachineBehaviour) listed
+// by the data run as the engine runs them, in the animation step: each animator has its own instances, made from the
+// data when it first plays; OnStateMachineEnter goes to the controller's own behaviours when the animator enters its
+// state machine (its first step, and the first after Rebind or a new controller), then OnStateExit to the behaviours of
+// the state left, OnStateEnter to those of the state entered and, on each later step in it, OnStateUpdate (the
+// controller's own behaviours get these for every state, as a state machine's do in the engine).
 //
 // Controller data: a RuntimeAnimatorController asset, <path>.json under Resources (a prefab's Animator names it as
 // "runtimeAnimatorController": { "$asset": "<path>" }), the plainest form of an engine animator controller:
@@ -20,7 +25,11 @@
 //                   "events": [ { "time": 0.4, "function": "AttackHitAnimationEvent",
 //                                 "floatParameter": 0, "stringParameter": null } ],   (optional, times in seconds)
 //                   "transitions": [ transition, ... ] } ],   (optional: leave this state when their conditions hold)
-//     "anyState": [ transition, ... ] }         (optional: leave any state when their conditions hold; checked first)
+//                   "behaviours": [ behaviour, ... ] } ],   (optional: this state's behaviours)
+//     "anyState": [ transition, ... ],          (optional: leave any state when their conditions hold; checked first)
+//     "behaviours": [ behaviour, ... ] }        (optional: the state machine's own behaviours)
+//   behaviour: { "type": "BehaviourStateNotification", "fields": { "stateName": "StandUp", "customTime": 0.9 } }
+//              (a StateMachineBehaviour class and its fields, as a prefab's component: Resources.cs)
 //   transition: { "to": "Attack", "canTransitionToSelf": false,
 //                 "conditions": [ { "parameter": "attack", "mode": "If" | "IfNot" | "Greater" | "Less" | "Equals" |
 //                                   "NotEqual", "threshold": 0 } ] }
@@ -30,6 +39,8 @@
 // AnimatorOverrideController: a clip set for a state's clip name replaces that state's length and events.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
 namespace UnityEngine
 {
 	public class Animator : Behaviour
@@ -48,6 +59,10 @@ namespace UnityEngine
 		private float m_stateTime;
 		private float m_stateStartTime;
 		private float m_stateStartNormalized;
+		/// Counts the entries into a state, so that a state entered again is told so.
+		private int m_entries;
+		/// Each animator's state behaviours, kept beside it (not in a field, so that a copied animator makes its own).
+		private static readonly ConditionalWeakTable<Animator, Running> s_running = new ConditionalWeakTable<Animator, Running>();
 
 		public RuntimeAnimatorController runtimeAnimatorController
 		{
@@ -55,6 +70,7 @@ namespace UnityEngine
 			set
 			{
 				m_controller = value;
+				s_running.Remove(this);
 				EnterState(DefaultStateIndex(), 0f);
 			}
 		}
@@ -247,6 +263,7 @@ namespace UnityEngine
 			m_stateHash = 0;
 			m_stateStartTime = Time.time;
 			m_stateStartNormalized = 0f;
+			s_running.Remove(this);
 			EnterState(DefaultStateIndex(), 0f);
 		}
 
@@ -300,12 +317,105 @@ namespace UnityEngine
 			m_stateTime = to;
 			int index = m_stateIndex;
 			SendEvents(clip, from, to, length, state.loop);
-			if (m_stateIndex != index || state.loop || to < length)
+			if (m_stateIndex == index && !state.loop && to >= length)
+			{
+				string next = string.IsNullOrEmpty(state.next) ? DefaultState().name : state.next;
+				EnterState(StateIndex(StringToHash(next)), 0f);
+			}
+			RunBehaviours();
+		}
+
+		/// The state behaviours' part of the step: the state machine entered, the state left and the one entered, or
+		/// the state played on.
+		private void RunBehaviours()
+		{
+			if (m_Destroyed || m_stateIndex < 0)
 			{
 				return;
 			}
-			string next = string.IsNullOrEmpty(state.next) ? DefaultState().name : state.next;
-			EnterState(StateIndex(StringToHash(next)), 0f);
+			Running running = s_running.GetValue(this, a => new Running(a.m_controller.Base()));
+			AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
+			if (running.entry == m_entries)
+			{
+				foreach (StateMachineBehaviour b in running.Of(m_stateIndex))
+				{
+					b.OnStateUpdate(this, info, 0);
+				}
+				running.info = info;
+				return;
+			}
+			if (!running.machineEntered)
+			{
+				running.machineEntered = true;
+				foreach (StateMachineBehaviour b in running.machine)
+				{
+					b.OnStateMachineEnter(this, StringToHash("Base Layer"));
+				}
+			}
+			int left = running.index;
+			AnimatorStateInfo leftInfo = running.info;
+			int index = m_stateIndex;
+			running.entry = m_entries;
+			running.index = index;
+			running.info = info;
+			if (left >= 0)
+			{
+				foreach (StateMachineBehaviour b in running.Of(left))
+				{
+					b.OnStateExit(this, leftInfo, 0);
+				}
+			}
+			foreach (StateMachineBehaviour b in running.Of(index))
+			{
+				b.OnStateEnter(this, info, 0);
+			}
+		}
+
+		/// An animator's instances of its controller's state behaviours and what they were last told.
+		private sealed class Running
+		{
+			internal readonly StateMachineBehaviour[] machine;
+			private readonly StateMachineBehaviour[][] m_states;
+			internal bool machineEntered;
+			internal int entry = -1;
+			internal int index = -1;
+			internal AnimatorStateInfo info;
+
+			internal Running(RuntimeAnimatorController data)
+			{
+				machine = Instances(data.behaviours);
+				m_states = new StateMachineBehaviour[data.states.Length][];
+				for (int i = 0; i < m_states.Length; i++)
+				{
+					m_states[i] = Instances(data.states[i].behaviours);
+				}
+			}
+
+			/// The behaviours of a state: the state machine's, then the state's own.
+			internal IEnumerable<StateMachineBehaviour> Of(int state)
+			{
+				if (machine.Length == 0)
+				{
+					return m_states[state];
+				}
+				List<StateMachineBehaviour> all = new List<StateMachineBehaviour>(machine);
+				all.AddRange(m_states[state]);
+				return all;
+			}
+
+			private static StateMachineBehaviour[] Instances(AnimatorControllerBehaviour[] data)
+			{
+				List<StateMachineBehaviour> made = new List<StateMachineBehaviour>();
+				foreach (AnimatorControllerBehaviour d in data ?? new AnimatorControllerBehaviour[0])
+				{
+					StateMachineBehaviour b = Resources.Instance(d.type, d.fields, typeof(StateMachineBehaviour)) as StateMachineBehaviour;
+					if (b != null)
+					{
+						made.Add(b);
+					}
+				}
+				return made.ToArray();
+			}
 		}
 
 		/// Sends the events whose times lie in [from, to) of the clip (wrapping round a looping clip) to the scripts
@@ -433,6 +543,7 @@ namespace UnityEngine
 		{
 			m_stateIndex = index;
 			m_stateTime = time;
+			m_entries++;
 		}
 
 		private bool HasStates()
@@ -573,6 +684,7 @@ namespace UnityEngine
 		public string[] triggers;
 		public AnimatorControllerState[] states;
 		public AnimatorControllerTransition[] anyState;
+		public AnimatorControllerBehaviour[] behaviours;
 
 		/// The controller whose states play: this one, or the one an override wraps.
 		internal virtual RuntimeAnimatorController Base()
@@ -593,6 +705,14 @@ namespace UnityEngine
 		public string next;
 		public AnimationEvent[] events;
 		public AnimatorControllerTransition[] transitions;
+		public AnimatorControllerBehaviour[] behaviours;
+	}
+
+	/// A state behaviour of a controller's data: its StateMachineBehaviour class and fields.
+	public class AnimatorControllerBehaviour
+	{
+		public string type;
+		public JObject fields;
 	}
 
 	/// A transition of a controller's data: to a state, when all its conditions hold.

@@ -198,6 +198,28 @@ namespace UnityEngine
 			Messages.Send(so, Messages.Of(type).OnEnable);
 			return so;
 		}
+
+		/// <summary>A new instance of the named class with the given fields (a state behaviour of an animator
+		/// controller's data), then Awake and OnEnable; null, with a warning, for a class that is missing.</summary>
+		internal static ScriptableObject Instance(string typeName, JObject fields, Type baseType)
+		{
+			Type type = FindType(typeName, baseType);
+			if (type == null)
+			{
+				Debug.LogWarning("Resources: the class '" + typeName + "' is missing.");
+				return null;
+			}
+			ScriptableObject so = (ScriptableObject)Cloner.New(type);
+			so.m_Name = "";
+			if (type.Assembly != typeof(Object).Assembly)
+				Cloner.InitSerializedFields(so);
+			if (fields != null)
+				Serializer(null).Populate(fields.CreateReader(), so);
+			EngineLoop.s_Assets.Add(so);
+			Messages.Send(so, Messages.Of(type).Awake);
+			Messages.Send(so, Messages.Of(type).OnEnable);
+			return so;
+		}
 		#endregion
 
 		#region Prefab

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's ScriptableObject and StateMachineBehaviour (UnityEngine): data objects that live
 // outside any GameObject. CreateInstance runs Awake and OnEnable as the engine does; FindObjectsOfType finds live ones.
+// An Animator calls its state behaviours' callbacks (Animator.cs says when).
 using System;
 
 namespace UnityEngine
@@ -24,5 +25,8 @@ namespace UnityEngine
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
+		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 	}
 }
