@@ -51,6 +51,7 @@ public abstract class GameTest : IDisposable
 		NewProcess();
 		DeleteData();
 		GameSparksServer.Instance = new GameSparksServer();
+		BeginAfterTheOpeningFight();
 	}
 
 	public virtual void Dispose()
@@ -487,5 +488,85 @@ public abstract class GameTest : IDisposable
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
 		_hud.chestRewardsWindow.claimBtn.Button.onClick.Invoke();
 		return gold;
+	}
+
+	/// <summary>A new game opens with its opening fight (GameFSM's boot enters it before the city): the game is opened
+	/// on the data folder as it stands and plays it (segment A, without orders) by taps: a tap after each of the first
+	/// two cuts' dialogs, when the touch-to-continue prompt shows; the heal lesson (its skill's button, then the
+	/// player's gladiator) and the stun-jump lesson (the same), the logo, whose end a tap leaves for the city, where the
+	/// first tutorial starts.</summary>
+	protected static void PlayTheOpeningFight()
+	{
+		int frames;
+		Program.Run(1, out frames);
+		FirstCombatIntroNoOrders intro = null;
+		EngineLoop.RunUntil(() => (intro = UnityEngine.Object.FindObjectOfType<FirstCombatIntroNoOrders>()) != null && intro.AlreadyInitialized, Program.DefaultFrameLimit);
+		for (int cut = 1; cut <= 2; cut++)
+		{
+			EngineLoop.RunUntil(() => intro.touchToContinue.gameObject.activeInHierarchy, 600);
+			Input.Tap(Vector3.zero);
+			EngineLoop.Step();
+		}
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is AddHealthTutorial, 900);
+		TapTheSkillOnTheGladiator(Tutorial.Instance.FindStage<AddHealthTutorial>().skillToActive);
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is StunJumpTutorial, 900);
+		TapTheSkillOnTheGladiator(Tutorial.Instance.FindStage<StunJumpTutorial>().skillToActive);
+		EngineLoop.RunUntil(() => intro.introEndsLogo.HasEnded, 900);
+		Input.Tap(Vector3.zero);
+		Assert.True(Program.RunUntilInCity(900, out frames));
+	}
+
+	/// <summary>In a battle, the player taps the skill's button, then the player's first gladiator.</summary>
+	protected static void TapTheSkillOnTheGladiator(ActiveSkillSO _skill)
+	{
+		Tap(UnityEngine.Object.FindObjectsOfType<SkillCombatInfo>().Single(i => i.Skill == _skill).rebornButton);
+		EngineLoop.Step();
+		Input.Tap(Camera.main.WorldToScreenPoint(CombatManager.Instance.GetFighters(true)[0].transform.position));
+		EngineLoop.Step();
+		EngineLoop.Step();
+	}
+
+	/// <summary>The data folder (saves, PlayerPrefs, the server stand-in's data) a new game leaves after its opening
+	/// fight (segment A), made by the first test of the run, kept beside the tests' data folder.</summary>
+	static string openingFightsData;
+
+	/// <summary>The test begins from the data a new game leaves after its opening fight: a test that starts a new game
+	/// (Program.Run) goes on from the save that fight leaves, to the city and its first tutorial. The first test of the
+	/// run plays that fight on an empty folder to make it.</summary>
+	static void BeginAfterTheOpeningFight()
+	{
+		if (openingFightsData == null)
+		{
+			PlayTheOpeningFight();
+			EngineLoop.RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
+			EngineLoop.Reset();
+			NewProcess();
+			CopyFolder(DataPath, DataPath + "-opening-fight");
+			openingFightsData = DataPath + "-opening-fight";
+			DeleteData();
+		}
+		CopyFolder(openingFightsData, DataPath);
+		GameSparksServer.Instance = new GameSparksServer();
+	}
+
+	/// <summary>The test begins on an empty data folder (and server), as a new player's first opening of the game
+	/// does.</summary>
+	protected static void BeginWithNoData()
+	{
+		DeleteData();
+		GameSparksServer.Instance = new GameSparksServer();
+	}
+
+	static void CopyFolder(string _from, string _to)
+	{
+		Directory.CreateDirectory(_to);
+		foreach (string file in Directory.GetFiles(_from))
+		{
+			File.Copy(file, Path.Combine(_to, Path.GetFileName(file)), true);
+		}
+		foreach (string folder in Directory.GetDirectories(_from))
+		{
+			CopyFolder(folder, Path.Combine(_to, Path.GetFileName(folder)));
+		}
 	}
 }

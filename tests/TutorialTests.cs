@@ -88,4 +88,22 @@ public class TutorialTests : GameTest
 		int frames;
 		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 	}
+
+	/// <summary>A new game (segment A) opens with the opening fight without orders (FirstCombatIntroNoOrders): its
+	/// cuts, the heal and stun-jump lessons and the logo, played by taps, lead to the city, where the first tutorial
+	/// starts; both lessons are saved consumed, and the game opened again goes to the city and does not play it
+	/// again.</summary>
+	[Fact]
+	public void ANewGameOpensWithTheFightWithoutOrdersThatLeadsToTheCityAndIsNotPlayedAgain()
+	{
+		BeginWithNoData();
+		PlayTheOpeningFight();
+		Assert.IsType<StartingTutorial>(Tutorial.Instance.ActiveStage);
+		Assert.True(GameFSM.gameData.IsTutorialCompleted(typeof(AddHealthTutorial)));
+
+		Reboot();
+		Assert.True(GameFSM.gameData.IsTutorialCompleted(typeof(AddHealthTutorial)));
+		Assert.True(GameFSM.gameData.IsTutorialCompleted(typeof(StunJumpTutorial)));
+		Assert.Equal(GameFSM.CITY_SCENE, SceneManager.GetActiveScene().name);
+	}
 }
