@@ -29,6 +29,8 @@ public abstract class OnlinePlayersTest : GameTest
 		LocalSaveGame<MatchResult>.GetSaveFolderRoot();
 		LocalSaveGame<OnlineTaskManagerData>.GetSaveFolderRoot();
 		LocalSaveGame<UserAnalyticsData>.GetSaveFolderRoot();
+		// Each device is new: its game opens with the opening fight.
+		BeginWithNoData();
 		GameSparksServer.Instance = new GameSparksServer(Path.Combine(DataPath, "server"));
 	}
 
@@ -69,7 +71,8 @@ public abstract class OnlinePlayersTest : GameTest
 			EngineLoop.Reset();
 			MoveFiles(DataPath, Path.Combine(Device(playing), "saves"));
 		}
-		if (Directory.Exists(Path.Combine(Device(_device), "saves")))
+		bool newDevice = !Directory.Exists(Path.Combine(Device(_device), "saves"));
+		if (!newDevice)
 		{
 			MoveFiles(Path.Combine(Device(_device), "saves"), DataPath);
 		}
@@ -82,7 +85,14 @@ public abstract class OnlinePlayersTest : GameTest
 			campaigns();
 		}
 		int frames;
-		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		if (newDevice)
+		{
+			PlayTheOpeningFight();
+		}
+		else
+		{
+			Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		}
 		RunUntil(() => GFFOnlineManager.Instance.IsReady() && !string.IsNullOrEmpty(GameFSM.userSaveGame.GetUserInfo().GetUserId(false)));
 		// A new game first plays the city's first tutorials and its first battle: a player past them.
 		if (!Tutorial.Instance.isTutorialDone<StartingTutorial>())

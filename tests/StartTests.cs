@@ -5,8 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The start (Program.Run) boots the game as the first scene would, through GameFSM's boot: a first boot on an empty
-/// data folder makes a new game, logs in to the server stand-in, reaches the city and saves; a second boot on the same
-/// folder loads that saved game.
+/// data folder makes a new game, logs in to the server stand-in, plays the opening fight, reaches the city and saves; a
+/// second boot on the same folder loads that saved game.
 /// </summary>
 public class StartTests : GameTest
 {
@@ -14,7 +14,8 @@ public class StartTests : GameTest
 	public void FirstBootReachesTheCityWithANewGameThatTheSecondBootLoads()
 	{
 		int frames;
-		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		BeginWithNoData();
+		PlayTheOpeningFight();
 		Assert.True(GameFSM.Instance.FirstExecution);
 		Assert.True(CityManager.Instance.IsInitialized);
 		Assert.True(GFFOnlineManager.Instance.IsReady());
