@@ -19,11 +19,12 @@ using Zalrinix.Hexagons;
 
 /// <summary>
 /// Base of the tests that run the game's code on the engine stand-in: each test starts as a new process would, from
-/// an empty world (EngineLoop.Reset), the game's statics as a new process has them (NewProcess) and an empty data
-/// folder (Application.persistentDataPath), so saves, PlayerPrefs and statics of one test do not reach another. The
-/// folder is the same for every test of the run, emptied before and after each: the game reads the path once per
-/// process (LocalSaveGame.PERSISTENT_DATA_PATH), as a player does. The server stand-in, whose data is kept in that
-/// folder, starts empty too.
+/// an empty world (EngineLoop.Reset), the game's statics as a new process has them (NewProcess) and a data folder
+/// (Application.persistentDataPath) holding what a new game leaves after its opening fight (BeginAfterTheOpeningFight;
+/// BeginWithNoData empties it), so saves, PlayerPrefs and statics of one test do not reach another. The
+/// folder is the same for every test of the run, filled anew before and emptied after each: the game reads the path
+/// once per process (LocalSaveGame.PERSISTENT_DATA_PATH), as a player does. The server stand-in, whose data is kept in
+/// that folder, starts with it.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -538,7 +539,12 @@ public abstract class GameTest : IDisposable
 		if (openingFightsData == null)
 		{
 			PlayTheOpeningFight();
+			// The game closed in the city: its saves written as they stand, and PlayerPrefs, as the engine writes them
+			// as the game quits.
 			EngineLoop.RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
+			SaveGameManager.Instance.ForceLocalSave();
+			EngineLoop.RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
+			PlayerPrefs.Save();
 			EngineLoop.Reset();
 			NewProcess();
 			CopyFolder(DataPath, DataPath + "-opening-fight");
