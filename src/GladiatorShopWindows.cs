@@ -90,6 +90,10 @@ public class GladiatorShopWindows : MonoBehaviour
 		if (shopContent != null)
 		{
 			shopContent.SetActive(_showShopContent);
+			foreach (BravoShopItemButton row in shopContent.GetComponentsInChildren<BravoShopItemButton>(true))
+			{
+				row.Init();
+			}
 		}
 
 		canCloseWithBg = true;

@@ -100,4 +100,26 @@ public class ShopTests : GameTest
 		Assert.True(subscription.gameObject.activeSelf);
 		Assert.Equal(RebornLocalization.Get("PURCHASE_FAILED") + " (Purchasing Unavailable)", ShopManager.Instance.purchaseInfoPanel.messageLabel.text);
 	}
+
+	[Fact]
+	public void TheShopsRowsShowTheirProductsNamePriceAndRewardInEachLanguage()
+	{
+		Tap(CityHud.Instance.addHardCoinsButton);
+		GladiatorShopWindows shop = GladiatorShopWindows.Instance;
+		BravoShopItemButton[] rows = shop.shopContent.GetComponentsInChildren<BravoShopItemButton>();
+		BravoShopItemButton pack = rows.Single(_row => _row.shopItem.inGameItemName == "hardCoinPack0"), vip = rows.Single(_row => _row.shopItem.isSubcription);
+		// Billing lists the products with the price its store gives (none here: the store stand-in has no price).
+		string price = ShopManager.Instance.GetShopInfoProductById("hardcoins.pack0").metadata.localizedPriceString, vipPrice = ShopManager.Instance.GetShopInfoProductById("vip.subscription").metadata.localizedPriceString;
+		Assert.Equal(new[] { "Pouch of coins", price, "+ 500" }, new[] { pack.nameText.text, pack.priceText.text, pack.rewardText.text });
+		Assert.Equal(new[] { "VIP subscription", vipPrice + " / Month" }, new[] { vip.nameText.text, vip.priceText.text });
+		Tap(shop.closeButton);
+
+		GFFOptionWindow options = CityHud.Instance.optionWindow;
+		options.Open();
+		Tap(options.languageButton);
+		Tap(options.closeButton);
+		Tap(CityHud.Instance.addHardCoinsButton);
+		Assert.Equal(new[] { "Bourse de pièces", price, "+ 500" }, new[] { pack.nameText.text, pack.priceText.text, pack.rewardText.text });
+		Assert.Equal(new[] { "Abonnement VIP", vipPrice + " / Mois" }, new[] { vip.nameText.text, vip.priceText.text });
+	}
 }
