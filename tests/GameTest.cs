@@ -57,6 +57,7 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable(GameSparksServer.AdminAccountsVariable, null);
 		Environment.SetEnvironmentVariable(LocationService.PositionVariable, null);
+		Environment.SetEnvironmentVariable(UnityEngine.Purchasing.Product.PricesVariable, null);
 		EngineLoop.Reset();
 		DeleteData();
 	}

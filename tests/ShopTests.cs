@@ -17,6 +17,8 @@ public class ShopTests : GameTest
 	public ShopTests()
 	{
 		GameSparksServer.Instance = new GameSparksServer();
+		// The prices the store lists for the shop's products.
+		Environment.SetEnvironmentVariable(UnityEngine.Purchasing.Product.PricesVariable, "hardcoins.pack0=0,99 €;vip.subscription=4,99 €");
 		SocialTests.CityAfterTheFirstTutorial();
 	}
 
@@ -108,8 +110,7 @@ public class ShopTests : GameTest
 		GladiatorShopWindows shop = GladiatorShopWindows.Instance;
 		BravoShopItemButton[] rows = shop.shopContent.GetComponentsInChildren<BravoShopItemButton>();
 		BravoShopItemButton pack = rows.Single(_row => _row.shopItem.inGameItemName == "hardCoinPack0"), vip = rows.Single(_row => _row.shopItem.isSubcription);
-		// Billing lists the products with the price its store gives (none here: the store stand-in has no price).
-		string price = ShopManager.Instance.GetShopInfoProductById("hardcoins.pack0").metadata.localizedPriceString, vipPrice = ShopManager.Instance.GetShopInfoProductById("vip.subscription").metadata.localizedPriceString;
+		string price = "0,99 €", vipPrice = "4,99 €";
 		Assert.Equal(new[] { "Pouch of coins", price, "+ 500" }, new[] { pack.nameText.text, pack.priceText.text, pack.rewardText.text });
 		Assert.Equal(new[] { "VIP subscription", vipPrice + " / Month" }, new[] { vip.nameText.text, vip.priceText.text });
 		Tap(shop.closeButton);

@@ -1,7 +1,9 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a store that answers unpaid. Initialize lists the products the builder
 // added; every purchase fails with PurchasingUnavailable. Only a test may let one purchase through, by calling
 // UnityPurchasing.TestApproveNextPurchase(receipt) itself; the purchase then reaches ProcessPurchase carrying that receipt,
-// where the game's own receipt check still applies (and rejects it: see CrossPlatformValidator).
+// where the game's own receipt check still applies (and rejects it: see CrossPlatformValidator). The prices the store
+// lists are the setting UNITY_STORE_PRICES ("productId=price;..."), as a store console sets them; a product it does not
+// name has an empty price.
 using System;
 using System.Collections.Generic;
 
@@ -82,7 +84,7 @@ namespace UnityEngine.Purchasing
 		}
 	}
 
-	/// <summary>Store data of a product. No store is reached, so there is no price to show: the price string is empty.</summary>
+	/// <summary>Store data of a product: its price as the store lists it.</summary>
 	public class ProductMetadata
 	{
 		public string localizedPriceString { get; private set; }
@@ -104,8 +106,24 @@ namespace UnityEngine.Purchasing
 		internal Product(ProductDefinition definition)
 		{
 			this.definition = definition;
-			metadata = new ProductMetadata(string.Empty);
+			metadata = new ProductMetadata(ListedPrice(definition.id));
 			availableToPurchase = true;
+		}
+
+		/// <summary>The setting that lists the store's prices.</summary>
+		public const string PricesVariable = "UNITY_STORE_PRICES";
+
+		static string ListedPrice(string _id)
+		{
+			foreach (string entry in (Environment.GetEnvironmentVariable(PricesVariable) ?? string.Empty).Split(';'))
+			{
+				int equals = entry.IndexOf('=');
+				if (equals > 0 && entry.Substring(0, equals) == _id)
+				{
+					return entry.Substring(equals + 1);
+				}
+			}
+			return string.Empty;
 		}
 	}
 
