@@ -130,7 +130,7 @@ public class LifeModule : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Lowers life unless invulnerable.
+	/// Lowers life by the damage's size, whichever its sign, unless invulnerable.
 	/// </summary>
 	public void DoDamage(float _damage)
 	{
@@ -139,7 +139,7 @@ public class LifeModule : MonoBehaviour
 			return;
 		}
 
-		ChangeLife(currentLife - _damage);
+		ChangeLife(currentLife - Mathf.Abs(_damage));
 	}
 
 	/// <summary>

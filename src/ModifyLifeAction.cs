@@ -45,7 +45,7 @@ public class ModifyLifeAction : ActionController {
             Target.MyLifeModule.AddLife(amount);
         } else {
             GFFLabelManager.Instance.SetNextImageForLabel(Target.transform, skill.spriteIcon, GFFLabelManager.NextLabelImageType.DAMAGE);
-            // The amount passed here is zero or negative.
+            // The amount passed here is zero or negative; DoDamage takes away its size.
             Target.MyLifeModule.DoDamage(amount);
         }
 

@@ -230,9 +230,10 @@ public class TurnsManager : MonoBehaviour
         if (turnTargets.Contains(_who))
         {
             // The targets after it move down a slot, so StepIndex follows when the removed target sat before the
-            // current slot or is the one whose step is ending (the step end moves StepIndex on): no one is skipped.
+            // current slot; a step target removed on its step keeps its slot, as its step end does not pass it (StepEnds):
+            // no one is skipped.
             int index = turnTargets.IndexOf(_who);
-            if (index < StepIndex || (index == StepIndex && _who == StepTarget && !Interrupted))
+            if (index < StepIndex)
             {
                 StepIndex--;
             }
@@ -342,7 +343,11 @@ public class TurnsManager : MonoBehaviour
                 OnTurnStepEnds(StepTarget);
             }
 
-            StepIndex++;
+            // A target that left the order on its step is not passed: the next one has moved into its slot.
+            if (turnTargets.Contains(_who))
+            {
+                StepIndex++;
+            }
             // Passing the last slot closes the round: TurnCounter goes up and OnTurnEnd fires
             // before the next step starts.
             if (StepIndex >= turnTargets.Count)

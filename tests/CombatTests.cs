@@ -279,4 +279,49 @@ public class CombatTests : GameTest
 		EngineLoop.RunUntil(() => turns.StepTarget != a, 30);
 		Assert.Same(c, turns.StepTarget);
 	}
+
+	/// <summary>
+	/// The first fighter in the turn order dies on its own step and another's skill takes the step over before that
+	/// step has ended: the turn order reads no slot outside its list, and once the skill's step ends the fighter that
+	/// moved into the dead one's slot steps, then the next.
+	/// </summary>
+	[Fact]
+	public void TheFirstFighterDyingOnItsStepWhileInterruptedLeavesItsSlotToTheNext()
+	{
+		AbstractFighter a = Fighter("A", true, new HexCoord(0, 0), Stat(StatType.ATTACK, 120));
+		AbstractFighter b = Fighter("B", true, new HexCoord(0, 1));
+		AbstractFighter c = Fighter("C", false, new HexCoord(2, 0), Stat(StatType.MOVEMENT_POINTS, 2));
+		turns.Initialize(combat.fighters);
+		Assert.Equal(new ITurnTarget[] { a, b, c }, turns.GetListOfTurnTargets());
+
+		turns.StartNextStep();
+		a.ApplyDamage(c, AttackTypes.NORMAL, 1000);
+		turns.InterruptCurrentStep(c, "Skill execution");
+		EngineLoop.RunUntil(() => false, 10);
+		turns.EndStep(c);
+		EngineLoop.RunUntil(() => turns.StepTarget != c, 30);
+		Assert.Same(b, turns.StepTarget);
+		turns.EndStep(b);
+		EngineLoop.RunUntil(() => turns.StepTarget != b, 30);
+		Assert.Same(c, turns.StepTarget);
+	}
+
+	/// <summary>
+	/// A damaging skill as shipped (the Javelin, a life change of -0.15), cast on a wounded enemy as the HUD's skill
+	/// drag and the skills AI cast it, takes 15 % of the enemy's maximum life away (it healed it).
+	/// </summary>
+	[Fact]
+	public void AJavelinCastOnAnEnemyTakesItsShareOfTheEnemysLife()
+	{
+		AbstractFighter thrower = Fighter("Thrower", true, new HexCoord(0, 0));
+		AbstractFighter target = Fighter("Target", false, new HexCoord(2, 0));
+		turns.Initialize(combat.fighters);
+		turns.StartNextStep();
+		target.ApplyDamage(thrower, AttackTypes.NORMAL, 100);
+
+		ActiveSkillSO javelin = (ActiveSkillSO)FighterManager.Instance.LoadSkill("Javelin");
+		Assert.True(combat.SkillsManager.ApplyActiveSkill(javelin, thrower, target, target.transform.position));
+		EngineLoop.RunUntil(() => target.MyLifeModule.GetCurrentLife() != 400f, 60);
+		Assert.Equal(325f, target.MyLifeModule.GetCurrentLife());
+	}
 }
