@@ -426,4 +426,47 @@ public class BattleTests : GameTest
 		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.combatState, 300);
 		return hud;
 	}
+
+	/// <summary>
+	/// A won normal challenge gives its wood token, which starts the merchant's tutorial back in the city: its dialog
+	/// read, the merchant, its special button, its wood chest and the buy button tapped as the arrows say; the chest is
+	/// paid in wood tokens and its gold is given.
+	/// </summary>
+	[Fact]
+	public void AWonChallengeGivesItsTokenWhichTheMerchantsTutorialSpendsOnItsChest()
+	{
+		NewCombatHud combat = WinANormalChallenge();
+		Tap(combat.endGameWindow.skipBtn);
+		ChestController[] chests = null;
+		EngineLoop.RunUntil(() => combat.multiChestsRewardsWindow.IsOpened && (chests = Object.FindObjectsOfType<ChestController>()).Length == 3 && chests.All(_chest => _chest.ReadyToBeOpened), 600);
+		OpenChest(chests[0]);
+		EngineLoop.RunUntil(() => combat.multiChestsRewardsWindow.nextButton.gameObject.activeInHierarchy, 300);
+		Tap(combat.multiChestsRewardsWindow.nextButton);
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		Assert.Equal(1, wallet.GetResource(ResourceTypes.TOKEN_CHALLENGE_WOOD));
+		int frames;
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		// Back in the city the gladiators' wounds start the infirmary's tutorial; the merchant's waits behind it.
+		PlayTheInfirmaryTutorial();
+		Assert.IsType<MerchantTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		OpenSpecialWindow(Object.FindObjectOfType<Merchant>());
+		CityHud hud = CityHud.Instance;
+		EngineLoop.Step();
+		// The tutorial gives what the wood chest costs beyond the token won.
+		MerchantChestButton chest = hud.merchantWindow.chestColumns[0].chestButtons[0];
+		Assert.Equal(chest.price.quantityLabel.text, wallet.GetResource(ResourceTypes.TOKEN_CHALLENGE_WOOD).ToString());
+		Tap(chest.chestButton);
+		Tap(hud.merchantPreviewWindow.buyButton.buyButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<MerchantTutorial>());
+		Assert.Equal(0, wallet.GetResource(ResourceTypes.TOKEN_CHALLENGE_WOOD));
+		int drawnGold = EventTests.Quantity(GameFSM.gameData.pendingRewards.Single().LoadRegistry(), ResourceTypes.GOLD);
+		Assert.True(drawnGold > 0);
+
+		// The heal tutorial, queued behind, blocks the chest's window until it is played; then the chest gives its gold.
+		PlayTheHealTutorial();
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		EventTests.ClaimChest(hud.merchantRewardsWindow);
+		Assert.Equal(gold + drawnGold, wallet.GetResource(ResourceTypes.GOLD));
+	}
 }
