@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Shows an error message to the player in the error window of the HUD on screen (the city's,
-/// else the combat's). With no HUD on screen the message goes to the error log instead.
+/// the map's, else the combat's). With no HUD on screen the message goes to the error log instead.
 /// </summary>
 public class ErrorMessageManager : Singleton<ErrorMessageManager>
 {
@@ -19,9 +19,15 @@ public class ErrorMessageManager : Singleton<ErrorMessageManager>
 			return;
 		}
 
-		if (CityHud.Instance != null && CityHud.Instance.errorInfoWindow != null)
+		if (CityHud.Instance != null && CityHud.Instance.gameObject.activeInHierarchy && CityHud.Instance.errorInfoWindow != null)
 		{
 			CityHud.Instance.errorInfoWindow.Open(string.Empty, _message, null);
+			return;
+		}
+
+		if (MapHud.Instance != null && MapHud.Instance.gameObject.activeInHierarchy && MapHud.Instance.errorInfoWindow != null)
+		{
+			MapHud.Instance.errorInfoWindow.Open(string.Empty, _message, null);
 			return;
 		}
 

@@ -31,6 +31,7 @@ public class MapHud : ResourceHud
 	public StageInfoWindow stageInfoWindow;
 	public GFFBuyHardWindow		buyHardWindow;
 	public WorldMapRewardsWindow worldMapRewardsWindow;
+	public ErrorInfoWindow errorInfoWindow;
 	
 	[Separator]
 	public GameObject		notificationsList;
@@ -85,6 +86,7 @@ public class MapHud : ResourceHud
 		stageInfoWindow = CreateChild(stageInfoWindow, CanvasLayer.WINDOWS, true);
 		buyHardWindow = CreateChild(buyHardWindow, CanvasLayer.WINDOWS, true).GetComponent<GFFBuyHardWindow>();
 		worldMapRewardsWindow = CreateChild(worldMapRewardsWindow, CanvasLayer.WINDOWS, true);
+		errorInfoWindow = CreateChild(errorInfoWindow, CanvasLayer.WINDOWS, true);
 		uiClanChat = CreateChild(uiClanChat, CanvasLayer.CHAT, true);
 		hardCoinsSavingsWindow = CreateChild(hardCoinsSavingsWindow, CanvasLayer.WINDOWS, true);
 

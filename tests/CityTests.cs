@@ -270,9 +270,9 @@ public class CityTests : GameTest
 
 	/// <summary>
 	/// The caravan's levels open the map's paths: without a caravan the first path stands alone with the caravan's
-	/// button on it; built, the caravan opens the second path, whose missions show, and its button moves there; at
-	/// its last level the third path opens and the button is gone; the second path's first mission, next after the
-	/// first path won, is entered from its button.
+	/// button on it, whose tap shows on the map the caravan's level the next path asks; built, the caravan opens the
+	/// second path, whose missions show, and its button moves there; at its last level the third path opens and the
+	/// button is gone; the second path's first mission, next after the first path won, is entered from its button.
 	/// </summary>
 	[Fact]
 	public void EachCaravanLevelUnlocksTheMapsNextPathWhoseMissionsAreEntered()
@@ -285,6 +285,11 @@ public class CityTests : GameTest
 		Assert.False(map.paths[1].isUnlocked);
 		Assert.Same(map.paths[0].caravanTransform, map.Caravan3DButton.transform.parent);
 		Assert.True(map.Caravan3DButton.gameObject.activeInHierarchy);
+		// Tapped, the button tells on the map what the next path asks.
+		Tap(map.Caravan3DButton.GetComponent<RebornButton>());
+		Assert.True(MapHud.Instance.errorInfoWindow.IsOpened);
+		Assert.Equal("Upgrade the caravan to level 1.", MapHud.Instance.errorInfoWindow.msgLabel.text);
+		Tap(MapHud.Instance.errorInfoWindow.closeButton);
 
 		// Built, the caravan travels to the second path; a player who has won the first one.
 		Tap(MapHud.Instance.cityBtn);
