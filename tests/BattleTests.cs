@@ -8,7 +8,8 @@ using Zalrinix.Hexagons;
 /// <summary>
 /// The world map and its battles, from the booted city: a campaign mission chosen in its window and fought to the end,
 /// a challenge generated on the map, the chests of a battle and of the map, the multi-chest window whose video button
-/// no ready ad lets work, a finished battle's replay, and the battle without AR. The team is two gladiators hired
+/// no ready ad lets work, a finished battle's replay, the battle without AR,
+/// and a fighter knocked to the ground that stands up when its side's next step starts. The team is two gladiators hired
 /// through the fighter manager's statue; the battle is placed by tapping cells and then runs by itself, seeded, until
 /// one side is dead.
 /// </summary>
@@ -425,5 +426,52 @@ public class BattleTests : GameTest
 		hud.placeFightersState.toCombatButton.Button.onClick.Invoke();
 		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.combatState, 300);
 		return hud;
+	}
+
+	/// <summary>
+	/// In the first campaign battle an enemy is knocked to the ground (the game's grounded state, as a knock-down skill
+	/// enters it) while the player's side has its step: it lies there until its own side's next step starts, then its
+	/// stand-up state reports its custom time and it is back on its feet, and the battle goes on to its result.
+	/// </summary>
+	[Fact]
+	public void AGroundedFighterStandsUpWhenItsSidesNextStepStartsAndTheBattleGoesOn()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		CityHud.Instance.mapButton.gameObject.SetActive(true);
+		Tap(CityHud.Instance.mapButton);
+		Tap(PlayTheMapsFirstMissionTutorial().costButton.buyButton);
+		PlayTheFirstBattlesTutorial();
+
+		AbstractFighter enemy = CombatManager.Instance.GetFighters(false)[0];
+		bool playersStep = false, downAtItsStep = false;
+		int enemyStepStarts = 0, enemyStepsWhenStoodUp = -1;
+		TurnsManager.OnTurnStepStarts += _target =>
+		{
+			playersStep = _target.IsPlayer;
+			if (!_target.IsPlayer && ++enemyStepStarts == 1)
+			{
+				downAtItsStep = enemy.Fsm.GetCurrentState() == enemy.groundedState && enemy.MyAnimator.GetCurrentAnimatorStateInfo(0).IsName("IdleGround");
+			}
+		};
+		BehaviourStateNotification.onCustomTime += (_state, _animator) =>
+		{
+			if (_state == "StandUp" && _animator == enemy.MyAnimator)
+			{
+				enemyStepsWhenStoodUp = enemyStepStarts;
+			}
+		};
+		EngineLoop.RunUntil(() => playersStep && enemy.Fsm.GetCurrentState() == enemy.idleState, BattleFrames);
+		enemyStepStarts = 0;
+		enemy.ChangeStatusToGround();
+		FSM.FSMState leftFor = null;
+		enemy.Fsm.OnStateChange += (_old, _new) => leftFor = leftFor ?? (_old == enemy.groundedState ? _new : null);
+
+		EngineLoop.RunUntil(() => enemy.Fsm.GetCurrentState() != enemy.groundedState, BattleFrames);
+		Assert.True(downAtItsStep);
+		Assert.Equal(1, enemyStepsWhenStoodUp);
+		Assert.Same(enemy.idleState, leftFor);
+		RunToResults();
 	}
 }
