@@ -17,6 +17,8 @@ public class ShopTests : GameTest
 	public ShopTests()
 	{
 		GameSparksServer.Instance = new GameSparksServer();
+		// The prices the store lists for the shop's products.
+		Environment.SetEnvironmentVariable(UnityEngine.Purchasing.Product.PricesVariable, "hardcoins.pack0=0,99 €;vip.subscription=4,99 €");
 		SocialTests.CityAfterTheFirstTutorial();
 	}
 
@@ -99,5 +101,26 @@ public class ShopTests : GameTest
 		Assert.False(ShopManager.Instance.PendingTransactions);
 		Assert.True(subscription.gameObject.activeSelf);
 		Assert.Equal(RebornLocalization.Get("PURCHASE_FAILED") + " (Purchasing Unavailable)", ShopManager.Instance.purchaseInfoPanel.messageLabel.text);
+	}
+
+	[Fact]
+	public void TheShopsRowsShowTheirProductsNamePriceAndRewardInEachLanguage()
+	{
+		Tap(CityHud.Instance.addHardCoinsButton);
+		GladiatorShopWindows shop = GladiatorShopWindows.Instance;
+		BravoShopItemButton[] rows = shop.shopContent.GetComponentsInChildren<BravoShopItemButton>();
+		BravoShopItemButton pack = rows.Single(_row => _row.shopItem.inGameItemName == "hardCoinPack0"), vip = rows.Single(_row => _row.shopItem.isSubcription);
+		string price = "0,99 €", vipPrice = "4,99 €";
+		Assert.Equal(new[] { "Pouch of coins", price, "+ 500" }, new[] { pack.nameText.text, pack.priceText.text, pack.rewardText.text });
+		Assert.Equal(new[] { "VIP subscription", vipPrice + " / Month" }, new[] { vip.nameText.text, vip.priceText.text });
+		Tap(shop.closeButton);
+
+		GFFOptionWindow options = CityHud.Instance.optionWindow;
+		options.Open();
+		Tap(options.languageButton);
+		Tap(options.closeButton);
+		Tap(CityHud.Instance.addHardCoinsButton);
+		Assert.Equal(new[] { "Bourse de pièces", price, "+ 500" }, new[] { pack.nameText.text, pack.priceText.text, pack.rewardText.text });
+		Assert.Equal(new[] { "Abonnement VIP", vipPrice + " / Mois" }, new[] { vip.nameText.text, vip.priceText.text });
 	}
 }
