@@ -496,8 +496,8 @@ public abstract class GameTest : IDisposable
 	/// on the data folder as it stands and plays it (segment A, without orders) by taps: a tap after each of the first
 	/// two cuts' dialogs, when the touch-to-continue prompt shows; the heal lesson (its skill's button, then the
 	/// player's gladiator) and the stun-jump lesson (the same), the logo, whose end a tap leaves for the city, where the
-	/// first tutorial starts.</summary>
-	protected static void PlayTheOpeningFight()
+	/// first tutorial starts (or, not _toTheCity, as the fight leaves for it).</summary>
+	protected static void PlayTheOpeningFight(bool _toTheCity = true)
 	{
 		int frames;
 		Program.Run(1, out frames);
@@ -515,6 +515,12 @@ public abstract class GameTest : IDisposable
 		TapTheSkillOnTheGladiator(Tutorial.Instance.FindStage<StunJumpTutorial>().skillToActive);
 		EngineLoop.RunUntil(() => intro.introEndsLogo.HasEnded, 900);
 		Input.Tap(Vector3.zero);
+		if (!_toTheCity)
+		{
+			EngineLoop.RunUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.loadingState, 300);
+			Assert.Same(GameFSM.Instance.loadingState, GameFSM.Instance.fsm.GetCurrentState());
+			return;
+		}
 		Assert.True(Program.RunUntilInCity(900, out frames));
 	}
 
@@ -533,17 +539,16 @@ public abstract class GameTest : IDisposable
 	static string openingFightsData;
 
 	/// <summary>The test begins from the data a new game leaves after its opening fight: a test that starts a new game
-	/// (Program.Run) goes on from the save that fight leaves, to the city and its first tutorial. The first test of the
+	/// (Program.Run) goes on from the save that fight leaves (taken as it leaves for the city, before the city's first
+	/// tutorial builds anything), to the city and its first tutorial. The first test of the
 	/// run plays that fight on an empty folder to make it.</summary>
 	static void BeginAfterTheOpeningFight()
 	{
 		if (openingFightsData == null)
 		{
-			PlayTheOpeningFight();
-			// The game closed in the city: its saves written as they stand, and PlayerPrefs, as the engine writes them
-			// as the game quits.
-			EngineLoop.RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
-			SaveGameManager.Instance.ForceLocalSave();
+			PlayTheOpeningFight(false);
+			// The game closed as the fight leaves for the city: the saves its end made, and PlayerPrefs, as the engine
+			// writes them as the game quits.
 			EngineLoop.RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
 			PlayerPrefs.Save();
 			EngineLoop.Reset();

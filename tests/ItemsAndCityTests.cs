@@ -83,10 +83,7 @@ public class ItemsAndCityTests : GameTest
 		AchievementMission mission = AchievementsManager.Instance.missions.Single(m => m.achievementUniqueId == "GOLD_ACHIEVEMENT");
 		AchievementsDataModel saved = AchievementsManager.Instance.SavedData;
 
-		// The opening fight keeps the achievements off to its end, so the new game's starting gold counted nothing; a
-		// gain of 300 reaches the first step: its reward waits, and the mission counts nothing more.
-		Assert.Equal(0f, mission.GetAccumulatedQuantity());
-		resources.TryAdd(ResourceTypes.GOLD, 300);
+		// The new game's starting gold has reached the first step: its reward waits, and the mission counts nothing more.
 		Assert.Equal(300f, mission.GetAccumulatedQuantity());
 		Assert.Equal(0, saved.pendingRewards["GOLD_ACHIEVEMENT"]);
 		resources.TryAdd(ResourceTypes.GOLD, 100);
