@@ -4,7 +4,8 @@
 // a key pressed by a caller (PressKey) goes down in the next frame and up in the one after the same way. A tap a test
 // makes on a control ends with the finger lifted: EndTap makes GetMouseButtonUp(0) hold during the next frame, as the
 // engine reports it in the frame a tap ends. No touches unless a test swipes the screen (Swipe): one finger touches
-// down, moves and lifts over the frames that follow. The location service is the device's GPS: it reports the position
+// down, moves and lifts over the frames that follow. A test's mouse drag (Drag) holds the left button down from one
+// screen point and moves it to another over the frames that follow, releasing it in the frame after. The location service is the device's GPS: it reports the position
 // the setting UNITY_DEVICE_LOCATION names ("latitude,longitude" in degrees, e.g. "40.4168,-3.7038"), running from Start
 // to Stop; with the setting unset (or not a position) the player has not allowed it and it stays stopped.
 using System;
@@ -43,9 +44,10 @@ namespace UnityEngine
 			s_KeyFrame = -1;
 			s_ButtonUpFrame = -1;
 			s_SwipeFrame = -1;
+			s_DragFrame = -1;
 		}
 
-		public static Vector3 mousePosition { get { return s_TapFrame >= 0 ? s_TapPosition : Vector3.zero; } }
+		public static Vector3 mousePosition { get { int step; return Dragged(out step) ? Vector3.Lerp(s_DragFrom, s_DragTo, (float)step / s_DragSteps) : s_TapFrame >= 0 ? s_TapPosition : Vector3.zero; } }
 		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
 		public static int touchCount { get { return touches.Length; } }
 		public static Touch[] touches
@@ -61,9 +63,9 @@ namespace UnityEngine
 		public static LocationService location { get { return s_Location; } }
 
 		public static Touch GetTouch(int index) { return index < touchCount ? touches[index] : default(Touch); }
-		public static bool GetMouseButton(int button) { return button == 0 && Time.frameCount == s_TapFrame; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_TapFrame; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && (Time.frameCount == s_TapFrame + 1 || Time.frameCount == s_ButtonUpFrame); }
+		public static bool GetMouseButton(int button) { int step; return button == 0 && (Time.frameCount == s_TapFrame || Dragged(out step) && step <= s_DragSteps); }
+		public static bool GetMouseButtonDown(int button) { int step; return button == 0 && (Time.frameCount == s_TapFrame || Dragged(out step) && step == 0); }
+		public static bool GetMouseButtonUp(int button) { int step; return button == 0 && (Time.frameCount == s_TapFrame + 1 || Time.frameCount == s_ButtonUpFrame || Dragged(out step) && step > s_DragSteps); }
 		public static bool GetKey(KeyCode key) { return key == s_Key && Time.frameCount == s_KeyFrame; }
 		public static bool GetKeyDown(KeyCode key) { return key == s_Key && Time.frameCount == s_KeyFrame; }
 		public static bool GetKeyDown(string name) { return false; }
@@ -72,6 +74,27 @@ namespace UnityEngine
 
 		/// <summary>Stand-in only: the finger that tapped lifts; the next frame sees the mouse button released.</summary>
 		public static void EndTap() { s_ButtonUpFrame = Time.frameCount + 1; }
+
+		static Vector3 s_DragFrom, s_DragTo;
+		static int s_DragFrame = -1, s_DragSteps;
+
+		/// <summary>Stand-in only: a test's mouse drag: the left button goes down at one screen point in the next frame,
+		/// moves to the other in equal steps over the given frames held down, and is released there in the frame after.</summary>
+		public static void Drag(Vector3 from, Vector3 to, int frames)
+		{
+			s_DragFrom = from;
+			s_DragTo = to;
+			s_DragSteps = Mathf.Max(1, frames);
+			s_DragFrame = Time.frameCount + 1;
+		}
+
+		/// <summary>Whether the drag's button is down or just released in this frame, and its step (0 the press, past
+		/// the steps the release).</summary>
+		static bool Dragged(out int step)
+		{
+			step = Time.frameCount - s_DragFrame;
+			return s_DragFrame >= 0 && step >= 0 && step <= s_DragSteps + 1;
+		}
 
 		static Vector2 s_SwipeFrom, s_SwipeTo;
 		static int s_SwipeFrame = -1, s_SwipeSteps;
