@@ -87,7 +87,16 @@ public abstract class OnlinePlayersTest : GameTest
 		int frames;
 		if (newDevice)
 		{
-			PlayTheOpeningFight();
+			// The test's campaign (PvpTests') puts the player in the group that gives orders, whose game opens with the
+			// fight with orders.
+			if (campaigns != null)
+			{
+				PlayTheOpeningFightWithOrders();
+			}
+			else
+			{
+				PlayTheOpeningFight();
+			}
 		}
 		else
 		{

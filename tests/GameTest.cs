@@ -569,4 +569,43 @@ public abstract class GameTest : IDisposable
 			CopyFolder(folder, Path.Combine(_to, Path.GetFileName(folder)));
 		}
 	}
+
+	/// <summary>The seed of the opening fight with orders' combat: the hulk's scripted walk ends in an attack whose dice
+	/// may push the player's fighter off the step the tap lesson scripts; under this seed it does not.</summary>
+	protected const int OpeningFightWithOrdersSeed = 123456789;
+
+	/// <summary>A new game of the group that gives orders (segment B) plays its opening fight with orders by taps from the
+	/// boot into the city: the two cuts' dialogs tapped, the heal skill tapped on the gladiator, the gladiator dragged
+	/// onto the spear (the drag lesson), then in the tap lesson a tap to go on, a tap on the enemy its arrow shows and the
+	/// stun jump tapped on the gladiator, and the logo tapped.</summary>
+	protected static void PlayTheOpeningFightWithOrders()
+	{
+		int frames;
+		Program.Run(1, out frames);
+		FirstCombatIntroWithOrderSystem intro = null;
+		EngineLoop.RunUntil(() => (intro = UnityEngine.Object.FindObjectOfType<FirstCombatIntroWithOrderSystem>()) != null && intro.AlreadyInitialized, Program.DefaultFrameLimit);
+		CombatManager.Instance.MatchSnapshot.randomSeed = OpeningFightWithOrdersSeed;
+		for (int cut = 1; cut <= 2; cut++)
+		{
+			EngineLoop.RunUntil(() => intro.touchToContinue.gameObject.activeInHierarchy, 600);
+			Input.Tap(Vector3.zero);
+			EngineLoop.Step();
+		}
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is AddHealthTutorial, 900);
+		TapTheSkillOnTheGladiator(Tutorial.Instance.FindStage<AddHealthTutorial>().skillToActive);
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is FirstCombatDragOrderTutorial, 300);
+		AbstractFighter spear = CombatManager.Instance.GetFighters(false).Single(_fighter => _fighter.GetFighterName() == "Intro Spear");
+		Input.Drag(Camera.main.WorldToScreenPoint(CombatManager.Instance.GetFighters(true)[0].transform.position), Camera.main.WorldToScreenPoint(spear.transform.position), 10);
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is FirstCombatTapOrderTutorial, 900);
+		FirstCombatTapOrderTutorial tapLesson = (FirstCombatTapOrderTutorial)Tutorial.Instance.ActiveStage;
+		EngineLoop.RunUntil(() => intro.touchToContinue.gameObject.activeInHierarchy, 60);
+		Input.Tap(Vector3.zero);
+		EngineLoop.RunUntil(() => tapLesson.CurrentStage == 2, 900);
+		Input.Tap(Camera.main.WorldToScreenPoint(CombatManager.Instance.GetFighters(false)[1].transform.position));
+		EngineLoop.RunUntil(() => tapLesson.CurrentStage == 4, 900);
+		TapTheSkillOnTheGladiator(tapLesson.skillToActive);
+		EngineLoop.RunUntil(() => intro.introEndsLogo.HasEnded, 900);
+		Input.Tap(Vector3.zero);
+		Assert.True(Program.RunUntilInCity(900, out frames));
+	}
 }

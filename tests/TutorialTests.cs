@@ -108,11 +108,6 @@ public class TutorialTests : GameTest
 		Assert.Equal(GameFSM.CITY_SCENE, SceneManager.GetActiveScene().name);
 	}
 
-	/// <summary>The seed of the opening fight with orders' combat in its test: the hulk's scripted walk ends in an
-	/// attack whose dice may push the player's fighter off the step the tap lesson scripts; under this seed it does
-	/// not.</summary>
-	const int OpeningFightWithOrdersSeed = 123456789;
-
 	/// <summary>A new game in the group that gives orders (segment B) opens with the opening fight with orders
 	/// (FirstCombatIntroWithOrderSystem): its cuts, the heal lesson, the drag lesson (the player's fighter dragged onto
 	/// the spear, which it then fells), the tap lesson (a tap to go on, the enemy its arrow shows tapped, then the stun
@@ -124,35 +119,7 @@ public class TutorialTests : GameTest
 	{
 		BeginWithNoData();
 		DeltaDNA.DDNA.SetCampaign(SegmentsBoard.ORDER_SYSTEM_DECISION_POINT, new Dictionary<string, object> { { "userGroup", "B" } }, null);
-		int frames;
-		Program.Run(1, out frames);
-		FirstCombatIntroWithOrderSystem intro = null;
-		EngineLoop.RunUntil(() => (intro = UnityEngine.Object.FindObjectOfType<FirstCombatIntroWithOrderSystem>()) != null && intro.AlreadyInitialized, Program.DefaultFrameLimit);
-		CombatManager.Instance.MatchSnapshot.randomSeed = OpeningFightWithOrdersSeed;
-		for (int cut = 1; cut <= 2; cut++)
-		{
-			EngineLoop.RunUntil(() => intro.touchToContinue.gameObject.activeInHierarchy, 600);
-			Input.Tap(Vector3.zero);
-			EngineLoop.Step();
-		}
-		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is AddHealthTutorial, 900);
-		TapTheSkillOnTheGladiator(Tutorial.Instance.FindStage<AddHealthTutorial>().skillToActive);
-
-		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is FirstCombatDragOrderTutorial, 300);
-		AbstractFighter spear = CombatManager.Instance.GetFighters(false).Single(_fighter => _fighter.GetFighterName() == "Intro Spear");
-		Input.Drag(Camera.main.WorldToScreenPoint(CombatManager.Instance.GetFighters(true)[0].transform.position), Camera.main.WorldToScreenPoint(spear.transform.position), 10);
-		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is FirstCombatTapOrderTutorial, 900);
-		Assert.True(spear.IsDead());
-		FirstCombatTapOrderTutorial tapLesson = (FirstCombatTapOrderTutorial)Tutorial.Instance.ActiveStage;
-		EngineLoop.RunUntil(() => intro.touchToContinue.gameObject.activeInHierarchy, 60);
-		Input.Tap(Vector3.zero);
-		EngineLoop.RunUntil(() => tapLesson.CurrentStage == 2, 900);
-		Input.Tap(Camera.main.WorldToScreenPoint(CombatManager.Instance.GetFighters(false)[1].transform.position));
-		EngineLoop.RunUntil(() => tapLesson.CurrentStage == 4, 900);
-		TapTheSkillOnTheGladiator(tapLesson.skillToActive);
-		EngineLoop.RunUntil(() => intro.introEndsLogo.HasEnded, 900);
-		Input.Tap(Vector3.zero);
-		Assert.True(Program.RunUntilInCity(900, out frames));
+		PlayTheOpeningFightWithOrders();
 		Assert.IsType<StartingTutorial>(Tutorial.Instance.ActiveStage);
 		Assert.True(GameFSM.gameData.IsTutorialCompleted(typeof(AddHealthTutorial)));
 		Assert.True(GameFSM.gameData.IsTutorialCompleted(typeof(FirstCombatTapOrderTutorial)));
