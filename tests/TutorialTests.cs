@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -105,5 +106,26 @@ public class TutorialTests : GameTest
 		Assert.True(GameFSM.gameData.IsTutorialCompleted(typeof(AddHealthTutorial)));
 		Assert.True(GameFSM.gameData.IsTutorialCompleted(typeof(StunJumpTutorial)));
 		Assert.Equal(GameFSM.CITY_SCENE, SceneManager.GetActiveScene().name);
+	}
+
+	/// <summary>A new game in the group that gives orders (segment B) opens with the opening fight with orders
+	/// (FirstCombatIntroWithOrderSystem): its cuts, the heal lesson, the drag lesson (the player's fighter dragged onto
+	/// the spear, which it then fells), the tap lesson (a tap to go on, the enemy its arrow shows tapped, then the stun
+	/// jump on the gladiator, which fells the last enemy) and the logo, played by taps, lead to the city, where the first
+	/// tutorial starts; the heal and tap lessons are saved consumed, and the game opened again goes to the city and does
+	/// not play it again.</summary>
+	[Fact]
+	public void ANewGameThatGivesOrdersOpensWithTheFightWithOrdersThatLeadsToTheCityAndIsNotPlayedAgain()
+	{
+		BeginWithNoData();
+		DeltaDNA.DDNA.SetCampaign(SegmentsBoard.ORDER_SYSTEM_DECISION_POINT, new Dictionary<string, object> { { "userGroup", "B" } }, null);
+		PlayTheOpeningFightWithOrders();
+		Assert.IsType<StartingTutorial>(Tutorial.Instance.ActiveStage);
+		Assert.True(GameFSM.gameData.IsTutorialCompleted(typeof(AddHealthTutorial)));
+		Assert.True(GameFSM.gameData.IsTutorialCompleted(typeof(FirstCombatTapOrderTutorial)));
+
+		Reboot();
+		Assert.Equal(GameFSM.CITY_SCENE, SceneManager.GetActiveScene().name);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<FirstCombatIntroWithOrderSystem>());
 	}
 }
