@@ -10,8 +10,7 @@ public class SelectCombatGladiatorTutorial : TutorialConsumableStage
 
         // The HUD is looked up only for an unconsumed stage, and only such a stage starts, so
         // every UpdateStages call can rely on combatHud being set.
-        // The opening fight (a match with an intro) places its fighters itself: no placement for this stage.
-        if(!this.consumed && CombatManager.Instance.MatchIntro == null)
+        if(!this.consumed)
         {     
             this.combatHud = FindObjectOfType<NewCombatHud>();
             // The record and AR buttons stay hidden for the whole first fight; this stage never
