@@ -29,9 +29,22 @@ public static partial class Program
 			}
 			return exitCode;
 		}
-		bool inCity = Run(frameLimit, out frames);
+		HookSceneLoads();
+		CreateSplashScene();
+		bool inCity = RunUntilInCity(frameLimit, out frames, OpeningFightWaits);
+		if (!inCity && OpeningFightWaits())
+		{
+			Console.WriteLine("Reached the opening fight after " + frames + " frames; it waits for the player's taps.");
+			return 0;
+		}
 		Console.WriteLine(inCity ? "Reached the city after " + frames + " frames." : "Did not reach the city within " + frames + " frames.");
 		return inCity ? 0 : 1;
+	}
+
+	/// <summary>A new game's opening fight has begun its intro, which waits for the player's taps.</summary>
+	static bool OpeningFightWaits()
+	{
+		return CombatManager.Instance != null && CombatManager.Instance.MatchIntro != null && CombatManager.Instance.MatchIntro.AlreadyInitialized;
 	}
 
 	/// <summary>Opens the first scene and runs frames until the city is initialised and its loading screen gone; true
@@ -43,13 +56,14 @@ public static partial class Program
 		return RunUntilInCity(frameLimit, out frames);
 	}
 
-	/// <summary>Runs frames until the city is (again) initialised and its loading screen gone; true when it was.</summary>
-	public static bool RunUntilInCity(int frameLimit, out int frames)
+	/// <summary>Runs frames until the city is (again) initialised and its loading screen gone, or the given condition
+	/// holds; true when the city was.</summary>
+	public static bool RunUntilInCity(int frameLimit, out int frames, Func<bool> _orUntil = null)
 	{
 		bool inCity = false;
 		GameFSM.SceneInitializedHandler onScene = (UserInfo _user) => inCity |= SceneManager.GetActiveScene().name == GameFSM.CITY_SCENE;
 		GameFSM.SceneInitialized += onScene;
-		frames = EngineLoop.RunUntil(() => inCity && SceneLoader.CanLoad(), frameLimit);
+		frames = EngineLoop.RunUntil(() => (inCity && SceneLoader.CanLoad()) || (_orUntil != null && _orUntil()), frameLimit);
 		GameFSM.SceneInitialized -= onScene;
 		return inCity;
 	}
