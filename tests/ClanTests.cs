@@ -87,21 +87,24 @@ public abstract class OnlinePlayersTest : GameTest
 		int frames;
 		if (newDevice)
 		{
-			// The test's campaign (PvpTests') puts the player in the group that gives orders, whose game opens with the
-			// fight with orders.
+			// A new game opens with its opening fight (the test's campaign, PvpTests', puts the player in the group that
+			// gives orders, whose game opens with the fight with orders); the player closes the game as it leaves for the
+			// city and opens it again, as the other tests' games begin (BeginAfterTheOpeningFight).
 			if (campaigns != null)
 			{
-				PlayTheOpeningFightWithOrders();
+				PlayTheOpeningFightWithOrders(false);
 			}
 			else
 			{
-				PlayTheOpeningFight();
+				PlayTheOpeningFight(false);
+			}
+			QuitTheGame();
+			if (campaigns != null)
+			{
+				campaigns();
 			}
 		}
-		else
-		{
-			Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
-		}
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
 		RunUntil(() => GFFOnlineManager.Instance.IsReady() && !string.IsNullOrEmpty(GameFSM.userSaveGame.GetUserInfo().GetUserId(false)));
 		// A new game first plays the city's first tutorials and its first battle: a player past them.
 		if (!Tutorial.Instance.isTutorialDone<StartingTutorial>())

@@ -547,18 +547,23 @@ public abstract class GameTest : IDisposable
 		if (openingFightsData == null)
 		{
 			PlayTheOpeningFight(false);
-			// The game closed as the fight leaves for the city: the saves its end made, and PlayerPrefs, as the engine
-			// writes them as the game quits.
-			EngineLoop.RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
-			PlayerPrefs.Save();
-			EngineLoop.Reset();
-			NewProcess();
+			QuitTheGame();
 			CopyFolder(DataPath, DataPath + "-opening-fight");
 			openingFightsData = DataPath + "-opening-fight";
 			DeleteData();
 		}
 		CopyFolder(openingFightsData, DataPath);
 		GameSparksServer.Instance = new GameSparksServer();
+	}
+
+	/// <summary>The player closes the game: the saves under way end, and PlayerPrefs are written, as the engine writes
+	/// them as the game quits; then the process is gone.</summary>
+	protected static void QuitTheGame()
+	{
+		EngineLoop.RunUntil(() => !SaveGameManager.Instance.IsSaving, 300);
+		PlayerPrefs.Save();
+		EngineLoop.Reset();
+		NewProcess();
 	}
 
 	/// <summary>The test begins on an empty data folder (and server), as a new player's first opening of the game
@@ -589,8 +594,9 @@ public abstract class GameTest : IDisposable
 	/// <summary>A new game of the group that gives orders (segment B) plays its opening fight with orders by taps from the
 	/// boot into the city: the two cuts' dialogs tapped, the heal skill tapped on the gladiator, the gladiator dragged
 	/// onto the spear (the drag lesson), then in the tap lesson a tap to go on, a tap on the enemy its arrow shows and the
-	/// stun jump tapped on the gladiator, and the logo tapped.</summary>
-	protected static void PlayTheOpeningFightWithOrders()
+	/// stun jump tapped on the gladiator, and the logo tapped, which leads to the city (or, not _toTheCity, as the fight
+	/// leaves for it).</summary>
+	protected static void PlayTheOpeningFightWithOrders(bool _toTheCity = true)
 	{
 		int frames;
 		Program.Run(1, out frames);
@@ -618,6 +624,12 @@ public abstract class GameTest : IDisposable
 		TapTheSkillOnTheGladiator(tapLesson.skillToActive);
 		EngineLoop.RunUntil(() => intro.introEndsLogo.HasEnded, 900);
 		Input.Tap(Vector3.zero);
+		if (!_toTheCity)
+		{
+			EngineLoop.RunUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.loadingState, 300);
+			Assert.Same(GameFSM.Instance.loadingState, GameFSM.Instance.fsm.GetCurrentState());
+			return;
+		}
 		Assert.True(Program.RunUntilInCity(900, out frames));
 	}
 }
