@@ -499,21 +499,43 @@ public abstract class GameTest : IDisposable
 	/// first tutorial starts (or, not _toTheCity, as the fight leaves for it).</summary>
 	protected static void PlayTheOpeningFight(bool _toTheCity = true)
 	{
+		FirstCombatIntroNoOrders intro = OpenTheOpeningFight<FirstCombatIntroNoOrders>();
+		PlayTheCutsAndTheHealLesson(() => intro.touchToContinue);
+		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is StunJumpTutorial, 900);
+		TapTheSkillOnTheGladiator(Tutorial.Instance.FindStage<StunJumpTutorial>().skillToActive);
+		LeaveTheOpeningFight(intro.introEndsLogo, _toTheCity);
+	}
+
+	/// <summary>A new game opened on the data folder as it stands, until the opening fight's intro has begun; gives
+	/// it.</summary>
+	static T OpenTheOpeningFight<T>() where T : MatchIntro
+	{
 		int frames;
 		Program.Run(1, out frames);
-		FirstCombatIntroNoOrders intro = null;
-		EngineLoop.RunUntil(() => (intro = UnityEngine.Object.FindObjectOfType<FirstCombatIntroNoOrders>()) != null && intro.AlreadyInitialized, Program.DefaultFrameLimit);
+		T intro = null;
+		EngineLoop.RunUntil(() => (intro = UnityEngine.Object.FindObjectOfType<T>()) != null && intro.AlreadyInitialized, Program.DefaultFrameLimit);
+		return intro;
+	}
+
+	/// <summary>In the opening fight, a tap after each of the first two cuts' dialogs, when the touch-to-continue prompt
+	/// shows, then the heal lesson (its skill's button, then the player's gladiator).</summary>
+	static void PlayTheCutsAndTheHealLesson(Func<UnityEngine.UI.Text> _touchToContinue)
+	{
 		for (int cut = 1; cut <= 2; cut++)
 		{
-			EngineLoop.RunUntil(() => intro.touchToContinue.gameObject.activeInHierarchy, 600);
+			EngineLoop.RunUntil(() => _touchToContinue().gameObject.activeInHierarchy, 600);
 			Input.Tap(Vector3.zero);
 			EngineLoop.Step();
 		}
 		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is AddHealthTutorial, 900);
 		TapTheSkillOnTheGladiator(Tutorial.Instance.FindStage<AddHealthTutorial>().skillToActive);
-		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is StunJumpTutorial, 900);
-		TapTheSkillOnTheGladiator(Tutorial.Instance.FindStage<StunJumpTutorial>().skillToActive);
-		EngineLoop.RunUntil(() => intro.introEndsLogo.HasEnded, 900);
+	}
+
+	/// <summary>The opening fight's logo, whose end a tap leaves for the city, where the first tutorial starts (or, not
+	/// _toTheCity, as the fight leaves for it).</summary>
+	static void LeaveTheOpeningFight(IntroEndsLogo _logo, bool _toTheCity)
+	{
+		EngineLoop.RunUntil(() => _logo.HasEnded, 900);
 		Input.Tap(Vector3.zero);
 		if (!_toTheCity)
 		{
@@ -521,6 +543,7 @@ public abstract class GameTest : IDisposable
 			Assert.Same(GameFSM.Instance.loadingState, GameFSM.Instance.fsm.GetCurrentState());
 			return;
 		}
+		int frames;
 		Assert.True(Program.RunUntilInCity(900, out frames));
 	}
 
@@ -598,19 +621,9 @@ public abstract class GameTest : IDisposable
 	/// leaves for it).</summary>
 	protected static void PlayTheOpeningFightWithOrders(bool _toTheCity = true)
 	{
-		int frames;
-		Program.Run(1, out frames);
-		FirstCombatIntroWithOrderSystem intro = null;
-		EngineLoop.RunUntil(() => (intro = UnityEngine.Object.FindObjectOfType<FirstCombatIntroWithOrderSystem>()) != null && intro.AlreadyInitialized, Program.DefaultFrameLimit);
+		FirstCombatIntroWithOrderSystem intro = OpenTheOpeningFight<FirstCombatIntroWithOrderSystem>();
 		CombatManager.Instance.MatchSnapshot.randomSeed = OpeningFightWithOrdersSeed;
-		for (int cut = 1; cut <= 2; cut++)
-		{
-			EngineLoop.RunUntil(() => intro.touchToContinue.gameObject.activeInHierarchy, 600);
-			Input.Tap(Vector3.zero);
-			EngineLoop.Step();
-		}
-		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is AddHealthTutorial, 900);
-		TapTheSkillOnTheGladiator(Tutorial.Instance.FindStage<AddHealthTutorial>().skillToActive);
+		PlayTheCutsAndTheHealLesson(() => intro.touchToContinue);
 		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is FirstCombatDragOrderTutorial, 300);
 		AbstractFighter spear = CombatManager.Instance.GetFighters(false).Single(_fighter => _fighter.GetFighterName() == "Intro Spear");
 		Input.Drag(Camera.main.WorldToScreenPoint(CombatManager.Instance.GetFighters(true)[0].transform.position), Camera.main.WorldToScreenPoint(spear.transform.position), 10);
@@ -622,14 +635,6 @@ public abstract class GameTest : IDisposable
 		Input.Tap(Camera.main.WorldToScreenPoint(CombatManager.Instance.GetFighters(false)[1].transform.position));
 		EngineLoop.RunUntil(() => tapLesson.CurrentStage == 4, 900);
 		TapTheSkillOnTheGladiator(tapLesson.skillToActive);
-		EngineLoop.RunUntil(() => intro.introEndsLogo.HasEnded, 900);
-		Input.Tap(Vector3.zero);
-		if (!_toTheCity)
-		{
-			EngineLoop.RunUntil(() => GameFSM.Instance.fsm.GetCurrentState() == GameFSM.Instance.loadingState, 300);
-			Assert.Same(GameFSM.Instance.loadingState, GameFSM.Instance.fsm.GetCurrentState());
-			return;
-		}
-		Assert.True(Program.RunUntilInCity(900, out frames));
+		LeaveTheOpeningFight(intro.introEndsLogo, _toTheCity);
 	}
 }
