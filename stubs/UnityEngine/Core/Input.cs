@@ -92,8 +92,15 @@ namespace UnityEngine
 		/// the steps the release).</summary>
 		static bool Dragged(out int step)
 		{
-			step = Time.frameCount - s_DragFrame;
-			return s_DragFrame >= 0 && step >= 0 && step <= s_DragSteps + 1;
+			return GestureStep(s_DragFrame, s_DragSteps, out step);
+		}
+
+		/// <summary>The step in this frame of a test's gesture (a drag, a swipe) that starts in the given frame and moves
+		/// over the given steps: 0 its start, past the steps its end; false before it starts or after it ended.</summary>
+		static bool GestureStep(int start, int steps, out int step)
+		{
+			step = Time.frameCount - start;
+			return start >= 0 && step >= 0 && step <= steps + 1;
 		}
 
 		static Vector2 s_SwipeFrom, s_SwipeTo;
@@ -113,8 +120,8 @@ namespace UnityEngine
 		static bool SwipeTouch(out Touch touch)
 		{
 			touch = default(Touch);
-			int step = Time.frameCount - s_SwipeFrame;
-			if (s_SwipeFrame < 0 || step < 0 || step > s_SwipeSteps + 1)
+			int step;
+			if (!GestureStep(s_SwipeFrame, s_SwipeSteps, out step))
 				return false;
 			Vector2 delta = (s_SwipeTo - s_SwipeFrom) / s_SwipeSteps;
 			touch.position = s_SwipeFrom + delta * Mathf.Min(step, s_SwipeSteps);

@@ -183,16 +183,18 @@ namespace UnityEngine
 		}
 
 		#region ScriptableObject
-		/// <summary>Makes the asset, sets its fields, then runs Awake and OnEnable as the engine does on loading one.</summary>
+		/// <summary>Makes the asset (kept as the file's; with no file, an unnamed object that is not kept), sets its
+		/// fields, then runs Awake and OnEnable as the engine does on loading one.</summary>
 		static ScriptableObject LoadScriptable(string file, Type type, JObject json)
 		{
 			ScriptableObject so = (ScriptableObject)Cloner.New(type);
-			so.m_Name = AssetName(file);
+			so.m_Name = file == null ? "" : AssetName(file);
 			if (type.Assembly != typeof(Object).Assembly)
 				Cloner.InitSerializedFields(so);
-			s_Cache[file + "|" + type.FullName] = so;
+			if (file != null)
+				s_Cache[file + "|" + type.FullName] = so;
 			try { Serializer(null).Populate(json.CreateReader(), so); }
-			catch (Exception e) { Debug.LogError("Resources: " + file + ": fields of " + type.Name + ": " + e.Message); }
+			catch (Exception e) { Debug.LogError("Resources: " + (file ?? type.Name) + ": fields of " + type.Name + ": " + e.Message); }
 			EngineLoop.s_Assets.Add(so);
 			Messages.Send(so, Messages.Of(type).Awake);
 			Messages.Send(so, Messages.Of(type).OnEnable);
@@ -209,16 +211,7 @@ namespace UnityEngine
 				Debug.LogWarning("Resources: the class '" + typeName + "' is missing.");
 				return null;
 			}
-			ScriptableObject so = (ScriptableObject)Cloner.New(type);
-			so.m_Name = "";
-			if (type.Assembly != typeof(Object).Assembly)
-				Cloner.InitSerializedFields(so);
-			if (fields != null)
-				Serializer(null).Populate(fields.CreateReader(), so);
-			EngineLoop.s_Assets.Add(so);
-			Messages.Send(so, Messages.Of(type).Awake);
-			Messages.Send(so, Messages.Of(type).OnEnable);
-			return so;
+			return LoadScriptable(null, type, fields ?? new JObject());
 		}
 		#endregion
 
