@@ -92,8 +92,16 @@ public partial class GameData
 		armory.AddSlots(_quantity);
 	}
 
+	/// <summary>
+	/// Wildcards need no space (EquipableReward): one that finds no free slot gets a slot of its
+	/// own, so every wildcard held is in the slots the forge offers as spares.
+	/// </summary>
 	public bool AddForgeWildcard(EquipableItemData _item, SlotType _slot, bool _isNew = false)
 	{
+		if (!forgeWildcards.HasEnoughSpace(_slot))
+		{
+			forgeWildcards.AddSlots(1);
+		}
 		return forgeWildcards.AddItem(_item, _slot, _isNew);
 	}
 

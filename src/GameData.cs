@@ -86,8 +86,6 @@ public partial class GameData
 		// Overflow keeps items that do not fit and lets sold items be bought back.
 		armory.overflowEnabled = true;
 		inventoryConsumable.overflowEnabled = true;
-		// Forge wildcards have no slots of their own: they always go to overflow.
-		forgeWildcards.overflowEnabled = true;
 	}
 
 	#region Serialization

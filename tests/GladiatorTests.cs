@@ -261,6 +261,32 @@ public class GladiatorTests : GameTest
 	}
 
 	[Fact]
+	public void AForgeWildcardAChestGaveIsOfferedAsASpareAndForgingWithItSpendsIt()
+	{
+		Building forge = ToCityWith("Forge", "Armory");
+		EquipableItemData main = new EquipableItemData("EquipableItems/ONEHAND/Gladius");
+		GameFSM.gameData.AddArmoryItem(main, true);
+		ChestReward.ChestRewardInfo chest = new ChestReward.ChestRewardInfo { guaranteeForgeWildCards = 1 };
+		GameFSM.Instance.prefabs.chestRewardGenerator.GenerateReward(chest, 1, "Chests/Wooden", false, true).TryToClaimAllRewards("Chest");
+		EquipableItemData wildcard = GameFSM.gameData.forgeWildcards.GetAllItems(true).Single();
+		OpenSpecialWindow(forge);
+		GFFForgeWindow window = CityHud.Instance.forgeWindow;
+
+		Tap(window.mainItemButton);
+		Tap(CityHud.Instance.forgeMainItemWindow.slots.Single(_slot => _slot.Item.id == main.id).btn);
+		Tap(window.forgedItem1Button);
+		GFFForgeSecondaryItemsWindow spares = CityHud.Instance.forgeSecondaryItemWindow;
+		Tap(spares.slots.Single(_slot => _slot.Item == wildcard).btn);
+		Tap(spares.backButton);
+		Assert.Equal(new[] { wildcard }, window.secondaryItemsToForge);
+		Tap(window.forgeButton.buyButton);
+		EngineLoop.RunUntil(() => main.xp > 0, 600);
+
+		Assert.True(main.xp > 0);
+		Assert.Empty(GameFSM.gameData.forgeWildcards.GetAllItems(true));
+	}
+
+	[Fact]
 	public void ARetiredGladiatorLeavesTheCityAndTheSaveAndItsPriceIsPaidOut()
 	{
 		Building infirmary = ToCityWith("Infirmary");
