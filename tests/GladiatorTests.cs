@@ -311,11 +311,32 @@ public class GladiatorTests : GameTest
 		Hire();
 		Hire();
 		HeroFigtherSO leonidas = Resources.Load<HeroFigtherSO>("HeroesScriptables/Leonidas");
-		GFFResourcesManager.Instance.TryAdd(ResourceTypes.LEONIDAS_HERO_TOKEN, 10);
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.LEONIDAS_HERO_TOKEN, 3);
 		OpenSpecialWindow(residence);
 		HeroesResidenceWindow window = CityHud.Instance.heroesResidenceWindow;
-		HeroesResidenceTemplate template = window.template.transform.parent.GetComponentsInChildren<HeroesResidenceTemplate>().Single(_hero => _hero.gameObject.activeSelf);
+		Func<HeroesResidenceTemplate> leonidasRow = () => window.template.transform.parent.GetComponentsInChildren<HeroesResidenceTemplate>().Single(_hero => _hero.gameObject.activeSelf);
+		HeroesResidenceTemplate template = leonidasRow();
 		Assert.True(template.lockGameObject.activeSelf);
+		// Too few tokens, which coins cannot buy: the error names them in words, in English and, after the options
+		// switch the language, in French.
+		Tap(template.getItButton.buyButton);
+		Assert.Contains("Not enough Leonidas tokens,", CityHud.Instance.errorInfoWindow.msgLabel.text);
+		Tap(CityHud.Instance.errorInfoWindow.closeButton);
+		Tap(window.closeButton);
+		CityHud.Instance.optionWindow.Open();
+		Tap(CityHud.Instance.optionWindow.languageButton);
+		Tap(CityHud.Instance.optionWindow.closeButton);
+		OpenSpecialWindow(residence);
+		EngineLoop.Step();
+		Tap(leonidasRow().getItButton.buyButton);
+		Assert.Contains("Pas assez de Jetons de Léonidas,", CityHud.Instance.errorInfoWindow.msgLabel.text);
+		Tap(CityHud.Instance.errorInfoWindow.closeButton);
+		Tap(window.closeButton);
+
+		GFFResourcesManager.Instance.TryAdd(ResourceTypes.LEONIDAS_HERO_TOKEN, 7);
+		OpenSpecialWindow(residence);
+		EngineLoop.Step();
+		template = leonidasRow();
 
 		Tap(template.unlockButton.buyButton);
 		Assert.True(leonidas.isUnlocked());
@@ -328,8 +349,7 @@ public class GladiatorTests : GameTest
 
 		OpenSpecialWindow(residence);
 		EngineLoop.Step();
-		template = window.template.transform.parent.GetComponentsInChildren<HeroesResidenceTemplate>().Single(_hero => _hero.gameObject.activeSelf);
-		Assert.True(template.unlockGameObject.activeSelf);
+		Assert.True(leonidasRow().unlockGameObject.activeSelf);
 	}
 
 	[Fact]
