@@ -495,13 +495,15 @@ public abstract class GameTest : IDisposable
 	/// <summary>A new game opens with its opening fight (GameFSM's boot enters it before the city): the game is opened
 	/// on the data folder as it stands and plays it (segment A, without orders) by taps: a tap after each of the first
 	/// two cuts' dialogs, when the touch-to-continue prompt shows; the heal lesson (its skill's button, then the
-	/// player's gladiator) and the stun-jump lesson (the same), the logo, whose end a tap leaves for the city, where the
-	/// first tutorial starts (or, not _toTheCity, as the fight leaves for it).</summary>
+	/// player's gladiator) and the stun-jump lesson (the same; its text is shown), the logo, whose end a tap leaves for
+	/// the city, where the first tutorial starts (or, not _toTheCity, as the fight leaves for it).</summary>
 	protected static void PlayTheOpeningFight(bool _toTheCity = true)
 	{
 		FirstCombatIntroNoOrders intro = OpenTheOpeningFight<FirstCombatIntroNoOrders>();
 		PlayTheCutsAndTheHealLesson(() => intro.touchToContinue);
 		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is StunJumpTutorial, 900);
+		Assert.True(TutorialPanel.Instance.characterText[0].gameObject.activeInHierarchy);
+		Assert.Equal("One foe is left. Tap the stun jump.", TutorialPanel.Instance.characterText[0].text);
 		TapTheSkillOnTheGladiator(Tutorial.Instance.FindStage<StunJumpTutorial>().skillToActive);
 		LeaveTheOpeningFight(intro.introEndsLogo, _toTheCity);
 	}

@@ -92,8 +92,8 @@ public class TutorialTests : GameTest
 
 	/// <summary>A new game (segment A) opens with the opening fight without orders (FirstCombatIntroNoOrders): its
 	/// cuts, the heal and stun-jump lessons and the logo, played by taps, lead to the city, where the first tutorial
-	/// starts; both lessons are saved consumed, and the game opened again goes to the city and does not play it
-	/// again.</summary>
+	/// starts and its first dialog shows its text; both lessons are saved consumed, and the game opened again goes to
+	/// the city and does not play it again.</summary>
 	[Fact]
 	public void ANewGameOpensWithTheFightWithoutOrdersThatLeadsToTheCityAndIsNotPlayedAgain()
 	{
@@ -101,6 +101,9 @@ public class TutorialTests : GameTest
 		PlayTheOpeningFight();
 		Assert.IsType<StartingTutorial>(Tutorial.Instance.ActiveStage);
 		Assert.True(GameFSM.gameData.IsTutorialCompleted(typeof(AddHealthTutorial)));
+		EngineLoop.Step();
+		Assert.True(TutorialPanel.Instance.characterText[0].gameObject.activeInHierarchy);
+		Assert.Equal("Welcome to your city, master! Let us make it great.", TutorialPanel.Instance.characterText[0].text);
 
 		Reboot();
 		Assert.True(GameFSM.gameData.IsTutorialCompleted(typeof(AddHealthTutorial)));
