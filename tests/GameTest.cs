@@ -610,19 +610,15 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
-	/// <summary>The seed of the opening fight with orders' combat: the hulk's scripted walk ends in an attack whose dice
-	/// may push the player's fighter off the step the tap lesson scripts; under this seed it does not.</summary>
-	protected const int OpeningFightWithOrdersSeed = 123456789;
-
 	/// <summary>A new game of the group that gives orders (segment B) plays its opening fight with orders by taps from the
 	/// boot into the city: the two cuts' dialogs tapped, the heal skill tapped on the gladiator, the gladiator dragged
-	/// onto the spear (the drag lesson), then in the tap lesson a tap to go on, a tap on the enemy its arrow shows and the
-	/// stun jump tapped on the gladiator, and the logo tapped, which leads to the city (or, not _toTheCity, as the fight
-	/// leaves for it).</summary>
+	/// onto the spear (the drag lesson), then in the tap lesson a tap to go on, a tap on the enemy of its arrows that still
+	/// stands (the other falls to the gladiator's hit under way) and the stun jump tapped on the gladiator, and the logo
+	/// tapped, which leads to the city (or, not _toTheCity, as the fight leaves for it); under the combat seed the game
+	/// draws.</summary>
 	protected static void PlayTheOpeningFightWithOrders(bool _toTheCity = true)
 	{
 		FirstCombatIntroWithOrderSystem intro = OpenTheOpeningFight<FirstCombatIntroWithOrderSystem>();
-		CombatManager.Instance.MatchSnapshot.randomSeed = OpeningFightWithOrdersSeed;
 		PlayTheCutsAndTheHealLesson(() => intro.touchToContinue);
 		EngineLoop.RunUntil(() => Tutorial.Instance.ActiveStage is FirstCombatDragOrderTutorial, 300);
 		AbstractFighter spear = CombatManager.Instance.GetFighters(false).Single(_fighter => _fighter.GetFighterName() == "Intro Spear");
@@ -632,7 +628,9 @@ public abstract class GameTest : IDisposable
 		EngineLoop.RunUntil(() => intro.touchToContinue.gameObject.activeInHierarchy, 60);
 		Input.Tap(Vector3.zero);
 		EngineLoop.RunUntil(() => tapLesson.CurrentStage == 2, 900);
-		Input.Tap(Camera.main.WorldToScreenPoint(CombatManager.Instance.GetFighters(false)[1].transform.position));
+		AbstractFighter[] struck = CombatManager.Instance.GetFighters(true)[0].fightingState.EnemiesToAttack;
+		AbstractFighter standing = CombatManager.Instance.GetFighters(false).Single(_enemy => !struck.Contains(_enemy));
+		Input.Tap(Camera.main.WorldToScreenPoint(standing.transform.position));
 		EngineLoop.RunUntil(() => tapLesson.CurrentStage == 4, 900);
 		TapTheSkillOnTheGladiator(tapLesson.skillToActive);
 		LeaveTheOpeningFight(intro.introEndsLogo, _toTheCity);

@@ -110,10 +110,10 @@ public class TutorialTests : GameTest
 
 	/// <summary>A new game in the group that gives orders (segment B) opens with the opening fight with orders
 	/// (FirstCombatIntroWithOrderSystem): its cuts, the heal lesson, the drag lesson (the player's fighter dragged onto
-	/// the spear, which it then fells), the tap lesson (a tap to go on, the enemy its arrow shows tapped, then the stun
-	/// jump on the gladiator, which fells the last enemy) and the logo, played by taps, lead to the city, where the first
-	/// tutorial starts; the heal and tap lessons are saved consumed, and the game opened again goes to the city and does
-	/// not play it again.</summary>
+	/// the spear, which it then fells), the tap lesson (a tap to go on; the gladiator's hit fells one of the two enemies
+	/// that walked up, the other is tapped; then the stun jump on the gladiator, which fells it) and the logo, played by
+	/// taps under the combat seed the game draws, lead to the city, where the first tutorial starts; the heal and tap
+	/// lessons are saved consumed, and the game opened again goes to the city and does not play it again.</summary>
 	[Fact]
 	public void ANewGameThatGivesOrdersOpensWithTheFightWithOrdersThatLeadsToTheCityAndIsNotPlayedAgain()
 	{
