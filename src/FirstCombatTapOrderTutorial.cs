@@ -49,7 +49,7 @@ public class FirstCombatTapOrderTutorial : TutorialConsumableStage
                 GameFSM.tutorialHelper.ShowArrow3D(enemy1.gameObject, null, 2.5f);
 
                 AbstractFighter enemy2 = CombatManager.Instance.GetFighters(false)[1];
-                m_enemy2Arrow = GameFSM.tutorialHelper.ShowArrow3D(enemy2.gameObject, null, 2.5f, true);
+                m_enemy2Arrow = GameFSM.tutorialHelper.ShowArrow3D(enemy2.gameObject, null, 2.5f, true, true);
 
                 SoftOrderSystem orderSystem = CombatManager.Instance.SoftOrderSystem;
                 m_originalOrderMode = orderSystem.GetMode();

@@ -614,8 +614,8 @@ public abstract class GameTest : IDisposable
 
 	/// <summary>A new game of the group that gives orders (segment B) plays its opening fight with orders by taps from the
 	/// boot into the city: the two cuts' dialogs tapped, the heal skill tapped on the gladiator, the gladiator dragged
-	/// onto the spear (the drag lesson), then in the tap lesson a tap to go on, a tap on the enemy of its arrows that still
-	/// stands (the other falls to the gladiator's hit under way) and the stun jump tapped on the gladiator, and the logo
+	/// onto the spear (the drag lesson), then in the tap lesson a tap to go on, a tap on the one of the two enemies its
+	/// arrows show that still stands (the other falls to the gladiator's hit under way) and the stun jump tapped on the gladiator, and the logo
 	/// tapped, which leads to the city (or, not _toTheCity, as the fight leaves for it); under the combat seed the game
 	/// draws.</summary>
 	protected static void PlayTheOpeningFightWithOrders(bool _toTheCity = true)
@@ -630,6 +630,7 @@ public abstract class GameTest : IDisposable
 		EngineLoop.RunUntil(() => intro.touchToContinue.gameObject.activeInHierarchy, 60);
 		Input.Tap(Vector3.zero);
 		EngineLoop.RunUntil(() => tapLesson.CurrentStage == 2, 900);
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<TutorialArrow>().Count(_arrow => _arrow.gameObject.activeInHierarchy));
 		AbstractFighter[] struck = CombatManager.Instance.GetFighters(true)[0].fightingState.EnemiesToAttack;
 		AbstractFighter standing = CombatManager.Instance.GetFighters(false).Single(_enemy => !struck.Contains(_enemy));
 		Input.Tap(Camera.main.WorldToScreenPoint(standing.transform.position));
