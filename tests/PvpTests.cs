@@ -219,12 +219,13 @@ public class PvpTests : OnlinePlayersTest
 		return FightTheLeague(League(OpenEvents()));
 	}
 
-	/// <summary>In the arena an attack opened: the team placed, the combat started and fought to its results.</summary>
-	static MatchResult PlaceTheTeamAndFight(out NewCombatHud _hud)
+	/// <summary>In the arena an attack opened: the team (of the given size) placed, the combat started and fought to its
+	/// results.</summary>
+	static MatchResult PlaceTheTeamAndFight(out NewCombatHud _hud, int _count = 2)
 	{
 		WaitForPlacement();
 		_hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
-		PlaceTeam(_hud.multiplayerState);
+		PlaceTeam(_hud.multiplayerState, _count);
 		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
 		// The match's combat seed, which the game takes from the clock, fixed so the fight repeats.
 		CombatManager.Instance.MatchSnapshot.randomSeed = BattleTests.BattleSeed;
@@ -319,6 +320,42 @@ public class PvpTests : OnlinePlayersTest
 		Assert.Equal(attacker, revenge.matchSnapshot.enemyInfo.id);
 		Assert.True(revenge.matchSnapshot.IsRevenge());
 		Assert.True(GameFSM.gameData.GetMatchResultsLog().Single().IsAvenged());
+	}
+
+	/// <summary>The player's first gladiator (on every device of these tests the same sword-and-shield gladiator) holds
+	/// the strongest shipped passive, Fortitude, instead of the one it picked at its promotion, as had it picked that one;
+	/// the save is uploaded, as attackers download it.</summary>
+	static void FirstGladiatorHoldsTheStrongestPassive()
+	{
+		FighterData gladiator = GameFSM.gameData.fighters[0];
+		int level = gladiator.passiveSkills.Values.Single();
+		gladiator.passiveSkills.Clear();
+		gladiator.AddNewSkill("Fortitude", true, level);
+		SaveGameManager.Instance.SaveGameAndUpload("test");
+		RunUntil(() => !SaveGameManager.Instance.IsSaving && !SaveGameManager.Instance.IsUploading);
+	}
+
+	/// <summary>Two equal gladiators, each healed by its passive at each of its steps' ends, one against one in a league
+	/// attack: the fight reaches its result, which the server records.</summary>
+	[Fact]
+	public void ALeagueBattleBetweenTwoEqualGladiatorsWithTheStrongestPassiveReachesItsResult()
+	{
+		string defender, attacker;
+		DefenderSetUpThenAttacked(out defender, out attacker);
+		DefenderReadsItsResult();
+		FirstGladiatorHoldsTheStrongestPassive();
+		PlayOn("A");
+		FirstGladiatorHoldsTheStrongestPassive();
+		HireTwoGladiatorsWithGoldForFees();
+		Tap(League(OpenEvents()).enterCombatButton.buyButton);
+		NewCombatHud hud;
+		MatchResult match = PlaceTheTeamAndFight(out hud, 1);
+		Assert.Equal(new[] { "Fortitude", "Fortitude" }, new[] { match.matchSnapshot.playerInfo, match.matchSnapshot.enemyInfo }
+			.Select(_side => _side.fighters.Values.Single().passiveSkills.Keys.Single()));
+		RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
+		Click(hud.endGameWindow.skipBtn);
+		RunUntil(() => GameSparksServer.Instance.MatchResults.Count == 2);
+		Assert.Equal((attacker, defender), ((string)GameSparksServer.Instance.MatchResults[1]["attackerId"], (string)GameSparksServer.Instance.MatchResults[1]["defenderId"]));
 	}
 
 	/// <summary>
