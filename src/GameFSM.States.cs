@@ -360,9 +360,9 @@ public partial class GameFSM
 
 	/// <summary>
 	/// Finds the opponent of a multiplayer combat before the combat scene loads: the given player,
-	/// or the next matchmaking candidate not yet offered in this search. The opponent's user info
-	/// and game data are downloaded; with no opponent, or when a download fails, the match is
-	/// played against generated fighters.
+	/// or the next matchmaking candidate not yet offered in this search that has a team for the
+	/// event. The opponent's user info and game data are downloaded; with no opponent, one without
+	/// a team, or when a download fails, the match is played against generated fighters.
 	/// </summary>
 	[Serializable]
 	public class MultiplayerCombatHandshakeState : GameState
@@ -502,15 +502,24 @@ public partial class GameFSM
 				}
 			}
 
+			// A clan war has no team of its own (its panel offers no set-up): the enemy member defends with its
+			// league team.
+			ClanWarMultiplayerEvent clanWar = multiplayerEvent as ClanWarMultiplayerEvent;
+			MultiplayerEventData enemyEventData = enemyGameData != null ? enemyGameData.SearchMultiplayerEvent(clanWar != null ? clanWar.leagueEvent.GetName() : multiplayerEvent.GetName()) : null;
+			bool enemyHasTeam = enemyEventData != null && enemyEventData.fightersConfig.Count > 0;
+
+			// A matchmaking candidate without a team for the event is passed over for the next one.
+			if (enemyGameData != null && !enemyHasTeam && string.IsNullOrEmpty(_parameters["playerId"] as string))
+			{
+				yield return Handshake(_parameters);
+				yield break;
+			}
+
 			DateTime serverTime = TimeManager.Instance.GetServerTime();
 			MatchSnapshot matchSnapshot;
 
-			if (enemyUser != null && enemyGameData != null)
+			if (enemyHasTeam)
 			{
-				// A clan war has no team of its own (its panel offers no set-up): the enemy member defends with its
-				// league team.
-				ClanWarMultiplayerEvent clanWar = multiplayerEvent as ClanWarMultiplayerEvent;
-				MultiplayerEventData enemyEventData = enemyGameData.SearchMultiplayerEvent(clanWar != null ? clanWar.leagueEvent.GetName() : multiplayerEvent.GetName());
 				matchSnapshot = MatchsFactory.Instance.GenerateOnlineMatch(multiplayerEvent, enemyUser, enemyEventData, enemyGameData, difficulty, serverTime, revengeId);
 			}
 			else

@@ -542,6 +542,26 @@ public class PvpTests : OnlinePlayersTest
 		Assert.Equal("Matches/OnlineMatches/LeagueEvent_SERVER_madrid", match.matchSnapshot.originalBaseMatchReference);
 	}
 
+	/// <summary>The board's only other player ("A") was never near the event's place: its save holds its league team
+	/// only. The attack there passes it over and meets a made-up enemy, placed in the arena, and reaches its result.</summary>
+	[Fact]
+	public void AnAttackInAnEventLockedToAPlaceWhoseOtherPlayerHasNoTeamThereMeetsAMadeUpEnemyAndReachesItsResult()
+	{
+		PlayOn("A");
+		PlayTheMultiplayerTutorials();
+		PlayOn("B");
+		PlayTheMultiplayerTutorials();
+		HireTwoGladiatorsWithGoldForFees();
+		PostBoardEvent("madrid", new Dictionary<string, object> { { "gpsCoordinates", "40.4168,-3.7038" }, { "gpsRadius", 1000 } });
+		Environment.SetEnvironmentVariable(LocationService.PositionVariable, "40.4213,-3.7038");
+		Func<MultiplayerEventInfo> madrid = () => Panels(OpenEvents()).Single(p => GetEvent(p).GetName() == "LeagueEvent_SERVER_madrid");
+		Tap(madrid().configureButton);
+		PlaceAndSaveTheDefence(2);
+		MatchResult match = FightTheLeague(madrid());
+		Assert.NotEmpty(match.matchSnapshot.GetRoundSnapshot(0, false).fightersIds);
+		Assert.False(match.matchSnapshot.enemyInfo.isHuman);
+	}
+
 	[Fact]
 	public void TheLeaguePanelsRankingButtonListsThePlayersByTheirScoresGlobalAndLocal()
 	{
