@@ -540,6 +540,7 @@ public class AchievementMission : ScriptableObject
 		}
 
 		//Unlock the achievement
+		dataModel.achievements[achievementUniqueId].lockedLevel = -1;
 		lockedDifficulty = -1;
 	}
 

@@ -208,7 +208,10 @@ public class AchievementsManager : MonoBehaviour
 		}
 	}
 
-	private void Save()
+	/// <summary>
+	/// Writes the saved data to PlayerPrefs: on a counted gain, a claim, a pause and on destroy.
+	/// </summary>
+	public void Save()
 	{
 		if (SavedData != null)
 		{

@@ -84,6 +84,7 @@ public class GFFAchievementInfo : MonoBehaviour {
             OnClamePrize();
         }
         // Saves right after the payout so the claim persists.
+        AchievementsManager.Instance.Save();
         SaveGameManager.Instance.SaveGame();
     }
     void Refresh()

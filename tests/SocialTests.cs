@@ -47,6 +47,35 @@ public class SocialTests : GameTest
 	}
 
 	[Fact]
+	public void TheGoldAchievementsRewardClaimedFromTheFlagsLogIsNotOfferedAgainAfterARestartAndGoldCountsOnToItsNextTier()
+	{
+		CityAfterTheFirstTutorial();
+		PlayTheFirstBattle();
+		// The clan building's price leaves the warehouse room for the reward and a harvest.
+		CityTests.Build(0, "ClanBuilding");
+		FlagBehaviour flag = UnityEngine.Object.FindObjectOfType<FlagBehaviour>();
+		Tap(flag.xBtn);
+		EngineLoop.RunUntil(() => false, 30);
+		Tap(flag.logBtn);
+		Func<GFFAchievementInfo> row = () => CityHud.Instance.achievementWindow.GetComponentsInChildren<GFFAchievementInfo>().Single(_row => _row.myMission.achievementUniqueId == "GOLD_ACHIEVEMENT");
+		Tap(row().btnReclaim);
+
+		// After a restart the reward is not offered again, and the gold harvested counts toward the next tier.
+		QuitTheGame();
+		Boot();
+		CityHud.Instance.achievementWindow.Open();
+		Assert.Equal(GFFAchievementInfo.States.incomplete, row().states);
+		AchievementMission mission = row().myMission;
+		Tap(CityHud.Instance.achievementWindow.closeButton);
+		float counted = mission.GetAccumulatedQuantity();
+		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		PassTime(TimeSpan.FromMinutes(40));
+		Tap(CityHud.Instance.GetComponentsInChildren<HarvestIcon>().First().GetComponent<RebornButton>());
+		Assert.Equal(gold + 100, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(counted + 100, mission.GetAccumulatedQuantity());
+	}
+
+	[Fact]
 	public void SoundMusicQualityAndLanguageSetInTheOptionWindowAreAppliedAndKeptAfterAReload()
 	{
 		CityAfterTheFirstTutorial();
