@@ -40,12 +40,14 @@ public class CombatChestRewardsWindow : GFFWindow
     {
 		base.OnEnable();
         claimBtn.OnClickEvent += OnClaimTouch;
+        chestRewardsWindowInstance.OnClose += HandleOnClose;
     }
 
 	protected override void OnDisable() 
 	{
         base.OnDisable();
 		claimBtn.OnClickEvent -= OnClaimTouch;
+        chestRewardsWindowInstance.OnClose -= HandleOnClose;
     }
 
     //==============================================================================================
@@ -85,8 +87,11 @@ public class CombatChestRewardsWindow : GFFWindow
     // =============================================================================================
     void OnClaimTouch(GameObject _source)
     {
-        // Claim runs before Close because Close exits combat.
         chestRewardsWindowInstance.TryToClaim();
+    }
+
+    void HandleOnClose()
+    {
         Close(false);
     }
 } // class CombatChestRewardsWindow

@@ -54,6 +54,36 @@ public class BattleTests : GameTest
 		Assert.Equal("Campaign_Mission_0_1", MapManager.Instance.LastCampaignMission3DButton.mapMission.mission.GetName());
 	}
 
+	/// <summary>
+	/// The first campaign mission won with the gold storage nearly full: the chest's claim asks, in its errors window, to
+	/// claim anyway or not now; "not now" leaves the battle, and back in the city the chest's rewards wait as pending.
+	/// </summary>
+	[Fact]
+	public void AChestClaimedWithTheStorageFullAsksAndNotNowKeepsItsRewardsPending()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		OpenMap();
+		Tap(PlayTheMapsFirstMissionTutorial().costButton.buyButton);
+		NewCombatHud hud = PlayTheFirstBattlesTutorial();
+		RewardsRegistry chest = RunToResults().GetLoadedRandomRewards();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		wallet.TryAdd(ResourceTypes.GOLD, wallet.GetMaxCapacity(ResourceTypes.GOLD) - 20 - wallet.GetResource(ResourceTypes.GOLD));
+
+		int gold = OpenChestAndClaim(hud, false);
+		ApplyRewardsErrorsWindow errors = ShownRewardsErrors();
+		Assert.NotNull(errors);
+		Assert.Equal("Storage for Gold is full.", errors.errorsLabel.text);
+		Assert.True(errors.claimAnywayButton.gameObject.activeInHierarchy);
+		Tap(errors.notNowButton);
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		Assert.Equal(gold, wallet.GetResource(ResourceTypes.GOLD));
+		RewardsRegistry pending = Assert.Single(GameFSM.gameData.pendingRewards).LoadRegistry();
+		Assert.Equal(chest.Id, pending.Id);
+		Assert.Equal(EventTests.Quantity(chest, ResourceTypes.GOLD), EventTests.Quantity(pending, ResourceTypes.GOLD));
+	}
+
 	[Fact]
 	public void AChallengeGeneratedOnTheMapIsFoughtWithItsOwnRules()
 	{
@@ -356,8 +386,8 @@ public class BattleTests : GameTest
 	}
 
 	/// <summary>Boots to the city, plays the first tutorials and the first battle as a player past them and hires
-	/// the team's second gladiator with the fighter manager's statue; gold spent leaves the warehouse room for the
-	/// chests' gold.</summary>
+	/// the team's second gladiator with the fighter manager's statue; the level-up tutorial's spending leaves the
+	/// warehouse room for the chests' gold.</summary>
 	static void BootWithTwoGladiators()
 	{
 		int frames;
@@ -366,7 +396,6 @@ public class BattleTests : GameTest
 		PlayTheFirstBattle();
 		HireTwoGladiators();
 		Assert.Equal(2, GameFSM.gameData.fighters.Count);
-		GFFResourcesManager.Instance.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 500));
 	}
 
 	/// <summary>Opens the map from the city, as the city HUD's map button does, and waits until it is idle.</summary>

@@ -360,11 +360,11 @@ public abstract class GameTest : IDisposable
 	/// the first tutorial hid and the city's tutorial shows and points at when the game opens again; here the game is not
 	/// opened again, so it is shown as that tutorial shows it), the map's tutorial leads to the path's first mission and
 	/// its price, the battle's tutorial places the first gladiator, the combat runs to its results (a win; the player
-	/// speeds the combat up), which end the map's and the battle's tutorials, and the chest is claimed, which leads back
-	/// to the city. There the gladiator has the experience for its next level: the level-up tutorial is played
-	/// (PlayTheLevelUpTutorial), which ends on the map, where the challenge tutorial is played and the challenge's
-	/// window closed; the map's city button leads back to the city, where the dialog that follows the level-up is
-	/// read.</summary>
+	/// speeds the combat up), which end the map's and the battle's tutorials, and the chest is claimed (anyway: the
+	/// warehouse, nearly full at the tutorial's end, asks first), which leads back to the city. There the gladiator
+	/// has the experience for its next level: the level-up tutorial is played (PlayTheLevelUpTutorial), which ends on
+	/// the map, where the challenge tutorial is played and the challenge's window closed; the map's city button leads
+	/// back to the city, where the dialog that follows the level-up is read.</summary>
 	protected static MatchResult PlayTheFirstBattle()
 	{
 		CityHud.Instance.mapButton.gameObject.SetActive(true);
@@ -476,8 +476,9 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>Taps the results window's next button, then the chest when it has landed, then the rewards
-	/// window's claim button; returns the gold held before the claim.</summary>
-	protected static int OpenChestAndClaim(NewCombatHud _hud)
+	/// window's claim button; a storage too full for the chest asks first (ShownRewardsErrors), and the player claims
+	/// anyway unless _claimAnyway is false, which leaves the question open; returns the gold held before the claim.</summary>
+	protected static int OpenChestAndClaim(NewCombatHud _hud, bool _claimAnyway = true)
 	{
 		EngineLoop.RunUntil(() => _hud.endGameWindow.gameObject.activeInHierarchy, 300);
 		_hud.endGameWindow.skipBtn.Button.onClick.Invoke();
@@ -489,7 +490,18 @@ public abstract class GameTest : IDisposable
 		EngineLoop.RunUntil(() => false, 60);
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
 		_hud.chestRewardsWindow.claimBtn.Button.onClick.Invoke();
+		ApplyRewardsErrorsWindow full = ShownRewardsErrors();
+		if (full != null && _claimAnyway)
+		{
+			Tap(full.claimAnywayButton);
+		}
 		return gold;
+	}
+
+	/// <summary>The rewards errors window a claim opened, asking to claim anyway or not now, if one shows.</summary>
+	protected static ApplyRewardsErrorsWindow ShownRewardsErrors()
+	{
+		return UnityEngine.Object.FindObjectsOfType<ApplyRewardsErrorsWindow>().SingleOrDefault(_window => _window.gameObject.activeInHierarchy);
 	}
 
 	/// <summary>A new game opens with its opening fight (GameFSM's boot enters it before the city): the game is opened
