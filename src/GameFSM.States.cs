@@ -361,8 +361,8 @@ public partial class GameFSM
 	/// <summary>
 	/// Finds the opponent of a multiplayer combat before the combat scene loads: the given player,
 	/// or the next matchmaking candidate not yet offered in this search that has a team for the
-	/// event. The opponent's user info and game data are downloaded; with no opponent, one without
-	/// a team, or when a download fails, the match is played against generated fighters.
+	/// event. The opponent's user info and game data are downloaded; with no opponent, or when a
+	/// download fails, the match is played against generated fighters.
 	/// </summary>
 	[Serializable]
 	public class MultiplayerCombatHandshakeState : GameState
@@ -518,7 +518,7 @@ public partial class GameFSM
 			DateTime serverTime = TimeManager.Instance.GetServerTime();
 			MatchSnapshot matchSnapshot;
 
-			if (enemyHasTeam)
+			if (enemyUser != null && enemyGameData != null)
 			{
 				matchSnapshot = MatchsFactory.Instance.GenerateOnlineMatch(multiplayerEvent, enemyUser, enemyEventData, enemyGameData, difficulty, serverTime, revengeId);
 			}
