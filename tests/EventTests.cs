@@ -391,12 +391,7 @@ public class EventTests : GameTest
 		hud.merchantPreviewWindow.buyButton.buyButton.Button.onClick.Invoke();
 		Assert.True(hud.merchantRewardsWindow.IsOpened);
 		ClaimChest(hud.merchantRewardsWindow);
-		// A warehouse too full for all of its gold asks first; the player claims anyway.
-		ApplyRewardsErrorsWindow full = UnityEngine.Object.FindObjectsOfType<ApplyRewardsErrorsWindow>().FirstOrDefault(_window => _window.gameObject.activeInHierarchy);
-		if (full != null)
-		{
-			full.claimAnywayButton.Button.onClick.Invoke();
-		}
+		ClaimAnywayIfAsked();
 		Assert.False(hud.merchantRewardsWindow.IsOpened);
 		GFFWindow.CloseAll();
 	}

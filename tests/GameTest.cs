@@ -490,10 +490,9 @@ public abstract class GameTest : IDisposable
 		EngineLoop.RunUntil(() => false, 60);
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
 		_hud.chestRewardsWindow.claimBtn.Button.onClick.Invoke();
-		ApplyRewardsErrorsWindow full = ShownRewardsErrors();
-		if (full != null && _claimAnyway)
+		if (_claimAnyway)
 		{
-			Tap(full.claimAnywayButton);
+			ClaimAnywayIfAsked();
 		}
 		return gold;
 	}
@@ -502,6 +501,16 @@ public abstract class GameTest : IDisposable
 	protected static ApplyRewardsErrorsWindow ShownRewardsErrors()
 	{
 		return UnityEngine.Object.FindObjectsOfType<ApplyRewardsErrorsWindow>().SingleOrDefault(_window => _window.gameObject.activeInHierarchy);
+	}
+
+	/// <summary>A storage too full for a claim's rewards asks first (ShownRewardsErrors): the player claims anyway.</summary>
+	protected static void ClaimAnywayIfAsked()
+	{
+		ApplyRewardsErrorsWindow full = ShownRewardsErrors();
+		if (full != null)
+		{
+			Tap(full.claimAnywayButton);
+		}
 	}
 
 	/// <summary>A new game opens with its opening fight (GameFSM's boot enters it before the city): the game is opened

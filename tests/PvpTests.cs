@@ -99,12 +99,7 @@ public class PvpTests : OnlinePlayersTest
 		ChestRewardsWindow rewards = levelUp.GetComponentInChildren<ChestRewardsWindow>(true);
 		RunUntil(() => rewards.IsOpen(), 60);
 		Tap(rewards.claimBtn);
-		// A full storage asks first: the player claims anyway.
-		ApplyRewardsErrorsWindow full = UnityEngine.Object.FindObjectOfType<ApplyRewardsErrorsWindow>();
-		if (full != null)
-		{
-			Tap(full.claimAnywayButton);
-		}
+		ClaimAnywayIfAsked();
 		RunUntil(() => !levelUp.IsOpened);
 	}
 
