@@ -71,8 +71,9 @@ public class ARFighterCustomSceneOperations : ARCustomSceneOperations
     public override void CustomArSessionStopped()
     {
         ActivateCity();
-        // Throws if the fighter never finished loading, since fighterModel would be null.
-        Destroy(fighterModel.gameObject);
+        // Skipped if the fighter never finished loading, since fighterModel would be null.
+        if (fighterModel != null)
+            Destroy(fighterModel.gameObject);
         scaleAndRotateHelper.Reset();
         CityFighter cityF = (CityFighter)CityManager.Instance.GetEntity(fighterData.id);
         CityHud.Instance.FighterWindow.OpenWithOwnedFighter(cityF);
