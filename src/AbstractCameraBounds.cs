@@ -55,7 +55,7 @@ public abstract class AbstractCameraBounds : MonoBehaviour
         public Vector3 IntersectionPoint(Vector3 _point)
         {
             _point.y = pointA.y;
-            float ratio = Vector3.Dot(Direction, _point - pointA);
+            float ratio = Vector3.Dot(Direction, _point - pointA) / Direction.sqrMagnitude;
             Vector3 intersectionPoint = pointA + Direction * ratio;
 
             return intersectionPoint;
