@@ -528,16 +528,16 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 		if (damageModifiers.ContainsKey(_damageType))
 		{
 			List<DamageCondition.DamageConditionSerializable> modifiers = damageModifiers[_damageType];
-			// Several modifiers of one type are merged into one and removed from the list as they
-			// go. A single modifier is returned as is, without removal.
+			// Several modifiers of one type are merged into one, which replaces them in the list.
+			// A single modifier is returned as is, without removal.
 			if (modifiers.Count > 1)
 			{
 				for (int i = 0; i < modifiers.Count; i++) {
 					accumulatedModifier.MergeWith(modifiers[i]);
 					modifiers.RemoveAt(i);
-					if (i > 0)
-						--i;
+					--i;
 				}
+				modifiers.Add(accumulatedModifier);
 			}
 			else{
 				accumulatedModifier = modifiers[0];
@@ -1909,10 +1909,10 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 		}
 		
 		// IS CRYPLE
-        if (_statType == StatType.MOVEMENT_POINTS && IsConditionActive(DamageTypes.CRIPPLE))
+        if (_statType == StatType.MOVEMENT_POINTS && IsConditionActive(DamageTypes.CRIPPLE) && _quantity > 0)
         {
-            // Cripple halves gained movement, rounding down. Example: 5 becomes 2. It also halves
-            // negative amounts, so a reset while crippled may leave points behind.
+            // Cripple halves gained movement, rounding down. Example: 5 becomes 2. Negative
+            // amounts are applied in full.
             _quantity = Mathf.FloorToInt((float)_quantity / 2);
         }
 
@@ -3575,7 +3575,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 			combat.Add(1 - attackProb);
 
 			// Entries 5 to 9 are the defender outcomes, built the same way from 1 - attackProb.
-			for (int i = 5; i < 10; i++)
+			for (int i = 5; i < 9; i++)
 			{
 				float val = combat[i] / BASE_STEEP;
 				combat.Add(val);
@@ -4184,6 +4184,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 		private bool interrupted;
 		private int skillsStatesTagHash = Animator.StringToHash("SkillsState");
 		private float timeWaitingAnimationStarts;
+		private Coroutine exitWhenSkillAnimationEndsCoroutine;
 		public bool automaticSecurityExit = true;
 		
 		public override void Enter (Hashtable _parameters)
@@ -4211,7 +4212,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 				bool actionControllerShouldInterrupt = !activeSkill.interrupt ? ActionController.ShouldInterrupt() : true;
 				if (!actionControllerShouldInterrupt || activeSkill.forceWaitToAnimationEnds)
 				{
-					myOwner.StartCoroutine(ExitWhenSkillAnimationEnds());
+					exitWhenSkillAnimationEndsCoroutine = myOwner.StartCoroutine(ExitWhenSkillAnimationEnds());
 				}
 				else 
 				{
@@ -4283,7 +4284,11 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 			base.Exit (_nextState);
 			ActionController.OnActionFinishes -= ExitWhenActionEnds;
 			myOwner.OnAttackReceived -= MyOwner_OnAttackReceived;
-			myOwner.StopCoroutine(ExitWhenSkillAnimationEnds());
+			if (exitWhenSkillAnimationEndsCoroutine != null)
+			{
+				myOwner.StopCoroutine(exitWhenSkillAnimationEndsCoroutine);
+				exitWhenSkillAnimationEndsCoroutine = null;
+			}
 		}
 		
 		public override void Update ()
