@@ -326,6 +326,10 @@ public class AchievementMission : ScriptableObject
 		if(!isAchievement && GetRewardAt( _difficulty ) != null)  // nos aseguramos que GetRewardAt no nos da un nulo
 		{
 			//Lockear en el JSON Parser
+			if (!AchievementsManager.Instance.SavedData.achievements.ContainsKey(achievementUniqueId))
+			{
+				AchievementsManager.Instance.SavedData.achievements.Add(achievementUniqueId, new AchievementsDataModel.AchievementData());
+			}
 			AchievementsManager.Instance.SavedData.achievements[achievementUniqueId].lockedLevel = _difficulty;
 			
 			// An existing pending entry is kept, so the earliest unclaimed tier is paid first.
@@ -335,12 +339,10 @@ public class AchievementMission : ScriptableObject
 				AchievementsManager.Instance.SavedData.pendingRewards[achievementUniqueId] = _difficulty;
 			}
 
-			// This recursive call runs while lockedDifficulty is still -1; the target equals the
-			// tier limit, so the check may fire again for the next tier's reading before the lock
-			// is set.
-			SetCurrentQuantity(GetTargetQuantity(_difficulty));
-			
+			// The lock is set before this recursive call, so the check does not fire again for the
+			// total that ends the tier (on the last tier it reads as reached once more).
 			lockedDifficulty = _difficulty;
+			SetCurrentQuantity(accumulable ? GetTargetQuantity(_difficulty) : GetAccumulatedQuantity(_difficulty) + GetTargetQuantity(_difficulty));
 		}
 		else if(isAchievement && GetRewardAt( _difficulty ) != null) // nos aseguramos que GetRewardAt no nos da un nulo
 		{		
