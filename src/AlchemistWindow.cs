@@ -105,12 +105,11 @@ public class AlchemistWindow : GFFWindow {
                         }
                     }
                     int goldToResources = storageOverflow - remainingGold;
-                    // This passes a gold amount where slider units are expected, so the slider and
-                    // the displayed total can disagree when the ratio is not 1.
+                    // This passes a gold amount where slider units are expected, so the slider may
+                    // not land exactly on the free room when the ratio is not 1.
                     resourcesBar.FillGoldWithResource(goldToResources);
-                    // The displayed total is fixed at the free room, whatever the slider ends up
-                    // giving.
-                    m_totalGold = storageOverflow;
+                    // The displayed total is what the sliders actually give after the fill.
+                    m_totalGold = remainingGold + resourcesBar.CalculateGoldChange(resourcesBar.GetCurrentValue());
                 }
             }
         }
