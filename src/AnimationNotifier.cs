@@ -287,10 +287,9 @@ public class AnimationNotifier : MonoBehaviour {
     
     /// <summary>
     /// Runs each one-shot callback once, then raises the matching event. Callbacks whose Target is
-    /// null are skipped; static methods have a null Target, so they are never invoked. If any
-    /// callback throws, the exception is swallowed and Clear is not reached, so the whole list,
-    /// including callbacks that already ran, stays registered and runs again on the next animation
-    /// event. The event is raised in both cases.
+    /// null are skipped; static methods have a null Target, so they are never invoked. If a
+    /// callback throws, the exception is logged, the remaining callbacks still run and the list is
+    /// then cleared. The event is raised in both cases.
     /// </summary>
     private void ProcessCallbacksList(List<Action> _callbacks, AnimationNotifyHandler _event)
     {
@@ -303,15 +302,23 @@ public class AnimationNotifier : MonoBehaviour {
                 {
                     continue;
                 }
-                c();
+                try
+                {
+                    c();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e, this);
+                }
             }
             // Clearing only after the loop means a callback that registers another callback on the
             // same list during the loop has it run in this same pass, since Count is read on each
             // iteration, and then cleared with the rest.
             _callbacks.Clear();
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            Debug.LogException(e, this);
         }
 
         // The event is raised after the one-shot list, so persistent subscribers always run after

@@ -12,6 +12,7 @@ namespace UnityEngine
 		public static void LogWarning(object message) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogException(Exception exception) { Write("Exception: ", exception); }
+		public static void LogException(Exception exception, Object context) { LogException(exception); }
 
 		static void Write(string level, object message)
 		{
