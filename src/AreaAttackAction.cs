@@ -83,13 +83,6 @@ public class AreaAttackAction : JumpBaseAction
                         }
                     }
 
-                    //hay pushes pendientes, no acabamos la acción.
-                    if (!actionValueIsPushCells || expectedPushes == 0)
-                    {
-                        // EndAction only takes effect once, so reaching it again for later
-                        // neighbours changes nothing.
-                        EndAction();
-                    }
                 }
                 else
                 {
@@ -114,12 +107,14 @@ public class AreaAttackAction : JumpBaseAction
                         }
                     }
 
-                    if (!groundTargets || expectedEnemysGrounded == 0)
-                    {
-                        EndAction();
-                    }
                 }
             }
+        }
+
+        //hay pushes pendientes, no acabamos la acción.
+        if (actionValueIsPushCells ? expectedPushes == 0 : (!groundTargets || expectedEnemysGrounded == 0))
+        {
+            EndAction();
         }
     }
 
