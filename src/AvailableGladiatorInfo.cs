@@ -69,6 +69,7 @@ public class AvailableGladiatorInfo : MonoBehaviour
 		weaponBadge.Initialize(_fighter.Data, _fighter.GladiatorStats);
 
 		Task<TaskTypes> task = this.fighter.GetCurrentTask();
+		statusImg.enabled = true;
 		if (task != null)
 		{
 			switch(task.type)
@@ -88,10 +89,12 @@ public class AvailableGladiatorInfo : MonoBehaviour
 					statusTxt.ArabicFix();
 					statusImg.sprite = trainingSp;
 				break;
-				// Any other task type returns early, so the thumbnail and click handlers below are
-				// never wired for this card.
+				// Any other task type clears the status, while the thumbnail and click handlers below
+				// are still wired for this card.
 				default:
-					return;
+					statusTxt.text = string.Empty;
+					statusImg.enabled = false;
+				break;
 			}			
 		}
 		else
