@@ -517,6 +517,7 @@ public abstract class BaseMatch : ScriptableObject
             FighterClassRestrictionsSV all = new FighterClassRestrictionsSV();
             all.fighterType = FighterTypes.ALL;
             all.quantity = QuestRestrictions.MAX_2_CUS;
+            _restrictions = new FighterClassRestrictionsSV[] { all };
         }
     }
 }
