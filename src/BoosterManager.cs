@@ -66,9 +66,8 @@ public class BoosterManager : MonoBehaviour {
         {
             foreach (ActiveBoosterData data in activeBoosters)
             {
-                // Remaining time is looked up by type, through the first matching prefab path, and
-                // not from this record's own endDate.
-                if (data.type == boosterType && GetPendingTime(data.type) > 0)
+                // Remaining time is taken from this record's own endDate.
+                if (data.type == boosterType && GetPendingTime(data) > 0)
                 {
                     result = true;
                     break;
@@ -207,7 +206,6 @@ public class BoosterManager : MonoBehaviour {
                 if (data.id == booster.infoPrefabPath)
                 {
                     result =(float)data.endDate.Subtract(TimeManager.Instance.GetServerTime()).TotalSeconds;
-                    break;                    
                 }
             }
         }
