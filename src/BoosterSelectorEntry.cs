@@ -32,9 +32,13 @@ public class BoosterSelectorEntry : MonoBehaviour
 		window = _window;
 		consumable = new ConsumableItemData(_item.infoPrefabPath);
 		ConsumableItemPrefab itemPrefabObjectData = GFFConsumableItemManager.Instance.GetItemPrefabObjectData(consumable.objPath);
+		if (itemPrefabObjectData == null)
+		{
+			base.gameObject.SetActive(false);
+			return;
+		}
 		ConsumableItemDefinition consumableItemDefinition = itemPrefabObjectData.GetConsumableItemDefinition();
-		// The definition is used here before the null check on itemPrefabObjectData further down,
-		// so that check is only reached with a non-null prefab.
+		// The prefab is checked for null above before its definition is used here.
 		bool flag = consumableItemDefinition.IsBooster();
 		// Rows whose booster flag does not match the window mode are hidden unless every
 		// consumable is shown.
