@@ -60,8 +60,8 @@ public class BravoShopItemButton : MonoBehaviour
 
 	private void Initialize()
 	{
-		// This check reads shopItem before the null check below.
-		if (disabledSubscriptionsInAndroid && shopItem.isSubcription)
+		// This check runs before the null check below, so it tests shopItem itself.
+		if (disabledSubscriptionsInAndroid && shopItem != null && shopItem.isSubcription)
 		{
 			base.gameObject.SetActive(false);
 			return;
