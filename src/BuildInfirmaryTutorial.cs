@@ -44,9 +44,8 @@ public class BuildInfirmaryTutorial : CityTutorial
                     List<Task<TaskTypes>> taskList = TaskManager<TaskTypes>.Instance.GetActiveTasks(TaskTypes.UPGRADE);
                     for (int i = 0; i < taskList.Count; i++)
                     {
-                        // Index 0 is never checked, so a task at position 0 with a null target
-                        // stays in the list.
-                        if (i > 0 && taskList.Count > 0)
+                        // Every task with a null target is removed from the list.
+                        if (taskList.Count > 0)
                         {
                             if (taskList[i].GetTarget() == null)
                             {
