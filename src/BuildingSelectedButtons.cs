@@ -991,7 +991,7 @@ public class BuildingSelectedButtons : MonoBehaviour
 
             string prop = bonusData.randomProperty;
 
-            if (!string.IsNullOrEmpty(prop))
+            if (!string.IsNullOrEmpty(prop) && m_newStatue != null)
             {
                 FighterStatSO stat = FighterStatSO.LoadStat(prop);
                 string statName = RebornLocalization.Get("STAT_" + stat.statType.ToString());
