@@ -190,7 +190,7 @@ public class BuildingTaskProperty : GFFTaskProperty
 
     public bool WillUnlockByHqUpgrade(int _hqLvl)
     {
-        return GetMaxDifferenceByHqUpgrade(_hqLvl) == 0;
+        return GetMaxDifferenceByHqUpgrade(_hqLvl) > 0;
     }
 
     public virtual float GetTaskTime(int _level)
