@@ -14,7 +14,9 @@ public class BytesDownloader : FileDownloader<byte[], FileBundle>
     /// Downloaded files are stored with a "csv" extension even though their content is treated as
     /// raw bytes.
     /// </summary>
-    public override string FileExtension { get => "csv"; set => FileExtension = value; }
+    public override string FileExtension { get => fileExtension; set => fileExtension = value; }
+
+    private string fileExtension = "csv";
 
     /// <summary>
     /// This function return the byte[] array about the default file bundle
