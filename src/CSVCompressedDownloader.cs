@@ -20,7 +20,7 @@ public class CSVCompressedDownloader : FileDownloader<Dictionary<string, string[
     /// The "bytes" extension makes the base downloader write the response as raw bytes instead of
     /// text, which keeps compressed payloads intact.
     /// </summary>
-    public override string FileExtension { get => "bytes"; set => FileExtension = value; }
+    public override string FileExtension { get => "bytes"; set { } }
 
     /// <summary>
     /// This function return the file name without the extension.
