@@ -25,7 +25,7 @@ public class CSVDownloader : FileDownloader<Dictionary<string, string[]>, CSVBun
 {
 
 
-    public override string FileExtension { get => "csv"; set => FileExtension = value; }
+    public override string FileExtension { get => "csv"; set { } }
 
     /// <summary>
     /// This function return the file name without the extension.
