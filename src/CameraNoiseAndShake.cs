@@ -45,7 +45,7 @@ public class CameraNoiseAndShake : MonoBehaviour
                     targetShakePosition = UpdateCurrentTargetShake();
                     if (useLocalSpace)
                     {
-                        currentShakePosition = transform.TransformVector(currentShakePosition);
+                        targetShakePosition = transform.TransformVector(targetShakePosition);
                     }
                 }
             }
