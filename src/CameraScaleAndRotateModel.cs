@@ -53,6 +53,7 @@ public class CameraScaleAndRotateModel : MonoBehaviour
             twoFingers = false;
             IsPinching = false;
             IsRotating = false;
+            RotationSpeed = 0f;
         }
 
         //Two touch events
