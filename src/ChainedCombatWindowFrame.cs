@@ -76,8 +76,8 @@ public class ChainedCombatWindowFrame : MonoBehaviour {
 			}
 		}
 
-		// The loop includes the current stage, so stage must be a valid index in stages.
-		for (int i = 0; i <= stage; i++) {
+		// The loop includes the current stage, bounded by the number of stages.
+		for (int i = 0; i <= stage && i < chainedMatch.GetStagesCount (false, eventData.playerHqLevelWhenJoined); i++) {
 			if (chainedMatch.stages [i].StageCanBePlayed(i, eventData.playerHqLevelWhenJoined)) {
 
 				if (chainedMatch.stages [i].hasSpecialReward) {
