@@ -315,7 +315,11 @@ public class ChakramActionController : ActionController
             Transform originalWeapon = m_weaponAnchor.GetChild(0);
             if (originalWeapon != null)
             {
-                originalWeapon.GetComponent<Renderer>().enabled = false;
+                var originalRenderer = originalWeapon.GetComponent<Renderer>();
+                if (originalRenderer != null)
+                {
+                    originalRenderer.enabled = false;
+                }
             }
         }
 
@@ -354,9 +358,8 @@ public class ChakramActionController : ActionController
         Transform specialWeaponAnchor = Executer.Equipment.GetSpecialCharacterItemAnchor();
         if (specialWeaponAnchor != null)
         {
-            // The special item anchor is deactivated whenever the weapon is toggled, including
-            // when it is shown again.
-            specialWeaponAnchor.gameObject.SetActive(false);
+            // The special item anchor is shown or hidden together with the weapon.
+            specialWeaponAnchor.gameObject.SetActive(toggle);
         }
     }
 

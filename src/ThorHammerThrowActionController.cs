@@ -234,7 +234,11 @@ public class ThorHammerThrowActionController : ActionController
 
         // The fighter's own weapon, the anchor's first child, is hidden while the hammer stands in
         // for it. This assumes the anchor has at least one child.
-        m_weaponAnchor.GetChild(0).GetComponent<Renderer>().enabled = false;
+        Renderer weaponRenderer = m_weaponAnchor.GetChild(0).GetComponent<Renderer>();
+        if (weaponRenderer != null)
+        {
+            weaponRenderer.enabled = false;
+        }
         hammerInstance.transform.SetParent(m_weaponAnchor, false);
         hammerInstance.transform.localPosition = Vector3.zero;
         hammerInstance.transform.localRotation = Quaternion.identity;

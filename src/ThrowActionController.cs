@@ -29,7 +29,11 @@ public class ThrowActionController : ActionController
         if (originalWeaponPrefab != null)
         {
             newThrowable = Instantiate(originalWeaponPrefab, Executer.MyTransform.position, Quaternion.identity);
-            weaponAnchor.GetChild(0).GetComponent<Renderer>().enabled = false;
+            Renderer weaponRenderer = weaponAnchor.GetChild(0).GetComponent<Renderer>();
+            if (weaponRenderer != null)
+            {
+                weaponRenderer.enabled = false;
+            }
             newThrowable.transform.SetParent(weaponAnchor, false);
             newThrowable.transform.localPosition = Vector3.zero;
             newThrowable.transform.localRotation = Quaternion.identity;
@@ -108,7 +112,11 @@ public class ThrowActionController : ActionController
         {
             if (weaponAnchor != null)
             {
-                weaponAnchor.GetChild(0).GetComponent<Renderer>().enabled = true;
+                Renderer weaponRenderer = weaponAnchor.GetChild(0).GetComponent<Renderer>();
+                if (weaponRenderer != null)
+                {
+                    weaponRenderer.enabled = true;
+                }
 
                 if (newThrowable != null)
                 {
