@@ -29,7 +29,7 @@ public class CityHud : ResourceHud
                 if (!transform.root.gameObject.activeSelf)
                 {
                     transform.root.gameObject.SetActive(true);
-                    CityManager.Instance.OnEndedInitialization += HandleOnEndedInitialization;
+                    CityManager.Instance.OnEndedInitialization -= HandleOnEndedInitialization;
                     Start();
                 }
                 break;
