@@ -91,7 +91,7 @@ public class CityLevelUpWindow : GFFWindow
 		levelText.text = _level.ToString();
 		SoundManager.Instance.Play2DSound(cityLevelUpJingle, SoundManager.SoundMangerAudiomixers.CITY);
 		mySequence = DOTween.Sequence();
-        // Infinite rotation is not in mySequence, so Kill(false) in Close does not stop it.
+        // Infinite rotation is not in mySequence; Close kills it separately by its target.
         yellowRays.transform.DORotate(new Vector3(0, 0, 360), 20, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).SetLoops(-1);
 		Ease inEase = Ease.OutCubic;
 		float time = 0.8f;
@@ -191,6 +191,7 @@ public class CityLevelUpWindow : GFFWindow
 		// Killing without completing leaves tweened values mid-way; ResetTweenedElements above has
 		// already restored the medal and title.
 		mySequence.Kill(false);
+		yellowRays.transform.DOKill();
     }
 
     private void ResetTweenedElements()

@@ -105,8 +105,8 @@ public class DivisionChangeWindow : GFFWindow
 
 			yellowRays.color = promoteRaysColor;
 			SoundManager.Instance.Play2DSound(gainDivisionJingle, SoundManager.SoundMangerAudiomixers.kUI);
-			// The rays spin forever, every 20 s when promoted and every 50 s when demoted, and are
-			// not killed on Close.
+			// The rays spin forever, every 20 s when promoted and every 50 s when demoted, until
+			// Close kills them.
 			yellowRays.transform.DORotate(new Vector3(0, 0, 360), 20f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).SetLoops(-1);
 
 			EventTracker.Instance.DivisionUp(newDivisionName);
@@ -223,6 +223,7 @@ public class DivisionChangeWindow : GFFWindow
 		instancedBackground.GetComponent<RebornButton>().OnClickEvent -= HandleBackgroundClicked;
 
 		ResetTweenedElements();
+		yellowRays.transform.DOKill();
 
 		CityHud.Instance.GetHudLayerGroup(ResourceHud.CanvasLayer.FLOATING_BACK).alpha = 1;
 		CityHud.Instance.GetHudLayerGroup(ResourceHud.CanvasLayer.FLOATING_FRONT).alpha = 1;
