@@ -321,6 +321,12 @@ public class CityManager : MonoBehaviour
 			GFFOnlineManager.Instance.RemoveOnlineMessageCallback(OnOnlineMessageReceive);
 		}
 
+		if (TaskManager<TaskTypes>.Instance != null)
+		{
+			TaskManager<TaskTypes>.Instance.OnTaskComplete -= HandleOnTaskComplete;
+			TaskManager<TaskTypes>.Instance.OnTaskAdded -= HandleOnTaskAdded;
+		}
+
 		instance = null;
 	}
 
