@@ -32,6 +32,8 @@ public class CityMaterialSwapGroup
                 // differ from the asset name will not match.
                 for (int j = 0; j < targets[i].sharedMaterials.Length; j++)
                 {
+                    if (targets[i].sharedMaterials[j] == null)
+                        continue;
                     if (state)
                     {
                         // The else chain means only the first matching pair is applied per slot; a
