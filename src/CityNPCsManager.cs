@@ -97,16 +97,20 @@ public class CityNPCsManager : MonoBehaviour
 
         for (int i = 0; i < npcsNumber + debugNPCs; i++)
         {
-            // If SamplePosition fails the worker is not added, so npcInstances[i] below no longer
-            // lines up with i.
+            // If SamplePosition fails the worker is not added, so it is skipped here.
+            int countBefore = npcInstances.Count;
             InstantiateNpc(i, pg.palette.colors[Random.Range(0, pg.palette.colors.Length)]);
+            if (npcInstances.Count == countBefore)
+            {
+                continue;
+            }
             if (activeBuildings == null || activeBuildings.Count <= 0)
             {
-                SetNPCRandomPosition(npcInstances[i]);
+                SetNPCRandomPosition(npcInstances[npcInstances.Count - 1]);
             }
             else
             {
-                SetNPCPositionArroundBuilding(npcInstances[i], activeBuildings);
+                SetNPCPositionArroundBuilding(npcInstances[npcInstances.Count - 1], activeBuildings);
             }
         }
 
