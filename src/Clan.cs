@@ -215,8 +215,8 @@ public class Clan
 				for (int k = 0; k < count; k++)
 				{
 					clanMember = clan.members[k];
-					// A member with a lower role but more fame still replaces the pick, because
-					// the fame test is not limited to equal roles.
+					// Fame only decides between equal roles, and power only between equal role
+					// and fame.
 					if (clanMember.role != ClanRole.ClanMaster && clanMember.quarantine == flag)
 					{
 						if (clanMember.role > clanRole)
@@ -226,13 +226,13 @@ public class Clan
 							num2 = clanMember.power;
 							result = clanMember.id;
 						}
-						else if (clanMember.fame > num)
+						else if (clanMember.role == clanRole && clanMember.fame > num)
 						{
 							num = clanMember.fame;
 							num2 = clanMember.power;
 							result = clanMember.id;
 						}
-						else if (clanMember.power > num2)
+						else if (clanMember.role == clanRole && clanMember.fame == num && clanMember.power > num2)
 						{
 							num2 = clanMember.power;
 							result = clanMember.id;
@@ -258,13 +258,13 @@ public class Clan
 								num2 = clanMember.power;
 								result = clanMember.id;
 							}
-							else if (clanMember.fame > num)
+							else if (clanMember.role == clanRole && clanMember.fame > num)
 							{
 								num = clanMember.fame;
 								num2 = clanMember.power;
 								result = clanMember.id;
 							}
-							else if (clanMember.power > num2)
+							else if (clanMember.role == clanRole && clanMember.fame == num && clanMember.power > num2)
 							{
 								num2 = clanMember.power;
 								result = clanMember.id;
