@@ -42,7 +42,7 @@ public static class ClanBannerBlitter
 			offset = _offset;
 		}
 
-		public BlitData(Texture2D _texture, byte _swatchIndex1, byte _swatchIndex2, Texture2D _mask = null, float _scaleX = 1f, float _scaleY = 1f, float _offsetX = 1f, float _offsetY = 1f)
+		public BlitData(Texture2D _texture, byte _swatchIndex1, byte _swatchIndex2, Texture2D _mask = null, float _scaleX = 1f, float _scaleY = 1f, float _offsetX = 0f, float _offsetY = 0f)
 		{
 			useSwatches = true;
 			texture = _texture;
@@ -107,18 +107,20 @@ public static class ClanBannerBlitter
 		}
 		else
 		{
+			if (rt.width != resolution)
+			{
+				rt.Release();
+				rt.width = resolution;
+				rt.height = resolution;
+			}
 			Texture2D texture2D = new Texture2D(1, 1, TextureFormat.Alpha8, mipChain: false);
 			texture2D.SetPixels(new Color[1]
 			{
 				new Color32(0, 0, 0, 0)
 			});
+			texture2D.Apply();
 			Graphics.Blit(texture2D, rt);
 			UnityEngine.Object.Destroy(texture2D);
-			if (rt.width != resolution)
-			{
-				rt.width = resolution;
-				rt.height = resolution;
-			}
 		}
 		int num = data.Length;
 		RenderTexture renderTexture = new RenderTexture(resolution, resolution, 24, RenderTextureFormat.ARGB32);

@@ -46,6 +46,11 @@ namespace UnityEngine
 
 		/// Copies the given region of the active render texture, which holds nothing drawn: the
 		/// region becomes clear black.
+		/// Uploads the pixels to the GPU; there is none here, so the pixels already stand as set.
+		public void Apply()
+		{
+		}
+
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
 		{
 			int w = (int)source.width;
