@@ -67,6 +67,7 @@ public class ClanBannerCapture : MonoBehaviour
 		{
 			new Color32(0, 0, 0, 0)
 		});
+		texture2D.Apply();
 		Graphics.Blit(texture2D, cam.targetTexture);
 		Object.Destroy(texture2D);
 	}
