@@ -138,8 +138,7 @@ public class ClanFlagEditorWindow : MonoBehaviour
 
         createContent.OnFlagEditorWindowClose(entryBase64);
 
-        // The preview is recaptured from the entry string because the SetData callbacks may have
-        // captured the edited banner.
+        // The preview is recaptured from the entry string so it shows the restored banner.
         CityManager.Instance.BannerCapture.SetDataAndCapture(entryBase64);
     }
 
@@ -180,8 +179,11 @@ public class ClanFlagEditorWindow : MonoBehaviour
 
     private void SetData(ClanBanner data)
     {
-        // bannerData is replaced by the same object before the swatches are set, so the change
-        // callbacks read their values into the new banner.
+        // bannerData is replaced before the swatches are set; the change callbacks are held off
+        // until every swatch carries the new banner's values.
+        bool _wasSetup = isSetup;
+        isSetup = false;
+
         this.bannerData = data;
         this.bannerData.shape = data.shape;
         this.bannerData.pattern = data.pattern;
@@ -202,6 +204,8 @@ public class ClanFlagEditorWindow : MonoBehaviour
         logoMainColor.swatch.value = data.iconSwatch1;
 
         logoSecondayColor.swatch.value = data.iconSwatch2;
+
+        isSetup = _wasSetup;
     }
 
     private void SetToggles()
