@@ -176,25 +176,26 @@ public class ClanWarsCapturePointScoreComponent : MonoBehaviour {
 
     private void ScoreAnimation(ClanWarsCapturePoint.TeamCapturePointOptions _myTeamOptions, ClanWarsCapturePoint.TeamCapturePointOptions _enemyOptions, int _latestUserScore, int scoreMyTeam, int scoreEnemyTeam, int myTeamInitialScoreForBar, int enemyTeamInitialScoreForBar, bool animationNeededForMyTeam, bool animationNeededForEnemyTeam) {
 
-        // Needs optionalLabelForLatestUserScore to be set whenever _latestUserScore is positive;
-        // Configure only checks it for null when hiding it.
+        // optionalLabelForLatestUserScore is optional; when it is not set only the bars animate.
         if (_latestUserScore > 0) {
-            optionalLabelForLatestUserScore.gameObject.SetActive(true);
-            optionalLabelForLatestUserScore.text = $"+{_latestUserScore}";
-            optionalLabelForLatestUserScore.color = userLastScoreLabelColor;
-
             scoreAnimationSeq = DOTween.Sequence();
 
-            float scorePopupTime = SCORE_ANIMATION_TIME;
-            // From() makes the label start at 1.5x scale and fully transparent, then settle to
-            // normal. It then fades out over a second period of the same length.
-            var scaleAnimation = optionalLabelForLatestUserScore.transform.DOScale(Vector3.one * 1.5f, scorePopupTime).From().SetEase(Ease.InExpo);
-            var fadeLabelInAnim = optionalLabelForLatestUserScore.DOFade(0, scorePopupTime).From().SetEase(Ease.InExpo);
-            var waitLabelAnim = optionalLabelForLatestUserScore.DOFade(0, scorePopupTime).SetEase(Ease.InExpo);
+            if (optionalLabelForLatestUserScore != null) {
+                optionalLabelForLatestUserScore.gameObject.SetActive(true);
+                optionalLabelForLatestUserScore.text = $"+{_latestUserScore}";
+                optionalLabelForLatestUserScore.color = userLastScoreLabelColor;
 
-            scoreAnimationSeq.Append(scaleAnimation);
-            scoreAnimationSeq.Join(fadeLabelInAnim);
-            scoreAnimationSeq.Append(waitLabelAnim);
+                float scorePopupTime = SCORE_ANIMATION_TIME;
+                // From() makes the label start at 1.5x scale and fully transparent, then settle to
+                // normal. It then fades out over a second period of the same length.
+                var scaleAnimation = optionalLabelForLatestUserScore.transform.DOScale(Vector3.one * 1.5f, scorePopupTime).From().SetEase(Ease.InExpo);
+                var fadeLabelInAnim = optionalLabelForLatestUserScore.DOFade(0, scorePopupTime).From().SetEase(Ease.InExpo);
+                var waitLabelAnim = optionalLabelForLatestUserScore.DOFade(0, scorePopupTime).SetEase(Ease.InExpo);
+
+                scoreAnimationSeq.Append(scaleAnimation);
+                scoreAnimationSeq.Join(fadeLabelInAnim);
+                scoreAnimationSeq.Append(waitLabelAnim);
+            }
 
             // The enemy bar animates before my team's bar, so when the gain crosses zero the enemy
             // bar drains first and then mine fills.
