@@ -174,6 +174,8 @@ public class ClanWarsCapturePointWindows : GFFWindow
 	/// </summary>
 	private void SetInfoState()
 	{
+		actionButton.OnClickEvent -= OnGoLeaderBoardsClicked;
+		actionButton.OnClickEvent -= OnGoBackClicked;
 		actionButton.OnClickEvent += OnGoLeaderBoardsClicked;
 
 		actionButtonText.text = RebornLocalization.Get(ClanWarsCapturePointWindows.GO_TO_LEADERBOARDS_KEY);
