@@ -64,11 +64,11 @@ public class ClanWarsScore : MonoBehaviour
     }
 
     /// <summary>
-    /// The timer text is rebuilt every frame, and only when both timer fields are assigned.
+    /// The timer text is rebuilt every frame, and only when both timer fields are assigned and a manager instance exists.
     /// </summary>
     private void Update()
     {
-        if (timeLeft != null && timeLeftTitle != null)
+        if (timeLeft != null && timeLeftTitle != null && ClanWarsManager.Instance != null)
         {
             ConfigureTimer();
         }
