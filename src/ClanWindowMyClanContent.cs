@@ -236,7 +236,15 @@ public class ClanWindowMyClanContent : ClanWindowBaseContent
 				shareButton.gameObject.SetActive(false);
 			}
 
-			// Members are added without removing earlier rows, so each call appends a full list.
+			// Earlier member rows are removed before the current list is added.
+			foreach (Transform _child in clanMemberTemplate.transform.parent)
+			{
+				if (_child != clanMemberTemplate.transform && _child.GetComponent<ClanWindowMyClanMemberTemplate>() != null)
+				{
+					Destroy(_child.gameObject);
+				}
+			}
+
 			if ( _item.members != null && _item.members.Count > 0 )
 			{
 				InstantiateClanMembers(_item.members);
