@@ -271,9 +271,9 @@ public class ClanWindowOrbContent : ClanWindowBaseContent
 		int quantity = GetQuantityToAskToClan ();
 		GameFSM.gameData.isOrbsRequestActive = true;
 		GameFSM.gameData.orbsRequestDate = TimeManager.Instance.GetServerTime();
-		int cooldownMins = 0;
+		int cooldownMins = 660;
 		// The base cooldown is 660 minutes, scaled by 1 - bonus. A 0.25 bonus gives 495 minutes.
-		// If the perk callback does not run, 0 is sent.
+		// If the perk callback does not run, the 660-minute base is sent.
 		PerksManager.instance.PerkAction(PerkType.DONATION_ORBS_TIME, (perk, perkData) => {
 			float referenceTimeInMins = 660f;
 			float factor = 1f - perkData.bonusValue;
