@@ -323,6 +323,8 @@ public class CombatDebugCamera : MonoBehaviour
 
         private float zoomForAspectRation = 1f;
 
+        private Vector3 lastNoiseAndShake = Vector3.zero;
+
         private List<Vector2> positionsToIncludeInCamera = new List<Vector2>();
 
         public List<FighterDeathContainer> deadFighters = new List<FighterDeathContainer>();
@@ -355,6 +357,7 @@ public class CombatDebugCamera : MonoBehaviour
             base.Enter(_parameters);
             // Stops the noise when combat starts so the framing begins without leftover shake.
             myOwner.noiseAndShake.StopNoise(false);
+            lastNoiseAndShake = Vector3.zero;
         }
 
         public override void LateUpdate()
@@ -401,9 +404,10 @@ public class CombatDebugCamera : MonoBehaviour
                     targetToLook.z = Mathf.Clamp(targetToLook.z, minZPosition, float.MaxValue);
                     targetToLook.x = Mathf.Clamp(targetToLook.x, -xRange, xRange);
 
-                    // Shake is added after the lerp so it does not build up in the smoothed
-                    // position from frame to frame.
-                    myTransform.position = Vector3.Lerp(myTransform.position, targetToLook, Time.deltaTime * 1f) + noiseAndShake;
+                    // Last frame's shake is removed before the lerp and the current shake added
+                    // after it, so shake does not build up in the smoothed position.
+                    myTransform.position = Vector3.Lerp(myTransform.position - lastNoiseAndShake, targetToLook, Time.deltaTime * 1f) + noiseAndShake;
+                    lastNoiseAndShake = noiseAndShake;
                 }
 
                 if (rotate)
