@@ -216,7 +216,7 @@ public class CombatFighterInfo : MonoBehaviour
         }
 
         //EXTRA LOGIC, check if card quantity is 0, and show the lock icon
-        if (quantityRestriction.quantity == 0)
+        if (quantityRestriction != null && quantityRestriction.quantity == 0)
             SetAsLocked(true);
         else
             SetAsLocked(false);
@@ -509,7 +509,7 @@ public class CombatFighterInfo : MonoBehaviour
 
         // Both the class cap and the total cap must allow another fighter for the card to stay
         // usable.
-        bool toggle = quantityRestriction.IsMeetingRestriction() && generalQuantityRestriction.IsMeetingRestriction();
+        bool toggle = quantityRestriction.IsMeetingRestriction() && (generalQuantityRestriction == null || generalQuantityRestriction.IsMeetingRestriction());
         if (!toggle)
         {
             if (state == STATE.NON_PLACED)
@@ -599,8 +599,9 @@ public class CombatFighterInfo : MonoBehaviour
         state = STATE.ALREADY_PLACED;
         CurrentSelected = null;
         alreadyAddedFighter = _fighter;
-        // Each call adds one more handler; repeated calls for the same fighter make one click fire
-        // several times.
+        // Removes any earlier handler first, so repeated calls for the same fighter keep a single
+        // handler.
+        _fighter.OnClickedUp -= PlacedFighterClicked;
         _fighter.OnClickedUp += PlacedFighterClicked;
         SetAsPlaced(true);
     }
