@@ -1914,9 +1914,21 @@ public class CombatManager : MonoBehaviour
                 {
                     generationData = liveEventData.generationDataForSnapshots;
                 }
-                // liveEventData is dereferenced even when the null check above left it null.
-                int stageIndex = liveEvent.GetChainedMatch().GetNextStageIndex(MatchSnapshot.stageIndex, liveEventData.playerHqLevelWhenJoined);
-                GameFSM.Instance.GoToSinglePlayerEventCombat(liveEvent, stageIndex, generationData);
+                // Without live event data the next stage cannot be worked out, so the scene exits
+                // as it does when no event is running.
+                if (liveEventData != null)
+                {
+                    int stageIndex = liveEvent.GetChainedMatch().GetNextStageIndex(MatchSnapshot.stageIndex, liveEventData.playerHqLevelWhenJoined);
+                    GameFSM.Instance.GoToSinglePlayerEventCombat(liveEvent, stageIndex, generationData);
+                }
+                else if (_toLastScene)
+                {
+                    GameFSM.Instance.ReturnToPreviousScene();
+                }
+                else
+                {
+                    GameFSM.Instance.GoToCityScene();
+                }
             }
             else
             {
