@@ -265,7 +265,7 @@ public class CombatSimulator : MonoBehaviour
                 {
                     // Remaining health as a fraction of max life, not of the health the attacker
                     // had before.
-                    float percentage = ( _attackers[ i ].totalLife - healthLossByFighter[ i ] ) / _attackers[ i ].totalLife;
+                    float percentage = ( ( _attackers[ i ].totalLife * _attackers[ i ].healthRemaining ) - healthLossByFighter[ i ] ) / _attackers[ i ].totalLife;
                     healthByAttacker.Add( percentage );
                 }
 
@@ -315,10 +315,10 @@ public class CombatSimulator : MonoBehaviour
 
             for( int i = 0; i < healthLossByAttackerWithoutMaxCheck.Count; ++i )
             {
-                // A fighter capped in an earlier pass still gets a zero share, but its current
-                // health is not reduced by what it already lost, so the total loss can go above
+                // A fighter capped in an earlier pass still gets a zero share, and its current
+                // health is reduced by what it already lost, so the total loss stays within
                 // its health.
-                float currentHealth = _attackers[ i ].totalLife * _attackers[ i ].healthRemaining;
+                float currentHealth = ( _attackers[ i ].totalLife * _attackers[ i ].healthRemaining ) - _fightersHealthToLose[ i ];
 
                 //healthLossByAttackerWithoutMaxCheck > currentHealth
                 if( healthLossByAttackerWithoutMaxCheck[ i ] > currentHealth )

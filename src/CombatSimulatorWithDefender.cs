@@ -337,7 +337,7 @@ public class CombatSimulatorWithDefender : MonoBehaviour {
         bool canBeReduced = false;
         for ( int index = 0; index < attackerDamages.Count; index++ ) {
 
-            float totalFighterLife = _attackers[index].totalLife * _attackers[index].healthRemaining;
+            float totalFighterLife = _attackers[index].totalLife * _attackers[index].healthRemaining - _fightersHealthToLose[index];
             if ( attackerDamages[index] > totalFighterLife ) {
                 totalExtraDamage += attackerDamages[index] - totalFighterLife;
                 // A fighter with weight 0 takes nothing in later passes. Once all fighters are
