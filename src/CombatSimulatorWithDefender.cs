@@ -292,7 +292,7 @@ public class CombatSimulatorWithDefender : MonoBehaviour {
             // This gives the remaining fraction of full life, not of current life. Damage is
             // capped at current life, so the result stays between 0 and 1 unless life is already
             // above full.
-            float percentageFinal = (_fightersSimulationData[index].totalLife - attackerHealthToLose[index]) / _fightersSimulationData[index].totalLife;
+            float percentageFinal = (_fightersSimulationData[index].totalLife * _fightersSimulationData[index].healthRemaining - attackerHealthToLose[index]) / _fightersSimulationData[index].totalLife;
             percentagesLeft.Add(percentageFinal);
         }
 
