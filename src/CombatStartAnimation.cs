@@ -20,6 +20,12 @@ public class CombatStartAnimation : MonoBehaviour
 
     private Sequence sequence;
 
+    private float groupAlpha;
+    private Color leftSwordColor;
+    private Color rightSwordColor;
+    private Vector3 leftSwordAngles;
+    private Vector3 rightSwordAngles;
+
     /// <summary>
     /// Every piece starts hidden; each tween's OnStart shows its own piece at the moment it
     /// animates.
@@ -31,12 +37,24 @@ public class CombatStartAnimation : MonoBehaviour
         rightSword.gameObject.SetActive(false);
         ribbon.gameObject.SetActive(false);
         swordGlow.gameObject.SetActive(false);
+
+        groupAlpha = GetComponent<CanvasGroup>().alpha;
+        leftSwordColor = leftSword.color;
+        rightSwordColor = rightSword.color;
+        leftSwordAngles = leftSword.transform.eulerAngles;
+        rightSwordAngles = rightSword.transform.eulerAngles;
     }
 
     public void DoAnimation(Action _callback)
     {
         callback = _callback;
         gameObject.SetActive(true);
+
+        GetComponent<CanvasGroup>().alpha = groupAlpha;
+        leftSword.color = leftSwordColor;
+        rightSword.color = rightSwordColor;
+        leftSword.transform.eulerAngles = leftSwordAngles;
+        rightSword.transform.eulerAngles = rightSwordAngles;
 
        SoundManager.Instance.Play2DSound(crowCombatStart, SoundManager.SoundMangerAudiomixers.FX);
 
