@@ -52,9 +52,9 @@ public class CombatTimeController : MonoBehaviour
     {
         if (changeTimeScaleSmoothly)
         {
-            // The scale moves at 2 units per second of scaled delta time. At a timescale of 0 it
-            // makes no progress.
-            Time.timeScale = Mathf.MoveTowards(Time.timeScale, targetTimeScale, Time.deltaTime* TIMESCALE_CHANGE_SPEED);
+            // The scale moves at 2 units per second of unscaled delta time, so it also progresses
+            // from a timescale of 0.
+            Time.timeScale = Mathf.MoveTowards(Time.timeScale, targetTimeScale, Time.unscaledDeltaTime* TIMESCALE_CHANGE_SPEED);
            
             if(Mathf.Abs(Time.timeScale - targetTimeScale) < 0.01f)
             {
@@ -137,8 +137,8 @@ public class CombatTimeController : MonoBehaviour
     {
         if (_pause)
         {
-            // Pausing through ChangeState does not reset restoreAlreadyDone, so unpausing restores
-            // only if no Restore has happened since the last ChangeToState.
+            // Pausing resets restoreAlreadyDone, so unpausing restores the state before the pause.
+            restoreAlreadyDone = false;
             ChangeState(CombatTimeControllerStates.PAUSE, true);
         }
         else
@@ -157,6 +157,7 @@ public class CombatTimeController : MonoBehaviour
         if (_instant)
         {
             Time.timeScale = _targetTimeScale;
+            changeTimeScaleSmoothly = false;
         }
         else
         {
