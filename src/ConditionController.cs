@@ -279,6 +279,7 @@ public class ConditionController : MonoBehaviour
             // When another fighter dies, there is one fewer step per remaining turn, so steps drop
             // by the turns left.
             stepsCounter -= turnsCounter;
+            originalFightersCount--;
         }
     }
 
