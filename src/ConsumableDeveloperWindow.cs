@@ -47,4 +47,9 @@ public class ConsumableDeveloperWindow : MonoBehaviour
         }
         createdConsumables.Clear();
     }
+
+    private void OnDisable()
+    {
+        OnDisabled();
+    }
 }
