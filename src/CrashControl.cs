@@ -158,10 +158,12 @@ public static class RebornLocalizationExt
             StringBuilder stringBuilder = new StringBuilder(fixedText);
 
             MatchCollection matches;
-            // Tags are stripped before line layout so they neither count toward width nor get
+            // Tags are replaced by single marker characters before line layout so they do not get
             // reversed; matches holds the tags in source order.
             stringBuilder.ExtractRichText(out matches);
             RTLFix(textComponent, stringBuilder);
+            if (matches.Count > 0)
+                stringBuilder.ReturnRichText(matches);
             fixedText = stringBuilder.ToString();
         }
         return fixedText;
@@ -182,8 +184,8 @@ public static class RebornLocalizationExt
         // Non-greedy match: "<b>x</b>" yields two matches, "<b>" and "</b>".
         matches = Regex.Matches(uglyText, regex);
 
-        //Strange usage. Replaces everything that looks like a Rich Text string with an empty string.
-        builder.Append(Regex.Replace(uglyText, regex, string.Empty));
+        //Replaces everything that looks like a Rich Text string with a marker character, so the tags can be put back later.
+        builder.Append(Regex.Replace(uglyText, regex, SP1.ToString()));
     }
     /// <summary>
     /// Converts the fixed text with tags back to the original order
