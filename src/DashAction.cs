@@ -228,8 +228,11 @@ public class DashAction : ActionController
 			}
 			else
 			{
-				var newRot			= (enemyToLookAt.transform.position - Executer.transform.position);
-				Executer.transform.rotation = Quaternion.Lerp(Executer.transform.rotation, Quaternion.LookRotation(newRot), Time.deltaTime * IN_AIR_ROTATION_SPEED);
+				if(enemyToLookAt != null)
+				{
+					var newRot			= (enemyToLookAt.transform.position - Executer.transform.position);
+					Executer.transform.rotation = Quaternion.Lerp(Executer.transform.rotation, Quaternion.LookRotation(newRot), Time.deltaTime * IN_AIR_ROTATION_SPEED);
+				}
 				Executer.MyTransform.position = pos;
 			}
 		}
