@@ -18,6 +18,7 @@ public class DashActionWithPush : DashAction
         // Set after base start so the return no longer ends the action; Update waits for the push
         // to end as well.
         endActionWhenReturnToPosition = false;
+        pushEnded = false;
         Executer.GetComponent<AnimationNotifier>().RegistreSkillHitCallback(() =>
         {
 	        if(this == null)
@@ -33,6 +34,7 @@ public class DashActionWithPush : DashAction
 	    Executer.MyCombatStatistics.attacksDone++;
 	    
 	    int		dist		= HexCoord.Distance(validTargetPoint, Target.GetPoint());
+	    pushEnded = dist != 1;
 	    if (dist == 1)
 	    {
 		    if(this == null)
@@ -63,7 +65,7 @@ public class DashActionWithPush : DashAction
     protected override void Update()
     {
 	    base.Update();
-	    // If the target is never adjacent, pushEnded stays false and only the target's death ends
+	    // If the target is never adjacent, no push happens, so the return or the target's death ends
 	    // the action here.
 	    if ((pushEnded && returnToPositionCompleted) || Target.IsDead())
 	    {
