@@ -83,6 +83,12 @@ public class DashShovePutBackAction : DashActionWithShove
         Target.TargetOfSkillLock = true;
         Executer.AnimationNotifier.OnSkillHit += Executer_AnimationNotifier_OnSkillHit;
 
+        hitsCounter = 0;
+        timeCounter = 0f;
+        throwingEnemy = false;
+        enemyThrowed = false;
+        placingToThrowEnemy = false;
+        rotating = false;
         moving = true;
     }
 
