@@ -96,7 +96,13 @@ public static class DataEncryptor
                     {
                         byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
-                        cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+                        int totalRead = 0;
+                        int read;
+                        while ((read = cryptoStream.Read(plainTextBytes, totalRead, plainTextBytes.Length - totalRead)) > 0)
+                        {
+                            totalRead += read;
+                        }
+                        Array.Resize(ref plainTextBytes, totalRead);
                         memoryStream.Close();
                         cryptoStream.Close();
                         return plainTextBytes;
@@ -124,10 +130,6 @@ public static class DataEncryptor
     public static byte[] CryptedAndZipped2Plain(byte[] _cryptedAndZipped)
     {
         var dmd = DataEncryptor.DecryptFromBase64(System.Convert.ToBase64String(_cryptedAndZipped), GameFSM.Instance.gamePWD);
-
-        //Lets try to get rid of trailing 0s;
-
-        dmd = DataEncryptor.RemoveZeroes(dmd);
 
         var un = DataCompressor.LZ4Decompress(dmd);
 
