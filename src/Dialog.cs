@@ -136,6 +136,7 @@ public class Dialog : MonoBehaviour
             // scale 0.5 gives 10 units, plus the correction.
             case DialogPosition.LOWER_LEFT:
                 anchor = new Vector2(1, 1);
+                pointer.rectTransform.localRotation = Quaternion.Euler(new Vector3(0, 0, 135));
                 pointer.rectTransform.anchorMax = anchor;
                 pointer.rectTransform.anchorMin = anchor;
                 pointer.rectTransform.anchoredPosition = new Vector2(-(pointer.rectTransform.sizeDelta.x*pointer.rectTransform.localScale.x)/2 - arrowOffsetCorrection.x, -arrowOffsetCorrection.y);
@@ -144,6 +145,7 @@ public class Dialog : MonoBehaviour
 
             case DialogPosition.LOWER_RIGHT:
                 anchor = new Vector2(0, 1);
+                pointer.rectTransform.localRotation = Quaternion.Euler(new Vector3(0, 0, 135));
                 pointer.rectTransform.anchorMax = anchor;
                 pointer.rectTransform.anchorMin = anchor;
                 pointer.rectTransform.anchoredPosition = new Vector2((pointer.rectTransform.sizeDelta.x*pointer.rectTransform.localScale.x)/2 + arrowOffsetCorrection.x, -arrowOffsetCorrection.y);
