@@ -48,8 +48,8 @@ public class DoNewVersionOperations : MonoBehaviour
 				}
 				if (skillsToConvert.Count > 0)
 				{
-					// The level stays 0 when there are three or four old skills, because only the
-					// one- and two-skill cases read a level.
+					// Three or four old skills take the highest of their levels in the last
+					// branch.
 					int levelOfSkills = 0;
 					if (skillsToConvert.Count == 1)
 					{
@@ -60,6 +60,14 @@ public class DoNewVersionOperations : MonoBehaviour
 						levelOfSkills = Mathf.Max(
 							fighter.GetSkillLevel(skillsToConvert[0], true), 
 							fighter.GetSkillLevel(skillsToConvert[1], true));
+					}
+					else
+					{
+						levelOfSkills = fighter.GetSkillLevel(skillsToConvert[0], true);
+						for (int k = 1; k < skillsToConvert.Count; k++)
+						{
+							levelOfSkills = Mathf.Max(levelOfSkills, fighter.GetSkillLevel(skillsToConvert[k], true));
+						}
 					}
 
 					// The old resistance skills are folded into a single skill at the highest of
@@ -266,7 +274,8 @@ public class DoNewVersionOperations : MonoBehaviour
 
         if (IsVersionSmaller(_oldVersion, "v.1.9.0_2"))
         {
-            GameProgress.CampaignProgress campaign = GameFSM.gameData.progress.GetCampaignProgress(MapManager.DEFAULT_CAMPAIGN_ID);
+            GameProgress.CampaignProgress campaign = GameFSM.gameData.progress != null
+                ? GameFSM.gameData.progress.GetCampaignProgress(MapManager.DEFAULT_CAMPAIGN_ID) : null;
             // Fix bugged funnelmode randomized list that had every match picked
             if (campaign != null)
             {
