@@ -92,6 +92,11 @@ namespace ElmeNex
 					this.CreateARSession();
 				}
 
+				ARKitWorldTrackingSessionConfiguration sessionConfiguration = new ARKitWorldTrackingSessionConfiguration(UnityARAlignment.UnityARAlignmentGravity,
+					UnityARPlaneDetection.UnityARPlaneDetectionHorizontal, this.getPointCloudData, this.getLightEstimation);
+
+				this.ActiveARSession.RunWithConfigAndOptions(sessionConfiguration, default(UnityARSessionRunOption));
+
 				// SetupCameras has to run before ModifyScaleFactor, because it caches
 				// arContentCameraParent, which scaling writes to.
 				this.SetupCameras(trackingDataCamera, contentCamera);
