@@ -58,6 +58,11 @@ namespace ElmeNex
 			this.StoppedState();
 		}
 
+		private void OnDestroy()
+		{
+			this.Destroy();
+		}
+
 		private void Destroy()
 		{
 			this.startARSessionButtonMoveCamera.onClick.RemoveListener(this.StartARSessionMoveCamera);
