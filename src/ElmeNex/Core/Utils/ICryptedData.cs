@@ -197,6 +197,8 @@ namespace ElmeNex.Core.Utils
 
 		public override bool Equals (object obj)
 		{
+			if (obj is CryptedData<T>)
+				return StoredValue.Equals (((CryptedData<T>)obj).StoredValue);
 			return StoredValue.Equals ((T)obj);
 		}
 
@@ -224,7 +226,7 @@ namespace ElmeNex.Core.Utils
 		private void ProcessNewData(T data)
 		{
 			Data = Encrypt (ObjectToByteArray (data));
-			Hash = MD5 (Data);
+			Hash = Data != null ? MD5 (Data) : null;
 			m_storedValue = data;
 		}
 	}
