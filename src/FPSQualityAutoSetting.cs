@@ -39,8 +39,10 @@ public class FPSQualityAutoSetting : MonoBehaviour
         // The window starts at the current level time, so Initialize must run again after a scene
         // load.
         timeToStartGathering = Time.timeSinceLevelLoad;
+        frameCount = 0;
         HasFinished = false;
         enableQualityCheck = true;
+        enabled = true;
     }
 
     private void Update()
