@@ -51,6 +51,6 @@ public class FadeSceneTransition : SceneTransition
 
     public override void EndLoadingScreen()
     {
-        canvasGr.alpha = 1f;
+        canvasGr.alpha = 0f;
     }
 }
