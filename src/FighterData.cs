@@ -617,7 +617,7 @@ public class FighterData
     public bool HasTrainingLost()
     {
       // Training counts as lost only with training left, a date recorded, and no booster running.
-      return training > 0 && GetTrainingLostDate() != DateTime.MinValue && !isTrainingBoosterActive;
+      return training > 0 && trainingLostDate != DateTime.MinValue && !isTrainingBoosterActive;
     }
 
     public void SetTrainingLostDate(DateTime _newDate)
