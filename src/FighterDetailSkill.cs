@@ -50,8 +50,11 @@ public class FighterDetailSkill : MonoBehaviour
 	public void EmptySkill() 
 	{
 		this.skillImg.sprite = this.originalSprite;
-		// Unlike Initialize, this assumes levelTxt is assigned.
-		this.levelTxt.transform.parent.gameObject.SetActive(false);
+		// As in Initialize, levelTxt is optional.
+		if (this.levelTxt != null)
+		{
+			this.levelTxt.transform.parent.gameObject.SetActive(false);
+		}
 
         if (this.skillTooltipButton != null)
         {
