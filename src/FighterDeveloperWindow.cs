@@ -280,6 +280,7 @@ public class FighterDeveloperWindow : MonoBehaviour
         util1SlotButton.onClick.RemoveAllListeners();
         util2SlotButton.onClick.RemoveAllListeners();
         fillSkills.onClick.RemoveAllListeners();
+        setSkillsLevel.onClick.RemoveAllListeners();
         clearSkills.onClick.RemoveAllListeners();
         fillItems.onClick.RemoveAllListeners();
 
@@ -291,6 +292,8 @@ public class FighterDeveloperWindow : MonoBehaviour
 
         healthBar.onValueChanged.RemoveAllListeners();
         trainingBar.onValueChanged.RemoveAllListeners();
+        xpBar.onValueChanged.RemoveAllListeners();
+        removeFighterButton.onClick.RemoveAllListeners();
         // Only ChangeFighterName is removed from the name field, so other listeners on the field
         // stay attached.
         fighterName.onEndEdit.RemoveListener(ChangeFighterName);
