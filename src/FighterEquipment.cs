@@ -159,7 +159,7 @@ public class FighterEquipment : MonoBehaviour {
                 DestroyImmediate(child.gameObject);
             }
         }
-        if (!slots.ContainsKey(_slot)) {
+        if (slots.ContainsKey(_slot)) {
             slots[_slot] = null;
         }
     }
@@ -176,8 +176,8 @@ public class FighterEquipment : MonoBehaviour {
     }
 
     public void RemoveAll() {
-        foreach (KeyValuePair<SlotType, EquipableItem> pair in slots) {
-            RemoveItem(pair.Key);
+        foreach (SlotType key in new List<SlotType>(slots.Keys)) {
+            RemoveItem(key);
         }
     }
 
@@ -203,8 +203,10 @@ public class FighterEquipment : MonoBehaviour {
 
     public void ToggleEquipableItems(bool _option) {
         foreach (KeyValuePair<SlotType, EquipableItem> kvPair in slots) {
-            // Entries can hold null values, which this loop does not skip.
-            kvPair.Value.gameObject.SetActive(_option);
+            // Entries can hold null values, which this loop skips.
+            if (kvPair.Value != null) {
+                kvPair.Value.gameObject.SetActive(_option);
+            }
         }
     }
 
