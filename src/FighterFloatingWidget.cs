@@ -50,6 +50,10 @@ public class FighterFloatingWidget : MonoBehaviour
 	{
 		// Only the first Init finds the HUD canvas, reparents to it and caches cameras. Later
 		// calls just change target and offset.
+		if (myRectTransform == null)
+		{
+			myRectTransform = GetComponent<RectTransform>();
+		}
 		if (!setted)
 		{
 			camera3D = Camera.main;
@@ -64,10 +68,6 @@ public class FighterFloatingWidget : MonoBehaviour
 		setted = true;
 		target = _fighter;
 
-		if (myRectTransform == null)
-		{
-			myRectTransform = GetComponent<RectTransform>();
-		}
 		Reposition();
 	}
 
