@@ -1775,8 +1775,11 @@ public class FighterManager : MonoBehaviour
                 fighterEquipment.EquipItems(_data.ArmorLevel, _combineMesh, false, helmet, rightWeapon);
 
                 // A dual fighter's left hand holds a second instance of the right weapon.
-                EquipableItem rightWeaponDupli = Instantiate(rightWeapon);
-                fighterEquipment.EquipItem(rightWeaponDupli, SlotType.LeftWeapon, false);
+                if (rightWeapon != null)
+                {
+                    EquipableItem rightWeaponDupli = Instantiate(rightWeapon);
+                    fighterEquipment.EquipItem(rightWeaponDupli, SlotType.LeftWeapon, false);
+                }
             }
             else
             {
