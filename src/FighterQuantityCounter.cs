@@ -26,12 +26,17 @@ public class FighterQuantityCounter : MonoBehaviour
             this.classIcon.sprite = FighterManager.Instance.GetClassSprite(_fighterClassRestriction.fighterType);
         }
 
-        // A quota of zero turns the icon red and hides the count; this branch runs without the
-        // null checks used elsewhere.
+        // A quota of zero turns the icon red and hides the count; missing references are skipped.
         if (_fighterClassRestriction.quantity == 0)
         {
-            this.classIcon.color = Color.red;
-            this.quantityText.gameObject.SetActive(false);
+            if (this.classIcon != null)
+            {
+                this.classIcon.color = Color.red;
+            }
+            if (this.quantityText != null)
+            {
+                this.quantityText.gameObject.SetActive(false);
+            }
         }
         else if (this.classIcon != null)
         {
