@@ -411,8 +411,11 @@ public class FighterStats
             newFighterStats.statEntries.Add(item.Key, itemEntry);
         }
 
-        newFighterStats.baseDamageReductions = new DamageReductionModifierSO.DamageReductionModifierSV[this.baseDamageReductions.Length];
-        Array.Copy(this.baseDamageReductions, newFighterStats.baseDamageReductions, this.baseDamageReductions.Length);
+        if (this.baseDamageReductions != null)
+        {
+            newFighterStats.baseDamageReductions = new DamageReductionModifierSO.DamageReductionModifierSV[this.baseDamageReductions.Length];
+            Array.Copy(this.baseDamageReductions, newFighterStats.baseDamageReductions, this.baseDamageReductions.Length);
+        }
 
         foreach (var item in this.damageReductionEntries)
         {
