@@ -78,7 +78,11 @@ public class FighterStatusUI : MonoBehaviour
             TaskManager<TaskTypes>.Instance.OnTaskComplete += HandleOnTaskComplete;
 
             // The countdown starts here as well as in OnEnable, because OnEnable may already have
-            // run while m_task was still null.
+            // run while m_task was still null. Any countdown already running is stopped first.
+            if (m_coroutineTimer != null)
+            {
+                StopCoroutine(m_coroutineTimer);
+            }
             m_coroutineTimer = StartCoroutine(UpdateTime());
 
             // A NONE task is shown only when restingIfNoTasks is set. Otherwise the object hides
@@ -96,6 +100,13 @@ public class FighterStatusUI : MonoBehaviour
 
     private void OnEnable()
     {
+        // The handlers removed in OnDisable are added again while a task is shown.
+        if (m_task != null && TaskManager<TaskTypes>.Instance != null)
+        {
+            UnsubscribeAll();
+            TaskManager<TaskTypes>.Instance.OnTaskQuickComplete += HandleOnTaskComplete;
+            TaskManager<TaskTypes>.Instance.OnTaskComplete += HandleOnTaskComplete;
+        }
         // The guard prevents a second countdown when Initialize has already started one.
         if (m_coroutineTimer == null)
         {
