@@ -184,7 +184,7 @@ public class FighterThumbnailConfig :
         if (ObjectRenderer.Instance == null)
             return Vector3.zero;
 
-        Ray ray = ObjectRenderer.Instance.Cam.ScreenPointToRay(screenPosition);
+        Ray ray = ObjectRenderer.Instance.Cam.ViewportPointToRay(screenPosition);
         Plane xy = new Plane(Vector3.forward, new Vector3(0, 0, z));
         float distance;
         // If the ray is parallel to the plane, distance is 0 and the result is the ray origin.

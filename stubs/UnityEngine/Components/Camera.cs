@@ -95,7 +95,11 @@ namespace UnityEngine
 
 		public Ray ScreenPointToRay(Vector3 position)
 		{
-			Vector3 v = ScreenToViewportPoint(position);
+			return ViewportPointToRay(ScreenToViewportPoint(position));
+		}
+
+		public Ray ViewportPointToRay(Vector3 v)
+		{
 			Vector3 near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
 			Vector3 far = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane + 1f));
 			return new Ray(near, far - near);
