@@ -266,14 +266,14 @@ public class FighterWorldMarker : MonoBehaviour
 
         ChangeScale(_meters);
 
+        // Opacity is reapplied from the side's base colour before the area ring is recoloured.
+        SetOpacity(0.5f);
+
         // Only the area ring takes the chosen scheme colour; the side itself is unchanged.
         Color color = GetVarsForScheme(_color).color;
+        color.a = 0.5f;
 
         currentVars.area.color = color;
-
-        // Opacity is reapplied from the side's base colour, so it also overwrites the area colour
-        // set above.
-        SetOpacity(0.5f);
     }
 
     public void ToggleOff()
