@@ -137,7 +137,7 @@ public abstract class FileDownloader<T, E> : ServerReacher where E : FileBundle
                 switch (codification)
                 {
                     case UrlCodification.NONE:
-                        downloader = new UnityWebRequest(SampleURL(_fileBundle, string.Empty));
+                        downloader = UnityWebRequest.Get(SampleURL(_fileBundle, string.Empty));
                         break;
                     case UrlCodification.S3:
                         S3Connector.SendAmasonS3Request(SampleURL(_fileBundle, string.Empty), out downloader);
