@@ -19,6 +19,7 @@ public class FirstCombatDragOrderTutorial : TutorialConsumableStage
 
     private SkillLineController m_skillLineController;
     private SoftOrderSystem.OrderSystemMode originalOrderSystemMode;
+    private bool originalAutoStepsIncrease;
 
     protected override void UpdateStages()
     {
@@ -33,6 +34,7 @@ public class FirstCombatDragOrderTutorial : TutorialConsumableStage
 
                 CombatManager.Instance.SoftOrderSystem.ChangeMode(SoftOrderSystem.OrderSystemMode.Drag);
                 // Needed to avoid attacks and movements in casuistry
+                originalAutoStepsIncrease = CombatManager.Instance.TurnsManager.autoStepsIncrease;
                 CombatManager.Instance.TurnsManager.autoStepsIncrease = false;
 
                 ShowDialog(0);
@@ -74,6 +76,7 @@ public class FirstCombatDragOrderTutorial : TutorialConsumableStage
                 GameFSM.tutorialHelper.EndArrowAndResume(null);
                 GameFSM.tutorialHelper.EndTutorialDialog();
                 CombatManager.Instance.SoftOrderSystem.ChangeMode(originalOrderSystemMode);
+                CombatManager.Instance.TurnsManager.autoStepsIncrease = originalAutoStepsIncrease;
                 GameFSM.tutorialHelper.BlockAllButtons();
                 EndTutorialModule(false, false);
                 m_tutorialArrow.arrow.sprite = m_originalArrowSprite;
