@@ -44,7 +44,8 @@ public class FlagBehaviour : MonoBehaviour
         else
         {
             // This handler is subscribed on every enable and removed in OnDisable, so each
-            // enable/disable cycle leaves one subscription.
+            // enable/disable cycle leaves one subscription; Update's call does not add a second.
+            xBtn.OnClickEvent -= OnFlagToggleTouch;
             xBtn.OnClickEvent += OnFlagToggleTouch;
 
             if (!m_isSetup)
@@ -76,6 +77,7 @@ public class FlagBehaviour : MonoBehaviour
             {
                 groupObj.gameObject.SetActive(true);
                 checkSpectator = false;
+                OnEnable();
             }
         }
     }
