@@ -72,6 +72,7 @@ public class FloorMarksAndShadows : MonoBehaviour {
     }
     else {
       fighter = GetComponent<AbstractFighter>();
+      fighter.Fsm.OnStateChange -= HandleOnStateChange;
       fighter.Fsm.OnStateChange += HandleOnStateChange;
       isCityNPC = false;
     }
