@@ -19,12 +19,11 @@ public class ForceUpdateWindow : GFFWindow
 	
 	public void OnUpdateButtonHandle(GameObject _target)
     {
-        updateBtn.OnClickEvent -= OnUpdateButtonHandle;
         #if UNITY_ANDROID
         Application.OpenURL(androidUrl);
+        #elif UNITY_IOS
+        Application.OpenURL(iosUrl);
         #endif
-
-        updateBtn.OnClickEvent -= OnUpdateButtonHandle;
     }
 
     protected override void OnDisable()
