@@ -59,7 +59,7 @@ public class Forge : Building
 
 	public int GetMaxWeaponLevel()
 	{
-		return GetMaxWeaponLevel(GetLevel());
+		return GetMaxWeaponLevel(GetLevel() - 1);
 	}
 
 	public List<EquipableItemData> GetItemListForForgeItems(bool _isMainItem) {
