@@ -190,7 +190,6 @@ public class ForgeTutorial : CityTutorial
             forge.GetComponent<Forge>().isTutorial = true;
 			GameFSM.tutorialHelper.ShowArrowUI(CityHud.Instance.forgeWindow.forgeButton.buyButton, this, 0);
 			CityHud.Instance.itemDetailInfoWindow.OnCloseItemWindow += OnItemClose;
-			CityHud.Instance.forgeWindow.OnClose += OnCloseForgeWindowWhenFinish;
 			break;
 		case 19:
 			CityHud.Instance.forgeWindow.isTutorial = false;
@@ -383,10 +382,10 @@ public class ForgeTutorial : CityTutorial
 	public void OnItemClose(GameObject _source)
 	{
 		CityHud.Instance.itemDetailInfoWindow.OnCloseItemWindow -= OnItemClose;
-		GFFWindow.CloseAll ();
 		// isTutorial is cleared here and reset in stage 17 if the flow runs that stage again.
 		forge.GetComponent<Forge>().isTutorial = false;
 		GoToStage(19);
+		GFFWindow.CloseAll ();
 
 	}
 
