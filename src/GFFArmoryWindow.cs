@@ -186,9 +186,9 @@ public class GFFArmoryWindow : GFFGridWindow
 
         if(_category == 1)
         {
-            for (int i = itemsTotal; i < required; i++)
+            for (int i = itemsTotal; i < required || i < slotsCount; i++)
             {
-                // Existing slots past itemsTotal are left as they are; only missing ones are
+                // Existing empty slots past itemsTotal are reset; only missing ones are
                 // created.
                 if (i >= slotsCount)
                 {
@@ -196,6 +196,10 @@ public class GFFArmoryWindow : GFFGridWindow
                     emptySlot.transform.SetParent(gridTransform, false);
                     emptySlot.Initialize(false, string.Empty);
                     slots.Add(emptySlot);
+                }
+                else if (slots[i] is GFFEmptySlot)
+                {
+                    ((GFFEmptySlot)slots[i]).Initialize(false, string.Empty);
                 }
             }
         }
@@ -226,6 +230,14 @@ public class GFFArmoryWindow : GFFGridWindow
                     emptySlot.Initialize(_category == 0 && level > myBuilding.GetLevel(), RebornLocalization.Get("UNLOCKED_AT") + " " + level);
 
                     slots.Add(emptySlot);
+                }
+                else if (slots[i] is GFFEmptySlot)
+                {
+                    while (i >= armory.GetLevelTotalCapacity(level))
+                    {
+                        level++;
+                    }
+                    ((GFFEmptySlot)slots[i]).Initialize(_category == 0 && level > myBuilding.GetLevel(), RebornLocalization.Get("UNLOCKED_AT") + " " + level);
                 }
             }
         }
