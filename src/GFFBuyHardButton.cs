@@ -97,11 +97,10 @@ public class GFFBuyHardButton : MonoBehaviour
 
         if (costs != null)
         {
-            // A single hard-coin cost is stored as coins owned minus price. For example, owning 30
-            // with a price of 50 gives -20.
+            // A single hard-coin cost is stored as its price. For example, a price of 50 gives 50.
             if (_costs.Length == 1 && _costs[0].type == ResourceTypes.HARD_COIN)
             {
-                NeededResourcesCost = -_costs[0].quantity  + GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN);
+                NeededResourcesCost = _costs[0].quantity;
             }
             else
             {
