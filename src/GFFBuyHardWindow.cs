@@ -131,9 +131,10 @@ public class GFFBuyHardWindow : GFFWindow
         // before the reopen. skipCallingCallback keeps Close from reporting a refusal in between.
         if (activeTasks != null && activeTasks.Contains(_task))
         {
+            ResourcesCollection<ResourceTypes>[] _resources = neededResources.ToArray();
             skipCallingCallback = true;
             this.Close(false);
-            Open(messageKey, buyCallback, activeTasks, neededResources.ToArray());
+            Open(messageKey, buyCallback, activeTasks, _resources);
         }
     }
     
@@ -271,7 +272,10 @@ public class GFFBuyHardWindow : GFFWindow
         }
 
         this.Close(true);
-        this.buyCallback(_bool);
+        if (paid)
+        {
+            this.buyCallback(_bool);
+        }
     }
 
 }
