@@ -238,6 +238,7 @@ public class GFFClanRankingWindows : GFFWindow
         isGettingLeaderBoard = true;
         GFFOnlineManager.Instance.GetClanLeaderboard(Clan.Current.teamId, PAGE_SIZE, (List<Clan> clans, int ranking, bool success) =>
         {
+            isGettingLeaderBoard = false;
             if (success)
             {
                 if (!IsOpened)
@@ -279,6 +280,7 @@ public class GFFClanRankingWindows : GFFWindow
         }
         GFFOnlineManager.Instance.GetClanLeaderboard(teamId, PAGE_SIZE, (List<Clan> clans, int ranking, bool success) =>
         {
+            isGettingLeaderBoard = false;
             if (success)
             {
                 if (!IsOpened)
@@ -431,7 +433,7 @@ public class GFFClanRankingWindows : GFFWindow
             lastSeasonClan.Refresh();
             int memberCount = System.Convert.ToInt32(clansData["memberCount"]);
             List<ClanMember> members = new List<ClanMember>();
-            for (int j = 0; j <= memberCount; j++)
+            for (int j = 0; j < memberCount; j++)
             {
                 ClanMember mem = new ClanMember();
                 members.Add(mem);
