@@ -161,7 +161,9 @@ public class GFFConsumableSlotBase : GFFSlotUI {
 
 
         content.SetActive(false);
-        cross.gameObject.SetActive(true);
+        if (cross != null) {
+            cross.gameObject.SetActive(true);
+        }
         border.sprite = emptySlot;
 
         Item = null;

@@ -272,7 +272,7 @@ public class GFFItemSlotBase : GFFSlotUI
         infoButton.GetComponent<Image>().color = color;
         content.SetActive(false);
 
-        cross.gameObject.SetActive(true);
+        if (cross != null) cross.gameObject.SetActive(true);
 
         border.sprite = emptySlot;
         Item = null;
