@@ -22,6 +22,8 @@ public class GFFDebugHud : MonoBehaviour
 
     public Text pauseLabel;
 
+    private CombatManager subscribedCombatManager;
+
     void Awake()
     {
         if ((!Debug.isDebugBuild && !DeveloperMenu.DeveloperMenuEnabled) || DeveloperMenu.VideoMode)
@@ -65,6 +67,23 @@ public class GFFDebugHud : MonoBehaviour
         pauseButton.onClick.RemoveListener(PauseGame);
     }
 
+    void OnDestroy()
+    {
+        UnsubscribeCombatEvents();
+    }
+
+    private void UnsubscribeCombatEvents()
+    {
+        TurnsManager.OnTurnStepStarts -= HandleOnTurnStep;
+        TurnsManager.OnTurnStepStarts -= HandleOnTurnStepEnds;
+        if (subscribedCombatManager != null)
+        {
+            subscribedCombatManager.skillPointsManagerEnemy.OnPointsModified -= _combatManager_skillPointsManagerEnemy_OnPointsModified;
+            subscribedCombatManager.skillPointsManagerPlayer.OnPointsModified -= _combatManager_skillPointsManagerPlayer_OnPointsModified;
+        }
+        subscribedCombatManager = null;
+    }
+
     void Update()
     {
         playerSkillsTimer.text = CombatManager.Instance.skillsAIDirector.attackerTimer.Counter.ToString("00.00");
@@ -88,6 +107,8 @@ public class GFFDebugHud : MonoBehaviour
 
     void HandleOnInitialize(CombatManager _combatManager)
     {
+        UnsubscribeCombatEvents();
+        subscribedCombatManager = _combatManager;
         TurnsManager.OnTurnStepStarts += HandleOnTurnStep;
         TurnsManager.OnTurnStepStarts += HandleOnTurnStepEnds;
         _combatManager.skillPointsManagerEnemy.OnPointsModified += _combatManager_skillPointsManagerEnemy_OnPointsModified;
