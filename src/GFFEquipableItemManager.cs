@@ -890,7 +890,7 @@ public class GFFEquipableItemManager : ItemManager<EquipableItem, EquipableItemD
         }
         else if (_averageRarity >= 1 && _averageRarity < 1.5f)
         {
-            returnRarity = Rarity.R2;
+            returnRarity = Rarity.R1;
         }
         else if (_averageRarity >= 1.5f && _averageRarity < 2.5f)
         {
