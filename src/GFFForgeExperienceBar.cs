@@ -105,11 +105,14 @@ public class GFFForgeExperienceBar : MonoBehaviour
     }
 
     /// <summary>
-    /// nextLevel is used without the null check the other overloads make.
+    /// nextLevel is hidden only when assigned, as in the other overloads.
     /// </summary>
     public void InitializeAtMaxLevel(EquipableItemData _item , ForgeWeaponSO _forgeWeaponsScriptable)
     {
-        nextLevel.gameObject.SetActive(false);
+        if (nextLevel != null)
+        {
+            nextLevel.gameObject.SetActive(false);
+        }
         currentExp.text = "MAX";
         currentExp.color = colorForMaxLevel;
         exp.value = 1;
