@@ -709,6 +709,8 @@ public class GFFForgeWindow : GFFWindow
         private int hardCost = 0;
         private int secondaryItemsUsed;
         private int secondaryItemsAvailable;
+        private bool isActive = false;
+        private Sequence forgeSequence;
 
         public EquipableItemPrefab itemInfoPrefab;
         
@@ -717,7 +719,7 @@ public class GFFForgeWindow : GFFWindow
         {
             base.Update();
 
-            if (Input.GetKeyDown("space"))
+            if (isActive && Input.GetKeyDown("space"))
             {
                 AnimationEnter();
             }
@@ -736,6 +738,7 @@ public class GFFForgeWindow : GFFWindow
             if (!_parameters.ContainsKey("secondaryItems") && !_parameters.ContainsKey("mainItem"))
                 return;
 
+            isActive = true;
             // Every button in the scene is disabled and remembered. Forge calls RestoreButtons to
             // re-enable exactly these once the animation is done.
             myOwner.BlockAllButtons();
@@ -756,6 +759,7 @@ public class GFFForgeWindow : GFFWindow
         public override void Exit(FSM.FSMState _nextState)
         {
             base.Exit(_nextState);
+            isActive = false;
 
             //pongo en "falso" los items.
             for (int i = 0; i < secondaryFilled.Count; i++)
@@ -800,7 +804,8 @@ public class GFFForgeWindow : GFFWindow
                 secondaryFilled[i].gameObject.SetActive(true);
             }
 
-            Sequence forgeSequence = DOTween.Sequence();
+            if (forgeSequence != null) forgeSequence.Kill();
+            forgeSequence = DOTween.Sequence();
 
             Tween secondarySequence = secondaryMaterial.DOFloat(0, "_AlphaCut", secondsToSecondaryFilled);
             Tween mainSequence = mainMaterial.DOFloat(0, "_AlphaCut", secondsToMainFilled);
