@@ -244,13 +244,15 @@ public class GFFItemWindow : GFFWindow {
         // Spectators see the item but cannot change its lock.
         if (GameFSM.Instance.isSpectator) {
             locked.gameObject.SetActive(false);
+        } else {
+            locked.gameObject.SetActive(true);
         }
     }
 
     /// <summary>
     /// View shown after forging: stats are first drawn at _oldLevel, then animated up to the item's
-    /// current level. Unlike the other Open, this one does not switch the scrap or wildcard groups
-    /// or the spectator lock.
+    /// current level. Unlike the other Open, this one does not handle scrap or wildcard items or the
+    /// spectator lock; it always shows the forge, general info, flag, level and lock groups.
     /// </summary>
     public void Open(EquipableItemData _item, int _oldLevel, List<EquipableItemData> _secondary) {
         base.Open();
@@ -264,6 +266,12 @@ public class GFFItemWindow : GFFWindow {
         }
 
         itemPrefab = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(item.objPath);
+        forgeInfoGroup.SetActive(true);
+        generalInfoGroup.SetActive(true);
+        lockedImage.gameObject.SetActive(true);
+        locked.gameObject.SetActive(true);
+        flagGameObject.SetActive(true);
+        levelGameObject.SetActive(true);
         if (item.GetForgeLevel(false) != itemPrefab.equipmentInfo.maxForgeLevel) {
             SetBasicInformation(item, false);
             SetStats(item, _oldLevel, defaultStatDetail);
