@@ -133,7 +133,7 @@ public class GFFLabelManager : MonoBehaviour {
 
 		// The damage type supplies the text only when nothing above set a key.
 		if(_damageType!=DamageTypes.NONE && String.IsNullOrEmpty(_additionalVerbose)){
-			_additionalVerbose = RebornLocalization.Get("_" + _damageType.ToString());
+			_additionalVerbose = "_" + _damageType.ToString();
 		}
 
         string labelToShow = string.Empty;
