@@ -88,12 +88,13 @@ public class GFFMultiResourceButton : MonoBehaviour
         buttonTitle.text = RebornLocalization.Get(_titleKey);
         buttonTitle.ArabicFix();
 
+        Costs = null;
         seconds = 0;
         ActiveTasks = null;
         buyCallback = _buyCallback;
 
-        // Free mode shows only the free button and hides the timer. Costs remain from the last
-        // paid setup.
+        // Free mode shows only the free button and hides the timer. Costs from the last paid
+        // setup are cleared.
         RefreshStateBasedOnResources(true);
     }
 
