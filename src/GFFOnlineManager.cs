@@ -259,6 +259,10 @@ public class GFFOnlineManager : MonoBehaviour
         {
             InitWhenConnection(_onInitialized);
         }
+        else if (_onInitialized != null)
+        {
+            _onInitialized(false);
+        }
     }
 
     /*!
@@ -279,11 +283,15 @@ public class GFFOnlineManager : MonoBehaviour
             if (_onInitialized != null)
                 _onInitialized(true);
         }else{
-            // We need to do a timeout to handle the error cases where no response is received from the server.            
-            Coroutine handleTimeout = StartCoroutine(HandleTimeout(_onInitialized, GS_TIMEOUT));
-
             // We need a copy of the action delegate to be used in the closure
             GameSparksManager.AvailableHandler onAvailableDelegate = null;
+
+            // We need to do a timeout to handle the error cases where no response is received from the server.            
+            Coroutine handleTimeout = StartCoroutine(HandleTimeout((bool _timeoutResult) => {
+                GameSparksManager.OnAvailable -= onAvailableDelegate;
+                if (_onInitialized != null)
+                    _onInitialized(_timeoutResult);
+            }, GS_TIMEOUT));
 
             // Here's the anonymous function which will receive the availability callback.
             onAvailableDelegate = (bool _isAvailable) => {
@@ -532,23 +540,23 @@ public class GFFOnlineManager : MonoBehaviour
                             bool maintenanceCheck = false;
                             bool bannedCheck = false;
 
-                            if(authenticationResponse.ScriptData.ContainsKey(FORCE_DATA_CHECK_KEY))
+                            if(registrationResponse.ScriptData.ContainsKey(FORCE_DATA_CHECK_KEY))
                             {
-                                forceDataCheck = authenticationResponse.ScriptData.GetBoolean(FORCE_DATA_CHECK_KEY).Value;
+                                forceDataCheck = registrationResponse.ScriptData.GetBoolean(FORCE_DATA_CHECK_KEY).Value;
                             }
-                            if(authenticationResponse.ScriptData.ContainsKey("maintenance"))
+                            if(registrationResponse.ScriptData.ContainsKey("maintenance"))
                             {
-                                bool check = authenticationResponse.ScriptData.GetBoolean("maintenance") ?? false;
+                                bool check = registrationResponse.ScriptData.GetBoolean("maintenance") ?? false;
                                 maintenanceCheck = check;
                             }
-                            if(authenticationResponse.ScriptData.ContainsKey("banned"))
+                            if(registrationResponse.ScriptData.ContainsKey("banned"))
                             {
-                                bool check = authenticationResponse.ScriptData.GetBoolean("banned") ?? false;
+                                bool check = registrationResponse.ScriptData.GetBoolean("banned") ?? false;
                                 bannedCheck = check;
                             }
 
-                            onlineManagerImpl.ReadUpdateInfoFromGSData(authenticationResponse.ScriptData);
-                            GetLiveDataFromServer(authenticationResponse.ScriptData);
+                            onlineManagerImpl.ReadUpdateInfoFromGSData(registrationResponse.ScriptData);
+                            GetLiveDataFromServer(registrationResponse.ScriptData);
 
                             if(_OnAuthenticated != null) _OnAuthenticated(true, userSwitched, true, registrationResponse.UserId, forceDataCheck, maintenanceCheck, bannedCheck);
 
