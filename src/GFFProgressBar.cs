@@ -368,6 +368,10 @@ public class GFFProgressBar : GFFUIFloat
                 InitBar(source, primaryTasks);
             }
         }
+        else if (primaryTasks != null && primaryTasks.Count != 0)
+        {
+            InitBar(source, primaryTasks, secondaryTasks);
+        }
     }
 
     public void Reset()
