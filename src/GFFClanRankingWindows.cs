@@ -151,8 +151,10 @@ public class GFFClanRankingWindows : GFFWindow
 
             if (userCountry == null)
             {
+                isGettingLeaderBoard = true;
                 GFFOnlineManager.Instance.GetPlayerCountry((string country, LogEventResponse responseCountry) =>
                 {
+                    isGettingLeaderBoard = false;
                     if (!responseCountry.HasErrors)
                     {
                         userCountry = country;

@@ -283,6 +283,7 @@ public class GFFRankingWindow : GFFWindow
 
             if (this.userCountry == null)
             {
+                this.isGettingLeaderBoard = true;
                 GFFOnlineManager.Instance.GetPlayerCountry(delegate (string country, LogEventResponse responseCountry)
                 {
                     if (responseCountry.HasErrors == false)
@@ -296,8 +297,9 @@ public class GFFRankingWindow : GFFWindow
                     else
                     {
                         // The country lookup failed before any board request was sent, so the
-                        // in-flight flag was never set and needs no reset.
+                        // in-flight flag set for the lookup is cleared here.
                         this.errorContent.SetActive(true);
+                        this.isGettingLeaderBoard = false;
                     }
                 }
                     );
