@@ -62,6 +62,11 @@ public class GFFResourcesBar : MonoBehaviour
 		}
 		else
 		{
+            if (bar != null)
+            {
+			    bar.value = GetProgress();
+            }
+
 			if (!SceneLoader.ScemeTransitionRunning)
 			{
 				if (tweener != null)
