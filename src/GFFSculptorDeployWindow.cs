@@ -339,7 +339,7 @@ public class GFFSculptorDeployWindow : GFFWindow
     {
         for (int i = 0; i < m_buildingNameTexts.Count; i++)
         {
-            Destroy(m_buildingNameTexts[i]);
+            Destroy(m_buildingNameTexts[i].gameObject);
         }
         m_buildingNameTexts.Clear();
     }
