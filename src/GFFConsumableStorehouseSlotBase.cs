@@ -310,7 +310,9 @@ public class GFFConsumableStorehouseSlotBase : GFFSlotUI {
     /// </summary>
     protected void RecoverConsumible() {
         int recoverAmount = GFFConsumableItemManager.Instance.GetCosumablePrice(Item);
-        GFFResourcesManager.Instance.TrySubstract(new GFFResourcesCollection(ResourceTypes.HARD_COIN, recoverAmount), null);
+        if (GFFResourcesManager.Instance.TrySubstract(new GFFResourcesCollection(ResourceTypes.HARD_COIN, recoverAmount), null).quantity < 0) {
+            return;
+        }
         GameFSM.gameData.RecoverConsumableItem(Item.id);
         gameObject.SetActive(false);
         if (OnConsumableRecovered != null) {

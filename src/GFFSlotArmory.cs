@@ -99,11 +99,14 @@ public class GFFSlotArmory : GFFItemSlotBase
 
         // Buying back costs exactly the sell value, so selling and buying back again is
         // gold-neutral.
+        if (GFFResourcesManager.Instance.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, _sellValue), null).quantity < 0)
+        {
+            return;
+        }
+
         GameFSM.gameData.RecoverArmoryItem(Item.id);
 
         armoryWindow.OnClickRecover(this);
-
-        GFFResourcesManager.Instance.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, _sellValue), null);
 
     }
 }
