@@ -261,6 +261,12 @@ public class GFFStorehouseWindow : GFFGridWindow
                     break;
                 }
             }
+
+            if (!slots.Contains(_newSlot))
+            {
+                _newSlot.Initialize(false, "");
+                slots.Add(_newSlot);
+            }
         }
         
         // The sold slot object is not destroyed here, only dropped from the list.
