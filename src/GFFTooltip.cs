@@ -45,6 +45,7 @@ public class GFFTooltip : Tooltip
 		// leaving the tooltip shrunk.
 		transform.DOKill (true);
 		transform.localScale = Vector3.one;
+		initialized = true;
         gameObject.SetActive(true);
 		var r = base.Show(_target, _offset, _toolTipPosition, () =>
         {
