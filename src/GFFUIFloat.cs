@@ -71,15 +71,14 @@ public class GFFUIFloat : MonoBehaviour
 	{
 		initialized = true;
 
-		// A floating widget needs a target; a non-floating one reaches GetComponent with a null
-		// target.
+		// A floating widget needs a target; a non-floating one may open without a target.
 		if (_target == null && floating)
 		{
 			return;
 		}
 
 		gameObject.SetActive(true);		
-		var building = _target.GetComponent<Building>();
+		var building = _target != null ? _target.GetComponent<Building>() : null;
 
 		if (building != null && autoOffsetBuilding)
 		{
