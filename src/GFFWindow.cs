@@ -199,15 +199,17 @@ public abstract class GFFWindow : MonoBehaviour
 	public static void CloseAll(GFFWindow _exceptThisOne = null) {
 		bool closeWithAnim = true;
 		closingAll = true;
-		// Peek is used without Pop, so each pass relies on OnDisable popping the top. An excluded,
-		// null or closing top window is peeked again on every remaining pass.
+		// Each pass relies on OnDisable popping the top. A null top window is dropped; an excluded or
+		// closing one is set aside and pushed back once the loop ends. The windows below a skipped
+		// one are hidden, so they take the forced close.
+		Stack<GFFWindow> skippedWindows = new Stack<GFFWindow>();
 		for (int i = (GFFWindow.openedWindowsStack==null?0:GFFWindow.openedWindowsStack.Count); i > 0; i--)
 		{
 			GFFWindow gffWindow = GFFWindow.openedWindowsStack.Peek();
 
-			if (gffWindow == null) continue;
+			if (gffWindow == null) { GFFWindow.openedWindowsStack.Pop(); closeWithAnim = false; continue; }
 
-			if (gffWindow == _exceptThisOne || gffWindow.IsClosing) continue;
+			if (gffWindow == _exceptThisOne || gffWindow.IsClosing) { skippedWindows.Push(GFFWindow.openedWindowsStack.Pop()); closeWithAnim = false; continue; }
 
 			if (closeWithAnim)
 			{
@@ -220,6 +222,19 @@ public abstract class GFFWindow : MonoBehaviour
 				gffWindow.IsOpened = true;
 				gffWindow.OnDisable();
 			}
+		}
+		if (skippedWindows.Count > 0)
+		{
+			// Windows set aside remain stacked, so the city camera stays off.
+			CameraBehaviour cameraBehaviour = CameraBehaviour.Instance;
+
+			if (cameraBehaviour != null)
+			{
+				cameraBehaviour.ToggleCamera(false);
+			}
+
+			while (skippedWindows.Count > 0)
+				GFFWindow.openedWindowsStack.Push(skippedWindows.Pop());
 		}
 		closingAll = false;
 	}
