@@ -157,6 +157,7 @@ public class GameOfferColumnFeaturedItem : MonoBehaviour
 
                 Vector2 realSize = ObjectRenderer.GetRectTransformSizeInPixels(ThumbnailManager.Instance.hudCamera, _thumbail.GetComponent<RectTransform>());
                 _thumbail.TakeSnapshot(_item.objPath + "_Inventory", obj.gameObject, "DEFAULT", false, realSize);
+                Destroy(obj.gameObject);
             }
         });
     }
