@@ -22,7 +22,10 @@ public class GameOfferColumnHighlightedItems : MonoBehaviour
     /// </summary>
     public void Initialize(ChestReward.ChestRewardInfo _offer, ref List<ChestReward.ItemOrLootTable> _alredyShow)
     {
-        int totalItemsToShow = _offer.guaranteeStatues.Count;
+        int totalItemsToShow = 0;
+        for (int i = 0; i < _offer.guaranteeStatues.Count; i++)
+            if (_offer.guaranteeStatues[i].rarity > minRarity)
+                totalItemsToShow++;
 
         if (_offer.hardCoinsContent > 0)
             totalItemsToShow++;
