@@ -64,7 +64,7 @@ public class GameOfferWindowStatueLayout : GameOfferWindowLayoutBase
     /// </summary>
     public override void Close(bool _withAnimation = true)
     {
-        base.Close();
+        base.Close(_withAnimation);
 
         RestartContent();
     }

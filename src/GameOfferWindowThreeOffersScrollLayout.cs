@@ -74,7 +74,7 @@ public class GameOfferWindowThreeOffersScrollLayout : GameOfferWindowLayoutBase,
 
     public override void Close(bool _withAnimation = true)
     {
-        base.Close();
+        base.Close(_withAnimation);
         itemsScrollManager.Close();
         offer1.Close();
         offer2.Close();

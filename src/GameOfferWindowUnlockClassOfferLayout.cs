@@ -79,7 +79,7 @@ public class GameOfferWindowUnlockClassOfferLayout : GameOfferWindowLayoutBase
     /// </summary>
     public override void Close(bool _withAnimation = true)
     {
-        base.Close();
+        base.Close(_withAnimation);
 
         RestartContent();
         Resources.UnloadUnusedAssets();
