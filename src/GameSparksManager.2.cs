@@ -132,19 +132,21 @@ public partial class GameSparksManager : MonoBehaviour
                             // response without errors. It is only read when a callback exists, so
                             // with a null callback no downloads start.
                             List<GSData> ongoingMatchesList = response.ScriptData.GetGSDataList("ongoingMatches");
+                            int finishedDownloads = 0;
+                            bool bAnyDownloadFailed = false;
                             foreach (GSData data in ongoingMatchesList)
                             {
                                 OngoingMatch currentOngoing = OngoingMatch.CreateInstance(data);
 
-                                // Each download callback reports back on its own. A snapshot that
-                                // fails calls _onComplete straight away with the partial list, and
-                                // the other downloads still run, so _onComplete can fire more than
-                                // once.
+                                // Each download callback counts itself as finished. A snapshot that
+                                // fails is left out of the list, and _onComplete fires once, after
+                                // the last download, with the error response if any failed.
                                 GFFOnlineManager.Instance.DownloadFile<MatchSnapshot>(currentOngoing.matchSnapshotUploadId, (_downloadResponse, _matchSnapshot) => 
                                 {
+                                    finishedDownloads++;
                                     if(_downloadResponse.HasErrors)
                                     {
-                                        _onComplete(logEventErrorResponse, result);
+                                        bAnyDownloadFailed = true;
                                     }
                                     else
                                     {
@@ -153,12 +155,12 @@ public partial class GameSparksManager : MonoBehaviour
                                         // loop.
                                         currentOngoing.matchSnapshot = _matchSnapshot;
                                         result.Add(currentOngoing);
+                                    }
 
-                                        // Invoke the completion callback when all the ongoing matches have been finished to download
-                                        if(result.Count == ongoingMatchesList.Count)
-                                        {
-                                            _onComplete(response, result);
-                                        }
+                                    // Invoke the completion callback when all the ongoing matches have been finished to download
+                                    if(finishedDownloads == ongoingMatchesList.Count)
+                                    {
+                                        _onComplete(bAnyDownloadFailed ? logEventErrorResponse : response, result);
                                     }
                                 }, _conversionMode);
                             }
@@ -505,7 +507,10 @@ public partial class GameSparksManager : MonoBehaviour
 
             if (www.isDone && _OnFinishedDownload != null)
             {
-                _OnFinishedDownload(response, www.bytes);
+                if (!string.IsNullOrEmpty(www.error))
+                    _OnFinishedDownload(getUploadErrorResponse, null);
+                else
+                    _OnFinishedDownload(response, www.bytes);
             }
         }
     }
