@@ -527,7 +527,11 @@ public partial class GameSparksManager : MonoBehaviour {
 
                         if (_OnComplete != null) _OnComplete(response);
                     });
+
+                return;
             }
+
+        if (_OnComplete != null) _OnComplete(logEventErrorResponse);
     }
     public void DeleteFromCollection(string _collectionName, string _fieldName, string _fieldValue, string _magicWord, Action<LogEventResponse> _OnComplete)
     {
