@@ -47,7 +47,7 @@ public partial class GameSparksManager : MonoBehaviour {
 
                                     // A team is only added when the server also sent extra data
                                     // for its id; otherwise it is dropped silently.
-                                    if (extraData.ContainsKey(teamId)) {
+                                    if (extraData != null && extraData.ContainsKey(teamId)) {
                                         GSData teamData = extraData.GetGSData(teamId);
                                         string description = teamData.GetString("description");
                                         string language = teamData.GetString("language");
