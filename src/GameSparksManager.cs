@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using GameSparks.Api.Requests;
 using GameSparks.Core;
 using System;
+using System.Globalization;
 using GameSparks.Api.Responses;
 using DG.Tweening;
 using System.Collections.Generic;
@@ -411,7 +412,7 @@ public partial class GameSparksManager : MonoBehaviour
 
             request.SetCallback((response) =>
             {
-                GSData errors = response.GetGSData("Errors");
+                GSData errors = response.GetGSData("error");
 
                 if (_OnCompleted != null)
                 {
@@ -452,7 +453,7 @@ public partial class GameSparksManager : MonoBehaviour
 
             request.SetCallback((response) =>
             {
-                GSData errors = response.GetGSData("Errors");
+                GSData errors = response.GetGSData("error");
 
                 if (_OnCompleted != null)
                 {
@@ -571,15 +572,15 @@ public partial class GameSparksManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Hours are sent as text via float.ToString(), which follows the current culture. For example,
-    /// 1.5 may go out as "1,5" on some devices.
+    /// Hours are sent as text formatted with the invariant culture, so 1.5 always goes out as
+    /// "1.5".
     /// </summary>
     public void SubtractShield(string _targetPlayerId, float _hours, Action<LogEventResponse> _onComplete)
     {
         if (onlineActivated && GS.Available)
         {
             new LogEventRequest_SUBTRACT_SHIELD()
-                .Set_hours(_hours.ToString())
+                .Set_hours(_hours.ToString(CultureInfo.InvariantCulture))
                 .Set_targetPlayerId(_targetPlayerId)
                 .Send((_response) =>
                 {
