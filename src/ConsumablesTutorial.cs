@@ -225,6 +225,7 @@ public class ConsumablesTutorial : CityTutorial
 	private void ResetToSafeState()
 	{
 		cachedResidence.onSelectBuilding -= SelectedBuildingHandler;
+		CityHud.Instance.userFightersWindow.OnInitialize -= Resume;
 		// Stage 1 subscribes again, so the handler is removed first to avoid a double
 		// subscription.
 		CurrentStage = 1;

@@ -228,6 +228,7 @@ public class GearEquipTutorial : CityTutorial
     private void ResetToSafeState()
     {
         cachedResidence.onSelectBuilding -= SelectedBuildingHandler;
+        CityHud.Instance.userFightersWindow.OnInitialize -= Resume;
 
         CurrentStage = 1;
         UpdateStages();

@@ -324,6 +324,7 @@ public class HealGladiatorTutorial : CityTutorial
     private void ResetToSafeState()
     {
         infirmaryBuilding.onSelectBuilding -= SelectedBuildingHandler;
+        CityHud.Instance.infirmaryWindow.OnInitialize -= Resume;
 
         GoToStage(2);
     }

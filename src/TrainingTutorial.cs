@@ -175,6 +175,7 @@ public class TrainingTutorial : CityTutorial
     void ResetToSafeState()
     {
         cachedTraining.onSelectBuilding -= SelectedBuildingHandler;
+        CityHud.Instance.trainingWindow.OnInitialize -= Resume;
 
         // Stage 1 subscribes the selection handler again, so it is removed first to avoid a double
         // subscription.
