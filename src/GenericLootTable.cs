@@ -107,7 +107,7 @@ public abstract class GenericLootTable<T> : MonoBehaviour where T : GenericLootI
         }
         // If a rolled rarity leaves nothing to pick, the pick is retried once with Rarity.NONE.
         // That retry cannot roll again because isRandomRarity is still true.
-        if (_options.isRandomRarity && itemToReturn == null){
+        if (_options.isRandomRarity && _options.rarity != Rarity.NONE && itemToReturn == null){
             _options.rarity = Rarity.NONE;
             itemToReturn = RandomItem(_options, _lootMetaLevel, _filter, reduceChance);
         }
