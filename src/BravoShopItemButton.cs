@@ -79,8 +79,9 @@ public class BravoShopItemButton : MonoBehaviour
 		{
 			buyButton.enabled = false;
 		}
-		// Calling Initialize again, as ChangeItem does, adds another subscription to the same
-		// item.
+		// Any existing subscription is removed first so each Initialize call leaves exactly one
+		// handler.
+		shopItem.OnStatusChangeEvent -= ShopItemStatusChange;
 		shopItem.OnStatusChangeEvent += ShopItemStatusChange;
 		SetPriceAndText();
 	}
@@ -133,6 +134,10 @@ public class BravoShopItemButton : MonoBehaviour
 
 	public void ChangeItem(BravoShopItem _item)
 	{
+		if (shopItem != null)
+		{
+			shopItem.OnStatusChangeEvent -= ShopItemStatusChange;
+		}
 		shopItem = _item;
 		Initialize();
 	}

@@ -78,8 +78,9 @@ public class GladiatorHeroesShopItemButton : MonoBehaviour
         else {
             buyButton.enabled = false;
         }
-        // Each Initialize call adds the handler again, so calling ChangeItem repeatedly adds it
-        // more than once.
+        // Any existing subscription is removed first so each Initialize call leaves exactly one
+        // handler.
+        shopItem.OnStatusChangeEvent -= ShopItemStatusChange;
         shopItem.OnStatusChangeEvent += ShopItemStatusChange;
 
         SetPriceAndText();
@@ -132,6 +133,10 @@ public class GladiatorHeroesShopItemButton : MonoBehaviour
 
     public void ChangeItem(BravoShopItem _item)
     {
+        if (shopItem != null)
+        {
+            shopItem.OnStatusChangeEvent -= ShopItemStatusChange;
+        }
         shopItem = _item;
         Initialize();
     }
