@@ -79,12 +79,16 @@ public class GladiatorNewOffersSO : ScriptableObject
 
     /// <summary>
     /// "Hard coins only" means nothing is guaranteed but hard coins. GetOffer may return null here,
-    /// and this method does not check for it.
+    /// in which case this method returns false.
     /// </summary>
     public bool isHardCoinsOnly(BravoShopItem item)
     {
         bool onlyHardCoins;
         GladiatorOfferStructure offer = GetOffer(item);
+        if (offer == null)
+        {
+            return false;
+        }
         ChestReward.ChestRewardInfo rewardInfo = offer.GetChestReward();
 
         if (rewardInfo.guaranteeBoosters.Count > 0 || rewardInfo.guaranteeEquipable.Count > 0 || rewardInfo.guaranteeConsumables.Count > 0 || 
