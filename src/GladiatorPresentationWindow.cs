@@ -911,6 +911,16 @@ public class GladiatorPresentationWindow : GFFWindow
 
             // Both fighter instances are rebuilt after evolution so the stats and the new snapshot
             // show the evolved data. A forced snapshot replaces the one already taken.
+            if (myOwner.cityFighter != null)
+            {
+                GameObject.Destroy(myOwner.cityFighter.gameObject);
+            }
+
+            if (myOwner.cityFighterForSnapshot != null)
+            {
+                GameObject.Destroy(myOwner.cityFighterForSnapshot.gameObject);
+            }
+
             myOwner.InstantiateFighter(null, false);
             myOwner.InstantiateFighter(null, true);
 
