@@ -79,6 +79,10 @@ public abstract class GridManager : MonoBehaviour {
 		else		
 		{	
 			doesNotFit = SearchAndPlaceFreeSpace(_object, _size, _fillSpace);
+			if (doesNotFit)
+			{
+				_object.position = new Vector3(_object.position.x, _yOffset, _object.position.z);
+			}
 		}
 		
 		// The object is deactivated and reactivated so its enable/disable callbacks run after the
@@ -183,11 +187,11 @@ public abstract class GridManager : MonoBehaviour {
 			}
 		}
 
-		// Clamping to Length-1 keeps the indices valid, but with the exclusive loop bound it can
-		// drop the last row or column from the scan.
+		// Upper bounds are clamped to Length minus the corrector, so the exclusive loop bound
+		// stays valid and still reaches the last row or column.
 		xMin = Mathf.Clamp(xMin, 0, this.gridSlots.GetLength(0) - 1);
-		xMax = Mathf.Clamp(xMax, 0, this.gridSlots.GetLength(0) - 1);
-		yMax = Mathf.Clamp(yMax, 0, this.gridSlots.GetLength(1) - 1);
+		xMax = Mathf.Clamp(xMax, 0, this.gridSlots.GetLength(0) - rangeCorrectorX);
+		yMax = Mathf.Clamp(yMax, 0, this.gridSlots.GetLength(1) - rangeCorrectorY);
 		yMin = Mathf.Clamp(yMin, 0, this.gridSlots.GetLength(1) - 1);
 		for (int i = xMin; i < xMax + rangeCorrectorX; i++)
 		{
@@ -294,8 +298,8 @@ public abstract class GridManager : MonoBehaviour {
 				else
 				{
 					// Skips ahead past the blocking object's depth in Y, so the search does not
-					// retest rows it is known to cover.
-					j += yOccupied;
+					// retest rows it is known to cover. The loop increment supplies the last step.
+					j += yOccupied - 1;
 				}
 			}
 		}
