@@ -127,7 +127,8 @@ public class HardCoinsSavingsButton : MonoBehaviour
 		    }
 	    }
 
-	    bool activeFromDelta = HardCoinsSavingsController.Instance.activatedFromDelta;
+	    bool activeFromDelta = HardCoinsSavingsController.Instance != null &&
+		    HardCoinsSavingsController.Instance.activatedFromDelta;
 
 	    // Shown only with positive savings and the activation flag set.
 	    gameObject.SetActive(GameFSM.gameData.hardCoinsSavings > 0 && activeFromDelta);
