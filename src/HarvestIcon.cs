@@ -149,6 +149,7 @@ public class HarvestIcon : GFFUIFloat
 				productionBuilding.onSelectBuilding += OnSelectBuilding;
 			}
 			
+			TaskManager.Instance.OnTaskAdded += OnTaskAdded;
 			TaskManager.Instance.OnTaskCancel += OnTaskEnded;
 			TaskManager.Instance.OnTaskComplete += OnTaskEnded;
 
