@@ -21,6 +21,8 @@ public class HelpShiftManager : MonoBehaviour
     private bool isSetup;
     public bool IsSetup { get { return isSetup; } }
 
+    private bool isInstalled;
+
     // Use this for initialization
     public void Inititialize()
     {
@@ -28,10 +30,14 @@ public class HelpShiftManager : MonoBehaviour
         if (!Application.isEditor)
             helpShift = HelpshiftSdk.getInstance();
 
-        helpShift.install( );
+        if (!isInstalled && helpShift != null)
+        {
+            helpShift.install( );
 
-        FirebaseMessaging.MessageReceived += OnMessageReceived;
-        FirebaseMessaging.TokenReceived += OnTokenReceived;
+            FirebaseMessaging.MessageReceived += OnMessageReceived;
+            FirebaseMessaging.TokenReceived += OnTokenReceived;
+            isInstalled = true;
+        }
 
         // The user identifier and metadata are only sent when a user id exists; isSetup becomes
         // true only through SetMetaDataToUser, so without an id each call sets up again.
