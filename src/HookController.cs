@@ -64,6 +64,7 @@ public class HookController : MonoBehaviour
     public void Throw(Vector3 _targetPosition)
     {
         timeCounter = 0;
+        grabPositionReached = false;
         originPosition = transform.position;
         targetPosition = _targetPosition;
         transform.SetParent(null);
