@@ -137,7 +137,8 @@ public class Infirmary : ActionBuilding
 		                                             , this);  
 		
 		// Insert Bar
-		_taskBar.GetComponent<GFFProgressBar>().InitBar( this, task);
+		if (_taskBar != null)
+			_taskBar.GetComponent<GFFProgressBar>().InitBar( this, task);
         EventTracker.Instance.GladiatorActionDDNA(_gladiator.Data, "gladiatorHeal", EventTracker.ProcessStatus.START, _time, this, _hardCoins, null, new GFFResourcesCollection[] { new GFFResourcesCollection(ResourceTypes.GOLD, _cost.quantity) }, null);
         if (_paidWithHardCoins) 
         {
