@@ -133,9 +133,9 @@ public class Inventory<T> where T : GenericItemData
     {
         var list = new List<T>();
 
-        // The list is changed while this foreach walks it, only for the overflow and recover
-        // lists, and only when an empty slot is met with overflow on.
-        foreach (var item in _collection)
+        // The foreach walks a copy; empty slots are dropped from the overflow and recover
+        // lists only, and only with overflow on.
+        foreach (var item in new List<ItemSlot<T>>(_collection))
         {
             if (item.itemData != null)
             {
@@ -333,9 +333,7 @@ public class Inventory<T> where T : GenericItemData
             if (slot.itemData != null && slot.itemData.objPath == _objPath)
             {
                 items.Add(slot.itemData);
-                // Stops at the first match, so the result holds at most one item and overflow is
-                // not searched.
-                break;
+                // Overflow is not searched.
             }
         }
 
@@ -372,7 +370,9 @@ public class Inventory<T> where T : GenericItemData
 
         if (slot != null)
         {
+            var removedSlot = new ItemSlot<T>(slot.type, slot.itemData);
             RemoveFromStandardInventory(slot, _canBeRecovered);
+            slot = removedSlot;
             removed = true;
         }
         else if (overflowEnabled)
@@ -407,7 +407,9 @@ public class Inventory<T> where T : GenericItemData
 
         if (slot != null)
         {
+            var removedSlot = new ItemSlot<T>(slot.type, slot.itemData);
             RemoveFromStandardInventory(slot);
+            slot = removedSlot;
             removed = true;
         }
         else if (overflowEnabled)
@@ -625,10 +627,9 @@ public class Inventory<T> where T : GenericItemData
 
         if (matchingSlots.Count > 0)
         {
-            // When matchingSlots is overflowItems itself, removing inside this loop is safe only
-            // because the match path breaks at once; removing an empty entry keeps going over a
-            // changed list.
-            foreach (var item in matchingSlots)
+            // The loop walks a copy, so removing from overflow inside it is safe even when
+            // matchingSlots is overflowItems itself.
+            foreach (var item in new List<ItemSlot<T>>(matchingSlots))
             {
                 if (item.itemData != null)
                 {
