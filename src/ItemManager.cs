@@ -115,6 +115,11 @@ public abstract class ItemManager<T,E,F,G> : MonoBehaviour where T : CodeItem<E,
             ResourceRequest request = Resources.LoadAsync(modelPath);
             yield return request;
             Texture2D tex = request.asset as Texture2D;
+            if (tex == null)
+            {
+                _callback(null);
+                yield break;
+            }
             GameObject itemInstance = new GameObject();
             itemInstance.name = request.asset.name;
             SpriteRenderer spriteRenderer = itemInstance.AddComponent<SpriteRenderer>();
@@ -125,8 +130,7 @@ public abstract class ItemManager<T,E,F,G> : MonoBehaviour where T : CodeItem<E,
         {
             ResourceRequest request = Resources.LoadAsync(modelPath);
             yield return request;
-            // Only the 3D branch checks for a missing asset; on failure item stays null for the
-            // callback.
+            // On a missing asset item stays null for the callback.
             if (request != null)
             {
                 if (request.asset != null)
