@@ -105,6 +105,7 @@ public class ItemsDeveloperWindow : MonoBehaviour
     public void Open(FighterData _fighter, SlotType _slot, IList<EquipableItemPrefab> _items)
     {
         gameObject.SetActive(true);
+        selectedItem = null;
 
         itemInfoTemplate.gameObject.SetActive(true);
 
@@ -134,13 +135,14 @@ public class ItemsDeveloperWindow : MonoBehaviour
 
         equipButton.onClick.AddListener(() =>
         {
+            if (selectedItem == null)
+                return;
             EquipableItemData equippedItem = _fighter.GetItem(_slot);
             if(equippedItem != null)
             {
                 _fighter.RemoveItem(equippedItem);
             }
-            // If no row has been clicked since the window was opened, selectedItem still holds the
-            // item chosen in an earlier opening, or null.
+            // selectedItem is the item of the row last clicked since the window was opened.
             _fighter.AddItem(new EquipableItemData(selectedItem.infoPrefabPath), _slot, false);
 
             Close();
