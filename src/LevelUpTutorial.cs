@@ -263,6 +263,7 @@ public class LevelUpTutorial : CityTutorial
                     GameFSM.tutorialHelper.exception = null;
                     RaiseEvent(17);
                     CityHud.Instance.FighterWindow.OnClose -= Resume;
+                    TaskManager<TaskTypes>.Instance.OnTaskComplete -= this.HandleOnTask;
                     GFFWindow.CloseAll();
                     ShowDialog(2);
                     break;
@@ -385,7 +386,7 @@ public class LevelUpTutorial : CityTutorial
             GameFSM.tutorialHelper.RestoreButtons();
             TaskManager<TaskTypes>.Instance.OnManualTask -= this.HandleOnTask;
             TaskManager<TaskTypes>.Instance.OnTaskComplete -= this.HandleOnTask;
-            TaskManager<TaskTypes>.Instance.OnTaskQuickComplete -= this.HandleOnTaskQuickComplete;
+            TaskManager<TaskTypes>.Instance.OnTaskQuickComplete -= this.HandleOnTask;
             GameFSM.tutorialHelper.EndArrowAndResume();
         }
     }
