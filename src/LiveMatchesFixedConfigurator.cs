@@ -279,7 +279,10 @@ public class LiveMatchesFixedConfigurator : ScriptableObject
         float difficultyModifier = ConsecutiveMatchesTables.Instance.GetMatchDifficultyModifier(_stage.consecutiveStages, _hqLevel, _stage.indexInSequence);
         // This multiplies onto the value ConfigureBaseMatch wrote, so the base step must run
         // first. For example, a base of 1.8 with a table modifier of 1.1 gives 1.98.
-        _singlePlayerEventMatch.powerModifier *= difficultyModifier;
+        if (difficultyModifier != 0.0f && difficultyModifier != -1.0f)
+        {
+            _singlePlayerEventMatch.powerModifier *= difficultyModifier;
+        }
 
         return successfulConfiguration;
     }

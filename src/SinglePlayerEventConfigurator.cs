@@ -276,7 +276,10 @@ public class SinglePlayerEventConfigurator : ScriptableObject
 		// The stage's place in its run of consecutive stages scales the power set in
 		// ConfigureBaseMatch, so stage 1.5 and table 1.2 give 1.8.
 		float powerMod = ConsecutiveMatchesTables.Instance.GetMatchDifficultyModifier(_stage.consecutiveStages, _hqLevel, _stage.indexInSequence);
-		_singlePlayerEventMatch.powerModifier *= powerMod;
+		if (powerMod != 0f && powerMod != -1f)
+		{
+			_singlePlayerEventMatch.powerModifier *= powerMod;
+		}
 
 		return configurationSuccessful;
 	}
