@@ -73,6 +73,7 @@ public class LiveMatchesRandomConfigurator : ScriptableObject
                         if (currentDayIndex != lastPlayeddayID)
                         {
                             liveEventData.SetHqLevelForThisEvent(GameFSM.gameData.GetHqLevel());
+                            hqLevel = GameFSM.gameData.GetHqLevel();
 
                             // Clearing snapshots, completion and stage index makes the player
                             // start the new day's chain from the beginning.
