@@ -195,8 +195,8 @@ public class LocalNotificationsManager : MonoBehaviour
             notification.vibrate = true;
             added = true; //if we add the notification
 
-            // Task notifications do not increase the counter, so they share whatever cancel id the
-            // last event notification used.
+            // Each task notification takes its own cancel id.
+            androidNotificationsCount++;
             notification.cancelsNotificationId = androidNotificationsCount;
 
             int scheduledNotificationID = EtceteraAndroid.scheduleNotification(notification);
