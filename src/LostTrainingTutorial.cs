@@ -60,6 +60,7 @@ public class LostTrainingTutorial : CityTutorial
                         RaiseEvent(2);
                         GameFSM.tutorialHelper.exception = null;
                         GameFSM.tutorialHelper.ShowArrowUI(CityHud.Instance.buildingSelectedButtons.specialButton, this, 75);
+                        CityHud.Instance.userFightersWindow.OnInitialize -= Resume;
                         CityHud.Instance.userFightersWindow.OnInitialize += Resume;
                     }
                     break;
