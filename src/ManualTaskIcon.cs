@@ -182,6 +182,11 @@ public class ManualTaskIcon : GFFUIFloat
 				TaskManager.Instance.OnTaskComplete -= HandleOnTaskCompleted;
 				TaskManager.Instance.OnTaskCancel -= HandleOnTaskCompleted;
 			}
+
+			if (building != null)
+			{
+				building.onSelectBuilding -= OnSelectBuilding;
+			}
 		}
 	}
 
