@@ -1432,11 +1432,11 @@ public class MapManager : MonoBehaviour
                     LiveEventData data = GameFSM.gameData.GetLiveEventData(liveEvent.GetEventDataID());
                     RandomMapMission freePosition = this.GetNewFreePosition();
 
-                    if (data.isNew)
+                    if (data != null && data.isNew)
                     {
                         this.CreateNewSinglePlayerEvent(currentEvent, freePosition);
                     }
-                    else if (!data.isNew && MOVE_CAMERA_TO_THE_EVENT)
+                    else if (data != null && !data.isNew && MOVE_CAMERA_TO_THE_EVENT)
                     {
                         LiveEventData _data = GameFSM.gameData.GetLiveEventData(currentEvent.GetEventDataID());
                         RandomMapMission _freePosition = this.SearchAnchorInMap(_data);
