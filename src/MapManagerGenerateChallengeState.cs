@@ -286,7 +286,7 @@ public class MapManagerGenerateChallengeState : FSM.FSMState
         }
 
         // update campaign progress
-        campaignProgress.generateRandomMatchsDate = System.DateTime.Now;
+        campaignProgress.generateRandomMatchsDate = TimeManager.Instance.GetServerTime();
 
         // exit state
         myOwner.StartCoroutine(DelayedExit(0.5f));
@@ -299,8 +299,9 @@ public class MapManagerGenerateChallengeState : FSM.FSMState
         List<RandomMapMission> freeSpawnPoints = GetFreeRandomSpawnPoints();
         if (freeSpawnPoints.Count == 0)
         {
-            // Returning here with no free point starts no DelayedExit, so the FSM stays in this
-            // state and the pending count is kept.
+            // With no free point nothing is placed and the pending count is kept; the state still
+            // exits through DelayedExit.
+            myOwner.StartCoroutine(DelayedExit(0f));
             return;
         }
 
