@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using GameSparks.Core;
 
@@ -117,7 +118,7 @@ public class MatchResultSummary
 		matchResultSummary.attacker.metalevel = Convert.ToInt32(gsData.GetString("attackerMetalevel"));
 		matchResultSummary.attacker.name = gsData.GetString("attackerName");
 		matchResultSummary.attacker.playerId = gsData.GetString("attackerId");
-		matchResultSummary.attacker.remainingLifePercentage = (float)Convert.ToDouble(gsData.GetString("attackerRemainingLifePercentage"));
+		matchResultSummary.attacker.remainingLifePercentage = (float)Convert.ToDouble(gsData.GetString("attackerRemainingLifePercentage"), CultureInfo.InvariantCulture);
 		matchResultSummary.attacker.totalPower = Convert.ToInt32(gsData.GetString("attackerTotalPower"));
 		matchResultSummary.attacker.playerPower = gsData.GetInt("attackerPlayerPower") != null ? (int)gsData.GetInt("attackerPlayerPower") : 0;
 		matchResultSummary.attacker.combatPowerMean = gsData.GetInt("attackerCombatPowerMean") != null ? (int)gsData.GetInt("attackerCombatPowerMean") : 0;
@@ -127,7 +128,7 @@ public class MatchResultSummary
 		matchResultSummary.defender.metalevel = Convert.ToInt32(gsData.GetString("defenderMetalevel"));
 		matchResultSummary.defender.name = gsData.GetString("defenderName");
 		matchResultSummary.defender.playerId = gsData.GetString("defenderId");
-		matchResultSummary.defender.remainingLifePercentage = (float)Convert.ToDouble(gsData.GetString("defenderRemainingLifePercentage"));
+		matchResultSummary.defender.remainingLifePercentage = (float)Convert.ToDouble(gsData.GetString("defenderRemainingLifePercentage"), CultureInfo.InvariantCulture);
 		matchResultSummary.defender.totalPower = Convert.ToInt32(gsData.GetString("defenderTotalPower"));
 		matchResultSummary.defender.playerPower = gsData.GetInt("defenderPlayerPower") != null ? (int)gsData.GetInt("defenderPlayerPower") : 0;
 		matchResultSummary.defender.combatPowerMean = gsData.GetInt("defenderCombatPowerMean") != null ? (int)gsData.GetInt("defenderCombatPowerMean") : 0;
