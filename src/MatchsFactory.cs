@@ -1712,6 +1712,7 @@ public class MatchsFactory : MonoBehaviour
             FighterStats currentFighterStats = fighter.GetComponent<FighterStatsMonobehaviourWrapper>().fighterStats;
             int playerFighterPower = currentFighterStats.GetPower(false);
             playerFightersPowers[i] = playerFighterPower;
+            Destroy(fighter);
         }
         // With fewer than three fighters, fewer values are summed.
         int numFightersForCalc = Mathf.Clamp(BASE_FIGHTERS_TO_EVALUATE_WHEN_CALC_MATCH_COMBAT_POWER, 0, GameFSM.gameData.fighters.Count);
