@@ -16,7 +16,7 @@ public class MerchantResourcesBarUpdate : MonoBehaviour
         {
             // Pack mode loads the icon from Resources by path; a failed load gives a null sprite.
             string packImagePathById = GFFResourcesManager.Instance.GetResourceIcon(type).pathToIconPackTexture;
-            icon.sprite = Resources.Load(packImagePathById) as Sprite;
+            icon.sprite = Resources.Load<Sprite>(packImagePathById);
         }
         else
         {
