@@ -35,6 +35,8 @@ public class MerchantRewardPreviewWindow : GFFWindow
 
     private Action onChestBoughtCallback;
 
+    private bool isInOffer;
+
     private List<GameObject> garbage = new List<GameObject>();
 
     public RenderTextureImage chestRenderTexture;
@@ -50,6 +52,7 @@ public class MerchantRewardPreviewWindow : GFFWindow
     {
         base.Open();
         onChestBoughtCallback = _chestBoughtCallback;
+        isInOffer = _isInOffer;
         this.chestRewardGenerator = _chestRewardGenerator;
         SetChestInfo();
         ShowChest();
@@ -115,7 +118,9 @@ public class MerchantRewardPreviewWindow : GFFWindow
         } else {
             // Spends the chest cost itself. In the hard-coin path, the conversion of the missing
             // amount is handled by GFFBuyHardWindow.
-            GFFResourcesManager.Instance.TrySubstract (cost, null);
+            if (!isInOffer) {
+                GFFResourcesManager.Instance.TrySubstract (cost, null);
+            }
 
             ShowRewards();
         }
@@ -172,7 +177,9 @@ public class MerchantRewardPreviewWindow : GFFWindow
         if(onChestBoughtCallback != null)
             onChestBoughtCallback();
 
-        EventTracker.Instance.RemoveResources(chestRewardGenerator.GetChestCost(), EventTracker.ResourcesEventsTypes.Merchant, "Merchant_Chest_" + chestRewardGenerator.kindOfChest.ToString().ToLower() +"_"+ chestRewardGenerator.chestQuality.ToString().ToLower());
+        if (!isInOffer) {
+            EventTracker.Instance.RemoveResources(chestRewardGenerator.GetChestCost(), EventTracker.ResourcesEventsTypes.Merchant, "Merchant_Chest_" + chestRewardGenerator.kindOfChest.ToString().ToLower() +"_"+ chestRewardGenerator.chestQuality.ToString().ToLower());
+        }
 
         // Only token chests record an open time. Hard-coin chests are not tracked that way.
         if (chestRewardGenerator.kindOfChest != MerchantRewardGenerator.KindOfChest.HARDCOINS) {
