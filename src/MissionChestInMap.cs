@@ -37,9 +37,9 @@ public class MissionChestInMap : MonoBehaviour {
 	{
 		chest = _chest;
 		pathId = _pathId;
-		// Subscribing here and again in OnEnable means a chest that is enabled after Initialize
-		// gets the handler twice and runs the click logic twice per click.
-		chest.OnChestCkicled += HandleOnChestCkicled;
+		// Subscribe here only when already enabled; otherwise OnEnable subscribes when the chest is enabled.
+		if (isActiveAndEnabled)
+			chest.OnChestCkicled += HandleOnChestCkicled;
 
 		// If not completed, desactivate the animator.
 		if (!mapMission.mission.IsAlreadyPlayed (MatchDifficulties.NORMAL)){
