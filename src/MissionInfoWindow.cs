@@ -37,6 +37,7 @@ public abstract class MissionInfoWindow : GFFWindow
 
 	private RewardsModuleWorldMapMission rewards;
 	private CounterCombatWindowModule counters;
+	private bool freeReplay;
 
 	protected override void Awake()
 	{
@@ -157,7 +158,7 @@ public abstract class MissionInfoWindow : GFFWindow
 		EventTracker.Instance.UIInteraction("GoTo", MatchSnapshot.scene, "Scene");
  		if (_paid == true)
 		{
-			if (MatchSnapshot.costs != null && MatchSnapshot.costs.Length > 0)
+			if (!freeReplay && MatchSnapshot.costs != null && MatchSnapshot.costs.Length > 0)
 			{
 				var coins = MatchSnapshot.costs[0];
 				GFFResourcesManager.Instance.TrySubstract(coins);
@@ -190,6 +191,7 @@ public abstract class MissionInfoWindow : GFFWindow
 		var baseMatch = MatchSnapshot.LoadBaseMatch<BaseMatch>();
 
 		var alreadyPlayed = baseMatch.IsAlreadyPlayed(_difficulty);
+		freeReplay = alreadyPlayed;
 		// A null cost list lets a difficulty already played be replayed for free.
 		var costs = !alreadyPlayed ? MatchSnapshot.costs : null;
 
