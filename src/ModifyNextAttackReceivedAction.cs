@@ -23,6 +23,8 @@ public class ModifyNextAttackReceivedAction : ActionController {
 
     private int attacksCounter;
 
+    private AbstractFighter lastChargeAttacker;
+
 	public override void StartExecutingAction(System.Action _callback) {
 		base.StartExecutingAction(_callback);
 
@@ -198,14 +200,19 @@ public class ModifyNextAttackReceivedAction : ActionController {
         if (attacksCounter <= 0) {
             // After the last charge is used, the action ends when the attacker leaves its fighting
             // state, so the modified attack resolves first.
-            _attackResult.attacker.Fsm.OnStateChange += delegate (FSMState _oldState, FSMState _newState) {
-                if (_oldState == _attackResult.attacker.fightingState) {
-                    EndAction();
-                }
-            };
+            lastChargeAttacker = _attackResult.attacker;
+            lastChargeAttacker.Fsm.OnStateChange -= HandleLastChargeAttackerStateChange;
+            lastChargeAttacker.Fsm.OnStateChange += HandleLastChargeAttackerStateChange;
         }
 
         return validAttackType;
+    }
+
+    private void HandleLastChargeAttackerStateChange(FSMState _oldState, FSMState _newState) {
+        if (_oldState == lastChargeAttacker.fightingState) {
+            lastChargeAttacker.Fsm.OnStateChange -= HandleLastChargeAttackerStateChange;
+            EndAction();
+        }
     }
 
     private bool IsValidAttackType(AttackTypes _attackType) {
