@@ -125,6 +125,7 @@ public class MoreInfoView : MonoBehaviour
         else
         {
             multiResourceHireBtnPrefab.gameObject.SetActive (false);
+            fighterDescriptionText.gameObject.SetActive (true);
 
             if (fighter.Data.type != FighterTypes.HERO)
             {
