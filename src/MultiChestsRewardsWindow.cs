@@ -472,9 +472,10 @@ public class MultiChestsRewardsWindow : GFFWindow
     /// </summary>
     private void CreateKeys(int _quantity, bool addVipKey, System.Action _creationCompleted)
     {
-        // The template is active while being cloned, so its clones start active, and it is hidden
-        // again afterwards.
+        // The templates are active while being cloned, so their clones start active, and they are
+        // hidden again afterwards.
         referenceKey.gameObject.SetActive(true);
+        VIPReferenceKey.gameObject.SetActive(true);
         for (int i = 0; i < _quantity; i++)
         {
             bool isVip = false;
