@@ -506,7 +506,7 @@ public abstract class MultiplayerEvent : BaseMatch
     {
       string tableFromOnlinePath = string.Format ("{0}{1}", START_TABLES_FOLDER, _multiplayerEventBoardEntry.startTableId);
       GameObject customRandomTableGameObject = Resources.Load<GameObject> (tableFromOnlinePath);
-      if (customStartTable != null)
+      if (customRandomTableGameObject != null)
       {
         customStartTable = new RandomReward[1];
         customStartTable[0] = new RandomReward ();
