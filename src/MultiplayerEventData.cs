@@ -45,7 +45,7 @@ public class MultiplayerEventData {
         UTF8Encoding encoding = new UTF8Encoding();
 
         JsonSerializerSettings setting = new JsonSerializerSettings();
-        setting.TypeNameHandling = TypeNameHandling.Auto;
+        setting.TypeNameHandling = TypeNameHandling.None;
 
         setting.Converters.Add(new Vector4Converter());
         setting.Converters.Add(new QuaternionConverter());
@@ -68,7 +68,12 @@ public class MultiplayerEventData {
     public T GetExtraData<T>(string _key) where T : struct {
         T extraData = default(T);
         if (this.extraData.ContainsKey(_key)) {
-            extraData = (T) this.extraData[_key];
+            object value = this.extraData[_key];
+            if (value is T) {
+                extraData = (T) value;
+            } else {
+                extraData = (T) Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+            }
         }
         return extraData;
     }
