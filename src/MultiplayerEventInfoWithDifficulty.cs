@@ -218,6 +218,14 @@ public class MultiplayerEventInfoWithDifficulty : MultiplayerEventInfo
     }
 
     /// <summary>
+    /// Unity stops running coroutines when the object is disabled, so the claim handle is released.
+    /// </summary>
+    private void OnDisable()
+    {
+        m_coroutine = null;
+    }
+
+    /// <summary>
     /// Notification from listeners when unique city window closes.
     /// </summary>
     public override void OnClose()
