@@ -428,14 +428,14 @@ public class MultiplayerManager : MonoBehaviour
                 timeout = TIMEOUT;
                 waiting = true;
 
-                // The nested GetShard is not awaited, so its season and leaderboard may arrive
-                // after OnRefresh has fired.
+                // The nested GetShard is awaited too, so its season and leaderboard arrive
+                // before OnRefresh fires.
                 GFFOnlineManager.Instance.FindShard(success => {
-                    waiting = false;
-
                     if (success)
                     {
+                        timeout = TIMEOUT;
                         GFFOnlineManager.Instance.GetShard((rows, shardData, errorType) => {
+                            waiting = false;
                             if (errorType == MultiplayerErrorType.None)
                             {
                                 m_season = shardData.m_season;
@@ -444,6 +444,8 @@ public class MultiplayerManager : MonoBehaviour
                             }
                         });
                     }
+                    else
+                        waiting = false;
                 });
 
                 while (waiting)
