@@ -154,7 +154,7 @@ public class MultiplayerRow : MonoBehaviour {
         m_rewardsGroup.alpha = 0f;
         trans.localScale = new Vector3(minScale, minScale, minScale);
 
-        yield return new WaitForSeconds(delay);
+        yield return new WaitForSecondsRealtime(delay);
 
         while (t < duration) {
             // Unscaled time keeps the animation running while the game is paused or time-scaled.

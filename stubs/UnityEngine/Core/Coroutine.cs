@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's coroutine types (UnityEngine): Coroutine, YieldInstruction, WaitForSeconds,
-// WaitForEndOfFrame, CustomYieldInstruction and WaitWhile. A coroutine runs to
+// WaitForEndOfFrame, CustomYieldInstruction, WaitWhile and WaitForSecondsRealtime. A coroutine runs to
 // its first yield when started, then the frame loop resumes it: yield null next frame, WaitForSeconds after that much
 // scaled time, WaitForEndOfFrame at the end of the frame, a nested IEnumerator (a CustomYieldInstruction is one) runs
 // in place, a Coroutine or AsyncOperation when it is done.
@@ -32,6 +32,14 @@ namespace UnityEngine
 		readonly Func<bool> m_Predicate;
 		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
 		public override bool keepWaiting { get { return m_Predicate(); } }
+	}
+
+	/// <summary>Waits that much unscaled time, so it ends while the game is paused too.</summary>
+	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		readonly float m_WaitUntilTime;
+		public WaitForSecondsRealtime(float time) { m_WaitUntilTime = Time.realtimeSinceStartup + time; }
+		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_WaitUntilTime; } }
 	}
 
 	public sealed class Coroutine : YieldInstruction
