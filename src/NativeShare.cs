@@ -43,7 +43,7 @@ public class NativeShare : MonoBehaviour {
        string[] files = new string[1];
        files[0] = imagePath;
 
-       ShareAndroid(shareText, files, url, subject);
+       ShareAndroid(shareText, files, url, subject, string.IsNullOrEmpty(imagePath) ? "text/html" : "image/*");
    }
 
    /// <summary>
