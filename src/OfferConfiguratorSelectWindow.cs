@@ -63,6 +63,7 @@ public class OfferConfiguratorSelectWindow : MonoBehaviour
 			Destroy(createdRows[i].gameObject);
 		}
 		createdRows.Clear();
+		selectedRow = null;
 		gameObject.SetActive(false);
 	}
 
@@ -104,7 +105,8 @@ public class OfferConfiguratorSelectWindow : MonoBehaviour
 	private void OnSelectButton(GameObject _source)
 	{
 		// selectedRow is null until a row has been picked or preselected by Open.
-		dropdown.value = selectedRow.index;
+		if(selectedRow != null)
+			dropdown.value = selectedRow.index;
 		Close();
 	}
 
