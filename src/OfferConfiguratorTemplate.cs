@@ -152,6 +152,10 @@ public class OfferConfiguratorTemplate : MonoBehaviour
 		{
 			forgeStoneQuantity.text = _content.guaranteeForgeStone[0].quantityOrRolls.ToString();
 		}
+		else
+		{
+			forgeStoneQuantity.text = string.Empty;
+		}
 		Initialize(_layout);
 	}
 
@@ -408,14 +412,13 @@ public class OfferConfiguratorTemplate : MonoBehaviour
             statues.Valid();
         }
 
-        // This branch is entered whenever no wildcard is set, even with nothing else in the
-        // bundle, so the else branch runs only when the wildcard is nonzero and everything else is
-        // empty.
+        // This branch is entered when any extra content is set, the wildcard included, so the
+        // else branch runs only when every extra field is empty.
         if (reward.guaranteeBoosters.Count > 0 || 
             reward.hardCoinsContent > 0 ||
             reward.guaranteeForgeStone.Count > 0 ||
             reward.guaranteeConsumables.Count > 0 ||
-            reward.guaranteeCustomizationWildCard == 0)
+            reward.guaranteeCustomizationWildCard > 0)
         {
             if (reward.hardCoinsContent > 0)
             {
