@@ -60,6 +60,12 @@ public class OfferEntryConfigurator : MonoBehaviour
 
 		addButton.OnClickEvent += OnAddTemplateClicked;
 		clearAllButton.OnClickEvent += OnClearAllClicked;
+
+		for (int i = 0; i < items.Count; i++)
+		{
+			items[i].OnSomethingChange -= OnValueChange;
+			items[i].OnSomethingChange += OnValueChange;
+		}
 	}
 
 	public void OnDisable()
