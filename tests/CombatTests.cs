@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Zalrinix.Hexagons;
@@ -244,6 +245,34 @@ public class CombatTests : GameTest
 
 		fighter.MyStats.UnregisterAllStatModifiers();
 		Assert.Equal(100f, fighter.GetStatValue(StatType.DAMAGE));
+	}
+
+	/// <summary>
+	/// A normal attack's dice: one to five successes for the attacker or for the defender (-1 to -5), ten outcomes and
+	/// no other; and a crippled fighter gains half the movement given, while a reset takes all it holds.
+	/// </summary>
+	[Fact]
+	public void TheDiceGiveTenOutcomesAndACrippledFightersResetLeavesNoMovement()
+	{
+		AbstractFighter attacker = Fighter("Attacker", true, new HexCoord(0, 0));
+		AbstractFighter defender = Fighter("Defender", false, new HexCoord(1, 0));
+		MethodInfo roll = attacker.fightingState.GetType().GetMethod("RollDiceForSucceses", BindingFlags.Instance | BindingFlags.NonPublic);
+		HashSet<int> rolled = new HashSet<int>();
+		for (int i = 0; i < 300; i++)
+		{
+			rolled.Add((int)roll.Invoke(attacker.fightingState, new object[] { attacker, defender, AttackTypes.NORMAL }));
+		}
+		Assert.Equal(new[] { -5, -4, -3, -2, -1, 1, 2, 3, 4, 5 }, rolled.OrderBy(r => r));
+
+		attacker.ResetConsumableStatPoints(StatType.MOVEMENT_POINTS);
+		attacker.ModifyConsumableStatPoints(StatType.MOVEMENT_POINTS, 5);
+		DamageCondition cripple = new GameObject("Cripple").AddComponent<DamageCondition>();
+		cripple.damageType = DamageTypes.CRIPPLE;
+		ConditionController.NewCondition(defender, attacker, new DamageCondition.DamageConditionSerializable(cripple) { time = 2 });
+		Assert.True(attacker.IsConditionActive(DamageTypes.CRIPPLE));
+		Assert.Equal(7, attacker.ModifyConsumableStatPoints(StatType.MOVEMENT_POINTS, 4));
+		attacker.ResetConsumableStatPoints(StatType.MOVEMENT_POINTS);
+		Assert.Equal(0, attacker.GetConsumableStatPoints(StatType.MOVEMENT_POINTS));
 	}
 
 	/// <summary>
