@@ -507,6 +507,22 @@ public class ClanTests : OnlinePlayersTest
 		Click(CityHud.Instance.confirmationWindow.yesButton);
 	}
 
+	/// <summary>The master who leaves hands the clan to the highest role; fame decides only between equal roles, and
+	/// power only between equal fame.</summary>
+	[Fact]
+	public void TheLeavingMastersSuccessorIsTheHighestRoleThenTheMostFameThenTheMostPower()
+	{
+		Clan clan = new Clan();
+		clan.members.Add(new ClanMember { id = "master", role = ClanRole.ClanMaster });
+		clan.members.Add(new ClanMember { id = "general", role = ClanRole.General, fame = 10, power = 10 });
+		clan.members.Add(new ClanMember { id = "famousSoldier", role = ClanRole.Soldier, fame = 50, power = 50 });
+		clan.members.Add(new ClanMember { id = "strongGeneral", role = ClanRole.General, fame = 5, power = 99 });
+		Assert.Equal("general", Clan.GetNextClanMasterID(clan));
+
+		clan.members.Add(new ClanMember { id = "strongerGeneral", role = ClanRole.General, fame = 10, power = 20 });
+		Assert.Equal("strongerGeneral", Clan.GetNextClanMasterID(clan));
+	}
+
 	[Fact]
 	public void TheMasterPromotesAndKicksThroughTheMemberTooltipAMemberLeavesAndTheLastOneDisbands()
 	{
