@@ -117,6 +117,50 @@ public class CombatTests : GameTest
 	}
 
 	/// <summary>
+	/// A partial win shares the team's loss out of the health each attacker brought: three attackers of power 200 at
+	/// full life and 150 and 250 at half life (of 500) beat three defenders of 100 at a relation of 200/7, so the team
+	/// loses 5/7 of its 1000 life; the two half-life attackers' shares go past the 250 each has left and they end at
+	/// zero, the rest falling on the first, which keeps 4/7 of its life; none ends above its life before or below 0.
+	/// </summary>
+	[Fact]
+	public void SimulatorTakesAPartialWinsLossFromTheHealthTheAttackersBrought()
+	{
+		CombatSimulator.CombatSimulatorData data = new CombatSimulator.CombatSimulatorData
+		{
+			attackers = new[] { SimulatedFighter("A1", 200, 1f), SimulatedFighter("A2", 150, 0.5f), SimulatedFighter("A3", 250, 0.5f) },
+			defenders = new[] { SimulatedFighter("D1", 100, 1f), SimulatedFighter("D2", 100, 1f), SimulatedFighter("D3", 100, 1f) },
+		};
+		CombatSimulator.CombatSimulationResult result = CombatSimulator.Instance.SimulateMatch(data);
+		Assert.True(result.attackerWon);
+		Assert.Equal(200f / 7f, result.attackerDefenderRelation, 3);
+		Assert.Equal(4f / 7f, result.attackerFighterResults[0].healthRemaining, 3);
+		Assert.Equal(0f, result.attackerFighterResults[1].healthRemaining, 3);
+		Assert.Equal(0f, result.attackerFighterResults[2].healthRemaining, 3);
+	}
+
+	static CombatSimulator.FighterSimulatorData SimulatedFighter(string id, float power, float health)
+	{
+		return new CombatSimulator.FighterSimulatorData { fighterID = id, power = power, healthRemaining = health, totalLife = 500 };
+	}
+
+	/// <summary>
+	/// Pausing the combat after the tactic view was left (a drag gives an order: the time goes to the tactic view and
+	/// back) and resuming it brings the battle back to normal speed, not a time scale frozen at 0.
+	/// </summary>
+	[Fact]
+	public void ResumingAPauseAfterTheTacticViewRunsTheBattleAtNormalSpeed()
+	{
+		combat.CombatTimeController.ChangeToState(CombatTimeController.CombatTimeControllerStates.TACTIC_VIEW);
+		combat.CombatTimeController.Restore();
+		Assert.Equal(1f, Time.timeScale);
+		combat.TogglePause(true);
+		Assert.Equal(0f, Time.timeScale);
+		combat.TogglePause(false);
+		Assert.Equal(CombatTimeController.CombatTimeControllerStates.NORMAL, combat.CombatTimeController.CurrentState);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	/// <summary>
 	/// The grid the fighters stand on: a grid built in code holds every hex within its radius; a fighter placed off
 	/// a cell's centre is snapped onto the hex under it (hex (2,-1) lies at x = 2 * 1.5 * 3.5 / sqrt 3, z = 0); the
 	/// A* path to the hex behind an enemy goes round the enemy in three steps, or through it in two when enemies may
