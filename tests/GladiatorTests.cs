@@ -112,6 +112,25 @@ public class GladiatorTests : GameTest
 	}
 
 	[Fact]
+	public void TrainingWithNoLossDateIsNotLostOnADeviceBehindUtc()
+	{
+		string zone = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", "America/New_York");
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			FighterData data = new FighterData();
+			data.training = 1;
+			Assert.False(data.HasTrainingLost());
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", zone);
+			TimeZoneInfo.ClearCachedData();
+		}
+	}
+
+	[Fact]
 	public void ATwoHandedGladiatorTrainsInItsOwnSchoolWhichRefusesTheOtherClass()
 	{
 		Building school = ToCityWith("TwoHandedTraining");
