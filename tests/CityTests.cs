@@ -96,6 +96,35 @@ public class CityTests : GameTest
 		Assert.Null(CityManager.Instance.FindBuilding("Alchemist"));
 	}
 
+	/// <summary>A building placed while another is under construction and with too little gold opens the offer to
+	/// finish the other one and buy the missing gold for hard coins; when the other one is finished meanwhile, the
+	/// offer opens again still asking for the missing gold, and the new building is not placed for nothing.</summary>
+	[Fact]
+	public void TheOfferForMissingGoldStillAsksForItWhenTheConstructionUnderwayEndsMeanwhile()
+	{
+		CityAfterTheFirstTutorial();
+		GFFResourcesManager wallet = GFFResourcesManager.Instance;
+		Build(0, "GoldMine");
+		wallet.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, 200));
+		int gold = wallet.GetResource(ResourceTypes.GOLD);
+		int hardCoins = wallet.GetResource(ResourceTypes.HARD_COIN);
+
+		Tap(CityHud.Instance.buildButton);
+		Tap(CityHud.Instance.constructionWindow.SearchBuildingInfo("Alchemist").buildButton);
+		Place();
+		GFFBuyHardWindow offer = CityHud.Instance.buyHardWindowWithBecomeVIP;
+		Assert.True(offer.IsOpened);
+		int goldPrice = offer.hardButton.NeededResourcesCost;
+		Assert.True(goldPrice > 0);
+
+		PassTime(TimeSpan.FromMinutes(6));
+		Assert.True(offer.IsOpened);
+		Assert.Equal(goldPrice, offer.hardButton.TotalHardCost);
+		Assert.Null(CityManager.Instance.FindBuilding("Alchemist"));
+		Assert.Equal(gold, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(hardCoins, wallet.GetResource(ResourceTypes.HARD_COIN));
+	}
+
 	[Fact]
 	public void ABuildingIsUpgradedByItsWindowOrAtOnceForHardCoinsAndTheHeadquartersByItsOwnWindow()
 	{
