@@ -563,6 +563,55 @@ public class CityTests : GameTest
 		Assert.False(window.buttons[1].gameObject.activeSelf);
 	}
 
+	/// <summary>An item taken from a full inventory's slot is the one its removal reports, though the slot at once takes
+	/// the item waiting in overflow; an empty entry left in overflow is dropped while listing or refilling.</summary>
+	[Fact]
+	public void AnItemRemovedFromAFullInventoryIsTheOneReportedAndTheOverflowWaitingMovesIntoItsSlot()
+	{
+		Inventory<ConsumableItemData> inventory = new Inventory<ConsumableItemData>();
+		inventory.Init(1, true);
+		ConsumableItemData first = new ConsumableItemData("ConsumableItems/HEALING/HealingPotion");
+		ConsumableItemData second = new ConsumableItemData("ConsumableItems/HEALING/HealingPotion");
+		ConsumableItemData third = new ConsumableItemData("ConsumableItems/HEALING/HealingPotion");
+		inventory.AddItem(first, SlotType.Generic);
+		inventory.AddItem(second, SlotType.Generic);
+		inventory.AddItem(third, SlotType.Generic);
+		List<ConsumableItemData> removed = new List<ConsumableItemData>();
+		inventory.OnItemRemoved += _slot => removed.Add(_slot.itemData);
+
+		inventory.RemoveItem(first);
+		inventory.RemoveItem(second.id);
+		Assert.Equal(new[] { first, second }, removed);
+		Assert.Equal(new[] { third }, inventory.GetAllItems(true));
+
+		inventory.overflowItems.Add(new ItemSlot<ConsumableItemData>(SlotType.Generic));
+		inventory.AddItem(first, SlotType.Generic);
+		Assert.Equal(new[] { first }, inventory.GetAllOverflowItems());
+		inventory.overflowItems.Insert(0, new ItemSlot<ConsumableItemData>(SlotType.Generic));
+		inventory.RemoveItem(third);
+		Assert.Equal(new[] { first }, inventory.GetAllItems(true));
+		Assert.Empty(inventory.overflowItems);
+	}
+
+	/// <summary>A building whose footprint ends on the grid's last column meets the one standing there.</summary>
+	[Fact]
+	public void AFootprintEndingOnTheGridsLastColumnMeetsTheBuildingStandingThere()
+	{
+		GameObject gridObject = new GameObject("Grid");
+		gridObject.SetActive(false);
+		GFFGridManager grid = gridObject.AddComponent<GFFGridManager>();
+		grid.squareSize = 1;
+		grid.bounds = new Bounds(Vector3.zero, new Vector3(4, 0, 4));
+		grid.CreateGrid();
+		Transform standing = new GameObject("Standing").transform;
+		standing.position = new Vector3(3.5f, 0, 0.5f);
+		grid.PlaceObjectInGrid(standing, Vector2.one);
+
+		Transform placed = new GameObject("Placed").transform;
+		placed.position = new Vector3(3, 0, 1);
+		Assert.True(grid.CheckIntersection(placed, new Vector2(2, 2)));
+	}
+
 	[Fact]
 	public void AConsumableSoldFromTheStorehousePaysHardCoinsAndTheRecoverTabBuysItBack()
 	{
