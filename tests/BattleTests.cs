@@ -170,6 +170,26 @@ public class BattleTests : GameTest
 		Assert.True(bossFighter.IsDead());
 	}
 
+	/// <summary>The path's first campaign mission, already won, is offered again at no cost: fighting it again takes
+	/// none of the gold its first fight cost.</summary>
+	[Fact]
+	public void ACampaignMissionAlreadyWonIsFoughtAgainForFree()
+	{
+		BootWithTwoGladiators();
+		OpenMap();
+		Input.Tap(Vector3.zero);
+		EngineLoop.Step();
+		EngineLoop.Step();
+		Tap(MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn);
+		CampaignMissionWindow window = (CampaignMissionWindow)MapHud.Instance.campaignMissionWindow;
+		Tap(window.difficultyButtons.Single(_button => _button.difficulty == MatchDifficulties.NORMAL).rebornButton);
+		Assert.Equal("Campaign_Mission_0_0", window.MatchSnapshot.baseMatchName);
+		Assert.Null(window.costButton.Costs);
+		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
+		Tap(window.costButton.buyButton);
+		Assert.Equal(gold, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+	}
+
 	[Fact]
 	public void AChestOnTheMapIsOpenedAndItsCoinsLandInTheWallet()
 	{

@@ -301,6 +301,31 @@ public class PvpTests : OnlinePlayersTest
 		Assert.Equal(hardCoins + reward, GFFResourcesManager.Instance.GetResource(ResourceTypes.HARD_COIN));
 	}
 
+	/// <summary>A defender whose device writes decimals with a comma reads the dotted fractions of the result the
+	/// server sends (the remaining life its defence reward is read from) as the fractions they are.</summary>
+	[Fact]
+	public void AResultsRemainingLifeIsReadAsTheServersDottedFractionOnADeviceWritingDecimalsWithAComma()
+	{
+		System.Globalization.CultureInfo previous = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		System.Globalization.CultureInfo.CurrentCulture = comma;
+		try
+		{
+			MatchResultSummary summary = MatchResultSummary.CreateInstance(new GameSparks.Core.GSData(new Dictionary<string, object>
+			{
+				{ "attackerRemainingLifePercentage", "0.25" }, { "defenderRemainingLifePercentage", "0.5" },
+			}));
+			Assert.Equal(0.25f, summary.attacker.remainingLifePercentage);
+			Assert.Equal(0.5f, summary.defender.remainingLifePercentage);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = previous;
+		}
+	}
+
 	[Fact]
 	public void FromADefenceResultTheAttackerIsFoughtBack()
 	{
