@@ -554,8 +554,15 @@ public class CityTests : GameTest
 		Assert.DoesNotContain(gladius, GameFSM.gameData.armory.GetAllItems(true));
 		Assert.Contains(gladius, GameFSM.gameData.armory.GetAllRecoverItems());
 
-		// Bought back from the recover tab, it costs what it paid and the tab, now empty, hides.
+		// Bought back from the recover tab, it costs what it paid and the tab, now empty, hides; one coin short of
+		// that, the buy-back is refused and the item stays in the tab.
 		Tap(window.buttons[1]);
+		int spent = wallet.GetResource(ResourceTypes.GOLD) - value + 1;
+		wallet.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, spent));
+		Tap(window.slots.OfType<GFFSlotArmory>().Single(_slot => _slot.Item == gladius).sell);
+		Assert.Equal(value - 1, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Contains(gladius, GameFSM.gameData.armory.GetAllRecoverItems());
+		wallet.TryAdd(ResourceTypes.GOLD, spent);
 		Tap(window.slots.OfType<GFFSlotArmory>().Single(_slot => _slot.Item == gladius).sell);
 		Assert.Equal(gold, wallet.GetResource(ResourceTypes.GOLD));
 		Assert.Contains(gladius, GameFSM.gameData.armory.GetAllItems(true));
@@ -630,58 +637,18 @@ public class CityTests : GameTest
 		Assert.Empty(GameFSM.gameData.inventoryConsumable.GetAllItems(true));
 		Assert.Contains(potion, GameFSM.gameData.inventoryConsumable.GetAllRecoverItems());
 
+		// One hard coin short of its price, the buy-back is refused and the potion stays in the tab.
 		Tap(window.buttons[1]);
+		int spent = wallet.GetResource(ResourceTypes.HARD_COIN) - price + 1;
+		wallet.TrySubstract(new GFFResourcesCollection(ResourceTypes.HARD_COIN, spent));
+		Tap(window.slots.OfType<GFFConsumableStorehouseSlotBase>().Single(_slot => _slot.Item == potion).sellButton);
+		Assert.Equal(price - 1, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Contains(potion, GameFSM.gameData.inventoryConsumable.GetAllRecoverItems());
+		wallet.TryAdd(ResourceTypes.HARD_COIN, spent);
 		Tap(window.slots.OfType<GFFConsumableStorehouseSlotBase>().Single(_slot => _slot.Item == potion).sellButton);
 		Assert.Equal(hardCoins, wallet.GetResource(ResourceTypes.HARD_COIN));
 		Assert.Contains(potion, GameFSM.gameData.inventoryConsumable.GetAllItems(true));
 		Assert.Empty(GameFSM.gameData.inventoryConsumable.GetAllRecoverItems());
-	}
-
-	[Fact]
-	public void AnItemSoldFromTheArmoryCannotBeBoughtBackWithLessGoldThanItsValue()
-	{
-		CityAfterTheFirstTutorial();
-		GFFResourcesManager wallet = GFFResourcesManager.Instance;
-		Building armory = Build(1, "Armory");
-		PassTime(TimeSpan.FromMinutes(11));
-		Tap(ManualTaskIcon.GetManualTaskIcon(armory).button_Upgrade);
-		EquipableItemData gladius = new EquipableItemData("EquipableItems/ONEHAND/Gladius");
-		GameFSM.gameData.AddArmoryItem(gladius, true);
-		CityManager.Instance.SelectBuildingManually(armory);
-		Tap(CityHud.Instance.buildingSelectedButtons.specialButton);
-		GFFArmoryWindow window = CityHud.Instance.armoryWindow;
-		GFFSlotArmory slot = window.slots.OfType<GFFSlotArmory>().Single(_slot => _slot.Item == gladius);
-		int value = int.Parse(slot.price.text);
-		Tap(slot.sell);
-
-		// The gold is spent down to one coin short of the buy-back price.
-		wallet.TrySubstract(new GFFResourcesCollection(ResourceTypes.GOLD, wallet.GetResource(ResourceTypes.GOLD) - value + 1));
-		Tap(window.buttons[1]);
-		Tap(window.slots.OfType<GFFSlotArmory>().Single(_slot => _slot.Item == gladius).sell);
-		Assert.Equal(value - 1, wallet.GetResource(ResourceTypes.GOLD));
-		Assert.DoesNotContain(gladius, GameFSM.gameData.armory.GetAllItems(true));
-		Assert.Contains(gladius, GameFSM.gameData.armory.GetAllRecoverItems());
-	}
-
-	[Fact]
-	public void AConsumableSoldFromTheStorehouseCannotBeBoughtBackWithLessHardCoinsThanItsPrice()
-	{
-		CityAfterTheFirstTutorial();
-		GFFResourcesManager wallet = GFFResourcesManager.Instance;
-		ConsumableItemData potion = new ConsumableItemData("ConsumableItems/HEALING/HealingPotion");
-		GameFSM.gameData.AddConsumableItem(potion, true);
-		GFFStorehouseWindow window = BuildAndOpenTheStorehouse();
-		GFFConsumableStorehouseSlotBase slot = window.slots.OfType<GFFConsumableStorehouseSlotBase>().Single(_slot => _slot.Item == potion);
-		int price = int.Parse(slot.cosumanblePrice.text);
-		Tap(slot.sellButton);
-
-		// The hard coins are spent down to one short of the buy-back price.
-		wallet.TrySubstract(new GFFResourcesCollection(ResourceTypes.HARD_COIN, wallet.GetResource(ResourceTypes.HARD_COIN) - price + 1));
-		Tap(window.buttons[1]);
-		Tap(window.slots.OfType<GFFConsumableStorehouseSlotBase>().Single(_slot => _slot.Item == potion).sellButton);
-		Assert.Equal(price - 1, wallet.GetResource(ResourceTypes.HARD_COIN));
-		Assert.Empty(GameFSM.gameData.inventoryConsumable.GetAllItems(true));
-		Assert.Contains(potion, GameFSM.gameData.inventoryConsumable.GetAllRecoverItems());
 	}
 
 	[Fact]

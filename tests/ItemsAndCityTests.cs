@@ -96,24 +96,13 @@ public class ItemsAndCityTests : GameTest
 		resources.TryAdd(ResourceTypes.GOLD, 100);
 		Assert.Equal(400f, mission.GetAccumulatedQuantity());
 		Assert.Equal(1, mission.GetCurrentDifficulty());
-	}
 
-	[Fact]
-	public void TheGoldAchievementsLastTierKeepsTheFirstTiersGoldAndIsPaidOnce()
-	{
-		ToCity();
-		AchievementsManager.Instance.ToggleAchievementsSystem(true);
-		GFFResourcesManager resources = GFFResourcesManager.Instance;
-		resources.OverwriteCapacities(new Dictionary<string, int> { { "GOLD", 100000 } });
-		AchievementMission mission = AchievementsManager.Instance.missions.Single(m => m.achievementUniqueId == "GOLD_ACHIEVEMENT");
-		AchievementsDataModel saved = AchievementsManager.Instance.SavedData;
-		mission.ApplyReward();
-
-		// 300 for the first tier and 1000 for the second: the second's reward waits, the 1300 counted stay.
-		resources.TryAdd(ResourceTypes.GOLD, 1000);
+		// The second and last step, 1000 more, counts on from the first's 300: its reward waits, is paid once, and the
+		// mission stays completed.
+		resources.TryAdd(ResourceTypes.GOLD, 900);
 		Assert.Equal(1, saved.pendingRewards["GOLD_ACHIEVEMENT"]);
 		Assert.Equal(1300f, mission.GetAccumulatedQuantity());
-		int gold = resources.GetResource(ResourceTypes.GOLD);
+		gold = resources.GetResource(ResourceTypes.GOLD);
 		mission.ApplyReward();
 		Assert.Equal(gold + 200, resources.GetResource(ResourceTypes.GOLD));
 		Assert.True(mission.IsCompleted());
