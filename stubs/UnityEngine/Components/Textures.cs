@@ -44,13 +44,13 @@ namespace UnityEngine
 			Array.Copy(colors, m_pixels, colors.Length);
 		}
 
-		/// Copies the given region of the active render texture, which holds nothing drawn: the
-		/// region becomes clear black.
 		/// Uploads the pixels to the GPU; there is none here, so the pixels already stand as set.
 		public void Apply()
 		{
 		}
 
+		/// Copies the given region of the active render texture, which holds nothing drawn: the
+		/// region becomes clear black.
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
 		{
 			int w = (int)source.width;
