@@ -19,12 +19,12 @@ public class OnlineDifficulty : MonoBehaviour {
     }
 
     /// <summary>
-    /// Lights the background when the given difficulty differs from this one, and clears it when
-    /// they match.
+    /// Lights the background when the given difficulty matches this one, and clears it when
+    /// they differ.
     /// </summary>
     public void Initialize(MatchDifficulties _difficulty)
     {
-        if (difficulty != _difficulty)
+        if (difficulty == _difficulty)
         {
             Select();
         }
