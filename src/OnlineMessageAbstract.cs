@@ -36,10 +36,15 @@ public class OnlineMessageAbstract : MonoBehaviour
         descriptionLabel.ArabicFix();
 
         // Descriptions over 40 characters get a preview of the first 40 plus "..."; shorter ones
-        // leave the preview text unchanged.
+        // are shown in full as the preview.
         if (RebornLocalization.Get(onlineMessage.descriptionKey).Length > 40)
         {
             previewLabel.text = string.Format("{0}{1}", RebornLocalization.Get(onlineMessage.descriptionKey).Substring(0, 40), "...");
+            previewLabel.ArabicFix();
+        }
+        else
+        {
+            previewLabel.text = RebornLocalization.Get(onlineMessage.descriptionKey);
             previewLabel.ArabicFix();
         }
 
