@@ -247,6 +247,7 @@ public class OnlineMessageSceneNewMessageWindow : MonoBehaviour
         message.hasToPushNotifications = _base.hasToPushNotifications;
         message.hasToShowAuto = _base.hasToShowAuto;
 
+        message.name = _name;
         scene.messages.Add(message);
 
         Close();
@@ -269,6 +270,7 @@ public class OnlineMessageSceneNewMessageWindow : MonoBehaviour
         message.chestModelPath = "Gift_Chest";
         message.gifts = new OnlineGiftMessageSO.OnlineGiftMessageBase[0];
 
+        message.name = _name;
         scene.messages.Add(message);
 
         Close();
@@ -289,6 +291,7 @@ public class OnlineMessageSceneNewMessageWindow : MonoBehaviour
 
         message.url = url.text;
 
+        message.name = _name;
         scene.messages.Add(message);
 
         Close();
