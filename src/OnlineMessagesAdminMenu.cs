@@ -168,8 +168,8 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
 		GFFOnlineManager.Instance.Disconnect();
 		GameSparksSettings.PreviewBuild = false;
 		GFFOnlineManager.PerformingMaintenance = true;
-		// The callback and the hiding of the connecting window happen only when Init reports
-		// success.
+		// When Init fails the connecting window is hidden and the callback gets the online
+		// manager's authentication error, which the login buttons show.
 		GFFOnlineManager.Instance.Init((bool _succes) => {
 
 			if (_succes)
@@ -179,6 +179,11 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
 					connectingWindow.SetActive(false);
 					if (_callback != null) _callback(obj);
 				});
+			}
+			else
+			{
+				connectingWindow.SetActive(false);
+				if (_callback != null) _callback(GFFOnlineManager.Instance.GetComponent<GameSparksManager>().authenticateErrorResponse);
 			}
 		});
 	}
@@ -203,6 +208,11 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
 					connectingWindow.SetActive(false);
 					if (_callback != null) _callback(obj);
 				});
+			}
+			else
+			{
+				connectingWindow.SetActive(false);
+				if (_callback != null) _callback(GFFOnlineManager.Instance.GetComponent<GameSparksManager>().authenticateErrorResponse);
 			}
 		});		 
 	}
@@ -355,6 +365,12 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
 							offer = _colecction.offer3;
 							break;
 						}
+						default:
+						{
+							Debug.LogError("Unknown offer index in id: " + _id);
+							if (_callback != null) _callback(offer, false);
+							return;
+						}
 					}
 				}
 				else
@@ -385,6 +401,12 @@ public class OnlineMessagesAdminMenu : MonoBehaviour
 							{
 								statue.itemOrPath = HULKA_STATUE_PATH;
 								break;
+							}
+							default:
+							{
+								Debug.LogError("Unknown statue in offer id: " + _id);
+								if (_callback != null) _callback(offer, false);
+								return;
 							}
 						}
 
