@@ -305,12 +305,12 @@ public class OrbManager : MonoBehaviour
 
         if ( !scrambledData.ContainsKey(_orb) )
         {
-            // When there is no scrambled entry yet, it is seeded from the plain count, which
-            // already includes this amount, and then the amount is added again.
+            // When there is no scrambled entry yet, it is seeded from the plain count before this
+            // amount, and then the amount is added.
             int questionableValue = 0;
             if ( quantities.ContainsKey(_orb) )
             {
-                questionableValue = quantities[_orb];
+                questionableValue = quantities[_orb] - _quantity;
             }
             scrambledData.Add( _orb, new ScrambledInt(questionableValue) );
         }
