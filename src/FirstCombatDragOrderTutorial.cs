@@ -86,9 +86,9 @@ public class FirstCombatDragOrderTutorial : TutorialConsumableStage
 
     private void SoftOrderSystemOnNewOrderRegistered(AbstractFighter fighter, SoftOrderSystem.OrderData order)
     {
-        // Orders against any other enemy are removed, so only the named enemy moves the tutorial
-        // on.
-        if (order.Enemy.name == m_enemyNameForTutorial)
+        // Orders against any other enemy or at a position are removed, so only the named enemy
+        // moves the tutorial on.
+        if (order.Enemy != null && order.Enemy.name == m_enemyNameForTutorial)
         {
             SoftOrderSystem.NewOrderRegistered -= SoftOrderSystemOnNewOrderRegistered;
             GoToStage(1);

@@ -88,8 +88,11 @@ public class OrderSystemLinesController : MonoBehaviour
 
         // The executer burst faces from the fighter toward the ordered enemy; this reads _fighter
         // before the null check below.
-        Vector3 forwardDir = _order.Enemy.transform.position - _fighter.transform.position;
-        m_orderRegisteredExecuterParticlesInstance.transform.forward = forwardDir;
+        if (_order.Enemy != null)
+        {
+            Vector3 forwardDir = _order.Enemy.transform.position - _fighter.transform.position;
+            m_orderRegisteredExecuterParticlesInstance.transform.forward = forwardDir;
+        }
         m_orderRegisteredExecuterParticlesInstance.transform.position = _fighter.transform.position + Vector3.up * 0.3f;
         m_orderRegisteredExecuterParticlesInstance.Emit(1);
 
