@@ -21,6 +21,7 @@ public class PassiveAccumulatedDamageToTauntAction : PassiveActionController
         base.StartExecutingAction(_callback);
         m_attackApplied = false;
         SubscribeToAttacks(true);
+        CombatManager.OnCombatStarted -= OnCombatStarted;
         CombatManager.OnCombatStarted += OnCombatStarted;
         CombatManager.Instance.OnLastDeathState += OnLastDeathState;
 
@@ -40,6 +41,7 @@ public class PassiveAccumulatedDamageToTauntAction : PassiveActionController
         {
             if (m_totalDamageToAdded == 0f)
             {
+                CombatManager.OnCombatStarted -= OnCombatStarted;
                 EndAction();
             }
             return;
@@ -90,6 +92,7 @@ public class PassiveAccumulatedDamageToTauntAction : PassiveActionController
     private void OnDestroy()
     {
         m_totalDamageToAdded = 0;
+        CombatManager.OnCombatStarted -= OnCombatStarted;
         SubscribeToAttacks(false);
     }
     private AbstractFighter.AttackResult HandleExecuterAttack(AbstractFighter.AttackResult _attackResult)
@@ -192,6 +195,7 @@ public class PassiveAccumulatedDamageToTauntAction : PassiveActionController
         {
             m_totalDamageToAdded = 0;
             Refresh(false);
+            CombatManager.OnCombatStarted -= OnCombatStarted;
             EndAction();
         }
         else
