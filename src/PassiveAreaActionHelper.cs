@@ -103,7 +103,7 @@ public class PassiveAreaActionHelper : MonoBehaviour
             if (_force || currentFighter == Executer)
             {
                 //Current fighter is the one with the skill, we know everyone is unmarked by us and we need to check all positions are correct.
-                bool applyToPlayer = Executer.IsPlayer && skillApplyToAllies;
+                bool applyToPlayer = Executer.IsPlayer == skillApplyToAllies;
                 var targets = CombatManager.Instance.GetFighters(applyToPlayer);
                 foreach (var fighter in targets)
                 {
@@ -112,8 +112,7 @@ public class PassiveAreaActionHelper : MonoBehaviour
                     if (distance <= skillArea)
                     {
                         skillsManager.ApplyPassiveSkill(Skill, Executer, m_skillLevel, fighter);
-                        // Applies to the first fighter in range only, then stops.
-                        break;
+                        // Applies to every fighter in range.
                     }
                 }
 
