@@ -142,9 +142,11 @@ public class MerchantRewardsWindow : GFFWindow
         CityHud.Instance.GetHudLayerGroup(ResourceHud.CanvasLayer.FLOATING_BACK).alpha = 1f;
         CityHud.Instance.GetHudLayerGroup(ResourceHud.CanvasLayer.FLOATING_FRONT).alpha = 1f;
         CityHud.Instance.ReturnObjectsToOriginalCanvas(m_objectsForFrontCanvas.ToArray());
-        // Assumes the chest finished loading; closing before that leaves chestControllerInstance
-        // null.
-        Destroy(chestControllerInstance.gameObject);
+        // Closing before the chest finished loading leaves chestControllerInstance null.
+        if (chestControllerInstance != null)
+        {
+            Destroy(chestControllerInstance.gameObject);
+        }
         chestRewardsWindowInstance.Close();
         chestLoaderHelper.Close();
     }

@@ -130,9 +130,11 @@ public class PendingRewardsWindow : GFFWindow
 		CityHud.Instance.GetHudLayerGroup(ResourceHud.CanvasLayer.FLOATING_BACK).alpha = 1f;
 		CityHud.Instance.GetHudLayerGroup(ResourceHud.CanvasLayer.FLOATING_FRONT).alpha = 1f;
 
-		// This assumes the chest was loaded; closing before the load callback runs leaves
-		// chestControllerInstance null here.
-		Destroy(chestControllerInstance.gameObject);
+		// Closing before the load callback runs leaves chestControllerInstance null here.
+		if (chestControllerInstance != null)
+		{
+			Destroy(chestControllerInstance.gameObject);
+		}
 		chestRewardsWindowInstance.Close();
 		chestLoaderHelper.Close();
 
