@@ -212,7 +212,7 @@ public class PlayerDebugTool : DraggableGUI
         // a save.
         GUI.enabled = true;
         GUILayout.EndHorizontal();
-        gameDataBase64 = GUILayout.TextField(gameDataBase64);
+        gameDataBase64 = GUILayout.TextField(gameDataBase64 ?? string.Empty);
 
         base.DrawContent();
 
