@@ -273,7 +273,7 @@ public class ProductionBuilding : Building
 		if (_level >= productionLevels.Length || _level < 0) {
 			return 0;
 		}
-		return Mathf.RoundToInt (productionLevels [_level].maxCapacity + productionLevels [_level].maxCapacity);
+		return Mathf.RoundToInt (productionLevels [_level].maxCapacity);
 	}
 
 	/// <summary>

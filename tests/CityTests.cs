@@ -185,21 +185,21 @@ public class CityTests : GameTest
 		int gold = wallet.GetResource(ResourceTypes.GOLD);
 		Assert.Equal(0, mine.GetStoredResources());
 
-		// A first-level mine holds 100 gold, made at 0.05 a second: in twenty minutes, 60.
+		// A first-level mine holds 50 gold, made at 0.05 a second: full in twenty minutes.
 		PassTime(TimeSpan.FromMinutes(20));
-		Assert.Equal(60, mine.GetStoredResources());
+		Assert.Equal(50, mine.GetStoredResources());
 		Tap(harvest);
-		Assert.Equal(gold + 60, wallet.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(gold + 50, wallet.GetResource(ResourceTypes.GOLD));
 		Assert.Equal(0, mine.GetStoredResources());
 
 		// Full again, with less room left in the warehouse: the room is taken, the rest stays in the mine.
 		PassTime(TimeSpan.FromMinutes(40));
-		Assert.Equal(100, mine.GetStoredResources());
+		Assert.Equal(50, mine.GetStoredResources());
 		int room = 1000 - wallet.GetResource(ResourceTypes.GOLD);
-		Assert.InRange(room, 1, 99);
+		Assert.InRange(room, 1, 49);
 		Tap(harvest);
 		Assert.Equal(1000, wallet.GetResource(ResourceTypes.GOLD));
-		Assert.Equal(100 - room, mine.GetStoredResources());
+		Assert.Equal(50 - room, mine.GetStoredResources());
 
 		PassTime(TimeSpan.FromSeconds(1));
 		Tap(harvest);
@@ -216,7 +216,7 @@ public class CityTests : GameTest
 		PassTime(TimeSpan.FromMinutes(6));
 		Tap(ManualTaskIcon.GetManualTaskIcon(mine).button_Upgrade);
 		PassTime(TimeSpan.FromMinutes(20));
-		Assert.Equal(60, mine.GetStoredResources());
+		Assert.Equal(50, mine.GetStoredResources());
 	}
 
 	[Fact]

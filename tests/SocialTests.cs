@@ -71,8 +71,8 @@ public class SocialTests : GameTest
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
 		PassTime(TimeSpan.FromMinutes(40));
 		Tap(CityHud.Instance.GetComponentsInChildren<HarvestIcon>().First().GetComponent<RebornButton>());
-		Assert.Equal(gold + 100, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
-		Assert.Equal(counted + 100, mission.GetAccumulatedQuantity());
+		Assert.Equal(gold + 50, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
+		Assert.Equal(counted + 50, mission.GetAccumulatedQuantity());
 	}
 
 	[Fact]
