@@ -173,9 +173,9 @@ public class RandomReward
 
             if (itemSelected != null)
             {
-                // The recursive call leaves _reduceChance at its default of true, so nested tables
-                // always reduce chances on their own picks.
-                rewardCollectionMonobehavior = GetReward(_lootMetaLevel, _options, itemSelected.gameObject, _filter);
+                // The recursive call passes _reduceChance on, so nested tables reduce chances on
+                // their own picks only when the caller asked for it.
+                rewardCollectionMonobehavior = GetReward(_lootMetaLevel, _options, itemSelected.gameObject, _filter, _reduceChance);
                 if (_reduceChance && rewardCollectionMonobehavior != null)
                 {
                     // The registry is keyed by table name, then by loot path, and counts how many
@@ -240,9 +240,9 @@ public class RandomReward
     /// </summary>
     private RewardCollectionMonobehavior CreateWeaponReward(AutoDynamicLootItem _weapon)
     {
+        var equipableItemPrefab = _weapon.GetComponent<EquipableItemPrefab>();
         _weapon = GameObject.Instantiate(_weapon);
         var reward = _weapon.gameObject.AddComponent<RewardCollectionMonobehavior>();
-        var equipableItemPrefab = _weapon.GetComponent<EquipableItemPrefab>();
         reward.reward = new RewardCollection();
         reward.reward.rewardType = LoadEquipableReward(equipableItemPrefab);
         reward.reward.rarity = equipableItemPrefab.equipmentInfo.rarity;
@@ -255,9 +255,9 @@ public class RandomReward
     /// </summary>
     private RewardCollectionMonobehavior CreateConsumableReward(AutoDynamicLootItem _consumable)
     {
+        var consumableItemPrefab = _consumable.GetComponent<ConsumableItemPrefab>();
         _consumable = GameObject.Instantiate(_consumable);
         var reward = _consumable.gameObject.AddComponent<RewardCollectionMonobehavior>();
-        var consumableItemPrefab = _consumable.GetComponent<ConsumableItemPrefab>();
         reward.reward = new RewardCollection();
         reward.reward.rewardType = LoadConsumableReward(consumableItemPrefab);
         var consumableItemDefinition = consumableItemPrefab.GetConsumableItemDefinition();
