@@ -283,9 +283,10 @@ namespace Reborn.TaskManaging
 				if (tCurrentNumberOfTargetActiveTask > 0) {
 					tCurrentActiveTasks = GetActiveTasks(_target);
 					tCurrentNumberOfTargetActiveTask = tCurrentActiveTasks.Count;
+					tCurrentActiveTasks.Remove(tNewTask);
 					if (_pauseOtherTasks) {
-						// After the add the new task is usually last in the list, so the
-						// second-to-last is paused; this depends on dictionary enumeration order.
+						// The new task is left out of the list, so the last of the target's other
+						// tasks is paused; which one that is depends on dictionary enumeration order.
 						tCurrentActiveTasks[tCurrentNumberOfTargetActiveTask - 2].ChangeStatus(Status.PAUSED, true);
 					}
 				}
