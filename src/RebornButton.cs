@@ -105,9 +105,8 @@ public class RebornButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 
     void OnDisable()
     {
-        // This removes every onClick listener, including ones added by other scripts; OnEnable
-        // adds only OnClick back.
-        Button.onClick.RemoveAllListeners();
+        // This removes only this component's OnClick listener; OnEnable adds it back.
+        Button.onClick.RemoveListener(OnClick);
     }
     #endregion
 
