@@ -34,8 +34,8 @@ public class RebornLocalization
     {
         var tLocalizationManager = LocalizationManager.getInstance();
 
-        string tResult = tLocalizationManager.GetText(_key);
-        // No fallback here: a missing key makes Replace throw.
+        string tResult = tLocalizationManager.GetText(_key) ?? _key;
+        // A missing key falls back to the key itself, as in GetRaw.
         tResult = tResult.Replace(_tag, _replacement);
 
         return tResult;
