@@ -277,6 +277,7 @@ public class RewardsRegistry
                 if (reward.Value.rewardType.key == String.Empty)
                 {
                     rewards.Remove(typeEntry.Key);
+                    rewardsStats.Remove(typeEntry.Key);
                     result = reward.Value.quantity;
                     found = true;
                     break;
