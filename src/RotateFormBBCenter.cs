@@ -36,7 +36,7 @@ public class RotateFormBBCenter : MonoBehaviour
         // 0.5.
         float _tHeight = Camera.main.WorldToViewportPoint(_rend.bounds.max).y - Camera.main.WorldToViewportPoint(_rend.bounds.min).y;
 
-        float camDist = Vector3.Distance(localPos,Camera.main.transform.position);
+        float camDist = Vector3.Distance(_rend.bounds.center,Camera.main.transform.position);
         float objSize = _tHeight / desiredSizeOnScreen;
         float camToObjCenterDist = camDist * objSize;
 
