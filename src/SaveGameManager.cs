@@ -689,7 +689,7 @@ public class SaveGameManager : MonoBehaviour
             if (_OnLoadCompleted != null)
             {
                 // An empty id reports failure without calling the server.
-                _OnLoadCompleted(default(T), false);
+                _OnLoadCompleted(default(T), true);
             }
 
             return;
@@ -706,8 +706,15 @@ public class SaveGameManager : MonoBehaviour
                 if (_OnLoadCompleted != null)
                 {
                     // Unlike DownloadByUploadId, the flag passed here is the error flag, not a
-                    // success flag, and on a server error the callback is never called.
+                    // success flag.
                     _OnLoadCompleted(saveGame, _HasErrors);
+                }
+            }
+            else
+            {
+                if (_OnLoadCompleted != null)
+                {
+                    _OnLoadCompleted(default(T), true);
                 }
             }
         });
