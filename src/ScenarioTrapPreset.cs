@@ -181,6 +181,11 @@ public class ScenarioTrapPreset : ScriptableObject
 
         for (int i = 0; i < _numberOfSafeCells; i++)
 		{
+            if (indexUsed.Count >= safeCellList.Count)
+            {
+                return null;
+            }
+
             // Indices are drawn at random until an unused one turns up; this can only end because
             // the count was checked against the list size above.
             int index = UnityEngine.Random.Range(0, safeCellList.Count);
@@ -207,8 +212,9 @@ public class ScenarioTrapPreset : ScriptableObject
 
 				if (hasCenflicts)
 				{
-					// On a conflict this slot is drawn again and the rejected index is never
-					// marked as used, so it can come up again later.
+					// On a conflict this slot is drawn again and the rejected index is
+					// marked as used, so it is not drawn again.
+					indexUsed.Add(index);
 					--i;
 					continue;
 				}
