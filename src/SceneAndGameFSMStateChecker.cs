@@ -22,8 +22,11 @@ public class SceneAndGameFSMStateChecker : MonoBehaviour
         if( numberOfErrors >= MAX_ERRORS_ALLOWED ) // Looks like something went wrong and we were not able to recover, we will just restart the app
         {
             string sceneName = SceneManager.GetActiveScene().name;
-            string currentState = GameFSM.Instance.fsm.GetCurrentState().GetType().ToString(); 
-            GameFSM.Instance.RestartGame();
+            string currentState = (GameFSM.Instance != null && GameFSM.Instance.fsm != null) ? GameFSM.Instance.fsm.GetCurrentState().GetType().ToString() : "null"; 
+            if (GameFSM.Instance != null && GameFSM.Instance.fsm != null)
+                GameFSM.Instance.RestartGame();
+            else
+                SceneManager.LoadSceneAsync(GameFSM.FIRST_SCENE);
             GTDebug.Log(GTDebug.Context.SceneFSM, "Maximum number of errors allowed" + MAX_ERRORS_ALLOWED + 
                 "reached. it is likely that something in the master code is causing the problem. " + 
                 "Restating the app by calling RestartGame()", true );
