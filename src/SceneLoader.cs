@@ -41,6 +41,11 @@ public class SceneLoader : MonoBehaviour
     private static bool additiveLoad = false;
 
     /// <summary>
+    /// Static bool set once Load has started loading the scenes in the list.
+    /// </summary>
+    private static bool scenesIterated = false;
+
+    /// <summary>
     /// float updated each time a scene is loaded to save its timeSinceLevelLoad.
     /// </summary>
     private static float m_lastSceneLoad = 0.0f;
@@ -124,6 +129,7 @@ public class SceneLoader : MonoBehaviour
 
             // Add the new scene to the list
             nextScenes.Clear();
+            scenesIterated = false;
 
             foreach ( var scene in _nextLevels )
             {
@@ -187,10 +193,17 @@ public class SceneLoader : MonoBehaviour
         }
         else
         {
-            // Scenes added here are only picked up if Load has not yet iterated the list.
+            // Scenes added here are queued if Load has not yet iterated the list, otherwise loaded directly.
             foreach ( var scene in _nextLevels )
             {
-                nextScenes.AddLast(scene);
+                if ( scenesIterated )
+                {
+                    SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
+                }
+                else
+                {
+                    nextScenes.AddLast(scene);
+                }
             }
         }
 
@@ -264,6 +277,8 @@ public class SceneLoader : MonoBehaviour
                 asyncOp = SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
             }
         }
+
+        scenesIterated = true;
 
         bool loadingDone = false;
 
