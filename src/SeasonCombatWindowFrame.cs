@@ -135,6 +135,12 @@ public class SeasonCombatWindowFrame : MonoBehaviour
         LiveEventManager.Instance.OnSeasonEventDailyCombatReset -= this.OnSeasonDailyCombatReset;
         //Cancel existing invokes of the timer.
         this.CancelInvoke("UpdateTimer");
+        //Clear the previous item clones before they are created again.
+        for (int i = 0; i < this.garbage.Count; i++)
+        {
+            Destroy(this.garbage[i]);
+        }
+        this.garbage.Clear();
         //Re-initialize the window.
         this.Initialize(this.chainedMatch, this.liveEvent, this.eventId);
     }
