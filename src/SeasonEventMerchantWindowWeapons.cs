@@ -13,9 +13,9 @@ public class SeasonEventMerchantWindowWeapons : MonoBehaviour
 			if (obj == null)
 				return;
 
-			if (!this.gameObject.activeSelf)
+			if (this == null || !this.gameObject.activeSelf)
 			{
-				Destroy(obj);
+				Destroy(obj.gameObject);
 				return;
 			}
 			GetComponent<Thumbnail>().TakeSnapshot(obj.name, obj.gameObject, THUMBNAIL_NAME, false);
