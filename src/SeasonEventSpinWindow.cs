@@ -122,8 +122,11 @@ public class SeasonEventSpinWindow : GFFWindow
         CityHud.Instance.HideFloatingBack(true);
         CityHud.Instance.HideCityHud(true);
         CityHud.Instance.HideFloatingFront(true);
-        // Close assumes the character controller was found on open.
-        spinCharacterController.ClearDialog();
+        // The character controller is optional, as on open.
+        if (spinCharacterController != null)
+        {
+            spinCharacterController.ClearDialog();
+        }
         Camera.main.GetComponent<CameraBehaviour>().ResetPosition();
         CityManager.Instance.Fsm.ChangeState(CityManager.Instance.idleState);
         Camera.main.GetComponent<RTSCamera>().enabled = true;
@@ -381,8 +384,11 @@ public class SeasonEventSpinWindow : GFFWindow
 
     private void FinishMinigame()
     {
-        spinCharacterController.ClearDialog();
-        spinCharacterController.ActiveCharacter(false);
+        if (spinCharacterController != null)
+        {
+            spinCharacterController.ClearDialog();
+            spinCharacterController.ActiveCharacter(false);
+        }
         retryButton.gameObject.SetActive(false);
         finishButton.gameObject.SetActive(false);
         startSpinButton.gameObject.SetActive(true);
