@@ -181,17 +181,18 @@ public class SerializableLiveMatchesRandom : SerializableLiveMatches
     }
 
     /// <summary>
-    /// This counts whole days to the end, not to the next reset, so it only lines up with resets
-    /// when the period is 24 hours. For example, 2 days and 5 hours left gives 5 hours in seconds.
+    /// This counts whole reset periods back from the end, so it only lines up with resets when the
+    /// event length is a whole number of periods. For example, 2 days and 5 hours left with 24-hour
+    /// periods gives 5 hours in seconds.
     /// The result is negative after the end.
     /// </summary>
     public double GetCurrentTimeLeftToResetDailyCombats(SerializableLiveEvent liveEvent)
     {
         TimeSpan timeLeft = liveEvent.EndDateTime - TimeManager.Instance.GetServerTime();
-        int days = (int)timeLeft.TotalDays;
+        int days = (int)(timeLeft.TotalHours / m_hoursToResetDaylyCombats);
         double seconds = timeLeft.TotalSeconds;
 
-        // Delete the seconds corresponding to full days
+        // Delete the seconds corresponding to full reset periods
         seconds -= days * (3600 * m_hoursToResetDaylyCombats);
 
         return seconds;
