@@ -2,6 +2,7 @@ using UnityEngine;
 using Reborn;
 using System.IO;
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 
 /// <summary>
@@ -210,14 +211,14 @@ public class SerializableSeasonEvent : CollectionEntry {
     }
 
     /// <summary>
-    /// Days are counted as whole 24-hour days, but whole-day periods subtract
-    /// hoursToResetDaylyCombats hours. Example with 24: 2 days 5 hours to the end leaves 5 hours =
+    /// Whole periods of hoursToResetDaylyCombats hours are counted and subtracted.
+    /// Example with 24: 2 days 5 hours to the end leaves 5 hours =
     /// 18000 seconds. After the end the difference is negative and so is the result.
     /// </summary>
     public double GetCurrentTimeLeftToResetDailyCombats() {
 
         var diference = EndDateTime - TimeManager.Instance.GetServerTime();
-        int days = ((int)diference.TotalDays);
+        int days = ((int)(diference.TotalHours / hoursToResetDaylyCombats));
 
         double totalSecondsLeft = diference.TotalSeconds;
         totalSecondsLeft -= (double)(days * (3600 * hoursToResetDaylyCombats));
@@ -310,16 +311,16 @@ public class SerializableSeasonEvent : CollectionEntry {
 
     /// <summary>
     /// Each date is parsed independently, so one bad string still lets the others be set; the
-    /// result is true only when all three parse. Parsing uses the current culture's format rules.
+    /// result is true only when all three parse. Parsing uses the invariant culture's format rules.
     /// </summary>
     public bool ConfigureDates() {
         DateTime previewDateAux        = DateTime.MinValue;
         DateTime startDateAux           = DateTime.MinValue;
         DateTime endDateAux         = DateTime.MinValue;
 
-        bool parsedPreviewDate = DateTime.TryParse(previewDateString, out previewDateAux);
-        bool parsedStartDate        = DateTime.TryParse(startDateString, out startDateAux);
-        bool parsedEndDate          = DateTime.TryParse(endDateString, out endDateAux);
+        bool parsedPreviewDate = DateTime.TryParse(previewDateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out previewDateAux);
+        bool parsedStartDate        = DateTime.TryParse(startDateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out startDateAux);
+        bool parsedEndDate          = DateTime.TryParse(endDateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out endDateAux);
         if (!parsedPreviewDate) {
             Debug.LogError(GetType().Name + ".ConfigureDates: Preview date can't be parsed: " + previewDateString);
         } else {

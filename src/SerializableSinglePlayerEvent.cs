@@ -1,6 +1,7 @@
 using UnityEngine;
 using Reborn;
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 
 /// <summary>
@@ -210,9 +211,9 @@ public class SerializableSinglePlayerEvent : CollectionEntry {
         DateTime startDateAux           = DateTime.MinValue;
         DateTime endDateAux         = DateTime.MinValue;
 
-        bool parsedPreviewDate = DateTime.TryParse(previewDateString, out previewDateAux);
-        bool parsedStartDate        = DateTime.TryParse(startDateString, out startDateAux);
-        bool parsedEndDate          = DateTime.TryParse(endDateString, out endDateAux);
+        bool parsedPreviewDate = DateTime.TryParse(previewDateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out previewDateAux);
+        bool parsedStartDate        = DateTime.TryParse(startDateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out startDateAux);
+        bool parsedEndDate          = DateTime.TryParse(endDateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out endDateAux);
         if (!parsedPreviewDate) {
             Debug.LogError(GetType().Name + ".ConfigureDates: Preview date can't be parsed: " + previewDateString);
         } else {
