@@ -76,6 +76,9 @@ public class SetCanvasBounds : MonoBehaviour {
 	/// <returns></returns>
 	private Rect GetSafeArea()
 	{
+		if (!testModeEnabled)
+			return Screen.safeArea;
+
 		// A test margin has been setup; 
 		var originX = testHorizontalMargin;
 		var originY = testBottomMargin;

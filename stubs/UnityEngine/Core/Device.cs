@@ -29,6 +29,7 @@ namespace UnityEngine
 	{
 		public static int width { get { return 1920; } }
 		public static int height { get { return 1080; } }
+		public static Rect safeArea { get { return new Rect(0f, 0f, width, height); } }
 	}
 
 	public enum FullScreenMovieControlMode { Full = 0, Minimal = 1, CancelOnInput = 2, Hidden = 3 }
