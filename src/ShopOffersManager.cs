@@ -135,8 +135,7 @@ public class ShopOffersManager : MonoBehaviour {
     }
 
     public void DownloadAtributtionGift(Action<bool> _callback) {
-        // The claimed flag is reset before the check, so the request is made on every call.
-        GameFSM.gameData.isClaimedAttributionGift = false;
+        // The request is made only while the gift has not been claimed.
         if (!GameFSM.gameData.isClaimedAttributionGift) {
             GetGameOfferPropertiesFromDeltaDna(ATRIBUTTION_GIFT_DECISION_POINT, delegate (GameOfferProperties _gameOfferProperties) {
                 if (_gameOfferProperties != null) {
