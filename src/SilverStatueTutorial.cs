@@ -102,7 +102,6 @@ public class SilverStatueTutorial : CityTutorial
     {
         if (isSelected)
         {
-            GameFSM.tutorialHelper.EndArrowAndResume(this);
             m_building.onSelectBuilding -= OnBuildingSelected;
             // Runs on GameFSM's coroutine host, so the delay runs even if this component cannot
             // run coroutines itself.
@@ -121,14 +120,14 @@ public class SilverStatueTutorial : CityTutorial
         }
         else
         {
-            Resume();
+            GameFSM.tutorialHelper.EndArrowAndResume(this);
         }
     }
 
     void DelayedSelectedBuildingHandler_HandleLevelUpOnClosed()
     {
         CityHud.Instance.levelUpWindow.OnClose -= DelayedSelectedBuildingHandler_HandleLevelUpOnClosed;
-        Resume();
+        GameFSM.tutorialHelper.EndArrowAndResume(this);
     }
 
 
