@@ -39,6 +39,7 @@ public class SinglePlayerEventsCityButton : MonoBehaviour
 
         if (liveEvent != null)
         {
+            gameObject.SetActive(true);
             // This repeating timer starts before Refresh sets a state method that starts another
             // one, so two SetTimer loops can run until the first expiry cancels both.
             InvokeRepeating("SetTimer", 0, 1f);
