@@ -154,15 +154,20 @@ public class SinglePlayerEventsManager : MonoBehaviour
       {
             List<SerializableSinglePlayerEvent> eventInfos = GetAllEvents();
             int allEventsCount = eventInfos.Count;
+            donwloadedImagesCount = 0;
 
             for (int i = 0; i < allEventsCount; ++i)
             {
                   GetEventImage(eventInfos[i]);
             }
 
-            // Yields a bool once, so the coroutine waits one frame and then continues. It does not
-            // wait until every image has been counted.
-            yield return allEventsCount > donwloadedImagesCount;
+            // Waits frame by frame until every image has been counted. A failed download is never
+            // counted, so the wait ends after the downloader's timeout.
+            float waitLimit = Time.unscaledTime + ImageDownloader.Instance.downloadTimeout;
+            while (allEventsCount > donwloadedImagesCount && Time.unscaledTime < waitLimit)
+            {
+                  yield return null;
+            }
 
             GameFSM.Instance.downloadContentState.allSinglePlayerEventsImagesDownloaded = true;
       }
