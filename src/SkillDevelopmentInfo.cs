@@ -30,8 +30,8 @@ public class SkillDevelopmentInfo : MonoBehaviour
 
         // Keys are copied into arrays so a slot maps to a key position, e.g. ActiveSkill2 reads
         // the second key.
-        string[] activeSkills = new string[_fighter.activeSkills.Keys.Count];
-        string[] passiveSkills = new string[_fighter.passiveSkills.Keys.Count];
+        string[] activeSkills = new string[_fighter.activeSkills != null ? _fighter.activeSkills.Keys.Count : 0];
+        string[] passiveSkills = new string[_fighter.passiveSkills != null ? _fighter.passiveSkills.Keys.Count : 0];
 
         if (_fighter.activeSkills != null)
         {
@@ -51,7 +51,7 @@ public class SkillDevelopmentInfo : MonoBehaviour
         }
         else if (unlockType == UnlockTypes.ActiveSkill2)
         {
-            if (_fighter.activeSkills.Count > 1)
+            if (_fighter.activeSkills != null && _fighter.activeSkills.Count > 1)
             {
                 if (_fighter.activeSkills != null && _fighter.activeSkills.Count > 1)
                 {
