@@ -60,6 +60,7 @@ public class SkillLineController : MonoBehaviour
 
     public void Enable(FighterWorldMarker _from, FighterWorldMarker _to, float _animationTime = 0f)
     {
+        alreadyEnabled = true;
         gameObject.SetActive(true);
 
         fromMarker = _from;
