@@ -21,6 +21,7 @@ public class SkillSelectionDevelopmentWindow : MonoBehaviour
 	public void Open (FighterData _myFighter, SkillScriptableObject _currentSkill, int _currentSkillLevel, bool _passive)
     {
         gameObject.SetActive(true);
+        selectedSkill = null;
 
         List<SkillScriptableObject> skisSearched = new List<SkillScriptableObject>();
         if (_passive)
@@ -78,6 +79,11 @@ public class SkillSelectionDevelopmentWindow : MonoBehaviour
 
         selectButton.onClick.AddListener(() => 
         {
+            if (selectedSkill == null)
+            {
+                return;
+            }
+
             // The slot's old skill is removed first. The chosen skill is then removed if it
             // already exists, so it ends up present once, added at the old slot's level.
             if(_currentSkill != null && _myFighter.SkillExist(_currentSkill.ID(), _passive))
