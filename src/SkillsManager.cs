@@ -659,7 +659,8 @@ public class SkillsManager : MonoBehaviour {
 			} else {
 				// Stats are registered once per non-merged action and unregistered when that
 				// action finishes. A merged cast adds no second registration.
-				RegisterOrUnregisterSkillStats(_skill, _executer, _target, true, false);
+				AbstractFighter statsTarget = actionController.Target;
+				RegisterOrUnregisterSkillStats(_skill, _executer, statsTarget, true, false);
 				int activeSkillIndex = _executer.GetActiveSkillIndex(_skill);
 				actionController.animationSelectionIndex = activeSkillIndex;
 
@@ -667,7 +668,7 @@ public class SkillsManager : MonoBehaviour {
 					OnActiveSkillActionCreated(actionController);
 				}
 				void OnActionControllerFinished(ActionController _skillConctroller) {
-					RegisterOrUnregisterSkillStats(_skill, _executer, _target, false, false);
+					RegisterOrUnregisterSkillStats(_skill, _executer, statsTarget, false, false);
 				}
 				actionController.OnActionFinishes += OnActionControllerFinished;
 			}
