@@ -17,14 +17,14 @@ public class SkillsUiFeedbackGroup : FighterFloatingWidget
     private List<SkillUiFeedback> skills = new List<SkillUiFeedback>();
 
     /// <summary>
-    /// If no entry matches, a new one is created and added regardless of _createIfNotExist. The new
+    /// If no entry matches and _createIfNotExist is true, a new one is created and added. The new
     /// entry's Id stays unset until its Initialize is called.
     /// </summary>
     public SkillUiFeedback GetExistingSkillUiFeedback(string _id, bool _createIfNotExist = true)
     {
         SkillUiFeedback skill = skills.Find(x => x.Id == _id);
 
-        if (skill == null)
+        if (skill == null && _createIfNotExist)
         {
             skill = Instantiate(skillUiFeedbackPrefab);
             skill.transform.SetParent(transform, false);
