@@ -38,6 +38,15 @@ public class SkinTextureGenerator : MonoBehaviour
         }
         output.name = string.Format("{0}_RT", _originalDifuse.name);
 
+        // When baking in place, the passes sample a copy of the source instead of the target.
+        RenderTexture sourceCopy = null;
+        if (output == _originalDifuse)
+        {
+            sourceCopy = RenderTexture.GetTemporary(output.width, output.height, 0, output.format);
+            Graphics.Blit(_originalDifuse, sourceCopy);
+            _originalDifuse = sourceCopy;
+        }
+
         //SET MATERIAL VARIABLES
         instantiateRTMaterial.SetTexture("_MainTex", _originalDifuse);
         instantiateRTMaterial.SetTexture("_MaskTex", _mask);
@@ -79,6 +88,10 @@ public class SkinTextureGenerator : MonoBehaviour
         tmpImage.DiscardContents();
 
         RenderTexture.ReleaseTemporary(tmpImage);
+        if (sourceCopy != null)
+        {
+            RenderTexture.ReleaseTemporary(sourceCopy);
+        }
 
         // Unbinds the source textures so the shared material keeps no references to them between
         // bakes.
