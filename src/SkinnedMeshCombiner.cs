@@ -74,9 +74,8 @@ public class SkinnedMeshCombiner : MonoBehaviour {
             if (skinnedMRRight[i] == null || skinnedMRRight[i].sharedMesh == null) continue;
 
             numberOfVertices += skinnedMRRight[i].sharedMesh.vertexCount;
-            // Only the largest per-renderer bone count is kept, which assumes most bones are
-            // shared by name across parts.
-            numberOfBones = Mathf.Max(numberOfBones, skinnedMRRight[i].bones.Length);
+            // Bone counts are summed, giving an upper bound on the distinct bone names across parts.
+            numberOfBones += skinnedMRRight[i].bones.Length;
 
             Mesh mesh = skinnedMRRight[i].sharedMesh;
 
@@ -86,8 +85,7 @@ public class SkinnedMeshCombiner : MonoBehaviour {
             }
         }
 
-        // Extra slots for bones that appear in only some parts; if the distinct bone names exceed
-        // this total, the write into meshesBones goes out of range.
+        // Extra slots beyond the summed bone counts, which already cover every distinct bone name.
         numberOfBones += 5; //In case of any Troll which has bones from 2 Gladiators
 
         BoneWeight[] boneWeights = new BoneWeight[numberOfVertices];
@@ -178,8 +176,7 @@ public class SkinnedMeshCombiner : MonoBehaviour {
                 index0 = oldBoneWeight.boneIndex0;
                 index1 = oldBoneWeight.boneIndex1;
 
-                // Only the first two influences are remapped to the combined bone list; boneIndex2
-                // and boneIndex3 keep their per-renderer indices.
+                // All four influences are remapped to the combined bone list.
                 if (index0 < numorBones)
                 {
                     oldBoneWeight.boneIndex0 = boneNameIndex[bonesNames[index0]];
@@ -188,6 +185,16 @@ public class SkinnedMeshCombiner : MonoBehaviour {
                 if (index1 < numorBones)
                 {
                     oldBoneWeight.boneIndex1 = boneNameIndex[bonesNames[index1]];
+                }
+
+                if (oldBoneWeight.boneIndex2 < numorBones)
+                {
+                    oldBoneWeight.boneIndex2 = boneNameIndex[bonesNames[oldBoneWeight.boneIndex2]];
+                }
+
+                if (oldBoneWeight.boneIndex3 < numorBones)
+                {
+                    oldBoneWeight.boneIndex3 = boneNameIndex[bonesNames[oldBoneWeight.boneIndex3]];
                 }
 
                 // Weights are written in the same order as the vertices below, so entry n here
@@ -205,13 +212,21 @@ public class SkinnedMeshCombiner : MonoBehaviour {
             int vertexOffset;
             int t;
 
-            int[] meshTriangles = sharedMesh.triangles;
+            Material[] smrMaterials = smr.sharedMaterials;
+            List<int[]> subMeshTriangleLists = new List<int[]>();
 
-            // Indices are shifted by the vertices of all earlier renderers, e.g. after meshes of
-            // 300 and 200 vertices, local index 5 becomes 505.
-            for (subMeshTriangles = 0; subMeshTriangles < meshTriangles.Length; subMeshTriangles++)
+            for (int subMesh = 0; subMesh < sharedMesh.subMeshCount && subMesh < smrMaterials.Length; subMesh++)
             {
-                meshTriangles[subMeshTriangles] += trianglesVertexOffset;
+                int[] meshTriangles = sharedMesh.GetTriangles(subMesh);
+
+                // Indices are shifted by the vertices of all earlier renderers, e.g. after meshes of
+                // 300 and 200 vertices, local index 5 becomes 505.
+                for (subMeshTriangles = 0; subMeshTriangles < meshTriangles.Length; subMeshTriangles++)
+                {
+                    meshTriangles[subMeshTriangles] += trianglesVertexOffset;
+                }
+
+                subMeshTriangleLists.Add(meshTriangles);
             }
 
             trianglesVertexOffset += sharedMesh.vertexCount;
@@ -234,31 +249,39 @@ public class SkinnedMeshCombiner : MonoBehaviour {
                 vertices[combinedVertices] = sourceVertices[t];
                 uvs1[combinedVertices] = sourceUV1[t];
                 uvs2[combinedVertices] = sourceUV2[t];
-                normals[combinedVertices] = sourceNormals[t];
-                tangents[combinedVertices] = sourceTangents[t];
+                normals[combinedVertices] = sourceNormals.Length > 0 ? sourceNormals[t] : Vector3.zero;
+                tangents[combinedVertices] = sourceTangents.Length > 0 ? sourceTangents[t] : Vector4.zero;
 
                 combinedVertices++;
             }
 
             // Renderers sharing a material end up in the same submesh, so submesh count equals the
             // number of distinct materials.
-            if (!materialsDictionary.ContainsKey(smr.sharedMaterial))
+            for (int subMesh = 0; subMesh < subMeshTriangleLists.Count; subMesh++)
             {
-                materialsDictionary.Add(smr.sharedMaterial, combinedMaterials);
-                combinedMaterials++;
-                // Create a new triangle list for the new combined mesh
-                triangles.Add(new List<int>());
+                Material subMaterial = smrMaterials[subMesh];
+
+                if (!materialsDictionary.ContainsKey(subMaterial))
+                {
+                    materialsDictionary.Add(subMaterial, combinedMaterials);
+                    combinedMaterials++;
+                    // Create a new triangle list for the new combined mesh
+                    triangles.Add(new List<int>());
+                }
+
+                // Combine the indices for every submesh
+                int materialIndex = materialsDictionary[subMaterial];
+
+                List<int> tr = triangles[materialIndex];
+
+                tr.AddRange(subMeshTriangleLists[subMesh]);
             }
 
-            // Combine the indices for every submesh
-            int materialIndex = materialsDictionary[smr.sharedMaterial];
-
-            List<int> tr = triangles[materialIndex];
-
-            tr.AddRange(meshTriangles);
-
             // Destroy the GameObject of the SkinnedMeshRenderer, because after combining we will not use it anymore, only the combined mesh.
-            DestroyImmediate(smr.gameObject);
+            if (smr.gameObject != gameObject)
+            {
+                DestroyImmediate(smr.gameObject);
+            }
         }
 
         var skin = GetComponent<SkinnedMeshRenderer>();

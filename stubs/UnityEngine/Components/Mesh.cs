@@ -82,6 +82,11 @@ namespace UnityEngine
 		public Matrix4x4[] bindposes { get; set; } = new Matrix4x4[0];
 		public Bounds bounds { get; set; }
 
+		public int[] GetTriangles(int submesh)
+		{
+			return (int[])m_subMeshes[submesh].Clone();
+		}
+
 		public void SetTriangles(int[] triangles, int submesh)
 		{
 			if (submesh >= m_subMeshes.Count)

@@ -24,6 +24,8 @@ namespace UnityEngine
 			this.w = w;
 		}
 
+		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
+
 		public static float Dot(Vector4 a, Vector4 b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
 		public static Vector4 MoveTowards(Vector4 current, Vector4 target, float maxDistanceDelta)
