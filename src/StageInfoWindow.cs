@@ -74,12 +74,12 @@ public class StageInfoWindow : GFFWindow
 			numberOfStage = 0;
 			tooltip.Initialize(_match.stages[0].matchMode);
 		}
-		// The combat button is set up only when there is no back button.
+		// The combat button is set up whether or not there is a back button.
 		if (backButton != null)
 		{
 			backButton.OnClickEvent += OnBackButtonClicked;
 		}
-		else if (combatButton != null)
+		if (combatButton != null)
 		{
 			GFFResourcesCollection[] array = null;
 			combatButton.Initialize(array, 0f, OnAttackPaidCallback, "WORLD_MAP_ATTACK", null);
@@ -115,12 +115,12 @@ public class StageInfoWindow : GFFWindow
 	public override void Close(bool _withAnimation = true)
 	{
 		base.Close(_withAnimation);
-		// isStage is never reset here, so after a stage open a later summary open also leaves the
-		// HUD hidden.
+		// isStage is reset here, so a later summary open re-enables the HUD on close.
 		if (!isStage)
 		{
 			EnabledHud();
 		}
+		isStage = false;
 		if (backButton != null)
 		{
 			backButton.OnClickEvent -= OnBackButtonClicked;
