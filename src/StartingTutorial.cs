@@ -417,7 +417,7 @@ public class StartingTutorial : CityTutorial
         GameFSM.tutorialHelper.RestoreButtons();
         TaskManager<TaskTypes>.Instance.OnManualTask -= HandleOnTaskSegmentDefault;
         TaskManager<TaskTypes>.Instance.OnTaskComplete -= HandleOnTaskSegmentDefault;
-        TaskManager<TaskTypes>.Instance.OnTaskQuickComplete -= HandleOnTaskQuickComplete;
+        TaskManager<TaskTypes>.Instance.OnTaskQuickComplete -= HandleOnTaskSegmentDefault;
         // Passing null closes whatever arrow is showing, since the arrow at this point may belong
         // to another stage.
         GameFSM.tutorialHelper.EndArrowAndResume(null, true);
@@ -429,7 +429,7 @@ public class StartingTutorial : CityTutorial
         GameFSM.tutorialHelper.RestoreButtons();
         TaskManager<TaskTypes>.Instance.OnManualTask -= HandleOnTaskSpecialGoTo;
         TaskManager<TaskTypes>.Instance.OnTaskComplete -= HandleOnTaskSpecialGoTo;
-        TaskManager<TaskTypes>.Instance.OnTaskQuickComplete -= HandleOnTaskQuickComplete;
+        TaskManager<TaskTypes>.Instance.OnTaskQuickComplete -= HandleOnTaskSpecialGoTo;
         GameFSM.tutorialHelper.EndArrowAndResume(null, true);
         GoToStage((int)Phases.GO_TO_BUILDING);
     }
