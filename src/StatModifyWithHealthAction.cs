@@ -36,6 +36,12 @@ public class StatModifyWithHealthAction : PassiveActionController
     {
         base.RemoveAction(_manual, _autoDestroy);
         Executer.MyLifeModule.OnLifeChange -= HandleOnLifeChange;
+
+        if (currentValue != 0f)
+        {
+            Executer.MyStats.ModifyStat(this.stat.statType, 1.0f / currentValue, false);
+            currentValue = 0f;
+        }
     }
 
     private void HandleOnLifeChange(LifeModule _who, float _currentLife, float _previous, float _percentage)
