@@ -40,13 +40,13 @@ public class Armory : Building
     }
 
     /// <summary>
-    /// Slots for the given level, plus maxItemsAllowed entries from the current level's index up to
-    /// _level - 1.
+    /// Slots below the current level, plus maxItemsAllowed entries from the current level's index up
+    /// to _level - 1.
     /// </summary>
     public int GetItemCapacity(int _level)
     {
         ArmoryTaskProperty armoryTaskProperty = buildTaskProperty as ArmoryTaskProperty;
-        int totalSlots = armoryTaskProperty.GetTotalSlotsForLevel(_level);
+        int totalSlots = armoryTaskProperty.GetTotalSlotsForLevel(GetLevel() - 1);
 
         for (int i = GetLevel() - 1; i < _level; ++i)
         {

@@ -45,7 +45,7 @@ public class Storehouse : Building
 	public int GetItemCapacity (int _level)
 	{
 		ArmoryTaskProperty armoryTaskProperty = buildTaskProperty as ArmoryTaskProperty;
-		int capacity = armoryTaskProperty.GetTotalSlotsForLevel (_level);
+		int capacity = armoryTaskProperty.GetTotalSlotsForLevel (GetLevel () - 1);
 		for (int i = GetLevel () - 1; i < _level; i++) {
 			capacity += maxItemsAllowed [i];
 		}
