@@ -149,6 +149,7 @@ public class TacticViewController : MonoBehaviour {
             } else
             {
                 ToggleSlowMotion(false);
+                isInDefaultTime = true;
             }
                     
             // Only above enterTacticModeThreshold (default .95) does the view lock in. Below it,
