@@ -213,9 +213,9 @@ public class TargetBannerAction : ActionController
                 float bestDistance = float.MaxValue;
                 int positionWeight = GetPositionWeight(cell, _executer, area, allies, enemies, out bestDistance);
 
-                // A cell replaces the current best only if it scores at least as high and is
-                // strictly closer on average; a heavier but farther cell is ignored.
-                if (positionWeight >= maximumWeight && bestDistance < minimumDistance)
+                // A cell replaces the current best if it scores higher, or scores the same and is
+                // strictly closer on average.
+                if (positionWeight > maximumWeight || (positionWeight == maximumWeight && bestDistance < minimumDistance))
                 {
                     minimumDistance = bestDistance;
                     position = cell.hexCoord.Position3D();
@@ -281,8 +281,7 @@ public class TargetBannerAction : ActionController
     }
 
     /// <summary>
-    /// Fires for any banner destroyed; the flag is set even for others, but the action ends only
-    /// for its own banner.
+    /// Fires for any banner destroyed; the flag is set and the action ends only for its own banner.
     /// </summary>
     private void BannerDestroyed(TargetBanner destroyedBanner)
     {
@@ -292,9 +291,9 @@ public class TargetBannerAction : ActionController
             return;
         }
 
-        m_destroyBecauseOfAttack = true;
         if (destroyedBanner == m_targetBannerInstance)
         {
+            m_destroyBecauseOfAttack = true;
             EndAction();
         }
     }
@@ -339,6 +338,11 @@ public class TargetBannerAction : ActionController
 
     private void CombatManager_CombatStarted(CombatManager _manager)
     {
+        if (HasFinished())
+        {
+            return;
+        }
+
         SetPriorityTargetOnEnemies(m_targetBannerInstance);
     }
 
