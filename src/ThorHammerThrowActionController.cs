@@ -40,7 +40,7 @@ public class ThorHammerThrowActionController : ActionController
 
     public override void StartExecutingAction(System.Action _callback = null)
     {
-        base.StartExecutingAction();
+        base.StartExecutingAction(_callback);
 
         FighterEquipment fighterEquipment = Executer.GetComponent<FighterEquipment>();
         m_weaponAnchor = fighterEquipment.GetItemAnchor(SlotType.RightWeapon);
