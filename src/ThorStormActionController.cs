@@ -24,7 +24,7 @@ public class ThorStormActionController : ActionController
 
     public override void StartExecutingAction(System.Action _callback = null)
     {
-        base.StartExecutingAction();
+        base.StartExecutingAction(_callback);
 
         PlayActionAnim();
 
