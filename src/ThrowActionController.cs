@@ -46,7 +46,7 @@ public class ThrowActionController : ActionController
             AnimationNotifier notifier = Executer.GetComponent<AnimationNotifier>();
             notifier.RegistreSkillHitCallback(() =>
             {
-                if (this == null)
+                if (this == null || newThrowable == null || HasFinished())
                 {
                     return;
                 }
