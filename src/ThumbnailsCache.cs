@@ -190,6 +190,7 @@ public class ThumbnailsCache : MonoBehaviour
         // ReadPixels copies from RenderTexture.active, which is why the active target is set above
         // and cleared right after.
         texture2D.ReadPixels(finalTexSize, 0, 0, false);
+        texture2D.Apply();
 
         // Remove active texture from renderTexture
         RenderTexture.active = null;
