@@ -378,6 +378,7 @@ public class TrainingBuilding : ActionBuilding
 
                 if (currentAttchedFighter != null)
                 {
+                    CityManager.Instance.gladiatorsAlive--;
                     Destroy(currentAttchedFighter);
                 }
 
@@ -400,11 +401,11 @@ public class TrainingBuilding : ActionBuilding
 	{
         trainingTaskProperty = taskProperty as TrainingTaskProperty;
 
-		// Remove initial cost
-		GFFResourcesManager.Instance.TrySubstract(_cost, transform);
-		
 		if (GetActiveActionsInThisBuilding (TaskTypes.TRAINING) < GetMaxGladiatorsHealing())
         {
+			// Remove initial cost
+			GFFResourcesManager.Instance.TrySubstract(_cost, transform);
+
 			currentGladiator = _gladiator;
 			
 			bool isLevingUp = _context == "PROMOTE_WINDOW" && (_gladiator.Data.CanLevelUp() || _gladiator.Data.CanPromote());
