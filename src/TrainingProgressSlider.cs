@@ -15,8 +15,7 @@ public class TrainingProgressSlider : MonoBehaviour
 
 	private void Awake()
 	{
-		// One sequence is kept for the object's life, so each loss-near call appends to it and
-		// plays after earlier steps.
+		// Each loss-near call builds a fresh sequence; an earlier one is completed first.
 		trainingBars = DOTween.Sequence();
 	}
 
@@ -34,6 +33,11 @@ public class TrainingProgressSlider : MonoBehaviour
 		// the front bar moves to one less, e.g. training 5 gives back 5 and front 4.
 		if (traininglossNear)
 		{
+			if (trainingBars != null && trainingBars.IsActive())
+			{
+				trainingBars.Kill(true);
+			}
+			trainingBars = DOTween.Sequence();
 			if (trainingBars != null)
 			{
 				trainingBars.Append(trainBackSlider.DOValue(_fighter.Data.training, 0.5f, false).SetEase(animationEase)).AppendCallback(delegate

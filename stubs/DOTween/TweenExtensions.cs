@@ -61,6 +61,11 @@ namespace DG.Tweening
 			}
 		}
 
+		public static bool IsActive(this Tween t)
+		{
+			return t != null && t.active;
+		}
+
 		public static bool IsPlaying(this Tween t)
 		{
 			return t != null && t.active && t.isPlaying && !t.isComplete;
