@@ -46,12 +46,10 @@ public class TrainingTutorial : CityTutorial
                             if (fighterAlwaysTrained == false && cachedFighter != null && !cachedFighter.Data.CanLevelUp())
                             {
                                 cachedTraining = (TrainingBuilding)CityManager.Instance.FindBuilding(UniqueBuildingTypes.SWORD_SHIELD_TRAINING);
-                                // finishedTraining is never assigned, so this condition cannot be
-                                // met as written and StartTutorial is not reached here.
-                                TrainingBuilding finishedTraining = null;
-                                if (cachedTraining.GetMaxGladiatorLevel() >= cachedFighter.Data.GetMetaLevel(true) && finishedTraining != null)
+                                if (cachedTraining != null && cachedTraining.GetMaxGladiatorLevel() >= cachedFighter.Data.GetMetaLevel(true))
                                 {
                                     StartTutorial();
+                                    break;
                                 }
                             }
                             else
