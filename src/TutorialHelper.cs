@@ -75,6 +75,7 @@ public class TutorialHelper
     public void ShowTutorialWindow(GFFWindow _window, Sprite _sprite, TutorialConsumableStage _stage)
     {
         TutorialPanel panel = LoadPanel(TutorialPanel.PanelTypes.CHARACTER_GENERAL);
+        stageCaller = _stage;
 
         panel.gameObject.SetActive(true);
         panel.Init(null, _sprite);
@@ -135,12 +136,12 @@ public class TutorialHelper
     /// </summary>
     public void EndTutorialDialog()
     {
-        // Once the text panel exists, this hides it and not the dialog panel.
+        // Hides the text panel once it exists, and the last loaded dialog panel.
         if (textPanel != null)
         {
             textPanel.gameObject.SetActive(false);
         }
-        else
+        if (panels != null)
         {
             panels[lastLoadedPanelIndex].gameObject.SetActive(false);
         }
@@ -159,7 +160,10 @@ public class TutorialHelper
     {
         foreach (TutorialPanel t_panel in panels)
         {
-            UnityEngine.Object.Destroy(t_panel.gameObject);
+            if (t_panel != null)
+            {
+                UnityEngine.Object.Destroy(t_panel.gameObject);
+            }
         }
     }
 
