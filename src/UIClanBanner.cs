@@ -61,9 +61,9 @@ public class UIClanBanner : MonoBehaviour
 
             if (iconImage != null)
             {
-                // The swatch count is read from the flag material, so this block needs flagImage
-                // set as well.
-                swatchCount = flagImage.material.GetTexture("_Swatch").height;
+                // The swatch count is read from the flag material, or from the icon material when
+                // there is no flag image.
+                swatchCount = (flagImage != null ? flagImage.material : iconImage.material).GetTexture("_Swatch").height;
                 iconImage.MaskIndex = bannerData.shape;
                 iconImage.sprite = UIClan.GetBannerIcon(bannerData.icon);
                 iconImage.color = new Color32(ClanBanner.ConvertSwatchIndex(bannerData.iconSwatch1, swatchCount), ClanBanner.ConvertSwatchIndex(bannerData.iconSwatch2, swatchCount), ClanBanner.ConvertSwatchIndex(bannerData.trimSwatch, swatchCount), 255);
