@@ -142,7 +142,7 @@ public class UIClanOverview : MonoBehaviour, IRefreshContent
 			if (clanMembers != null)
 			{
 				// The member cap of 50 is fixed here, e.g. 12 members shows "12 / 50".
-				clanMembers.text = string.Format("{0} / {1}", c.members.Count, 50);
+				clanMembers.text = string.Format("{0} / {1}", c.members != null ? c.members.Count : 0, 50);
 			}
 
 			// Rows are rebuilt only when there are members; an empty list keeps the rows from the
@@ -420,6 +420,7 @@ public class UIClanOverview : MonoBehaviour, IRefreshContent
 		isClanMaster = false;
 		for (int i = 0; i < members.Count; i++)
 		{
+			singleMemberArray[currentColumn].gameObject.SetActive(true);
 			singleMemberArray[currentColumn].RefreshContent(members[i]);
 
 			//Store whether or not we are clan master...
@@ -437,6 +438,11 @@ public class UIClanOverview : MonoBehaviour, IRefreshContent
 				currentRow++;
 				singleMemberArray = rows[currentRow].GetComponentsInChildren<UIClanMember>(true);
 			}
+		}
+
+		for (int j = currentColumn; j < membersPerRow; j++)
+		{
+			singleMemberArray[j].gameObject.SetActive(false);
 		}
 	}
 }
