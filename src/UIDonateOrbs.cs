@@ -248,6 +248,13 @@ public class UIDonateOrbs : MonoBehaviour, IRefreshContent
 
 	private void OnAddOrbsClicked(OrbManager.OrbColor _type, OrbManager.OrbSize _size)
 	{
+		ClanChatOrbsTemplate existingSlot = SearchInTableTheDonation(donationTemplate, _type, _size);
+
+		if ((existingSlot == null || !existingSlot.isFull) && donationTemplate.TrueForAll(t => t.isFull))
+		{
+			return;
+		}
+
 		int orbAmount = 0;
 
 		switch (_size)
