@@ -56,6 +56,12 @@ public class UIJoinClan : MonoBehaviour
 
 	public void OnSearchButton()
 	{
+		skipAmount = 0;
+		Search();
+	}
+
+	private void Search()
+	{
 		hasSearched = true;
 		string name = nameField.text;
 
@@ -107,14 +113,14 @@ public class UIJoinClan : MonoBehaviour
 			}
 		}
 
-		OnSearchButton();
+		Search();
 	}
 
 	public void OnNextButton()
 	{
 		skipAmount += SKIP_STEP; // so we see the last entry of the previous page
 
-		OnSearchButton();
+		Search();
 	}
 
 	private void Setup()
