@@ -85,7 +85,7 @@ public class UIRecoveryEditPanel : MonoBehaviour, IRefreshContent
         if (data != null)
         {
             overview.label1.text = $"{data.ToString()}\n<color=#eaacfbff>Gems: {gameData.resources[ResourceTypes.HARD_COIN.ToString()]}</color>";
-            changeLog = data.ChangeLog;
+            changeLog = new List<string>(data.ChangeLog);
             RebuildChangeLog();
             sendButton.gameObject.SetActive(!data.WasSent);
             sentObj.gameObject.SetActive(data.WasSent);
@@ -229,8 +229,9 @@ public class UIRecoveryEditPanel : MonoBehaviour, IRefreshContent
         data.Power = 0;
         data.Base64 = base64;
         ChangeMade("Game reset!", LogColor.Red);
-        // ChangeMade is used above only for its log entry. Its flags are overridden here so the
-        // reset can be sent without saving.
+        // ChangeMade is used above only for its log entry, which goes with the reset into data. Its
+        // flags are overridden here so the reset can be sent without saving.
+        data.ChangeLog = new List<string>(changeLog);
         data.WasSent = false;
         RefreshRows();
         anyChanges = false;
