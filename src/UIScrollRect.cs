@@ -1318,7 +1318,7 @@ public class UIScrollRect : UIBehaviour
             Vector2 mousePosition = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
             RectTransform hitZone = m_doesOverrideHitZone ? m_advanced.m_overrideHitZone : m_components.m_viewport;
 
-            if (Mathf.Abs(m_scrollSpeed) > 1f || RectTransformUtility.RectangleContainsScreenPoint(hitZone, mousePosition))
+            if (Mathf.Abs(m_scrollSpeed) > 1f || RectTransformUtility.RectangleContainsScreenPoint(hitZone, mousePosition, m_canvas.worldCamera))
             {
                 // For 0.1 s after a wheel step, inertia doesn't also move the content, so a wheel
                 // step isn't applied twice.
@@ -2379,7 +2379,7 @@ public class UIScrollRect : UIBehaviour
                     }
                     else
                     {
-                        length = m_itemList[i].RectTransform.anchoredPosition.x - m_itemList[i].RectTransform.rect.height - m_spacing;
+                        length = -m_itemList[i].RectTransform.anchoredPosition.y + m_itemList[i].RectTransform.rect.height + m_spacing;
                     }
 
                     if (m_itemList[i].gameObject.activeSelf)
