@@ -96,7 +96,7 @@ public class UsersMaintenanceBanMenu : MonoBehaviour
     public void BanButtonListener()
     {
         // A ban needs both IDs and a duration. An unban needs only IDs.
-        if (string.IsNullOrEmpty(playerIDs) || string.IsNullOrEmpty(banMinutes.text))
+        if (string.IsNullOrEmpty(playerIDs) || string.IsNullOrEmpty(banMinutes.text) || !double.TryParse(banMinutes.text, out double minutes))
         {
             return;
         }
@@ -137,7 +137,7 @@ public class UsersMaintenanceBanMenu : MonoBehaviour
                     banReasonsStringList[banReason.value], 
                     // arg2 is the ban type.
                     banTypesStringList[banType.value],
-                    int.Parse(banMinutes.text), 
+                    (int)Math.Ceiling(double.Parse(banMinutes.text)), 
                     delegate(GameSparks.Api.Responses.LogEventResponse _response)
                     {
                     });
