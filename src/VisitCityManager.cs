@@ -107,6 +107,7 @@ public class VisitCityManager : MonoBehaviour
 		if (string.IsNullOrEmpty(uploadId))
 		{
 			ErrorMessageManager.Instance.ShowError(RebornLocalization.Get("ERROR_PROBLEM_LOADING_DATA"), true);
+			isVisiting = false;
 			yield break;
 		}
 
@@ -130,9 +131,10 @@ public class VisitCityManager : MonoBehaviour
 		}
 
 		// A failed city download ends without an error message, unlike the user info step, and
-		// isVisiting stays true.
+		// clears isVisiting.
 		if (gameData == null)
 		{
+			isVisiting = false;
 			yield break;
 		}
 
