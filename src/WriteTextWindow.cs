@@ -75,10 +75,11 @@ public class WriteTextWindow : GFFWindow
                 validattedText = _textValidator(newText);
             }
 
-            // The fields get the raw input text, not the validator's result.
+            // The input field and the target fields get the validator's result.
+            inputText.text = validattedText;
             foreach (Text textToModify in textsToModify)
             {
-                textToModify.text = inputText.text;
+                textToModify.text = validattedText;
                 textToModify.ArabicFix();
             }
         });
