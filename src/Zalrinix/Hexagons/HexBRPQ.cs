@@ -110,7 +110,7 @@ namespace Zalrinix.Hexagons {
 		}
 
 		public void OnNodeUpdated(HexBRPQNode node) {
-			if (node.ParentIndex > 0 && HasHigherPriority(node, _nodes[node.ParentIndex])) {
+			if (node.QueueIndex > 0 && HasHigherPriority(node, _nodes[node.ParentIndex])) {
 				CascadeUp(node);
 			} else {
 				CascadeDown(node);
