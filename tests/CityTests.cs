@@ -30,6 +30,12 @@ public class CityTests : GameTest
 		Assert.True(CityHud.Instance.writeNameWindow.IsOpen);
 		// The player types the city's name: the HUD and the city's 3D label show it.
 		InputField cityName = CityHud.Instance.writeNameWindow.inputText;
+		// A name of spaces only is swapped for a random one, which the field and the labels show.
+		cityName.text = "   ";
+		cityName.DeactivateInputField();
+		Assert.NotEqual("   ", cityName.text);
+		Assert.Equal(cityName.text, CityHud.Instance.userName3d.text);
+		cityName.ActivateInputField();
 		cityName.text = "Nova Roma";
 		cityName.DeactivateInputField();
 		Assert.Equal("Nova Roma", CityHud.Instance.userName3d.text);

@@ -302,6 +302,8 @@ public class SocialTests : GameTest
 		OnlineMessagesAndSocialWindow inbox = CityHud.Instance.onlineMessageAndSocialWindow;
 		OnlineMessageGift entry = Assert.IsType<OnlineMessageGift>(Assert.Single(inbox.GetComponentsInChildren<OnlineMessageAbstract>()));
 		Assert.Equal(RebornLocalization.Get("GIFT_TITLE"), entry.titleLabel.text);
+		// Its description, being short, is its preview in full.
+		Assert.Equal(RebornLocalization.Get("GIFT_DESCRIPTION"), entry.previewLabel.text);
 		Tap(entry.showAndHideButton);
 		Tap(entry.openGiftButton);
 		PendingRewardsWindow gifts = CityHud.Instance.pendingGiftRewardsWindow;

@@ -600,6 +600,13 @@ public class ToolTests : GameTest
 		string offerId = (string)((Dictionary<string, object>)entry["_id"])["$oid"];
 		Assert.False(string.IsNullOrEmpty(offerId));
 		Assert.Equal(offerId, admin.responseWindow.id.text);
+		// An id whose second part picks none of the entry's three offers sends the player nothing.
+		string player = GameFSM.userSaveGame.GetUserInfo().GetUserId(false);
+		admin.messageOfferId.text = offerId + "_4";
+		admin.playerIds.text = player;
+		admin.sendOffer.Button.onClick.Invoke();
+		EngineLoop.RunUntil(() => false, 60);
+		Assert.False(GameSparksServer.Instance.Inboxes.ContainsKey(player));
 
 		// The operator sends that offer to a player as a gift: the menu reads it back by the id shown.
 		Assert.Equal(100, SendTheSavedOfferAsAGift(admin).chestReward.hardCoinsContent);
@@ -640,6 +647,13 @@ public class ToolTests : GameTest
 		OnlineMessagesAdminMenu admin = OpenBooted<OnlineMessagesAdminMenu>("OnlineMessagesAdminMenu");
 		admin.messagesBtn.Button.onClick.Invoke();
 		Assert.True(admin.initialScreen.activeSelf);
+
+		// With the online service switched off the login ends in an error, the connecting window gone.
+		GFFOnlineManager.Instance.OnlineActivated = false;
+		admin.loginPreview.Button.onClick.Invoke();
+		RunUntil(() => admin.error.activeSelf, 60);
+		Assert.False(admin.connectingWindow.activeSelf);
+		GFFOnlineManager.Instance.OnlineActivated = true;
 
 		// An account the server's admin setting does not name is refused.
 		SetAccount(admin, "intruder", "secret");
@@ -700,6 +714,7 @@ public class ToolTests : GameTest
 		name.messageName.text = "News";
 		name.acceptButton.Button.onClick.Invoke();
 		Assert.False(create.gameObject.activeSelf);
+		Assert.Equal("News", admin.allMessages.options.Last().text);
 		admin.allMessages.value = admin.allMessages.options.Count - 1;
 		admin.playerIds.text = player;
 		admin.sendMessage.Button.onClick.Invoke();
@@ -759,6 +774,11 @@ public class ToolTests : GameTest
 		ban.playerIDField.ActivateInputField();
 		ban.playerIDField.text = target;
 		ban.playerIDField.DeactivateInputField();
+		ban.banButton.onClick.Invoke();
+		EngineLoop.RunUntil(() => false, 5);
+		Assert.False(banned.Banned);
+		// Nor with minutes that are no number.
+		ban.banMinutes.text = "thirty";
 		ban.banButton.onClick.Invoke();
 		EngineLoop.RunUntil(() => false, 5);
 		Assert.False(banned.Banned);
