@@ -61,6 +61,28 @@ public class ShopTests : GameTest
 		Assert.DoesNotContain("weekendSale", GameFSM.gameData.specialOffersCampaingsIdConsumed);
 		Assert.True(button.gameObject.activeSelf);
 		DDNA.SetCampaign("OffersRequest", null, null);
+
+		// The attribution campaign's gift is given once: a start after it was saved does not give it again.
+		const string giftId = "5c1a00000000000000000002";
+		GameOfferContent gift = new GameOfferContent { offerName = "Welcome gift" };
+		gift.offer1.hardCoinsContent = 50;
+		saved = null;
+		SignInAsOperator();
+		GFFOnlineManager.Instance.SetCollectionEntry<GameOfferContent>("shopOffers", GFFSerializator<GameOfferContent>.Serialize(gift), giftId, _response => saved = _response);
+		EngineLoop.RunUntil(() => saved != null, 30);
+		for (int start = 0; start < 2; start++)
+		{
+			QuitTheGame();
+			DDNA.SetCampaign("Trophit", new Dictionary<string, object> { { "offerInfoId", giftId }, { "offerInfoDuration", "2d" } },
+				new Dictionary<string, object> { { "responseEngagementName", "attribution" } });
+			SocialTests.Boot();
+			EngineLoop.RunUntil(() => false, 30);
+			Assert.Single(GameFSM.gameData.pendingRewardsFromGifts);
+			// The mine's gold is collected, which saves the game.
+			PassTime(TimeSpan.FromMinutes(20));
+			Tap(CityHud.Instance.GetComponentsInChildren<HarvestIcon>().First().GetComponent<RebornButton>());
+		}
+		DDNA.SetCampaign("Trophit", null, null);
 	}
 
 	[Fact]
