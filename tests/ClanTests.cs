@@ -301,6 +301,16 @@ public class ClanTests : OnlinePlayersTest
 		ChatSimpleMessage read = ChatRows(chat).Select(r => r.GetComponentInChildren<ChatSimpleMessage>()).Single(m => m != null);
 		Assert.Equal(("Ave!", GameSparksServer.Instance.Players.Single(p => p.Id != GameFSM.userSaveGame.GetUserInfo().GetUserId(false)).DisplayName),
 			(read.message.text, read.playerName.text));
+
+		// The answer stands below the message: the chat's rows one below the other, in their order.
+		chat.messageInput.text = "Ave, Caesar!";
+		Click(chat.sendButton);
+		RunUntil(() => chat.ScrollerMessages.Any(m => m.Message == "Ave, Caesar!"));
+		Frames(2);
+		List<float> tops = ChatRows(chat).OrderBy(r => r.Index).Select(r => r.GetComponent<RectTransform>().anchoredPosition.y).ToList();
+		Assert.True(tops.Count >= 2);
+		Assert.Equal(tops.OrderByDescending(y => y).Distinct(), tops);
+
 	}
 
 	[Fact]
