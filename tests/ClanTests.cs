@@ -310,7 +310,6 @@ public class ClanTests : OnlinePlayersTest
 		List<float> tops = ChatRows(chat).OrderBy(r => r.Index).Select(r => r.GetComponent<RectTransform>().anchoredPosition.y).ToList();
 		Assert.True(tops.Count >= 2);
 		Assert.Equal(tops.OrderByDescending(y => y).Distinct(), tops);
-
 	}
 
 	[Fact]
@@ -336,6 +335,9 @@ public class ClanTests : OnlinePlayersTest
 		EventTests.BuyTheMerchantsHardCoinChest();
 		int won = OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL);
 		Assert.True(won >= 2);
+		// It holds a small green and a small pink orb as well.
+		OrbManager.Instance.Add(new OrbCollection(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.SMALL));
+		OrbManager.Instance.Add(new OrbCollection(OrbManager.OrbColor.PINK, OrbManager.OrbSize.SMALL));
 		chat = OpenChat();
 		UIOrbRequest request = ChatRows(chat).Select(r => r.GetComponentInChildren<UIOrbRequest>()).Single(m => m != null);
 		Click(Find<RebornButton>(request, "DonateButton"));
@@ -343,6 +345,17 @@ public class ClanTests : OnlinePlayersTest
 		Assert.True(donate.gameObject.activeSelf);
 		Frames(3);
 		ClanChatOrbsTemplate blue = donate.orbsTemplate.Single(o => o.type == OrbManager.OrbColor.BLUE && o.size == OrbManager.OrbSize.SMALL);
+		// With both donation slots taken, by a blue and a green orb, a pink one finds none and stays the player's; closing
+		// gives the others back.
+		Click(blue.button);
+		Click(donate.orbsTemplate.Single(o => o.type == OrbManager.OrbColor.GREEN && o.size == OrbManager.OrbSize.SMALL).button);
+		Click(donate.orbsTemplate.Single(o => o.type == OrbManager.OrbColor.PINK && o.size == OrbManager.OrbSize.SMALL).button);
+		Assert.Equal(1, OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.PINK, OrbManager.OrbSize.SMALL));
+		Click(donate.closeButton);
+		Assert.Equal((won, 1, 1), (OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.BLUE, OrbManager.OrbSize.SMALL),
+			OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.GREEN, OrbManager.OrbSize.SMALL), OrbManager.Instance.GetOrbQuantity(OrbManager.OrbColor.PINK, OrbManager.OrbSize.SMALL)));
+		Click(Find<RebornButton>(request, "DonateButton"));
+		Frames(3);
 		Click(blue.button);
 		Click(blue.button);
 		Click(donate.donateButton);
