@@ -11,7 +11,7 @@ using Xunit;
 /// first mission and the first battle's, and then the level-up's and the map's challenge tutorial (PlayTheFirstBattle);
 /// back from the first mission, fought again, with a wounded gladiator, the infirmary's (one built) and, as it is
 /// finished, the heal tutorial (the gladiator healed). Each ends by its own steps and is saved consumed, and a later
-/// boot repeats none of them.
+/// boot repeats none of them. Then, a spear statue won, the silver statue's tutorial as the city is entered again.
 /// </summary>
 public class TutorialTests : GameTest
 {
@@ -56,6 +56,25 @@ public class TutorialTests : GameTest
 			Assert.True(done);
 		}
 		Assert.True(CityHud.Instance.mapButton.gameObject.activeSelf);
+
+		// A spear statue won, the city entered again starts the silver statue's tutorial: the residence tapped, then its
+		// hire button, the hiring window shows the statue, locked there, until its open button is tapped.
+		GameFSM.gameData.AddStatue(Resources.Load<StatueSO>("Statues/Fighter_Statue_Spear"), 1);
+		Tap(CityHud.Instance.mapButton);
+		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
+		Tap(MapHud.Instance.cityBtn);
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		Assert.IsType<SilverStatueTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		EngineLoop.Step();
+		Tap(CityHud.Instance.buildingSelectedButtons.hireGladiatorButton);
+		EngineLoop.Step();
+		Assert.IsType<SilverStatueTutorial>(Tutorial.Instance.ActiveStage);
+		Assert.False(CityHud.Instance.gladiatorHiringWindow.scroll.enabled);
+		Tap(CityHud.Instance.gladiatorHiringWindow.openButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<SilverStatueTutorial>());
+		Assert.True(CityHud.Instance.gladiatorHiringWindow.scroll.enabled);
 	}
 
 	/// <summary>The forge's tutorial, met with no armory to hold its weapon, offers the weapon it brings as the one to
