@@ -96,7 +96,7 @@ public class UsersMaintenanceBanMenu : MonoBehaviour
     public void BanButtonListener()
     {
         // A ban needs both IDs and a duration. An unban needs only IDs.
-        if (string.IsNullOrEmpty(playerIDs) || string.IsNullOrEmpty(banMinutes.text) || !double.TryParse(banMinutes.text, out double minutes))
+        if (string.IsNullOrEmpty(playerIDs) || string.IsNullOrEmpty(banMinutes.text) || !double.TryParse(banMinutes.text, out _))
         {
             return;
         }
