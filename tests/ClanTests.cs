@@ -142,7 +142,7 @@ public abstract class OnlinePlayersTest : GameTest
 }
 
 /// <summary>
-/// The clans (jobs 36-41) through the clan window, the clan chat and the clan ranking of the city HUD, as the players
+/// The clans through the clan window, the clan chat and the clan ranking of the city HUD, as the players
 /// tap them, against the server stand-in.
 /// </summary>
 public class ClanTests : OnlinePlayersTest

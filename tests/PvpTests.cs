@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The PvP league (jobs 30-35) through the multiplayer events window of the city HUD (what the HUD's multiplayer
+/// The PvP league through the multiplayer events window of the city HUD (what the HUD's multiplayer
 /// button opens) and the windows it leads to, with players on devices of their own against the server stand-in.
 /// </summary>
 public class PvpTests : OnlinePlayersTest

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The tutorials (job 52), from the start (Program.Run) on a new game, as a player who follows the arrows meets them:
+/// The tutorials, from the start (Program.Run) on a new game, as a player who follows the arrows meets them:
 /// after the first tutorial (the residence's too), when the game opens again, the city's arrow to the map, the map's
 /// first mission and the first battle's, and then the level-up's and the map's challenge tutorial (PlayTheFirstBattle);
 /// back from the first mission, fought again, with a wounded gladiator, the infirmary's (one built) and, as it is
