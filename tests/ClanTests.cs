@@ -482,7 +482,7 @@ public class ClanTests : OnlinePlayersTest
 		// Its combat seed, which the game takes from the clock, fixed so the battle repeats.
 		CombatManager.Instance.MatchSnapshot.randomSeed = BattleTests.BattleSeed;
 		Click(hud.multiplayerState.toCombatButton);
-		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, BattleFrames);
 		MatchResult fought = CombatManager.Instance.MatchResults;
 		RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
 		Click(hud.endGameWindow.skipBtn);

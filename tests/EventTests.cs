@@ -362,7 +362,7 @@ public class EventTests : GameTest
 		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
 		CombatManager.Instance.MatchSnapshot.randomSeed = 1;
 		BattleTests.PlaceTeamAndStart();
-		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, BattleFrames);
 		return CombatManager.Instance.MatchResults;
 	}
 

@@ -225,7 +225,7 @@ public class PvpTests : OnlinePlayersTest
 		// The match's combat seed, which the game takes from the clock, fixed so the fight repeats.
 		CombatManager.Instance.MatchSnapshot.randomSeed = BattleTests.BattleSeed;
 		Click(_hud.multiplayerState.toCombatButton);
-		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, BattleFrames);
 		return CombatManager.Instance.MatchResults;
 	}
 
@@ -410,7 +410,7 @@ public class PvpTests : OnlinePlayersTest
 		AbstractFighter ordered = (AbstractFighter)CombatManager.Instance.TurnsManager.StepTarget;
 		AbstractFighter farthest = CombatManager.Instance.GetFighters(false).OrderBy(_enemy => Zalrinix.Hexagons.HexCoord.Distance(_enemy.GetPoint(), ordered.GetPoint())).Last();
 		Assert.True(CombatManager.Instance.SoftOrderSystem.RegisterTapOrder(OrderTargetType.Enemy, farthest.GetPoint()));
-		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, BattleFrames);
 		MatchResult attack = CombatManager.Instance.MatchResults;
 		Assert.Contains(attack.replayInfo.replayActionsDictionary.Values.SelectMany(_actions => _actions), _action => _action.actionType == ReplayManager.ActionTypes.ORDER);
 		RunUntil(() => hud.endGameWindow.gameObject.activeInHierarchy, 300);
@@ -427,7 +427,7 @@ public class PvpTests : OnlinePlayersTest
 		bool failed = false;
 		CombatManager.Instance.ReplayManager.OnReplayVerificationFailed += () => failed = true;
 		Click(hud.replayIdleState.startReplay);
-		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, 4000);
+		RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, BattleFrames);
 		Assert.False(failed);
 		Assert.Equal(attack.winner.id, CombatManager.Instance.MatchResults.winner.id);
 	}
