@@ -349,7 +349,7 @@ public class EventTests : GameTest
 		Assert.True(window.combatButton.gameObject.activeSelf);
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
 		// The seed of the event's stages, which the game takes from the clock.
-		GameFSM.gameData.GetLiveEventData(LiveEventManager.Instance.currentEvent.GetEventDataID()).generationDataForSnapshots = new MatchsFactory.GenerationDataForSnapshots { fixedSeed = 1 };
+		GameFSM.gameData.GetLiveEventData(LiveEventManager.Instance.currentEvent.GetEventDataID()).generationDataForSnapshots = new MatchsFactory.GenerationDataForSnapshots { fixedSeed = BattleSeed };
 		window.combatButton.buyButton.Button.onClick.Invoke();
 		Assert.Equal(gold, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
 		return PlaceTeamAndFight();
@@ -360,7 +360,7 @@ public class EventTests : GameTest
 	static MatchResult PlaceTeamAndFight()
 	{
 		EngineLoop.RunUntil(() => CombatManager.Instance != null && CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.idleState, 300);
-		CombatManager.Instance.MatchSnapshot.randomSeed = 1;
+		CombatManager.Instance.MatchSnapshot.randomSeed = BattleSeed;
 		BattleTests.PlaceTeamAndStart();
 		EngineLoop.RunUntil(() => CombatManager.Instance.Fsm.GetCurrentState() == CombatManager.Instance.shwoingResultsState, BattleFrames);
 		return CombatManager.Instance.MatchResults;

@@ -399,7 +399,7 @@ public class PvpTests : OnlinePlayersTest
 		Tap(League(OpenEvents()).enterCombatButton.buyButton);
 		WaitForPlacement();
 		// The seed the game takes from the clock.
-		CombatManager.Instance.MatchSnapshot.randomSeed = 1;
+		CombatManager.Instance.MatchSnapshot.randomSeed = BattleSeed;
 		NewCombatHud hud = UnityEngine.Object.FindObjectOfType<NewCombatHud>();
 		PlaceTeam(hud.multiplayerState);
 		RunUntil(() => CombatManager.Instance.CanStartCombat(), 120);
