@@ -19,19 +19,19 @@ public class GFFUserFightersWindow : GFFGladiatorsActionWindow
         gladiatorHouse = this.myBuilding.GetComponent<GladiatorResidence>();
 
         base.Open();
-		// Despite the variable name, fighters come back sorted by power, heroes excluded.
-		CityFighter[] unsortedFighters = GetSortedGladiatorsWithoutHeroes(SORTING.POWER, false);
+		// Fighters come back sorted by power, heroes excluded.
+		CityFighter[] sortedFighters = GetSortedGladiatorsWithoutHeroes(SORTING.POWER, false);
         int maxGladiatorCapacity = gladiatorHouse.GetMaxGladiatorsAllowed();
 		// Rows cover whichever is larger, the fighter count or the residence's maximum capacity,
 		// so existing fighters are never cut off and locked slots still show.
-		int _capacity = Mathf.Max(unsortedFighters.Length, gladiatorHouse.GetMaxCapacity());
+		int _capacity = Mathf.Max(sortedFighters.Length, gladiatorHouse.GetMaxCapacity());
 		// The template must be active while cloning so copies start active; it is hidden again
 		// after the loop.
 		defaultInfo.gameObject.SetActive(true);
 		for (int i = 0; i < _capacity; i++) {
 			CityFighter cityFighter = null;
-			if (i < unsortedFighters.Length) {
-				cityFighter = unsortedFighters [i];
+			if (i < sortedFighters.Length) {
+				cityFighter = sortedFighters [i];
 			}
 
 			AvailableGladiatorInfo _info = null;
