@@ -40,7 +40,7 @@ public class GFFUserFightersWindow : GFFGladiatorsActionWindow
 			if (i < gladiatorsInfoArray.Count) {
 				_info = gladiatorsInfoArray [i];
 			} else {
-				_info = GameObject.Instantiate(defaultInfo) as AvailableGladiatorInfo;
+				_info = GameObject.Instantiate(defaultInfo);
 				if (cityFighter != null) {
 					_info.name = cityFighter.Data.name;
 				} else {

@@ -97,12 +97,12 @@ public partial class GameSparksManager : UnityEngine.MonoBehaviour {
 										// A missing field becomes -1 so that it can be told apart
 										// from an explicit zero; only fields that are zero or more
 										// are added to the dictionary.
-										int gems = (int)(form.GetInt ("gems") ?? -1);
-										int fame = (int)(form.GetInt ("fame") ?? -1);
-										int wood = (int)(form.GetInt ("wood") ?? -1);
-										int gold = (int)(form.GetInt ("gold") ?? -1);
-										int stone = (int)(form.GetInt ("stone") ?? -1);
-										int iron = (int)(form.GetInt ("iron") ?? -1);
+										int gems = form.GetInt ("gems") ?? -1;
+										int fame = form.GetInt ("fame") ?? -1;
+										int wood = form.GetInt ("wood") ?? -1;
+										int gold = form.GetInt ("gold") ?? -1;
+										int stone = form.GetInt ("stone") ?? -1;
+										int iron = form.GetInt ("iron") ?? -1;
 
 										var adminChanges = new Dictionary<string, object> ();
 

@@ -1577,7 +1577,7 @@ public class GladiatorPresentationWindow : GFFWindow
         // the template is hidden again afterwards.
         fighterStatsDetails = new StatDetail[MAIN_STATS.Length];
 
-        for (int i = 0; i < (int)MAIN_STATS.Length; ++i)
+        for (int i = 0; i < MAIN_STATS.Length; ++i)
         {
             StatDetail statDetail = GameObject.Instantiate(statTemplate, statTemplate.transform.parent);
             fighterStatsDetails[i] = statDetail;
