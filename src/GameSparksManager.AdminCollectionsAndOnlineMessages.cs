@@ -60,12 +60,12 @@ public partial class GameSparksManager : MonoBehaviour {
                         // A missing key gives 0, which becomes the Unix epoch itself rather than
                         // the local clock. The local UTC fallback only applies when the response
                         // has errors.
-                        long serverTimeSeconds = response.ScriptData.GetLong("serverTime") ?? 0;
+                        long serverTimeMilliseconds = response.ScriptData.GetLong("serverTime") ?? 0;
 
                         serverTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                         // The number is added as milliseconds since 1970-01-01 UTC. Example: 1000
                         // gives 00:00:01 on that day.
-                        serverTime = serverTime.AddMilliseconds(serverTimeSeconds);
+                        serverTime = serverTime.AddMilliseconds(serverTimeMilliseconds);
                     }
 
                     if (_onComplete != null) _onComplete(serverTime);
