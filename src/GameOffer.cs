@@ -133,8 +133,7 @@ public class GameOfferContent : CollectionEntry
     /// </summary>
     public bool Validate()
     {
-        bool isValid = true;
-        return isValid;
+        return true;
     }
     public void ConfigureLayout()
     {

@@ -70,8 +70,7 @@ public class GameProgress
             pathProgress.missionsData.Add(_missionId, campaignResultData);
         }
 
-        var result = pathProgress.missionsData[_missionId];
-        return result;
+        return pathProgress.missionsData[_missionId];
     }
 
     public void SetCampaignResultStars(string _campaignId, string _pathId, string _missionId, int _stars)
@@ -274,8 +273,7 @@ public class GameProgress
 
     public string GetIdOfPendingChallenge()
     {
-        var result = this.volatileLastChallengeWonId;
-        return result;
+        return this.volatileLastChallengeWonId;
     }
 
     #endregion

@@ -244,8 +244,7 @@ public class GiftManager : MonoBehaviour
 			}
 		}
 		
-		RewardsRegistry registry = CreateGiftRegistry(_msg, gifts.ToArray());
-		return registry;
+		return CreateGiftRegistry(_msg, gifts.ToArray());
 	}
 
 	/// <summary>
@@ -298,9 +297,7 @@ public class GiftManager : MonoBehaviour
 			// With resourcesFolder "Rewards" and id "Hard Reward" this loads "Rewards/Hard
 			// Reward"; an empty folder loads the id from the Resources root.
 			string rewardPath = (!string.IsNullOrEmpty(this.resourcesFolder)) ? string.Format("{0}/{1}", this.resourcesFolder, _rewardId) : _rewardId;
-			RewardSO result = Resources.Load<RewardSO>(rewardPath);
-			
-			return result;
+			return Resources.Load<RewardSO>(rewardPath);
 		}
 	}
 

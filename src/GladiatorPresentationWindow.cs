@@ -629,8 +629,7 @@ public class GladiatorPresentationWindow : GFFWindow
         {
             // From() animates _AlphaCut from 1 down to the material's current value over
             // _animLength, which reveals the splash.
-            Tween bloodTween = _bloodImage.material.DOFloat(1f, ALPHA_CUT_SHADER_PARAM_NAME, _animLength).From();
-            return bloodTween;
+            return _bloodImage.material.DOFloat(1f, ALPHA_CUT_SHADER_PARAM_NAME, _animLength).From();
         }
 
         private void PlayFighterAnim()
