@@ -45,8 +45,8 @@ public class GameOffer
                         // The expiry day of year seeds the group choice, so every load of the same
                         // offer picks the same group. For example, an expiry on 3 February gives
                         // 34.
-                        int subtyp = properties.expireDate.DayOfYear;
-                        FighterTypeUnlockSO.UnlockGroupSerializableContent randomPack = FighterManager.Instance.fighterTypeUnlockTable.RandomGroupToBeUnlockeByInApp(GameFSM.gameData.GetHqLevel(), subtyp);
+                        int seed = properties.expireDate.DayOfYear;
+                        FighterTypeUnlockSO.UnlockGroupSerializableContent randomPack = FighterManager.Instance.fighterTypeUnlockTable.RandomGroupToBeUnlockeByInApp(GameFSM.gameData.GetHqLevel(), seed);
                         if (randomPack != null)
                         {
                             string path = ShopOffersManager.Instance.GetUnlockClassStatuePath(randomPack);
