@@ -154,13 +154,13 @@ public class EquipableItemDefinition : GenericItemDefinition {
     /// The last digit of lootMetalevel, with 0 read as 10: for example 23 gives 3 and 30 gives 10.
     /// </summary>
     public int GetRelativeLevel() {
-        int a = lootMetalevel / 10;
-        int b = lootMetalevel - (a * 10);
-        if (b == 0) {
+        int tens = lootMetalevel / 10;
+        int lastDigit = lootMetalevel - (tens * 10);
+        if (lastDigit == 0) {
             return 10;
         }
 
-        return b;
+        return lastDigit;
     }
 }
 
