@@ -112,18 +112,18 @@ public class GameOfferWindowLayoutBase : MonoBehaviour
         else
             metalevel = 50;
 
-        string thePrefabPic = "MerchantChest/Merchant_SpecialOffer_Chest_Prefab";
+        string chestPath = "MerchantChest/Merchant_SpecialOffer_Chest_Prefab";
 
-        RewardsRegistry secondReward = new RewardsRegistry();
-        secondReward = rewardGenerator.GenerateReward(contentToCreateReward, metalevel, thePrefabPic, false, true);
+        RewardsRegistry generatedReward = new RewardsRegistry();
+        generatedReward = rewardGenerator.GenerateReward(contentToCreateReward, metalevel, chestPath, false, true);
 
-        secondReward.isAGift = true;
+        generatedReward.isAGift = true;
         theResult.isAGift = true;
 
-        theResult.chestPath = thePrefabPic;
+        theResult.chestPath = chestPath;
         // The generated reward is merged into a fresh registry that carries the chest path, the
         // payment flag and the analytics id.
-        theResult.Merge(secondReward);
+        theResult.Merge(generatedReward);
         theResult.sendAnalitycs = true;
         theResult.analitycsId = offerIdToAnalitycs;
         theResult.isPayment = true;
@@ -138,34 +138,34 @@ public class GameOfferWindowLayoutBase : MonoBehaviour
     /// </summary>
     protected int GetBetterStatueIndexAndAddedToProcessList()
     {
-        int theStatueBefore = 0;
-        int theIndex = 0;
+        int statueRank = 0;
+        int bestRank = 0;
         int indexResult = 0;
         for (int i = 0; i < offerContent.guaranteeStatues.Count; i++)
         {
             switch (offerContent.guaranteeStatues[i].itemOrPath)
             {
                 case "Statues/Fighter_Statue_Wood":
-                    theStatueBefore = 2;
+                    statueRank = 2;
                     break;
                 case "Statues/Fighter_Statue_Marble":
-                    theStatueBefore = 3;
+                    statueRank = 3;
                     break;
                 case "Statues/Fighter_Statue_Silver":
-                    theStatueBefore = 4;
+                    statueRank = 4;
                     break;
                 case "Statues/Fighter_Statue_Gold":
-                    theStatueBefore = 5;
+                    statueRank = 5;
                     break;
                 case "Statues/Fighter_Statue_Equiped":
-                    theStatueBefore = 6;
+                    statueRank = 6;
                     break;
                 default:
                     break;
             }
-            if (theStatueBefore > theIndex)
+            if (statueRank > bestRank)
             {
-                theIndex = theStatueBefore;
+                bestRank = statueRank;
                 indexResult = i;
             }
         }
@@ -183,24 +183,24 @@ public class GameOfferWindowLayoutBase : MonoBehaviour
     {
         ChestReward.ItemOrLootTable result = new ChestReward.ItemOrLootTable();
 
-        Rarity items1Rarity = Rarity.R1;
-        Rarity items2Rarity = Rarity.R1;
+        Rarity boosterRarity = Rarity.R1;
+        Rarity bestRarity = Rarity.R1;
         int indexResult = 0;
         float itemLootWeight = float.MaxValue;
         for (int i = 0; i < _boosters.Count; i++)
         {
-            ConsumableBoosterPrefab itemToCompare1Booster = GFFConsumableItemManager.Instance.GetConsumablePrefab<ConsumableBoosterPrefab>(_boosters[i].itemOrPath); ;
+            ConsumableBoosterPrefab booster = GFFConsumableItemManager.Instance.GetConsumablePrefab<ConsumableBoosterPrefab>(_boosters[i].itemOrPath); ;
 
-            items1Rarity = itemToCompare1Booster.GetRarity();
+            boosterRarity = booster.GetRarity();
 
 
-            if (items1Rarity >= items2Rarity)
+            if (boosterRarity >= bestRarity)
             {
-                if (itemToCompare1Booster.GetComponent<AutoDynamicLootItem>().baseLootWeight < itemLootWeight)
+                if (booster.GetComponent<AutoDynamicLootItem>().baseLootWeight < itemLootWeight)
                 {
-                    items2Rarity = items1Rarity;
+                    bestRarity = boosterRarity;
                     indexResult = i;
-                    itemLootWeight = itemToCompare1Booster.GetComponent<AutoDynamicLootItem>().baseLootWeight;
+                    itemLootWeight = booster.GetComponent<AutoDynamicLootItem>().baseLootWeight;
                 }
             }
         }
