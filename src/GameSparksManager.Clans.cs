@@ -89,13 +89,13 @@ public partial class GameSparksManager : MonoBehaviour {
                                                     c.name = member.GetString("displayName");
                                                     c.online = member.GetBoolean("online") ?? false;
 
-                                                    GSData scriptData2 = member.GetGSData("scriptData");
-                                                    if (scriptData2 != null) {
-                                                        c.fame = scriptData2.GetInt("fame") ?? 0;
-                                                        c.level = scriptData2.GetInt("level") ?? 0;
-                                                        c.quarantine = scriptData2.GetBoolean("quarantine") ?? false;
-                                                        c.power = scriptData2.GetInt("playerPower") ?? 0;
-                                                        int lastSeasonIndex = scriptData2.GetInt("seasonIndex") ?? -1;
+                                                    GSData memberScriptData = member.GetGSData("scriptData");
+                                                    if (memberScriptData != null) {
+                                                        c.fame = memberScriptData.GetInt("fame") ?? 0;
+                                                        c.level = memberScriptData.GetInt("level") ?? 0;
+                                                        c.quarantine = memberScriptData.GetBoolean("quarantine") ?? false;
+                                                        c.power = memberScriptData.GetInt("playerPower") ?? 0;
+                                                        int lastSeasonIndex = memberScriptData.GetInt("seasonIndex") ?? -1;
 
                                                         // Quarantined members have their power capped at
                                                         // 15000, for example 22000 shows as 15000.

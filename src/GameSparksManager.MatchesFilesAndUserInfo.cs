@@ -376,9 +376,9 @@ public partial class GameSparksManager : MonoBehaviour
                     { "seasonIndex", seasonIndex }
                 };
 
-                GSData scriptData2 = new GSData(userInfoData);
+                GSData userInfoGSData = new GSData(userInfoData);
 
-                uploadData.Add("userInfo", scriptData2);
+                uploadData.Add("userInfo", userInfoGSData);
                                     
                 // Milliseconds since the Unix epoch in UTC. For example, 2 s after the epoch gives
                 // 2000. DownloadUserInfo reads "time" back on the same scale.

@@ -258,8 +258,8 @@ public partial class GameSparksManager : MonoBehaviour
 			{
 				// The string array is round-tripped through JSON to turn it into the GSData the
 				// request setter takes.
-				string sString = GSJson.To(_completedEventsIds);
-				Dictionary<string, object> data = GSJson.From(sString);
+				string completedEventsJson = GSJson.To(_completedEventsIds);
+				Dictionary<string, object> data = GSJson.From(completedEventsJson);
 				GSData requestData = new GSData(data);
 
 				new LogEventRequest_GET_SP_AND_SEASON_EVENTS().Set_collectionName(_collectionName).Set_arrayOfExceptions(requestData)

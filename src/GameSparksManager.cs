@@ -224,12 +224,12 @@ public partial class GameSparksManager : MonoBehaviour
                 {
                     // Wraps the raw response data so callers always receive the server-timed
                     // response type, whatever the request returned.
-                    ServerTimedAuthenticationResponse oServerTimedAuthenticationResponse2 = new ServerTimedAuthenticationResponse(response.BaseData);
+                    ServerTimedAuthenticationResponse oServerTimedAuthenticationResponse = new ServerTimedAuthenticationResponse(response.BaseData);
 
 
                     if (_OnAuthenticationResponse != null)
                     {
-                        _OnAuthenticationResponse(oServerTimedAuthenticationResponse2);
+                        _OnAuthenticationResponse(oServerTimedAuthenticationResponse);
                     }
                 });
         }
