@@ -520,22 +520,22 @@ public partial class GameSparksManager : MonoBehaviour
                 .Set_useShield(useShield)
                 .Send((_response) =>
                 {
-                    List<LeaderboardPlayerInfo> context = null;
+                    List<LeaderboardPlayerInfo> players = null;
                     if (!_response.HasErrors)
                     {
                         // Parsed with the quarantine-mapped id, the same one the request used.
-                        context = LeaderboardPlayerInfo.GetPlayers(_eventId, _response);
-                        if (filterOnlinePlayers && context != null)
+                        players = LeaderboardPlayerInfo.GetPlayers(_eventId, _response);
+                        if (filterOnlinePlayers && players != null)
                         {
                             // Drops players marked online, so only offline opponents are offered
                             // when filtering is asked for.
-                            context.RemoveAll(x => x.isOnline == true);
+                            players.RemoveAll(x => x.isOnline == true);
                         }
 
                     }
                     if (_onFinished != null)
                     {
-                        _onFinished.Invoke(context);
+                        _onFinished.Invoke(players);
                     }
                 });
         }
@@ -607,14 +607,14 @@ public partial class GameSparksManager : MonoBehaviour
     {
         if (onlineActivated && GS.Available)
         {
-            float getMultiplierTimePenalty = 1f;
+            float shieldMultiplier = 1f;
             MultiplayerEvent multiplayerEvent = matchResult.matchSnapshot.LoadBaseMatch<MultiplayerEvent>();
             if (multiplayerEvent != null)
             {
-                getMultiplierTimePenalty = multiplayerEvent.shieldMultiplier;
+                shieldMultiplier = multiplayerEvent.shieldMultiplier;
             }
 
-            SaveMatchResult(_ongoingMatchId, _summary, getMultiplierTimePenalty, _onCompleted);
+            SaveMatchResult(_ongoingMatchId, _summary, shieldMultiplier, _onCompleted);
         }
         else
         {
