@@ -462,18 +462,18 @@ public partial class GameSparksManager : MonoBehaviour {
 
     public T[] GetCollectionsEntriesFromResponse<T>(LogEventResponse _response) where T : CollectionEntry, new()
     {
-        T[] employeData = null;
-        List<GSData> employeDataResponseList = _response.ScriptData.GetGSDataList("result");
+        T[] entries = null;
+        List<GSData> entriesData = _response.ScriptData.GetGSDataList("result");
 
-        employeData = new T[employeDataResponseList.Count];
+        entries = new T[entriesData.Count];
 
-        for (int i = 0; i < employeDataResponseList.Count; i++)
+        for (int i = 0; i < entriesData.Count; i++)
         {
-            T responseEmploye = GetCollectionsEntryFromResponse<T>(employeDataResponseList[i]);
-            employeData[i] = responseEmploye;
+            T entry = GetCollectionsEntryFromResponse<T>(entriesData[i]);
+            entries[i] = entry;
         }
 
-        return employeData;
+        return entries;
     }
 
     public T GetCollectionsEntryFromResponse<T>(GSData _responseData) where T : CollectionEntry, new()
