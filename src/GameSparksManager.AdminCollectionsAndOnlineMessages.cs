@@ -469,8 +469,7 @@ public partial class GameSparksManager : MonoBehaviour {
 
         for (int i = 0; i < entriesData.Count; i++)
         {
-            T entry = GetCollectionsEntryFromResponse<T>(entriesData[i]);
-            entries[i] = entry;
+            entries[i] = GetCollectionsEntryFromResponse<T>(entriesData[i]);
         }
 
         return entries;
