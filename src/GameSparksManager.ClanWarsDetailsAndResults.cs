@@ -360,7 +360,7 @@ public partial class GameSparksManager : MonoBehaviour {
   /// Sends the arena layout keyed by index string. clamp is sent as maxScorePerArena.
   /// </summary>
   public void ClanWarsSetupMatch (string teamId, int compatVersion, int tier, int deadZone, int clamp, List<ClanWarArenaConfig> arenas, System.Action<bool> callback) {
-    Dictionary<string, object> inargs = new Dictionary<string, object> ();
+    Dictionary<string, object> arenasByIndex = new Dictionary<string, object> ();
     if (arenas != null) {
       for (int i = 0; i < arenas.Count; i++) {
         var gsData = new GSData (arenas [i].ConvertToDictionary ());
@@ -372,13 +372,13 @@ public partial class GameSparksManager : MonoBehaviour {
         }
         // The first arena claiming a key wins and later duplicates are silently dropped. This
         // includes a position fallback that collides with an explicit index.
-        if (!inargs.ContainsKey (arenaIndex)) {
-          inargs.Add (arenaIndex, gsData);
+        if (!arenasByIndex.ContainsKey (arenaIndex)) {
+          arenasByIndex.Add (arenaIndex, gsData);
         }
       }
     }
     // A null or empty arena list still sends the request, with an empty arenas object.
-    GSData data = new GSData (inargs);
+    GSData data = new GSData (arenasByIndex);
     var request = new LogEventRequest_CLAN_WARS_SETUP_ARENAS ();
     request.Set_teamId (teamId);
     request.Set_compatVersion (compatVersion);
