@@ -293,9 +293,7 @@ public partial class GameSparksManager : MonoBehaviour
 		{
 			if (GS.Available)
 			{
-				int iTierInt = (int)_tier;
-
-				new LogEventRequest_GET_EVENT_OFFER().Set_tier(iTierInt)
+				new LogEventRequest_GET_EVENT_OFFER().Set_tier((int)_tier)
 					.Send((_response) =>
 					{
 						OnlineOfferDefinition retrievedOffer = null;
