@@ -202,18 +202,18 @@ public class GladiatorOfferStructure
     /// </summary>
     public bool ValidateGetGlads(ChestReward.ChestRewardInfo reward)
     {
-        bool one = false;
-        bool two = false;
-        bool three = false;
+        bool hasStatue = false;
+        bool hasEquipable = false;
+        bool hasCustomization = false;
 
         if (reward.guaranteeStatues.Count == 1 && reward.guaranteeStatues[0].quantityOrRolls > 0)
-        { one = true; }
+        { hasStatue = true; }
         if (reward.guaranteeEquipable.Count == 1 && reward.guaranteeEquipable[0].quantityOrRolls > 0)
-        { two = true; }
+        { hasEquipable = true; }
         if (reward.guaranteeCustomizationWildCard > 0)
-        { three = true; }
+        { hasCustomization = true; }
 
-        if (one && two && three) { return true; } else { return false; }
+        if (hasStatue && hasEquipable && hasCustomization) { return true; } else { return false; }
     }
 
     /// <summary>
@@ -223,136 +223,136 @@ public class GladiatorOfferStructure
     /// </summary>
     public bool ValidateBoostGladsAll(ChestReward.ChestRewardInfo reward)
     {
-        bool one = false; bool oneb = false;
-        bool two = false; bool twob = false;
+        bool hasEquipable = false; bool isFromWeaponsTable = false;
+        bool hasConsumable = false; bool isXpConsumable = false;
 
         if (reward.guaranteeEquipable.Count == 1 && reward.guaranteeEquipable[0].quantityOrRolls > 0)
         {
-            one = true;
+            hasEquipable = true;
             if (reward.guaranteeEquipable[0].itemOrPath == ALL_GLADS_WEAPONS_PATH)
             {
-                oneb = true;
+                isFromWeaponsTable = true;
             }
         }
         if (reward.guaranteeConsumables.Count == 1)
         {
-            two = true;
+            hasConsumable = true;
             if (reward.guaranteeConsumables[0].itemOrPath.Contains("XP"))
             {
-                twob = true;
+                isXpConsumable = true;
             }
         }
 
-        if (one && oneb && two)
-        { return twob; } else { return false; }
+        if (hasEquipable && isFromWeaponsTable && hasConsumable)
+        { return isXpConsumable; } else { return false; }
 
     }
     public bool ValidateBoostGladsSS(ChestReward.ChestRewardInfo reward)
     {
 
-        bool one = false; bool oneb = false;
-        bool two = false; bool twob = false;
+        bool hasEquipable = false; bool isFromWeaponsTable = false;
+        bool hasConsumable = false; bool isXpConsumable = false;
 
         if (reward.guaranteeEquipable.Count == 1 && reward.guaranteeEquipable[0].quantityOrRolls > 0)
         {
-            one = true;
+            hasEquipable = true;
             if (reward.guaranteeEquipable[0].itemOrPath == SS_GLADS_WEAPONS_PATH)
             {
-                oneb = true;
+                isFromWeaponsTable = true;
             }
         }
         if (reward.guaranteeConsumables.Count == 1)
         {
-            two = true;
+            hasConsumable = true;
             if (reward.guaranteeConsumables[0].itemOrPath.Contains("XP"))
             {
-                twob = true;
+                isXpConsumable = true;
             }
         }
 
-        if (one && oneb && two)
-        { return twob; } else { return false; }
+        if (hasEquipable && isFromWeaponsTable && hasConsumable)
+        { return isXpConsumable; } else { return false; }
 
     }
     public bool ValidateBoostGladsDual(ChestReward.ChestRewardInfo reward)
     {
 
-        bool one = false; bool oneb = false;
-        bool two = false; bool twob = false;
+        bool hasEquipable = false; bool isFromWeaponsTable = false;
+        bool hasConsumable = false; bool isXpConsumable = false;
 
         if (reward.guaranteeEquipable.Count == 1 && reward.guaranteeEquipable[0].quantityOrRolls > 0)
         {
-            one = true;
+            hasEquipable = true;
             if (reward.guaranteeEquipable[0].itemOrPath == DUAL_GLADS_WEAPONS_PATH)
             {
-                oneb = true;
+                isFromWeaponsTable = true;
             }
         }
         if (reward.guaranteeConsumables.Count == 1)
         {
-            two = true;
+            hasConsumable = true;
             if (reward.guaranteeConsumables[0].itemOrPath.Contains("XP"))
             {
-                twob = true;
+                isXpConsumable = true;
             }
         }
 
-        if (one && oneb && two)
-        { return twob; } else { return false; }
+        if (hasEquipable && isFromWeaponsTable && hasConsumable)
+        { return isXpConsumable; } else { return false; }
 
     }
     public bool ValidateBoostTwoHands(ChestReward.ChestRewardInfo reward)
     {
 
-        bool one = false; bool oneb = false;
-        bool two = false; bool twob = false;
+        bool hasEquipable = false; bool isFromWeaponsTable = false;
+        bool hasConsumable = false; bool isXpConsumable = false;
 
         if (reward.guaranteeEquipable.Count == 1 && reward.guaranteeEquipable[0].quantityOrRolls > 0)
         {
-            one = true;
+            hasEquipable = true;
             if (reward.guaranteeEquipable[0].itemOrPath == TWO_HANDS_GLADS_WEAPONS_PATH)
             {
-                oneb = true;
+                isFromWeaponsTable = true;
             }
         }
         if (reward.guaranteeConsumables.Count == 1)
         {
-            two = true;
+            hasConsumable = true;
             if (reward.guaranteeConsumables[0].itemOrPath.Contains("XP"))
             {
-                twob = true;
+                isXpConsumable = true;
             }
         }
 
-        if (one && oneb && two)
-        { return twob; } else { return false; }
+        if (hasEquipable && isFromWeaponsTable && hasConsumable)
+        { return isXpConsumable; } else { return false; }
 
     }
     public bool ValidateBoostGladsSpear(ChestReward.ChestRewardInfo reward)
     {
 
-        bool one = false; bool oneb = false;
-        bool two = false; bool twob = false;
+        bool hasEquipable = false; bool isFromWeaponsTable = false;
+        bool hasConsumable = false; bool isXpConsumable = false;
 
         if (reward.guaranteeEquipable.Count == 1 && reward.guaranteeEquipable[0].quantityOrRolls > 0)
         {
-            one = true;
+            hasEquipable = true;
             if (reward.guaranteeEquipable[0].itemOrPath == SPEAR_GLADS_WEAPONS_PATH)
             {
-                oneb = true;
+                isFromWeaponsTable = true;
             }
         }
         if (reward.guaranteeConsumables.Count == 1)
         {
-            two = true;
+            hasConsumable = true;
             if (reward.guaranteeConsumables[0].itemOrPath.Contains("XP"))
             {
-                twob = true;
+                isXpConsumable = true;
             }
         }
 
-        if (one && oneb && two)
-        { return twob; } else { return false; }
+        if (hasEquipable && isFromWeaponsTable && hasConsumable)
+        { return isXpConsumable; } else { return false; }
     }
 
     /// <summary>
@@ -378,85 +378,85 @@ public class GladiatorOfferStructure
     //lo ideal es que las ofertas de comiciones sean un booster y un consumable
     public bool ValidateConsumablesExp(ChestReward.ChestRewardInfo reward)
     {
-        bool one = false; bool oneb = false;
-        bool two = false; bool twob = false;
+        bool hasConsumable = false; bool isXpConsumable = false;
+        bool hasBooster = false; bool isXpBooster = false;
 
         if (reward.guaranteeConsumables.Count == 1)
         {
-            one = true;
+            hasConsumable = true;
             if (reward.guaranteeConsumables[0].itemOrPath.Contains("XP"))
             {
-                oneb = true;
+                isXpConsumable = true;
             }
         }
         if (reward.guaranteeBoosters.Count == 1)
         {
-            two = true;
+            hasBooster = true;
             if (reward.guaranteeBoosters[0].itemOrPath.Contains("XP"))
             {
-                twob = true;
+                isXpBooster = true;
             }
         }
 
 
-        if (one && oneb && two)
-        { return twob; } else { return false; }
+        if (hasConsumable && isXpConsumable && hasBooster)
+        { return isXpBooster; } else { return false; }
     }
 
     //lo ideal es que las ofertas de comiciones sean un booster y un consumable
     public bool ValidateConsumablesHealth(ChestReward.ChestRewardInfo reward)
     {
-        bool one = false; bool oneb = false;
-        bool two = false; bool twob = false;
+        bool hasConsumable = false; bool isHealingConsumable = false;
+        bool hasBooster = false; bool isHealingBooster = false;
 
         if (reward.guaranteeConsumables.Count == 1)
         {
-            one = true;
+            hasConsumable = true;
             if (reward.guaranteeConsumables[0].itemOrPath.Contains("HEALING"))
             {
-                oneb = true;
+                isHealingConsumable = true;
             }
         }
         if (reward.guaranteeBoosters.Count == 1)
         {
-            two = true;
+            hasBooster = true;
             if (reward.guaranteeBoosters[0].itemOrPath.Contains("Healing"))
             {
-                twob = true;
+                isHealingBooster = true;
             }
         }
 
 
-        if (one && oneb && two)
-        { return twob; } else { return false; }
+        if (hasConsumable && isHealingConsumable && hasBooster)
+        { return isHealingBooster; } else { return false; }
     }
 
     //lo ideal es que las ofertas de comiciones sean un booster y un consumable
     public bool ValidateConsumablesTraining(ChestReward.ChestRewardInfo reward)
     {
-        bool one = false; bool oneb = false;
-        bool two = false; bool twob = false;
+        bool hasConsumable = false; bool isTrainingConsumable = false;
+        bool hasBooster = false; bool isTrainingBooster = false;
 
         if (reward.guaranteeConsumables.Count == 1)
         {
-            one = true;
+            hasConsumable = true;
             if (reward.guaranteeConsumables[0].itemOrPath.Contains("TRAINING"))
             {
-                oneb = true;
+                isTrainingConsumable = true;
             }
         }
         if (reward.guaranteeBoosters.Count == 1)
         {
-            two = true;
+            hasBooster = true;
             if (reward.guaranteeBoosters[0].itemOrPath.Contains("Training"))
             {
-                twob = true;
+                isTrainingBooster = true;
             }
         }
 
 
-        if (one && oneb && two)
-        { return twob; } else { return false; }
+        if (hasConsumable && isTrainingConsumable && hasBooster)
+        { return isTrainingBooster; } else { return false; }
     }
     #endregion
 
