@@ -213,7 +213,7 @@ public partial class GameSparksManager : MonoBehaviour {
 						bool isValidClan = false;
 						if (extraData != null) {
 							// scriptData with data not retrieved from GS calculations, we retrieved it with a different call to get all the teamData					
-							GSData teamData = (GSData)extraData.GetGSData(teamIdFound);
+							GSData teamData = extraData.GetGSData(teamIdFound);
 							if (teamData != null && teamData.ContainsKey("totalPower") && teamData.ContainsKey("banner") && teamData.ContainsKey("memberCount")) {
 								totalPower = teamData.GetInt("totalPower") ?? 0;
 								bannerIcon = teamData.GetString("banner");
@@ -296,7 +296,7 @@ public partial class GameSparksManager : MonoBehaviour {
 						bool isValidClan = false;
 						if (extraData != null) {
 							// scriptData with data not retrieved from GS calculations, we retrieved it with a different call to get all the teamData					
-							GSData teamData = (GSData)extraData.GetGSData(teamIdFound);
+							GSData teamData = extraData.GetGSData(teamIdFound);
 							if (teamData != null && teamData.ContainsKey("totalPower") && teamData.ContainsKey("banner") && teamData.ContainsKey("memberCount")) {
 								totalPower = teamData.GetInt("totalPower") ?? 0;
 								bannerIcon = teamData.GetString("banner");
