@@ -119,10 +119,10 @@ public partial class GameSparksManager : MonoBehaviour
 																			// T has no id contract, so the server id is written
 																			// by reflection into a public field named exactly
 																			// "id". Properties and other casings are not found.
-																			FieldInfo receivedMessageId = deserializedMessage.GetType().GetField("id");
-																			if (receivedMessageId != null)
+																			FieldInfo idField = deserializedMessage.GetType().GetField("id");
+																			if (idField != null)
 																			{
-																				receivedMessageId.SetValue(deserializedMessage, actualMessageId);
+																				idField.SetValue(deserializedMessage, actualMessageId);
 																			}
 																			else
 																			{
