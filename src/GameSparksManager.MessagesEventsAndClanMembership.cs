@@ -637,7 +637,7 @@ public partial class GameSparksManager : MonoBehaviour
 																 bool teamQuarantined = extraData.GetBoolean("quarantine") ?? false;
 																 int clanFame = extraData.GetInt("clanFame") ?? 0;
 
-																 long lastWarLootId = extraData.GetLong("lastEvent") ?? 0;
+																 long lastEvent = extraData.GetLong("lastEvent") ?? 0;
 																 // A missing nextWar maps to the epoch itself, not to
 																 // a null date.
 																 DateTime nextWar = EpochToDateTime(extraData.GetLong("nextWar") ?? 0);
@@ -663,7 +663,7 @@ public partial class GameSparksManager : MonoBehaviour
 																 team = new Clan(teamId, teamName, ownerId, ownerName, banner, teamDescription, languageCode, minFame, isOpen, totalRank, totalPower, 0,
 																	 totalPrestige, warState, teamXP, level, activity, longitude, matchmakingPower, weightedPower, warWins, clanFame);
 
-																 team.lastEvent = lastWarLootId;
+																 team.lastEvent = lastEvent;
 																 team.nextWar = nextWar;
 																 team.quarantine = teamQuarantined;
 
