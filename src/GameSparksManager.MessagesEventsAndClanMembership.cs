@@ -822,7 +822,7 @@ public partial class GameSparksManager : MonoBehaviour
 																   float daysFrom = (float)(DateTime.UtcNow - requestTime).TotalDays;
 																   // Requests older than one day are treated as expired
 																   // and do not mark a clan as pending.
-																   if (daysFrom < 1)//our reqests are only 1 day
+																   if (daysFrom < JOIN_REQUEST_COOLDOWN_DAYS)//our reqests are only 1 day
 																   {
 																	   teamIdsWithCurrentRequest.Add(requestId);
 																	   hasCurrentRequests = true;
