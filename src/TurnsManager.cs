@@ -262,7 +262,7 @@ public class TurnsManager : MonoBehaviour
         {
             nextStep = 0;
         }
-        int nextStep2 = nextStep;
+        int startStep = nextStep;
         // Skips targets that pass their turn, stopping after one full lap so that a list where
         // everyone skips cannot loop forever.
         while (turnTargets[nextStep].SkipMyTurn() )
@@ -272,7 +272,7 @@ public class TurnsManager : MonoBehaviour
             {
                 nextStep = 0;
             }
-            if (nextStep == nextStep2)
+            if (nextStep == startStep)
             {
                 break;
             }
@@ -303,24 +303,24 @@ public class TurnsManager : MonoBehaviour
         {
             for (int j = i + 1; j < _targets.Length; j++)
             {
-                float eu = _targets[i].GetInitiative();
-                float proxEu = _targets[j].GetInitiative();
-                bool mudaroTerceiroDeLugar = false;
+                float currentInitiative = _targets[i].GetInitiative();
+                float nextInitiative = _targets[j].GetInitiative();
+                bool swap = false;
 
-                if (proxEu == eu)
+                if (nextInitiative == currentInitiative)
                 {
-                    string nomeP = _targets[j].GetGameObject().name;
-                    string nomeEu = _targets[i].GetGameObject().name;
+                    string nextName = _targets[j].GetGameObject().name;
+                    string currentName = _targets[i].GetGameObject().name;
 
-                    mudaroTerceiroDeLugar = nomeP.CompareTo(nomeEu) > 0;
+                    swap = nextName.CompareTo(currentName) > 0;
 
                 }
                 else
                 {
-                    mudaroTerceiroDeLugar = proxEu > eu;
+                    swap = nextInitiative > currentInitiative;
                 }
 
-                if (mudaroTerceiroDeLugar)
+                if (swap)
                 {
                     ITurnTarget p = _targets[i];
                     _targets[i] = _targets[j];
