@@ -360,13 +360,13 @@ public class StartingTutorial : CityTutorial
 
     string GenerateCityRandomName()
     {
-        string temptwo = string.Empty;
+        string cityName = string.Empty;
         // 3 and 5 are passed as the generator's settings; both words come from the same seed list.
         MarkovNameGenerator firstWordGenerator = new MarkovNameGenerator(CITY_NAMES, 3, 5);
         MarkovNameGenerator lastWordGenerator = new MarkovNameGenerator(CITY_NAMES, 3, 5);
-        temptwo = string.Format("{0} {1}", firstWordGenerator.NextName, lastWordGenerator.NextName);
+        cityName = string.Format("{0} {1}", firstWordGenerator.NextName, lastWordGenerator.NextName);
         
-        return temptwo;
+        return cityName;
     }
 
     string CityNameValidator(string _string)

@@ -17,8 +17,8 @@ public class Storehouse : Building
 
 		ArmoryTaskProperty armoryTaskProperty = buildTaskProperty as ArmoryTaskProperty;
 
-		int mmmvalue = GetLevel ();
-		int requiredSlots = armoryTaskProperty.GetTotalSlotsForLevel (mmmvalue);
+		int level = GetLevel ();
+		int requiredSlots = armoryTaskProperty.GetTotalSlotsForLevel (level);
 	
 
 		bool isVisiting = VisitCityManager.instance.IsVisiting;

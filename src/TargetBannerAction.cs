@@ -123,10 +123,10 @@ public class TargetBannerAction : ActionController
         HexCoord hex = HexCoord.AtPosition(TargetPosition);
         // A cell already holding a banner, or a cell with a fighter of the opposing side, rejects
         // the placement.
-        bool isothercantenemy = TargetBanner.IsPositionOccupied(hex);
+        bool isBannerCell = TargetBanner.IsPositionOccupied(hex);
         GFFGridCell gridcell = CombatManager.Instance.Grid.GetCell(hex);
-        bool isthisanallycell = gridcell.OccupiedBy(!Executer.IsPlayer, null);
-        if (isothercantenemy || isthisanallycell)
+        bool isEnemyCell = gridcell.OccupiedBy(!Executer.IsPlayer, null);
+        if (isBannerCell || isEnemyCell)
         {
             error = RebornLocalization.Get(POSITION_ERROR_KEY);
         }

@@ -136,9 +136,9 @@ public class TutorialArrow : MonoBehaviour
 
         // The offset is turned into the target's local space before projecting, so it follows the
         // object's rotation.
-        Vector3 viestTarget = mainCamera.WorldToViewportPoint(targetCachedTransform.position + targetCachedTransform.InverseTransformDirection(Vector3.up * yOffset));
+        Vector3 viewportTarget = mainCamera.WorldToViewportPoint(targetCachedTransform.position + targetCachedTransform.InverseTransformDirection(Vector3.up * yOffset));
 
-        myRectTransform.position = ViewportToScreenPoint(viestTarget);
+        myRectTransform.position = ViewportToScreenPoint(viewportTarget);
         // SetUpdate(true) runs the bounce on unscaled time, so it still moves while the game is
         // paused.
         arrow.rectTransform.DOLocalMoveY(50f, 0.5f).SetRelative().SetUpdate(true).SetLoops(-1, LoopType.Yoyo).SetUpdate(true);
@@ -160,10 +160,10 @@ public class TutorialArrow : MonoBehaviour
         sourceCachedTransform = _source.transform;
         targetCachedTransform = _target.transform;
 
-        Vector3 viestSource = mainCamera.WorldToViewportPoint(sourceCachedTransform.position + sourceCachedTransform.InverseTransformDirection(Vector3.up * yOffset));
+        Vector3 viewportSource = mainCamera.WorldToViewportPoint(sourceCachedTransform.position + sourceCachedTransform.InverseTransformDirection(Vector3.up * yOffset));
         // Depth is dropped so the point lands on the canvas plane instead of the camera distance.
-        viestSource.z = 0;
-        arrow.rectTransform.position = ViewportToScreenPoint(viestSource);
+        viewportSource.z = 0;
+        arrow.rectTransform.position = ViewportToScreenPoint(viewportSource);
 
         Vector3 vTarget = mainCamera.WorldToViewportPoint(targetCachedTransform.position + targetCachedTransform.InverseTransformDirection(Vector3.up * yOffset));
         vTarget.z = 0;

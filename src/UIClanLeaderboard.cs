@@ -78,7 +78,7 @@ public class UIClanLeaderboard : MonoBehaviour
     {
         int count = clans.Count;
         bool showEllipsis = false;
-        bool isEverClanNullUntilProven = (Clan.Current != null);
+        bool hasClan = (Clan.Current != null);
         // Rows are only ever added and never destroyed; extra rows are hidden by the loop below.
         for (int i = rowCount; i < count; i++)
         {
@@ -117,7 +117,7 @@ public class UIClanLeaderboard : MonoBehaviour
 
             // The player's clan is highlighted; the guard avoids dereferencing a null current
             // clan.
-            if (isEverClanNullUntilProven && clans[i].teamId == Clan.Current.teamId)
+            if (hasClan && clans[i].teamId == Clan.Current.teamId)
             {
                 isHighlighted = true;
             }
