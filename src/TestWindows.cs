@@ -19,15 +19,15 @@ public class TestWindows : MonoBehaviour
 	{
 		for (int i = 0; i < chestPlaceHolder.Count; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(chest);
-			gameObject.transform.SetParent(chestPlaceHolder[i].transform);
-			gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
+			GameObject chestInstance = UnityEngine.Object.Instantiate(chest);
+			chestInstance.transform.SetParent(chestPlaceHolder[i].transform);
+			chestInstance.transform.localPosition = new Vector3(0f, 0f, 0f);
 		}
 		for (int j = 0; j < singlePlayerPlaceHolders.Count; j++)
 		{
-			GameObject gameObject2 = UnityEngine.Object.Instantiate(singlePlayerEvent);
-			gameObject2.transform.SetParent(singlePlayerPlaceHolders[j].transform);
-			gameObject2.transform.localPosition = new Vector3(0f, 0f, 0f);
+			GameObject eventInstance = UnityEngine.Object.Instantiate(singlePlayerEvent);
+			eventInstance.transform.SetParent(singlePlayerPlaceHolders[j].transform);
+			eventInstance.transform.localPosition = new Vector3(0f, 0f, 0f);
 		}
 	}
 }

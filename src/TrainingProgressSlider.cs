@@ -22,9 +22,9 @@ public class TrainingProgressSlider : MonoBehaviour
 	public void Initialize(CityFighter _fighter, bool animation = false, Ease animationEase = Ease.InExpo, GameObject particles = null, AudioClip sound = null)
 	{
 		trainFrontSlider.gameObject.SetActive(_fighter.Data.training > 0);
-		bool flag = _fighter.IsTrainingLossNear();
-		trainBackSlider.gameObject.SetActive(flag);
-		BarsAnimation(_fighter, flag, animation, animationEase, particles, sound);
+		bool trainingLossNear = _fighter.IsTrainingLossNear();
+		trainBackSlider.gameObject.SetActive(trainingLossNear);
+		BarsAnimation(_fighter, trainingLossNear, animation, animationEase, particles, sound);
 	}
 
 	public void BarsAnimation(CityFighter _fighter, bool traininglossNear, bool animation, Ease animationEase, GameObject particles = null, AudioClip sound = null)

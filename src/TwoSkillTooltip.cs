@@ -25,7 +25,7 @@ public class TwoSkillTooltip : GFFTooltip
 		TwoSkillTooltipButton component = _target.GetComponent<TwoSkillTooltipButton>();
 		if (component != null)
 		{
-			int num = 0;
+			int skillCount = 0;
 			// Slots follow dictionary enumeration order, which is not guaranteed to be insertion
 			// order; any skill after the second is ignored.
 			foreach (KeyValuePair<string, int> activeSkill in component.fighterData.activeSkills)
@@ -33,29 +33,27 @@ public class TwoSkillTooltip : GFFTooltip
 				SkillScriptableObject skillScriptableObject = FighterManager.Instance.LoadSkill(activeSkill.Key, false);
 				if (!(skillScriptableObject == null))
 				{
-					if (num == 0)
+					if (skillCount == 0)
 					{
 						skill1.sprite = skillScriptableObject.spriteIcon;
 						descr1.text = skillScriptableObject.GetLocalizedDescriptionWithValues(activeSkill.Value);
-						string text = RebornLocalization.Get("ACTIVE_SKILL_TOOLTIP");
-						descr1.text += text;
+						descr1.text += RebornLocalization.Get("ACTIVE_SKILL_TOOLTIP");
 						RebornLocalizationExt.ArabicFix(descr1);
-						num++;
+						skillCount++;
 					}
-					else if (num == 1)
+					else if (skillCount == 1)
 					{
 						skill2.sprite = skillScriptableObject.spriteIcon;
 						descr2.text = skillScriptableObject.GetLocalizedDescriptionWithValues(activeSkill.Value);
-						string text2 = RebornLocalization.Get("ACTIVE_SKILL_TOOLTIP");
-						descr2.text += text2;
+						descr2.text += RebornLocalization.Get("ACTIVE_SKILL_TOOLTIP");
 						RebornLocalizationExt.ArabicFix(descr2);
-						num++;
+						skillCount++;
 					}
 				}
 			}
 			// With no loadable skills, the first description carries the "no skills" text and both
 			// icons and the second description are hidden.
-			if (num == 0)
+			if (skillCount == 0)
 			{
 				descr1.gameObject.SetActive(true);
 				descr1.text = RebornLocalization.Get("NO_SKILLS_YET_TOOLTIP");
@@ -64,7 +62,7 @@ public class TwoSkillTooltip : GFFTooltip
 				skill2.gameObject.SetActive(false);
 				descr2.gameObject.SetActive(false);
 			}
-			else if (num == 1)
+			else if (skillCount == 1)
 			{
 				skill1.gameObject.SetActive(true);
 				descr1.gameObject.SetActive(true);
