@@ -264,7 +264,7 @@ public class SinglePlayerEventMissionButton : AbstractMissionButton
         yield return removeSequence.WaitForStart();
 
         GameObject particles = removeSinglePlayerParticles;
-        GameObject newParticles = Instantiate(particles) as GameObject;
+        GameObject newParticles = Instantiate(particles);
         newParticles.transform.SetParent(transform);
 
         newParticles.transform.localPosition = new Vector3(0, 0, 0);

@@ -71,7 +71,7 @@ public class SkinTester : MonoBehaviour
         Destroy(currentGladiator);
 
         // clone a new one.
-        currentGladiator = (GameObject)Instantiate(originalGladiator, originalGladiator.transform.position, originalGladiator.transform.rotation);
+        currentGladiator = Instantiate(originalGladiator, originalGladiator.transform.position, originalGladiator.transform.rotation);
         currentGladiator.SetActive(true);
 
         SkinManager.SkinConfig _config = currentGladiator.GetComponent<FighterVisualAspectConfigurator>().GenerateRandomSkinConfig();
@@ -94,7 +94,7 @@ public class SkinTester : MonoBehaviour
         // destroy current gladiator.
         Destroy(currentGladiator);
         currentGladiator = null;
-        currentGladiator = (GameObject)Instantiate(originalGladiator, originalGladiator.transform.position, originalGladiator.transform.rotation);
+        currentGladiator = Instantiate(originalGladiator, originalGladiator.transform.position, originalGladiator.transform.rotation);
         currentGladiator.SetActive(true);
         currentGladiator.GetComponent<FighterVisualAspectConfigurator>().ApplySkinConfig( fixedConfig.skinConfig, currentGladiator.GetComponent<FighterEquipment>().GetItem(SlotType.Head ));
 

@@ -180,7 +180,7 @@ public class TeleportAction : JumpBaseAction
                 HexCoord hexTargetBannerPosition = default(HexCoord);
                 AbstractFighter enemyForHexCoord = null;
                 bool isThereAnyFleeFound = false;
-                int maximumMovementPointsCell = (int)_executer.GetConsumableStatPoints(StatType.MOVEMENT_POINTS);
+                int maximumMovementPointsCell = _executer.GetConsumableStatPoints(StatType.MOVEMENT_POINTS);
                 bool hasFoundAnyCell = _executer.MyAI.GetTargetCell(maximumMovementPoints, maximumMovementPointsCell, false, false, ref hexTargetBannerPosition, ref enemyForHexCoord, ref isThereAnyFleeFound, null);
                 if (!hasFoundAnyCell)
                 {

@@ -92,7 +92,7 @@ namespace Zalrinix.Hexagons {
 			int nearestDistance = HexCoord.Distance(start, goal);
 
 			while (open.Count > 0) {
-				HexBRPQNode current = (HexBRPQNode)open.Dequeue();
+				HexBRPQNode current = open.Dequeue();
 				if (closed.Contains(current.Location) || current.PathCost > bestCost[current.Location]) {
 					continue;
 				}
