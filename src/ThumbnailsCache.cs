@@ -32,9 +32,9 @@ public class ThumbnailsCache : MonoBehaviour
     /// Must stay the same length as loadedThumbnails; the range check only tests against this
     /// array.
     /// </summary>
-    private bool[] occupiedSlots = new bool[20];
+    private bool[] occupiedSlots = new bool[AVAILABLE_SLOTS];
 
-    private Texture2D[] loadedThumbnails = new Texture2D[20];
+    private Texture2D[] loadedThumbnails = new Texture2D[AVAILABLE_SLOTS];
  
     //--------------------------------------------------------------
     // FUNCTIONS
@@ -358,8 +358,7 @@ public class ThumbnailsCache : MonoBehaviour
     {
         string imageDirectoryPath = GetImageDirectoryPath();
         // Slot 3 becomes "<root>FighterThumbnail_3.png".
-        string thumbnailLocationPath = string.Format("{0}FighterThumbnail" + "_" + _thumbnailIndex + IMAGE_EXTENSION, imageDirectoryPath);
-        return thumbnailLocationPath;
+        return string.Format("{0}FighterThumbnail" + "_" + _thumbnailIndex + IMAGE_EXTENSION, imageDirectoryPath);
     }
 
     private bool ErrorIndexOutOfRange(int _slotIndex)
