@@ -19,8 +19,7 @@ public class SinglePlayerEventMatch : BaseMatch
     public override string GetName()
     {
         // Stage index is added to the name so stages of the same asset get different names.
-        string name = string.Format("SinglePlayerEventMatch_{0}_{1}", base.name, stageIndex);
-        return name;
+        return string.Format("SinglePlayerEventMatch_{0}_{1}", base.name, stageIndex);
     }
 
     public override string GetResourcesFolder()

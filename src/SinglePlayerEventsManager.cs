@@ -119,8 +119,7 @@ public class SinglePlayerEventsManager : MonoBehaviour
 
       public SerializableSinglePlayerEvent SearchActiveEvent(string _eventId)
       {
-            SerializableSinglePlayerEvent eventActived = SearchEvent(_eventId, activeEvents, true);
-            return eventActived;
+            return SearchEvent(_eventId, activeEvents, true);
       }
 
       private SerializableSinglePlayerEvent SearchEvent(string _eventId, List<SerializableSinglePlayerEvent> _collection, bool _showError)

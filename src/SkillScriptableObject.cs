@@ -261,8 +261,7 @@ public class SkillScriptableObject : ScriptableObject
 	string FormatFloats(float _value)
 	{
 		// A value of 0.255 becomes 25.5 after scaling, rounds to 26, and is shown as "26%".
-		string stringValue = (Mathf.Round(_value * 100)).ToString() + "%";
-		return stringValue;
+		return (Mathf.Round(_value * 100)).ToString() + "%";
 	}
 
 	public bool IsActive()

@@ -301,8 +301,7 @@ public class SkillsAIDirector : MonoBehaviour
         /// </summary>
         public bool Evaluate()
         {
-            bool result = Counter <= 0f; ;
-            return result;
+            return Counter <= 0f;
         }
     }
 

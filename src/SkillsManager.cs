@@ -1036,8 +1036,7 @@ public class SkillsManager : MonoBehaviour {
 
 		string skillId = _skill.ID();
 		// The ids are joined with no separator, so different id pairs can produce the same key.
-		string duplicateId = string.Format("{0}{1}{2}", executerId, targetId, skillId);
-		return duplicateId;
+		return string.Format("{0}{1}{2}", executerId, targetId, skillId);
 	}
 
 	Dictionary<string, ActionController> passiveSkillsDuplicateList = new Dictionary<string, ActionController>();

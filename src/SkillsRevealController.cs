@@ -200,8 +200,7 @@ public class SkillsRevealController : MonoBehaviour
 
 	bool CanRevealMoreSkills()
 	{
-		bool canRevealMoreSkills = SkillRevealIndex < SKILLS_IN_REVEAL_ORDER.Length;
-		return canRevealMoreSkills;
+		return SkillRevealIndex < SKILLS_IN_REVEAL_ORDER.Length;
 	}
 
 	/// <summary>
@@ -524,9 +523,7 @@ public class SkillsRevealController : MonoBehaviour
 		if (revealIndex >= desiredRevealCost.Length)
 			return int.MaxValue;
 
-		int cost = desiredRevealCost[revealIndex];
-
-		return cost;
+		return desiredRevealCost[revealIndex];
 	}
 
 

@@ -563,7 +563,6 @@ public class SkinManager : MonoBehaviour
             angle = 360 - angle;
         }
         angle /= 360f;
-        ColorHSL colorHSL = _colorHSL.WithHueOffset(angle);
-        return colorHSL;
+        return _colorHSL.WithHueOffset(angle);
     }
 }

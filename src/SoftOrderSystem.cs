@@ -186,9 +186,7 @@ public class SoftOrderSystem : MonoBehaviour
 
 	public bool HasOrder(AbstractFighter _fighter)
 	{
-		bool status = m_orders.ContainsKey(_fighter);
-
-		return status;
+		return m_orders.ContainsKey(_fighter);
 	}
 
 	public bool EnemyHasOrder(AbstractFighter enemy)

@@ -23,11 +23,9 @@ public class SpecialResouerceTooltip : GFFTooltip
 			// The title key is the enum name with a leading underscore, so a new resource type
 			// needs a matching "_Name" entry.
 			string key = $"_{resourceType}";
-			string text = RebornLocalization.Get(key);
-			resouerceTitle.text = text;
+			resouerceTitle.text = RebornLocalization.Get(key);
 			RebornLocalizationExt.ArabicFix(resouerceTitle);
-			string text2 = RebornLocalization.Get(component.descriptionKey);
-			descriptionLabel.text = text2;
+			descriptionLabel.text = RebornLocalization.Get(component.descriptionKey);
 			RebornLocalizationExt.ArabicFix(descriptionLabel);
 		}
 		return base.Show(_target, _offset, _toolTipPosition, _doAnimation);

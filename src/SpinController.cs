@@ -121,8 +121,7 @@ public class SpinController : MonoBehaviour
 
       private float GetDeadSliceWeightReduction()
       {
-            float addition = deadReductionChancesByRetry.Evaluate(roundRetries);
-            return addition;
+            return deadReductionChancesByRetry.Evaluate(roundRetries);
       }
 
       /// <summary>

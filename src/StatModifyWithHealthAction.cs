@@ -91,9 +91,7 @@ public class StatModifyWithHealthAction : PassiveActionController
         remainingPercentage = 1 - remainingPercentage;
 
         float inverseMultiplierForLife = inverseMultiplierForHealth.Evaluate(remainingPercentage);
-        float lifeBoost = (1f + inverseMultiplierForLife * Action.value);
-
-        return lifeBoost;
+        return (1f + inverseMultiplierForLife * Action.value);
     }
 
     public override string GetReadableEffect(bool _positive)

@@ -36,8 +36,7 @@ public class StatueSO : RewardSO {
     /// </summary>
     public static GameObject LoadStatue(string _id) {
         var resPath = "Fighter_Statues/" + _id;
-        GameObject statuePrefab = Resources.Load<GameObject>(resPath);
-        return statuePrefab;
+        return Resources.Load<GameObject>(resPath);
     }
 
     public GameObject InstantiateModel() {
@@ -220,9 +219,7 @@ public class StatueSO : RewardSO {
 
         int quantity = costs[rank].quantity;
 
-        GFFResourcesCollection resource = new GFFResourcesCollection(ResourceTypes.HARD_COIN, quantity);
-
-        return resource;
+        return new GFFResourcesCollection(ResourceTypes.HARD_COIN, quantity);
     }
 
     public virtual FighterTypeUnlockSO.UnlockGroupSerializableContent GetUnlockGroupContent(int hqLevel) {

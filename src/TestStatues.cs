@@ -36,8 +36,7 @@ public class TestStatues : MonoBehaviour
         System.Predicate<GenericLootInfo> _getUnlockedGroup = delegate (GenericLootInfo _lootInfo) {
             List<FighterTypeUnlockSO.UnlockGroup> _groups = fighterTypeUnlockTable.GetUnlocksGroups(testHqLevel, true);
             FighterTypeUnlockSO.UnlockGroup _unlockGroup = (FighterTypeUnlockSO.UnlockGroup)Enum.Parse(typeof(FighterTypeUnlockSO.UnlockGroup), _lootInfo.ID);
-            bool _allowedGroup = _groups.Contains(_unlockGroup);
-            return _allowedGroup;
+            return _groups.Contains(_unlockGroup);
         };
 
         // The table is loaded from Resources on every run.

@@ -100,9 +100,7 @@ public class ThorStormActionController : ActionController
 
         // The area is a hex-distance radius from the executer. Radius 0 reaches only an enemy
         // standing on the executer's own cell.
-        int area = (int)_skill.GetArea(skillLevel);
-
-        return area;
+        return (int)_skill.GetArea(skillLevel);
     }
 
     private List<AbstractFighter> GetEnemiesInsideAttackArea(int area)

@@ -108,8 +108,7 @@ public class TintsRewardManager : ScriptableObject
 
     public TintReward[] GetAllTintsOfType(TintType tintType)
     {
-        TintReward[] tintRewards = System.Array.FindAll(m_tintRewards, x => x.TintType == tintType);
-        return tintRewards;
+        return System.Array.FindAll(m_tintRewards, x => x.TintType == tintType);
     }
 
     /// <summary>

@@ -23,7 +23,6 @@ public class TrainingLossTimes : ScriptableObject
         // maxTime. Mathf.Lerp clamps, so values beyond maxTraining give maxTime.
         float lerpValue = _trainingLevel / FighterManager.Instance.maxTraining;
         
-        float time = Mathf.Lerp(minTime, maxTime, lerpValue);
-        return time;
+        return Mathf.Lerp(minTime, maxTime, lerpValue);
     }
 }
