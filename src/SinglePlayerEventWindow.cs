@@ -216,10 +216,9 @@ public class SinglePlayerEventWindow : GFFWindow
 		seasonCompletedTimer.SetActive(false);
 		eventSeasonDailyTimerComplete.SetActive(false);
 		combatButton.gameObject.SetActive(true);
-		GFFResourcesCollection[] array = null;
 		// A null cost array is passed here; the real stage cost is read later through GetStageCost
 		// when payment fails.
-		combatButton.Initialize(array, 0f, OnAttackPaidCallback, "WORLD_MAP_ATTACK", null);
+		combatButton.Initialize(null, 0f, OnAttackPaidCallback, "WORLD_MAP_ATTACK", null);
 		// SetTimer runs once immediately, then again at time 0 through InvokeRepeating, so the
 		// text is set twice in the first frame.
 		SetTimer();
@@ -470,15 +469,15 @@ public class SinglePlayerEventWindow : GFFWindow
 
 	public GFFResourcesCollection[] GetStageCost()
 	{
-		GFFResourcesCollection[] array = null;
+		GFFResourcesCollection[] costs = null;
 		// Uses the NORMAL difficulty cost of the next stage; returns null when that stage has no
 		// configured match.
 		BaseMatch configuredMatch = liveEvent.GetChainedMatch().GetConfiguredMatch(nextStageNumber);
 		if (configuredMatch != null)
 		{
-			array = configuredMatch.GetCosts(MatchDifficulties.NORMAL);
+			costs = configuredMatch.GetCosts(MatchDifficulties.NORMAL);
 		}
-		return array;
+		return costs;
 	}
 
 	public string GetSceneName()

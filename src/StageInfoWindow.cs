@@ -81,8 +81,7 @@ public class StageInfoWindow : GFFWindow
 		}
 		if (combatButton != null)
 		{
-			GFFResourcesCollection[] array = null;
-			combatButton.Initialize(array, 0f, OnAttackPaidCallback, "WORLD_MAP_ATTACK", null);
+			combatButton.Initialize(null, 0f, OnAttackPaidCallback, "WORLD_MAP_ATTACK", null);
 		}
 	}
 
@@ -294,13 +293,13 @@ public class StageInfoWindow : GFFWindow
 
 	public GFFResourcesCollection[] GetStageCost()
 	{
-		GFFResourcesCollection[] array = null;
+		GFFResourcesCollection[] costs = null;
 		BaseMatch configuredMatch = match.GetConfiguredMatch(numberOfStage);
 		if (configuredMatch != null)
 		{
-			array = configuredMatch.GetCosts(MatchDifficulties.NORMAL);
+			costs = configuredMatch.GetCosts(MatchDifficulties.NORMAL);
 		}
-		return array;
+		return costs;
 	}
 
 	public string GetSceneName()
