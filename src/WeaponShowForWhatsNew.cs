@@ -15,12 +15,12 @@ public class WeaponShowForWhatsNew : MonoBehaviour
 		{
 			// Keeps the original textures, copies the other material settings from the given
 			// material, then puts the three textures back.
-			Material material = new Material(component.material);
-			Material material2 = component.material;
-			material2.CopyPropertiesFromMaterial(materialToChangeTo);
-			material2.SetTexture("_MainTex", material.GetTexture("_MainTex"));
-			material2.SetTexture("_MOSE", material.GetTexture("_MOSE"));
-			material2.SetTexture("_BumpMap", material.GetTexture("_BumpMap"));
+			Material originalMaterial = new Material(component.material);
+			Material rendererMaterial = component.material;
+			rendererMaterial.CopyPropertiesFromMaterial(materialToChangeTo);
+			rendererMaterial.SetTexture("_MainTex", originalMaterial.GetTexture("_MainTex"));
+			rendererMaterial.SetTexture("_MOSE", originalMaterial.GetTexture("_MOSE"));
+			rendererMaterial.SetTexture("_BumpMap", originalMaterial.GetTexture("_BumpMap"));
 		}
 	}
 
