@@ -576,44 +576,44 @@ public class TrainingBuilding : ActionBuilding
     {
         _bonusValue = _addivite ? 0f : 1f;
 
-        float bonusValueA = 1f;
-        bool haveA = false;
+        float statuesBonus = 1f;
+        bool hasStatuesBonus = false;
 
         if (BuildingData.statuesBonuses.HasBonus(_type))
         {
-            bonusValueA = GameFSM.gameData.GetAccumulatedBonus(_type, BuildingData.statuesBonuses, _addivite);
-            haveA = true;
+            statuesBonus = GameFSM.gameData.GetAccumulatedBonus(_type, BuildingData.statuesBonuses, _addivite);
+            hasStatuesBonus = true;
         }
 
-        float bonusValueC = 1f;
-        bool haveC = false;
+        float donationsBonus = 1f;
+        bool hasDonationsBonus = false;
 
         if (_includeDonations)
         {
-            bonusValueC = GameFSM.gameData.GetAccumulatedDonationsBonuses(_type, _addivite);
+            donationsBonus = GameFSM.gameData.GetAccumulatedDonationsBonuses(_type, _addivite);
 
             if (_addivite)
-                haveC = bonusValueC != 0f;
+                hasDonationsBonus = donationsBonus != 0f;
             else
-                haveC = bonusValueC != 1f;
+                hasDonationsBonus = donationsBonus != 1f;
         }
 
-        if (haveA && !haveC)
+        if (hasStatuesBonus && !hasDonationsBonus)
         {
-            _bonusValue = bonusValueA;
+            _bonusValue = statuesBonus;
         }
-        else if (!haveA && haveC != false)
+        else if (!hasStatuesBonus && hasDonationsBonus != false)
         {
-            _bonusValue = bonusValueC;
+            _bonusValue = donationsBonus;
         }
-        else if (haveA == true)
+        else if (hasStatuesBonus == true)
         {
-            if (haveC == true)
+            if (hasDonationsBonus == true)
             {
                 if (_addivite)
-                    _bonusValue = bonusValueA + bonusValueC;
+                    _bonusValue = statuesBonus + donationsBonus;
                 else
-                    _bonusValue = bonusValueA * bonusValueC;
+                    _bonusValue = statuesBonus * donationsBonus;
             }
         }
 
@@ -635,7 +635,7 @@ public class TrainingBuilding : ActionBuilding
             _bonusValue = prevBonus;
         }
 
-        return haveA || haveC || perkIsActive;
+        return hasStatuesBonus || hasDonationsBonus || perkIsActive;
     }
 
     protected override float GetTimeBonusReduction(BonusTypes _bonusType)
