@@ -132,7 +132,7 @@ public class FighterEquipment : MonoBehaviour {
 
     public void InitParticles() {
         // auraParticles must be set and its instance must carry a HipFollower component.
-        particlesInstance = Instantiate(auraParticles) as ParticleSystem;
+        particlesInstance = Instantiate(auraParticles);
         particlesInstance.transform.SetParent(this.transform);
         particlesInstance.GetComponent<HipFollower>().Init();
     }

@@ -117,7 +117,7 @@ public class FighterTooltip : GFFTooltip
 
         // By default the stats shown are the fighter's own; the multiplayer branch below may swap
         // in a recomputed copy.
-        FighterStats fighterStats = (FighterStats)stats;
+        FighterStats fighterStats = stats;
 
         //INFO: The XP bagde (Elo bagde) shows Arena's Elo set to "1". If you tap on it, the Elo bonus is applied.
         //      This type of tooltip is only shown in MATCH SNAPSHOT, when fighting with a Player fighter at "Attack" window.

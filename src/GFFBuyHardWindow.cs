@@ -235,7 +235,7 @@ public class GFFBuyHardWindow : GFFWindow
     {
         if (_resource.quantity != 0)
         {
-            GFFResourceIconPair _resourcePair = Instantiate(referenceIconQuantityPair) as GFFResourceIconPair;
+            GFFResourceIconPair _resourcePair = Instantiate(referenceIconQuantityPair);
             _resourcePair.transform.SetParent(referenceIconQuantityPair.transform.parent, false);
             _resourcePair.SetResource(_resource, GFFResourcesManager.Instance.GetResourceIcon(_resource.type).sprite);
             createdPairs.Add(_resourcePair);
@@ -246,7 +246,7 @@ public class GFFBuyHardWindow : GFFWindow
     {
         if (amount > 0)
         {
-            GFFResourceIconPair _resourcePair = Instantiate(referenceIconQuantityPair) as GFFResourceIconPair;
+            GFFResourceIconPair _resourcePair = Instantiate(referenceIconQuantityPair);
             _resourcePair.transform.SetParent(referenceIconQuantityPair.transform.parent, false);
             _resourcePair.Set(amount, sprite);
             createdPairs.Add(_resourcePair);

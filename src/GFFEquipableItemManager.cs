@@ -753,7 +753,7 @@ public class GFFEquipableItemManager : ItemManager<EquipableItem, EquipableItemD
             float[] countList = new float[5] { 0, 0, 0, 0, 0 };
             for (int i = 0; i < _fighters.Count; i++)
             {
-                EquipableItemData right = (EquipableItemData)_fighters[i].GetItem(SlotType.RightWeapon);
+                EquipableItemData right = _fighters[i].GetItem(SlotType.RightWeapon);
                 if (right != null)
                 {
                     EquipableItemPrefab data = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(right.objPath);
@@ -771,7 +771,7 @@ public class GFFEquipableItemManager : ItemManager<EquipableItem, EquipableItemD
                 // equipped.
                 countList[0] += 1;
 
-                EquipableItemData left = (EquipableItemData)_fighters[i].GetItem(SlotType.LeftWeapon);
+                EquipableItemData left = _fighters[i].GetItem(SlotType.LeftWeapon);
                 if (left != null)
                 {
                     EquipableItemPrefab data = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(left.objPath);
@@ -790,7 +790,7 @@ public class GFFEquipableItemManager : ItemManager<EquipableItem, EquipableItemD
                     countList[1] += 1;
                 }
 
-                EquipableItemData util1 = (EquipableItemData)_fighters[i].GetItem(SlotType.Utility1);
+                EquipableItemData util1 = _fighters[i].GetItem(SlotType.Utility1);
                 if (util1 != null)
                 {
                     EquipableItemPrefab data = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(util1.objPath);
@@ -807,7 +807,7 @@ public class GFFEquipableItemManager : ItemManager<EquipableItem, EquipableItemD
                     countList[2] += 1;
                 }
 
-                EquipableItemData util2 = (EquipableItemData)_fighters[i].GetItem(SlotType.Utility2);
+                EquipableItemData util2 = _fighters[i].GetItem(SlotType.Utility2);
                 if (util2 != null)
                 {
                     EquipableItemPrefab data = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(util2.objPath);
@@ -824,7 +824,7 @@ public class GFFEquipableItemManager : ItemManager<EquipableItem, EquipableItemD
                     countList[3] += 1;
                 }
 
-                EquipableItemData helmet = (EquipableItemData)_fighters[i].GetItem(SlotType.Head);
+                EquipableItemData helmet = _fighters[i].GetItem(SlotType.Head);
                 if (helmet != null)
                 {
                     EquipableItemPrefab data = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(helmet.objPath);

@@ -318,7 +318,7 @@ public abstract class GFFForgeItemBaseWindow : GFFWindow
         // reused.
         if (index >= slots.Count)
         {
-            _newSlot = (GFFForgeItemBase)Instantiate(template, template.transform.parent, false);
+            _newSlot = Instantiate(template, template.transform.parent, false);
             slots.Add(_newSlot);
         }
         else

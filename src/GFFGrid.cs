@@ -317,7 +317,7 @@ public class GFFGrid : MonoBehaviour
 
 		while (open.Count > 0)
 		{
-			HexBRPQNode current = (HexBRPQNode)open.Dequeue();
+			HexBRPQNode current = open.Dequeue();
 			if (current.PathCost > bestCost[current.Location])
 			{
 				continue;

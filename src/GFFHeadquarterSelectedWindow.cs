@@ -25,7 +25,7 @@ public class GFFHeadquarterSelectedWindow : GFFBuildingSelectedWindow
 	        this.defaultUnlockBuilding.gameObject.SetActive( true );
             foreach (var _unlockedBuilding in CityManager.Instance.GetUnlockedBuildings(currentLvl))
             {
-                GFFUnlockHqBuilding _unlockedHqBuilding = Instantiate(defaultUnlockBuilding) as GFFUnlockHqBuilding;
+                GFFUnlockHqBuilding _unlockedHqBuilding = Instantiate(defaultUnlockBuilding);
                 _unlockedHqBuilding.transform.SetParent(defaultUnlockBuilding.transform.parent, false);
 
                 int maxAllowed = _unlockedBuilding.buildTaskProperty.GetMaxAllowed(currentLvl);

@@ -118,7 +118,7 @@ public class GFFRankingRow : MonoBehaviour
         {
             // Integer division drops the fraction, so this is true only for even ranks; rank 4
             // gives 2 == 2, rank 5 gives 2.5 != 2.
-            if ((float)_rank / 2 == (int)_rank / 2)
+            if ((float)_rank / 2 == _rank / 2)
                 GetComponent<Image>().color = colorPar;
             else
                 GetComponent<Image>().color = colorImpar;
