@@ -317,8 +317,7 @@ public class FighterManager : MonoBehaviour
             Predicate<GenericLootInfo> allowedGladiatorTypes = delegate (GenericLootInfo _lootInfo)
             {
                 FighterTypeUnlockSO.UnlockGroup unlockGroup = (FighterTypeUnlockSO.UnlockGroup)Enum.Parse(typeof(FighterTypeUnlockSO.UnlockGroup), _lootInfo.ID);
-                Boolean available = unlocksAvailable.Contains(unlockGroup);
-                return available;
+                return unlocksAvailable.Contains(unlockGroup);
             };
             StaticLootTable fighterTypesTable = Resources.Load<StaticLootTable>(FIGHTER_TYPES_TABLE_PATH);
             RandomItemOptions options = new RandomItemOptions(Rarity.NONE);
@@ -853,8 +852,7 @@ public class FighterManager : MonoBehaviour
     {
         // The curve maps power to a one-based fractional rank. Flooring gives the metalevel.
         Single powerAsFloat = GetTweakedMetalevel(_type, _power, _realPower);
-        Int32 roof = Mathf.FloorToInt(powerAsFloat);
-        return roof;
+        return Mathf.FloorToInt(powerAsFloat);
     }
 
     public float GetMetalevelTweakForAI(FighterTypes _type, Int32 _power, Boolean _realPower)
@@ -864,8 +862,7 @@ public class FighterManager : MonoBehaviour
         Int32 nearestCeil = Mathf.CeilToInt(powerAsFloat);
         // The fractional part of the curve value. Example: 12.3 gives metalevel 12 and tweak 0.3.
         // An exact integer gives 0, since floor and ceiling are equal.
-        Single tween = Mathf.InverseLerp(nearestRoof, nearestCeil, powerAsFloat);
-        return tween;
+        return Mathf.InverseLerp(nearestRoof, nearestCeil, powerAsFloat);
     }
 
     private float GetTweakedMetalevel(FighterTypes _type, Int32 _power, Boolean _realPower)
@@ -886,8 +883,7 @@ public class FighterManager : MonoBehaviour
         }
         const Single INITIAL_RANK = 1f;
         // One is subtracted to turn the curve's one-based value into the zero-based metalevel.
-        Single powerAsFloat = curveMetalevel.Evaluate(_power) - INITIAL_RANK;
-        return powerAsFloat;
+        return curveMetalevel.Evaluate(_power) - INITIAL_RANK;
     }
 
     public String GetRandomName(Boolean _isFemale)
@@ -1429,24 +1425,21 @@ public class FighterManager : MonoBehaviour
     {
         String rank = GetReadableRank(_metaLvl);
         String level = GetReadableMetaLevel(_metaLvl);
-        String retVal = String.Format("{0} {1}", rank, level);
-        return retVal;
+        return String.Format("{0} {1}", rank, level);
     }
 
     public String GetReadableRank(Int32 _metaLvl)
     {
         Int32 rank = Mathf.FloorToInt(_metaLvl / LEVELS_PER_RANK);
         // Rank and level are shown one-based. Metalevel 23 reads "Rk.3 Lv.4".
-        String retVal = "Rk." + (rank + 1);
-        return retVal;
+        return "Rk." + (rank + 1);
     }
 
     public String GetReadableMetaLevel(Int32 _metaLvl)
     {
         Int32 rank = Mathf.FloorToInt(_metaLvl / LEVELS_PER_RANK);
         Int32 relativeLevel = _metaLvl - (rank * LEVELS_PER_RANK);
-        String retVal = "Lv." + (relativeLevel + 1);
-        return retVal;
+        return "Lv." + (relativeLevel + 1);
     }
 
     public FighterData.LevelData GetLevelData(Int32 _rank, Int32 _lvl)
@@ -1462,8 +1455,7 @@ public class FighterManager : MonoBehaviour
 
     public TaskTypes GetFighterCurrentTask(FighterData _fighter)
     {
-        TaskTypes retTask = GameFSM.gameData.GetFighterCurrentTask(_fighter);
-        return retTask;
+        return GameFSM.gameData.GetFighterCurrentTask(_fighter);
     }
 
     public void ResetTrainingLost(FighterData _fighter)
@@ -1553,8 +1545,7 @@ public class FighterManager : MonoBehaviour
 
     public Int32 GetFighterHqUnlockLevel(FighterTypes _fighterType)
     {
-        Int32 headquarterLevelUnlock = fighterTypeUnlockTable.GetFirstHqLevelForFighterType(_fighterType);
-        return headquarterLevelUnlock;
+        return fighterTypeUnlockTable.GetFirstHqLevelForFighterType(_fighterType);
     }
 
     public Int32 GetFighterRankForNewFighters(Boolean _isSpecialStatue = false)
@@ -1694,8 +1685,7 @@ public class FighterManager : MonoBehaviour
                 model = itemPrefab.GetComponent<VisualModelsExtension>().GetModel(_fighterVisual);
             }
         }
-        EquipableItem item = GFFEquipableItemManager.Instance.CreateItem(_data, model);
-        return item;
+        return GFFEquipableItemManager.Instance.CreateItem(_data, model);
     }
 
     /// <summary>
@@ -2299,8 +2289,7 @@ public class FighterManager : MonoBehaviour
         _fighterData.RemoveItem(_newItemData);
         if (oldItem != null) _fighterData.AddItem(oldItem);
 
-        Int32 powerDif = fighterPowerWithNewItem - fighterCurrentPower;
-        return powerDif;
+        return fighterPowerWithNewItem - fighterCurrentPower;
     }
 
 
@@ -2702,8 +2691,7 @@ public class FighterManager : MonoBehaviour
         {
             skillPath = ACTIVE_SKILLS_FOLDER + _skillScriptableObjectName;
         }
-        SkillScriptableObject skillSO = Resources.Load(skillPath) as SkillScriptableObject;
-        return skillSO;
+        return Resources.Load(skillPath) as SkillScriptableObject;
     }
 
 
@@ -2945,8 +2933,7 @@ public class FighterManager : MonoBehaviour
         }
         // True only when both candidates of the pair load. Otherwise the caller falls back to two
         // random skills.
-        Boolean secondSkillOk = skill0 != null && skill1 != null;
-        return secondSkillOk;
+        return skill0 != null && skill1 != null;
     }
 
     /// <summary>

@@ -63,8 +63,7 @@ public class FighterStatModifierSO : ScriptableObject {
     public bool IsDifferentFromDefault () {
       var applyValue = baseValue;
       // The neutral value is 0 for additive modifiers and 1 for multiplicative ones.
-      var result = (isAdditive && applyValue > 0) || (!isAdditive && applyValue != 1);
-      return result;
+      return (isAdditive && applyValue > 0) || (!isAdditive && applyValue != 1);
     }
 
     public void SetValueWithMultiplier (float _multiplier) {

@@ -138,9 +138,8 @@ public class FighterStatSO : ScriptableObject {
     /// </summary>
     public static FighterStatSO LoadStat(string _fighterStatSO)
     {
-        FighterStatSO stat = Resources.Load<FighterStatSO>("Fighter Stats/" + _fighterStatSO);
 
-        return stat;
+        return Resources.Load<FighterStatSO>("Fighter Stats/" + _fighterStatSO);
     }
 
     #endregion

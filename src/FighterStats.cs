@@ -315,9 +315,8 @@ public class FighterStats
     public int GetPower(bool _realPower = false)
     {
         float powerAccumulation = GetPowerFloat(_realPower);
-        int rounded = Mathf.RoundToInt(Mathf.Clamp(powerAccumulation, 5, int.MaxValue));
 
-        return rounded;
+        return Mathf.RoundToInt(Mathf.Clamp(powerAccumulation, 5, int.MaxValue));
     }
     /// <summary>
     /// Starts from 100 and adds one increment for each stat in STATS_FOR_POWER.
@@ -370,9 +369,8 @@ public class FighterStats
 
         // Example: value 150, class modifier 1, reference 100, weight 2 adds 100 power.
         float powerIncrement = (statValue / (modifierByClass) - statEntryInitialBaseValue) * statWeight;
-        float powerAccumulation = _accumulated + powerIncrement;
 
-        return powerAccumulation;
+        return _accumulated + powerIncrement;
     }
 
     /// <summary>
@@ -557,8 +555,7 @@ public class FighterStats
         if (!CommonStatChecks(_type))
             return null;
 
-        StatEntry stat = statEntries[_type];
-        return stat;
+        return statEntries[_type];
     }
 
     public FighterStatSO.SerializableFighterStat GetBaseStat(StatType _type)
@@ -665,8 +662,7 @@ public class FighterStats
         if (!CommonDamageReductionChecks(_type))
             return null;
 
-        DamageReductionEntry stat = damageReductionEntries[_type];
-        return stat;
+        return damageReductionEntries[_type];
     }
 
     #endregion Damage reduction

@@ -172,8 +172,7 @@ public class FighterVisualAspectConfigurator : MonoBehaviour
         gameObject.transform.localPosition = Vector3.zero;
         gameObject.transform.localRotation = Quaternion.identity;
         // Reading .material creates a per-renderer copy of the material.
-        Material result = gameObject.GetComponentInChildren<SkinnedMeshRenderer>().material;
-        return result;
+        return gameObject.GetComponentInChildren<SkinnedMeshRenderer>().material;
     }
 
     public Texture LoadMaskTexture()
@@ -215,16 +214,14 @@ public class FighterVisualAspectConfigurator : MonoBehaviour
     {
         string result = string.Empty;
         result = this.beards[UnityEngine.Random.Range(0, this.beards.Length)];
-        string result2 = result;
-        return result2;
+        return result;
     }
 
     private string GetRandomHairPath()
     {
         string result = string.Empty;
         result = this.hairs[UnityEngine.Random.Range(0, this.hairs.Length)];
-        string result2 = result;
-        return result2;
+        return result;
     }
 
     /// <summary>

@@ -79,8 +79,7 @@ public class Forge : Building
 
     public List<CityFighter> GetAllFighters()
     {
-        List<CityFighter> fighters = CityManager.Instance.GetAllFighters();
-        return fighters;
+        return CityManager.Instance.GetAllFighters();
     }
 
 	public int GetExpFromWeapon(EquipableItemData _weapon)

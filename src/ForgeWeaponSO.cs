@@ -143,9 +143,8 @@ public class ForgeWeaponSO : ScriptableObject{
         float baseValue = GetBaseValue(GetMetaLevelFromWeapon(_item));
         float rarityMultiplier = GetRarityMultiplier(GetRarityFromWeapon(_item));
 
-        int a = Mathf.CeilToInt(multiplier * baseValue * rarityMultiplier);
 
-        return a;
+        return Mathf.CeilToInt(multiplier * baseValue * rarityMultiplier);
     }
 
     public int GetExpToASelectLevel(EquipableItemData _weapon,int _level)

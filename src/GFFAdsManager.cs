@@ -48,8 +48,7 @@ public class GFFAdsManager : MonoBehaviour
 
     public bool     IsVideoAvailable()
     {
-        bool result = this.IsVideoAdsEnable() && Advertisement.IsReady(this.rewardedVideosZoneId);
-        return result;
+        return this.IsVideoAdsEnable() && Advertisement.IsReady(this.rewardedVideosZoneId);
     }
 
     public void ShowVideo()

@@ -62,8 +62,7 @@ public class GFFConsumableItemManager : ItemManager<ConsumableItem, ConsumableIt
     public T GetConsumablePrefab<T>(string _itemPath) where T: ConsumableItemPrefab
     {
         // The cast throws if the stored asset is not a T, and passes null through.
-        T toReturn = (T)GetItemPrefabObjectData(_itemPath);
-        return toReturn;
+        return (T)GetItemPrefabObjectData(_itemPath);
     }
 
     public override void LoadCSVs()
@@ -74,8 +73,7 @@ public class GFFConsumableItemManager : ItemManager<ConsumableItem, ConsumableIt
     {
         // With _start false the coroutine is built but not run, leaving the start to the caller.
         System.Collections.IEnumerator routine = base.CreateItemAsync(_item, _callback,_model);
-        SmartCoroutine coroutine = new SmartCoroutine(routine, _start);
-        return coroutine;
+        return new SmartCoroutine(routine, _start);
     }
     
     public Color GetColorForRarity(Rarity _rarity)

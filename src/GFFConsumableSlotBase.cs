@@ -178,8 +178,7 @@ public class GFFConsumableSlotBase : GFFSlotUI {
 
     public string GetStatToShow(ConsumableItemData _item, FighterStatModifierSO.SerializableFighterStatModifier _stat, bool _showPercentage)
     {
-        string toReturn = string.Empty;
-        return toReturn;
+        return string.Empty;
 
     }
 

@@ -543,8 +543,7 @@ public class GFFEquipableItemManager : ItemManager<EquipableItem, EquipableItemD
     /// </summary>
     public SmartCoroutine CreateItemAsync(EquipableItemData _item, System.Action<EquipableItem> _callback, bool _start = true, string _model = "")
     {
-        SmartCoroutine newSmart = new SmartCoroutine(base.CreateItemAsync(_item, _callback, _model), _start);
-        return newSmart;
+        return new SmartCoroutine(base.CreateItemAsync(_item, _callback, _model), _start);
     }
 
 

@@ -9,8 +9,7 @@ public static class GFFExtensionMethods
 	{
 		// Maps the hex's 2D position onto the XZ ground plane at y = 0.
 		Vector2 pos = _hex.Position();
-		Vector3 ret = new Vector3(pos.x, 0, pos.y);
-		return ret;
+		return new Vector3(pos.x, 0, pos.y);
 	}
 
 	public static DateTime FromUnixTime(this long unixTime)

@@ -151,8 +151,7 @@ public class GFFOnlineManager : MonoBehaviour
     private string PrimalUniqueDeviceIdentifier
     {
         get {
-            string uniqueId = (Social.localUser.authenticated) ? Social.localUser.id : null;
-            return uniqueId;
+            return (Social.localUser.authenticated) ? Social.localUser.id : null;
         }
     }
 
