@@ -259,32 +259,22 @@ public class FighterEvolutionView : MonoBehaviour
         switch (fighter.initialRank)
         {
             case 0:
-                FighterManager.UnlockInfo nulock10 = CreateUnlockInfoForRankUp(10);
-                newList.Add(nulock10);
-                FighterManager.UnlockInfo nulock20 = CreateUnlockInfoForRankUp(20);
-                newList.Add(nulock20);
-                FighterManager.UnlockInfo nulock30 = CreateUnlockInfoForRankUp(30);
-                newList.Add(nulock30);
-                FighterManager.UnlockInfo nulock40 = CreateUnlockInfoForRankUp(40);
-                newList.Add(nulock40);
+                newList.Add(CreateUnlockInfoForRankUp(10));
+                newList.Add(CreateUnlockInfoForRankUp(20));
+                newList.Add(CreateUnlockInfoForRankUp(30));
+                newList.Add(CreateUnlockInfoForRankUp(40));
                 break;
             case 1:
-                FighterManager.UnlockInfo nulock21 = CreateUnlockInfoForRankUp(20);
-                newList.Add(nulock21);
-                FighterManager.UnlockInfo nulock31 = CreateUnlockInfoForRankUp(30);
-                newList.Add(nulock31);
-                FighterManager.UnlockInfo nulock41 = CreateUnlockInfoForRankUp(40);
-                newList.Add(nulock41);
+                newList.Add(CreateUnlockInfoForRankUp(20));
+                newList.Add(CreateUnlockInfoForRankUp(30));
+                newList.Add(CreateUnlockInfoForRankUp(40));
                 break;
             case 2:
-                FighterManager.UnlockInfo nulock32 = CreateUnlockInfoForRankUp(30);
-                newList.Add(nulock32);
-                FighterManager.UnlockInfo nulock42 = CreateUnlockInfoForRankUp(40);
-                newList.Add(nulock42);
+                newList.Add(CreateUnlockInfoForRankUp(30));
+                newList.Add(CreateUnlockInfoForRankUp(40));
                 break;
             case 3:
-                FighterManager.UnlockInfo nulock43 = CreateUnlockInfoForRankUp(40);
-                newList.Add(nulock43);
+                newList.Add(CreateUnlockInfoForRankUp(40));
                 break;
             case 4:
             default:

@@ -191,9 +191,7 @@ public class FighterVisualAspectConfigurator : MonoBehaviour
             return null;
         }
 
-        string name = _name;
-
-        Texture texture = Resources.Load<Texture>(string.Format("{0}{1}", DEFAULT_TEXTURE_PATH, name));
+        Texture texture = Resources.Load<Texture>(string.Format("{0}{1}", DEFAULT_TEXTURE_PATH, _name));
         if (texture == null)
         {
         }
