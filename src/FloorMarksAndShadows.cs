@@ -137,15 +137,15 @@ public class FloorMarksAndShadows : MonoBehaviour {
     if (leftFoot.position.y < verticalLimitToUse) {
       float angle = Vector3.Angle(leftFoot.forward, transform.up);
       if (!leftFootAlreadyHit && angle < verticalAnlgeRange) {
-        Vector3 forwardDoEpe = transform.forward;
+        Vector3 forwardToUse = transform.forward;
         if (!isCityNPC) {
           // Fighters orient the mark by the flattened negative right axis of the foot; city NPCs
           // use the body's forward.
-          forwardDoEpe = -leftFoot.right;
-          forwardDoEpe.y = 0;
+          forwardToUse = -leftFoot.right;
+          forwardToUse.y = 0;
         }
         // The mark is placed 0.075 below the bone.
-        FootStep (leftFoot.position - Vector3.up * VERTICAL_OFFSET_MULTIPLIER, forwardDoEpe);
+        FootStep (leftFoot.position - Vector3.up * VERTICAL_OFFSET_MULTIPLIER, forwardToUse);
         leftFootAlreadyHit = true;
       }
     }
