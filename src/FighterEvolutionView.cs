@@ -162,7 +162,7 @@ public class FighterEvolutionView : MonoBehaviour
         if (fighter.type == FighterTypes.HERO)
         {
             // ONLY HERO
-            thumbnailComponentHero.ConfigureHero(fighter.initialRank * 10, fighter);
+            thumbnailComponentHero.ConfigureHero(fighter.initialRank * FighterManager.LEVELS_PER_RANK, fighter);
             thumbnailComponentHero.gameObject.SetActive(true);
 
             if (thumbnailsComponents != null)
@@ -180,7 +180,7 @@ public class FighterEvolutionView : MonoBehaviour
             {
                 int current = 0;
 
-                thumbnailsComponents[current].ConfigureComponent(fighter.initialRank * 10, fighter);
+                thumbnailsComponents[current].ConfigureComponent(fighter.initialRank * FighterManager.LEVELS_PER_RANK, fighter);
                 thumbnailsComponents[current].gameObject.SetActive(true);
 
                 // Only the rank's own table is read, not the common unlocks, so ArmorPart entries
@@ -214,7 +214,7 @@ public class FighterEvolutionView : MonoBehaviour
         FighterManager.UnlockInfo.UnlockEntry rankUp = new FighterManager.UnlockInfo.UnlockEntry();
         // The rank shown is the level divided by 10, so level 30 shows rank 3. This relies on the
         // levels passed in being multiples of 10.
-        rankUp.value = metalevel / 10;
+        rankUp.value = metalevel / FighterManager.LEVELS_PER_RANK;
         rankUp.unlockType = UnlockTypes.RankUp;
         entryList.Add(rankUp);
         nulockRankUp.metaLevel = metalevel;
@@ -229,7 +229,7 @@ public class FighterEvolutionView : MonoBehaviour
     protected FighterManager.UnlockInfo[] RemoveUnlockByInitialRank(FighterManager.UnlockInfo[] unlocks, int initialRank)
     {
         List<FighterManager.UnlockInfo> filteredUnlocks = new List<FighterManager.UnlockInfo>();
-        int metalevelCutOff = initialRank * 10;
+        int metalevelCutOff = initialRank * FighterManager.LEVELS_PER_RANK;
         for (int i = 0; i < unlocks.Length; i++)
         {
             if (unlocks[i].metaLevel >= metalevelCutOff)

@@ -1565,8 +1565,8 @@ public class FighterManager : MonoBehaviour
                 // The average uses metalevels. It is split into tens, the rank, and the remaining
                 // units within the rank.
                 Single averageUnitRank = (Single)totalRank/allFighters.Count;
-                Int32 averageRank = Mathf.FloorToInt(averageUnitRank / 10);
-                Single averageUnit = averageUnitRank - (10 * averageRank);
+                Int32 averageRank = Mathf.FloorToInt(averageUnitRank / LEVELS_PER_RANK);
+                Single averageUnit = averageUnitRank - (LEVELS_PER_RANK * averageRank);
                 rankVariation = averageRank;
                 if (_isSpecialStatue)
                 {
