@@ -37,42 +37,35 @@ public class ForgeWeaponSO : ScriptableObject{
 
     public float GetXpMultiplayer(int _level)
     {
-        ForgeWeaponMultipliers a = GetForgeWeaponMultiplier(_level);
-        return a.xpMultiplier;
+        return GetForgeWeaponMultiplier(_level).xpMultiplier;
     }
 
     public float GetStatsMultiplier(int _level)
     {
-        ForgeWeaponMultipliers a = GetForgeWeaponMultiplier(_level);
-        return a.statsMultiplier;
+        return GetForgeWeaponMultiplier(_level).statsMultiplier;
     }
 
     public float GetBaseValue(int _level)
     {
-        ForgeWeaponMultipliers a = GetForgeWeaponMultiplier(_level);
-        return a.baseValue;
+        return GetForgeWeaponMultiplier(_level).baseValue;
     }
 
     public float GetRarityMultiplier(int _level)
     {
-        ForgeWeaponMultipliers a = GetForgeWeaponMultiplier(_level);
-        return a.rarityMultiplier;
+        return GetForgeWeaponMultiplier(_level).rarityMultiplier;
     }
 
     public float GetGoldMultiplier(int _level)
     {
-        ForgeWeaponMultipliers a = GetForgeWeaponMultiplier(_level);
-        return a.goldMultiplier;
+        return GetForgeWeaponMultiplier(_level).goldMultiplier;
     }
     public float GetForgeStone(int _level) {
-        ForgeWeaponMultipliers a = GetForgeWeaponMultiplier(_level);
-        return a.forgeStone;
+        return GetForgeWeaponMultiplier(_level).forgeStone;
     }
 
     public float GetSellPriceMultiplier(int _level)
     {
-        ForgeWeaponMultipliers a = GetForgeWeaponMultiplier(_level);
-        return a.sellPriceMultiplier;
+        return GetForgeWeaponMultiplier(_level).sellPriceMultiplier;
     }
 
     /// <summary>
@@ -87,15 +80,15 @@ public class ForgeWeaponSO : ScriptableObject{
             int level = _weapons[i].GetForgeLevel(false);
             int lastLevelExp = 0;
 
-            EquipableItemPrefab a = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(_weapons[i].objPath);
+            EquipableItemPrefab itemPrefab = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(_weapons[i].objPath);
 
             // A wildcard gives the larger of its fixed minimum and a percentage of the main
             // weapon's current level cost: minimum 50 and 30% of 400 gives 120.
-            if (a.equipmentInfo.isForgeWildCard)
+            if (itemPrefab.equipmentInfo.isForgeWildCard)
             {
-                 int minExpToWildCard = a.equipmentInfo.minExpToWildCard;
+                 int minExpToWildCard = itemPrefab.equipmentInfo.minExpToWildCard;
 
-                 int exPToCurrentLevelOfTarget = GetExpToASelectLevel(_mainWeapon, _mainWeapon.GetForgeLevel(false)) * a.equipmentInfo.percentageForWildCard / 100;
+                 int exPToCurrentLevelOfTarget = GetExpToASelectLevel(_mainWeapon, _mainWeapon.GetForgeLevel(false)) * itemPrefab.equipmentInfo.percentageForWildCard / 100;
 
                 if(minExpToWildCard > exPToCurrentLevelOfTarget)
                 {
