@@ -51,13 +51,13 @@ public class FighterPromoteViewHeroPackageBar : MonoBehaviour
         // Starts at 1 because the first element already stands for the first paid package.
         for(int i = 1; i < _payedPackage; i++)
         {
-            var v = Instantiate(template);
-            v.transform.SetParent(template.gameObject.transform.parent, false);
+            var bar = Instantiate(template);
+            bar.transform.SetParent(template.gameObject.transform.parent, false);
 
-            v.GetComponent<GradientV2>().vertex1 = levelReachv1;
-            v.GetComponent<GradientV2>().vertex2 = levelReachv2;
+            bar.GetComponent<GradientV2>().vertex1 = levelReachv1;
+            bar.GetComponent<GradientV2>().vertex2 = levelReachv2;
 
-            garbage.Add(v);
+            garbage.Add(bar);
         }
 
         if (_payedPackage > 0)
@@ -70,12 +70,12 @@ public class FighterPromoteViewHeroPackageBar : MonoBehaviour
 
         for (int i = 1; i < _maxPackage - _payedPackage; i++)
         {
-            var v = Instantiate(template);
-            v.transform.SetParent(template.gameObject.transform.parent, false);
-            v.GetComponent<GradientV2>().vertex1 = levelNotReach;
-            v.GetComponent<GradientV2>().vertex2 = levelNotReach;
+            var bar = Instantiate(template);
+            bar.transform.SetParent(template.gameObject.transform.parent, false);
+            bar.GetComponent<GradientV2>().vertex1 = levelNotReach;
+            bar.GetComponent<GradientV2>().vertex2 = levelNotReach;
 
-            garbage.Add(v);
+            garbage.Add(bar);
         }
 
         // The template is shown only while it is being cloned, so the clones start active, and it

@@ -66,10 +66,10 @@ public abstract class GFFForgeItemBaseWindow : GFFWindow
         // or as equipped.
         foreach (CityFighter _fighter in _fighters)
         {
-            List<EquipableItemData> a = new List<EquipableItemData>();
-            a = _fighter.Data.GetAllItems();
+            List<EquipableItemData> fighterItems = new List<EquipableItemData>();
+            fighterItems = _fighter.Data.GetAllItems();
 
-            foreach (EquipableItemData item in a)
+            foreach (EquipableItemData item in fighterItems)
             {
                allFightersSecondariesItems.Add(item);
 
@@ -200,10 +200,10 @@ public abstract class GFFForgeItemBaseWindow : GFFWindow
     {
         foreach (CityFighter _fighter in _fighters)
         {
-            List<EquipableItemData> a = new List<EquipableItemData>();
+            List<EquipableItemData> fighterItems = new List<EquipableItemData>();
             
-            a = _fighter.Data.GetAllItems();
-            if(a.Contains(_item))
+            fighterItems = _fighter.Data.GetAllItems();
+            if(fighterItems.Contains(_item))
             {
                 return _fighter.Data.name;
             }
@@ -355,7 +355,7 @@ public abstract class GFFForgeItemBaseWindow : GFFWindow
     /// </summary>
     protected virtual ItemForgeStatus CheckForgeStatus(EquipableItemData _item, out EquipableItemPrefab _loadedPrefab, params EquipableItemData[] _otherItems)
     {
-        ItemForgeStatus b = ItemForgeStatus.CAN_BE_FORGED;
+        ItemForgeStatus status = ItemForgeStatus.CAN_BE_FORGED;
         EquipableItemPrefab _weaponPrefabInfo = GFFEquipableItemManager.Instance.GetItemPrefabObjectData(_item.objPath);
 
         _loadedPrefab = _weaponPrefabInfo;
@@ -377,14 +377,14 @@ public abstract class GFFForgeItemBaseWindow : GFFWindow
         {
             if (_weaponPrefabInfo.equipmentInfo.lootMetalevel > _maxForgeLevelLD)
             {
-                b = ItemForgeStatus.NOT_ENOUGH_FORGE_LEVEL;
+                status = ItemForgeStatus.NOT_ENOUGH_FORGE_LEVEL;
             }
         }
         else if ((_item.GetForgeLevel(false)) >= _weaponPrefabInfo.equipmentInfo.maxForgeLevel)
         {
-            b = ItemForgeStatus.ITEM_MAX_LEVEL;
+            status = ItemForgeStatus.ITEM_MAX_LEVEL;
         }
 
-        return b;
+        return status;
     }
 }

@@ -57,20 +57,20 @@ public class GFFForgeItemDetailBar : MonoBehaviour
 
         for (int i = 0; i < currentLevel - 1; i++)
         {
-            GameObject a = Instantiate(template);
-            a.transform.SetParent(template.gameObject.transform.parent, false);
-            a.GetComponent<GradientV2>().vertex1 = levelReachv1;
-            a.GetComponent<GradientV2>().vertex2 = levelReachv2;
-            garbage.Add(a);
+            GameObject segment = Instantiate(template);
+            segment.transform.SetParent(template.gameObject.transform.parent, false);
+            segment.GetComponent<GradientV2>().vertex1 = levelReachv1;
+            segment.GetComponent<GradientV2>().vertex2 = levelReachv2;
+            garbage.Add(segment);
         }
 
         for (int i = 0; i < maxLevel - currentLevel; i++)
         {
-            GameObject a = Instantiate(template);
-            a.transform.SetParent(template.gameObject.transform.parent, false);
-            a.GetComponent<GradientV2>().vertex1 = levelNotReach;
-            a.GetComponent<GradientV2>().vertex2 = levelNotReach;
-            garbage.Add(a);
+            GameObject segment = Instantiate(template);
+            segment.transform.SetParent(template.gameObject.transform.parent, false);
+            segment.GetComponent<GradientV2>().vertex1 = levelNotReach;
+            segment.GetComponent<GradientV2>().vertex2 = levelNotReach;
+            garbage.Add(segment);
         }
 
         template.gameObject.SetActive(false);
