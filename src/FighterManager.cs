@@ -2863,10 +2863,8 @@ public class FighterManager : MonoBehaviour
     public void GenerateFighterFixedSkills(FighterData fighterData)
     {
         // Two active and three passive slots, each needing two candidates.
-        Int32 maxActiveSkills = 2;
-        Int32 maxPassiveSkills = 3;
-        GenerateFixedSkills(fighterData, fighterData.fixedActiveSkills, fighterData.activeSkills, maxActiveSkills, true);
-        GenerateFixedSkills(fighterData, fighterData.fixedPassiveSkills, fighterData.passiveSkills, maxPassiveSkills, false);
+        GenerateFixedSkills(fighterData, fighterData.fixedActiveSkills, fighterData.activeSkills, MAX_ACTIVE_SKILLS, true);
+        GenerateFixedSkills(fighterData, fighterData.fixedPassiveSkills, fighterData.passiveSkills, MAX_PASSIVE_SKILLS, false);
         fighterData.SetFixedSkillsGenerated(true);
     }
 

@@ -405,7 +405,7 @@ public class FighterPromoteView : MonoBehaviour
           
             // Rank 5 is treated as the end of the rank scale, so there is no next rank to show
             // progress towards.
-            if(fighter.Data.GetCurrentRank(true) == 5)
+            if(fighter.Data.GetCurrentRank(true) == FighterManager.MAX_RANKS_PLAYER)
             {
                 SliderGroup.SetActive(false);
                 NextRangeText.gameObject.SetActive(false);
