@@ -1201,17 +1201,17 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 			barriersMultiplier = CombatManager.Instance.damageArmorRelation.Evaluate(armor_attack);
 			if (_attackType == AttackTypes.COUNTER)
 			{
-				defenserReceivedMultiplier = (float)GetStatValue(StatType.COUNTER_DAMAGE_RECEIVED_MULTIPLIER ) - 1f;
+				defenserReceivedMultiplier = GetStatValue(StatType.COUNTER_DAMAGE_RECEIVED_MULTIPLIER ) - 1f;
 			}
 			if (_attackType == AttackTypes.BACK)
 			{
-				float backDamageReceivedMultiplier = (float)GetStatValue(StatType.BACKSTAB_DAMAGE_RECEIVED_MULTIPLIER) - 1f;
-				float backStabMultiplier = (float)_attacker.GetStatValue(StatType.BACKSTAB_DAMAGE_MULTIPLIER) - 1f;
+				float backDamageReceivedMultiplier = GetStatValue(StatType.BACKSTAB_DAMAGE_RECEIVED_MULTIPLIER) - 1f;
+				float backStabMultiplier = _attacker.GetStatValue(StatType.BACKSTAB_DAMAGE_MULTIPLIER) - 1f;
 				backMultiplier = backDamageReceivedMultiplier + backStabMultiplier;
 			}
 			if (_isCritic)
 			{
-				criticMultiplier = (float)_attacker.GetStatValue(StatType.CRITICAL_DAMAGE_MULTIPLIER) - 1f;
+				criticMultiplier = _attacker.GetStatValue(StatType.CRITICAL_DAMAGE_MULTIPLIER) - 1f;
 			}
 			
 			// The bonuses add rather than multiply. Example: custom 1.5 (+0.5), critic 2.0 (+1.0)
@@ -1501,7 +1501,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 		_attackResult.damageModifier = Mathf.Clamp((Mathf.Abs(_attackResult.successes) - 5), 1, float.MaxValue);
 		if (_attackResult.attackType == AttackTypes.COUNTER)
 		{
-			_attackResult.damageModifier *= (float)_attackResult.attacker.GetStatValue(StatType.COUNTER_DAMAGE_MULTIPLIER );
+			_attackResult.damageModifier *= _attackResult.attacker.GetStatValue(StatType.COUNTER_DAMAGE_MULTIPLIER );
 		}
 
 		_attackResult.pushedCells = Mathf.FloorToInt(_attackResult.pushedCells * _attackResult.target.GetStatValue(StatType.PUSH_MULTIPLIER));
@@ -3909,7 +3909,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 				{
 					if (point.IsAccessible(myOwner))
 					{
-						float damage = (float)point.AssignedTrap.GetDamage();
+						float damage = point.AssignedTrap.GetDamage();
 						myOwner.ApplyTrapDamage(damage, point.AssignedTrap.damageCondition, false);
 					}
 					else
@@ -3921,7 +3921,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 				{
 					if (point.AssignedTrap != null)
 					{
-						float damage = (float)point.AssignedTrap.GetDamage();
+						float damage = point.AssignedTrap.GetDamage();
 						myOwner.ApplyTrapDamage(damage, point.AssignedTrap.damageCondition, false);
 					}
 					
@@ -3966,7 +3966,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 					}
 					else if (targetCell.celltype == GFFGridCell.CellTypes.TRAP_CANT_STAY)
 					{
-						float damage = (float)targetCell.AssignedTrap.GetDamage();
+						float damage = targetCell.AssignedTrap.GetDamage();
 						// A push angle of 0 is a straight push, which gets the back hit animation.
 						bool back = pushAngle == 0f; //Is Straight push
 						myOwner.ApplyTrapDamage(damage, targetCell.AssignedTrap.damageCondition, back);
@@ -4136,7 +4136,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 			
 			if (stunParticlesTransform == null)
 			{
-				GameObject stunParticles = (GameObject)UnityEngine.Object.Instantiate(stunnedParticles);
+				GameObject stunParticles = UnityEngine.Object.Instantiate(stunnedParticles);
 				stunParticlesTransform = stunParticles.GetComponent<Transform>();
 			}
 			

@@ -17,7 +17,7 @@ public class AchievementsDeveloperPanel : MonoBehaviour {
         template.gameObject.SetActive(true);
         for (int i = 0; i < achievements.Count; i++)
         {
-            AchievementsDeveloperTemplate obj = (AchievementsDeveloperTemplate)Instantiate(template);
+            AchievementsDeveloperTemplate obj = Instantiate(template);
             // Clones share the template's parent. Position and scale are reset after reparenting,
             // since assigning parent this way keeps world transforms.
             obj.gameObject.transform.parent = template.transform.parent;

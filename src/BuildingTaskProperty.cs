@@ -60,10 +60,10 @@ public class BuildingTaskProperty : GFFTaskProperty
 
                 for (int i = 0; i < newStorage.Length; i++)
                 {
-                    newStorage[i].quantity = (int)Mathf.FloorToInt(newStorage[i].quantity);
+                    newStorage[i].quantity = Mathf.FloorToInt(newStorage[i].quantity);
                     if (prevStorage != null)
                     {
-                        prevStorage[i].quantity = (int)Mathf.FloorToInt(prevStorage[i].quantity);
+                        prevStorage[i].quantity = Mathf.FloorToInt(prevStorage[i].quantity);
                     }
                 }
                 // The previous level's storage is passed so that only the difference is added;
