@@ -44,9 +44,7 @@ public abstract class AbstractCameraBounds : MonoBehaviour
         public float DistanceFromPoint(Vector3 _point)
         {
             Vector3 novLine = _point - pointA;
-            float area = Vector3.Cross(Direction, novLine).magnitude;
-
-            return area;
+            return Vector3.Cross(Direction, novLine).magnitude;
         }
 
         /// <summary>
@@ -56,9 +54,7 @@ public abstract class AbstractCameraBounds : MonoBehaviour
         {
             _point.y = pointA.y;
             float ratio = Vector3.Dot(Direction, _point - pointA) / Direction.sqrMagnitude;
-            Vector3 intersectionPoint = pointA + Direction * ratio;
-
-            return intersectionPoint;
+            return pointA + Direction * ratio;
         }
 
         public bool LineLineIntersection(out Vector3 intersection, Vector3 linePoint2, Vector3 lineVec2)

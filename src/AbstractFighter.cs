@@ -506,9 +506,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 
 	public float GetStatValue(StatType _type)
 	{
-		float modifiedStat = MyStats.GetStat(_type).GetTotalValue(); 
-
-		return modifiedStat;
+		return MyStats.GetStat(_type).GetTotalValue();
 	}
 	
 	public DamageCondition.DamageConditionSerializable[] GetAllDamageModifiers()
@@ -793,8 +791,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 	public AbstractFighter[] GetEnemiesInRange(bool includeBanners = false)
 	{
 		int range = (int)GetStatValue(StatType.ATTACK_RANGE);
-		AbstractFighter[] enemiesInRange = MyGrid.InAttackRange(this, range, IsPlayer, includeBanners);
-		return enemiesInRange;
+		return MyGrid.InAttackRange(this, range, IsPlayer, includeBanners);
 	}
 	
 	public bool CanAttackTo(AbstractFighter _target)
@@ -890,8 +887,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 		bool fsmCondition = Fsm != null && Fsm.GetCurrentState() == groundedState;
 		bool animationCondition = MyAnimator != null && MyAnimator.GetCurrentAnimatorStateInfo(0).IsName("IdleGround");
 		bool nextAnnimationCondition = MyAnimator != null && MyAnimator.GetNextAnimatorStateInfo(0).IsName("IdleGround");
-		bool result = fsmCondition || animationCondition || nextAnnimationCondition;
-		return result;
+		return fsmCondition || animationCondition || nextAnnimationCondition;
 	}
 
 	
@@ -1224,8 +1220,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 			
 			normalizedDamage *= barriersMultiplier;
 		}
-		float finalDamage = attackStat * normalizedDamage;
-		return finalDamage;
+		return attackStat * normalizedDamage;
 	}
 	
 	public void ApplyDamage(AbstractFighter _attacker, AttackTypes _type, float _totalDamage, 
@@ -1717,9 +1712,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 	
 	public bool IsExecutingASkill()
 	{
-		bool result = Fsm.GetCurrentState() == executeManualAction;
-		
-		return result;
+		return Fsm.GetCurrentState() == executeManualAction;
 	}
 	
 	public bool CanBeInterrupted()

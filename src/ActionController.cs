@@ -314,9 +314,7 @@ public class ActionController : MonoBehaviour
 
     public virtual string GetReadableEffect(bool _positive)
     {
-        string result = string.Empty;
-
-        return result;
+        return string.Empty;
     }
 
     public virtual void MergeWith(ActionController _action)
@@ -332,9 +330,7 @@ public class ActionController : MonoBehaviour
 
     public virtual int EvaluateWeightForAI(AbstractFighter _executer, AbstractFighter _target, AbstractFighter _triggerTarget, Vector3 _position, ActiveSkillSO _activeSkill, SkillAIEvaluationTrigger _trigger)
     {
-        int weigth = 0;
-
-        return weigth;
+        return 0;
     }
 
     public virtual Vector3 GetAISkillPositionForFloorSkills(AbstractFighter _executer, AbstractFighter _triggerTarget, ActiveSkillSO _skill, SkillAIEvaluationTrigger _trigger, out string _error)

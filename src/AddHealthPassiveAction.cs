@@ -39,7 +39,6 @@ public class AddHealthPassiveAction : PassiveActionController
     {
         // The heal scales with the executer's max life, not the target's. A value of 0.1 with a
         // max life of 200 adds 20.
-        float healthQuantity = Action.value * Executer.MyLifeModule.maxLife;
-        return healthQuantity;
+        return Action.value * Executer.MyLifeModule.maxLife;
     }
 }

@@ -68,7 +68,6 @@ public class AddHealthWhenFighterDies : PassiveActionController
 
     private float GetHealthQuantity()
     {
-        float healthQuantity = Action.value * Executer.MyLifeModule.maxLife;
-        return healthQuantity;
+        return Action.value * Executer.MyLifeModule.maxLife;
     }
 }

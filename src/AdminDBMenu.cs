@@ -281,8 +281,6 @@ public class AdminDBMenu : MonoBehaviour
     /// </summary>
     MultiplayerEvent GetCurrentEvent()
     {
-        MultiplayerEvent multiplayerEvent = MultiplayerEvent.LoadEvent<LeagueEvent>("LeagueEvent");
-
-        return multiplayerEvent;
+        return MultiplayerEvent.LoadEvent<LeagueEvent>("LeagueEvent");
     }
 }

@@ -358,8 +358,6 @@ public class AnimationNotifier : MonoBehaviour {
             }
         }
 
-        float timeBetweenEvent = Event2Time - Event1Time;
-
-        return timeBetweenEvent;
+        return Event2Time - Event1Time;
     }
 }

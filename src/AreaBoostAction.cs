@@ -150,8 +150,7 @@ public class AreaBoostAction : PassiveActionController
         int level = GetLevel();
         var action = PassiveSkillSO.GetAcion(level);
         // The action value is stored as a multiplier, so 1.25 becomes a bonus of 0.25.
-        float value = action.value - 1;
-        return value;
+        return action.value - 1;
     }
 
     int GetLevel()

@@ -8,8 +8,7 @@ public class AutoConsumableLootTable : AutoDynamicLootTable<ConsumableItemPrefab
     public static AutoConsumableLootTable Load()
     {
         // Expects the asset at this Resources path; returns null if it is not there.
-        var lootTable = Resources.Load<AutoConsumableLootTable>("LootTables/Consumables/AutoConsumableLootTable");
-        return lootTable;
+        return Resources.Load<AutoConsumableLootTable>("LootTables/Consumables/AutoConsumableLootTable");
     }
 
     protected override ConsumableItemPrefab[] LoadList()

@@ -6,9 +6,7 @@ public class AutoHelmetLootTable : AutoDynamicLootTable<EquipableItemPrefab>
 
     public static AutoHelmetLootTable Load()
     {
-        var lootTable = Resources.Load<AutoHelmetLootTable>("LootTables/AutoLootTableHelmets");
-
-        return lootTable;
+        return Resources.Load<AutoHelmetLootTable>("LootTables/AutoLootTableHelmets");
     }
 
     protected override EquipableItemPrefab[] LoadList()

@@ -168,9 +168,7 @@ public abstract class BaseMatch : ScriptableObject
 
         path = $"{MATCH_MODE_LOGOS_PATH}/{path}";
 
-        Sprite result = Resources.Load<Sprite>(path);
-
-        return result;
+        return Resources.Load<Sprite>(path);
     }
 
     public static string GetLocalizedMatchMode(MatchMode _mode)
@@ -178,8 +176,7 @@ public abstract class BaseMatch : ScriptableObject
         // The localization key is built from the enum name, so renaming a MatchMode value also
         // changes its key, for example "MATCH_MODE_ROUNDS".
         string key = $"MATCH_MODE_{ _mode}";
-        string result = RebornLocalization.Get(key);
-        return result;
+        return RebornLocalization.Get(key);
     }
 
     #endregion GetName, Resources Folder
@@ -474,16 +471,13 @@ public abstract class BaseMatch : ScriptableObject
         float factor = MatchsFactory.Instance.powerDifferenceFactorCurve.Evaluate(mostWeakPowerOfEnemies); //the higher the power, the harder it gets to give weight to the power bonus when facing an unbalanced match (we need more power to fight an unbalanced arena opponent)
         // The gap is measured in level steps: with a 10 power step, 120 against 100 is 2 steps
         // times the curve factor.
-        float powerFactor = (_currentPower - _opponentPower) / FighterManager.fighterPowerDifferenceBetweenLevels * factor;
-        return powerFactor;
+        return (_currentPower - _opponentPower) / FighterManager.fighterPowerDifferenceBetweenLevels * factor;
     }
     #endregion Analytics
     public T GetCombatModeSO<T>() where T : CombatModeSO
     {
         // This is a direct cast, so asking for the wrong combat mode type throws.
-        T result = (T)combatModeSO;
-
-        return result;
+        return (T)combatModeSO;
     }
 
     #region Load
@@ -492,9 +486,7 @@ public abstract class BaseMatch : ScriptableObject
     /// </summary>
     public static T LoadBaseMatchFromResources<T>(string _folder) where T : BaseMatch
     {
-        T match = Resources.Load<T>(_folder);
-
-        return match;
+        return Resources.Load<T>(_folder);
     }
     /// <summary>
     /// MULTIPLAYER POOL MATCHES

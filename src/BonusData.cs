@@ -104,8 +104,7 @@ public class BonusData
     /// </summary>
     public static string GenerateBonusId(string _buildingId, BonusTypes _bonusType, int _randomIndex, string _randomProperty = null)
     {
-        var id      = string.Format("{0}_{1}_{2}_{3}", _buildingId, _bonusType, _randomIndex, _randomProperty);
-        return id;
+        return string.Format("{0}_{1}_{2}_{3}", _buildingId, _bonusType, _randomIndex, _randomProperty);
     }
 
     public void RefreshValue(SculptorStatue _statue)
@@ -121,7 +120,6 @@ public class BonusData
 
     public override string ToString()
     {
-        var s = string.Format("Bonus {0} Index:{1} RandomProperty:{2} Building:{3} ExpirationDate:{4}", bonusType, randomIndex, randomProperty, buildingId, expirationDate);
-        return s;
+        return string.Format("Bonus {0} Index:{1} RandomProperty:{2} Building:{3} ExpirationDate:{4}", bonusType, randomIndex, randomProperty, buildingId, expirationDate);
     }
 }

@@ -259,9 +259,7 @@ public class BoosterManager : MonoBehaviour {
 
     protected ConsumableBoosterPrefab GetBoosterPrefab(string boosterPath)
     {
-        ConsumableBoosterPrefab booster = GFFConsumableItemManager.Instance.GetConsumablePrefab<ConsumableBoosterPrefab>(boosterPath);
-
-        return booster;
+        return GFFConsumableItemManager.Instance.GetConsumablePrefab<ConsumableBoosterPrefab>(boosterPath);
     } 
     #endregion
 }

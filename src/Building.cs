@@ -495,8 +495,7 @@ public class Building : AbstractEntity
 
     public float GetTimeCostInSeconds(int _level)
     {
-        var time = buildTaskProperty.GetTaskTime(_level, this);
-        return time;
+        return buildTaskProperty.GetTaskTime(_level, this);
     }
 
     public void IncreaseBuildingLevel()

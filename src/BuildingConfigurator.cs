@@ -277,7 +277,6 @@ public class BuildingConfigurator : MonoBehaviour {
         if (_index >= _csv[_key].Length) {
             return string.Empty;
         }
-        string value = _csv[_key][_index];
-        return value;
+        return _csv[_key][_index];
     }
 }

@@ -82,8 +82,7 @@ public class CampaignMatch : BaseMatch
     /// <returns>The resources path.</returns>
     public override string GetResourcesFolder()
     {
-        string result = $"Matches/CampaignMatches/{this.name}/{this.name}";
-        return result;
+        return $"Matches/CampaignMatches/{this.name}/{this.name}";
     }
 
     public override void DoSavegameOperationsWhenMatchEnds(MatchResult _result)
@@ -126,8 +125,7 @@ public class CampaignMatch : BaseMatch
 
     public GameProgress.CampaignResultData GetResultsData()
     {
-        var result = GameFSM.gameData.progress.GetCampaignResult(campaignId, pathId, GetName());
-        return result;
+        return GameFSM.gameData.progress.GetCampaignResult(campaignId, pathId, GetName());
     }
 
     public static void CopyMission(CampaignMatch _parsedMission, CampaignMatch _existingMission)

@@ -93,8 +93,7 @@ public class CampaignMissionWindow : MissionInfoWindow
 	{
 		var match = selectedMission.mission as CampaignMatch;
 		// Uses selectedDifficulty, not the _difficulty argument.
-		MatchSnapshot matchSnapshot = MatchsFactory.Instance.GenerateMatchSnapshot(match, selectedDifficulty);
-		return matchSnapshot;
+		return MatchsFactory.Instance.GenerateMatchSnapshot(match, selectedDifficulty);
 	}
 
 	// SET STARS

@@ -275,9 +275,7 @@ public class ChakramActionController : ActionController
         {
             level = Executer.Data.GetSkillLevel(skill.ID());
         }
-        int area = (int) skill.GetArea(level);
-
-        return area;
+        return (int) skill.GetArea(level);
     }
     
     private List<AbstractFighter> GetEnemiesInsideAttackArea(int area)

@@ -45,8 +45,7 @@ public class ChallengeMatch : BaseMatch
     /// <returns>The resources path.</returns>
     public override string GetResourcesFolder()
     {
-        string result = $"Matches/RandomMatches/{this.name}";
-        return result;
+        return $"Matches/RandomMatches/{this.name}";
     }
 
     public override void DoSavegameOperationsWhenMatchEnds(MatchResult _result)
@@ -97,15 +96,11 @@ public class ChallengeMatch : BaseMatch
     {
         // Stores the difficulty multiplier used, so GetLootMetalevel must run after this to use
         // the same value.
-        int resultPower = MatchsFactory.Instance.GetCombatPowerBasedOnUserFighters(useDifficultyBalance, difficultyBalance, _difficulty, out tempDifficultyMultiplier);
-
-        return resultPower;
+        return MatchsFactory.Instance.GetCombatPowerBasedOnUserFighters(useDifficultyBalance, difficultyBalance, _difficulty, out tempDifficultyMultiplier);
     }
 
     public override int GetLootMetalevel(MatchSnapshot _snapshot)
     {
-        int result = MatchsFactory.Instance.GetCombatLootMetalevelBasedOnUserFighters(tempDifficultyMultiplier);
-
-        return result;
+        return MatchsFactory.Instance.GetCombatLootMetalevelBasedOnUserFighters(tempDifficultyMultiplier);
     }
 }

@@ -162,9 +162,7 @@ public class ChestRewardsWindow : MonoBehaviour
 
         InstantiateRewardsInfo(_rewardsRegistry, false);
 
-        int countLeft = ShowNextReward();
-
-        return countLeft;
+        return ShowNextReward();
     }
 
     public void Close()

@@ -325,8 +325,7 @@ public class CityFighter : AbstractEntity {
 
 
     public int GetRank(bool _human = false) {
-        int rank = Data.GetCurrentRank(_human);
-        return rank;
+        return Data.GetCurrentRank(_human);
     }
 
     public int GetLevel(bool _human = false) {

@@ -2205,9 +2205,7 @@ public class CityManager : MonoBehaviour
 
 	public int GetCapacityBonification(ResourceTypes _type)
 	{
-		int result = 0;
-
-		return result;
+		return 0;
 	}
 
 	/// <summary>
@@ -2433,9 +2431,7 @@ public class CityManager : MonoBehaviour
 			_level = levelUpRewards.levels.Length - 1;
 		}
 
-		CityLevelUpRewardsSO.Level cityLevelData = levelUpRewards.levels[_level];
-
-		return cityLevelData;
+		return levelUpRewards.levels[_level];
 	}
 
 	public void ChangeName(string _newName)

@@ -295,14 +295,12 @@ public class Clan
 
 	public static int CalculateLevel(int _xp)
 	{
-		int level = ((ExperienceModuleGeneric)GameFSM.Instance.prefabs.clanExperienceModule).GetLevel(_xp, false);
-		return level;
+		return ((ExperienceModuleGeneric)GameFSM.Instance.prefabs.clanExperienceModule).GetLevel(_xp, false);
 	}
 
 	public static float PercentageOfExpOfLevel(int _xp)
 	{
-		float levelProgress = ((ExperienceModuleGeneric)GameFSM.Instance.prefabs.clanExperienceModule).GetLevelProgress(_xp);
-		return levelProgress;
+		return ((ExperienceModuleGeneric)GameFSM.Instance.prefabs.clanExperienceModule).GetLevelProgress(_xp);
 	}
 
 	public override string ToString()

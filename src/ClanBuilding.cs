@@ -37,8 +37,7 @@ public class ClanBuilding : Building {
         /// resource maps to the same id as the first.
         /// </summary>
         public string GenerateFakeIdForBonusData() {
-            string ret = string.Format("{0}_{1}", associatedResource, bonusType);
-            return ret;
+            return string.Format("{0}_{1}", associatedResource, bonusType);
         }
     }
 
@@ -67,8 +66,7 @@ public class ClanBuilding : Building {
     }
 
     public int GetMaxCapacity() {
-        int ret = maxCapacityForLevel[GetLevel() - 1];
-        return ret;
+        return maxCapacityForLevel[GetLevel() - 1];
     }
 
     /// <summary>
@@ -93,8 +91,7 @@ public class ClanBuilding : Building {
     }
 
     public bool IsSomeDonationActive() {
-        bool ret = GameFSM.gameData.HasSomeDonationActive();
-        return ret;
+        return GameFSM.gameData.HasSomeDonationActive();
     }
 
     public bool IsDonationActive(ResourceTypes _resourceType, DateTime _dateTimeNow, out float _timeLeftInSeconds) {

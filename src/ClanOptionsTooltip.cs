@@ -90,7 +90,6 @@ public class ClanOptionsTooltip : MonoBehaviour
 
 	Clan GetClanOfUser(string userId) 
 	{
-		Clan result = null;
-		return result;
+		return null;
 	}
 }

@@ -311,8 +311,7 @@ public class ClanWarMultiplayerEvent : MultiplayerEvent
     /// </summary>
     public override int GetLootMetalevel(MatchSnapshot _snapshot)
     {
-        int loot = MatchsFactory.Instance.leagueEvent.GetLootMetalevel(_snapshot);
-        return loot;
+        return MatchsFactory.Instance.leagueEvent.GetLootMetalevel(_snapshot);
     }
 
     public override int GetCurrentSeasonConfigIndex(UserInfo _user, DateTime _dateFromServer)
@@ -333,13 +332,11 @@ public class ClanWarMultiplayerEvent : MultiplayerEvent
     /// Clan war attacks never limit opponent search, so the limit value is not used.
     /// </summary>
     public override bool HasOpponentSearchLimit(MatchDifficulties _matchDifficulty) {
-        bool hasOppenentSearchLimit = false;
-        return hasOppenentSearchLimit;
+        return false;
     }
     public override int GetOpponentSearchLimit(MatchDifficulties _matchDifficulty) 
     {
-        int opponentSearchLimit = 1;
-        return opponentSearchLimit;
+        return 1;
     }
 
     public int GetClanFameReward()
