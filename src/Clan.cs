@@ -148,7 +148,7 @@ public class Clan
 	/// <summary>
 	/// Same threshold as ENDGAME_FAME.
 	/// </summary>
-	public bool IsEndgameClan => totalFame >= 100000;
+	public bool IsEndgameClan => totalFame >= ENDGAME_FAME;
 
 	public Clan()
 	{
