@@ -619,15 +619,15 @@ public class CityManager : MonoBehaviour
 			yield break;
 		}
 
-		bool doTest = true;
+		bool checkOnGoingMatch = true;
 		
 
 		if (Tutorial.Instance!=null && Tutorial.Instance.IsSomeTutorialActive())
 		{
-			doTest = false;
+			checkOnGoingMatch = false;
 		}
 
-		if(doTest)
+		if(checkOnGoingMatch)
 		{
 			// && binds tighter than ||. The penalty warning shows for an ongoing match that was
 			// killed or quit, or for any multiplayer timeout.
@@ -849,14 +849,14 @@ public class CityManager : MonoBehaviour
 		}
 
 		
-		bool doTest2 = true;
+		bool checkUpdateNews = true;
 
 		if (Tutorial.Instance!=null && Tutorial.Instance.IsSomeTutorialActive())
 		{
-			doTest2 = false;
+			checkUpdateNews = false;
 		}
 
-		if(doTest2)
+		if(checkUpdateNews)
 		{
 			UpdateNewsWindow.OpenAutomaticallyIfNeeded();
 		}
@@ -897,14 +897,14 @@ public class CityManager : MonoBehaviour
 
 		if (GFFWindow.GetOpenedWindows() == 0 && LiveEventManager.Instance.ThereIsALiveEvent() &&  liveEvent.MeetPrivatePreRequiremenets(out string reason))
 		{
-			bool doTest3 = true;
+			bool checkLiveEvent = true;
 
 			if (Tutorial.Instance!=null && Tutorial.Instance.IsSomeTutorialActive())
 			{
-				doTest3 = false;
+				checkLiveEvent = false;
 			}
 
-			if(doTest3)
+			if(checkLiveEvent)
 			{
 				LiveEventData data = GameFSM.gameData.GetLiveEventData(null);
 				// Opens when the event has no saved data yet or is marked new; the null check in
