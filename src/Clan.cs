@@ -194,17 +194,17 @@ public class Clan
 		string result = null;
 		if (count > 1)
 		{
-			ClanRole clanRole = ClanRole.None;
-			int num = -1;
-			int num2 = -1;
-			bool flag = false;
+			ClanRole bestRole = ClanRole.None;
+			int bestFame = -1;
+			int bestPower = -1;
+			bool masterQuarantine = false;
 			ClanMember clanMember = null;
 			for (int i = 0; i < count; i++)
 			{
 				clanMember = clan.members[i];
 				if (clanMember.role == ClanRole.ClanMaster)
 				{
-					flag = clanMember.quarantine;
+					masterQuarantine = clanMember.quarantine;
 					break;
 				}
 			}
@@ -217,24 +217,24 @@ public class Clan
 					clanMember = clan.members[k];
 					// Fame only decides between equal roles, and power only between equal role
 					// and fame.
-					if (clanMember.role != ClanRole.ClanMaster && clanMember.quarantine == flag)
+					if (clanMember.role != ClanRole.ClanMaster && clanMember.quarantine == masterQuarantine)
 					{
-						if (clanMember.role > clanRole)
+						if (clanMember.role > bestRole)
 						{
-							clanRole = clanMember.role;
-							num = clanMember.fame;
-							num2 = clanMember.power;
+							bestRole = clanMember.role;
+							bestFame = clanMember.fame;
+							bestPower = clanMember.power;
 							result = clanMember.id;
 						}
-						else if (clanMember.role == clanRole && clanMember.fame > num)
+						else if (clanMember.role == bestRole && clanMember.fame > bestFame)
 						{
-							num = clanMember.fame;
-							num2 = clanMember.power;
+							bestFame = clanMember.fame;
+							bestPower = clanMember.power;
 							result = clanMember.id;
 						}
-						else if (clanMember.role == clanRole && clanMember.fame == num && clanMember.power > num2)
+						else if (clanMember.role == bestRole && clanMember.fame == bestFame && clanMember.power > bestPower)
 						{
-							num2 = clanMember.power;
+							bestPower = clanMember.power;
 							result = clanMember.id;
 						}
 					}
@@ -251,22 +251,22 @@ public class Clan
 						clanMember = clan.members[m];
 						if (clanMember.role != ClanRole.ClanMaster)
 						{
-							if (clanMember.role > clanRole)
+							if (clanMember.role > bestRole)
 							{
-								clanRole = clanMember.role;
-								num = clanMember.fame;
-								num2 = clanMember.power;
+								bestRole = clanMember.role;
+								bestFame = clanMember.fame;
+								bestPower = clanMember.power;
 								result = clanMember.id;
 							}
-							else if (clanMember.role == clanRole && clanMember.fame > num)
+							else if (clanMember.role == bestRole && clanMember.fame > bestFame)
 							{
-								num = clanMember.fame;
-								num2 = clanMember.power;
+								bestFame = clanMember.fame;
+								bestPower = clanMember.power;
 								result = clanMember.id;
 							}
-							else if (clanMember.role == clanRole && clanMember.fame == num && clanMember.power > num2)
+							else if (clanMember.role == bestRole && clanMember.fame == bestFame && clanMember.power > bestPower)
 							{
-								num2 = clanMember.power;
+								bestPower = clanMember.power;
 								result = clanMember.id;
 							}
 						}
