@@ -122,36 +122,36 @@ public static class ClanBannerBlitter
 			Graphics.Blit(texture2D, rt);
 			UnityEngine.Object.Destroy(texture2D);
 		}
-		int num = data.Length;
+		int layerCount = data.Length;
 		RenderTexture renderTexture = new RenderTexture(resolution, resolution, 24, RenderTextureFormat.ARGB32);
-		Material material = new Material(blitShader);
-		Material material2 = new Material(Graphic.defaultGraphicMaterial.shader);
-		Vector4 value = new Vector4(0f, 0f, 1f, 1f);
-		material.SetTexture("_Swatch", swatchesTex);
-		material.SetVector("_ClipRect", value);
-		material2.SetVector("_ClipRect", value);
-		for (int i = 0; i < num; i++)
+		Material swatchMaterial = new Material(blitShader);
+		Material plainMaterial = new Material(Graphic.defaultGraphicMaterial.shader);
+		Vector4 clipRect = new Vector4(0f, 0f, 1f, 1f);
+		swatchMaterial.SetTexture("_Swatch", swatchesTex);
+		swatchMaterial.SetVector("_ClipRect", clipRect);
+		plainMaterial.SetVector("_ClipRect", clipRect);
+		for (int i = 0; i < layerCount; i++)
 		{
 			// Layer scale is inverted into a UV scale. The offset is turned so a layer stays
 			// centred: for scale 2, uv scale 0.5 and offset 0 give uv offset 0.25.
-			Vector2 vector = new Vector2(1f / data[i].scale.x, 1f / data[i].scale.y);
-			Vector2 vector2 = new Vector2((0f - data[i].offset.x) * vector.x / 2f - (vector.x - 1f) / 2f, (0f - data[i].offset.y) * vector.y / 2f - (vector.y - 1f) / 2f);
-			Graphics.Blit(data[i].texture, renderTexture, vector, vector2);
+			Vector2 uvScale = new Vector2(1f / data[i].scale.x, 1f / data[i].scale.y);
+			Vector2 uvOffset = new Vector2((0f - data[i].offset.x) * uvScale.x / 2f - (uvScale.x - 1f) / 2f, (0f - data[i].offset.y) * uvScale.y / 2f - (uvScale.y - 1f) / 2f);
+			Graphics.Blit(data[i].texture, renderTexture, uvScale, uvOffset);
 			if (data[i].useSwatches)
 			{
 				// Swatch indices go into the red and green channels of the material colour for the
 				// shader to look up.
-				material.color = new Color32(ConvertSwatchIndex(data[i].swatch1, swatchCount), ConvertSwatchIndex(data[i].swatch2, swatchCount), 255, 255);
-				material.SetTexture("_MaskTex", data[i].maskTexture);
-				Graphics.Blit(renderTexture, rt, material);
+				swatchMaterial.color = new Color32(ConvertSwatchIndex(data[i].swatch1, swatchCount), ConvertSwatchIndex(data[i].swatch2, swatchCount), 255, 255);
+				swatchMaterial.SetTexture("_MaskTex", data[i].maskTexture);
+				Graphics.Blit(renderTexture, rt, swatchMaterial);
 			}
 			else
 			{
-				Graphics.Blit(renderTexture, rt, material2);
+				Graphics.Blit(renderTexture, rt, plainMaterial);
 			}
 		}
-		UnityEngine.Object.Destroy(material);
-		UnityEngine.Object.Destroy(material2);
+		UnityEngine.Object.Destroy(swatchMaterial);
+		UnityEngine.Object.Destroy(plainMaterial);
 		UnityEngine.Object.Destroy(renderTexture);
 		rt.name = "ClanBanner";
 		return rt;
