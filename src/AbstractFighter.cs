@@ -3574,17 +3574,17 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 				combat.Add(val);
 			}
 
-			int ir = DependentRandom.instance.WhatProcked(string.Format("{0}{1}", _attacker.name,_attacked.name), combat.ToArray());
+			int outcomeIndex = DependentRandom.instance.WhatProcked(string.Format("{0}{1}", _attacker.name,_attacked.name), combat.ToArray());
 			// Indices 0 to 4 map to +1 to +5 successes. Indices 5 to 9 map to -1 to -5 (5 gives
 			// -1, 9 gives -5). A negative result makes GenerateAttackResult treat the defender as
 			// the acting side.
-			if (ir >= 5)
+			if (outcomeIndex >= 5)
 			{
-				result = -ir + 4;
+				result = -outcomeIndex + 4;
 			}
 			else
 			{
-				result = ir + 1;
+				result = outcomeIndex + 1;
 			}
 			
 			if (myOwner.OnSuccesesCalculated != null)
