@@ -39,10 +39,10 @@ public class BoosterSelectorEntry : MonoBehaviour
 		}
 		ConsumableItemDefinition consumableItemDefinition = itemPrefabObjectData.GetConsumableItemDefinition();
 		// The prefab is checked for null above before its definition is used here.
-		bool flag = consumableItemDefinition.IsBooster();
+		bool isBooster = consumableItemDefinition.IsBooster();
 		// Rows whose booster flag does not match the window mode are hidden unless every
 		// consumable is shown.
-		if (flag != _openeedAsBooster && !_allConsumables)
+		if (isBooster != _openeedAsBooster && !_allConsumables)
 		{
 			base.gameObject.SetActive(false);
 			return;
@@ -58,9 +58,9 @@ public class BoosterSelectorEntry : MonoBehaviour
 		ShowIcon();
 		Color colorForRarity = GFFConsumableItemManager.Instance.GetColorForRarity(itemPrefabObjectData.GetConsumableItemDefinition().rarity);
 		bg.color = colorForRarity;
-		string[] array = consumable.objPath.Split('/');
+		string[] pathParts = consumable.objPath.Split('/');
 		// The display name is the last path segment, e.g. "Items/Boosters/Speed" gives "Speed".
-		name.text = array[array.Length - 1];
+		name.text = pathParts[pathParts.Length - 1];
 		description.text = consumableItemDefinition.GetLocalizedDescription();
 		RebornLocalizationExt.ArabicFix(description);
 	}

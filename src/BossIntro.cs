@@ -82,8 +82,8 @@ public class BossIntro : MatchIntro
 				{
 					// The fighter id comes from round 0 at the same index as the preset position,
 					// so both lists must stay in the same order.
-					string text = CombatManager.Instance.MatchSnapshot.enemyInfo.rounds[0].fightersIds[i];
-					boss = CombatManager.Instance.GetFighter(text);
+					string bossId = CombatManager.Instance.MatchSnapshot.enemyInfo.rounds[0].fightersIds[i];
+					boss = CombatManager.Instance.GetFighter(bossId);
 					break;
 				}
 			}
@@ -92,11 +92,11 @@ public class BossIntro : MatchIntro
 		// Boss is set only in MatchMode.DEFAULT when a preset position has isBoss; otherwise it is null
 		// here and these lines throw.
 		cameraAnchor.transform.position = boss.transform.position;
-		Vector3 vector = boss.transform.TransformPoint(initialOffset);
+		Vector3 initialPosition = boss.transform.TransformPoint(initialOffset);
 		lookAtPosition = boss.GetHeadPoint() + Vector3.down * lookAtOffset;
 		targetPosition = boss.transform.TransformPoint(targetOffset);
 		Vector3 eulerAngles = Quaternion.LookRotation(lookAtPosition - targetPosition).eulerAngles;
-		main.transform.position = vector;
+		main.transform.position = initialPosition;
 		// The move starts from the initial offset point and eases in over introTime;
 		// CameraAnimationEnds runs only once it completes.
 		main.transform.DOMove(targetPosition, introTime, false).SetEase(Ease.InCubic).OnComplete(CameraAnimationEnds);

@@ -201,10 +201,9 @@ public class ChestController : MonoBehaviour
 			IsOpening = true;
 			// The literal "Open" is used, not openTriggerName.
 			Animator.SetTrigger("Open");
-			GameObject[] array = disableWhenOpen;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject item in disableWhenOpen)
 			{
-				gameObject.gameObject.SetActive(false);
+				item.gameObject.SetActive(false);
 			}
 			if (!muteChestSound)
 			{
@@ -269,10 +268,9 @@ public class ChestController : MonoBehaviour
 	public void ResetChest()
 	{
 		IsAlreadyOpen = false;
-		GameObject[] array = disableWhenOpen;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject item in disableWhenOpen)
 		{
-			gameObject.gameObject.SetActive(true);
+			item.gameObject.SetActive(true);
 		}
 		GetComponent<Collider>().enabled = true;
 		openChestparticles.gameObject.SetActive(false);
