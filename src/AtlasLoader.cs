@@ -27,8 +27,8 @@ public class AtlasLoader : MonoBehaviour
         {
             var pathToUse = string.Empty;
             // ASTC support chooses between the full atlas and the low-end variant.
-            var vulkanSupported = SystemInfo.SupportsTextureFormat(TextureFormat.ASTC_RGBA_6x6);
-            if (vulkanSupported)
+            var astcSupported = SystemInfo.SupportsTextureFormat(TextureFormat.ASTC_RGBA_6x6);
+            if (astcSupported)
             {
                 pathToUse = MAIN_ATLAS_PATH;
             }
