@@ -724,10 +724,10 @@ public class CityHud : ResourceHud
         List<Task<TaskTypes>> _upgradeTasks = TaskManager<TaskTypes>.Instance.GetActiveTasksFromSource(_source, TaskTypes.UPGRADE);
         List<Task<TaskTypes>> _infirmaryTasks = TaskManager<TaskTypes>.Instance.GetActiveTasksFromSource(_source, TaskTypes.HEALING);
         List<Task<TaskTypes>> _trainingTasks = TaskManager<TaskTypes>.Instance.GetActiveTasksFromSource(_source, TaskTypes.TRAINING);
-        List<Task<TaskTypes>> _magneticTrainingTasks = TaskManager<TaskTypes>.Instance.GetActiveTasksFromSource(_source, TaskTypes.LEVELING_UP);
+        List<Task<TaskTypes>> _levelingUpTasks = TaskManager<TaskTypes>.Instance.GetActiveTasksFromSource(_source, TaskTypes.LEVELING_UP);
         List<Task<TaskTypes>> _buildingStatueTask = TaskManager<TaskTypes>.Instance.GetActiveTasksFromSource(_source, TaskTypes.BUILDING_STATUE);
 
-        if (_upgradeTasks.Count == 0 && _infirmaryTasks.Count == 0 && _trainingTasks.Count == 0 && _magneticTrainingTasks.Count == 0 && _buildingStatueTask.Count == 0)
+        if (_upgradeTasks.Count == 0 && _infirmaryTasks.Count == 0 && _trainingTasks.Count == 0 && _levelingUpTasks.Count == 0 && _buildingStatueTask.Count == 0)
         {
             return;
         }
@@ -754,7 +754,7 @@ public class CityHud : ResourceHud
             }
             else
             {
-                _progressBar.InitBar(_source, _upgradeTasks, _magneticTrainingTasks);
+                _progressBar.InitBar(_source, _upgradeTasks, _levelingUpTasks);
             }
         }
         else if (_source.GetComponent<Sculptor>() != null)
