@@ -21,7 +21,7 @@ public class AreaBoostAction : PassiveActionController
     {
         base.StartExecutingAction(_callback);
         Executer.MyLifeModule.OnKill += Executer_MyLifeModule_OnKill;
-        Target.MyLifeModule.OnKill += Target_MyLifeModule_OnKill1;
+        Target.MyLifeModule.OnKill += Target_MyLifeModule_OnKill;
         CombatManager.Instance.OnFighterRemoved += CombatManager_Instance_OnFighterRemoved;
         turnManager = CombatManager.Instance.TurnsManager;
 
@@ -37,7 +37,7 @@ public class AreaBoostAction : PassiveActionController
     {
         base.RemoveAction(_manual, _autoDestroy);
         Executer.MyLifeModule.OnKill -= Executer_MyLifeModule_OnKill;
-        Target.MyLifeModule.OnKill -= Target_MyLifeModule_OnKill1;
+        Target.MyLifeModule.OnKill -= Target_MyLifeModule_OnKill;
         CombatManager.Instance.OnFighterRemoved -= CombatManager_Instance_OnFighterRemoved;
     }
 
@@ -85,7 +85,7 @@ public class AreaBoostAction : PassiveActionController
         EndAction();
     }
 
-    void Target_MyLifeModule_OnKill1(GameObject _who)
+    void Target_MyLifeModule_OnKill(GameObject _who)
     {
         RemoveAction(true);
     }
