@@ -23,14 +23,14 @@ public class Blackboard : MonoBehaviour {
 				// This will only work if the Blackboard prefab is located in a Resources folder
 
 				string tResourcePath = "Blackboard";
-				Blackboard tAct = Resources.Load<Blackboard>(tResourcePath);
-				if(tAct == null) {
+				Blackboard blackboardPrefab = Resources.Load<Blackboard>(tResourcePath);
+				if(blackboardPrefab == null) {
 					return null;
 				}
 				// Setting the instance before renaming and DontDestroyOnLoad so later calls during
 				// this one reuse the same copy rather than loading another.
-				Instance = Instantiate(tAct);
-				Instance.name = tAct.name;
+				Instance = Instantiate(blackboardPrefab);
+				Instance.name = blackboardPrefab.name;
 				DontDestroyOnLoad(Instance.gameObject);
 			}
 

@@ -129,12 +129,12 @@ public class ChainedCombatWindowFrame : MonoBehaviour {
 
 		// Copied into an array for SetGuaranteeItems; an empty list yields an empty panel that is
 		// still shown.
-		ChestReward.ChestRewardInfo[] myArray = new ChestReward.ChestRewardInfo[_guaranteeRewards.Count];
-		for( int i =0; i<myArray.Length; i++)
+		ChestReward.ChestRewardInfo[] guaranteeItems = new ChestReward.ChestRewardInfo[_guaranteeRewards.Count];
+		for( int i =0; i<guaranteeItems.Length; i++)
 		{
-			myArray[i] = _guaranteeRewards[i];
+			guaranteeItems[i] = _guaranteeRewards[i];
 		}
-		guaranteeRewards.SetGuaranteeItems(_title, myArray );
+		guaranteeRewards.SetGuaranteeItems(_title, guaranteeItems );
 		guaranteeRewards.gameObject.SetActive (true);
 
 		return guaranteeRewards;

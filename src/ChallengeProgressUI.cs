@@ -264,7 +264,7 @@ public class ChallengeProgressUI : MonoBehaviour {
 		var helmetCopies = new List<Image>();
 
 		// Move differently all icons to the challenge
-		Tween moveHelmetTween1 = null;
+		Tween moveHelmetTween = null;
 
 		// Walks from the last lit icon down to index 0, so icons fly back newest first, 0.2 s
 		// each.
@@ -285,7 +285,7 @@ public class ChallengeProgressUI : MonoBehaviour {
 
 			// Move them to the mission
 			float time = 0.2f;
-			moveHelmetTween1 = DOTween.To(
+			moveHelmetTween = DOTween.To(
 				() => helmetCopy.transform.position,
 				(Vector3 x) => helmetCopy.transform.position = x,
 				targetPosition,
@@ -293,7 +293,7 @@ public class ChallengeProgressUI : MonoBehaviour {
 				.SetEase (Ease.InSine);
 
 			// Fun may start
-			moveHelmetTween1.OnStart(delegate {
+			moveHelmetTween.OnStart(delegate {
 				// Stop showing the icon in question
 				icon.color = originalIconsColor;
 
@@ -302,7 +302,7 @@ public class ChallengeProgressUI : MonoBehaviour {
 			});
 
 			// Upon completition destoy the copy
-			moveHelmetTween1.OnComplete(delegate {
+			moveHelmetTween.OnComplete(delegate {
 				var particleLifetime = helmetHitParticles.GetComponent<ParticleSystem>().main.startLifetime;
 
 				// Destroy the copy after the particles have emited
@@ -322,7 +322,7 @@ public class ChallengeProgressUI : MonoBehaviour {
 					0, 0.15f);
 			});
 
-			newSequence.Append(moveHelmetTween1);
+			newSequence.Append(moveHelmetTween);
 		}
 
 		newSequence.AppendInterval(0.2f);
