@@ -4606,7 +4606,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 					// The wall and spikes deaths are chosen with equal odds from the seeded combat
 					// random.
 					int val = CombatRandom.Range(AbstractFighter.seedID, 0, 2, "AbstractFighter::Update");
-					DIE_ANIMATIONS dieAnotherAnimation = (DIE_ANIMATIONS)(val == 0 ? DIE_ANIMATIONS.Wall : DIE_ANIMATIONS.Spikes);
+					DIE_ANIMATIONS dieAnotherAnimation = val == 0 ? DIE_ANIMATIONS.Wall : DIE_ANIMATIONS.Spikes;
 					SetAnimatorDie(dieAnotherAnimation);
 					waitingToReachWall = false;
 				}

@@ -78,7 +78,7 @@ public class ActionController : MonoBehaviour
     public static T CreateNewActionController<T>(SerializableAction _action, int actionLevel, AbstractFighter _executer, AbstractFighter _target, Vector3 _positon = default(Vector3), Hashtable _context = null) where T : ActionController
     {
         T aPrefab = _action.LoadAction() as T;
-        T action = Instantiate(aPrefab) as T;
+        T action = Instantiate(aPrefab);
 
         Transform targetTransform;
         if(_target != null)
