@@ -497,7 +497,7 @@ public class CityManager : MonoBehaviour
 		{
 			// 0.4583333 days is 11 hours. Orb requests older than that are closed and their fill
 			// ratio is logged once.
-			if ((TimeManager.Instance.GetServerTime() - GameFSM.gameData.orbsRequestDate).TotalDays > 0.4583333f)
+			if ((TimeManager.Instance.GetServerTime() - GameFSM.gameData.orbsRequestDate).TotalDays > OrbRequest.ORB_REQUEST_DAYS)
 			{
 				GameFSM.gameData.isOrbsRequestActive = false;
 
