@@ -1323,21 +1323,21 @@ public class CityManager : MonoBehaviour
 				message = message.Replace("[VALUE1]", otherName);
 			}
 
-			GFFBuyHardWindow buyWindowUsedInTetra = null;
+			GFFBuyHardWindow buyWindow = null;
 
 			// Non-VIP players who are blocked by the slot limit get the window that also offers
 			// VIP.
 			if(GameFSM.gameData.GetImVIP() == false && !noNeedToFinishOtherTasks)
 			{
-				buyWindowUsedInTetra = CityHud.Instance.buyHardWindowWithBecomeVIP;
+				buyWindow = CityHud.Instance.buyHardWindowWithBecomeVIP;
 			}
 			else
 			{
-				buyWindowUsedInTetra = CityHud.Instance.buyHardWindow;
+				buyWindow = CityHud.Instance.buyHardWindow;
 			}
 
 			// open panel
-			buyWindowUsedInTetra.Open(message, (bool _paid) =>
+			buyWindow.Open(message, (bool _paid) =>
 			{
 				_callback(_paid, GFFBuyHardWindow.Instance.hardButton.TotalHardCost);
 
@@ -1346,7 +1346,7 @@ public class CityManager : MonoBehaviour
 					if (!noNeedToFinishOtherTasks)
 					{
 						// finish and add task
-						Task<TaskTypes> activeTaskTua = new Task<TaskTypes>();
+						Task<TaskTypes> quickestTask = new Task<TaskTypes>();
 						float quickerTime = float.MaxValue;
 
 						// get most important task (not listed correclty)
@@ -1360,7 +1360,7 @@ public class CityManager : MonoBehaviour
 								if (quickerTime > remainings)
 								{
 									quickerTime = remainings;
-									activeTaskTua = t;
+									quickestTask = t;
 								}
 							}
 						}
@@ -1370,7 +1370,7 @@ public class CityManager : MonoBehaviour
 
 						// The hard coins are logged against the task's source building but only
 						// when that source is a Building; the task is completed either way.
-						Building sourceBuilding = activeTaskTua.GetSource() as Building;
+						Building sourceBuilding = quickestTask.GetSource() as Building;
 
 						if(sourceBuilding != null)
 						{
@@ -1379,7 +1379,7 @@ public class CityManager : MonoBehaviour
 
 						}
 						
-						activeTaskTua.ChangeStatus(Status.QUICK_COMPLETED, true);
+						quickestTask.ChangeStatus(Status.QUICK_COMPLETED, true);
 					}
 
 					int resourceCost = GFFBuyHardWindow.Instance.hardButton.NeededResourcesCost;
