@@ -1739,12 +1739,9 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 			}
 		}
 		
-		bool result = ((!executingSkillCondition || (executingSkillCondition && canBeInterruptedCondition == true))
+		return ((!executingSkillCondition || (executingSkillCondition && canBeInterruptedCondition == true))
 			&& (!movingCondition || (movingCondition && movementActionCondition == true)) && !groundedCondition && !TargetOfSkillLock
 			&& !pushedThroughCanStay);
-			
-			
-		return result;
 	}
 	
 	public void AddSkill(SkillScriptableObject _skill, bool _passive)
