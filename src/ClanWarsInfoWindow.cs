@@ -147,7 +147,7 @@ public class ClanWarsInfoWindow : GFFWindow
 						if (cachedWarInfoSectionInstance == null )
 						{
 							ClanWarsInfoStateSection warInfoSectionInstance =
-								(ClanWarsInfoStateSection)Instantiate (warInfoSection);
+								Instantiate (warInfoSection);
 							warInfoSectionInstance.transform.SetParent (warInfoStateSection.transform);
 							// Offsets of one unit on each side place the instance just inside the
 							// parent's rect.
@@ -166,7 +166,7 @@ public class ClanWarsInfoWindow : GFFWindow
 
 							if (cachedRewardSectionInstance == null)
 							{
-								ClanWarsRewardSection rewardSectionInstance = (ClanWarsRewardSection)Instantiate(rewardSectionTemplate);
+								ClanWarsRewardSection rewardSectionInstance = Instantiate(rewardSectionTemplate);
 								rewardSectionInstance.transform.SetParent (rewardSection.transform);
 								rewardSectionInstance.GetComponent<RectTransform>().offsetMin = Vector2.one;
 								rewardSectionInstance.GetComponent<RectTransform>().offsetMax = Vector2.one;

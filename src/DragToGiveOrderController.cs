@@ -110,7 +110,7 @@ public class DragToGiveOrderController : MonoBehaviour
 
 
                     HexCoord location = HexCoord.AtPosition(mouseOnGround);
-                    selectedLocation = (HexCoord)location;
+                    selectedLocation = location;
 
                     orderTargetType = IsNearValidTarget(location);
                     if (orderTargetType != OrderTargetType.None)

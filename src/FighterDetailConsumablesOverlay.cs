@@ -148,7 +148,7 @@ public class FighterDetailConsumablesOverlay : MonoBehaviour
     
 	private void InsertItem(ConsumableItemData _item, CityFighter _fighter, FighterStats _fighterStats, FighterData _fighterData, bool isEquipable)
     {
-        FighterDetailConsumableSelect itemObj = GameObject.Instantiate(defaultItem) as FighterDetailConsumableSelect;
+        FighterDetailConsumableSelect itemObj = GameObject.Instantiate(defaultItem);
 
         itemObj.name = _item.objPath;
         itemObj.Initialize(_item, _fighter, _fighterStats, _fighterData, isEquipable);

@@ -210,7 +210,7 @@ public class FighterDetailItemsOverlay : MonoBehaviour
 	
 	public void InsertItem (EquipableItemData _item, SlotType _slot, EquipableItemDefinition _prevItemDefinition, int _prevItemLvl, FighterStats _fighterStats, bool _canEquip, string _prevItemId, float _currentPower, FighterData _fighterData)
 	{
-		FighterDetailItemSelect itemObj = GameObject.Instantiate (defaultItem) as FighterDetailItemSelect;
+		FighterDetailItemSelect itemObj = GameObject.Instantiate (defaultItem);
 
 		itemObj.name = _item.objPath;
 		// Each row is marked equipped when its id matches the previous item's id.
