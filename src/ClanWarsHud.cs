@@ -131,8 +131,7 @@ public class ClanWarsHud : MonoBehaviour
 
     private T CreateChild<T>(T _prefab, Transform _parent) where T : MonoBehaviour
     {
-        T child = Instantiate(_prefab, _parent);
-        return child;
+        return Instantiate(_prefab, _parent);
     }
 
     private void ClanWarsManager_OnStateChange(ClanWarState _oldState, ClanWarState _newState)

@@ -1810,7 +1810,6 @@ public class ClanWarsManager : MonoBehaviour
 
     public ClanWarMultiplayerEvent LoadClanWarsMultiplayerEvent()
     {
-        ClanWarMultiplayerEvent result = MultiplayerEvent.LoadEvent<ClanWarMultiplayerEvent>(MULTIPLAYER_EVENT_CLANWARS_NAME);
-        return result;
+        return MultiplayerEvent.LoadEvent<ClanWarMultiplayerEvent>(MULTIPLAYER_EVENT_CLANWARS_NAME);
     }
 }

@@ -2258,8 +2258,7 @@ public class CombatManager : MonoBehaviour
 
         // Once results or chests are showing, the recorded end time is used so that the time spent
         // on results is not counted.
-        int secondsSpent = Mathf.RoundToInt((float)(endTime - startTime).TotalSeconds);
-        return secondsSpent;
+        return Mathf.RoundToInt((float)(endTime - startTime).TotalSeconds);
     }
 
     public int GetCombatPower()
@@ -2331,8 +2330,7 @@ public class CombatManager : MonoBehaviour
         }
 
         // If no fighters remain, the sum is 0/0, which is NaN.
-        float teamLifeNormalized = Mathf.Clamp01(totalLife / totalMaxLife);
-        return teamLifeNormalized;
+        return Mathf.Clamp01(totalLife / totalMaxLife);
     }
 
     public void TogglePause(bool _pause)
@@ -2546,8 +2544,7 @@ public class CombatManager : MonoBehaviour
         // The player is the attacker when the player-info side is the current user, or when
         // neither side is the current user. The player is the defender only when the enemy side is
         // the current user.
-        bool playerIsAttacker = previousFightersCreatedByMe ? true : previousFightersCreatedByDefault;
-        return playerIsAttacker;
+        return previousFightersCreatedByMe ? true : previousFightersCreatedByDefault;
     }
 
     bool RecordReplay()

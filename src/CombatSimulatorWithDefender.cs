@@ -172,9 +172,7 @@ public class CombatSimulatorWithDefender : MonoBehaviour {
     private float GetPowerRelation ( FighterSimulatorData _attacker, FighterSimulatorData _defender ) {
         
         // With attacker power 10 and defender power 3, the result is (10 - 3) / 3.5 = 2.
-        float result = (_attacker.power - _defender.power) / POWER_RELATION;
-
-        return result;
+        return (_attacker.power - _defender.power) / POWER_RELATION;
     }
 
     private void FillAttackerAndDefenderResult( float _combatResult, CombatSimulationResult _simulationResult,

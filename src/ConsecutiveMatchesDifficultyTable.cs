@@ -29,22 +29,19 @@ public class ConsecutiveMatchesDifficultyTable : ScriptableObject
     public int GetPlayableMatchesCount(int _hqLevel)
     {
         DifficultyForHqLevel matchesDifficulty = this.GetMatchesDifficulty(_hqLevel);
-        int result = matchesDifficulty.GetPlayableMatchesCount();
-        return result;
+        return matchesDifficulty.GetPlayableMatchesCount();
     }
 
     public bool IsMatchPlayable(int _hqLevel, int _matchIndex)
     {
         DifficultyForHqLevel matchesDifficulty = this.GetMatchesDifficulty(_hqLevel);
-        bool result = matchesDifficulty.IsMatchPlayable(_matchIndex);
-        return result;
+        return matchesDifficulty.IsMatchPlayable(_matchIndex);
     }
 
     public float GetMatchDifficulty(int _hqLevel, int _matchIndex)
     {
         DifficultyForHqLevel matchesDifficulty = this.GetMatchesDifficulty(_hqLevel);
-        float result = matchesDifficulty.GetMatchDifficulty(_matchIndex);
-        return result;
+        return matchesDifficulty.GetMatchDifficulty(_matchIndex);
     }
     #endregion Public functions
 

@@ -60,8 +60,6 @@ public class ConsumableBooster : ConsumableItemDefinition {
     /// Shows the raw duration number, with no unit.
     /// </summary>
     public string GetFormmatedDuration() {
-        string strValue = string.Format ("{0}", this.duration);
-        
-        return strValue;
+        return string.Format ("{0}", this.duration);
     }
 }

@@ -61,7 +61,6 @@ public class ConsumableHealingPrefab : ConsumableItemPrefab
     /// </summary>
     public float GetHealingQuantity(CityFighter _fighter)
     {
-        float healQuantity = _fighter.Data.normalizedHealth + this.consumableDef.value;
-        return healQuantity;
+        return _fighter.Data.normalizedHealth + this.consumableDef.value;
     }
 }

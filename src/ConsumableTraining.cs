@@ -15,9 +15,7 @@ public class ConsumableTraining : ConsumableItemDefinition
     public override string GetLocalizedDescription()
     {
         string valueStr = this.GetFormattedValue();
-        string strValue = RebornLocalization.Get(this.itemDescriptionKey, valueStr);
-        
-        return strValue;
+        return RebornLocalization.Get(this.itemDescriptionKey, valueStr);
     }
 
     /// <summary>

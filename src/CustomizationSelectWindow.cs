@@ -50,8 +50,7 @@ public class CustomizationSelectWindow : GFFGladiatorsActionWindow {
 	
 	CityFighter[] CustomTrainingSortGladiator()
 	{
-		CityFighter[] citiFighters = CityManager.Instance.GetAllGladiators().ToArray();
-		return citiFighters;
+		return CityManager.Instance.GetAllGladiators().ToArray();
 	}
 
 	public void DeActivateBackground()

@@ -139,7 +139,6 @@ public class DashActionWithCyclone : DashAction
 	    out string error)
     {
 	    // AI placement for this skill is delegated to the teleport action, which must be assigned.
-	    Vector3 positionForFloorSkills = m_teleportAction.GetAISkillPositionForFloorSkills(executer, triggerTarget, skill, trigger, out error);
-	    return positionForFloorSkills;
+	    return m_teleportAction.GetAISkillPositionForFloorSkills(executer, triggerTarget, skill, trigger, out error);
     }
 }

@@ -133,9 +133,7 @@ public static class DataEncryptor
 
         var un = DataCompressor.LZ4Decompress(dmd);
 
-        var result = System.Text.Encoding.UTF8.GetBytes(System.Text.Encoding.UTF8.GetString(un).Replace("\0", string.Empty));
-
-        return result;
+        return System.Text.Encoding.UTF8.GetBytes(System.Text.Encoding.UTF8.GetString(un).Replace("\0", string.Empty));
     }
 
     public static byte[] RemoveZeroes(byte[] _input)
@@ -166,9 +164,7 @@ public static class DataEncryptor
 
         var pre = DataEncryptor.EncryptToBase64String(compr, GameFSM.Instance.gamePWD);
 
-        var dm = System.Convert.FromBase64String(pre);
-
-        return dm;
+        return System.Convert.FromBase64String(pre);
     }
 
     public static byte[] Compressed2Encrypted(byte[] _compressed)

@@ -16,8 +16,7 @@ public class DevelopmentMatch : BaseMatch
     /// <returns>The name.</returns>
     public override string GetName()
     {
-        string result = "developmentId";
-        return result;
+        return "developmentId";
     }
 
     /// <summary>
@@ -27,8 +26,7 @@ public class DevelopmentMatch : BaseMatch
     public override string GetResourcesFolder()
     {
         // Gives "Matches/DevelopmentMatches/" followed by the asset name.
-        string result = "Matches" + "/" + "DevelopmentMatches" + "/" + this.name;
-        return result;
+        return "Matches" + "/" + "DevelopmentMatches" + "/" + this.name;
     }
 
     public override void DoSaveGameOperationsBeforeExit(MatchResult _result)

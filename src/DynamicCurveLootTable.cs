@@ -57,7 +57,6 @@ public class DynamicCurveLootTable : GenericLootTable<DynamicCurveLootItem>
 
     public override float CalculateFinalChance(DynamicCurveLootItem _item, float _variable)
     {
-        float finalChance = EvaluateChance(_item, _variable);
-        return finalChance;
+        return EvaluateChance(_item, _variable);
     }
 }

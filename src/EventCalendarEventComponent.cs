@@ -184,8 +184,7 @@ public class EventCalendarEventComponent : MonoBehaviour
 
     public bool CheckSeasonEventAtDay(System.DateTime _day)
     {
-        var result = false;
-        return result;
+        return false;
     }
 
     /// <summary>

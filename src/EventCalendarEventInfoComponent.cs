@@ -64,8 +64,6 @@ public class EventCalendarEventInfoComponent : MonoBehaviour
     {
         ArrayList al = new ArrayList();
 
-        T[] result = new T[al.Count];
-
-        return result;
+        return new T[al.Count];
     }
 }

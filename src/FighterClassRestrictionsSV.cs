@@ -27,8 +27,7 @@ public class FighterClassRestrictionsSV : MatchRestrictionSerializedValues
     public override bool IsMeetingRestriction()
     {
         int missingFightersCount = GetFightersTypeDiff();
-        bool meeting = missingFightersCount > 0;
-        return meeting;
+        return missingFightersCount > 0;
     }
 
     public int GetFightersTypeDiff()
@@ -65,8 +64,7 @@ public class FighterClassRestrictionsSV : MatchRestrictionSerializedValues
         int missingFighterQuantity = quantity - counter;
         // Clamped so extra fighters give 0, never a negative value. Example: quantity 3 with 1
         // placed and 1 being placed gives 1.
-        int diff = UnityEngine.Mathf.Clamp(missingFighterQuantity, 0, int.MaxValue);
-        return diff;
+        return UnityEngine.Mathf.Clamp(missingFighterQuantity, 0, int.MaxValue);
     }
 
     private void CombatManager_Instance_placeFighterState_OnFighterPlaced(FighterData _fighter, bool _isPlayer)

@@ -375,9 +375,7 @@ public class FighterData
     {
       int relativeLevelHumanReadable = GetRelativeLevel(true);
       // Human-readable level divided by 5, rounded down: levels 1–4 give 0, 5–9 give 1.
-      int armorLevel = Mathf.FloorToInt((float)relativeLevelHumanReadable / ARMOR_LVL_INCREMENTS);
-
-      return armorLevel;
+      return Mathf.FloorToInt((float)relativeLevelHumanReadable / ARMOR_LVL_INCREMENTS);
     }
 
     public bool IsMaxLevelReached()
@@ -408,9 +406,7 @@ public class FighterData
     {
       Dictionary<string,int> skillsToCheck = GetSkillList(_passive);
 
-      bool skillExists = skillsToCheck.ContainsKey(_id);
-
-      return skillExists;
+      return skillsToCheck.ContainsKey(_id);
     }
 
     public int GetSkillLevel(string _id, bool _passive = false, bool _human = true)
@@ -655,9 +651,7 @@ public class FighterData
 
       // Changing meta-level or any of the three visible items yields a new key. Parts are joined
       // with no separator, so different combinations can produce the same string.
-      var hash = $"{metalevelHuman}{weaponLString}{weaponRString}{hatString}";
-
-      return hash;
+      return $"{metalevelHuman}{weaponLString}{weaponRString}{hatString}";
     }
 
     /// <summary>
