@@ -20,8 +20,8 @@ namespace ElmeNex.Core.Utils
 				Hacked temporaryEvent;
 
 				do {
-					temporaryEvent = bsu;
-				} while (Interlocked.CompareExchange (ref bsu, (Hacked)Delegate.Combine (temporaryEvent, value), temporaryEvent) != temporaryEvent);
+					temporaryEvent = onHacked;
+				} while (Interlocked.CompareExchange (ref onHacked, (Hacked)Delegate.Combine (temporaryEvent, value), temporaryEvent) != temporaryEvent);
 			}
 
 			remove {
@@ -29,21 +29,21 @@ namespace ElmeNex.Core.Utils
 				Hacked temporaryEvent;
 
 				do {
-					temporaryEvent = bsu;
-				} while (Interlocked.CompareExchange (ref bsu, (Hacked)Delegate.Remove (temporaryEvent, value), temporaryEvent) != temporaryEvent);
+					temporaryEvent = onHacked;
+				} while (Interlocked.CompareExchange (ref onHacked, (Hacked)Delegate.Remove (temporaryEvent, value), temporaryEvent) != temporaryEvent);
 			}
 		}
 		protected static void RaiseOnHacked ()
 		{
-			if (bsu != null)
-				bsu ();
+			if (onHacked != null)
+				onHacked ();
 		}
 		public abstract string StringValue { get; set; }
 		static System.Security.Cryptography.RandomNumberGenerator rand = System.Security.Cryptography.RandomNumberGenerator.Create();
 		// Version config
 		private const byte VERSION = 0;
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		static Hacked bsu;
+		static Hacked onHacked;
 
 		public static ICryptedData FromByteArray(byte[] data)
 		{
