@@ -129,11 +129,11 @@ public static class DataEncryptor
 
     public static byte[] CryptedAndZipped2Plain(byte[] _cryptedAndZipped)
     {
-        var dmd = DataEncryptor.DecryptFromBase64(System.Convert.ToBase64String(_cryptedAndZipped), GameFSM.Instance.gamePWD);
+        var decrypted = DataEncryptor.DecryptFromBase64(System.Convert.ToBase64String(_cryptedAndZipped), GameFSM.Instance.gamePWD);
 
-        var un = DataCompressor.LZ4Decompress(dmd);
+        var unzipped = DataCompressor.LZ4Decompress(decrypted);
 
-        return System.Text.Encoding.UTF8.GetBytes(System.Text.Encoding.UTF8.GetString(un).Replace("\0", string.Empty));
+        return System.Text.Encoding.UTF8.GetBytes(System.Text.Encoding.UTF8.GetString(unzipped).Replace("\0", string.Empty));
     }
 
     public static byte[] RemoveZeroes(byte[] _input)
@@ -162,9 +162,9 @@ public static class DataEncryptor
     {
         var compr = DataCompressor.LZ4Compress(_plain);
 
-        var pre = DataEncryptor.EncryptToBase64String(compr, GameFSM.Instance.gamePWD);
+        var cryptedBase64 = DataEncryptor.EncryptToBase64String(compr, GameFSM.Instance.gamePWD);
 
-        return System.Convert.FromBase64String(pre);
+        return System.Convert.FromBase64String(cryptedBase64);
     }
 
     public static byte[] Compressed2Encrypted(byte[] _compressed)
