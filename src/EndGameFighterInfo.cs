@@ -92,13 +92,12 @@ public class EndGameFighterInfo : MonoBehaviour
 		xpParent.gameObject.SetActive(value: false);
 		healthParent.gameObject.SetActive(value: false);
 		summaryParent.gameObject.SetActive(value: false);
-		Vector3 position = CombatManager.Instance.CombatCamera.GetComponent<Camera>().WorldToViewportPoint(_position);
-		Vector3 vector = ViewportToScreenPoint(position);
-		Vector3 position2 = GetComponent<RectTransform>().position;
+		Vector3 viewportPosition = CombatManager.Instance.CombatCamera.GetComponent<Camera>().WorldToViewportPoint(_position);
+		Vector3 screenPosition = ViewportToScreenPoint(viewportPosition);
+		Vector3 currentPosition = GetComponent<RectTransform>().position;
 		// Only the x position follows the fighter on screen; y and z keep the layout's values.
-		GetComponent<RectTransform>().position = new Vector3(vector.x, position2.y, position2.z);
-		float num = Tooltip.BottomhMargin;
-		GetComponent<RectTransform>().anchoredPosition += new Vector2(0f, num);
+		GetComponent<RectTransform>().position = new Vector3(screenPosition.x, currentPosition.y, currentPosition.z);
+		GetComponent<RectTransform>().anchoredPosition += new Vector2(0f, Tooltip.BottomhMargin);
 		if (_fighter.type != FighterTypes.HERO)
 		{
 			fighterName.text = _fighter.name;
@@ -109,18 +108,18 @@ public class EndGameFighterInfo : MonoBehaviour
 		}
 		fighterName.ArabicFix();
 		Sequence sequence = DOTween.Sequence();
-		Sequence sequence2 = DOTween.Sequence();
-		Appear(xpParent, sequence2);
-		XpAnimation(sequence2);
-		Sequence sequence3 = DOTween.Sequence();
-		Appear(healthParent, sequence3);
-		HealthAnimation(sequence3);
-		Sequence sequence4 = DOTween.Sequence();
-		Appear(summaryParent, sequence4, _autoDisable: false);
-		SummaryAnimation(sequence4);
-		sequence.Append(sequence2);
-		sequence.Append(sequence3);
-		sequence.Append(sequence4);
+		Sequence xpSequence = DOTween.Sequence();
+		Appear(xpParent, xpSequence);
+		XpAnimation(xpSequence);
+		Sequence healthSequence = DOTween.Sequence();
+		Appear(healthParent, healthSequence);
+		HealthAnimation(healthSequence);
+		Sequence summarySequence = DOTween.Sequence();
+		Appear(summaryParent, summarySequence, _autoDisable: false);
+		SummaryAnimation(summarySequence);
+		sequence.Append(xpSequence);
+		sequence.Append(healthSequence);
+		sequence.Append(summarySequence);
 		return sequence;
 	}
 
@@ -135,10 +134,10 @@ public class EndGameFighterInfo : MonoBehaviour
 		xpParent.gameObject.SetActive(value: false);
 		healthParent.gameObject.SetActive(value: false);
 		summaryParent.gameObject.SetActive(value: false);
-		Vector3 position = CombatManager.Instance.CombatCamera.GetComponent<Camera>().WorldToViewportPoint(_position);
-		Vector3 vector = ViewportToScreenPoint(position);
-		Vector3 position2 = GetComponent<RectTransform>().position;
-		GetComponent<RectTransform>().position = new Vector3(vector.x, position2.y, position2.z);
+		Vector3 viewportPosition = CombatManager.Instance.CombatCamera.GetComponent<Camera>().WorldToViewportPoint(_position);
+		Vector3 screenPosition = ViewportToScreenPoint(viewportPosition);
+		Vector3 currentPosition = GetComponent<RectTransform>().position;
+		GetComponent<RectTransform>().position = new Vector3(screenPosition.x, currentPosition.y, currentPosition.z);
 		if (_fighter.type != FighterTypes.HERO)
 		{
 			fighterName.text = _fighter.name;
@@ -219,8 +218,8 @@ public class EndGameFighterInfo : MonoBehaviour
 		{
 			// Turns the 0..1 difference into whole percent, e.g. 0.123 gives 12. Negative values
 			// keep their own minus sign.
-			float num = Mathf.Round(result.healthProgressDiff * 100f);
-			string text = num + "%";
+			float percentDiff = Mathf.Round(result.healthProgressDiff * 100f);
+			string text = percentDiff + "%";
 			healthText.text = ((!(result.healthProgressDiff > 0f)) ? text : ("+" + text));
 			healthText.ArabicFix();
 			// A zero difference never reaches this line, so only losses switch to negativeColor.
@@ -236,8 +235,8 @@ public class EndGameFighterInfo : MonoBehaviour
 		{
 			healthSlider.normalizedValue = result.normalizedHealth;
 			// Caps the displayed value at 100% even when normalized health is above 1.
-			float num2 = ((!(result.normalizedHealth * 100f > 100f)) ? (result.normalizedHealth * 100f) : 100f);
-			healthText.text = Mathf.Round(num2) + "%";
+			float cappedPercent = ((!(result.normalizedHealth * 100f > 100f)) ? (result.normalizedHealth * 100f) : 100f);
+			healthText.text = Mathf.Round(cappedPercent) + "%";
 			healthText.ArabicFix();
 			// Matches the total length of the animated branch: slider 0.3, watch interval, punch
 			// 0.2 and the part delay.
@@ -270,8 +269,7 @@ public class EndGameFighterInfo : MonoBehaviour
 		summaryXP.ArabicFix();
 		summaryXP.color = color;
 		// Not clamped, unlike the unchanged-health text, so this can show more than 100%.
-		string text2 = Mathf.Round(result.normalizedHealth * 100f) + "%";
-		summaryHealth.text = text2;
+		summaryHealth.text = Mathf.Round(result.normalizedHealth * 100f) + "%";
 		summaryHealth.ArabicFix();
 		// Must run after HealthAnimation so the summary picks up the negative or booster colour.
 		summaryHealth.color = healthText.color;
@@ -298,11 +296,11 @@ public class EndGameFighterInfo : MonoBehaviour
 	private void Appear(GameObject _parent, Sequence _sequence, bool _autoDisable = true)
 	{
 		_parent.gameObject.SetActive(value: true);
-		float num = 0.3f;
+		float duration = 0.3f;
 		Tween t = DOTween.To(() => _parent.transform.position, delegate(Vector3 x)
 		{
 			_parent.transform.position = x;
-		}, _parent.transform.position + Vector3.down * 2f, num).From<TweenerCore<Vector3, Vector3, VectorOptions>>().OnComplete(delegate
+		}, _parent.transform.position + Vector3.down * 2f, duration).From<TweenerCore<Vector3, Vector3, VectorOptions>>().OnComplete(delegate
 		{
 			if (!EndGameWindow.Skipped)
 			{
