@@ -30,9 +30,9 @@ public class ColorSlot : Toggle
         {
             string colorLabel = RebornLocalization.Get("_COLOR");
             // Slot numbers are one-based: the first sibling is labelled "<_COLOR> 1".
-            int num = transform.GetSiblingIndex() + 1;
+            int slotNumber = transform.GetSiblingIndex() + 1;
             if (m_name != null)
-                m_name.text = string.Format("{0} {1}", colorLabel, num);
+                m_name.text = string.Format("{0} {1}", colorLabel, slotNumber);
             // Starts from the item's tint so a slot that is never set still reports a colour.
             m_tint = m_item.Tint;
         }

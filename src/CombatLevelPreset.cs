@@ -48,7 +48,7 @@ public class CombatLevelPreset : ScriptableObject
 		{
 			return true;
 		}
-		bool flag = true;
+		bool compatible = true;
 		// Each fighter must be over 1.5 units from every trap and under 1.5 units from some safe
 		// cell; the first failure ends the check.
 		foreach (FighterPosition fighterPosition in _combatPreset.fighterPositions)
@@ -59,32 +59,31 @@ public class CombatLevelPreset : ScriptableObject
 			}
 			foreach (ScenarioTrapPreset.TrapConfig scenarioTrap in _trapPreset.scenarioTraps)
 			{
-				Vector3 vector = fighterPosition.position - scenarioTrap.position;
-				if (vector.magnitude < 1.5f)
+				if ((fighterPosition.position - scenarioTrap.position).magnitude < 1.5f)
 				{
-					flag = false;
+					compatible = false;
 					break;
 				}
 			}
-			if (flag)
+			if (compatible)
 			{
-				bool flag2 = false;
+				bool nearSafeCell = false;
 				foreach (ScenarioTrapPreset.TrapSafeCell safeCell in _trapPreset.safeCellList)
 				{
 					if ((fighterPosition.position - safeCell.position).magnitude < 1.5f)
 					{
-						flag2 = true;
+						nearSafeCell = true;
 						break;
 					}
 				}
 				// An empty safe cell list fails any fixed layout with at least one fighter.
-				flag &= flag2;
+				compatible &= nearSafeCell;
 			}
-			if (!flag)
+			if (!compatible)
 			{
 				break;
 			}
 		}
-		return flag;
+		return compatible;
 	}
 }
