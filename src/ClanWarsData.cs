@@ -202,9 +202,9 @@ public class ClanWarsData
         int currentWinningXp = winningXp;
 
         // XP is capped at 10. Example: holding 8 and adding 5 gives 10, not 13.
-        if(currentWinningXp + _xp >  10)
+        if(currentWinningXp + _xp >  ClanWarsManager.MAX_WINNING_XP)
         {
-            winningXp += (10 - currentWinningXp);
+            winningXp += (ClanWarsManager.MAX_WINNING_XP - currentWinningXp);
         }
         else
         {
@@ -222,9 +222,9 @@ public class ClanWarsData
         int currentWinningFame = winningFame;
 
         // Fame is capped at 1300. Example: holding 1250 and adding 100 gives 1300.
-        if (currentWinningFame + _fame > 1300)
+        if (currentWinningFame + _fame > ClanWarsManager.MAX_WINNING_FAME)
         {
-            winningFame += (1300 - currentWinningFame);
+            winningFame += (ClanWarsManager.MAX_WINNING_FAME - currentWinningFame);
         }
         else
         {

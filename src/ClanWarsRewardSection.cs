@@ -13,17 +13,17 @@ public class ClanWarsRewardSection : MonoBehaviour
         ResourceTypes goldResource = ResourceTypes.TOKEN_MULTIPLAYER_GOLD;
 
         // Each reward is shown as earned over the manager's maximum. XP and fame are optional
-        // fields, and their maximums are fixed numbers here.
+        // fields, and their maximums are the manager's fixed caps.
         bronzeRewardText.text = cwData.GetWinningResources(bronzeResource) + "/" + ClanWarsManager.Instance.GetMaxWinningResources(bronzeResource);
         silverRewardText.text = cwData.GetWinningResources(silverResource) + "/" + ClanWarsManager.Instance.GetMaxWinningResources(silverResource);
         goldRewardText.text = cwData.GetWinningResources(goldResource) + "/" + ClanWarsManager.Instance.GetMaxWinningResources(goldResource);
         if (xpRewardText != null)
         {
-            xpRewardText.text = cwData.GetWinningXP() + "/" + 10;
+            xpRewardText.text = cwData.GetWinningXP() + "/" + ClanWarsManager.MAX_WINNING_XP;
         }
         if (fameRewardText != null)
         {
-            fameRewardText.text = cwData.GetWinningFame() + "/" + 1300;
+            fameRewardText.text = cwData.GetWinningFame() + "/" + ClanWarsManager.MAX_WINNING_FAME;
         }
     }
 }

@@ -167,7 +167,7 @@ public class EndGameClanWarVictoryPointsAnimation : EndGameWindowAnimationForMat
 		if (ClanWarsManager.Instance.ClanWarState == ClanWarState.InWar)
 		{
 			ClanWarsData clanWarData = ClanWarsManager.Instance.GetClanWarData();
-			if (clanWarData != null && clanWarData.GetWinningFame() >= 1300)
+			if (clanWarData != null && clanWarData.GetWinningFame() >= ClanWarsManager.MAX_WINNING_FAME)
 			{
 				result = true;
 			}
@@ -184,7 +184,7 @@ public class EndGameClanWarVictoryPointsAnimation : EndGameWindowAnimationForMat
 		if (ClanWarsManager.Instance.ClanWarState == ClanWarState.InWar)
 		{
 			ClanWarsData clanWarData = ClanWarsManager.Instance.GetClanWarData();
-			if (clanWarData != null && clanWarData.GetWinningXP() >= 10)
+			if (clanWarData != null && clanWarData.GetWinningXP() >= ClanWarsManager.MAX_WINNING_XP)
 			{
 				result = true;
 			}
