@@ -69,21 +69,21 @@ public class EndGameClanWarVictoryPointsAnimation : EndGameWindowAnimationForMat
 			capturePointScoreLabel.text = $"+{clanWarMultiplayerEvent.CalculateMatchScore(_result)}";
 			capturePointScoreLabel.ArabicFix();
 			// From() makes the background fade in from alpha 0 up to its current alpha.
-			Tweener t = DOTween.ToAlpha(() => scoresBackground.color, delegate(Color x)
+			Tweener backgroundFade = DOTween.ToAlpha(() => scoresBackground.color, delegate(Color x)
 			{
 				scoresBackground.color = x;
 			}, 0f, fadeInTime).From<Tweener>();
 			// Built here but appended only after the three score rows, so the panel moves to the
 			// anchor and shrinks to 0.7 scale as the last step.
-			Tween t2 = DOTween.To(() => scoresParent.transform.position, delegate(Vector3 x)
+			Tween moveToAnchor = DOTween.To(() => scoresParent.transform.position, delegate(Vector3 x)
 			{
 				scoresParent.transform.position = x;
 			}, destinationAnchor.position, finalTweenTime);
-			Tween t3 = DOTween.To(() => scoresParent.transform.localScale, delegate(Vector3 x)
+			Tween shrink = DOTween.To(() => scoresParent.transform.localScale, delegate(Vector3 x)
 			{
 				scoresParent.transform.localScale = x;
 			}, Vector3.one * 0.7f, finalTweenTime);
-			sequence.Append(t);
+			sequence.Append(backgroundFade);
 			AnimateScore(capturePointParent, capturePointIcon, capturePointScoreLabel, ref sequence);
 			if (IsClanFameAtMax())
 			{
@@ -108,8 +108,8 @@ public class EndGameClanWarVictoryPointsAnimation : EndGameWindowAnimationForMat
 				clanXPValueLabel.ArabicFix();
 			}
 			AnimateScore(clanXpParent, clanXpIcon, clanXPValueLabel, ref sequence);
-			sequence.Append(t2);
-			sequence.Join(t3);
+			sequence.Append(moveToAnchor);
+			sequence.Join(shrink);
 		}
 		return sequence;
 	}
@@ -121,15 +121,15 @@ public class EndGameClanWarVictoryPointsAnimation : EndGameWindowAnimationForMat
 	private void AnimateScore(GameObject _parent, Image _iconImage, Text _scoreLabel, ref Sequence _sequence)
 	{
 		_parent.SetActive(value: false);
-		Tweener t = DOTween.ToAlpha(() => _iconImage.color, delegate(Color x)
+		Tweener iconFade = DOTween.ToAlpha(() => _iconImage.color, delegate(Color x)
 		{
 			_iconImage.color = x;
 		}, 0f, cupFadeInTime).From<Tweener>();
-		t.OnComplete(delegate
+		iconFade.OnComplete(delegate
 		{
 			_parent.gameObject.SetActive(value: true);
 		});
-		Tween t2 = DOTween.To(() => _iconImage.transform.localScale, delegate(Vector3 x)
+		Tween iconPop = DOTween.To(() => _iconImage.transform.localScale, delegate(Vector3 x)
 		{
 			// From() scales down from 1.5x the current scale to the current scale. For example, a
 			// scale of 1 animates from 1.5 to 1.
@@ -137,24 +137,24 @@ public class EndGameClanWarVictoryPointsAnimation : EndGameWindowAnimationForMat
 		}, _iconImage.transform.localScale * 1.5f, cupScaleTime).From<TweenerCore<Vector3, Vector3, VectorOptions>>().SetEase(Ease.OutQuart)
 			.SetDelay(delay);
 		// Sound and particles fire when the icon has settled, not when it first appears.
-		t2.OnComplete(delegate
+		iconPop.OnComplete(delegate
 		{
 			SoundManager.Instance.Play2DSound(appearSound, SoundManager.SoundMangerAudiomixers.FX_Master);
 			ParticleSystemManager.Instance.Emit(appearParticles.gameObject, _iconImage.transform.position, adaptScale: true);
 		});
-		Tween t3 = DOTween.ToAlpha(() => _scoreLabel.color, delegate(Color x)
+		Tween labelFade = DOTween.ToAlpha(() => _scoreLabel.color, delegate(Color x)
 		{
 			_scoreLabel.color = x;
 		}, 0f, scoresFadeInTime).From<Tweener>();
-		Tween t4 = DOTween.To(() => _scoreLabel.transform.localScale, delegate(Vector3 x)
+		Tween labelBounce = DOTween.To(() => _scoreLabel.transform.localScale, delegate(Vector3 x)
 		{
 			_scoreLabel.transform.localScale = x;
 		}, _scoreLabel.transform.localScale * 1.5f, scoresScaleTime).From<TweenerCore<Vector3, Vector3, VectorOptions>>().SetEase(Ease.OutBounce)
 			.SetDelay(delay);
-		_sequence.Append(t2);
-		_sequence.Join(t);
-		_sequence.Append(t4);
-		_sequence.Join(t3);
+		_sequence.Append(iconPop);
+		_sequence.Join(iconFade);
+		_sequence.Append(labelBounce);
+		_sequence.Join(labelFade);
 	}
 
 	/// <summary>
