@@ -363,8 +363,8 @@ public class ClanWarsCapturePointWindows : GFFWindow
 						.HasOrdersInThisCapturePoint(cachedCapturePoint.MyTeamOptions.combatIndex);
 		bool currentMemberIsAbleToGiveOrders = (Clan.CurrentMember.role == ClanRole.Soldier ||
 											Clan.CurrentMember.role == ClanRole.ClanMaster);
-		// Despite the name, this is true while the cooldown is still running.
-		bool cooldownFinish = TimeManager.Instance.GetServerTime() < ClanWarsManager.Instance
+		// True while the cooldown is still running.
+		bool cooldownRunning = TimeManager.Instance.GetServerTime() < ClanWarsManager.Instance
 				.GetClanWarData().clanWarsOrderDate;
 
 		bool currentTeamHasReachedMaximumOrders = ClanWarsManager.Instance.MyTeam.orders.Count >= ClanWarsManager.Instance.maxNumberOfOrders;
@@ -424,7 +424,7 @@ public class ClanWarsCapturePointWindows : GFFWindow
 		}
 
 		// Hides the button and shows a countdown until the order cooldown ends.
-		if (cooldownFinish)
+		if (cooldownRunning)
 		{
 			canGiveOrders = false;
 			SetOrdersCooldownMode();

@@ -50,16 +50,16 @@ public class ClanWindowPerksContent : ClanWindowBaseContent
 		m_clanLevel.text = (PerksManager.instance.GetLevelClan() + 1).ToString();
 		m_orbsRequestLimit.text = string.Format("{0} {1}", mainWindow.clanBuilding.GetCalculatedMaxRequestOrbs().ToString(), RebornLocalization.Get("ORBS"));
 		m_orbsDonationLimit.text = string.Format("{0} {1}", OrbRequest.GetCalculatedMaxDonation().ToString(), RebornLocalization.Get("ORBS"));
-		// The value is in hours despite the name. The base is 11 hours, scaled by 1 - bonus, so a
+		// The value is in hours. The base is 11 hours, scaled by 1 - bonus, so a
 		// 0.5 bonus gives 5.5 hours.
-		float cooldownMins = 11;
+		float cooldownHours = 11;
 		PerksManager.instance.PerkAction(PerkType.DONATION_ORBS_TIME, (perk, perkData) => {
 			float referenceTimeInHours = 11;
 			float factor = 1f - perkData.bonusValue;
-			float timeInMins = referenceTimeInHours * factor;
-			cooldownMins = timeInMins;
+			float timeInHours = referenceTimeInHours * factor;
+			cooldownHours = timeInHours;
 		}, () => {});
-		TimeSpan timeSpanCoolDown = TimeSpan.FromHours(cooldownMins);
+		TimeSpan timeSpanCoolDown = TimeSpan.FromHours(cooldownHours);
 		m_orbsRequestTime.text = Task<ResourceTypes>.GetFormatedDate((float)timeSpanCoolDown.TotalSeconds);
 		m_trainingTimeReduction.text = string.Format("{0}%", PerksManager.instance.GetPerkValueInCurrenteLevel(PerkType.TRAINING_TIME));
 		m_autoHealing.text = string.Format("{0}%", PerksManager.instance.GetPerkValueInCurrenteLevel(PerkType.HEALING));

@@ -98,13 +98,13 @@ public class DodgeActionController : ActionController {
         if (dist < umbral) {
             currentPoint = p;
             pathIndex++;
-            // True while nodes remain, despite its name; the action ends when it is false.
-            var pathEnds = !PathEndsReached(pathIndex);
+            // True while nodes remain; the action ends when it is false.
+            var nodesRemain = !PathEndsReached(pathIndex);
 
             string textMessage = null;
             CombatManager.Instance.ReplayManager.IncrementTickCount(textMessage);
             
-            if (!pathEnds) EndAction();
+            if (!nodesRemain) EndAction();
         }
     }
 

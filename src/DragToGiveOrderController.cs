@@ -324,11 +324,11 @@ public class DragToGiveOrderController : MonoBehaviour
         }
         else if (Input.GetMouseButton(0) && validDragStartPosition)
         {
-            // Holds the plain distance in pixels, not its square; dividing by screen width makes
+            // Holds the distance in pixels; dividing by screen width makes
             // the threshold resolution independent, e.g. 1920 wide needs more than about 115
             // pixels.
-            var sqrDistance = (Input.mousePosition - m_dragStartScreenPosition).magnitude;
-            var distancePercent = sqrDistance / Screen.width;
+            var dragDistance = (Input.mousePosition - m_dragStartScreenPosition).magnitude;
+            var distancePercent = dragDistance / Screen.width;
             if (distancePercent > DRAG_UMBRAL)
             {
                 var grid = CombatManager.Instance.Grid;
