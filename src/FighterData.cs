@@ -317,19 +317,19 @@ public class FighterData
     {
         float progress = 0;
 
-        // Despite the names, "total" is the span of the level and "needed" is what has been earned
-        // within it, so progress is earned / span: 250 of 500 gives 0.5.
-        float totalExpForLevelUp = GetRelativeExpToNextLevel(_useOldData);
-        float neededExpForLevelUp = GetNeededExpToNextLevel(_useOldData);
+        // Despite the method names, the first is the span of the level and the second is what has
+        // been earned within it, so progress is earned / span: 250 of 500 gives 0.5.
+        float levelSpanExp = GetRelativeExpToNextLevel(_useOldData);
+        float earnedExpInLevel = GetNeededExpToNextLevel(_useOldData);
 
         // A zero span would divide by zero, so progress is forced to 0.
-        if(totalExpForLevelUp == 0)
+        if(levelSpanExp == 0)
         {
             progress = 0;
         }
         else if(totalExperience != 0)
         {
-            progress = neededExpForLevelUp / totalExpForLevelUp;
+            progress = earnedExpInLevel / levelSpanExp;
         }
 
         // Unclamped values can exceed 1 when a level-up is pending, or go below 0.
@@ -642,8 +642,8 @@ public class FighterData
       var weaponL = GetItem(SlotType.LeftWeapon);
       var weaponR = GetItem(SlotType.RightWeapon);
       var hat     = GetItem(SlotType.Head);
-      // Zero-based despite the variable name.
-      int metalevelHuman = GetMetaLevel();
+      // Zero-based.
+      int metaLevel = GetMetaLevel();
 
       var weaponLString = weaponL == null ? "null" : weaponL.objPath;
       var weaponRString = weaponR == null ? "null" : weaponR.objPath;
@@ -651,7 +651,7 @@ public class FighterData
 
       // Changing meta-level or any of the three visible items yields a new key. Parts are joined
       // with no separator, so different combinations can produce the same string.
-      return $"{metalevelHuman}{weaponLString}{weaponRString}{hatString}";
+      return $"{metaLevel}{weaponLString}{weaponRString}{hatString}";
     }
 
     /// <summary>
