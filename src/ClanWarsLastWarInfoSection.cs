@@ -152,7 +152,7 @@ public class ClanWarsLastWarInfoSection : MonoBehaviour
             calculatedFame = (int)((serverFame * 100) / 150f);
             fameBonus = serverFame - calculatedFame;
 
-            xpBonus = 50;
+            xpBonus = ClanWarsManager.WINNING_XP_BONUS;
             calculatedXP = serverXP - xpBonus;
         }
 
@@ -173,7 +173,7 @@ public class ClanWarsLastWarInfoSection : MonoBehaviour
 
         // The fame bonus is always shown as a fixed x1.5 multiplier, not as the computed amount.
         if (fameBonus > 0)
-            currentWinningBonusFameEarned.text = string.Format("x{0}", (1.5f).ToString());
+            currentWinningBonusFameEarned.text = string.Format("x{0}", ClanWarsManager.WINNING_FAME_MULTIPLIER_BONUS.ToString());
         else
             currentWinningBonusFameEarned.text = "0";
 
