@@ -817,8 +817,7 @@ public class NewFighterAI : MonoBehaviour {
     {
         // Filters a copy, so the caller's array is left unchanged.
         _enemies = System.Array.FindAll(_enemies, x => { return !x.Ignore(); });
-        AbstractFighter nearestEnemy = myGrid.GetNearestEnemy(myAbstractFighter, _enemies);
-        return nearestEnemy;
+        return myGrid.GetNearestEnemy(myAbstractFighter, _enemies);
     }
 
     #endregion

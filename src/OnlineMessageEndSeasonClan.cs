@@ -9,7 +9,6 @@ public class OnlineMessageEndSeasonClan : OnlineMessagesSO
     /// </summary>
     public override string GenerateJson()
     {
-        string json = GFFSerializator<OnlineMessageEndClanSeason>.Serialize(message, TypeNameHandling.None);
-        return json;
+        return GFFSerializator<OnlineMessageEndClanSeason>.Serialize(message, TypeNameHandling.None);
     }
 }

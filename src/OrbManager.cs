@@ -82,16 +82,14 @@ public class OrbManager : MonoBehaviour
     {        
         // Enum.Parse throws when the first part is not an OrbColor name.
         string code = _orb.Split(Convert.ToChar("_"))[0];
-        OrbColor OrbColor = (OrbColor)Enum.Parse(typeof(OrbColor), code);
-        return OrbColor;
+        return (OrbColor)Enum.Parse(typeof(OrbColor), code);
     }    
     
     public static OrbSize GetOrbSize(string _orb)
     {
         // Needs a second part after "_"; a key without one throws an index error.
         string code = _orb.Split(Convert.ToChar("_"))[1];
-        OrbSize OrbSize = (OrbSize)Enum.Parse(typeof(OrbSize), code);
-        return OrbSize;
+        return (OrbSize)Enum.Parse(typeof(OrbSize), code);
     }
 
     public static string GetLocalizedColor( OrbColor _color )
@@ -405,8 +403,7 @@ public class OrbManager : MonoBehaviour
 	{
         OrbColor color = GetOrbColor( _key );
         OrbSize size = GetOrbSize( _key );
-		OrbCollection orb = new OrbCollection( color, size, _value );
-		return orb;
+		return new OrbCollection( color, size, _value );
 	}
 
     public bool HasEnoughOrbs(OrbCollection[] _orbs)

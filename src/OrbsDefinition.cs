@@ -35,8 +35,7 @@ public class OrbsDefinition : ScriptableObject {
         string size = _size.ToString();
         string text = "ORB";
         string key = string.Format("{0}_{1}_{2}", color, size, text);
-        string localized = RebornLocalization.Get(key);
-        return localized;
+        return RebornLocalization.Get(key);
     }
 
     public Color GetRgbColor(OrbManager.OrbColor _color, OrbManager.OrbSize _size)

@@ -229,7 +229,6 @@ public class PassiveAccumulatedDamageToTauntAction : PassiveActionController
         if (percentajeToApply == 0)
             return 0;
 
-        int damage = Mathf.CeilToInt(damageAccumulated * percentajeToApply / 100) ;
-        return damage;
+        return Mathf.CeilToInt(damageAccumulated * percentajeToApply / 100) ;
     }
 }

@@ -239,8 +239,7 @@ public class ProductionBuilding : Building
 	/// <returns>The normalized storage capacity.</returns>
 	public float GetNormalizedStorageCapacity ()
 	{
-		float progress = currentproductionTask == null ? 0 : currentproductionTask.GetProgress ();
-		return progress;
+		return currentproductionTask == null ? 0 : currentproductionTask.GetProgress ();
 	}
 	/// <summary>
 	/// Return the amount of seconds until the production will be harvested.
@@ -249,8 +248,7 @@ public class ProductionBuilding : Building
 	private double TimeToFillCapacity ()
 	{
 		// E.g. capacity 200 at 0.5 per second is 400 seconds. A zero rate gives no finite time.
-		double s = GetCapacity () / GetProductionRatioInSeconds ();
-		return s;
+		return GetCapacity () / GetProductionRatioInSeconds ();
 	}
 
 	/// <summary>
@@ -298,8 +296,7 @@ public class ProductionBuilding : Building
 		// The bonus is a fraction: 0.5 per second with a 0.2 bonus gives 0.6.
 		GetBonus (BonusTypes.PRODUCTION, true, true, out bonus);
 		float updatedRatio = productionLevels [_level].ratioPerSecond;
-		float ratio = updatedRatio + updatedRatio * bonus;
-		return ratio;
+		return updatedRatio + updatedRatio * bonus;
 	}
 
 	/// <summary>

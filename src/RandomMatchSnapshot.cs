@@ -18,8 +18,7 @@ public class RandomMatchSnapshot : MatchSnapshot
         // city.
         bool sameCity = _city.name == cityTransformId;
         bool sameDifficulty = difficulty == _difficulty;
-        bool sameMatch = samePath && sameCity && sameDifficulty;
-        return sameMatch;
+        return samePath && sameCity && sameDifficulty;
     }
 
     public bool HasEndDate()
@@ -40,8 +39,7 @@ public class RandomMatchSnapshot : MatchSnapshot
         // Without an end date the mission never expires by time; only IsTooOld can retire it.
         if (HasEndDate())
         {
-            bool hasExpired = endDate != null && _dateTimeNow > endDate;
-            return hasExpired;
+            return endDate != null && _dateTimeNow > endDate;
         }
         return false;
     }

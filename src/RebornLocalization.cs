@@ -7,8 +7,7 @@ public class RebornLocalization
 {
     public static string Get(string _key)
     {
-        string tResult = GetRaw(_key);
-        return tResult;
+        return GetRaw(_key);
     }
 
     public static string GetRaw(string _key)

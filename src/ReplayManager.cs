@@ -496,8 +496,7 @@ public class ReplayManager : MonoBehaviour
     /// </summary>
     static string GetFighterId(AbstractFighter _fighter)
     {
-        string id = (_fighter.HasData()) ? _fighter.Data.id : _fighter.name;
-        return id;
+        return (_fighter.HasData()) ? _fighter.Data.id : _fighter.name;
     }
 
     /// <summary>
@@ -698,8 +697,7 @@ public class ReplayManager : MonoBehaviour
                 bool comparisonPosition = currentFighterPosition == recordedFighterPosition;
                 bool comparisonLife = currentFighterLife == recordedFighterLife;
 
-                bool checkVerification = comparisonPosition && comparisonLife;
-                return checkVerification;
+                return comparisonPosition && comparisonLife;
             }
         }
     }

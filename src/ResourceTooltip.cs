@@ -88,7 +88,6 @@ public class ResourceTooltip : GFFTooltip
     private string ColorToHex(Color32 _col)
     {
         // Drops alpha, e.g. (255, 128, 0) gives "FF8000" for a rich-text color tag.
-        string hex = _col.r.ToString("X2") + _col.g.ToString("X2") + _col.b.ToString("X2");
-        return hex;
+        return _col.r.ToString("X2") + _col.g.ToString("X2") + _col.b.ToString("X2");
     }
 }

@@ -700,12 +700,10 @@ public abstract class ResourcesManager<T> : MonoBehaviour where T : struct, ICon
     }
 
     public int ConvertToHardCoin(float _timeInSeconds) {
-        int result = skipTimeCost.GetValue(_timeInSeconds);
-        return result;
+        return skipTimeCost.GetValue(_timeInSeconds);
     }
 
     public int ConvertToHardCoinForChests(float _timeInSeconds) {
-        int result = skipTimeCostForChests.GetValue(_timeInSeconds);
-        return result;
+        return skipTimeCostForChests.GetValue(_timeInSeconds);
     }
 }

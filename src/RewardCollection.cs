@@ -81,8 +81,7 @@ public class RewardCollection
 			return false;
 		}
 
-		bool result = this.rewardType.StoreAsPendingIfErrorExist();
-		return result;
+		return this.rewardType.StoreAsPendingIfErrorExist();
 	}
 
 	/// <summary>
@@ -137,7 +136,6 @@ public class RewardCollection
 
 	public override string ToString()
 	{
-		var log = string.Format("[Reward] Type:{0} Quantity:{1} Rarity:{2} Claimed:{3}", rewardType.name, quantity, rarity, alreadyClaimed);
-		return log;
+		return string.Format("[Reward] Type:{0} Quantity:{1} Rarity:{2} Claimed:{3}", rewardType.name, quantity, rarity, alreadyClaimed);
 	}
 }

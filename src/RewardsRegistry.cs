@@ -297,8 +297,7 @@ public class RewardsRegistry
 
     public override string ToString()
     {
-        string result = string.Format("[RewardsRegistry: Id={0}]", Id);
-        return result;
+        return string.Format("[RewardsRegistry: Id={0}]", Id);
     }
 
     public class SaveableRegistry

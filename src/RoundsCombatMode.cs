@@ -63,8 +63,7 @@ public class RoundsCombatMode : CombatModeSO
         {
             _roundIndex = rounds.Length - 1; //infinite match
         }
-        var parameters = rounds[_roundIndex];
-        return parameters;
+        return rounds[_roundIndex];
     }
 
     public bool IsLastRound(int _roundIndex)

@@ -17,7 +17,6 @@ public class SaveFileOptions : ICloneable
     /// </summary>
     public virtual object Clone()
     {
-        SaveFileOptions clone = (SaveFileOptions)this.MemberwiseClone();
-        return clone;
+        return (SaveFileOptions)this.MemberwiseClone();
     }
 }

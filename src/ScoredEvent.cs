@@ -84,7 +84,6 @@ public class ScoredEvent : MultiplayerEvent {
         if ((int)averageMetalevel < 0){
             averageMetalevel = 0;
         }
-        int index = (int) averageMetalevel;
-        return index;
+        return (int) averageMetalevel;
     }
 }

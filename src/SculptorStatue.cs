@@ -36,8 +36,7 @@ public class SculptorStatue : Building
 	public Sprite GetStatueIcon ()
 	{
 		string spritePath = string.Format ("{0}/{1}_{2}_Statue_Icon", STATUES_ICONS_PATH, orbColor, orbSize);
-		Sprite sprite = Resources.Load<Sprite> (spritePath);
-		return sprite;
+		return Resources.Load<Sprite> (spritePath);
 	}
 
 	public void UpgradeBuilding ()
@@ -99,8 +98,7 @@ public class SculptorStatue : Building
 		if (bonusData != null) {
 			// E.g. index 3 gives 0.5, the midpoint of the two effects; index 6 gives maxEffect.
 			float normalizedBonusValue = (float)bonusData.randomIndex / (float)POSSIBLE_VALUES_COUNT;
-			float value = Mathf.Lerp (minEffect, maxEffect, normalizedBonusValue);
-			return value;
+			return Mathf.Lerp (minEffect, maxEffect, normalizedBonusValue);
 		}
 		return 0;
 	}
@@ -218,8 +216,7 @@ public class SculptorStatue : Building
 	{
 		// The claim returns one orb a size larger, except BIG, which stays BIG.
 		OrbManager.OrbSize orbSizeClaim = (orbSize == OrbManager.OrbSize.BIG) ? orbSize : orbSize + 1;
-		OrbCollection claimOrb = new OrbCollection (orbColor, orbSizeClaim, 1);
-		return claimOrb;
+		return new OrbCollection (orbColor, orbSizeClaim, 1);
 	}
 
 	public void ClaimStatue ()

@@ -371,8 +371,7 @@ public class SeasonEventConfigurator : ScriptableObject
     /// </summary>
     private string GetSeedId(SerializableSeasonEvent _seasonEvent)
     {
-        var seedID = string.Format("SeasonEvent_{0}", _seasonEvent.GetId());
-        return seedID;
+        return string.Format("SeasonEvent_{0}", _seasonEvent.GetId());
     }
 
     /// <summary>

@@ -121,8 +121,7 @@ public class SerializableChainedMatch
         int nextIndex = GetNextStageIndex(_atIndex, _hqLevel);
         // GetNextStageIndex returns the same index when nothing playable follows, so equality
         // means the last stage.
-        bool thereIsAnotherStage = _atIndex < nextIndex;
-        return thereIsAnotherStage;
+        return _atIndex < nextIndex;
     }
 
     public Stage GetStage(int _atIndex, int _hqLevel)

@@ -300,8 +300,7 @@ public class SerializableLiveEvent : CollectionEntry
         // Stages are picked by the HQ level the player had when joining, so a later level-up does
         // not change the stages. This needs live event data stored under this id.
         LiveEventData liveEventData = GameFSM.gameData.GetLiveEventData(id);
-        SerializableChainedMatch.Stage stage = m_chainedMatch.GetStage(_stageIndex, liveEventData.playerHqLevelWhenJoined);
-        return stage;
+        return m_chainedMatch.GetStage(_stageIndex, liveEventData.playerHqLevelWhenJoined);
     }
 
     /// <summary>

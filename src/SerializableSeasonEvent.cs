@@ -453,8 +453,7 @@ public class SerializableSeasonEvent : CollectionEntry {
 
     //Utils
     public long ToEpoch ( DateTime dateTime) {
-        var timelong = (long)(dateTime - new DateTime(1970, 1, 1)).TotalMilliseconds;
-        return timelong;
+        return (long)(dateTime - new DateTime(1970, 1, 1)).TotalMilliseconds;
     }
 
     public override string ToString() {

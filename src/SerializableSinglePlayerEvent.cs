@@ -141,14 +141,12 @@ public class SerializableSinglePlayerEvent : CollectionEntry {
 
     public bool MeetPublicPreRequiremenets(out string _error) {
         _error = null;
-        bool meetPreRequirements = MeetConditions( publicPreRequeriemtns, out _error);
-        return meetPreRequirements;
+        return MeetConditions( publicPreRequeriemtns, out _error);
     }
 
     public bool MeetPrivatePreRequiremenets(out string _error) {
         _error = null;
-        bool meetPreRequirements = MeetConditions(privatePreRequeriemtns, out _error);
-        return meetPreRequirements;
+        return MeetConditions(privatePreRequeriemtns, out _error);
     }
 
     /// <summary>
@@ -240,8 +238,7 @@ public class SerializableSinglePlayerEvent : CollectionEntry {
 
     //Utils
     public long ToEpoch ( DateTime dateTime) {
-        var timelong = (long)(dateTime - new DateTime(1970, 1, 1)).TotalMilliseconds;
-        return timelong;
+        return (long)(dateTime - new DateTime(1970, 1, 1)).TotalMilliseconds;
     }
 
     public override string ToString() {

@@ -234,21 +234,18 @@ namespace Reborn.TaskManaging {
 
 		public DateTime GetLocalStartDate()
 		{
-			DateTime localTime = GetUtcStartDate().ToLocalTime();
-			return localTime;
+			return GetUtcStartDate().ToLocalTime();
 		}
             
 		public DateTime GetUtcEndDate()
 		{
 			DateTime utcStartDate = GetUtcStartDate();
-			DateTime utcEndDate = utcStartDate.AddSeconds(lengthInSeconds);
-			return utcEndDate;
+			return utcStartDate.AddSeconds(lengthInSeconds);
 		}
 
 		public DateTime GetLocalEndDate()
 		{
-			DateTime localEndDate = GetLocalStartDate().AddSeconds(lengthInSeconds);
-			return localEndDate;
+			return GetLocalStartDate().AddSeconds(lengthInSeconds);
 		}
 
 		/// <summary>
