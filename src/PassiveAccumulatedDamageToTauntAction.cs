@@ -68,7 +68,7 @@ public class PassiveAccumulatedDamageToTauntAction : PassiveActionController
             // damage.
             if (percent < 1)
             {
-                _totalDamage = (int)(MaxHealth / 100);
+                _totalDamage = MaxHealth / 100;
                 _totalDamage = Mathf.CeilToInt(_totalDamage * 100) / percentajeToApply;
             }
 

@@ -74,7 +74,7 @@ public class ScenarioTrapPreset : ScriptableObject
 			// The prefab is loaded from Resources under "Traps/" plus the trap name, so the name
 			// must match a prefab there exactly.
 			GameObject _trap = Resources.Load<GameObject>(path + tC.trap);
-            GameObject t = (GameObject)Instantiate(_trap, tC.position, _trap.transform.rotation);
+            GameObject t = Instantiate(_trap, tC.position, _trap.transform.rotation);
 			t.name = tC.trap;
             TrapController trapController = t.GetComponent<TrapController>();
 
@@ -199,7 +199,7 @@ public class ScenarioTrapPreset : ScriptableObject
 				bool hasCenflicts = false;
 				for (int j = 0; j < _occupiedPositions.Count; j++)
 				{
-					Vector3 occupiedPosition = (Vector3)_occupiedPositions[j];
+					Vector3 occupiedPosition = _occupiedPositions[j];
 					Vector3 safePosition =  safeCellList[index].position;
 					// This compares a squared distance with 0.5, so the conflict radius here is
 					// about 0.71 units, unlike the 0.5 radius used in IsSafeCell.

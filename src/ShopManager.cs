@@ -77,7 +77,7 @@ public abstract class ShopManager : MonoBehaviour, IStoreListener {
 		}
 		DontDestroyOnLoad (this);
 		if (purchaseInfoPanel != null) {
-			purchaseInfoPanel = Instantiate (purchaseInfoPanel) as GenericMesageWindows;
+			purchaseInfoPanel = Instantiate (purchaseInfoPanel);
 			purchaseInfoPanel.name = "PurchaseInfoWindow";
 		}
 	}
