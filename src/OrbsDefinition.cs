@@ -53,15 +53,15 @@ public class OrbsDefinition : ScriptableObject {
     /// </summary>
     private ColorSizePair GetOrbIcon(OrbManager.OrbColor _color, OrbManager.OrbSize _size)
     {
-        ColorSizePair romeo = null;
+        ColorSizePair orbIcon = null;
         foreach (ColorSizePair sizePairIcon in orbIcons)
         {
             if (sizePairIcon.color == _color && sizePairIcon.size == _size)
             {
-                romeo = sizePairIcon;
+                orbIcon = sizePairIcon;
             }
         }
-        return romeo;
+        return orbIcon;
     }
 
     [System.Serializable]
