@@ -92,9 +92,7 @@ public class SculptorStatueTaskProperty : GFFTaskProperty
         {
             // One extra slot allows for the statue that is about to be placed.
             int maxConcurrentStatus = sculptor.GetMaxStatues() + 1; //Add extra level for new status to be deployed (+1)
-            var allStatuesToce = CityManager.Instance.GetEntitiesOfType<SculptorStatue>();
-
-            var queued = allStatuesToce.Count;
+            var queued = CityManager.Instance.GetEntitiesOfType<SculptorStatue>().Count;
 
             if (queued >= maxConcurrentStatus)
             {
