@@ -190,10 +190,10 @@ public class RTSCamera : MonoBehaviour
 		ClearInertia();
 		// Backs away from the focus point along the view direction; zoom progress 0 lands at
 		// minZoom, 1 at maxZoom, in between is a straight lerp.
-		Vector3 a = base.transform.forward * -1f;
-		Vector3 b = _newPosition + a * minZoom;
-		Vector3 b2 = _newPosition + a * maxZoom;
-		transitionTargetPosition = Vector3.Lerp(b, b2, _zoomProgress);
+		Vector3 backward = base.transform.forward * -1f;
+		Vector3 minZoomPosition = _newPosition + backward * minZoom;
+		Vector3 maxZoomPosition = _newPosition + backward * maxZoom;
+		transitionTargetPosition = Vector3.Lerp(minZoomPosition, maxZoomPosition, _zoomProgress);
 		// A zero time teleports at once; any other value starts an eased transition that runs each
 		// frame instead of normal input.
 		if (_time == 0f)
@@ -245,8 +245,8 @@ public class RTSCamera : MonoBehaviour
 	/// </summary>
 	private void RTSUpdateMethod()
 	{
-		int num = Input.touchCount;
-		Vector3 vector = Vector3.zero;
+		int touchCount = Input.touchCount;
+		Vector3 translation = Vector3.zero;
 		Vector3 position = Vector3.zero;
 		if (Input.GetMouseButton(0))
 		{
@@ -265,7 +265,7 @@ public class RTSCamera : MonoBehaviour
 		{
 			inertiaTraslation = GetInertiaTraslation();
 		}
-		if (num == 2 && CanZoom)
+		if (touchCount == 2 && CanZoom)
 		{
 			Touch touch = Input.touches[0];
 			Touch touch2 = Input.touches[1];
@@ -273,10 +273,10 @@ public class RTSCamera : MonoBehaviour
 			{
 				// Previous finger positions are rebuilt from this frame's delta, giving the pinch
 				// distance change between two frames.
-				Vector3 position2 = touch.position - touch.deltaPosition;
-				Vector3 position3 = touch2.position - touch2.deltaPosition;
-				vector = ZoomTraslation(touch.position, touch2.position, position2, position3);
-				vector = ZoomClamp(vector);
+				Vector3 touch0LastPosition = touch.position - touch.deltaPosition;
+				Vector3 touch1LastPosition = touch2.position - touch2.deltaPosition;
+				translation = ZoomTraslation(touch.position, touch2.position, touch0LastPosition, touch1LastPosition);
+				translation = ZoomClamp(translation);
 				if (RTSCamera.OnZoom != null)
 				{
 					RTSCamera.OnZoom(this);
@@ -292,8 +292,8 @@ public class RTSCamera : MonoBehaviour
 			Vector2 mouseScrollDelta = Input.mouseScrollDelta;
 			if (mouseScrollDelta.magnitude > 0f && CanZoom)
 			{
-				vector = ZoomTraslation(Input.mouseScrollDelta);
-				vector = ZoomClamp(vector);
+				translation = ZoomTraslation(Input.mouseScrollDelta);
+				translation = ZoomClamp(translation);
 				ClearInertia();
 				wasZooming = true;
 				if (RTSCamera.OnZoom != null)
@@ -310,25 +310,25 @@ public class RTSCamera : MonoBehaviour
 					// the distance moved during the pinch.
 					oldTouch0Position = position;
 				}
-				bool flag = num == 1 && Input.touches[0].phase == TouchPhase.Moved;
+				bool isPanning = touchCount == 1 && Input.touches[0].phase == TouchPhase.Moved;
 				// In the editor a held mouse stands in for a single touch.
-				flag |= (Application.isEditor && num == 0 && Input.GetMouseButton(0));
-				flag &= CanMove;
-				if (flag)
+				isPanning |= (Application.isEditor && touchCount == 0 && Input.GetMouseButton(0));
+				isPanning &= CanMove;
+				if (isPanning)
 				{
 					if (!IsMoving)
 					{
 						// Tap versus drag: movement starts only once the ground offset from the
 						// press point exceeds umbralToStartMoving, compared squared.
-						Vector3 b = PixelPerfectPanTraslation(position, initialTouchPosition);
-						if (b.sqrMagnitude > umbralToStartMoving)
+						Vector3 panFromPress = PixelPerfectPanTraslation(position, initialTouchPosition);
+						if (panFromPress.sqrMagnitude > umbralToStartMoving)
 						{
 							IsMoving = true;
 						}
 					}
 					if (IsMoving)
 					{
-						vector = PixelPerfectPanTraslation(position, oldTouch0Position);
+						translation = PixelPerfectPanTraslation(position, oldTouch0Position);
 						oldTouch0Position = position;
 						// Samples older than TIME_TO_READ_INERTIA are dropped so the fling
 						// reflects only the latest tenth of a second of motion.
@@ -336,17 +336,17 @@ public class RTSCamera : MonoBehaviour
 						{
 							ClearInertia();
 						}
-						vectorsForInertia[currentIndex] = vector * inertiaMultiplier;
+						vectorsForInertia[currentIndex] = translation * inertiaMultiplier;
 						currentIndex = (currentIndex + 1) % vectorsForInertia.Length;
 						timeCounter += Time.deltaTime;
 					}
 					else
 					{
-						vector = Vector3.zero;
+						translation = Vector3.zero;
 					}
 					stationaryCounter = 0f;
 				}
-				else if (!flag && num == 1 && Input.touches[0].phase == TouchPhase.Stationary)
+				else if (!isPanning && touchCount == 1 && Input.touches[0].phase == TouchPhase.Stationary)
 				{
 					stationaryCounter += Time.deltaTime;
 					if (stationaryCounter >= RTSCamera.TIME_TO_CLEAR_INERTIA_IF_STATIONARY)
@@ -364,38 +364,38 @@ public class RTSCamera : MonoBehaviour
 			// along forward at a speed proportional to the overshoot.
 			if (normalizedZoomProgress > 1f)
 			{
-				vector += base.transform.forward * (normalizedZoomProgress - 1f) * Time.deltaTime * RTSCamera.ZOOM_OUTOFLIMITS_RECOVER_SPEED;
+				translation += base.transform.forward * (normalizedZoomProgress - 1f) * Time.deltaTime * RTSCamera.ZOOM_OUTOFLIMITS_RECOVER_SPEED;
 			}
 			else if (normalizedZoomProgress < 0f)
 			{
-				vector += base.transform.forward * normalizedZoomProgress * Time.deltaTime * RTSCamera.ZOOM_OUTOFLIMITS_RECOVER_SPEED;
+				translation += base.transform.forward * normalizedZoomProgress * Time.deltaTime * RTSCamera.ZOOM_OUTOFLIMITS_RECOVER_SPEED;
 			}
 		}
 		if (!Input.GetMouseButton(0))
 		{
-			vector += inertiaTraslation;
+			translation += inertiaTraslation;
 			inertiaTraslation *= inertiaReduction;
 		}
 		// Frame-rate-dependent exponential smoothing; with smooth 10 at 60 fps about 17% of the
 		// gap is closed each frame.
-		targetTraslation = Vector3.Lerp(targetTraslation, vector, Time.deltaTime * smooth);
-		vector = targetTraslation;
+		targetTraslation = Vector3.Lerp(targetTraslation, translation, Time.deltaTime * smooth);
+		translation = targetTraslation;
 		Vector3 _leftOver = Vector3.zero;
 		AbstractCameraBounds.BoundsSegment _intersectionSegment = null;
-		if (vector.sqrMagnitude > 0f)
+		if (translation.sqrMagnitude > 0f)
 		{
-			vector = BoundsClamp(vector, ref _leftOver, ref _intersectionSegment);
+			translation = BoundsClamp(translation, ref _leftOver, ref _intersectionSegment);
 			// On hitting a border the camera moves up to the edge first, then spends the rest
 			// sliding along it.
 			if (_leftOver != Vector3.zero)
 			{
-				base.transform.position += vector;
-				vector = BordersSlide(_leftOver, _intersectionSegment);
-				base.transform.position += vector;
+				base.transform.position += translation;
+				translation = BordersSlide(_leftOver, _intersectionSegment);
+				base.transform.position += translation;
 			}
 			else
 			{
-				base.transform.position += vector;
+				base.transform.position += translation;
 			}
 		}
 	}
@@ -403,12 +403,12 @@ public class RTSCamera : MonoBehaviour
 	private void TransitionUpdateMethod()
 	{
 		float time = transitionCurve.Evaluate(transitionT);
-		Vector3 b = Vector3.Lerp(transitionOriginalPosition, transitionTargetPosition, time);
-		Vector3 a = b - base.transform.position;
+		Vector3 transitionPosition = Vector3.Lerp(transitionOriginalPosition, transitionTargetPosition, time);
+		Vector3 translation = transitionPosition - base.transform.position;
 		Vector3 _leftOver = Vector3.zero;
 		AbstractCameraBounds.BoundsSegment _intersectionSegment = null;
-		a = BoundsClamp(a, ref _leftOver, ref _intersectionSegment);
-		base.transform.position += a;
+		translation = BoundsClamp(translation, ref _leftOver, ref _intersectionSegment);
+		base.transform.position += translation;
 		// transitionT is advanced after sampling, so the first frame evaluates the curve at 0.
 		transitionT += Time.deltaTime / transitionTime;
 		// Touching a border ends the transition early rather than pushing against the edge
@@ -430,45 +430,45 @@ public class RTSCamera : MonoBehaviour
 
 	private void FollowMouseUpdateMethod()
 	{
-		Vector3 vector = cameraTarget.ScreenToViewportPoint(Input.mousePosition);
+		Vector3 viewportPoint = cameraTarget.ScreenToViewportPoint(Input.mousePosition);
 		Rect rect = normalizedFollowMouseBorder;
-		float num = rect.width;
+		float rightThreshold = rect.width;
 		// Width and height act as inner thresholds; the opposite threshold is mirrored, e.g. width
 		// 0.9 pans right beyond 0.9 and left below 0.1.
-		float num2 = 1f - rect.width;
-		float num3 = rect.height;
-		float num4 = 1f - rect.height;
-		float num5 = 0f;
-		float num6 = 0f;
-		if (vector.x > num)
+		float leftThreshold = 1f - rect.width;
+		float topThreshold = rect.height;
+		float bottomThreshold = 1f - rect.height;
+		float panX = 0f;
+		float panZ = 0f;
+		if (viewportPoint.x > rightThreshold)
 		{
-			num5 = vector.x - num;
+			panX = viewportPoint.x - rightThreshold;
 		}
-		else if (vector.x < num2)
+		else if (viewportPoint.x < leftThreshold)
 		{
-			num5 = vector.x - num2;
+			panX = viewportPoint.x - leftThreshold;
 		}
-		if (vector.y > num3)
+		if (viewportPoint.y > topThreshold)
 		{
-			num6 = vector.y - num3;
+			panZ = viewportPoint.y - topThreshold;
 		}
-		else if (vector.y < num4)
+		else if (viewportPoint.y < bottomThreshold)
 		{
-			num6 = vector.y - num4;
+			panZ = viewportPoint.y - bottomThreshold;
 		}
-		Vector3 vector2 = new Vector3(num5, 0f, num6);
-		Vector3 vector3 = cameraTarget.transform.TransformDirection(vector2);
-		vector3 *= followBorderSpeedMultiplier;
+		Vector3 viewportPan = new Vector3(panX, 0f, panZ);
+		Vector3 translation = cameraTarget.transform.TransformDirection(viewportPan);
+		translation *= followBorderSpeedMultiplier;
 		// Flattened so edge panning never changes camera height.
-		vector3.y = 0f;
+		translation.y = 0f;
 		Vector3 _leftOver = Vector3.zero;
 		AbstractCameraBounds.BoundsSegment _intersectionSegment = null;
-		vector3 = BoundsClamp(vector3, ref _leftOver, ref _intersectionSegment);
-		base.transform.position += vector3;
+		translation = BoundsClamp(translation, ref _leftOver, ref _intersectionSegment);
+		base.transform.position += translation;
 		if (_leftOver != Vector3.zero)
 		{
-			vector3 = BordersSlide(_leftOver, _intersectionSegment);
-			base.transform.position += vector3;
+			translation = BordersSlide(_leftOver, _intersectionSegment);
+			base.transform.position += translation;
 		}
 	}
 
@@ -478,11 +478,11 @@ public class RTSCamera : MonoBehaviour
 	/// </summary>
 	private Vector3 PixelPerfectPanTraslation(Vector2 _currentPosition, Vector2 _lastPosition)
 	{
-		Vector3 a;
-		Vector3 b;
-		if (GetHit(_lastPosition, out b) && GetHit(_currentPosition, out a))
+		Vector3 currentHit;
+		Vector3 lastHit;
+		if (GetHit(_lastPosition, out lastHit) && GetHit(_currentPosition, out currentHit))
 		{
-			Vector3 result = a - b;
+			Vector3 result = currentHit - lastHit;
 			// Inverted because the camera moves opposite to the drag.
 			result *= -1f;
 			result.y = 0f;
@@ -497,22 +497,22 @@ public class RTSCamera : MonoBehaviour
 		{
 			return Vector3.zero;
 		}
-		Vector3 a = Vector3.zero;
+		Vector3 translation = Vector3.zero;
 		GetHit(touch0CurrentPosition, out Vector3 hit);
 		GetHit(touch1CurrentPosition, out Vector3 hit2);
 		GetHit(touch0LastPosition, out Vector3 hit3);
 		GetHit(touch1LastPosition, out Vector3 hit4);
-		Vector3 a2 = hit - hit2;
-		Vector3 b = hit3 - hit4;
-		float num = a2.magnitude - b.magnitude;
-		num = ClampZoomDelta(num);
-		Vector2 vector = (touch1CurrentPosition + touch0CurrentPosition) / 2f;
-		Vector3 direction = cameraTarget.ScreenPointToRay(vector).direction;
-		a = direction * num * zoomSpeed * Time.deltaTime;
-		Vector2 vector2 = (touch1LastPosition + touch0LastPosition) / 2f;
+		Vector3 currentSpan = hit - hit2;
+		Vector3 lastSpan = hit3 - hit4;
+		float zoomDelta = currentSpan.magnitude - lastSpan.magnitude;
+		zoomDelta = ClampZoomDelta(zoomDelta);
+		Vector2 currentMidpoint = (touch1CurrentPosition + touch0CurrentPosition) / 2f;
+		Vector3 direction = cameraTarget.ScreenPointToRay(currentMidpoint).direction;
+		translation = direction * zoomDelta * zoomSpeed * Time.deltaTime;
+		Vector2 lastMidpoint = (touch1LastPosition + touch0LastPosition) / 2f;
 		// Adds the pan of the pinch midpoint so two-finger gestures also scroll.
-		a += PixelPerfectPanTraslation(vector, vector2);
-		return a;
+		translation += PixelPerfectPanTraslation(currentMidpoint, lastMidpoint);
+		return translation;
 	}
 
 	private Vector3 ZoomTraslation(Vector2 scrollDelta)
@@ -521,33 +521,33 @@ public class RTSCamera : MonoBehaviour
 		{
 			return Vector3.zero;
 		}
-		Vector3 a = Vector3.zero;
-		float num = scrollDelta.y;
-		num = ClampZoomDelta(num);
+		Vector3 translation = Vector3.zero;
+		float zoomDelta = scrollDelta.y;
+		zoomDelta = ClampZoomDelta(zoomDelta);
 		Vector3 direction = cameraTarget.ScreenPointToRay(Input.mousePosition).direction;
-		a = direction * num * Time.deltaTime * (zoomSpeed / 2f);
-		return a;
+		translation = direction * zoomDelta * Time.deltaTime * (zoomSpeed / 2f);
+		return translation;
 	}
 
 	private Vector3 GetInertiaTraslation()
 	{
 		Vector3 result = Vector3.zero;
-		Vector3 a = Vector3.zero;
-		int num = 0;
+		Vector3 sum = Vector3.zero;
+		int count = 0;
 		for (int i = 0; i < vectorsForInertia.Length; i++)
 		{
-			Vector3 b = vectorsForInertia[i];
+			Vector3 sample = vectorsForInertia[i];
 			// Empty slots are skipped so a short drag is averaged only over frames that actually
 			// moved.
-			if (b != Vector3.zero && b.sqrMagnitude > 1E-06f)
+			if (sample != Vector3.zero && sample.sqrMagnitude > 1E-06f)
 			{
-				a += b;
-				num++;
+				sum += sample;
+				count++;
 			}
 		}
-		if (num > 0)
+		if (count > 0)
 		{
-			result = a / (float)num;
+			result = sum / (float)count;
 			if (result.magnitude < RTSCamera.INERTIA_MAGNITUDE_UMBRAL)
 			{
 				result = Vector3.zero;
@@ -564,13 +564,13 @@ public class RTSCamera : MonoBehaviour
 	{
 		Vector3 result = _traslation;
 		float normalizedZoomProgress = GetNormalizedZoomProgress();
-		Vector3 vector = base.transform.InverseTransformDirection(_traslation);
+		Vector3 localTranslation = base.transform.InverseTransformDirection(_traslation);
 		float time = 1f;
-		if (vector.z > 0f && normalizedZoomProgress + zoomLimitsOffset <= zoomSpringUmbral)
+		if (localTranslation.z > 0f && normalizedZoomProgress + zoomLimitsOffset <= zoomSpringUmbral)
 		{
 			time = (normalizedZoomProgress + zoomLimitsOffset) / zoomSpringUmbral;
 		}
-		else if (vector.z < 0f && normalizedZoomProgress + zoomLimitsOffset >= 1f - zoomSpringUmbral)
+		else if (localTranslation.z < 0f && normalizedZoomProgress + zoomLimitsOffset >= 1f - zoomSpringUmbral)
 		{
 			time = (1f - normalizedZoomProgress + zoomLimitsOffset) / zoomSpringUmbral;
 		}
@@ -586,47 +586,47 @@ public class RTSCamera : MonoBehaviour
 	{
 		float y = _traslation.y;
 		_traslation.y = 0f;
-		Vector3 vector = _traslation;
-		float num = 3.40282347E+38f;
-		Vector3 vector2 = Vector3.zero;
-		Vector3 vector3 = new Vector3(base.transform.position.x, 0f, base.transform.position.z);
+		Vector3 clampedTranslation = _traslation;
+		float minSqrDistance = 3.40282347E+38f;
+		Vector3 nearestIntersection = Vector3.zero;
+		Vector3 flatPosition = new Vector3(base.transform.position.x, 0f, base.transform.position.z);
 		AbstractCameraBounds.BoundsSegment boundsSegment = null;
 		for (int i = 0; i < boundSegments.Count; i++)
 		{
-			AbstractCameraBounds.BoundsSegment boundsSegment2 = boundSegments[i];
-			Vector3 vector4 = Vector3.Cross(_traslation, boundsSegment2.Direction);
-			if (vector4.y > 0f)
+			AbstractCameraBounds.BoundsSegment segment = boundSegments[i];
+			Vector3 cross = Vector3.Cross(_traslation, segment.Direction);
+			if (cross.y > 0f)
 			{
-				Vector3 vector5 = Vector3.zero;
-				if (boundsSegment2.LineLineIntersection(out vector5, vector3, _traslation))
+				Vector3 intersection = Vector3.zero;
+				if (segment.LineLineIntersection(out intersection, flatPosition, _traslation))
 				{
-					float sqrMagnitude = (vector5 - vector3).sqrMagnitude;
-					if (sqrMagnitude < num)
+					float sqrMagnitude = (intersection - flatPosition).sqrMagnitude;
+					if (sqrMagnitude < minSqrDistance)
 					{
-						num = sqrMagnitude;
-						vector2 = vector5;
-						boundsSegment = boundsSegment2;
+						minSqrDistance = sqrMagnitude;
+						nearestIntersection = intersection;
+						boundsSegment = segment;
 					}
 				}
 			}
 		}
 		// A zero intersection point is treated as no hit, so a crossing exactly at the world
 		// origin is ignored.
-		if (vector2 != Vector3.zero && Vector3.Cross(boundsSegment.Direction, vector2 - (vector3 + vector)).y > 0f)
+		if (nearestIntersection != Vector3.zero && Vector3.Cross(boundsSegment.Direction, nearestIntersection - (flatPosition + clampedTranslation)).y > 0f)
 		{
-			vector = vector2 - vector3;
-			_leftOver = _traslation - vector;
+			clampedTranslation = nearestIntersection - flatPosition;
+			_leftOver = _traslation - clampedTranslation;
 			_intersectionSegment = boundsSegment;
 		}
-		vector.y = y;
-		return vector;
+		clampedTranslation.y = y;
+		return clampedTranslation;
 	}
 
 	private float ClampZoomDelta(float _originalDelta)
 	{
-		float num = Mathf.Sign(_originalDelta);
-		float num2 = Mathf.Clamp(Mathf.Abs(_originalDelta), 0f, RTSCamera.MAX_ZOOM_DELTA);
-		return num2 * num;
+		float sign = Mathf.Sign(_originalDelta);
+		float clampedMagnitude = Mathf.Clamp(Mathf.Abs(_originalDelta), 0f, RTSCamera.MAX_ZOOM_DELTA);
+		return clampedMagnitude * sign;
 	}
 
 	/// <summary>
@@ -635,43 +635,43 @@ public class RTSCamera : MonoBehaviour
 	/// </summary>
 	private Vector3 BordersSlide(Vector3 _traslationLeftOver, AbstractCameraBounds.BoundsSegment _intersectionSegment)
 	{
-		Vector3 vector = Vector3.zero;
-		Vector3 vector2 = base.transform.position;
-		vector2.y = 0f;
+		Vector3 slide = Vector3.zero;
+		Vector3 flatPosition = base.transform.position;
+		flatPosition.y = 0f;
 		float y = _traslationLeftOver.y;
 		_traslationLeftOver.y = 0f;
-		vector = Vector3.Project(_traslationLeftOver, _intersectionSegment.Direction);
-		vector.y = 0f;
+		slide = Vector3.Project(_traslationLeftOver, _intersectionSegment.Direction);
+		slide.y = 0f;
 		AbstractCameraBounds.BoundsSegment boundsSegment = null;
-		Vector3 vector3 = Vector3.zero;
-		if (Vector3.Cross(vector, _intersectionSegment.Next.Direction).y > 0f)
+		Vector3 nearestEndpoint = Vector3.zero;
+		if (Vector3.Cross(slide, _intersectionSegment.Next.Direction).y > 0f)
 		{
 			boundsSegment = _intersectionSegment.Next;
 		}
-		else if (Vector3.Cross(vector, _intersectionSegment.Previous.Direction).y > 0f)
+		else if (Vector3.Cross(slide, _intersectionSegment.Previous.Direction).y > 0f)
 		{
 			boundsSegment = _intersectionSegment.Previous;
 		}
 		if (boundsSegment != null)
 		{
-			float sqrMagnitude = Vector3.SqrMagnitude(boundsSegment.pointA - vector2);
-			float sqrMagnitude2 = Vector3.SqrMagnitude(boundsSegment.pointB - vector2);
-			if (sqrMagnitude < sqrMagnitude2)
+			float sqrDistanceA = Vector3.SqrMagnitude(boundsSegment.pointA - flatPosition);
+			float sqrDistanceB = Vector3.SqrMagnitude(boundsSegment.pointB - flatPosition);
+			if (sqrDistanceA < sqrDistanceB)
 			{
-				vector3 = boundsSegment.pointA;
+				nearestEndpoint = boundsSegment.pointA;
 			}
 			else
 			{
-				vector3 = boundsSegment.pointB;
+				nearestEndpoint = boundsSegment.pointB;
 			}
-			if (Vector3.Cross(boundsSegment.Direction, vector3 - (vector2 + vector)).y > 0f)
+			if (Vector3.Cross(boundsSegment.Direction, nearestEndpoint - (flatPosition + slide)).y > 0f)
 			{
-				Vector3 vector4 = vector3 - vector2;
-				vector = vector4;
+				Vector3 toEndpoint = nearestEndpoint - flatPosition;
+				slide = toEndpoint;
 			}
 		}
-		vector.y = y;
-		return vector;
+		slide.y = y;
+		return slide;
 	}
 
 	/// <summary>
@@ -681,14 +681,14 @@ public class RTSCamera : MonoBehaviour
 	public float GetNormalizedZoomProgress()
 	{
 		float result = 0f;
-		Vector3 vector = base.transform.forward * -1f;
+		Vector3 backward = base.transform.forward * -1f;
 		Vector3 _hit = Vector3.zero;
 		GetHit(base.transform.position, out _hit);
-		Vector3 a = _hit + vector * minZoom;
-		Vector3 b = _hit + vector * maxZoom;
-		Vector3 vector2 = base.transform.InverseTransformPoint(a);
-		float magnitude = (a - b).magnitude;
-		result = vector2.z / magnitude;
+		Vector3 minZoomPosition = _hit + backward * minZoom;
+		Vector3 maxZoomPosition = _hit + backward * maxZoom;
+		Vector3 localMinZoomPosition = base.transform.InverseTransformPoint(minZoomPosition);
+		float magnitude = (minZoomPosition - maxZoomPosition).magnitude;
+		result = localMinZoomPosition.z / magnitude;
 		return result;
 	}
 
@@ -744,14 +744,14 @@ public class RTSCamera : MonoBehaviour
 	{
 		Rect result = default(Rect);
 		float nearClipPlane = cam.nearClipPlane;
-		float num = cam.fieldOfView * 0.5f;
-		num *= 0.0174532924f;
-		float num2 = Mathf.Tan(num) * nearClipPlane * _yReduction;
-		float num3 = num2 / (float)cam.pixelHeight * (float)cam.pixelWidth * _xReduction;
-		result.xMin = 0f - num3;
-		result.xMax = num3;
-		result.yMin = 0f - num2;
-		result.yMax = num2;
+		float halfFov = cam.fieldOfView * 0.5f;
+		halfFov *= 0.0174532924f;
+		float halfHeight = Mathf.Tan(halfFov) * nearClipPlane * _yReduction;
+		float halfWidth = halfHeight / (float)cam.pixelHeight * (float)cam.pixelWidth * _xReduction;
+		result.xMin = 0f - halfWidth;
+		result.xMax = halfWidth;
+		result.yMin = 0f - halfHeight;
+		result.yMax = halfHeight;
 		return result;
 	}
 }
