@@ -587,7 +587,7 @@ public class RTSCamera : MonoBehaviour
 		float y = _traslation.y;
 		_traslation.y = 0f;
 		Vector3 clampedTranslation = _traslation;
-		float minSqrDistance = 3.40282347E+38f;
+		float minSqrDistance = float.MaxValue;
 		Vector3 nearestIntersection = Vector3.zero;
 		Vector3 flatPosition = new Vector3(base.transform.position.x, 0f, base.transform.position.z);
 		AbstractCameraBounds.BoundsSegment boundsSegment = null;
@@ -666,8 +666,7 @@ public class RTSCamera : MonoBehaviour
 			}
 			if (Vector3.Cross(boundsSegment.Direction, nearestEndpoint - (flatPosition + slide)).y > 0f)
 			{
-				Vector3 toEndpoint = nearestEndpoint - flatPosition;
-				slide = toEndpoint;
+				slide = nearestEndpoint - flatPosition;
 			}
 		}
 		slide.y = y;
@@ -745,7 +744,7 @@ public class RTSCamera : MonoBehaviour
 		Rect result = default(Rect);
 		float nearClipPlane = cam.nearClipPlane;
 		float halfFov = cam.fieldOfView * 0.5f;
-		halfFov *= 0.0174532924f;
+		halfFov *= Mathf.Deg2Rad;
 		float halfHeight = Mathf.Tan(halfFov) * nearClipPlane * _yReduction;
 		float halfWidth = halfHeight / (float)cam.pixelHeight * (float)cam.pixelWidth * _xReduction;
 		result.xMin = 0f - halfWidth;
