@@ -18,9 +18,7 @@ public class OnlineClanSeasonEndSO : ScriptableObject {
     }
 
     public int GetAmountOfReward(int _position) {
-        int amount = 0;
-        amount = rewards[_position].hardCoinsContent;
-        return amount;
+        return rewards[_position].hardCoinsContent;
     }
 
     public int GetAmountOfRewardByUser(int _clanposition, int _userPosition) {
@@ -34,8 +32,7 @@ public class OnlineClanSeasonEndSO : ScriptableObject {
             float playerWeight = GetPlayerWeightByPosition(_userPosition);
             float userOdds = 0;
             foreach (float w in weights) {
-                float e = (float)w;
-                userOdds += e;
+                userOdds += w;
             }
 
             // With the default weights the sum is 2.35. A rank-1 member gets 1.0 / 2.35 / 10 ≈

@@ -20,15 +20,12 @@ public class OnlineOfferDefinition : CollectionEntry {
     public Offer normalOffer;
     public Offer premiumOffer;
     public bool Validate() {
-        bool isValid = true;
-
         bool datesValidate = ConfigureDates();
         bool capsuleIsValid = cheapOffer.IsValid();
         bool percentageIsValid = normalOffer.IsValid();
         bool capsuleOfferIsValid = premiumOffer.IsValid();
 
-        isValid = datesValidate && capsuleIsValid && percentageIsValid && capsuleOfferIsValid;
-        return isValid;
+        return datesValidate && capsuleIsValid && percentageIsValid && capsuleOfferIsValid;
     }
 
     public bool ConfigureDates() {
@@ -59,13 +56,11 @@ public class OnlineOfferDefinition : CollectionEntry {
         public ChestReward.ChestRewardInfo randomRewards;
 
         public bool IsValid() {
-            bool isValid = true;
             bool featuredRewardsValid = featuredRewards.AreValid();
             bool highlightRewardsValid = highlightRewards.AreValid();
             bool randomRewardsValid = randomRewards.AreValid();
             bool validInAppID = CheckValidInAppID();
-            isValid = featuredRewardsValid && highlightRewardsValid && randomRewardsValid && validInAppID;
-            return isValid;
+            return featuredRewardsValid && highlightRewardsValid && randomRewardsValid && validInAppID;
         }
 
         private bool CheckValidInAppID() {

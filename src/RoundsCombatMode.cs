@@ -82,7 +82,6 @@ public class RoundsCombatMode : CombatModeSO
     /// </summary>
     public int GetRoundFinalPower(int _roundIndex, int _basePower)
     {
-        int finalPower = 0;
         float variation = MatchsFactory.Instance.GetPowerVariationByPower(_basePower);
         // Infinite mode spreads the curve over 20 rounds, so later rounds evaluate the curve past
         // 1.
@@ -104,8 +103,7 @@ public class RoundsCombatMode : CombatModeSO
         {
             tweakModifier = roundData.powerTweakModifier;
         }
-        finalPower = (int)((_basePower + (delta * curveFactor)) * tweakModifier);
-        return finalPower;
+        return (int)((_basePower + (delta * curveFactor)) * tweakModifier);
     }
 
     public int GetRoundFinalLootMetalevel(int _roundIndex, int _basePower, int _lootMetaLevel)

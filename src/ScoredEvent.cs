@@ -59,20 +59,16 @@ public class ScoredEvent : MultiplayerEvent {
         
     }
     public override int GetScore2(string _leaderaboardId, bool _accumulated) {
-        int score = 0;
-        score = GameFSM.userSaveGame.GetUserInfo().GetLevel(false);
-        return score;
+        return GameFSM.userSaveGame.GetUserInfo().GetLevel(false);
     }
 
     public override RewardCollection[] GetFixedRewardsSkippingHardCoinsIfNeeded(MatchSnapshot _snapshot) {
-        RewardCollection[] rewardsArray = null;
         int index = GetLootMetalevel(_snapshot);
         if (index >= fixedRewardsTable.levels.Length) {
             index = fixedRewardsTable.levels.Length - 1;
         }
 
-        rewardsArray = fixedRewardsTable.levels[index].fixedRewards.array;
-        return rewardsArray;
+        return fixedRewardsTable.levels[index].fixedRewards.array;
     }
 
     public override int GetLootMetalevel(MatchSnapshot _snapshot) {

@@ -102,11 +102,9 @@ public class SerializableChainedMatch
 
         public bool StageCanBePlayed(int _stageIndex, int _hqLevel)
         {
-            bool playable = true;
             // Sequence positions are 1-based for the table lookup; _stageIndex is not used.
             int relativeIndex = indexInSequence + 1;
-            playable = ConsecutiveMatchesTables.Instance.IsMatchPlayable(consecutiveStages, _hqLevel, relativeIndex);
-            return playable;
+            return ConsecutiveMatchesTables.Instance.IsMatchPlayable(consecutiveStages, _hqLevel, relativeIndex);
         }
     }
 
@@ -139,10 +137,8 @@ public class SerializableChainedMatch
 
     public BaseMatch GetConfiguredMatch(int _atIndex)
     {
-        BaseMatch match = null;
         // Throws if the array is unset or the index is out of range.
-        match = configuredBaseMatches[_atIndex];
-        return match;
+        return configuredBaseMatches[_atIndex];
     }
 
     public MatchSnapshot GenerateMatchSnapshot(int _atIndex, int _hqLevel, MatchsFactory.GenerationDataForSnapshots _generationData = null)
