@@ -123,14 +123,14 @@ public class OfferConfigurator : MonoBehaviour
 		}
 		else
 		{
-			bool flag = true;
+			bool discountIsValid = true;
 			// These layouts reject a zero discount and colour the field; other layouts ignore the
 			// discount entirely.
 			if (currentLayout == GameOfferContent.GameOffersWindowLayout.HIGHLITEDSTATUEBOOSTER || currentLayout == GameOfferContent.GameOffersWindowLayout.HIGHLITEDSTATUECONTENT || currentLayout == GameOfferContent.GameOffersWindowLayout.UNLOCKCLASS)
 			{
 				if (discountValue == 0)
 				{
-					flag = false;
+					discountIsValid = false;
 					discountBg.color = invalidColor;
 				}
 				else
@@ -138,7 +138,7 @@ public class OfferConfigurator : MonoBehaviour
 					discountBg.color = validColor;
 				}
 			}
-			result = (template1.ValidateOffer() && flag);
+			result = (template1.ValidateOffer() && discountIsValid);
 		}
 		return result;
 	}
@@ -224,19 +224,19 @@ public class OfferConfigurator : MonoBehaviour
 		string[] array = _bgPath.Split('/');
 		string imgName = array[array.Length - 1];
 		List<Dropdown.OptionData> options = bgOffer.options;
-		int num = 0;
+		int selectedIndex = 0;
 		int i = 0;
 		int count = options.Count;
 		while (i < count)
 		{
 			if (options[i].text == imgName)
 			{
-				num = i;
+				selectedIndex = i;
 				break;
 			}
 			i++;
 		}
-		bgOffer.value = num;
+		bgOffer.value = selectedIndex;
 	}
 
 	private void OnBgValueChange(int _value)
