@@ -29,18 +29,17 @@ public class RandomMissionButton : AbstractMissionButton
 		DateTime? endDate = randomMapMission.RandomMatchSnapshot.GetEndDate();
 		DateTime serverTime = TimeManager.Instance.GetServerTime();
 		// A missing end date counts as zero seconds, so the mission is removed on the next tick.
-		float num = (!endDate.HasValue) ? 0f : ((float)endDate.Value.Subtract(serverTime).TotalSeconds);
+		float secondsLeft = (!endDate.HasValue) ? 0f : ((float)endDate.Value.Subtract(serverTime).TotalSeconds);
 		// At one second or less the challenge is removed from the map instead of showing a zero
 		// countdown; the repeat is not cancelled here.
-		if (num <= 1f)
+		if (secondsLeft <= 1f)
 		{
 			DG.Tweening.Sequence sequence = MapManager.Instance.consumeLastChallengeState.RemoveChallengeFromMapSequence(randomMapMission);
 			sequence.Play();
 		}
 		else
 		{
-			string text = Reborn.TaskManaging.Task<TaskTypes>.GetFormatedDate(num);
-			timeLeftLabel.Text = text;
+			timeLeftLabel.Text = Reborn.TaskManaging.Task<TaskTypes>.GetFormatedDate(secondsLeft);
 		}
 	}
 }
