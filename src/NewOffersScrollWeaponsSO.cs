@@ -19,8 +19,7 @@ public class NewOffersScrollWeaponsSO : ScriptableObject {
 		for (int i = 0; i < m_weapons.Count; i++) {
 			if (m_weapons [i].m_gladiatorClass == gladiatorClass && m_weapons[i].rank == rank) {
 				for (int j = 0; j < m_weapons [i].m_weaponsToShow.Count; j++) {
-					EquipableItemPrefab weapon = m_weapons [i].m_weaponsToShow [j];
-					paths.Add (weapon.infoPrefabPath);
+					paths.Add (m_weapons [i].m_weaponsToShow [j].infoPrefabPath);
 				}
 			}
 		}

@@ -107,8 +107,7 @@ public class OnlineMessageRestore: OnlineMessageAbstract
         {
             if (ErrorMessageManager.Instance != null)
             {
-                string localPopupBtn = RebornLocalization.Get("ERROR_PROBLEM_LOADING_DATA");
-                ErrorMessageManager.Instance.ShowError(localPopupBtn);
+                ErrorMessageManager.Instance.ShowError(RebornLocalization.Get("ERROR_PROBLEM_LOADING_DATA"));
             }
         }
     }

@@ -371,8 +371,7 @@ public class OnlineMessagesController : MonoBehaviour
                 // The last entry is taken to be the oldest because the log is sorted newest first
                 // below.
                 int oldestIndex = onlineMessageLog.Count - 1;
-                OnlineMessage itemToRemove = onlineMessageLog[oldestIndex];
-                RemoveMessage(itemToRemove);
+                RemoveMessage(onlineMessageLog[oldestIndex]);
                 onlineMessageLog.RemoveAt(oldestIndex);
             }
         }

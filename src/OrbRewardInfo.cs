@@ -12,8 +12,7 @@ public class OrbRewardInfo : ChestRewardInfo
         // The cast assumes the reward type is an OrbReward. Any other type gives null here.
         OrbReward orbReward = Reward.rewardType as OrbReward;
         //Show orb name
-        string orbName = OrbManager.Instance.orbsDefinition.GetLocalizedName(orbReward.orbColor, orbReward.orbSize);
-        nameTxt.text = orbName;
+        nameTxt.text = OrbManager.Instance.orbsDefinition.GetLocalizedName(orbReward.orbColor, orbReward.orbSize);
         nameTxt.ArabicFix();
 
         //Show quantity

@@ -80,8 +80,7 @@ public class PerksManager : MonoBehaviour
             var data = GetDataPerk(perks[i]);
             if (data != null)
             {
-                var activePerk = new PerkData(perks[i], data);
-                activePerks.Add(activePerk);
+                activePerks.Add(new PerkData(perks[i], data));
             }
         }
 

@@ -40,8 +40,7 @@ public class PowerUpInfo : MonoBehaviour
 
         string statValueStr = _powerUpDefinition.GetFormattedValue();
 
-        string atributeValue = string.Format("{0}", statValueStr);
-        titleWithValueLabel.text = atributeValue;
+        titleWithValueLabel.text = string.Format("{0}", statValueStr);
 
         icon.sprite = _powerUpDefinition.sprite;
         statIcon.sprite = _powerUpDefinition.statIcon;

@@ -17,8 +17,7 @@ public class RandomMissionWindow : MissionInfoWindow
 		var result = base.Setup(_mission);
 		var randomMission = selectedMission as RandomMapMission;
 		// MissionIndex is zero-based; the title shows it one-based, so index 2 reads as mission 3.
-		string randomMissionName = string.Format("{0} {1}", RebornLocalization.Get(MatchSnapshot.missionNameKey), randomMission.MissionIndex + 1);
-		levelNameTxt.text = randomMissionName;
+		levelNameTxt.text = string.Format("{0} {1}", RebornLocalization.Get(MatchSnapshot.missionNameKey), randomMission.MissionIndex + 1);
 		levelNameTxt.ArabicFix();
 
 		power.text = MatchSnapshot.totalPower.ToString();

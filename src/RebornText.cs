@@ -150,7 +150,6 @@ public class RebornText : UnityEngine.UI.Text
         if (!customLocalization || string.IsNullOrEmpty(customLocalizationKey))
             return;
 
-        string target = RebornLocalization.Get(customLocalizationKey);
-        text = target;
+        text = RebornLocalization.Get(customLocalizationKey);
     }
 }

@@ -572,8 +572,7 @@ public class ReplayManager : MonoBehaviour
 		{
 			if(!replayVerificationsMarks.ContainsKey(tick))
 			{
-                var replayVerification = this.GenerateReplayVerificationInfo(_combatManager);
-                replayVerificationsMarks.Add(tick, replayVerification);
+                replayVerificationsMarks.Add(tick, this.GenerateReplayVerificationInfo(_combatManager));
 			}
 		}
     #endregion

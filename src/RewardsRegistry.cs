@@ -45,8 +45,7 @@ public class RewardsRegistry
         if (_reward.quantity <= 0) return;
         if (!rewards.ContainsKey(type))
         {
-            var dict = new Dictionary<RewardSO, RewardCollection>();
-            rewards.Add(type, dict);
+            rewards.Add(type, new Dictionary<RewardSO, RewardCollection>());
             rewardsStats.Add(type, new Dictionary<RewardSO, int>());
         }
         if (!rewards[type].ContainsKey(_reward.rewardType))
@@ -141,8 +140,7 @@ public class RewardsRegistry
             RewardCollectionMonobehavior collection = randomReward.GetReward(_lootMetaLevel, RandomItemOptions.DEFAULT);
             if (collection != null)
             {
-                RewardCollection fReward = collection.reward;
-                RegisterReward(fReward);
+                RegisterReward(collection.reward);
             }
         }
     }

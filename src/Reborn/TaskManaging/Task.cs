@@ -128,8 +128,7 @@ namespace Reborn.TaskManaging {
 			if (status == Status.COMPLETED || status == Status.QUICK_COMPLETED) {
 				System.DateTime tUtcEndDate = GetUtcEndDate();
 				System.DateTime tUtcServerTime = TimeManager.Instance.GetServerTime();
-				System.TimeSpan tTimeDif = tUtcServerTime - tUtcEndDate;
-				tOverflowSeconds = (float)tTimeDif.TotalSeconds;
+				tOverflowSeconds = (float)(tUtcServerTime - tUtcEndDate).TotalSeconds;
 			}
 			return tOverflowSeconds;
 		}

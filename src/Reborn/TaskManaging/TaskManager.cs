@@ -318,8 +318,7 @@ namespace Reborn.TaskManaging
 				return;
 			}
 			if (GetActiveTasks(_target).Count > 0) {
-				Task<T> tNextActiveTask = GetActiveTasks(_target)[0];
-				tNextActiveTask.ChangeStatus(Status.PROGRESS, false);
+				GetActiveTasks(_target)[0].ChangeStatus(Status.PROGRESS, false);
 			}
 		}
 
