@@ -35,17 +35,17 @@ public class OnlineMessagingMenu : MonoBehaviour
         messageTypeDropdown.ClearOptions();
         // Option indexes follow enum order, and the send method maps the chosen index back through
         // the same string list.
-        List<OnlineMessageType> list = Enum.GetValues(typeof(OnlineMessageType)).Cast<OnlineMessageType>().ToList();
-        foreach (OnlineMessageType label in list)
+        List<OnlineMessageType> messageTypes = Enum.GetValues(typeof(OnlineMessageType)).Cast<OnlineMessageType>().ToList();
+        foreach (OnlineMessageType messageType in messageTypes)
         {
-            msgTypesStringList.Add(label.ToString());
+            msgTypesStringList.Add(messageType.ToString());
         }
         messageTypeDropdown.AddOptions(msgTypesStringList);
         messageTargetDropdown.ClearOptions();
-        List<OnlineMessageTarget> list2 = Enum.GetValues(typeof(OnlineMessageTarget)).Cast<OnlineMessageTarget>().ToList();
-        foreach (OnlineMessageTarget label2 in list2)
+        List<OnlineMessageTarget> messageTargets = Enum.GetValues(typeof(OnlineMessageTarget)).Cast<OnlineMessageTarget>().ToList();
+        foreach (OnlineMessageTarget messageTarget in messageTargets)
         {
-            targetTypesStringList.Add(label2.ToString());
+            targetTypesStringList.Add(messageTarget.ToString());
         }
         messageTargetDropdown.AddOptions(targetTypesStringList);
         messageTargetDropdown.onValueChanged.AddListener(ChangeTargetListener);
@@ -66,9 +66,9 @@ public class OnlineMessagingMenu : MonoBehaviour
     private void RefreshDates()
     {
         DateTime now = DateTime.Now;
-        DateTime dateTime = now.AddDays(7.0);
+        DateTime expiry = now.AddDays(7.0);
         deliveryDate.text = now.Day + "/" + now.Month + "/" + now.Year + " " + now.Hour + ":" + now.Minute + ":" + now.Second;
-        dateOfExpiry.text = dateTime.Day + "/" + dateTime.Month + "/" + dateTime.Year + " " + now.Hour + ":" + now.Minute + ":" + now.Second;
+        dateOfExpiry.text = expiry.Day + "/" + expiry.Month + "/" + expiry.Year + " " + now.Hour + ":" + now.Minute + ":" + now.Second;
     }
 
     private void ChangeScheduledListener(bool scheduled)
@@ -131,16 +131,16 @@ public class OnlineMessagingMenu : MonoBehaviour
         onlineMessage.hasToShowAutomatically = hasToShowAutomaticallyToggle.isOn;
         // Each date must hold a space, three slash parts and three colon parts, as in "5/3/2024
         // 14:7:9". Other text throws here.
-        string[] array = deliveryDate.text.Split(' ');
-        string[] array2 = dateOfExpiry.text.Split(' ');
-        string[] array3 = array[1].Split(':');
-        string[] array4 = array2[1].Split(':');
-        string[] array5 = array[0].Split('/');
+        string[] deliveryParts = deliveryDate.text.Split(' ');
+        string[] expiryParts = dateOfExpiry.text.Split(' ');
+        string[] deliveryTimeParts = deliveryParts[1].Split(':');
+        string[] expiryTimeParts = expiryParts[1].Split(':');
+        string[] deliveryDateParts = deliveryParts[0].Split('/');
         // The typed times count as local and are converted to UTC before being compared with
         // UtcNow.
-        onlineMessage.deliveryDate = new DateTime(int.Parse(array5[2]), int.Parse(array5[1]), int.Parse(array5[0]), int.Parse(array3[0]), int.Parse(array3[1]), int.Parse(array3[2]), DateTimeKind.Local).ToUniversalTime();
-        string[] array6 = array2[0].Split('/');
-        onlineMessage.dateOfExpiry = new DateTime(int.Parse(array6[2]), int.Parse(array6[1]), int.Parse(array6[0]), int.Parse(array4[0]), int.Parse(array4[1]), int.Parse(array4[2]), DateTimeKind.Local).ToUniversalTime();
+        onlineMessage.deliveryDate = new DateTime(int.Parse(deliveryDateParts[2]), int.Parse(deliveryDateParts[1]), int.Parse(deliveryDateParts[0]), int.Parse(deliveryTimeParts[0]), int.Parse(deliveryTimeParts[1]), int.Parse(deliveryTimeParts[2]), DateTimeKind.Local).ToUniversalTime();
+        string[] expiryDateParts = expiryParts[0].Split('/');
+        onlineMessage.dateOfExpiry = new DateTime(int.Parse(expiryDateParts[2]), int.Parse(expiryDateParts[1]), int.Parse(expiryDateParts[0]), int.Parse(expiryTimeParts[0]), int.Parse(expiryTimeParts[1]), int.Parse(expiryTimeParts[2]), DateTimeKind.Local).ToUniversalTime();
         if (onlineMessage.deliveryDate < DateTime.UtcNow)
         {
             onlineMessage.deliveryDate = DateTime.UtcNow;
