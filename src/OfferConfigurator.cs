@@ -221,8 +221,8 @@ public class OfferConfigurator : MonoBehaviour
 	private void SetBgOptionInDropDown(string _bgPath)
 	{
 		// Matching is by file name only; if no option matches, index 0 is selected.
-		string[] array = _bgPath.Split('/');
-		string imgName = array[array.Length - 1];
+		string[] pathParts = _bgPath.Split('/');
+		string imgName = pathParts[pathParts.Length - 1];
 		List<Dropdown.OptionData> options = bgOffer.options;
 		int selectedIndex = 0;
 		int i = 0;
