@@ -68,14 +68,14 @@ public class RectLineTester : MonoBehaviour {
 		if (grid.IsInsideGrid(_targetCoord))
 		{
 			//DEBUG des cellules accessibles depuis la cellule de destination
-			GFFGridCell c = grid.GetCell(_targetCoord);
-			AbstractFighter fighterInTargetCell = c.GetFighterIfAny(!fighter.IsPlayer, null, false);
+			GFFGridCell targetCell = grid.GetCell(_targetCoord);
+			AbstractFighter fighterInTargetCell = targetCell.GetFighterIfAny(!fighter.IsPlayer, null, false);
 
 			HexPathNode[] path = null;
 
 			// The cost callback returns 0 for cells it rejects; cells on the line cost 1 and other
 			// open cells cost 0.
-			bool b = HexKit.Path(out path, start, _targetCoord
+			bool pathFound = HexKit.Path(out path, start, _targetCoord
 				, (HexPathNode _pathNode, HexCoord _coord) =>
 				{
 					uint cost = 1;
@@ -107,15 +107,15 @@ public class RectLineTester : MonoBehaviour {
 				true);
 
 			//******SI LA CASE N'EST PAS ACCESSIBLE, ON RECULE JUSQU'À PRENDRE UN CHEMIN PRATICABLE******
-			if (b == false && hexCordsInLine.Count > 0)
+			if (pathFound == false && hexCordsInLine.Count > 0)
 			{
-				bool b1 = false;
+				bool obstructionFound = false;
 				int index = 0;
 
 				// Walks forward to the first obstructed cell and cuts the line there, so only the
 				// open prefix stays. This loop relies on the line holding an obstructed cell,
 				// since the path search already failed.
-				while (b1 == false)
+				while (obstructionFound == false)
 				{
 					HexCoord coord = hexCordsInLine[index];
 					GFFGridCell cell = grid.GetCell(coord);
@@ -124,7 +124,7 @@ public class RectLineTester : MonoBehaviour {
 
 					if (obstructed)
 					{
-						b1 = true;
+						obstructionFound = true;
 					}
 					else
 					{
