@@ -324,8 +324,8 @@ public class PrefabForInstantiate
 		// is made.
 		if (appsFlyerTrackerCallbacks != null)
         {
-            var appsFlyer = UnityEngine.Object.FindObjectOfType<AppsFlyerTrackerCallbacks>() != null;
-            if (!appsFlyer)
+            var appsFlyerExist = UnityEngine.Object.FindObjectOfType<AppsFlyerTrackerCallbacks>() != null;
+            if (!appsFlyerExist)
             {
                 appsFlyerTrackerCallbacks = UnityEngine.Object.Instantiate(appsFlyerTrackerCallbacks);
                 appsFlyerTrackerCallbacks.name = "AppsFlyerTrackerCallbacks";
@@ -334,8 +334,8 @@ public class PrefabForInstantiate
 
         if (gameSparksUnity != null)
         {
-            var gameSparksUnitry = UnityEngine.Object.FindObjectOfType<GameSparksUnity>() != null;
-            if (!gameSparksUnitry)
+            var gameSparksUnityExist = UnityEngine.Object.FindObjectOfType<GameSparksUnity>() != null;
+            if (!gameSparksUnityExist)
             {
                 gameSparksUnity = UnityEngine.Object.Instantiate(gameSparksUnity);
                 gameSparksUnity.name = "GameSparksUnity";
