@@ -21,11 +21,11 @@ public class OnlineOfferDefinition : CollectionEntry {
     public Offer premiumOffer;
     public bool Validate() {
         bool datesValidate = ConfigureDates();
-        bool capsuleIsValid = cheapOffer.IsValid();
-        bool percentageIsValid = normalOffer.IsValid();
-        bool capsuleOfferIsValid = premiumOffer.IsValid();
+        bool cheapOfferIsValid = cheapOffer.IsValid();
+        bool normalOfferIsValid = normalOffer.IsValid();
+        bool premiumOfferIsValid = premiumOffer.IsValid();
 
-        return datesValidate && capsuleIsValid && percentageIsValid && capsuleOfferIsValid;
+        return datesValidate && cheapOfferIsValid && normalOfferIsValid && premiumOfferIsValid;
     }
 
     public bool ConfigureDates() {
