@@ -131,22 +131,22 @@ public class MapManager : MonoBehaviour
         }
         else
         {
-            List<FSM.FSMState> faddisStates = this.Fsm.GetStates();
-            int jamiroquai = faddisStates.Count;
+            List<FSM.FSMState> states = this.Fsm.GetStates();
+            int stateCount = states.Count;
 
             // All states run Init before any is entered, so the entered state never sees data left
             // from the previous visit in the other states.
-            for (int i = 0; i < jamiroquai; ++i)
+            for (int i = 0; i < stateCount; ++i)
             {
-                faddisStates[i].Init();
+                states[i].Init();
             }
 
             // If no state is flagged initialState, the current state is kept.
-            for (int i = 0; i < jamiroquai; ++i)
+            for (int i = 0; i < stateCount; ++i)
             {
-                if (faddisStates[i].initialState)
+                if (states[i].initialState)
                 {
-                    Fsm.ChangeState(faddisStates[i]);
+                    Fsm.ChangeState(states[i]);
                     break;
                 }
             }
