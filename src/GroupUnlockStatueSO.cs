@@ -36,8 +36,7 @@ public class GroupUnlockStatueSO : StatueSO
     public override FighterTypeUnlockSO.UnlockGroupSerializableContent GetUnlockGroupContent(int hqLevel)
     {
         FighterTypeUnlockSO table = FighterManager.Instance.fighterTypeUnlockTable;
-        FighterTypeUnlockSO.UnlockGroupSerializableContent unlock = table.SearchUnlockGroup(m_unlockGroup);
-        return unlock;
+        return table.SearchUnlockGroup(m_unlockGroup);
     }
 
     public FighterTypeUnlockSO.UnlockGroup GetUnlockGroup()

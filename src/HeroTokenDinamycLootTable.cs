@@ -32,8 +32,6 @@ public class HeroTokenDinamycLootTable : GenericLootTable<HeroTokenLootItem>
     public override float CalculateFinalChance(HeroTokenLootItem _item, float _variable)
     {
 
-        float _chance = EvaluateChance(_item, _variable);
-
-        return _chance;
+        return EvaluateChance(_item, _variable);
     }
 }

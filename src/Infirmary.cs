@@ -277,9 +277,7 @@ public class Infirmary : ActionBuilding
 			vipTimeReduction = vipBonusTimeReduct.bonusValue;
 		
 		//Total mult
-		float timeReductionMult = timeReduction * vipTimeReduction;
-		
-		return timeReductionMult;
+		return timeReduction * vipTimeReduction;
 	}
 	#endregion
 

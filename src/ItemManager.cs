@@ -84,8 +84,7 @@ public abstract class ItemManager<T,E,F,G> : MonoBehaviour where T : CodeItem<E,
         // itemData and throws here.
         string modelPath = !string.IsNullOrEmpty(_model) ? _model : itemData.GetItemDefinition().model.path;
         GameObject clone = Instantiate(Resources.Load<GameObject>(modelPath));
-        T item = AttachItem(clone, _itemData);
-        return item;
+        return AttachItem(clone, _itemData);
     }
 
     /// <summary>

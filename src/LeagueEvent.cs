@@ -32,8 +32,7 @@ public class LeagueEvent : MultiplayerEvent
 		public float GetDivisionProgress(int _fame) {
 			// Returns 0 at or below the fall threshold and 1 at or above the ascend threshold.
 			// Example: fall 100, ascend 300, fame 200 gives 0.5.
-			float divisionProgress = Mathf.InverseLerp(fameToFallDivision, fameToAscendDivision, _fame);
-			return divisionProgress;
+			return Mathf.InverseLerp(fameToFallDivision, fameToAscendDivision, _fame);
 		}
 	}
 
@@ -60,9 +59,7 @@ public class LeagueEvent : MultiplayerEvent
 		DivisionInfo division = GetDivisionInfoAtIndex(GameFSM.userSaveGame.GetUserInfo().GetDivision());
 		// Loot level is the truncated enemy average, capped only at the top. Example: average 7.8
 		// and max 5 gives 5.
-		int lootMetaLevel = Mathf.Min((int)sumMetaLevels, division.maxMetaLevel);
-
-		return lootMetaLevel;
+		return Mathf.Min((int)sumMetaLevels, division.maxMetaLevel);
 	}
 
 	/// <summary>
@@ -86,9 +83,7 @@ public class LeagueEvent : MultiplayerEvent
 			totalLevelOffset = difficultyMultipliers[diffIndex].Evaluate(fame);	
 		}
 
-		int finalTotalPower = Mathf.FloorToInt(GameFSM.gameData.GetBestFightersPower(false) * totalLevelOffset);
-
-		return finalTotalPower;
+		return Mathf.FloorToInt(GameFSM.gameData.GetBestFightersPower(false) * totalLevelOffset);
 	}
 
 	public override RewardCollection[] GetFixedRewardsSkippingHardCoinsIfNeeded(MatchSnapshot _snapshot) {

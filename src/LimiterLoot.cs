@@ -26,8 +26,7 @@ public class LimiterLoot: MonoBehaviour
         }
         // The curve maps how much of the limit is used onto a chance. The curve decides whether
         // more use lowers the odds.
-        float normalizedValue = m_curve.Evaluate(m_limiterBehabiour.GetNormalizedValue());
-        return normalizedValue;
+        return m_curve.Evaluate(m_limiterBehabiour.GetNormalizedValue());
 
     }
 

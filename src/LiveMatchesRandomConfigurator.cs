@@ -297,8 +297,7 @@ public class LiveMatchesRandomConfigurator : ScriptableObject
 
     private string GetSeedId(SerializableLiveMatchesRandom _seasonEvent)
     {
-        string seedId = string.Format("SeasonEvent_{0}", _seasonEvent.GetId());
-        return seedId;
+        return string.Format("SeasonEvent_{0}", _seasonEvent.GetId());
     }
 
     /// <summary>
@@ -308,8 +307,7 @@ public class LiveMatchesRandomConfigurator : ScriptableObject
     public int GetSeed(SerializableLiveMatchesRandom liveMatches)
     {
         int dayIndex = liveMatches.GetCurrentDayIndex(m_liveEvent);
-        var seed = m_liveEvent.GetFixedSeed() + ((dayIndex) * 999999);
-        return seed;
+        return m_liveEvent.GetFixedSeed() + ((dayIndex) * 999999);
     }
 
     private void ConfigureSeed(SerializableLiveMatchesRandom liveMatches)

@@ -208,9 +208,7 @@ public class LocalSaveGame<T> where T : new()
 
 		string uniqueId = (!_randomId) ? string.Empty : "_" + Guid.NewGuid();
 
-		string path = string.Format("{0}{1}_{2}{3}.{4}", directory, _fileName, playerUserName, uniqueId, extension) ;
-
-        return path;
+		return string.Format("{0}{1}_{2}{3}.{4}", directory, _fileName, playerUserName, uniqueId, extension) ;
     }
 
     public static string GetSaveFolderRoot()

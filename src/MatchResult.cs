@@ -294,9 +294,7 @@ using UnityEngine;
                 Dictionary<string, FighterResult> _dictio = (winner.id == _userId) ? winnerFightersResults : loserFighterResults;
 
                 // Returns null when the fighter did not take part in this round on the given side.
-                FighterResult _fighterResult = _dictio.ContainsKey(_fighterId) ? _dictio[_fighterId] : null;
-
-                return _fighterResult;
+                return _dictio.ContainsKey(_fighterId) ? _dictio[_fighterId] : null;
             }
         }
 

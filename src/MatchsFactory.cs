@@ -1236,8 +1236,7 @@ public class MatchsFactory : MonoBehaviour
     /// </summary>
     public float GetDifficultyProbability(float _testValue)
     {
-        float probability = difficultyProbabilityCurve.Evaluate(_testValue);
-        return probability;
+        return difficultyProbabilityCurve.Evaluate(_testValue);
     }
 
 
@@ -1453,9 +1452,7 @@ public class MatchsFactory : MonoBehaviour
         }
 
         // The int overload excludes the max, so HARD's bounds of 3 and 4 always give 3.
-        int metalevelVariation = UnityEngine.Random.Range(minVariation, maxVariation);
-
-        return metalevelVariation;
+        return UnityEngine.Random.Range(minVariation, maxVariation);
     }
 
     public class RandomGeneratedFighterInfo
@@ -1528,9 +1525,7 @@ public class MatchsFactory : MonoBehaviour
     {
 
         UserInfo user = GameFSM.userSaveGame.user; 
-        MatchSnapshot.MatchPlayerInfo userInfo = GetUserInfo(user, GameFSM.gameData);
-
-        return userInfo;
+        return GetUserInfo(user, GameFSM.gameData);
        
      }
 

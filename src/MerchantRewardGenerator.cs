@@ -126,8 +126,7 @@ public class MerchantRewardGenerator : ChestRewardGenerator {
     /// </summary>
     public int GetChestLevel ()
     {
-        int chestLevel = Mathf.FloorToInt (GetLootMetalevelForMerchantRewards() / (float)CHEST_LEVEL_DENOMINATOR);
-        return chestLevel;
+        return Mathf.FloorToInt (GetLootMetalevelForMerchantRewards() / (float)CHEST_LEVEL_DENOMINATOR);
     }
 
     public string GetChestNameKey ()

@@ -149,9 +149,7 @@ public class MissionChestInMap : MonoBehaviour {
 	{
 		var pathProgress = GameFSM.gameData.progress.GetCampaignProgress("Default").GetPathProgress(_pathId);
 		bool wasClaimed = pathProgress != null ? pathProgress.IsChestClaimed(mapMission.mission.GetName()) : false;
-		bool show = !wasClaimed;
-
-		return show;
+		return !wasClaimed;
 	}
 
 	// Display the chest with an animation

@@ -118,9 +118,7 @@ public class ModifyConsumablePointsAction : ActionController {
     /// prevent exceptions of the feedback, if not a single exception lasts till the combat goes on.
     /// </summary>
     public override string GetReadableEffect(bool _positive) {
-        string result = _positive ? "1" : "0";
-
-        return result;
+        return _positive ? "1" : "0";
     }
 
     /// <summary>

@@ -99,8 +99,7 @@ public class ModifyStatWhenSkillUsedAction : PassiveActionController
 
         // The bonus part is clamped, so the multiplier stays between 1 and 1 + m_clampMaxValue.
         float skillValue = Mathf.Clamp((currentSkillValue + _offset) * Action.value, 0f, m_clampMaxValue);
-        float actualValue = 1f + skillValue;
-        return actualValue;
+        return 1f + skillValue;
     }
 
     public override string GetReadableEffect(bool _positive)

@@ -160,8 +160,7 @@ public abstract class MultiplayerEvent : BaseMatch
   public static T LoadEvent<T> (string _eventId) where T : MultiplayerEvent
   {
     string pathToEvent = MULTIPLAYER_EVENTS_FOLDER + _eventId;
-    T multiplayerEvent = Resources.Load<T> (pathToEvent);
-    return multiplayerEvent;
+    return Resources.Load<T> (pathToEvent);
   }
 
   //
@@ -198,8 +197,7 @@ public abstract class MultiplayerEvent : BaseMatch
 
   public static MultiplayerEvent[] LoadAllEvents ()
   {
-    MultiplayerEvent[] multiplayerEvents = Resources.LoadAll<MultiplayerEvent> (MULTIPLAYER_EVENTS_FOLDER);
-    return multiplayerEvents;
+    return Resources.LoadAll<MultiplayerEvent> (MULTIPLAYER_EVENTS_FOLDER);
   }
 
   public virtual  SeasonConfig GetCurrentSeasonConfig (UserInfo _user, DateTime _dateFromServer)
@@ -229,9 +227,7 @@ public abstract class MultiplayerEvent : BaseMatch
     // 30 gives (3+1)*30 = 120 days after the base date.
     TimeSpan timeSpan = DateTime.Now - firstOfJanuary;
     int daysToNextEnd = (Mathf.FloorToInt (timeSpan.Days / seasonLength) + 1) * seasonLength;
-    DateTime nextEndOfSeason = firstOfJanuary.AddDays (daysToNextEnd);
-
-    return nextEndOfSeason;
+    return firstOfJanuary.AddDays (daysToNextEnd);
   }
 
   public virtual int GetMaxSeasons (UserInfo _user)
@@ -251,8 +247,7 @@ public abstract class MultiplayerEvent : BaseMatch
 
   public override string GetResourcesFolder ()
   {
-    string folder = string.Format ("{0}{1}", MULTIPLAYER_EVENTS_FOLDER, this.name);
-    return folder;
+    return string.Format ("{0}{1}", MULTIPLAYER_EVENTS_FOLDER, this.name);
   }
 
   public override void  DoSavegameOperationsWhenMatchEnds (MatchResult _result)
@@ -405,9 +400,7 @@ public abstract class MultiplayerEvent : BaseMatch
   public Texture2D LoadPosterLocally ()
   {
     string posterPath = string.Format ("{0}{1}", MULTIPLAYER_EVENTS_POSTERS_FOLDER, this.posterName);
-    Texture2D poster = Resources.Load<Texture2D> (posterPath);
-
-    return poster;
+    return Resources.Load<Texture2D> (posterPath);
   }
 
   public string GetLootMetaLevelQuality (MatchSnapshot _matchSnapshot)

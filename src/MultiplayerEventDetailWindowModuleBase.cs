@@ -38,9 +38,7 @@ public class MultiplayerEventDetailWindowModuleBase : MonoBehaviour
                 password = data.GetSavedPassword();
             }
 
-            bool free = _event.IsPasswordValid(password);
-
-            return free;
+            return _event.IsPasswordValid(password);
         }
 
         return true;
