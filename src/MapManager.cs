@@ -1695,7 +1695,7 @@ public class MapManager : MonoBehaviour
                     if (spawn == null)
                         continue;
 
-                    if (spawn.GetPathname() == pathId && ((Transform)spawn.transform).name == cityId && spawn.ItsFree())
+                    if (spawn.GetPathname() == pathId && spawn.transform.name == cityId && spawn.ItsFree())
                     {
                         anchorInMap = spawn;
                         break;

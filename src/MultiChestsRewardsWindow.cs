@@ -518,7 +518,7 @@ public class MultiChestsRewardsWindow : GFFWindow
     {
         try
         {
-            ChestRewardInfo rewardInfoCard = (ChestRewardInfo)Instantiate(_infoPrefab);
+            ChestRewardInfo rewardInfoCard = Instantiate(_infoPrefab);
             rewardInfoCard.gameObject.name = _reward.rewardType.name;
             rewardInfoCard.transform.SetParent(transform.parent, false);
             rewardInfoCard.transform.SetAsFirstSibling();
