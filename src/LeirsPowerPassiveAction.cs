@@ -44,7 +44,7 @@ public class LeirsPowerPassiveAction : PassiveActionController
         float damage = 0.0f;
         if (_positive)
         {
-            damage = 3 - m_skillsUsedCount;
+            damage = SKILLS_TO_APPLY_EXTRA_ATTACK - m_skillsUsedCount;
         }
         else
         {
