@@ -22,8 +22,7 @@ public class HardCoinsSavingsWindow : GFFWindow
         base.Open();
 
         string percent = string.Format("{0}%", HardCoinsSavingsController.Instance.percentajeToAddToTheSavingsNormalized * 100);
-        string descTranslated = RebornLocalization.Get("HARD_COINS_SAVINGS_WINDOW_DESC", new string[] { percent });
-        savingsText.text = descTranslated;
+        savingsText.text = RebornLocalization.Get("HARD_COINS_SAVINGS_WINDOW_DESC", new string[] { percent });
         int hcSavings = HardCoinsSavingsController.Instance.GetSavings();
         savingsQuantity.text = hcSavings.ToString();
 

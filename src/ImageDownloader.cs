@@ -214,9 +214,7 @@ public class ImageDownloader : ServerReacher
     /// <param name="_imageName">Image name.</param>
     public void DeleteImageFromLocal(string _imageName)
     {
-        string imageName = Path.GetFileName (_imageName);
-        string imagePath = GeneratePath (imageName);
-        File.Delete (imagePath);
+        File.Delete (GeneratePath (Path.GetFileName (_imageName)));
     }
 
     #endregion

@@ -689,8 +689,7 @@ public class Inventory<T> where T : GenericItemData
 
         // A reservation is an empty placeholder slot; it only lowers free-slot counts and never
         // holds an item.
-        ItemSlot<T> a = new ItemSlot<T>(_slot);
-        reservedSlots.Add(a);
+        reservedSlots.Add(new ItemSlot<T>(_slot));
     }
 
     public void ClearAllReservedSlots()

@@ -309,8 +309,7 @@ public class LiveEventManager : MonoBehaviour
 
         if (data.hasRewardToBeClaimed)
         {
-            List<ChestReward.ChestRewardInfo> rewardsInfo = GetInfoRewardsFromEventInCurrentStage();
-            rewardsRegistry = this.GetRewardsEventFromRewardsInfo(rewardsInfo);
+            rewardsRegistry = this.GetRewardsEventFromRewardsInfo(GetInfoRewardsFromEventInCurrentStage());
         }
 
         return rewardsRegistry;

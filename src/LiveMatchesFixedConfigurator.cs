@@ -678,9 +678,8 @@ public class LiveMatchesFixedConfigurator : ScriptableObject
     {
         CurveScriptableObject difficultyCurve = null;
         // Difficulty curves have no absolute-path flag and always load from the rounds folder.
-        string difficultyCurvePath = string.Format("{0}{1}", DIFFICULTY_CURVE_RESOURCES_FOLDER, _difficultyCurveName);
 
-        difficultyCurve = Resources.Load<CurveScriptableObject>(difficultyCurvePath);
+        difficultyCurve = Resources.Load<CurveScriptableObject>(string.Format("{0}{1}", DIFFICULTY_CURVE_RESOURCES_FOLDER, _difficultyCurveName));
 
         return difficultyCurve;
     }
@@ -740,8 +739,7 @@ public class LiveMatchesFixedConfigurator : ScriptableObject
                 // while headquarters is at level 3 ends up allowed 0 times.
                 if (unlockLevel <= headquartersLevel)
                 {
-                    FighterClassRestrictionsSV configuredRestriction = FighterClassRestrictionsSV.CreateRestriction(restriction.fighterType, restriction.quantity);
-                    configuredRestrictions.Add(configuredRestriction);
+                    configuredRestrictions.Add(FighterClassRestrictionsSV.CreateRestriction(restriction.fighterType, restriction.quantity));
                 }
             }
 

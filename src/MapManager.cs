@@ -1162,8 +1162,7 @@ public class MapManager : MonoBehaviour
             Sequence removeSequence = DOTween.Sequence();
             float time = 0.5f;
 
-            Tween scaleDown = _challengeToRemove.transform.DOScale(Vector3.zero, time).SetEase(Ease.InBack);
-            removeSequence.Append(scaleDown);
+            removeSequence.Append(_challengeToRemove.transform.DOScale(Vector3.zero, time).SetEase(Ease.InBack));
 
             return removeSequence;
         }

@@ -603,8 +603,7 @@ public class MatchsFactory : MonoBehaviour
         // form is rebuilt after the merge.
         if(match.liveEventFixedRewardsRegistry != null && match.liveEventFixedRewardsRegistry.HasRewards())
         {
-            RewardsRegistry liveEventFixedRewardRegistry = match.liveEventFixedRewardsRegistry.LoadRegistry();
-            fixedRewardsRegistry.Merge(liveEventFixedRewardRegistry);
+            fixedRewardsRegistry.Merge(match.liveEventFixedRewardsRegistry.LoadRegistry());
             match.fixedRewardsRegistry = new RewardsRegistry.SaveableRegistry(fixedRewardsRegistry);
         }
 
@@ -709,8 +708,7 @@ public class MatchsFactory : MonoBehaviour
 
         if (match.liveEventFixedRewardsRegistry != null && match.liveEventFixedRewardsRegistry.HasRewards())
         {
-            RewardsRegistry liveEventFixedRewardRegistry = match.liveEventFixedRewardsRegistry.LoadRegistry();
-            fixedRewardsRegistry.Merge(liveEventFixedRewardRegistry);
+            fixedRewardsRegistry.Merge(match.liveEventFixedRewardsRegistry.LoadRegistry());
             match.fixedRewardsRegistry = new RewardsRegistry.SaveableRegistry(fixedRewardsRegistry);
         }
 
@@ -1057,8 +1055,7 @@ public class MatchsFactory : MonoBehaviour
         && !alreadyPlayed)
         {
             RewardsRegistry fixedRewardsRegistry = _matchSnapshot.fixedRewardsRegistry.LoadRegistry();
-            RewardsRegistry liveEventFixedRewardRegistry = _matchSnapshot.liveEventFixedRewardsRegistry.LoadRegistry();
-            fixedRewardsRegistry.Merge(liveEventFixedRewardRegistry);
+            fixedRewardsRegistry.Merge(_matchSnapshot.liveEventFixedRewardsRegistry.LoadRegistry());
             _matchSnapshot.fixedRewardsRegistry = new RewardsRegistry.SaveableRegistry(fixedRewardsRegistry);
         }
     }
@@ -1479,8 +1476,7 @@ public class MatchsFactory : MonoBehaviour
         for (int i = 0; i < _numFighters; i++)
         {
             FighterData fighterData = FighterManager.Instance.GenerateAIFighterData(FighterTypes.ALL, _combatMetalevel, _metaLevelOrPower, _isMetaLevel, 1, _fighterPreset, _isAI, 0, null);
-            RandomGeneratedFighterInfo fighter = new RandomGeneratedFighterInfo(fighterData);
-            fighters[i] = fighter;
+            fighters[i] = new RandomGeneratedFighterInfo(fighterData);
         }
 
         if(_scenarioTrapPreset == null){
@@ -1641,8 +1637,7 @@ public class MatchsFactory : MonoBehaviour
 
         // Fame is drawn between the division's fall and ascend thresholds, with the max excluded.
         // A negative fall threshold is raised to 0 first.
-        int finalFameValue = UnityEngine.Random.Range(minDivisionFame, maxDivisionFame);
-        dummyPlayer.fame = finalFameValue;
+        dummyPlayer.fame = UnityEngine.Random.Range(minDivisionFame, maxDivisionFame);
 
         dummyPlayer.bestThreeFightersPowerSum = _realPlayerReference.bestThreeFightersPowerSum;
         dummyPlayer.division = userDivision;
@@ -1705,8 +1700,7 @@ public class MatchsFactory : MonoBehaviour
             // Each fighter is instantiated to read its power with the global stat bonus applied.
             GameObject fighter = FighterManager.Instance.InstantiateFighter(currentFighter, false, bonus, new FIGHTER_PREFABS[1]);
             FighterStats currentFighterStats = fighter.GetComponent<FighterStatsMonobehaviourWrapper>().fighterStats;
-            int playerFighterPower = currentFighterStats.GetPower(false);
-            playerFightersPowers[i] = playerFighterPower;
+            playerFightersPowers[i] = currentFighterStats.GetPower(false);
             Destroy(fighter);
         }
         // With fewer than three fighters, fewer values are summed.
@@ -1808,8 +1802,7 @@ public class MatchsFactory : MonoBehaviour
         for (int i = 0; i < GameFSM.gameData.fighters.Count; i++)
         {
             FighterData currentFighter = GameFSM.gameData.fighters[i];
-            int playerFighterMetalevel = currentFighter.GetMetaLevel(false);
-            playerFightersPowers[i] = playerFighterMetalevel;
+            playerFightersPowers[i] = currentFighter.GetMetaLevel(false);
         }
         int numFightersForCalc = Mathf.Clamp(BASE_FIGHTERS_TO_EVALUATE_WHEN_CALC_MATCH_COMBAT_POWER, 0, GameFSM.gameData.fighters.Count);
         float[] maxPowers = BravoMaths.GetNMaxValues(playerFightersPowers, numFightersForCalc);
@@ -1842,8 +1835,7 @@ public class MatchsFactory : MonoBehaviour
     /// </summary>
     private void AddRoundToPlayerAndEnemy(MatchSnapshot _matchSnapshot, int _combatPower, int _combatLootMetalevel)
     {
-        RoundSnapshot roundPlayer = new RoundSnapshot();
-        _matchSnapshot.AddNewRoundSnapshot(roundPlayer, true);
+        _matchSnapshot.AddNewRoundSnapshot(new RoundSnapshot(), true);
 
         RoundSnapshot roundEnemy = new RoundSnapshot();
         int playerCombatPower = _combatPower;
@@ -1868,9 +1860,8 @@ public class MatchsFactory : MonoBehaviour
         for(int roundIndex = 0; roundIndex < _wonRounds; roundIndex++)
         {
             int roundLoootmetalevel = _roundsCombatMode.GetRoundFinalLootMetalevel(roundIndex, _basePower, _lootMetaLevel);
-            RewardsRegistry roundRewards = GenerateFixedRewardsForRandomMatch(roundLoootmetalevel);
 
-            fixedRewardsRegistry.Merge(roundRewards);
+            fixedRewardsRegistry.Merge(GenerateFixedRewardsForRandomMatch(roundLoootmetalevel));
         }
 
         BaseMatch loadedBaseMatch = _matchSnapshot.LoadBaseMatch<BaseMatch>();
@@ -2217,8 +2208,7 @@ public class MatchsFactory : MonoBehaviour
             MatchResult.FighterResult fighterResults = fightersResults[id];
             FighterManager.Instance.AddExp(fighter, fighterResults.xp, false);
 
-            float normalizedhealth = fighterResults.normalizedHealth;
-            FighterManager.Instance.ModifyHealth(fighter, normalizedhealth);
+            FighterManager.Instance.ModifyHealth(fighter, fighterResults.normalizedHealth);
 
             FighterManager.Instance.ResetTrainingLost(fighter);
         } 

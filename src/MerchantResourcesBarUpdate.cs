@@ -15,8 +15,7 @@ public class MerchantResourcesBarUpdate : MonoBehaviour
         if(packSprite)
         {
             // Pack mode loads the icon from Resources by path; a failed load gives a null sprite.
-            string packImagePathById = GFFResourcesManager.Instance.GetResourceIcon(type).pathToIconPackTexture;
-            icon.sprite = Resources.Load<Sprite>(packImagePathById);
+            icon.sprite = Resources.Load<Sprite>(GFFResourcesManager.Instance.GetResourceIcon(type).pathToIconPackTexture);
         }
         else
         {

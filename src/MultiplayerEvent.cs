@@ -497,8 +497,7 @@ public abstract class MultiplayerEvent : BaseMatch
     // Custom start table (if it was declared)
     if (!string.IsNullOrEmpty (_multiplayerEventBoardEntry.startTableId))
     {
-      string tableFromOnlinePath = string.Format ("{0}{1}", START_TABLES_FOLDER, _multiplayerEventBoardEntry.startTableId);
-      GameObject customRandomTableGameObject = Resources.Load<GameObject> (tableFromOnlinePath);
+      GameObject customRandomTableGameObject = Resources.Load<GameObject> (string.Format ("{0}{1}", START_TABLES_FOLDER, _multiplayerEventBoardEntry.startTableId));
       if (customRandomTableGameObject != null)
       {
         customStartTable = new RandomReward[1];

@@ -380,8 +380,7 @@ public class MultiplayerEventInfo : MonoBehaviour
 	{
 		// Seconds are narrowed to float for the formatter; fractional precision is not needed for
 		// the label.
-		string formatedDate = Task<ResourceTypes>.GetFormatedDate((float)_seconds);
-		_label.text = formatedDate;
+		_label.text = Task<ResourceTypes>.GetFormatedDate((float)_seconds);
 	}
 
 	/// <summary>

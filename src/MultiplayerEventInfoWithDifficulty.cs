@@ -197,8 +197,7 @@ public class MultiplayerEventInfoWithDifficulty : MultiplayerEventInfo
             {
                 if (ErrorMessageManager.Instance != null)
                 {
-                    string errorMessage = "Already claiming prize!";
-                    ErrorMessageManager.Instance.ShowError(errorMessage, true);
+                    ErrorMessageManager.Instance.ShowError("Already claiming prize!", true);
                 }
             }
         }
@@ -334,8 +333,7 @@ public class MultiplayerEventInfoWithDifficulty : MultiplayerEventInfo
         {
             //Create row
             GameObject row = Instantiate(m_rowTemplate, m_rowTemplate.transform.parent);
-            MultiplayerRow rowScript = row.GetComponent<MultiplayerRow>();
-            m_rows.Add(rowScript);
+            m_rows.Add(row.GetComponent<MultiplayerRow>());
         }
         m_rowTemplate.SetActive(false);
     }

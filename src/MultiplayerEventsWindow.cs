@@ -71,8 +71,7 @@ public class MultiplayerEventsWindow : GFFWindow
         {
             // Locally stored events are drawn right away, and online entries are added when the
             // request answers.
-            MultiplayerEvent[] _multiplayersEvents = MultiplayerEvent.LoadAllEvents();
-            CreateMultiplayerEvents(_multiplayersEvents);
+            CreateMultiplayerEvents(MultiplayerEvent.LoadAllEvents());
 
             // The online request is skipped only while the tutorial is active and either
             // multiplayer city tutorial is unfinished.
@@ -233,8 +232,7 @@ public class MultiplayerEventsWindow : GFFWindow
                 }
             }
 
-            MultiplayerEvent[] _noGeoRestrictedEvents = _noRestrictedEvents.ToArray();
-            CreateMultiplayerEvents(_noGeoRestrictedEvents);
+            CreateMultiplayerEvents(_noRestrictedEvents.ToArray());
 
             ManageGeoRestrictedEvents(_geoLocatedEvents);
         }
@@ -306,8 +304,7 @@ public class MultiplayerEventsWindow : GFFWindow
             {
                 for (int _eventIdx = 0; _eventIdx < _restrictedEvents.Count; _eventIdx++)
                 {
-                    MultiplayerEvent _restrictedEvent = _restrictedEvents[_eventIdx];
-                    CreateMultiplayerEvnetInfoIfGPSPositionIsValid(_restrictedEvent, _position);
+                    CreateMultiplayerEvnetInfoIfGPSPositionIsValid(_restrictedEvents[_eventIdx], _position);
                 }
             }
             syncronizingParent.gameObject.SetActive(false);
@@ -354,8 +351,7 @@ public class MultiplayerEventsWindow : GFFWindow
                 _eventData.CacheGpsCoordinates(_userPosition, TimeManager.Instance.GetServerTime());
             }
 
-            MultiplayerEvent[] _noGeoRestrictedEvents = new MultiplayerEvent[] { _multiplayerEvent };
-            CreateMultiplayerEvents(_noGeoRestrictedEvents);
+            CreateMultiplayerEvents(new MultiplayerEvent[] { _multiplayerEvent });
         }
 
     }

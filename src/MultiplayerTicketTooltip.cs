@@ -23,8 +23,7 @@ public class MultiplayerTicketTooltip : GFFTooltip
             resouerceTitle.ArabicFix();
 
             // The localized resource name is passed as the argument to the description text.
-            string c = RebornLocalization.Get(btn.descriptionKey, rText);
-            descriptionLabel.text = c;
+            descriptionLabel.text = RebornLocalization.Get(btn.descriptionKey, rText);
             descriptionLabel.ArabicFix();
         }
             

@@ -551,8 +551,7 @@ public class NewCombatHud : MonoBehaviour
 
 
             // With From, the text scales down from 2x to its normal size.
-            Tweener scaleTween = newText.transform.DOScale(2f, time).From();
-            sequence.Join(scaleTween);
+            sequence.Join(newText.transform.DOScale(2f, time).From());
 
             sequence.Play();
 
