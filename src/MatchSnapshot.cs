@@ -168,7 +168,7 @@ public class MatchSnapshot
                     match = BaseMatch.GetBaseMatchFromMultiplayerEventsController(originalBaseMatchReference.Substring(originalBaseMatchReference.LastIndexOf('/') + 1));
                 }
                 else {
-                    match = (T)BaseMatch.LoadBaseMatchFromResources<T>(originalBaseMatchReference);
+                    match = BaseMatch.LoadBaseMatchFromResources<T>(originalBaseMatchReference);
                 }
             }
         }
