@@ -41,16 +41,16 @@ public class LeirsPowerPassiveAction : PassiveActionController
     /// </summary>
     public override string GetReadableEffect(bool _positive)
     {
-        float damage = 0.0f;
+        float skillsNeeded = 0.0f;
         if (_positive)
         {
-            damage = SKILLS_TO_APPLY_EXTRA_ATTACK - m_skillsUsedCount;
+            skillsNeeded = SKILLS_TO_APPLY_EXTRA_ATTACK - m_skillsUsedCount;
         }
         else
         {
-            damage = 0.0f;
+            skillsNeeded = 0.0f;
         }
-        return damage.ToString();
+        return skillsNeeded.ToString();
     }
 
     private void DoExtraDamage(AbstractFighter enemy)
