@@ -134,13 +134,9 @@ public abstract class GridManager : MonoBehaviour {
 	
 	public List<Transform> GetIntersectionObjects(Transform _object, Vector2 _size)
 	{
-		List<Transform> foundObjects = null;
-		
 		Vector3 gridPosition = this.FromWorldCoordinatesToGrid(_object.position);
 
-		foundObjects = this.FindIntersectionObjects(_object, _size, (int)gridPosition.x, (int)gridPosition.z, false);
-		
-		return foundObjects;
+		return this.FindIntersectionObjects(_object, _size, (int)gridPosition.x, (int)gridPosition.z, false);
 	}
 	
 	/// <summary>

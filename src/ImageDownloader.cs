@@ -154,11 +154,7 @@ public class ImageDownloader : ServerReacher
     /// <param name="_imageName">Image name.</param>
     private string GeneratePath (string _imageName)
     {
-        string completePath = string.Empty;
-
-        completePath = string.Format ("{0}{1}{2}", Application.persistentDataPath, "/", _imageName);
-
-        return completePath;
+        return string.Format ("{0}{1}{2}", Application.persistentDataPath, "/", _imageName);
     }
 
 

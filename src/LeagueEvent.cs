@@ -165,12 +165,10 @@ public class LeagueEvent : MultiplayerEvent
 	/// throw.
 	/// </summary>
 	public DivisionInfo GetDivisionInfoAtIndex(int _division) {
-		DivisionInfo divisionInfo = null;
 		if(_division >= GetMaxDivisions(true)) {
 			_division = GetMaxDivisions(false);
 		}
-		divisionInfo = divisions[_division];
-		return divisionInfo;
+		return divisions[_division];
 	}
 
 	/// <summary>

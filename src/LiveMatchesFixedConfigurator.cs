@@ -573,7 +573,6 @@ public class LiveMatchesFixedConfigurator : ScriptableObject
 
     public GameObject LoadRandomRewardLootTable(string _tableName)
     {
-        GameObject rewardLootTable = null;
         string tablePath = null;
 
         // With the absolute flag set, the name is used as the full Resources path. Otherwise it is
@@ -587,9 +586,7 @@ public class LiveMatchesFixedConfigurator : ScriptableObject
             tablePath = string.Format("{0}{1}", LOOT_TABLES_RESOURCES_FOLDER, _tableName);
         }
 
-        rewardLootTable = Resources.Load<GameObject>(tablePath);
-
-        return rewardLootTable;
+        return Resources.Load<GameObject>(tablePath);
     }
 
     public CombatLevelPreset LoadAndCopyCombatLevelPreset(string _combatLevelPresetName)
@@ -619,7 +616,6 @@ public class LiveMatchesFixedConfigurator : ScriptableObject
 
     public ScenarioTrapPreset LoadTrapPreset(string _trapPresetName)
     {
-        ScenarioTrapPreset trapPreset = null;
         string trapPresetPath = null;
 
         if (absoluteTrapPresetsFolder)
@@ -631,14 +627,11 @@ public class LiveMatchesFixedConfigurator : ScriptableObject
             trapPresetPath = string.Format("{0}{1}", TRAPS_PRESETS_RESOURCES_FOLDER, _trapPresetName);
         }
 
-        trapPreset = Resources.Load<ScenarioTrapPreset>(trapPresetPath);
-
-        return trapPreset;
+        return Resources.Load<ScenarioTrapPreset>(trapPresetPath);
     }
 
     public FighterPresetSO LoadFighterPreset(string _fighterPresetName)
     {
-        FighterPresetSO fighterPreset = null;
         string fighterPresetPath = null;
 
         if (absoluteFighterPresetsFolder)
@@ -650,14 +643,11 @@ public class LiveMatchesFixedConfigurator : ScriptableObject
             fighterPresetPath = string.Format("{0}{1}", FIGHTER_PRESETS_RESOURCES_FOLDER, _fighterPresetName);
         }
 
-        fighterPreset = Resources.Load<FighterPresetSO>(fighterPresetPath);
-
-        return fighterPreset;
+        return Resources.Load<FighterPresetSO>(fighterPresetPath);
     }
 
     public SkinConfigScriptableObject LoadSkinConfigForColorOverride(string _skinConfigPresetName)
     {
-        SkinConfigScriptableObject skinConfig = null;
         string skinConfigPath = null;
 
         if (absoluteSkinConfigsfolder)
@@ -669,19 +659,14 @@ public class LiveMatchesFixedConfigurator : ScriptableObject
             skinConfigPath = string.Format("{0}{1}", SKIN_CONFIGS_RESOURCES_FOLDER, _skinConfigPresetName);
         }
 
-        skinConfig = Resources.Load<SkinConfigScriptableObject>(skinConfigPath);
-
-        return skinConfig;
+        return Resources.Load<SkinConfigScriptableObject>(skinConfigPath);
     }
 
     public CurveScriptableObject LoadDifficultyCurveForRounds(string _difficultyCurveName)
     {
-        CurveScriptableObject difficultyCurve = null;
         // Difficulty curves have no absolute-path flag and always load from the rounds folder.
 
-        difficultyCurve = Resources.Load<CurveScriptableObject>(string.Format("{0}{1}", DIFFICULTY_CURVE_RESOURCES_FOLDER, _difficultyCurveName));
-
-        return difficultyCurve;
+        return Resources.Load<CurveScriptableObject>(string.Format("{0}{1}", DIFFICULTY_CURVE_RESOURCES_FOLDER, _difficultyCurveName));
     }
 
 

@@ -70,13 +70,9 @@ public class LocalNotificationsManager : MonoBehaviour
 
     public bool AreNotificationsEnabled()
     {
-        bool enabled = false;
-
         // Reads the saved setting directly and throws if there is no save game, unlike Start,
         // which checks for one.
-        enabled = GameFSM.userSaveGame.localNotifications;
-
-        return enabled;
+        return GameFSM.userSaveGame.localNotifications;
     }
 
     public void ToggleNotifications(bool _toggle)

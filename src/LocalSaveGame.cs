@@ -213,10 +213,7 @@ public class LocalSaveGame<T> where T : new()
 
     public static string GetSaveFolderRoot()
     {
-        string directory = string.Empty;        
-        directory = string.Format("{0}{1}", PERSISTENT_DATA_PATH, "/");
-
-        return directory;
+        return string.Format("{0}{1}", PERSISTENT_DATA_PATH, "/");
     }
 
     public static void Delete(string _fileName, bool _plain)

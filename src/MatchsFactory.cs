@@ -2571,29 +2571,21 @@ public class MatchsFactory : MonoBehaviour
 
     public float GetXpMultiplierBasedOnDifficulty(float _combatPower, float _playerPower, BaseMatch _baseMatch)
     {
-        float modif = 1;
-
         float powerDifferenceFactor = _baseMatch.GetPowerDifferenceFactor((int)_playerPower, (int)_combatPower);
 
         // The factor is clamped to -2..2 before the curve is read.
         powerDifferenceFactor = Mathf.Clamp(powerDifferenceFactor, -2, 2);
 
-        modif = xpModiferByCombatDifficulty.Evaluate(powerDifferenceFactor);
-
-        return modif;
+        return xpModiferByCombatDifficulty.Evaluate(powerDifferenceFactor);
     }
 
     public int GetHardsCoindsForOnlineMatchs(MatchResultSummary _summary)
     {
-        int finalHardCoinsToReward = 0;
-
         bool hasWon = _summary.IAmTheWinner();
         // On a loss the curve is read at the attacker's remaining life; on a win it is read at 0.
         float enemyLifePercentage = hasWon == false? _summary.attacker.remainingLifePercentage : 0;
 
-        finalHardCoinsToReward = Mathf.RoundToInt(onlineHardCoinsRewardBasedOnEnemyLife.Evaluate(enemyLifePercentage));
-
-        return finalHardCoinsToReward;
+        return Mathf.RoundToInt(onlineHardCoinsRewardBasedOnEnemyLife.Evaluate(enemyLifePercentage));
     }
 
     #endregion

@@ -145,8 +145,7 @@ public class MerchantRewardGenerator : ChestRewardGenerator {
     /// </summary>
     public RewardsRegistry GenerateMerchantReward ()
     {
-        ChestReward.ChestRewardInfo chestRewardInfo = new ChestReward.ChestRewardInfo();
-        chestRewardInfo = GetChestRewardInfo();
+        ChestReward.ChestRewardInfo chestRewardInfo = GetChestRewardInfo();
 
         int metaLevel = GetLootMetalevelForMerchantRewards();
         return GenerateReward( chestRewardInfo, metaLevel, chestPrefabPath, true, true);
@@ -154,9 +153,7 @@ public class MerchantRewardGenerator : ChestRewardGenerator {
 
     public ChestReward.ChestRewardInfo GetChestRewardInfo ()
     {
-        ChestReward.ChestRewardInfo chestRewardInfo = new ChestReward.ChestRewardInfo();
-        chestRewardInfo = GetMerchantInfoLevel().chestContent;
-        return chestRewardInfo;
+        return GetMerchantInfoLevel().chestContent;
     }
 
     /// <summary>

@@ -95,9 +95,7 @@ public abstract class MissionInfoWindow : GFFWindow
 
 	protected virtual bool CanBePlayed()
 	{
-		var canBePlayed = false;
-		canBePlayed = FighterManager.Instance.GetNumberOfAvailableFighters() > 0;
-		return canBePlayed;
+		return FighterManager.Instance.GetNumberOfAvailableFighters() > 0;
 	}
 
 	public override void Close(bool _withAnimation = true)

@@ -202,10 +202,8 @@ public abstract class MultiplayerEvent : BaseMatch
 
   public virtual  SeasonConfig GetCurrentSeasonConfig (UserInfo _user, DateTime _dateFromServer)
   {
-    SeasonConfig returnSeason = null;
     int configIndex = GetCurrentSeasonConfigIndex (_user,_dateFromServer.ToUniversalTime ());
-    returnSeason = seasonsConfigs[configIndex];
-    return returnSeason;
+    return seasonsConfigs[configIndex];
   }
 
   public virtual int GetCurrentSeasonConfigIndex (UserInfo _user, DateTime _dateFromServer)
