@@ -429,7 +429,7 @@ public class HookActionController : ActionController
     }
     #endregion
 
-    #region Butaca events
+    #region Fighter events
     private void Executer_OnAttackReceived(AbstractFighter _other, AttackTypes _attackType, float _totalDamage)
     {
         EndAction();
