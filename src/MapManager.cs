@@ -1620,10 +1620,7 @@ public class MapManager : MonoBehaviour
 
         public IEnumerator CreateSinglePlayerEventAnimation(RandomMapMission _freePoint, SinglePlayerEventMissionButton _button)
         {
-            float moveCameraTime = 0.0f;
-            moveCameraTime = MOVE_CAMERA_TIME_TO_NEW_SINGLE_PLAYER_EVENT;
-
-            CameraBehaviour.Instance.GoTo(_freePoint.transform.position, 0.2f, true, moveCameraTime);
+            CameraBehaviour.Instance.GoTo(_freePoint.transform.position, 0.2f, true, MOVE_CAMERA_TIME_TO_NEW_SINGLE_PLAYER_EVENT);
 
             // The button is shown 0.5 s after the camera starts its 0.8 s move.
             yield return new WaitForSeconds(0.5f);
