@@ -69,8 +69,8 @@ public class ClanWindowJoinClanTemplate : MonoBehaviour
 			}
 
 			clanPower.text = _item.totalPrestige.ToString();
-            // Member cap is shown as a fixed 50, e.g. "12 / 50".
-            clanMembers.text = string.Format("{0} / {1}", _item.members.Count, 50);
+            // Member cap is shown as Clan.MAX_MEMBERS, e.g. "12 / 50".
+            clanMembers.text = string.Format("{0} / {1}", _item.members.Count, Clan.MAX_MEMBERS);
             description.text = _item.description;
             RebornLocalizationExt.ArabicFix(description);
             clanMasterName.text = _item.ownerName;

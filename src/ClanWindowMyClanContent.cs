@@ -184,7 +184,7 @@ public class ClanWindowMyClanContent : ClanWindowBaseContent
 			GameFSM.Instance.spectatorBanner = _item.bannerBase64;
 
 			flag.ConfigureXpBar(Clan.CalculateLevel(_clan.xp), _clan.xp);
-			clanMembers.text = string.Format("{0} / {1}", _item.members.Count, 50);
+			clanMembers.text = string.Format("{0} / {1}", _item.members.Count, Clan.MAX_MEMBERS);
             clanDesc.text = _item.description;
             clanDesc.ArabicFix();
             clanId.text = string.Format("#{0}", _item.teamId);
