@@ -10,7 +10,7 @@ public class StatBoostForPowerUpsPassiveAction : PassiveActionController
     {
         base.StartExecutingAction(_callback);
 
-        Target.MyLifeModule.OnKill += Target_MyLifeModule_OnKill1;
+        Target.MyLifeModule.OnKill += Target_MyLifeModule_OnKill;
         CombatManager.Instance.OnLastDeathState += OnLastDeath;
     }
 
@@ -29,10 +29,10 @@ public class StatBoostForPowerUpsPassiveAction : PassiveActionController
     protected override void EndAction()
     {
         base.EndAction();
-        Target.MyLifeModule.OnKill -= Target_MyLifeModule_OnKill1;
+        Target.MyLifeModule.OnKill -= Target_MyLifeModule_OnKill;
     }
 
-    private void Target_MyLifeModule_OnKill1(GameObject _who)
+    private void Target_MyLifeModule_OnKill(GameObject _who)
     {
         EndAction();
     }
