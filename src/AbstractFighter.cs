@@ -1186,7 +1186,7 @@ public abstract class AbstractFighter : MonoBehaviour, ITurnTarget
 		float normalizedDamage = 0f;
 		float attackStat = _attacker.GetStatValue(StatType.DAMAGE);
 		// Damage conditions skip armor and every multiplier. normalizedDamage stays 0 here, so
-		// finalDamage is 0 for that type.
+		// the damage returned is 0 for that type.
 		if (_attackType != AttackTypes.DAMAGE_CONDITION)
 		{
 			float armor = this.GetStatValue(StatType.ARMOR) / ARMOR_NUMBER_TWEAK;
