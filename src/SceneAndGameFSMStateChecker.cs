@@ -22,8 +22,9 @@ public class SceneAndGameFSMStateChecker : MonoBehaviour
         if( numberOfErrors >= MAX_ERRORS_ALLOWED ) // Looks like something went wrong and we were not able to recover, we will just restart the app
         {
             string sceneName = SceneManager.GetActiveScene().name;
-            string currentState = (GameFSM.Instance != null && GameFSM.Instance.fsm != null) ? GameFSM.Instance.fsm.GetCurrentState().GetType().ToString() : "null"; 
-            if (GameFSM.Instance != null && GameFSM.Instance.fsm != null)
+            bool hasFsm = GameFSM.Instance != null && GameFSM.Instance.fsm != null;
+            string currentState = hasFsm ? GameFSM.Instance.fsm.GetCurrentState().GetType().ToString() : "null"; 
+            if (hasFsm)
                 GameFSM.Instance.RestartGame();
             else
                 SceneManager.LoadSceneAsync(GameFSM.FIRST_SCENE);

@@ -53,10 +53,7 @@ public class SkillDevelopmentInfo : MonoBehaviour
         {
             if (_fighter.activeSkills != null && _fighter.activeSkills.Count > 1)
             {
-                if (_fighter.activeSkills != null && _fighter.activeSkills.Count > 1)
-                {
-                    skillId = activeSkills[1];
-                }
+                skillId = activeSkills[1];
             }
         }
         else if (unlockType == UnlockTypes.PassiveSkill1)

@@ -141,8 +141,8 @@ public class UIClanOverview : MonoBehaviour, IRefreshContent
 
 			if (clanMembers != null)
 			{
-				// The member cap of 50 is fixed here, e.g. 12 members shows "12 / 50".
-				clanMembers.text = string.Format("{0} / {1}", c.members != null ? c.members.Count : 0, 50);
+				// The member cap is Clan.MAX_MEMBERS, e.g. 12 members shows "12 / 50".
+				clanMembers.text = string.Format("{0} / {1}", c.members != null ? c.members.Count : 0, Clan.MAX_MEMBERS);
 			}
 
 			// Rows are rebuilt only when there are members; an empty list keeps the rows from the
