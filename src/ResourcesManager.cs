@@ -300,7 +300,7 @@ public abstract class ResourcesManager<T> : MonoBehaviour where T : struct, ICon
             GetScrambledInt(_resource).Add(quantToAdd);
         }
         else {
-            SetScrambledInt(_resource, quantToAdd);
+            SetScrambledInt(_resource, value + quantToAdd);
         }
 
         // Savings get the requested amount, not the clamped one, and payments are excluded.
@@ -390,14 +390,10 @@ public abstract class ResourcesManager<T> : MonoBehaviour where T : struct, ICon
     }
 
     public int GetResource(T _resource, bool _safe = true) {
-        // With scrambled data on, the value comes from the scrambled mirror, and a missing key
-        // reads as 0.
-        if (GameFSM.useScrambledData) {
-            if (HasScrambledInt(_resource)) {
-                return GetScrambledInt(_resource).GetUnsafeValue(); //This behaviour may vary. Make sure is called from the controller if integrity check
-            }
-            else
-                return 0;
+        // With scrambled data on, the value comes from the scrambled mirror; a resource without a
+        // mirror reads its plain quantity, as in GetResourceDiff.
+        if (GameFSM.useScrambledData && HasScrambledInt(_resource)) {
+            return GetScrambledInt(_resource).GetUnsafeValue(); //This behaviour may vary. Make sure is called from the controller if integrity check
         }
         else {
             string key = _resource.ToString();
