@@ -347,7 +347,7 @@ public class OrbManager : MonoBehaviour
             int questionableValue = 0;
             if (quantities.ContainsKey(_resource))
             {
-                questionableValue = quantities[_resource];
+                questionableValue = quantities[_resource] + _quantity;
             }
             scrambledData.Add(_resource, new ScrambledInt(questionableValue));
         }
