@@ -43,9 +43,9 @@ public class FighterWorldMarker : MonoBehaviour
 
         public void SetOpacity(float _newOpacity)
         {
-            // Opacity always starts from the side's base colour, so a Disabled or custom colour is
-            // overwritten.
-            Color color = this.color;
+            // Opacity starts from the colour the markers show now, so a Disabled or custom colour
+            // keeps its hue.
+            Color color = this.defaultMarker.color;
 
             color.a = _newOpacity;
 

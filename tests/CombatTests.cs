@@ -397,4 +397,20 @@ public class CombatTests : GameTest
 		EngineLoop.RunUntil(() => target.MyLifeModule.GetCurrentLife() != 400f, 60);
 		Assert.Equal(325f, target.MyLifeModule.GetCurrentLife());
 	}
+
+	/// <summary>
+	/// A fighter's marker from the combat HUD, initialised again with the Disabled scheme, shows the grey disabled
+	/// colour at the default marker's half opacity, not its side's colour.
+	/// </summary>
+	[Fact]
+	public void AMarkerInitialisedDisabledShowsItsGreyAtHalfOpacity()
+	{
+		AbstractFighter fighter = Fighter("Fighter", true, new HexCoord(0, 0));
+		NewCombatHud hud = combat.GetCombatHud();
+		FighterWorldMarker marker = hud.GetFighterMarker(fighter, true);
+		marker.Initialize(hud, FighterWorldMarker.ColorScheme.Disabled, fighter);
+		Color grey = marker.disabledColor;
+		grey.a = 0.5f;
+		Assert.Equal(grey, marker.GetCurrentColor());
+	}
 }
