@@ -110,22 +110,22 @@ public class FighterThumbnailConfig :
                     break;
             }
 
-            // The top/bottom case also writes pos.x using anchors.y, matching how GenerateAnchors
-            // stores it, and it runs after the side case, so it wins.
+            // The top/bottom case writes pos.y using anchors.y, matching how GenerateAnchors
+            // stores it, and leaves the side case's x.
             switch (anchorTopBottom)
             {
                 case AnchorTopBottom.TOP:
                     p = new Vector2(0.5f, 1f);
                     var x2 = GetWorldPositionOnPlane(p, transform.position.z);
                     pos = transform.position;
-                    pos.x = x2.x + anchors.y;
+                    pos.y = x2.y + anchors.y;
                     transform.position = pos;
                     break;
                 case AnchorTopBottom.BOTTOM:
                     p = new Vector2(0.5f, 0);
                     var x3 = GetWorldPositionOnPlane(p, transform.position.z);
                     pos = transform.position;
-                    pos.x = x3.x + anchors.y;
+                    pos.y = x3.y + anchors.y;
                     transform.position = pos;
                     break;
             }
@@ -163,12 +163,12 @@ public class FighterThumbnailConfig :
             case AnchorTopBottom.TOP:
                 p = new Vector2(0.5f, 1f);
                 var x2 = GetWorldPositionOnPlane(p, globalPosition.z);
-                anchors.y = globalPosition.x - x2.x;
+                anchors.y = globalPosition.y - x2.y;
                 break;
             case AnchorTopBottom.BOTTOM:
                 p = new Vector2(0.5f, 0);
                 var x3 = GetWorldPositionOnPlane(p, globalPosition.z);
-                anchors.y = globalPosition.x - x3.x;
+                anchors.y = globalPosition.y - x3.y;
                 break;
         }
     }
