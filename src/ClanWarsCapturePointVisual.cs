@@ -109,6 +109,7 @@ public class ClanWarsCapturePointVisual : ClanWarsCapturePointVisualBase
     private void SetOwner(CapturePointOwner _owner)
     {
         owner = _owner;
+        activeModel.SetOwner(owner);
         switch (owner)
         {
             case CapturePointOwner.MYTEAM:

@@ -24,6 +24,11 @@ public class ClanWarsCapturePointVisualModel : MonoBehaviour
     {
         targetObject.SetActive(_isTarget);
     }
+
+    public void SetOwner(CapturePointOwner _owner)
+    {
+        owner = _owner;
+    }
 	
 	/// <summary>
 	/// The marker's material depends on the stored owner, choosing the "mine" material or the

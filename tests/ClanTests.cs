@@ -493,6 +493,17 @@ public class ClanTests : OnlinePlayersTest
 		int points = ClanWarsManager.Instance.LoadClanWarsMultiplayerEvent().CalculateMatchScore(fought);
 		Assert.Equal(fought.IAmTheWinner(), points > 0);
 		RunUntil(() => ClanWarsManager.Instance.GetClanWarData().serverDetails.extraData.arenas[0].score == points);
+		// A won attack on the centre (the developers' post of its result, ClanWarsDemo's), past the dead zone, makes it
+		// the clan's: back on the map the centre's attack marker takes the clan's own material, not the attackable one.
+		bool? posted = null;
+		GFFOnlineManager.Instance.ClanWarsPostAttackResult(teamId, 20, 1, (score, next, ending, ok) => posted = ok);
+		RunUntil(() => posted == true);
+		Click(CityHud.Instance.clanWarsButton);
+		RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == GameFSM.CLAN_WARS_SCENE && ClanWarsHud.Instance != null
+			&& SceneLoader.CanLoad());
+		Frames(5);
+		map = UnityEngine.Object.FindObjectOfType<ClanWarsMap>();
+		Assert.Equal("IsMine", Find<SpriteRenderer>(map.visualCapturePoints[1], "Model/CanBeAttacked").sharedMaterial.name);
 
 		// And its end: the war's results are shown in the city.
 		skipped = null;
