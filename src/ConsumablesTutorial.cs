@@ -153,14 +153,15 @@ public class ConsumablesTutorial : CityTutorial
 
 	private void OnBuildingCompleted(Task<TaskTypes> _task)
 	{
-		// Only a finished Storehouse construction starts this tutorial. Any other task is ignored.
+		// Only the residence's finished upgrade starts this tutorial, and only when a consumable is
+		// available and some fighter can use it, as in Init. Any other task is ignored.
 		if(_task.type == TaskTypes.UPGRADE)
 		{
 			Building building = _task.GetTarget() as Building;
 
 			if(building != null)
 			{
-                if (building.GetOriginalPrefabName() == "Storehouse")
+                if (building == cachedResidence && CheckIfAnyConsumableAvailable() && CheckIfFighterCanUseCachedConsumable())
 				{
 					StartTutorial(false);
 				}

@@ -100,6 +100,45 @@ public class TutorialTests : GameTest
 		Assert.Equal(4, CityHud.Instance.forgeSecondaryItemWindow.slots.Count);
 	}
 
+	/// <summary>The consumables' tutorial, met on a city load while the residence is upgrading (its missing gold bought
+	/// with hard coins) and a potion waits in the storehouse (built, its tutorial played), starts as that upgrade is
+	/// finished: its dialog read and the residence's gladiators opened, its arrow points at the gladiator it
+	/// picked.</summary>
+	[Fact]
+	public void TheConsumablesTutorialWaitingOnTheResidencesUpgradeStartsWhenItIsFinished()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		Reboot();
+		NextDialog();
+		PlayTheFirstBattle();
+		Building storehouse = CityTests.Build(0, "Storehouse");
+		PassTime(TimeSpan.FromMinutes(11));
+		Tap(ManualTaskIcon.GetManualTaskIcon(storehouse).button_Upgrade);
+		PlayTheStorehouseTutorial(storehouse);
+		CityManager.Instance.SelectBuildingManually(CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE));
+		Tap(CityHud.Instance.buildingSelectedButtons.upgradeButton);
+		Tap(CityHud.Instance.buildingSelectedWindow.multiResourceButtonAnchor.GetComponentInChildren<GFFMultiResourceButton>().buyButton);
+		Tap(CityHud.Instance.buyHardWindow.hardButton.buyHardButton);
+		GameFSM.gameData.AddConsumableItem(new ConsumableItemData("ConsumableItems/HEALING/HealingPotion"), true);
+		Tap(CityHud.Instance.mapButton);
+		EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GameFSM.MAP_SCENE && SceneLoader.CanLoad() && MapManager.Instance.IsIdle(), 600);
+		Tap(MapHud.Instance.cityBtn);
+		Assert.True(Program.RunUntilInCity(600, out frames));
+		Building residence = CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
+		Assert.True(residence.IsUpgradeActive());
+		Assert.Null(Tutorial.Instance.ActiveStage);
+
+		PassTime(TimeSpan.FromMinutes(31));
+		Tap(ManualTaskIcon.GetManualTaskIcon(residence).button_Upgrade);
+		Assert.IsType<ConsumablesTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		OpenSpecialWindow(residence);
+		EngineLoop.Step();
+		Tap(CityHud.Instance.userFightersWindow.gladiatorsInfoArray.Single(_info => _info.fighter == CityManager.Instance.GetAllFighters().Single()).btn);
+	}
+
 	/// <summary>The game is closed and opened again on the same data.</summary>
 	static void Reboot()
 	{
