@@ -45,6 +45,9 @@ public class LostTrainingTutorial : CityTutorial
                 {
                     RaiseEvent(1);
                     cachedBuilding = CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
+                    // The first gladiator (heroes are not listed in the residence) is the one stage 4
+                    // points at.
+                    cachedFighter = CityManager.Instance.GetAllGladiators()[0];
                     GameFSM.tutorialHelper.ShowArrow3D(cachedBuilding.gameObject, this, 2);
                     cachedBuilding.onSelectBuilding += this.SelectedBuildingHandler;
                     break;
