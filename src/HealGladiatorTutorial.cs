@@ -319,14 +319,15 @@ public class HealGladiatorTutorial : CityTutorial
         }
     }
     /// <summary>
-    /// Unlike the gear tutorial, a deselection returns to stage 2, not stage 1.
+    /// As in the gear tutorial, a deselection returns to stage 1, which points at the infirmary and
+    /// subscribes again.
     /// </summary>
     private void ResetToSafeState()
     {
         infirmaryBuilding.onSelectBuilding -= SelectedBuildingHandler;
         CityHud.Instance.infirmaryWindow.OnInitialize -= Resume;
 
-        GoToStage(2);
+        GoToStage(1);
     }
     private void HandleLevelUpOnClosed()
     {

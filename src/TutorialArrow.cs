@@ -202,6 +202,10 @@ public class TutorialArrow : MonoBehaviour
         }
 
         // Cleared so an earlier UI arrow's button no longer ties its click to this arrow.
+        if (button != null)
+        {
+            button.OnClickEvent -= EndArrow;
+        }
         button = null;
         myRectTransform.SetParent(parent, false);
         yOffset = _yOffset;

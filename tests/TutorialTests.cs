@@ -77,6 +77,34 @@ public class TutorialTests : GameTest
 		Assert.True(CityHud.Instance.gladiatorHiringWindow.scroll.enabled);
 	}
 
+	/// <summary>The heal tutorial, started as an infirmary is finished with a wounded gladiator: the player taps the
+	/// infirmary, then taps away from it while the arrow points at its heal button; the arrow goes back to the
+	/// infirmary, and tapping it again, its heal button and the gladiator's heal ends the tutorial.</summary>
+	[Fact]
+	public void TheHealTutorialDeselectedAtItsHealButtonPointsAtTheInfirmaryAgainAndEnds()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		CityManager.Instance.GetAllFighters().Single().Data.normalizedHealth = 0.5f;
+		Building infirmary = CityTests.Build(1, "Infirmary");
+		PassTime(TimeSpan.FromSeconds(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.GetActiveTasks(infirmary, TaskTypes.UPGRADE).Single().GetLength() + 1));
+		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
+		Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
+		NextDialog();
+		CityManager.Instance.SelectBuildingManually(infirmary);
+		EngineLoop.Step();
+		CityManager.Instance.UnselectBuilding();
+		EngineLoop.Step();
+		// The arrow is back on the infirmary, the one building the blocked city lets the player tap.
+		Assert.True(GameFSM.tutorialHelper.blockingButtons);
+		Assert.Same(infirmary, GameFSM.tutorialHelper.exception);
+		OpenSpecialWindow(infirmary);
+		Tap(CityHud.Instance.infirmaryWindow.gladiatorListInfo[0].actionButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>());
+		Assert.Equal(TaskTypes.HEALING, CityManager.Instance.GetAllFighters().Single().GetCurrentAction());
+	}
+
 	/// <summary>The forge's tutorial, met with no armory to hold its weapon, offers the weapon it brings as the one to
 	/// forge, and its secondary ones beside it.</summary>
 	[Fact]
