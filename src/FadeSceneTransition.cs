@@ -8,6 +8,7 @@ public class FadeSceneTransition : SceneTransition
     public Image backGround;
     public CanvasGroup canvasGr;
     static bool firstTime = true;
+    Action cachedCallback;
 
     private void Awake()
     {
@@ -38,11 +39,13 @@ public class FadeSceneTransition : SceneTransition
     }
 
     /// <summary>
-    /// The callback is never called here, and base.EndLoadingScreen is not called, so the exit
-    /// sound is not played.
+    /// The callback is kept for EndLoadingScreen, which calls it. base.EndLoadingScreen is not
+    /// called, so the exit sound is not played.
     /// </summary>
     public override void Exit(Action _callback)
     {
+        cachedCallback = _callback;
+
         if (exitOnLoaded)
         {
             EndLoadingScreen();
@@ -52,5 +55,14 @@ public class FadeSceneTransition : SceneTransition
     public override void EndLoadingScreen()
     {
         canvasGr.alpha = 0f;
+
+        // Runs the callback Exit saved, once: GameFSM.EndLoadingScreen may call this with no load
+        // ending, or a second time in the same frame (RestartState's after exitOnLoaded's).
+        if (cachedCallback != null)
+        {
+            Action callback = cachedCallback;
+            cachedCallback = null;
+            callback();
+        }
     }
 }
