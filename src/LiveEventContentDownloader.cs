@@ -245,14 +245,12 @@ public partial class LiveEventContentDownloader : MonoBehaviour
                                 {
                                     var eventDecisions = new Dictionary<string, object>();
                                     eventDecisions = (Dictionary<string, object>)objValEvent;
-                                    // eventParams is enumerated before its null check, so a null
-                                    // value throws here rather than being skipped.
-                                    foreach (var variant in eventDecisions)
-                                    {
-                                        decisions.Add(variant.Key, variant.Value.ToString());
-                                    }
                                     if (eventDecisions != null)
                                     {
+                                        foreach (var variant in eventDecisions)
+                                        {
+                                            decisions.Add(variant.Key, variant.Value.ToString());
+                                        }
                                         liveEventInfo = GetLiveEventFromDictionary(decisions);
 
                                     }

@@ -413,10 +413,10 @@ public class ShopOffersManager : MonoBehaviour {
 							// otherwise the callback gets null.
 							if (_sucessfulResponse) {
 								_stringEventDictionary = (Dictionary<string, object>)_outObject;
-								foreach (KeyValuePair<string, object> _item in _stringEventDictionary) {
-									_stringDictionary.Add(_item.Key, _item.Value.ToString());
-								}
 								if(_stringEventDictionary != null) {
+									foreach (KeyValuePair<string, object> _item in _stringEventDictionary) {
+										_stringDictionary.Add(_item.Key, _item.Value.ToString());
+									}
 									_properties = GetGameOfferPropertiesFromDictionary(_stringDictionary);
 								}
 							}
