@@ -79,8 +79,7 @@ public class SerializableLiveMatchesRandom : SerializableLiveMatches
 
         int currentDayIndex = GetCurrentDayIndex(liveEvent);
 
-        // Reads live event data with a null id, not the event's own id.
-        LiveEventData liveEventData = GameFSM.gameData.GetLiveEventData(null);
+        LiveEventData liveEventData = GameFSM.gameData.GetLiveEventData(liveEvent.GetEventDataID());
         if (liveEventData != null)
         {
             if (!liveEventData.HasExtraData(LAST_PLAYED_DAY))
