@@ -142,6 +142,7 @@ public class CounterCombatWindowModule : MonoBehaviour {
 				}
 				else if (fighterClassRestriction.quantity > 0)
 				{
+					existsAvailableCharacters = true;
 					FighterQuantityCounter newRow = Instantiate(referenceFighterCounter);
 					newRow.transform.SetParent(referenceFighterCounter.transform.parent, false);
 					newRow.transform.SetAsFirstSibling();
@@ -150,7 +151,6 @@ public class CounterCombatWindowModule : MonoBehaviour {
 				}
 				else
 				{
-					existsAvailableCharacters = true;
 					FighterQuantityCounter newRow = Instantiate(referenceFighterCounter);
 					newRow.transform.SetParent(referenceFighterCounter.transform.parent, false);
 					newRow.Initialize(fighterClassRestriction);
@@ -159,7 +159,7 @@ public class CounterCombatWindowModule : MonoBehaviour {
 			}
 		}
 
-		// When every row has a quantity above 0, all quantity texts are hidden.
+		// When no row has a quantity above 0, all quantity texts are hidden.
 		if (!existsAvailableCharacters)
 		{
 			//If there are no available characters, avoid paint quantity on the text (all of them will be 0)

@@ -30,6 +30,10 @@ public class BattleTests : GameTest
 		CampaignMissionWindow window = PlayTheMapsFirstMissionTutorial();
 		Assert.True(window.gameObject.activeInHierarchy);
 		Assert.Equal("Campaign_Mission_0_0", window.MatchSnapshot.baseMatchName);
+		// The mission sets no class limits: each class's row, and the row for all, shows the count it allows.
+		FighterQuantityCounter[] counters = window.countersPlaceHolder.GetComponentsInChildren<FighterQuantityCounter>();
+		Assert.True(counters.Length > 1);
+		Assert.All(counters, _counter => Assert.True(_counter.quantityText.gameObject.activeSelf));
 		int gold = GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD);
 		Tap(window.costButton.buyButton);
 		Assert.Equal(gold - 10, GFFResourcesManager.Instance.GetResource(ResourceTypes.GOLD));
