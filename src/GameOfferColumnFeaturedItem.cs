@@ -56,14 +56,14 @@ public class GameOfferColumnFeaturedItem : MonoBehaviour
         itemQuantityText.text = string.Format("x{0}", _item.quantityOrRolls.ToString());
 
 
-        // All stars are first set to starColorOn. Then indexes 0 through the rarity's hash code
-        // are set to starColorOff. For example, a rarity whose hash code is 2 sets stars 0, 1 and
-        // 2 to off. rarityStars needs at least that many entries, or the second loop throws.
+        // All stars are first set to starColorOff. Then indexes 0 through the rarity's hash code
+        // are set to starColorOn. For example, a rarity whose hash code is 2 sets stars 0, 1 and
+        // 2 to on. rarityStars needs at least that many entries, or the second loop throws.
         for (int i = 0; i < rarityStars.Length; i++)
-            rarityStars[i].color = starColorOn;
+            rarityStars[i].color = starColorOff;
 
         for (int i = 0; i < rarity.GetHashCode() + 1; i++)
-            rarityStars[i].color = starColorOff;
+            rarityStars[i].color = starColorOn;
 
         if (ciPrefab.GetConsumableItemDefinition().IsBooster())
         {
