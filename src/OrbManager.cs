@@ -122,16 +122,14 @@ public class OrbManager : MonoBehaviour
         string key = _size.ToString();
         switch (_size)
         {
-            // The BIG and SMALL keys are crossed over here: BIG reads SCULPTOR_STATUE_SMALL and
-            // SMALL reads SCULPTOR_STATUE_BIG.
             case OrbSize.BIG:
-                key = "SCULPTOR_STATUE_SMALL";
+                key = "SCULPTOR_STATUE_BIG";
                 break;
             case OrbSize.MEDIUM:
                 key = "SCULPTOR_STATUE_MEDIUM";
                 break;
             case OrbSize.SMALL:
-                key = "SCULPTOR_STATUE_BIG";
+                key = "SCULPTOR_STATUE_SMALL";
                 break;
             default:
                 break;
