@@ -248,16 +248,25 @@ public partial class GameSparksManager : MonoBehaviour
     {
         if (onlineActivated && GS.Available)
         {
+            // The wrapper is declared before it is assigned so the lambda can unsubscribe
+            // itself from inside its own body, and out here so a failed upload-URL request can
+            // unsubscribe it too.
+            Action<UploadCompleteMessage> wrapper = null;
             // The listener is only hooked up when a callback is given, so uploads with no callback
             // send no completion notice and set no quarantine flag.
             if (_OnUploadComplete != null)
             {
 
-                // The wrapper is declared before it is assigned so the lambda can unsubscribe
-                // itself from inside its own body.
-                Action<UploadCompleteMessage> wrapper = null;
                 wrapper = (_uploadCompleteMessage) => 
                 {
+                    // The listener is static and hears every upload, so a message for another
+                    // file is left to that upload's own wrapper.
+                    if (_uploadCompleteMessage.UploadData == null || _uploadCompleteMessage.UploadData.FileName == null
+                        || !_uploadCompleteMessage.UploadData.FileName.Contains(filename))
+                    {
+                        return;
+                    }
+
                     GSData data = _uploadCompleteMessage.ScriptData;
                     if(data != null)
                     {
@@ -277,8 +286,7 @@ public partial class GameSparksManager : MonoBehaviour
                     }
 
                     // The wrapper unsubscribes before the caller's callback runs, so it only ever
-                    // handles one upload message. The listener is static, so that message may
-                    // belong to another upload.
+                    // handles one upload message, the one for its own file.
                     UploadCompleteMessage.Listener -= wrapper;
                     _OnUploadComplete(_uploadCompleteMessage);
                 };
@@ -396,6 +404,8 @@ public partial class GameSparksManager : MonoBehaviour
                     {
                         if (_OnUploadComplete != null)
                         {
+                            // No file is posted, so no message will come for this upload.
+                            UploadCompleteMessage.Listener -= wrapper;
                             _OnUploadComplete(uploadCompleteErrorMessage);
                         }
                     }

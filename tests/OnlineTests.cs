@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using GameSparks.Api.Messages;
 using GameSparks.Api.Responses;
 using GameSparks.Server;
 using UnityEngine;
@@ -152,6 +153,19 @@ public class OnlineTests : GameTest
 		RunUntil(() => GameFSM.gameData.pendingRewardsFromGifts.Count > 0);
 		Assert.True(announced);
 		Assert.Equal("NEWS", Assert.Single(OnlineMessagesController.Instance.Messages).titleKey);
+	}
+
+	[Fact]
+	public void AMatchResultUploadedWhileTheSaveUploadsHearsOfItsOwnFileAndTheSaveOfItsOwn()
+	{
+		LogIn("device-A");
+		UploadCompleteMessage match = null;
+		UploadCompleteMessage save = null;
+		GFFOnlineManager.Instance.UploadFile("MatchResult_1_a_b", new byte[] { 1 }, message => match = message);
+		GFFOnlineManager.Instance.UploadSaveGame(typeof(GameData).ToString(), new byte[] { 2 }, message => save = message);
+		RunUntil(() => match != null && save != null);
+		Assert.Equal("MatchResult_1_a_b", match.UploadData.FileName);
+		Assert.Equal(typeof(GameData).ToString(), save.UploadData.FileName);
 	}
 
 	[Fact]
