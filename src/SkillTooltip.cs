@@ -13,13 +13,13 @@ public class SkillTooltip : GFFTooltip {
 
     public override Tooltip Show(RectTransform _target, Vector2 _offset, ToolTipManager.TOOLTIP_POSITION _toolTipPosition, System.Action _doAnimation)
     {
-        var r = base.Show(_target, _offset, _toolTipPosition, _doAnimation);
-
         SkillTooltipButton btn = _target.GetComponent<SkillTooltipButton>();
-        // Returns null for a button without a skill, after the base Show has already opened the
-        // tooltip.
+        // Returns null for a button without a skill, before the base Show opens the tooltip, so
+        // nothing is shown.
         if (btn != null && btn.skill == null)
             return null;
+
+        var r = base.Show(_target, _offset, _toolTipPosition, _doAnimation);
 
         if(btn != null)
         {

@@ -103,7 +103,10 @@ public class ToolTipManager : MonoBehaviour {
 		// A tooltip already open is returned as is, without repositioning or adding another hide
 		// handler.
 		if (!selectedTooltip.IsAlreadyOpened) {
-			selectedTooltip.Show(_target, _offset, _toolTipPosition, null);
+			// A tooltip with nothing to show returns null: it gets no arrow and is not returned.
+			if (selectedTooltip.Show(_target, _offset, _toolTipPosition, null) == null) {
+				return null;
+			}
 
 			if (selectedTooltip.showArrow) {
 				StartCoroutine(DelayedPlaceArrow(selectedTooltip));
