@@ -178,7 +178,7 @@ public class SkillsAIDirector : MonoBehaviour
     private void Enemy_MyLifeModule_OnKill(GameObject _who)
     {
         if (attackerEvaluator.IsPlayer)
-            ForceAllSkillEvaluations(defenderEvaluator, triggersEvaluationTicksPlayer, defenderTimer);
+            ForceAllSkillEvaluations(defenderEvaluator, triggersEvaluationTicksEnemy, defenderTimer);
         else
             ForceAllSkillEvaluations(attackerEvaluator, triggersEvaluationTicksEnemy, attackerTimer);
     }

@@ -380,6 +380,25 @@ public class CombatTests : GameTest
 	}
 
 	/// <summary>
+	/// A death makes the skills AI director force the skills of one side and wipe that side's trigger countdowns, as
+	/// the combat state initialises it: with the player attacking, an enemy's death wipes the enemy's countdowns and
+	/// leaves the player's alone.
+	/// </summary>
+	[Fact]
+	public void ADeathWipesTheTriggerCountdownsOfTheSideWhoseSkillsItForces()
+	{
+		AbstractFighter ally = Fighter("Ally", true, new HexCoord(0, 0));
+		AbstractFighter enemy = Fighter("Enemy", false, new HexCoord(2, 0));
+		SkillsAIDirector director = combat.skillsAIDirector;
+
+		director.Initialize(combat.BaseMatch, combat, 1, 1, true);
+		enemy.ApplyDamage(ally, AttackTypes.NORMAL, 1000);
+		Assert.NotEmpty(director.GetTriggerDates(false));
+		Assert.All(director.GetTriggerDates(false), _countdown => Assert.Equal(-1, _countdown.Value));
+		Assert.Empty(director.GetTriggerDates(true));
+	}
+
+	/// <summary>
 	/// A damaging skill as shipped (the Javelin, a life change of -0.15), cast on a wounded enemy as the HUD's skill
 	/// drag and the skills AI cast it, takes 15 % of the enemy's maximum life away (it healed it).
 	/// </summary>
