@@ -172,7 +172,7 @@ public class SkillsAIDirector : MonoBehaviour
         if (attackerEvaluator.IsPlayer)
             ForceAllSkillEvaluations(attackerEvaluator, triggersEvaluationTicksPlayer, attackerTimer);
         else
-            ForceAllSkillEvaluations(defenderEvaluator, triggersEvaluationTicksEnemy, defenderTimer);
+            ForceAllSkillEvaluations(defenderEvaluator, triggersEvaluationTicksPlayer, defenderTimer);
     }
 
     private void Enemy_MyLifeModule_OnKill(GameObject _who)

@@ -382,13 +382,14 @@ public class CombatTests : GameTest
 	/// <summary>
 	/// A death makes the skills AI director force the skills of one side and wipe that side's trigger countdowns, as
 	/// the combat state initialises it: with the player attacking, an enemy's death wipes the enemy's countdowns and
-	/// leaves the player's alone.
+	/// leaves the player's alone; with the player defending, an attacker's death wipes the player's.
 	/// </summary>
 	[Fact]
 	public void ADeathWipesTheTriggerCountdownsOfTheSideWhoseSkillsItForces()
 	{
 		AbstractFighter ally = Fighter("Ally", true, new HexCoord(0, 0));
 		AbstractFighter enemy = Fighter("Enemy", false, new HexCoord(2, 0));
+		AbstractFighter attacker = Fighter("Attacker", false, new HexCoord(2, 1));
 		SkillsAIDirector director = combat.skillsAIDirector;
 
 		director.Initialize(combat.BaseMatch, combat, 1, 1, true);
@@ -396,6 +397,13 @@ public class CombatTests : GameTest
 		Assert.NotEmpty(director.GetTriggerDates(false));
 		Assert.All(director.GetTriggerDates(false), _countdown => Assert.Equal(-1, _countdown.Value));
 		Assert.Empty(director.GetTriggerDates(true));
+
+		director.StopAllAndReset();
+		director.Initialize(combat.BaseMatch, combat, 1, 1, false);
+		attacker.ApplyDamage(ally, AttackTypes.NORMAL, 1000);
+		Assert.NotEmpty(director.GetTriggerDates(true));
+		Assert.All(director.GetTriggerDates(true), _countdown => Assert.Equal(-1, _countdown.Value));
+		Assert.Empty(director.GetTriggerDates(false));
 	}
 
 	/// <summary>
