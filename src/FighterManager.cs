@@ -86,7 +86,6 @@ public class FighterManager : MonoBehaviour
 
     bool generatedTwoFirstSkills;
     private Dictionary<string, FighterCoroutine> coroutineDict = new Dictionary<string, FighterCoroutine>();
-    private Int32 m_requestCount = 0;
     public SkillScriptableObject[] firstTwoSkills;
     #endregion
     #region Serializable classes
@@ -1947,9 +1946,6 @@ public class FighterManager : MonoBehaviour
     /// </summary>
     public void InstantiateAsyncFighter(String _asyncId, FighterData _fighterData, Boolean _showDefaultItems, Boolean _mergeMeshes, Action<GameObject, FighterData> _callback, Dictionary<StatType, Single> _statBonus, params FIGHTER_PREFABS[] _prefabTypes)
     {
-        // A running counter is appended, so repeated requests with the same id never collide.
-        _asyncId += m_requestCount.ToString();
-        m_requestCount++;
         FighterCoroutine coroutine = new FighterCoroutine(InstantiateFighterCoroutine(_asyncId, _fighterData, _showDefaultItems, _mergeMeshes, _prefabTypes));
         // The coroutine must be in the dictionary before Start, because the enumerator reads it by
         // id.

@@ -380,6 +380,23 @@ public class CombatTests : GameTest
 	}
 
 	/// <summary>
+	/// A fighter asked of the fighter manager under an id, as the combat manager and the windows ask for theirs, is
+	/// pending under that id; removed by it before it is made, it is no longer pending and never arrives.
+	/// </summary>
+	[Fact]
+	public void AFighterRequestIsFoundAndRemovedByItsId()
+	{
+		FighterData data = FighterManager.Instance.GenerateAIFighterData(FighterTypes.TWO_HANDED, 0, 0, true, 1, null);
+		GameObject made = null;
+		FighterManager.Instance.InstantiateAsyncFighter(data.id, data, true, true, (GameObject _fighter, FighterData _data) => made = _fighter, null, FIGHTER_PREFABS.VISUAL, FIGHTER_PREFABS.STATS, FIGHTER_PREFABS.COMBAT);
+		Assert.True(FighterManager.Instance.IsRequesting(data.id));
+		FighterManager.Instance.RemoveAsyncRequest(data.id);
+		Assert.False(FighterManager.Instance.IsRequesting(data.id));
+		EngineLoop.RunUntil(() => made != null, 60);
+		Assert.Null(made);
+	}
+
+	/// <summary>
 	/// A death makes the skills AI director force the skills of one side and wipe that side's trigger countdowns, as
 	/// the combat state initialises it: with the player attacking, an enemy's death wipes the enemy's countdowns and
 	/// leaves the player's alone; with the player defending, an attacker's death wipes the player's.
