@@ -340,7 +340,8 @@ public abstract class ResourcesManager<T> : MonoBehaviour where T : struct, ICon
                 LastPayment.Add(new ResourcesCollection<T>(_resource, _quantity));
         }
 
-        if (HardCoinsSavingsController.Instance.AddSavingsWhenSpend()
+        // Only a payment that went through saves a share of what it spent.
+        if (result >= 0 && HardCoinsSavingsController.Instance.AddSavingsWhenSpend()
             && _resource.ToString().Contains("HARD_COIN")) {
             HardCoinsSavingsController.Instance.AddHardCoins(_quantity);
         }

@@ -416,6 +416,11 @@ public class CityTests : GameTest
 		Tap(now.buyHardButton);
 		int saved = HardCoinsSavingsController.Instance.GetSavings();
 		Assert.Equal(Math.Max(1, (int)(spent * 0.1f)), saved);
+		// A payment of more hard coins than the wallet holds takes nothing, and so saves nothing.
+		int left = wallet.GetResource(ResourceTypes.HARD_COIN);
+		Assert.True(wallet.TrySubstract(new GFFResourcesCollection(ResourceTypes.HARD_COIN, left + 1), null).quantity < 0);
+		Assert.Equal(left, wallet.GetResource(ResourceTypes.HARD_COIN));
+		Assert.Equal(saved, HardCoinsSavingsController.Instance.GetSavings());
 
 		Tap(CityHud.Instance.hardCoinsSavingsButton.button);
 		HardCoinsSavingsWindow window = CityHud.Instance.hardCoinsSavingsWindow;
