@@ -235,10 +235,10 @@ public class ConsumablesTutorial : CityTutorial
 
 	private void ShowArrow(RebornButton button)
 	{
-		// The scroll is pinned to the bottom and frozen so the arrowed button cannot scroll out of
-		// view. WaitForDialog turns it back on.
+		// The scroll is pinned to the top, where stage 6 moved the item, and frozen so the arrowed
+		// button cannot scroll out of view. WaitForDialog turns it back on.
 		ScrollRect parent = CityHud.Instance.FighterWindow.fighterView.fighterView.consumableOverlay.scrollRect.parent.GetComponent <ScrollRect>();
-		parent.verticalNormalizedPosition = 0.0F;
+		parent.verticalNormalizedPosition = 1.0F;
 		parent.enabled = false;
 		GameFSM.tutorialHelper.ShowArrowUI(button, this);
 	}

@@ -131,7 +131,8 @@ public class TutorialTests : GameTest
 	/// <summary>The consumables' tutorial, met on a city load while the residence is upgrading (its missing gold bought
 	/// with hard coins) and a potion waits in the storehouse (built, its tutorial played), starts as that upgrade is
 	/// finished: its dialog read and the residence's gladiators opened, its arrow points at the gladiator it
-	/// picked.</summary>
+	/// picked; its consumables opened, the arrowed item is moved to the top and the frozen scroll is pinned to the
+	/// top too, so that item is in view.</summary>
 	[Fact]
 	public void TheConsumablesTutorialWaitingOnTheResidencesUpgradeStartsWhenItIsFinished()
 	{
@@ -165,6 +166,12 @@ public class TutorialTests : GameTest
 		OpenSpecialWindow(residence);
 		EngineLoop.Step();
 		Tap(CityHud.Instance.userFightersWindow.gladiatorsInfoArray.Single(_info => _info.fighter == CityManager.Instance.GetAllFighters().Single()).btn);
+		EngineLoop.Step();
+		Tap(CityHud.Instance.FighterWindow.fighterView.fighterView.consumablesBtn);
+		EngineLoop.Step();
+		FighterDetailConsumablesOverlay overlay = CityHud.Instance.FighterWindow.fighterView.fighterView.consumableOverlay;
+		Assert.Equal(0, overlay.itemsList.Single(_item => _item.btn.interactable).transform.GetSiblingIndex());
+		Assert.Equal(1f, overlay.scrollRect.parent.GetComponent<UnityEngine.UI.ScrollRect>().verticalNormalizedPosition);
 	}
 
 	/// <summary>The game is closed and opened again on the same data.</summary>
