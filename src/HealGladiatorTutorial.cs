@@ -72,7 +72,7 @@ public class HealGladiatorTutorial : CityTutorial
 		{
             case 0:
                 // If the level-up window is open and not closing, the dialog is held back until it
-                // closes; HandleLevelUpOnClosed then jumps to stage 1.
+                // closes; HandleLevelUpOnClosed then replays this stage.
                 if (CityHud.Instance.levelUpWindow.IsOpened == true && CityHud.Instance.levelUpWindow.IsClosing == false)
                 {
                     CityHud.Instance.levelUpWindow.OnClose += HandleLevelUpOnClosed;
@@ -332,7 +332,7 @@ public class HealGladiatorTutorial : CityTutorial
     private void HandleLevelUpOnClosed()
     {
         CityHud.Instance.levelUpWindow.OnClose -= HandleLevelUpOnClosed;
-        GoToStage(1);
+        GoToStage(0);
     }
     #endregion
 }

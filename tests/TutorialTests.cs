@@ -105,6 +105,38 @@ public class TutorialTests : GameTest
 		Assert.Equal(TaskTypes.HEALING, CityManager.Instance.GetAllFighters().Single().GetCurrentAction());
 	}
 
+	/// <summary>The heal tutorial, started as the infirmary's finished work is tapped while that work's experience raises
+	/// the city's level: once the level-up window is closed (its chest opened and claimed), the tutorial's dialog
+	/// shows.</summary>
+	[Fact]
+	public void TheHealTutorialHeldBackByTheLevelUpWindowShowsItsDialogOnceItCloses()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		CityManager.Instance.GetAllFighters().Single().Data.normalizedHealth = 0.5f;
+		Building infirmary = CityTests.Build(1, "Infirmary");
+		PassTime(TimeSpan.FromSeconds(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.GetActiveTasks(infirmary, TaskTypes.UPGRADE).Single().GetLength() + 1));
+		CityManager.Instance.AddXp(CityManager.GetTotalExperienceToLevel(CityManager.GetCityLevel() + 1) - GameFSM.userSaveGame.GetUserInfo().GetXp() - 1, CityHud.Instance.xpBar.transform);
+		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
+		Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
+		CityLevelUpWindow levelUp = CityHud.Instance.levelUpWindow;
+		Assert.True(levelUp.IsOpened);
+		EngineLoop.RunUntil(() => levelUp.areaToClickAndOpenChest.gameObject.activeInHierarchy, 300);
+		EngineLoop.RunUntil(() => false, 30);
+		Tap(levelUp.areaToClickAndOpenChest);
+		ChestRewardsWindow rewards = levelUp.GetComponentInChildren<ChestRewardsWindow>(true);
+		EngineLoop.RunUntil(() => rewards.IsOpen(), 60);
+		Tap(rewards.claimBtn);
+		Assert.False(levelUp.IsOpened);
+		EngineLoop.Step();
+		Assert.True(TutorialPanel.Instance.nextButton.gameObject.activeInHierarchy);
+		NextDialog();
+		OpenSpecialWindow(infirmary);
+		Tap(CityHud.Instance.infirmaryWindow.gladiatorListInfo[0].actionButton);
+		Assert.True(Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>());
+	}
+
 	/// <summary>The forge's tutorial, met with no armory to hold its weapon, offers the weapon it brings as the one to
 	/// forge, and its secondary ones beside it.</summary>
 	[Fact]
