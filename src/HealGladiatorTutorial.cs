@@ -138,11 +138,14 @@ public class HealGladiatorTutorial : CityTutorial
                     // press the hard-coin buy button; otherwise it resumes at once.
                     SegmentABWhenBuild(UniqueBuildingTypes.INFIRMARY);
 
-                    // Any quick-complete, manual or complete task advances the flow; HandleOnTask
-                    // detaches all three on the first call.
-                    TaskManager<TaskTypes>.Instance.OnTaskQuickComplete += HandleOnTask;
-                    TaskManager<TaskTypes>.Instance.OnManualTask        += HandleOnTask;
-                    TaskManager<TaskTypes>.Instance.OnTaskComplete      += HandleOnTask;
+                    // While the flow still waits here, any quick-complete, manual or complete task
+                    // advances it; HandleOnTask detaches all three on the first call.
+                    if (CurrentStage == 5)
+                    {
+                        TaskManager<TaskTypes>.Instance.OnTaskQuickComplete += HandleOnTask;
+                        TaskManager<TaskTypes>.Instance.OnManualTask        += HandleOnTask;
+                        TaskManager<TaskTypes>.Instance.OnTaskComplete      += HandleOnTask;
+                    }
                 }
                 break;
             case 6:

@@ -105,6 +105,28 @@ public class TutorialTests : GameTest
 		Assert.Equal(TaskTypes.HEALING, CityManager.Instance.GetAllFighters().Single().GetCurrentAction());
 	}
 
+	/// <summary>The heal tutorial, ended by the gladiator's heal (segment A), leaves later tasks alone: the residence
+	/// selected while the healing finishes stays selected.</summary>
+	[Fact]
+	public void TheHealTutorialOnceEndedNoLongerDeselectsABuildingWhenATaskFinishes()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		CityFighter gladiator = CityManager.Instance.GetAllFighters().Single();
+		gladiator.Data.normalizedHealth = 0.5f;
+		Building infirmary = CityTests.Build(1, "Infirmary");
+		PassTime(TimeSpan.FromSeconds(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.GetActiveTasks(infirmary, TaskTypes.UPGRADE).Single().GetLength() + 1));
+		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
+		PlayTheHealTutorial();
+		Building residence = CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
+		CityManager.Instance.SelectBuildingManually(residence);
+		EngineLoop.Step();
+		PassTime(TimeSpan.FromSeconds(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.GetActiveTasks(gladiator, TaskTypes.HEALING).Single().GetLength() + 1));
+		Assert.NotEqual(TaskTypes.HEALING, gladiator.GetCurrentAction());
+		Assert.True(residence.IsSelected());
+	}
+
 	/// <summary>The heal tutorial, started as the infirmary's finished work is tapped while that work's experience raises
 	/// the city's level: once the level-up window is closed (its chest opened and claimed), the tutorial's dialog
 	/// shows.</summary>
