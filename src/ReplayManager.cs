@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -288,11 +289,11 @@ public class ReplayManager : MonoBehaviour
         float z = 0f;
 
         // Failed parses leave 0, so a missing or unreadable coordinate becomes 0 rather than an
-        // error. Values were written with the current culture's ToString, so parsing under another
-        // culture can differ.
-        float.TryParse(_replayAction.parameters["positionX"], out x);
-        float.TryParse(_replayAction.parameters["positionY"], out y);
-        float.TryParse(_replayAction.parameters["positionZ"], out z);
+        // error. Values are written and read with the invariant culture, so any device reads them
+        // alike.
+        float.TryParse(_replayAction.parameters["positionX"], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
+        float.TryParse(_replayAction.parameters["positionY"], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
+        float.TryParse(_replayAction.parameters["positionZ"], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out z);
 
         Vector3 position = new Vector3(x, y, z);
 
@@ -382,9 +383,9 @@ public class ReplayManager : MonoBehaviour
         action.parameters.Add("skillID", _skill.ID());
         action.parameters.Add("executerID", GetFighterId(_action.Executer));
         action.parameters.Add("targetID", GetFighterId(_action.Target));
-        action.parameters.Add("positionX", _action.TargetPosition.x.ToString());
-        action.parameters.Add("positionY", _action.TargetPosition.y.ToString());
-        action.parameters.Add("positionZ", _action.TargetPosition.z.ToString());
+        action.parameters.Add("positionX", _action.TargetPosition.x.ToString(CultureInfo.InvariantCulture));
+        action.parameters.Add("positionY", _action.TargetPosition.y.ToString(CultureInfo.InvariantCulture));
+        action.parameters.Add("positionZ", _action.TargetPosition.z.ToString(CultureInfo.InvariantCulture));
         GenerateSyncDataForAction(CombatManager.Instance, action);
 
         // Interrupted skills are stored one tick earlier and immediate ones one tick later; at

@@ -236,6 +236,54 @@ public class BattleTests : GameTest
 	}
 
 	/// <summary>
+	/// A battle recorded on a device that writes decimals with a comma, in which the player throws a javelin at a
+	/// wounded enemy (a place with fractions), replays on a device that writes them with a dot with the javelin
+	/// thrown at that same place.
+	/// </summary>
+	[Fact]
+	public void ASkillRecordedOnACommaDecimalDeviceReplaysAtItsPlaceOnADotDecimalDevice()
+	{
+		System.Globalization.CultureInfo previous = System.Globalization.CultureInfo.CurrentCulture;
+		try
+		{
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			BootWithTwoGladiators();
+			GameFSM.gameData.fighters[0].AddNewSkill("Javelin", false, 1);
+			OpenMap();
+			MapManager.Instance.paths[0].campaignMissions[0].uiBtn.btn.Button.onClick.Invoke();
+			MapHud.Instance.campaignMissionWindow.MatchSnapshot.randomSeed = BattleSeed;
+			MapHud.Instance.campaignMissionWindow.costButton.buyButton.Button.onClick.Invoke();
+			NewCombatHud hud = PlaceTeamAndStart();
+			Vector3 thrown = Vector3.zero;
+			CombatManager.Instance.SkillsManager.OnSkillApplied += (SkillScriptableObject _skill, ActionController _action, bool _duplicated, bool _interrupted, bool _inmediate) => thrown = _action.Executer.IsPlayer ? _action.TargetPosition : thrown;
+			hud.autoButton.Button.onClick.Invoke();
+			AbstractFighter enemy = CombatManager.Instance.GetFighters(false).First();
+			EngineLoop.RunUntil(() => !enemy.MyLifeModule.LifeIsMax(), BattleFrames);
+			Tap(Object.FindObjectsOfType<SkillCombatInfo>().Single(_info => _info.Skill != null).rebornButton);
+			EngineLoop.Step();
+			Input.Tap(Camera.main.WorldToScreenPoint(enemy.transform.position));
+			EngineLoop.Step();
+			EngineLoop.Step();
+			MatchResult result = RunToResults();
+			Assert.Contains(result.replayInfo.replayActionsDictionary.Values.SelectMany(_actions => _actions), _action => _action.actionType == ReplayManager.ActionTypes.SKILL);
+			OpenChestAndClaim(hud);
+			int frames;
+			Assert.True(Program.RunUntilInCity(600, out frames));
+
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+			LoadAndStartReplay(result);
+			Vector3 replayed = Vector3.zero;
+			CombatManager.Instance.SkillsManager.OnSkillApplied += (SkillScriptableObject _skill, ActionController _action, bool _duplicated, bool _interrupted, bool _inmediate) => replayed = _action.Executer.IsPlayer ? _action.TargetPosition : replayed;
+			RunToResults();
+			Assert.Equal(thrown, replayed);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = previous;
+		}
+	}
+
+	/// <summary>
 	/// A replay that leaves its recording (a mark's recorded life is not the one played) stops at that mark, pauses
 	/// the battle and shows the combat HUD's error window; closing it gives the fighters the recorded outcome (this
 	/// is a release build) and the battle ends with the losers dead.
