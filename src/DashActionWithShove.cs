@@ -4,8 +4,8 @@ using Zalrinix.Hexagons;
 using UnityEngine;
 
 /// <summary>
-/// Dash that shoves enemies it brushes past sideways, and strikes and pushes the target; with
-/// endWhenMovementEnds it ends when the fighter lands.
+/// Dash that shoves enemies it brushes past sideways, and on the skill hit strikes and pushes the
+/// target and returns; with endWhenMovementEnds it instead ends when the fighter lands.
 /// </summary>
 public class DashActionWithShove : DashAction
 {
@@ -31,6 +31,17 @@ public class DashActionWithShove : DashAction
 				}
 				// Ends on landing, so ReturnToPosition is never reached on this path.
 				EndAction();
+			});
+		}
+		else
+		{
+			Executer.GetComponent<AnimationNotifier>().RegistreSkillHitCallback(() =>
+			{
+				if(this == null)
+				{
+					return;
+				}
+				HitAction();
 			});
 		}
 	}

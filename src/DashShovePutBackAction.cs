@@ -68,6 +68,8 @@ public class DashShovePutBackAction : DashActionWithShove
     public override void StartExecutingAction(System.Action _callback)
     {
         base.StartExecutingAction(_callback);
+        // Strikes and throws on its own skill-hit events, so the base's strike is dropped.
+        Executer.AnimationNotifier.RemoveSkillHitCallbacks();
 
         // The action ends after the throw and put-back sequence, not when the base dash returns to
         // position.
