@@ -32,10 +32,11 @@ public class RebornText : UnityEngine.UI.Text
     {
         base.Awake();
 
+        // Remembers the designer alignment so it can be restored on disable, even if the text
+        // turns Arabic later.
+        initAlignment = alignment;
         if (Application.isPlaying && GetUnfixedText.HasArabicGlyphs())
         {
-            // Remembers the designer alignment so it can be restored on disable.
-            initAlignment = alignment;
             FixArabicAlignment();
         }
     }
