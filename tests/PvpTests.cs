@@ -91,6 +91,12 @@ public class PvpTests : OnlinePlayersTest
 		int level = CityManager.GetCityLevel();
 		CityManager.Instance.AddXp(CityManager.GetTotalExperienceToLevel(level) - GameFSM.userSaveGame.GetUserInfo().GetXp(), CityHud.Instance.xpBar.transform);
 		Assert.Equal(level + 1, CityManager.GetCityLevel());
+		OpenAndClaimTheLevelUpChest();
+	}
+
+	/// <summary>The player taps through the open level-up window's chest and rewards, which closes it.</summary>
+	internal static void OpenAndClaimTheLevelUpChest()
+	{
 		CityLevelUpWindow levelUp = CityHud.Instance.levelUpWindow;
 		Assert.True(levelUp.IsOpened);
 		EngineLoop.RunUntil(() => levelUp.areaToClickAndOpenChest.gameObject.activeInHierarchy, 300);

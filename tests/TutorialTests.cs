@@ -83,12 +83,7 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void TheHealTutorialDeselectedAtItsHealButtonPointsAtTheInfirmaryAgainAndEnds()
 	{
-		int frames;
-		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
-		PlayTheFirstTutorial();
-		CityManager.Instance.GetAllFighters().Single().Data.normalizedHealth = 0.5f;
-		Building infirmary = CityTests.Build(1, "Infirmary");
-		PassTime(TimeSpan.FromSeconds(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.GetActiveTasks(infirmary, TaskTypes.UPGRADE).Single().GetLength() + 1));
+		Building infirmary = FinishAnInfirmaryWithAWoundedGladiator();
 		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
 		Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
 		NextDialog();
@@ -110,13 +105,8 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void TheHealTutorialOnceEndedNoLongerDeselectsABuildingWhenATaskFinishes()
 	{
-		int frames;
-		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
-		PlayTheFirstTutorial();
+		Building infirmary = FinishAnInfirmaryWithAWoundedGladiator();
 		CityFighter gladiator = CityManager.Instance.GetAllFighters().Single();
-		gladiator.Data.normalizedHealth = 0.5f;
-		Building infirmary = CityTests.Build(1, "Infirmary");
-		PassTime(TimeSpan.FromSeconds(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.GetActiveTasks(infirmary, TaskTypes.UPGRADE).Single().GetLength() + 1));
 		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
 		PlayTheHealTutorial();
 		Building residence = CityManager.Instance.FindBuilding(UniqueBuildingTypes.GLADIATOR_RESIDENCE);
@@ -133,30 +123,31 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void TheHealTutorialHeldBackByTheLevelUpWindowShowsItsDialogOnceItCloses()
 	{
-		int frames;
-		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
-		PlayTheFirstTutorial();
-		CityManager.Instance.GetAllFighters().Single().Data.normalizedHealth = 0.5f;
-		Building infirmary = CityTests.Build(1, "Infirmary");
-		PassTime(TimeSpan.FromSeconds(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.GetActiveTasks(infirmary, TaskTypes.UPGRADE).Single().GetLength() + 1));
+		Building infirmary = FinishAnInfirmaryWithAWoundedGladiator();
 		CityManager.Instance.AddXp(CityManager.GetTotalExperienceToLevel(CityManager.GetCityLevel() + 1) - GameFSM.userSaveGame.GetUserInfo().GetXp() - 1, CityHud.Instance.xpBar.transform);
 		Tap(ManualTaskIcon.GetManualTaskIcon(infirmary).button_Upgrade);
 		Assert.IsType<HealGladiatorTutorial>(Tutorial.Instance.ActiveStage);
-		CityLevelUpWindow levelUp = CityHud.Instance.levelUpWindow;
-		Assert.True(levelUp.IsOpened);
-		EngineLoop.RunUntil(() => levelUp.areaToClickAndOpenChest.gameObject.activeInHierarchy, 300);
-		EngineLoop.RunUntil(() => false, 30);
-		Tap(levelUp.areaToClickAndOpenChest);
-		ChestRewardsWindow rewards = levelUp.GetComponentInChildren<ChestRewardsWindow>(true);
-		EngineLoop.RunUntil(() => rewards.IsOpen(), 60);
-		Tap(rewards.claimBtn);
-		Assert.False(levelUp.IsOpened);
+		Assert.True(CityHud.Instance.levelUpWindow.IsOpened);
+		PvpTests.OpenAndClaimTheLevelUpChest();
 		EngineLoop.Step();
 		Assert.True(TutorialPanel.Instance.nextButton.gameObject.activeInHierarchy);
 		NextDialog();
 		OpenSpecialWindow(infirmary);
 		Tap(CityHud.Instance.infirmaryWindow.gladiatorListInfo[0].actionButton);
 		Assert.True(Tutorial.Instance.isTutorialDone<HealGladiatorTutorial>());
+	}
+
+	/// <summary>The start's first tutorial played, its gladiator wounded and an infirmary built and its work waited out
+	/// (not yet tapped); gives the infirmary.</summary>
+	static Building FinishAnInfirmaryWithAWoundedGladiator()
+	{
+		int frames;
+		Assert.True(Program.Run(Program.DefaultFrameLimit, out frames));
+		PlayTheFirstTutorial();
+		CityManager.Instance.GetAllFighters().Single().Data.normalizedHealth = 0.5f;
+		Building infirmary = CityTests.Build(1, "Infirmary");
+		PassTime(TimeSpan.FromSeconds(Reborn.TaskManaging.TaskManager<TaskTypes>.Instance.GetActiveTasks(infirmary, TaskTypes.UPGRADE).Single().GetLength() + 1));
+		return infirmary;
 	}
 
 	/// <summary>The forge's tutorial, met with no armory to hold its weapon, offers the weapon it brings as the one to
